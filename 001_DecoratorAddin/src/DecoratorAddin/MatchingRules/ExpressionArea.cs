@@ -1,0 +1,17 @@
+namespace DecoratorAddin.MatchingRules
+{
+    public enum ExpressionArea
+    {
+        ClassType,
+
+        ReturnType,
+
+        MethodName,
+
+        MethodCustomAttributeType,
+
+        ClassCustomAttributeType,
+
+        InterfacesCustomAttributeType,
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.Practices.Unity;
+using ZentaNor.SyncClient.Common.DAL.Contract;
+
+namespace ZentaNor.SyncClient.Common.DAL
+{
+	public class NdSyncStorageProvider : INdSyncStorageProvider
+	{
+		private readonly IUnityContainer unityContainer;
+
+		public NdSyncStorageProvider(IUnityContainer unityContainer)
+		{
+			this.unityContainer = unityContainer;
+		}
+
+		public INdSyncStorage GetNdSyncStorage() => this.unityContainer.Resolve<INdSyncStorage>();
+	}
+}

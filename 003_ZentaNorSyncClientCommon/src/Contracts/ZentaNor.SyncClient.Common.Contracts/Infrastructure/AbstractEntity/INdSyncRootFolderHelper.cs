@@ -1,0 +1,8 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+{
+    public interface INdSyncRootFolderHelper
+    {
+        void AdjustRootFolders();
+        void CheckNdSyncFolderContent();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+{
+    public interface IRepositoryManager
+    {
+        void ArrangeRepositoriesFolders();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.DataConsistency
+{
+	public interface IAlternateDataStreamConsistencyManager
+	{
+		void EnsureAlternateStreamsArePersisted(string userId);
+	}
+}

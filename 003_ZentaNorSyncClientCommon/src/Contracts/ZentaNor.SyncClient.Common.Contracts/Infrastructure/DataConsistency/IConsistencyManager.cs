@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.DataConsistency
+{
+	public interface IConsistencyManager
+	{
+		void PopulateStorageWithMissingInformation(string userId);
+	}
+}

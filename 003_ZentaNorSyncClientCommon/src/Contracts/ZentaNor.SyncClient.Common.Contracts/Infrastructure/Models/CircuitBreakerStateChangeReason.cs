@@ -1,0 +1,10 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Models
+{
+    public enum CircuitBreakerStateChangeReason
+    {
+        CircuitBreakerCriteriaHaveBeenMet,
+        RestoringPersistedCircuitBreakerState,
+        CircuitBreakerHasBeenResolved,
+        UserHasLoggedOut
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Models
+{
+    public enum LogEventType
+    {
+        PushActionHasBeenSkipped,
+        PushActionHasBeenExecuted
+    }
+}

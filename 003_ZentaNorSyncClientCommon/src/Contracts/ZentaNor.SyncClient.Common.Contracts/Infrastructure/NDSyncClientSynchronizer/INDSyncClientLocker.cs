@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.NDSyncClientSynchronizer
+{
+    public interface INDSyncClientLocker
+    {
+        object GetLockObject(string envelopeId);
+    }
+}

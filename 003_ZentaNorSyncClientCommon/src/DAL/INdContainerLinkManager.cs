@@ -1,0 +1,12 @@
+namespace ZentaNor.SyncClient.Common.DAL
+{
+    using System.Collections.Generic;
+    using Models;
+
+    public interface INdContainerLinkManager
+    {
+        IEnumerable<SyncItem> ChangeLinkedStatus(NdContainer ndContainer,
+            INdSyncStorage ndSyncStorage,
+            bool isLinked);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.DAL
+{
+    public interface INdSyncStorageProvider
+    {
+        INdSyncStorage GetNdSyncStorage();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.DAL.Models
+{
+    public enum ModificationSourceEntity
+    {
+        PullSync, PushSync
+    }
+}

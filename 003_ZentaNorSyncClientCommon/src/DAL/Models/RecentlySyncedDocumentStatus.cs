@@ -1,0 +1,11 @@
+namespace ZentaNor.SyncClient.Common.DAL.Models
+{
+    public enum RecentlySyncedDocumentStatus
+    {
+        Synced,
+        Renamed,
+        Moved,
+        Deleted,
+        ErrorSyncing
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Messages
+{
+  public class DiskIsFullMessage
+  {
+  }
+}

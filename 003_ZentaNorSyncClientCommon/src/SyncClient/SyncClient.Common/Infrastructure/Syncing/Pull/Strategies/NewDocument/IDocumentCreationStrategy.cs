@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Strategies.NewDocument
+{
+    public interface IDocumentCreationStrategy
+    {
+        string CreateDocument(object parentContainerLock);
+    }
+}

@@ -1,0 +1,9 @@
+using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
+
+namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
+{
+    public interface IPushSyncResultProcessor
+    {
+        void ProcessPushSyncResult(PushSyncResult pushSyncResult);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models
+{
+    public enum DocumentUploadMethod
+    {
+        None,
+        SinglePartUpload,
+        MultipartUpload
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Providers
+{
+    public interface IPushProcessorProvider
+    {
+        IPushProcessor GetPushProcessor();
+    }
+}

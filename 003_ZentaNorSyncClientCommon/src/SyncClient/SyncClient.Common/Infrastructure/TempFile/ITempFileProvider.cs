@@ -1,0 +1,9 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.TempFile
+{
+    public interface ITempFileProvider
+    {
+        ITempFile GetTempFile();
+
+        ITempFile GetTempFileWithContent(string contentFileFullPath);
+    }
+}

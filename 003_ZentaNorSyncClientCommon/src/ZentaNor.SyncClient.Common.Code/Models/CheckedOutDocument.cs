@@ -1,0 +1,16 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZentaNor.SyncClient.Common.DAL.Models
+{
+    public class CheckedOutDocument
+    {
+        [Key]
+        [Column(Order = 0)]
+        public string UserId { get; set; }
+
+        [Key]
+        [Column(Order = 1)]
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+{
+    public interface IAppDisplayVersionProvider
+    {
+        string GetAppDisplayVersion();
+    }
+}

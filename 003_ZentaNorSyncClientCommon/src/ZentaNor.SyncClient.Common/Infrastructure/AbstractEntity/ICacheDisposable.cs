@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+{
+    public interface ICacheDisposable
+    {
+        void CleanCache();
+    }
+}

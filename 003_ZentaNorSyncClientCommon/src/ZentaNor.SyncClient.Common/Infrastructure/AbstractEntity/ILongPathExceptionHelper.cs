@@ -1,0 +1,11 @@
+using System;
+
+namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+{
+    public interface ILongPathExceptionHelper
+    {
+        bool CheckIfLongPathException(Exception exception, string itemFullPath, bool isItemFile);
+
+        void ThrowPathTooLongException(Exception innerException = null);
+    }
+}

@@ -1,0 +1,27 @@
+namespace ZentaNor.SyncClient.Common.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.0-30225")]
+    public sealed partial class AddIdentifierColumnToCircuitBreakerActivities : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(AddIdentifierColumnToCircuitBreakerActivities));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201801051307330_AddIdentifierColumnToCircuitBreakerActivities"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

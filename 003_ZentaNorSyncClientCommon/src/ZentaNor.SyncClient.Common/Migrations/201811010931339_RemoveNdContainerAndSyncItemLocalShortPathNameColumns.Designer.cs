@@ -1,0 +1,28 @@
+namespace ZentaNor.SyncClient.Common.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.0-30225")]
+    public sealed partial class RemoveNdContainerAndSyncItemLocalShortPathNameColumns : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(RemoveNdContainerAndSyncItemLocalShortPathNameColumns));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201811010931339_RemoveNdContainerAndSyncItemLocalShortPathNameColumns"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

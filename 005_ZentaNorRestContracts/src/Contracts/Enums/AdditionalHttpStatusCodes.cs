@@ -1,0 +1,7 @@
+namespace ZentaNor.Rest.Contracts.Enums
+{
+    public enum AdditionalHttpStatusCodes
+    {
+        TooManyRequests = 429
+    }
+}

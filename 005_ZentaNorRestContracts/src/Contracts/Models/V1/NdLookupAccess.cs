@@ -1,0 +1,21 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Contracts.Models.V1
+{
+    [DataContract(Name = "LookupItemAccess")]
+    public class NdLookupAccess
+    {
+        [DataMember(Name = "filtered_permissions", IsRequired = false, EmitDefaultValue = false)]
+        public bool FilteredPermissions { get; set; }
+
+        [DataMember(Name = "force_permissions", IsRequired = false, EmitDefaultValue = false)]
+        public bool ForcePermissions { get; set; }
+             
+
+        [DataMember(Name = "permissions")]
+        public List<NdPermission> Permissions { get; set; }
+    }
+}

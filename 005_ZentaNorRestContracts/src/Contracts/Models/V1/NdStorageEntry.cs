@@ -1,0 +1,50 @@
+using ZentaNor.Rest.Contracts.Enums.V1;
+using ZentaNor.Rest.Contracts.Models.V1.Helpers;
+using System;
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Contracts.Models.V1
+{
+    [DataContract]
+    [KnownType(typeof(NdDocumentSyncItem))]
+    public class NdStorageEntry : IEquatable<NdStorageEntry>
+    {
+        [DataMember(Name= "envId")]
+        public string EnvId { get; set; }
+
+        [DataMember(Name = "type")]
+        public string Type { get; set; }
+        
+        [IgnoreDataMember]
+        public NdDocumentType DocumentType => NdDocumentTypeHelper.GetDocumentType(Type);
+
+        public override bool Equals(object obj)
+        {
+            var storageEntry = obj as NdStorageEntry;
+            return Equals(storageEntry);
+        }
+
+        public override int GetHashCode()
+        {
+            var hash = 17;
+            if (!string.IsNullOrEmpty(Type))
+            {
+                hash = hash * 23 + Type.GetHashCode();
+            }
+            if (!string.IsNullOrEmpty(EnvId))
+            {
+                hash = hash * 23 + EnvId.GetHashCode();
+            }
+            return hash;
+        }
+
+        public bool Equals(NdStorageEntry other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            return String.Equals(EnvId, other.EnvId) && String.Equals(Type, other.Type);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZentaNor.Rest.Contracts.Models.V2
+{
+	public class DocumentAttachment : AttachmentBase
+    {
+        public string Type { get; set; }
+        public string Id { get; set; }
+        public DateTime Created { get; set; }
+    }
+}

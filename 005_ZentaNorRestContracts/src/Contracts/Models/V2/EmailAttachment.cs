@@ -1,0 +1,6 @@
+namespace ZentaNor.Rest.Contracts.Models.V2
+{
+	public class EmailAttachment : AttachmentBase
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace ZentaNor.Rest.Contracts.Models.V2
+{
+	public class ErrorModel
+    {
+        public long Id { get; set; }
+
+        public string Description { get; set; }
+
+        public bool AutoCorrect { get; set; }
+
+        public Dictionary<string, object> Info { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace ZentaNor.Rest.Contracts.Enums.V2
+{
+    [Flags]
+    public enum DlpRules
+    {
+        DeliverSecureLink = (1 << 0),
+        DownloadDocument = (1 << 1),
+        CopyDocument = (1 << 2),
+        MoveDocument = (1 << 3),
+        PrintDocument = (1 << 4),
+        NdSync = (1 << 5),
+        Echoing = (1 << 6),
+        ModifyAccess = (1 << 7),
+        CollaborationSpaces = (1 << 8),
+        OfficeOnline = (1 << 9),
+        AttachDocument = (1 << 10),
+    }
+}

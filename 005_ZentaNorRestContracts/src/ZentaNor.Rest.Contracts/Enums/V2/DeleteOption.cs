@@ -1,0 +1,13 @@
+namespace ZentaNor.Rest.Contracts.Enums.V2
+{
+    /// <summary>
+    /// DeleteOption
+    /// </summary>
+    public enum DeleteOption
+    {
+        UnfileContent = 0,
+        Delete = 1,
+        PermanentlyDelete = 2
+    }
+
+}

@@ -1,0 +1,23 @@
+namespace ZentaNor.Rest.Contracts.Enums.V2
+{
+    /// <summary>
+    ///     FilterType
+    /// </summary>
+    public enum FilterType
+    {
+        /// <summary>
+        ///     Include only
+        /// </summary>
+        IncludeOnly = 0,
+
+        /// <summary>
+        ///     Exclude
+        /// </summary>
+        Exclude = 1,
+
+        /// <summary>
+        ///     Exclude, Force
+        /// </summary>
+        ExcludeForce = 2
+    }
+}

@@ -1,0 +1,236 @@
+using System;
+
+namespace ZentaNor.Rest.Contracts.Enums.V2
+{
+    /// <summary>
+    ///     OptionalAttributes
+    /// </summary>
+    [Flags]
+    public enum OptionalAttributes : ulong
+    {
+        /// <summary>
+        ///     None
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// AllowAttachmentCount
+        /// </summary>
+        AllowAttachmentCount = 0x00000001,
+
+        /// <summary>
+        /// AllowCheckedOutState
+        /// </summary>
+        AllowCheckedOutState = 0x00000002,
+
+        /// <summary>
+        /// CheckedOutBy
+        /// </summary>
+        CheckedOutBy = 0x00000004,
+
+        /// <summary>
+        /// EmailAttributes
+        /// </summary>
+        EmailAttributes = 0x00000008,
+
+        /// <summary>
+        /// IncludeAcls
+        /// </summary>
+        IncludeAcls = 0x00000010,
+
+        /// <summary>
+        /// DeletedStatus
+        /// </summary>
+        DeletedStatus = 0x00000020,
+
+        /// <summary>
+        /// HoverTip
+        /// </summary>
+        HoverTip = 0x00000040,
+
+        /// <summary>
+        /// Descriptions
+        /// </summary>
+        Descriptions = 0x00000080,
+
+        /// <summary>
+        /// StandardAttributes
+        /// </summary>
+        StandardAttributes = 0x00000100,
+
+        /// <summary>
+        /// StatusAttributes
+        /// </summary>
+        StatusAttributes = 0x00000200,
+
+        /// <summary>
+        /// Favorite
+        /// </summary>
+        Favorite = 0x00000400,
+
+        /// <summary>
+        /// Hold
+        /// </summary>
+        Hold = 0x00000800,
+
+        /// <summary>
+        /// EchoAllowed
+        /// </summary>
+        EchoAllowed = 0x00001000,
+
+        /// <summary>
+        /// Source
+        /// </summary>
+        Source = 0x00002000,
+
+        /// <summary>
+        /// Versions
+        /// </summary>
+        Versions = 0x00004000,
+        VersionsLite = 0x08000000, 
+
+        /// <summary>
+        /// DisplayNames
+        /// </summary>
+        DisplayNames = 0x00008000,
+        DispNames = DisplayNames,
+
+        /// <summary>
+        /// WopiSrc
+        /// </summary>
+        WopiSrc = 0x00010000,
+
+        /// <summary>
+        /// DocAttachments
+        /// </summary>
+        DocAttachments = 0x00020000,
+
+        /// <summary>
+        /// CustomAttributes
+        /// </summary>
+        CustomAttributes = 0x00040000,
+
+        /// <summary>
+        /// Sync
+        /// </summary>
+        Sync = 0x00080000,
+
+        /// <summary>
+        /// Locations
+        /// </summary>
+        Locations = 0x00100000,
+
+        /// <summary>
+        /// Containers
+        /// </summary>
+        Containers = 0x00200000,
+
+        /// <summary>
+        /// Ancestors
+        /// </summary>
+        Ancestors = 0x00400000,
+
+        /// <summary>
+        /// ContainerInfo
+        /// Version Workspace HOver Tip
+        /// CabinetID
+        /// </summary>
+        ContainerInfo = 0x00800000,
+
+        /// <summary>
+        /// When on and Personlly Filed = contents are of the default cabinet, if an individual cabinet is found return the corresponding id; 
+        /// otherwise return an individual cabinet name.
+        /// </summary>
+        DefaultCabinet = 0x01000000,
+
+        /// <summary>
+        /// FullCustomAttributeDefinition
+        /// </summary>
+        FullCustomAttributeDefinition = 0x02000000,
+        FCAD = FullCustomAttributeDefinition,
+
+        /// <summary>
+        /// DataLossPrevention
+        /// </summary>
+        DataLossPrevention = 0x04000000,
+        DLP = DataLossPrevention,
+
+        /// <summary>
+        /// IncludeRepositoryInformation
+        /// </summary>
+        IncludeRepositoryInformation = 0x10000000,
+
+        /// <summary>
+        /// IncludeCabinetInformation
+        /// </summary>
+        IncludeCabinetInformation = 0x20000000,
+
+        /// <summary>
+        /// PreviousContent
+        /// </summary>
+        PreviousContent = 0x40000000, 
+
+        /// <summary>
+        /// This attribute is used ONLY to workspaces.
+        /// InternalUser: Return red nodes if any ancestor is external.
+        /// ExternalUser: Return red nodes if node is external, e,g. is a Repository or has external acl.
+        /// </summary>
+        IncludeIsExternalToACL = 0x80000000,
+
+        /// <summary>
+        /// This attribute is used to fetch the Container information (for Shared Space)
+        /// of all documents returned in a given response.  When user does not have access
+        /// to the Shared Space the container is composed of the sharespace name masked and
+        /// a redacted material lock color.  If the user has access, the sharespace name will
+        /// appear as-is and the redacted material lock will be returned as well.
+        /// </summary>
+        IncludeCollaborationSpaceContainerInfo = 0x100000000,
+
+        /// <summary>
+        /// Do not fetch any dynamic attributes this results in faster response at the
+        /// cost of each container needing to be fetched.
+        /// </summary>
+        FilterDynamicAttributes = 0x200000000,
+
+        /// <summary>
+        /// Returns both containers and ancestors.  Used following UnfileAndFile
+        /// For containers - look at IncludeCollaborationSpaceContainerInfo (Shared Space)
+        /// </summary>
+        ContainersAncestors = 0x400000000,
+
+        /// <summary>
+        /// Internal use only
+        /// </summary>
+        IgnoreUser = 0x800000000,
+
+        /// <summary>
+        /// LockDocumentInformation
+        /// </summary>
+        LockDocumentInformation = 0x1000000000,
+
+        /// <summary>
+        /// UseLongName
+        /// </summary>
+        UseLongName = 0x2000000000,
+
+        /// <summary>
+        /// ContainerRecentActivity
+        /// </summary>
+        ContainerRecentActivity = 0x4000000000,
+
+        FilterWorkspaceDuplicates = 0x8000000000,
+        FWD = FilterWorkspaceDuplicates,
+
+        NextSyncDate = 0x10000000000,
+
+        /// <summary>
+        /// When used for folders or workspaces, will determine if the current user is still
+        /// able to file within the node (Folder/Workspace) after removing closed and/or AttributeFiling.
+        /// When marked true, the node will be returned despite not having PolicyBasedFiling
+        /// or AttributeFiling enabled.  When false, this can result in a user not being
+        /// able to select a folder or subfolder for filing resulting in a new folder being
+        /// created or a feature workspace. 
+        /// </summary>
+        IncludeClosedAttributeFiling = 0x800000000000
+    }
+}

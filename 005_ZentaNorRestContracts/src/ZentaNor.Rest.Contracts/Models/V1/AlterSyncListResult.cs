@@ -1,0 +1,1 @@
+using System.Runtime.Serialization;namespace ZentaNor.Rest.Contracts.Models.V1{[DataContract]public class AlterSyncListResult{[DataMember(Name="added")]public string[]AddedDocumentsIds{get;set;}[DataMember(Name="removed")]public string[]RemovedDocumentsIds{get;set;}[DataMember(Name="invalid")]public string[]InvalidDocumentsIds{get;set;}}}

@@ -1,0 +1,1 @@
+using System.Runtime.Serialization;namespace ZentaNor.Rest.Contracts.Models.V1{public class GrantAccessRequestInfo{[DataMember]public string GrantAccessRequestUrl{get;set;}[DataMember]public string LinkText{get;set;}}}

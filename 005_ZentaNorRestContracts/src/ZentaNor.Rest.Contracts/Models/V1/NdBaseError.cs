@@ -1,0 +1,1 @@
+using System.Runtime.Serialization;namespace ZentaNor.Rest.Contracts.Models.V1{[DataContract][KnownType(typeof(NdError))][KnownType(typeof(NdValidationError))]public class NdBaseError{[DataMember(Name="error")]public string Error{get;set;}}}

@@ -1,0 +1,77 @@
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Contracts.Models.V1
+{
+    /// <summary>
+    /// Note: This object is used in the getinfo api
+    /// as well as in getbyprofile and setprofile apis.
+    /// </summary>
+    [DataContract]
+    public class NdDocumentPermission : System.IEquatable<NdDocumentPermission>
+    {
+        [DataMember(Name = "principal", IsRequired = false, EmitDefaultValue = false)]
+        public string User { get; set; }
+
+        /// <summary>
+        /// This is not actually returned from the API directly, but is filled in by
+        /// the IndependentSyncAgent using the User column.
+        /// </summary>
+        [DataMember(Name = "name", IsRequired = false, EmitDefaultValue = false)]
+        public string Name { get; set; }
+
+        [DataMember(Name = "cabDefault")]
+        public bool CabinetDefault { get; set; }
+
+        [DataMember(Name = "edit")]
+        public bool Edit { get; set; }
+
+        [DataMember(Name = "view")]
+        public bool View { get; set; }
+
+        [DataMember(Name = "share")]
+        public bool Share { get; set; }
+
+        [DataMember(Name = "administer")]
+        public bool Administer { get; set; }
+
+        [DataMember(Name = "default")]
+        public bool DefaultPermissions { get; set; }
+
+        [DataMember(Name = "noAccess")]
+        public bool None { get; set; }
+
+        [DataMember(Name = "filter", EmitDefaultValue = false)]
+        public bool? Filter { get; set; }
+
+        [DataMember(Name = "persistent", EmitDefaultValue = false)]
+        public bool Persistent { get; set; }
+
+        /// <summary>
+        /// This is not reported back to server, Echo is not implemeneted on server side,
+        /// this is set by the IndependentSyncAgent only
+        /// </summary>
+        [DataMember]
+        public string EchoLocalFileName { get; set; }
+
+        public bool Equals(NdDocumentPermission other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+
+            return User == other.User &&
+                   Name == other.Name &&
+                   CabinetDefault == other.CabinetDefault &&
+                   Edit == other.Edit &&
+                   View == other.View &&
+                   Share == other.Share &&
+                   Administer == other.Administer &&
+                   DefaultPermissions == other.DefaultPermissions &&
+                   None == other.None &&
+                   Filter == other.Filter &&
+                   EchoLocalFileName == other.EchoLocalFileName &&
+                   Persistent == other.Persistent;
+        }
+    }
+}

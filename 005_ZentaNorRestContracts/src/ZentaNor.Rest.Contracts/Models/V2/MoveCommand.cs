@@ -1,0 +1,1 @@
+using ZentaNor.Rest.Contracts.Enums.V2;using System.Collections.Generic;namespace ZentaNor.Rest.Contracts.Models.V2{public class MoveCommand:Command{public string Destination{get;set;}public string Source{get;set;}public List<string> Envelopes{get;set;}public List<OptionalAttributes>AttributesToReturn{get;set;}public ListFlags ListFlags{get;set;}}}

@@ -1,0 +1,1 @@
+using System.Runtime.Serialization;namespace ZentaNor.Rest.Contracts.Models.V2{[DataContract]public class NdAnalyticsConfiguration{[DataMember]public bool IsAnalyticsEnabled{get;set;}[DataMember]public string ReportsUrl{get;set;}[DataMember]public string AdminUrl{get;set;}}}

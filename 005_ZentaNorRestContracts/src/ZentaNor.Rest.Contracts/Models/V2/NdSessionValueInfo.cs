@@ -1,0 +1,1 @@
+using System;using Newtonsoft.Json;namespace ZentaNor.Rest.Contracts.Models.V2{public class NdSessionValueInfo{public DateTime EIdExp{get;set;}[JsonProperty("hugx")]public string SessionValue{get;set;}}}

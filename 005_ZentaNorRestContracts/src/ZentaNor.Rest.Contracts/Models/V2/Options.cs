@@ -1,0 +1,1 @@
+namespace ZentaNor.Rest.Contracts.Models.V2{public class Options{public int Cabinet{get;set;}public int Repository{get;set;}public int Repository2{get;set;}public NdSyncOptions NdSyncOptions{get;set;}}}

@@ -1,0 +1,1 @@
+using System.Collections.Generic;namespace ZentaNor.Rest.Contracts.Models.V2{public class PermissionsModel{public bool UserIsExternal{get;set;}public string Status{get;set;}public IList<Permission>Acl{get;set;}public Options Options{get;set;}}}

@@ -1,0 +1,1 @@
+namespace ZentaNor.Rest.Contracts.Models.V2{public class PredictedDocumentsResponse:ListViewResponse{public string NextSyncDate{get;set;}}}

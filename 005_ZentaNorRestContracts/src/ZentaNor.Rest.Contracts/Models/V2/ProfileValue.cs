@@ -1,0 +1,1 @@
+using Newtonsoft.Json;namespace ZentaNor.Rest.Contracts.Models.V2{public class ProfileValue{public string ParentId{get;set;}public string ParentValue{get;set;}[JsonProperty("attrId")]public string AttributeId{get;set;}public string Value{get;set;}}}

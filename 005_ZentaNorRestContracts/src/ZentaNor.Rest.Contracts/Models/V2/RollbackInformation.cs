@@ -1,0 +1,1 @@
+using System;namespace ZentaNor.Rest.Contracts.Models.V2{public class RollbackInformation{public int?DocVersion{get;set;}public string Id{get;set;}public int?Size{get;set;}public DateTime Modified{get;set;}}}

@@ -1,0 +1,1 @@
+using ZentaNor.Rest.Contracts.Enums.V2;namespace ZentaNor.Rest.Contracts.Models.V2{public class Sorting{public QueryField Field{get;set;}public SortingDirection Direction{get;set;}public bool UseMvpSorting{get;set;}public CustomAttributeType Type{get;set;}}}

@@ -1,0 +1,1 @@
+using System.Collections.Generic;namespace ZentaNor.Rest.Contracts.Models.V2{public class UnfileCommand:Command{public string Container{get;set;}public List<string>Envelopes{get;set;}}}

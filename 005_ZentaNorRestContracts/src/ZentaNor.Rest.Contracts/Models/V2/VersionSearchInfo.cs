@@ -1,0 +1,1 @@
+using System.Collections.Generic;namespace ZentaNor.Rest.Contracts.Models.V2{public class VersionSearchInfo{public bool Hit{get;set;}public IEnumerable<string>NameHits{get;set;}public IEnumerable<string>Snippents{get;set;}}}

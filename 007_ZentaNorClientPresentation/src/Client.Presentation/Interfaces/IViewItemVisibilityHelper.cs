@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Presentation.Interfaces
+{
+    public interface IViewItemVisibilityHelper
+    {
+        bool IsCheckboxVisible(object[] values);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Presentation.Tools
+{
+    public enum DocumentState
+    {
+        CheckedOut,
+        SelfCheckedOut,
+        DocumentLocked
+    }
+}

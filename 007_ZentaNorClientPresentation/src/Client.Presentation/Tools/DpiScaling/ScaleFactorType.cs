@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Presentation.Tools.DpiScaling
+{
+    public enum ScaleFactorType
+    {
+        ScaleFactorX,
+        ScaleFactorY
+    }
+}

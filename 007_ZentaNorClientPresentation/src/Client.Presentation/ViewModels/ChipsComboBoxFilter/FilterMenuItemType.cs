@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Presentation.ViewModels.ChipsComboBoxFilter
+{
+    public enum FilterMenuItemType
+    {
+        ExclusiveValuesFilterMenuItem,
+        SeparatorMenuItem,
+        ValuesFilterMenuItem
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
+{
+    public interface IPanelSectionProvider
+    {
+        ObservableCollection<PanelSectionViewModel> GetSections();
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using ReactiveUI;
+using ZentaNor.Client.Presentation.ViewModels.NavigationSample;
+
+namespace ZentaNor.Client.Presentation.Controls
+{
+    /// <summary>
+    /// Interaction logic for LocationsManagementControl.xaml
+    /// </summary>
+    public partial class LocationsManagementControl : UserControl
+    {
+        
+
+        public LocationsManagementControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

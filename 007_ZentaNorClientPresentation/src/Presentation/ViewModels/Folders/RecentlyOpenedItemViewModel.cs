@@ -1,0 +1,49 @@
+using Microsoft.Practices.Unity;
+using ZentaNor.Client.Common.Interfaces;
+using ZentaNor.Client.Common.Models;
+using ZentaNor.Client.Presentation.Properties;
+using ZentaNor.Client.Presentation.Tools;
+using ZentaNor.Rest.Client;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+
+namespace ZentaNor.Client.Presentation.ViewModels
+{
+	public class RecentlyOpenedItemViewModel : ItemViewModel
+	{
+		private const string ID = "RecentlyOpenedDocuments";
+
+		private readonly INdFileExplorerAdapter adapter;
+		private readonly ITaskFactoryHelper taskFactoryHelper;
+
+		public RecentlyOpenedItemViewModel(IUnityContainer container,
+										INdFileExplorerAdapter adapter,
+										ITaskFactoryHelper taskFactoryHelper)
+			: base(container, adapter, null, null)
+		{
+			this.adapter = adapter;
+			this.taskFactoryHelper = taskFactoryHelper;
+		}
+
+		protected override Task<List<StorageItemInfo>> GetChildrenModels(bool includeNonContainerItems, string operationId)
+		{
+			return taskFactoryHelper.StartNew(() => adapter.GetRecentlyOpenedDocuments(DocumentTypeFilter, operationId).ToResult());
+		}
+
+		protected override BitmapSource CreateImage(bool smallIcon)
+		{
+			return null;
+		}
+
+		public override string Id
+		{
+			get { return ID; }
+		}
+
+		public override string Name
+		{
+			get { return Resources.RecentlyOpenedTitle; }
+		}
+	}
+}

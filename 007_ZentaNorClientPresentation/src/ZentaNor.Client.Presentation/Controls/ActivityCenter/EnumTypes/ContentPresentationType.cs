@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Presentation.Controls.ActivityCenter
+{
+    public enum ContentPresentationType
+    {
+        Narrow,
+        Wide
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Presentation.Controls
+{
+    public enum OneRowDock
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Presentation.ViewModels
+{
+    public enum OpenNotOfficialVersionConfirmationMessageResponse
+    {
+        OpenNotOfficial,
+        OpenOfficial,
+        OpenLatest
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZentaNor.Client.Presentation.Views
+{
+    /// <summary>
+    /// Interaction logic for CheckoutConflictActionWindow.xaml
+    /// </summary>
+    public partial class CheckoutConflictActionWindow
+    {
+        public CheckoutConflictActionWindow()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZentaNor.Client.Presentation.Views
+{
+    using System.Windows;
+
+    public partial class DocumentCloseConfirmationWindow
+    {
+        public DocumentCloseConfirmationWindow()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

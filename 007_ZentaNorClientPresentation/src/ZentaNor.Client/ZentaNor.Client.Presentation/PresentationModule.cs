@@ -1,0 +1,105 @@
+using ZentaNor.Client.Common.Application;
+using ZentaNor.Client.Common.Contracts;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Grids;
+using ZentaNor.Client.Common.Helpers;
+using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.Presentation.Command;
+using ZentaNor.Client.Presentation.Controls;
+using ZentaNor.Client.Presentation.DynamicConfiguration.ConfigurableControlsFactory;
+using ZentaNor.Client.Presentation.Helpers;
+using ZentaNor.Client.Presentation.Infrastructure;
+using ZentaNor.Client.Presentation.Interfaces;
+using ZentaNor.Client.Presentation.LookupConfiguration;
+using ZentaNor.Client.Presentation.LookupConfiguration.Providers;
+using ZentaNor.Client.Presentation.LookupConfiguration.SearchConnection;
+using ZentaNor.Client.Presentation.LookupConfiguration.SearchConnection.Scopes;
+using ZentaNor.Client.Presentation.Tools;
+using ZentaNor.Client.Presentation.ViewModels;
+using ZentaNor.Client.Presentation.ViewModels.ChipsComboBoxFilter;
+using ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel;
+using ZentaNor.Client.Presentation.ViewModels.FileConvert;
+using ZentaNor.Client.Presentation.ViewModels.DocumentList.TabSwitch;
+using ZentaNor.Client.Presentation.ViewModels.ImageConversion;
+using ZentaNor.Client.Presentation.ViewModels.ItemContent;
+using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
+using ZentaNor.Client.Presentation.ViewModels.OpenedDocuments;
+using ZentaNor.Client.Presentation.ViewModels.ToolbarOpenedItems;
+using ZentaNor.Client.Presentation.ViewModels.ToolbarSearchHistory;
+using ZentaNor.Client.Presentation.ViewModels.ToolbarFavoriteFolders;
+using ZentaNor.Client.Presentation.ViewModels.ToolbarRecentFolders;
+using ZentaNor.Client.Presentation.ViewModels.ToolbarSavedSearches;
+using ZentaNor.Client.Presentation.ViewModels.Workspaces.Views;
+using ZentaNor.IoC.SimpleInjector;
+using ReactiveUI;
+using System;
+using System.Collections.Generic;
+using System.Reactive.Concurrency;
+
+namespace ZentaNor.Client.Presentation
+{
+    public class PresentationModule : BaseSimpleInjectorModule
+    {
+        private readonly IDialogFactory dialogFactory;
+        private readonly Type messageBoxHelperType;
+
+        public PresentationModule(ISimpleInjectorRegistrationFactory registrationsFactory, IDialogFactory dialogFactory, Type messageBoxHelperType)
+            : base(registrationsFactory)
+        {
+            this.dialogFactory = dialogFactory;
+            this.messageBoxHelperType = messageBoxHelperType;
+        }
+
+        public override System.Collections.Generic.ICollection<ZentaNor.IoC.Interfaces.IRegistration> GetRegistrations()
+        {
+            return new List<IoC.Interfaces.IRegistration>
+            {
+                //application level
+                RegistrationsFactory.TypeRegistration<IMessageProvider, MessageProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration(typeof(IMessageBoxHelper), messageBoxHelperType, SimpleInjector.Lifestyle.Singleton),
+                
+                RegistrationsFactory.TypeRegistration<RequestLoginProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IRequestLoginProvider, RequestLoginProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDateTimeHelper, DateTimeHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<INotifyIconAdapter, NotifyIconAdapter>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ProfileAttributeViewModel>(),
+
+                RegistrationsFactory.InstanceRegistration<IScheduler>(Scheduler.Default),
+                
+                RegistrationsFactory.TypeRegistration<IKeyboardHelper, KeyboardHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDocumentStateImageProvider, DocumentStateImageProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.InstanceRegistration(dialogFactory),
+                RegistrationsFactory.TypeRegistration<ICommandManagerHelper, CommandManagerHelper>(SimpleInjector.Lifestyle.Singleton),
+
+                RegistrationsFactory.TypeRegistration<MultipleSelectedDocumentsVersionsViewModel>(),
+                RegistrationsFactory.TypeRegistration<IViewItemVisibilityHelper, ViewItemVisibilityHelper>(),
+                RegistrationsFactory.TypeRegistration<IEmailAttachmentHelper, EmailAttachmentHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ISearchNodeHelper,  SearchNodeHelper>(), 
+                RegistrationsFactory.TypeRegistration<INdProfileAttributesGroupAdapter, NdProfileAttributesGroupAdapter>(
+                    SimpleInjector.Lifestyle.Singleton),
+
+                RegistrationsFactory.TypeRegistration<RxExceptionHandler>(SimpleInjector.Lifestyle.Singleton),
+
+                RegistrationsFactory.TypeRegistration<OpenDocumentsWarningDialogViewModel>(SimpleInjector.Lifestyle.Transient),
+                RegistrationsFactory.TypeRegistration<RecentDocumentsItemViewModel>(),
+                RegistrationsFactory.TypeRegistration<AdvancedSearchParametersViewModel>(),
+                RegistrationsFactory.TypeRegistration<DateRangeViewModel>(),
+                RegistrationsFactory.TypeRegistration<ExtensionsFilterViewModel>(),
+                RegistrationsFactory.TypeRegistration<AddFolderDialogViewModel>(),
+                RegistrationsFactory.TypeRegistration<IPanelSectionProvider, PanelSectionProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IModifyAccessHelper, ModifyAccessHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IPromptIfEmptyHelper, PromptIfEmptyHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ViewModelFactory>(SimpleInjector.Lifestyle.Singleton),
+
+                RegistrationsFactory.TypeRegistration<IDocumentActualityOfContentConfirmationHelper, DocumentActualityOfContentConfirmationHelper>(SimpleInjector.Lifestyle.Singleton),
+
+                RegistrationsFactory.TypeRegistration<IDefaultColorsProvider, DefaultColorsProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IWebBrowserHelper, WebBrowserHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IFileNameValidator, FileNameValidator>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<INetDocumentLookupViewModel, NetDocumentLookupViewModel>(),
+
+                RegistrationsFactory.TypeRegistration<IRepositoryOptionsHelper, RepositoryOptionsHelper>(SimpleInjector.Lifestyle.Singleton)
+            };
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.IoC.Interfaces
+{
+    public interface IRegistration
+    {
+        void Register(IInjectionContainer container);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Infrastructure.AbstractEntity
+{
+    public interface IActivityListPresenter
+    {
+        void ShowActivityList();
+    }
+}

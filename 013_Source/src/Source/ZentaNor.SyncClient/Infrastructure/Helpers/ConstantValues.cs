@@ -1,0 +1,7 @@
+namespace ZentaNor.SyncClient.Infrastructure.Helpers
+{
+    public static class ConstantValues
+    {
+        public const int MaxRetryActivateCount = 5;
+    }
+}

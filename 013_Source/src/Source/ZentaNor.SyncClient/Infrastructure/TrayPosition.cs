@@ -1,0 +1,11 @@
+namespace ZentaNor.SyncClient.Infrastructure
+{
+    public enum TrayPosition
+    {
+        None,
+        Left,
+        Top,
+        Right,
+        Bottom
+    }
+}

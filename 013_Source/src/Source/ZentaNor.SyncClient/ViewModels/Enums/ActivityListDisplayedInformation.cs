@@ -1,0 +1,9 @@
+namespace ZentaNor.SyncClient.ViewModels.Enums
+{
+    public enum ActivityListDisplayedInformation
+    {
+        RecentlySyncedDocuments,
+        RecentlyAccessedDocuments,
+        HomePageContent
+    }
+}

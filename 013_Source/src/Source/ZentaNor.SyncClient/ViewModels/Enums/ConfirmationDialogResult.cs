@@ -1,0 +1,8 @@
+namespace ZentaNor.SyncClient.ViewModels.Enums
+{
+    public enum ConfirmationDialogResult
+    {
+        UNSYNC,
+        CANCEL
+    }
+}

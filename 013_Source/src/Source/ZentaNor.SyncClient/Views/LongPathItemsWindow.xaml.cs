@@ -1,0 +1,20 @@
+using System;
+using System.Windows;
+using ZentaNor.SyncClient.Infrastructure.Helpers;
+using ZentaNor.SyncClient.ViewModels;
+
+namespace ZentaNor.SyncClient.Views
+{
+    public partial class LongPathItemsWindow
+    {
+        public LongPathItemsWindow(LongPathItemsWindowViewModel viewModel)
+        {
+            InitializeComponent();
+            if (viewModel.CloseAction == null)
+                viewModel.CloseAction = Close;
+            DataContext = viewModel;
+        }
+
+        private void WindowActivated(object sender, EventArgs e) => StartupPositionCalculator.SetWindowStartupPosition(this);
+    }
+}

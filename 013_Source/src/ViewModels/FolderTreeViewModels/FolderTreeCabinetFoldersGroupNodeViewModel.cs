@@ -1,0 +1,42 @@
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Rest.Contracts.Models;
+using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.SyncClient.Common.DAL.Models;
+using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
+using ZentaNor.SyncClient.Infrastructure.AbstractEntity;
+using ZentaNor.SyncClient.ViewModels.Factories;
+using ZentaNor.SyncClient.Properties;
+
+namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
+{
+    /// <summary>
+    /// The cabinet folders group item tree node entity representation.
+    /// </summary>
+    public class FolderTreeCabinetFoldersGroupNodeViewModel : FolderTreeCabinetGroupNodeViewModelBase
+    {
+        public FolderTreeCabinetFoldersGroupNodeViewModel(IFolderTreeNodeViewModelFactory folderTreeNodeViewModelFactory,
+            IDialogFactory dialogFactory,
+            IExceptionLogger exceptionLogger,
+            INdSyncClient ndSyncClient,
+            INdContainerImageProvider ndContainerImageProvider,
+            IActionLogger actionLogger)
+            : base(folderTreeNodeViewModelFactory, dialogFactory, exceptionLogger, ndSyncClient, ndContainerImageProvider, actionLogger)
+        {
+        }
+
+        public override FolderTreeNodeViewModelBase Initialize(FolderTreeNodeViewModelBase cabinetFolderTreeNodeViewModel)
+        {
+            base.Initialize(cabinetFolderTreeNodeViewModel);
+            Id = "Folders";
+            Name = Resources.CabinetFoldersCaption;
+            return this;
+        }
+
+        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.Folders;
+
+        protected override OperationResult<NdList> GetCabinetGroupContent(INdSyncClient ndSyncClient, string cabinetId)
+        {
+            return ndSyncClient.GetCabinetFolders(cabinetId);
+        }
+    }
+}

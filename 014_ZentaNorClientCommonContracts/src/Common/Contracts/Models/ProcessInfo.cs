@@ -1,0 +1,10 @@
+using System;
+
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    [Serializable]
+    public class ProcessInfo
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public class AttachmentModel
+    {
+        public string AttachmentNameWithoutExtension { get; set; }
+        public string AttachmentExtension { get; set; }
+        public object OriginalMailAttachmentObject { get; set; }
+    }
+}

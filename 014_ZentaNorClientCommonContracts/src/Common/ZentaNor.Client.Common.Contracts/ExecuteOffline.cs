@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Client.Common.Contracts
+{
+	[AttributeUsage(AttributeTargets.Method, Inherited = false)]
+	public class ExecuteOffline : Attribute
+	{
+	}
+}

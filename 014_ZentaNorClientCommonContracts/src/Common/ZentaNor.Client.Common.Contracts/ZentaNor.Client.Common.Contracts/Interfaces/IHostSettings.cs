@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces;
+
+public interface IHostSettings : IBaseSettings
+{
+    string Host { get; set; }
+    bool ShowInternalHosts { get; set; }
+}

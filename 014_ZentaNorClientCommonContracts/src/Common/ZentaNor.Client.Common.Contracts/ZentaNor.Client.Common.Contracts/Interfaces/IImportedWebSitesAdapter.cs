@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using ZentaNor.Client.Common.Contracts.Models;
+
+namespace ZentaNor.Client.Common.Contracts.Interfaces;
+
+public interface IImportedWebSitesAdapter
+{
+    IEnumerable<ImportedWebSitesInfo> GetImportedWebSitesInfo();
+}

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces;
+
+public interface IKeyboardHelper
+{
+    void ClearFocus();
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Client.Common.Contracts.Interfaces
+{
+    public interface INetworkAvailabilityObservableProvider
+    {
+        IObservable<bool> CreateNetworkAvailabilityObservable();
+    }
+}

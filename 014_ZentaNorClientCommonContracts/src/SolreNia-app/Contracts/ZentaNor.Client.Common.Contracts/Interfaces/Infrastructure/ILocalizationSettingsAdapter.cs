@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure
+{
+    public interface ILocalizationSettingsAdapter
+    {
+        string LanguageCode { get; set; }
+        bool Chanchable { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model
+{
+    [DataContract]
+    public class CloseDocumentCommand: BaseAfterSaveCommand
+    {
+        [DataMember]
+        public string FullFileName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum ActivityCenterTab
+    {
+        Home,
+        Recents,
+        Cache,
+        DocumentImport
+    }
+}

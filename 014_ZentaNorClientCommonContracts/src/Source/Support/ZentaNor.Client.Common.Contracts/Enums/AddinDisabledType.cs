@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum AddinDisabledType
+    {
+        HardDisable,
+        SoftDisable,
+        PolicyDisable,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum AuthorizationMethod
+    {
+        DefaultBrowser,
+        BuiltInBrowser
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum AutoUpdateState
+    {
+        NoNewVersion,
+        NewVersionAvailable,
+        CheckingNewVersion,
+        CheckError,
+        Downloading
+    }
+}

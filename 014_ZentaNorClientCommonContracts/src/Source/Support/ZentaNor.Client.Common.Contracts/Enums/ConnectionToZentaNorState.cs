@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum ConnectionToZentaNorState
+    {
+        LoggedOut,
+        Connected,
+        Disconnected,
+    }
+}

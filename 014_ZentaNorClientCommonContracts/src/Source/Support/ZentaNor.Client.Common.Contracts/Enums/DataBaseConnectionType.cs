@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum DataBaseConnectionType
+    {
+        Direct,
+        Shared,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum DecoratorArea
+    {
+        OfficeAddIn,
+        EchoingService,
+        Extensibility,
+        NotificationArea
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum DocumentImportProgressStatus
+    {
+        Uploading,
+        SuccessfullyFinished,
+        Failed,
+        Cancelled,
+        MultipartUploadFinalizing
+    }
+}

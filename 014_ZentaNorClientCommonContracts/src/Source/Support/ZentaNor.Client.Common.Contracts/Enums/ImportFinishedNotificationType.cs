@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum ImportFinishedNotificationType
+    {
+        ActivityCenterImportTabActivation,
+        BaloonNotification
+    }
+}

@@ -1,0 +1,17 @@
+using ZentaNor.Client.COM.Interfaces;
+
+namespace ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument
+{
+    public class ObtainDocumentApiCallBacksData
+    {
+        public bool RaiseEvent { get; set; }
+
+        public IOpenResult OpenDocumentResult { get; set; }
+
+        public ProcessDocumentEventHandler ProcessDocumentHandler { get; set; }
+
+        public IOpenDocumentOrAttachmentResult OpenDocumentOrAttachmentResult { get; set; }
+
+        public ProcessDocumentOrAttachmentEventHandler ProcessDocumentOrAttachmentHandler { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure
+{
+    public interface IResourceCultureManager
+    {
+        void SetCultureFromSettings();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum CustomColumnsViewType
+    {
+        DocumentsView,
+        EmailsAndDocumentsView,
+    }
+}

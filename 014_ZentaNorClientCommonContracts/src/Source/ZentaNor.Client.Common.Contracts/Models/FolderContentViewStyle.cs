@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum FolderContentViewStyle
+    {
+        DetailView,
+        SmallView,
+        LargeView,
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum InsertAttachmentDialogResult
+    {
+        InsertAsFile,
+        InsertAsLink,
+        InsertAsFileAndLink,
+        GotoWebApplication,
+        AdvancedSearch,
+        InsertAsSecuredLink,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum InsertAttachmentType
+    {
+        InsertAsFile,
+        InsertAsLink,
+        InsertAsFileAndLink,
+        InsertAsSecuredLink,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public enum DocumentStatusAction
+    {
+        Show,
+        Hide,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum SaveDialogResult
+    {
+        Saved,
+        Canceled,
+        UnauthenticatedSaveBehavior,
+        UseStandardBehavior
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public enum SaveStatus
+    {
+        None,
+        Uploaded,
+        Failed,
+        Queued,
+        Uploading,
+        FinalizingMultipartUpload
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace ZentaNor.Client.Common.Contracts.netfx.System.Reactive
+{
+    public interface IEventStream
+    {
+        void Push<TEvent>(TEvent @event);
+
+        void Push<TEvent>(IEventPattern<TEvent> @event);
+
+        IObservable<TEvent> Of<TEvent>();
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
+{
+    public enum RasterExportDataCompression
+    {
+        RasterNone,
+        RasterRLE,
+        RasterGroup3,
+        RasterPackbits,
+        RasterGroup4,
+        RasterLZW,
+        RasterModifiedHuffman
+    }
+}

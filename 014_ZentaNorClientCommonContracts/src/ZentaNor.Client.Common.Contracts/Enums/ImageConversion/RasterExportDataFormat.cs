@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
+{
+    public enum RasterExportDataFormat
+    {
+        RasterInterlace,
+        RasterNonInterlace
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
+{
+    public enum RasterExportOperation
+    {
+        RasterBaseline,
+        RasterProgressive
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
+{
+    public enum RasterExportResolution
+    {
+        RasterUseScreenResolution,
+        RasterUsePrinterResolution,
+        RasterUseSourceResolution,
+        RasterUseCustomResolution
+    }
+}

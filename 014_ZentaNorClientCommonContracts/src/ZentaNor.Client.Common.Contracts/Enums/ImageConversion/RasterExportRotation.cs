@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
+{
+    public enum RasterExportRotation
+    {
+        RasterNoRotation,
+        RasterRotateLeft,
+        RasterRotateRight
+    }
+}

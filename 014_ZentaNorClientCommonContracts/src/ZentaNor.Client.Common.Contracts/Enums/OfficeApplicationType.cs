@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum OfficeApplicationType
+    {
+        Word,
+        Excel,
+        PowerPoint,
+        Outlook,
+        Visio
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum OfficeApplications
+    {
+        Word,
+        Excel,
+        PowerPoint,
+        Outlook,
+        Visio
+    }
+}

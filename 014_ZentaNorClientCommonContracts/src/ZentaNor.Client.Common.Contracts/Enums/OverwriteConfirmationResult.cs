@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum OverwriteConfirmationResult
+    {
+        New,
+        Replace,
+        Cancel,
+        NewForceFoldering
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum ProfileRequiredCheckResult
+    {
+        None,
+        PromptIfEmpty,
+        Required
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    #region Msai68672
+    public enum RegionStates
+    {
+        Normal,
+        Minimized,
+        Persist
+    }
+    #endregion
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Enums
+{
+    public enum UploadSizeValidationResult
+    {
+        V1Upload = 0,
+        MultipartUpload = 1,
+        TooBig = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Contracts.Infrastructure
+{
+    public enum EmailResponseType
+    {
+        Reply,
+        ReplyAll,
+        Forward,
+    }
+
+}

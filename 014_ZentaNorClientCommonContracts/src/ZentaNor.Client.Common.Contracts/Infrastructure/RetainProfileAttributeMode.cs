@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Infrastructure
+{
+    public enum RetainProfileAttributeMode
+    {
+        DoNotRetain,
+        RetainAndShow,
+        SilentSave
+    }
+}

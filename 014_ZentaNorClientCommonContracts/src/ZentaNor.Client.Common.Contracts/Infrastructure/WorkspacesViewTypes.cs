@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Infrastructure
+{
+    public enum WorkspacesViewTypes
+    {
+        SummaryView,
+        ListView
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces
+{
+    public interface IClipboardWrapper
+    {
+        void SetText(string text);
+    }
+}

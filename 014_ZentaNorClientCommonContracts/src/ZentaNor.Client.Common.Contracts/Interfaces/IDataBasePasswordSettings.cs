@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces
+{
+    public interface IDataBasePasswordSettings
+    {
+        string DataBaseProtectionPassword { get; }
+    }
+}

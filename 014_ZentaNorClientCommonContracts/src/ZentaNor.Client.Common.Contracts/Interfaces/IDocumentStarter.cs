@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Interfaces
+{
+    public interface IDocumentStarter
+    {
+        void Start(string fileName, string executablePath);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Contracts.Models;
+
+public class DocumentCloseConfirmationModel
+{
+    public string Title { get; set; }
+    public string Message { get; set; }
+    public bool SaveChanges { get; set; }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    [DataContract]
+    public class EchoingUserInfo : UserInfo
+    {
+        [DataMember]
+        public bool IsDefaultSearchByKey { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.ObjectModel;
+
+namespace ZentaNor.Client.Common.Contracts.Models
+{
+    public class HostInfoCollection : Collection<HostInfo>
+    {
+
+
+    }
+}

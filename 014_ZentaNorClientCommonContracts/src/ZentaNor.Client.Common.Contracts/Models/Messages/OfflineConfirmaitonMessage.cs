@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public class OfflineConfirmaitonMessage
+    {
+        public OfflineConfirmaitonMessage()
+        {
+        }
+    }
+}

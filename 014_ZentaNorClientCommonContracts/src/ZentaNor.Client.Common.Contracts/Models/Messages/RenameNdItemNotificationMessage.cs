@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public class RenameNdItemNotificationMessage
+    {
+        public string NotificationMessage { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public class CreateUnprotectedDbVersionMessage
+    {
+        public string FilePath;
+    }
+}

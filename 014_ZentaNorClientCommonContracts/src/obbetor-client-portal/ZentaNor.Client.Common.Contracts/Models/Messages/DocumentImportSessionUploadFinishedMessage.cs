@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public class DocumentImportSessionUploadFinishedMessage
+    {
+        public Guid SessionId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages
+{
+    public class ForceCloseDialogsMessage
+    {
+        public string ClientId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.DocumentImport.Contracts.Interfaces
+{
+    public interface IDocumentImportMaintenanceService
+    {
+        bool Start(string userId);
+
+        void Stop();
+
+        void EnqueueSessionsPurge(string userId);
+    }
+}

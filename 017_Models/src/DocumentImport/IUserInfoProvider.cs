@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentImport.Contracts.Interfaces
+{
+    public interface IUserInfoProvider
+    {
+        string GetCurrentUserId();
+    }
+}

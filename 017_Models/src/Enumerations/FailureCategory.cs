@@ -1,0 +1,13 @@
+namespace ZentaNor.DocumentImport.Contracts.Enumerations
+{
+    public enum FailureCategory
+    {
+        GenericError,
+        ParentFolderFailedToCreate,
+        InvalidItem,
+        Canceled,
+        InvalidMetadata,
+        InvalidProfileAttributes,
+        RetriesExhausted
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.DocumentImport.Contracts.EventArgs
+{
+    public class SessionUploadFinishedEventArgs
+    {
+        public Guid SessionId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Decorators.MethodArgumentTransformation
+{
+    public interface ITraceMethodArgumentConverter
+    {
+        string ConvertToString(object value);
+    }
+}

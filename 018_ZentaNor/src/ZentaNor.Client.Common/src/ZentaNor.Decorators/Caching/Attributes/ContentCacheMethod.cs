@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Decorators.Caching.Attributes
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = true)]
+    public class ContentCacheMethod : Attribute
+    {
+    }
+}

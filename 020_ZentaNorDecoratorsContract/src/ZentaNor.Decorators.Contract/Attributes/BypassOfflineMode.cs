@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Decorators.Contract.Attributes
+{
+    public class BypassOfflineMode: Attribute
+    {
+
+    }
+}

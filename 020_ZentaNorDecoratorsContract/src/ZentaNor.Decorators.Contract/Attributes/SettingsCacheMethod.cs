@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Decorators.Contract.Attributes
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = true)]
+    public class SettingsCacheMethod : Attribute
+    {
+    }
+}

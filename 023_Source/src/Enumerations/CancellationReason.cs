@@ -1,0 +1,8 @@
+namespace ZentaNor.DocumentImport.Enumerations
+{
+    public enum CancellationReason
+    {
+        Implicit,
+        Explicit
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZentaNor.DocumentImport.Interfaces
+{
+    internal interface IImportJobFactory
+    {
+        T GetInstance<T>() where T : class, IJob;
+
+        object GetInstance(Type type);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.DocumentImport.Configuration
+{
+    internal abstract class ConfigurationBase
+    {
+        public virtual void SetDefaultValuesIfNeeded()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentImport.Interfaces
+{
+    public interface ISchedulerConfiguration
+    {
+        int WorkerCount { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.DocumentImport.Configuration
+{
+    [ConfigurationSectionName("Reporting")]
+    internal class ReportingConfiguration : ConfigurationBase
+    {
+        public string ReportsRootFolder { get; set; } = @"%LOCALAPPDATA%\NetDocuments\Logs\DocumentImportReports";
+    }
+}

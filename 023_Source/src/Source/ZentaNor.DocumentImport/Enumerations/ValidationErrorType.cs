@@ -1,0 +1,13 @@
+namespace ZentaNor.DocumentImport.Enumerations
+{
+    public enum ValidationErrorType
+    {
+        Unknown,
+        InvalidName,
+        InvalidExtension,
+        InvalidDates,
+        InvalidProfiles,
+        InvalidContentHash,
+        InvalidEmailMetadata
+    }
+}

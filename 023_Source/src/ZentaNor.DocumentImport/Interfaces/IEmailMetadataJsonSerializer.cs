@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentImport.Interfaces
+{
+    internal interface IEmailMetadataJsonSerializer
+    {
+        string GetJsonString(object jsonObject);
+    }
+}

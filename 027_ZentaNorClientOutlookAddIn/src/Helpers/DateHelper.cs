@@ -1,0 +1,30 @@
+using System;
+
+namespace ZentaNor.Client.OutlookAddIn.Helpers
+{
+	public static class DateHelper
+	{
+		private const string RFC822_DATE_FORMAT = "ddd, dd MMM yyyy HH:mm:ss ";
+		private const char ZERO = '0';
+
+		public static string GetCurrentRfc822TimeZone()
+		{
+			var timeZoneInHours = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
+
+			var timeZoneString = "+" + timeZoneInHours.ToString().PadLeft(2, ZERO);
+			if (timeZoneInHours < 0)
+			{
+				var absTimeZoneInHours = timeZoneInHours * -1;
+				timeZoneString = "-" + absTimeZoneInHours.ToString().PadLeft(2, ZERO);
+			}
+
+			return timeZoneString.PadRight(5, ZERO);
+		}
+
+		public static string ToRfc822(this DateTime date)
+		{
+			var timeZone = GetCurrentRfc822TimeZone();
+			return date.ToString(RFC822_DATE_FORMAT + timeZone, System.Globalization.CultureInfo.InvariantCulture);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.OutlookAddIn.Interfaces
+{
+	public interface IEmailAddressValidationHelper
+	{
+		bool IsValidEmail(string supposedEmailAddress);
+	}
+}

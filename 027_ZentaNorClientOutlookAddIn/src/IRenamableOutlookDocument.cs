@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.OutlookAddIn
+{
+	internal interface IRenamableOutlookDocument
+	{
+		string GetDefaultSubject();
+
+		void RenameSubject(string subject);
+	}
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.OutlookAddIn
+{
+	internal struct SPropValue
+	{
+		public uint ulPropTag;
+
+		public uint dwAlignPad;
+
+		public long Value;
+	}
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.OutlookAddIn.Interfaces
+{
+	public interface ISendAndFileRegistrationHelper
+	{
+		void RegisterEmailForPrompt(string ndItemId);
+
+		void UnregisterEmailForPrompt(string ndItemId);
+
+		bool IsRegisteredForPrompt(string ndItemId);
+	}
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.OutlookAddIn
+{
+	public enum SilentSaveResult
+	{
+		Saved,
+		Failed,
+		InvalidLocation,
+		Canceled
+	}
+}

@@ -1,0 +1,10 @@
+using ZentaNor.Client.OutlookAddIn.Helpers;
+using System.Collections.Generic;
+
+namespace ZentaNor.Client.OutlookAddIn.Interfaces
+{
+	public interface IDocumentLinkingHelper
+	{
+		void LinkSavedEmailsAndAttachments(List<DocumentSaveData> documentsSaveData);
+	}
+}

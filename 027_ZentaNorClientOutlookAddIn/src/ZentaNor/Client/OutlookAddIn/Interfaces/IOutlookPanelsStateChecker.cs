@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.OutlookAddIn.Interfaces
+{
+	public interface IOutlookPanelsStateChecker
+	{
+		bool ArePanelsEnabled { get; }
+	}
+}

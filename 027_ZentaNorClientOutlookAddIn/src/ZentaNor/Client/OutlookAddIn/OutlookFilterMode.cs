@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.OutlookAddIn
+{
+	public enum OutlookFilterMode
+	{
+		Restrict,
+		Find,
+		Iterate
+	}
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using ZentaNor.Decorators;
+using ZentaNor.Decorators.Caching;
+using ZentaNor.Decorators.Caching.Decorators;
+using ZentaNor.Decorators.Contract;
+using ZentaNor.IoC.Interfaces;
+using ZentaNor.IoC.SimpleInjector;
+
+namespace ZentaNor.Client.IoCModules
+{
+    public class DecoratorsModule : BaseSimpleInjectorModule
+    {
+        public DecoratorsModule(ISimpleInjectorRegistrationFactory registrationsFactory)
+            : base(registrationsFactory)
+        {
+        }
+
+        public override ICollection<IRegistration> GetRegistrations() => new List<IRegistration>
+        {
+            RegistrationsFactory.TypeRegistration<IClearRecentLocationsOnServerErrorDecorator, ClearRecentLocationsOnServerErrorDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IExtensibilityJournalDecorator, ExtensibilityJournalDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IExtensibilityOperationConnectionIssueDecorator, ExtensibilityOperationConnectionIssueDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IExtensibilityOperationUnauthenticatedDecorator, ExtensibilityOperationUnauthenticatedDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IExtensibilityTraceLogCallDecorator, ExtensibilityTraceLogCallDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IOperationConnectionIssueDecorator, OperationConnectionIssueDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IOperationErrorDecorator, OperationErrorDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IOperationRetryDecorator, OperationRetryDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IOperationUnauthenticatedDecorator, OperationUnauthenticatedDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IRefreshTokenDecorator, RefreshTokenDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IRestartHostDecorator, RestartHostDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<ITraceLogCallDecorator, TraceLogCallDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<ILogAnalyticsInfoDecorator, LogAnalyticsInfoDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<ICacheManager, CacheManager>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<ICacheDataFactory, CacheDataFactory>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IContentCacheDecorator, ContentCacheDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<ISettingsCacheDecorator, SettingsCacheDecorator>(SimpleInjector.Lifestyle.Singleton),
+        };
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.WordAddIn
+{
+    public class InvalidateControlMessage
+    {
+		public string[] controlsIds;
+
+        public InvalidateControlMessage(string[] ids) => controlsIds = ids;
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.DocumentUploader.Contracts.Enumerations
+{
+    public enum UploadResult
+    {
+        Success,
+        Failure
+    }
+}

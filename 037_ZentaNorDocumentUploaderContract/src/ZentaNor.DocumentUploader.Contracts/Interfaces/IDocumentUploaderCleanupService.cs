@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentUploader.Contracts.Interfaces
+{
+    public interface IDocumentUploaderCleanupService
+    {
+        void Cleanup(string cleanupKey);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentUploader.Contracts.Models
+{
+    public class UploadProgressChangedEventArgs
+    {
+        public decimal ProgressPercentage { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.NdClickClient.Helpers
+{
+    public enum AssociatedFileApp
+    {
+        Acrobat = 1,
+        MicrosoftWord,
+        Other
+    }
+}

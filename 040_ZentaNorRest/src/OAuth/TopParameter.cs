@@ -1,0 +1,10 @@
+using ZentaNor.Rest.Infrastructure.RequestParameters;
+
+namespace ZentaNor.Rest.V2.Parameters
+{
+    public class TopParameter : RequestParameter<int>
+    {
+        public TopParameter(int value) : base("top", value, true)
+        { }
+    }
+}

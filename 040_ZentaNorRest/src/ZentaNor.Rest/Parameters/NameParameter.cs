@@ -1,0 +1,9 @@
+using ZentaNor.Rest.Infrastructure.RequestParameters;
+
+namespace ZentaNor.Rest.V1.Parameters
+{
+    public class NameParameter : RequestParameter<string>
+    {
+        public NameParameter(string value) : base("name", value, false) { }
+    }
+}

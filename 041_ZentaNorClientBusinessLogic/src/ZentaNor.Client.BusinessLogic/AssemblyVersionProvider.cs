@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.BusinessLogic
+{
+    public interface IAssemblyVersionProvider
+    {
+        string GetAssemblyVersion();
+    }
+}

@@ -1,0 +1,50 @@
+using ZentaNor.Client.BusinessLogic.ComImplementations.Base;
+using ZentaNor.Client.COM.Interfaces;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+
+namespace ZentaNor.Client.BusinessLogic.ComImplementations;
+
+public class ExtensibilityServiceImpl3 : ExtensibilityServiceImpl2, IExtensibilityServiceImpl3
+{
+    private readonly IExtensibilityServiceProxy3 extensibilityProvider3;
+
+    public ExtensibilityServiceImpl3(IExtensibilityProvider extensibilityProvider,
+        IExtensibilityServiceProxy2 extensibilityServiceProxy2,
+        IExtensibilityServiceProxy3 extensibilityServiceProxy3) :
+        base(extensibilityProvider, extensibilityServiceProxy2)
+    {
+        this.extensibilityProvider3 = extensibilityServiceProxy3;
+    }
+
+    public event DocumentDeletedShellEventHandler DocumentDeletedShellEvent
+    {
+        add => extensibilityProvider3.DocumentDeletedShellEvent += value;
+        remove => extensibilityProvider3.DocumentDeletedShellEvent -= value;
+    }
+
+    public override void SetAuthorizationContext(IAuthorizationContext context)
+    {
+        base.SetAuthorizationContext(context);
+        extensibilityProvider3.SetAuthorizationContext(context);
+    }
+
+    public IGetDocumentInfoResult2 GetDocumentInfo2(string fullFileName)
+    {
+        return extensibilityProvider3.GetDocumentInfo2(fullFileName);
+    }
+
+    public void CheckDeletedShellAsync(string fileName)
+    {
+        extensibilityProvider3.CheckDeletedShellAsync(fileName);
+    }
+
+    public bool CheckDeletedShell(string fileName)
+    {
+        return extensibilityProvider3.CheckDeletedShell(fileName);
+    }
+
+    public IDeletedShellResult CheckDeletedShellResult()
+    {
+        return extensibilityProvider3.CheckDeletedShellResult();
+    }
+}

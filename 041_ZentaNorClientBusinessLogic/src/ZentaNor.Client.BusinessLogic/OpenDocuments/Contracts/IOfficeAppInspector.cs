@@ -1,0 +1,9 @@
+using System.Runtime.InteropServices.ComTypes;
+
+namespace ZentaNor.Client.BusinessLogic.OpenDocuments
+{
+    public interface IOfficeAppInspector
+    {
+        bool IsAccordingApplicationRunning(string fileExtension);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface INotificationAdapter
+    {
+        void Subscribe();
+
+        void Unsubscribe();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface IOfflineModeManager
+    {
+        bool IsIntegrationDisabled();
+        bool IsAuthenticated { get; }
+    }
+}

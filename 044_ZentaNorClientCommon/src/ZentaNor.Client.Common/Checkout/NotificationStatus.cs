@@ -1,0 +1,14 @@
+namespace ZentaNor.Client.Common.Models
+{
+    public enum NotificationStatus
+    {
+        CheckinSuccessful,
+        Error,
+        Downloading,
+        DocumentStatusWarning,
+        Uploading,
+        Uploaded,
+        DropUploadingState,
+        CheckinFailedWithConnectionIssue,
+    }
+}

@@ -1,0 +1,18 @@
+namespace ZentaNor.Client.Common.Models
+{
+    public enum ObtainDocumentMode
+    {
+        Checkout,
+        ReadOnly,
+        DoNotCheckoutDocument,
+        ForceCheckout,
+        CreateCopy,
+        OpenAsNewVersion,
+        CreateAttachment,
+        CreatePdfAttachment,
+        CreateCopyOfficial,
+        ReadOnlyAttachment,
+        CreateAttachmentFromNdAttachment,
+        CreatePdfAttachmentFromNdAttachment,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Models
+{
+    public enum OnConflictBehavior
+    {
+        DoNothing,
+        Resolve
+    }
+}

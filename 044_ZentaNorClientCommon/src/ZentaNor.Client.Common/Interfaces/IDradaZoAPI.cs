@@ -1,0 +1,9 @@
+using System;
+
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface IDradaZoAPI
+    {
+        Nullable<long> GetClientApiVersion();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface IKeyboardHelper
+    {
+        void ClearFocus();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.Common.Models.Messages
+{
+    public enum DocumentStatusAction
+    { 
+        Show = 0,
+        Hide = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common
+{
+    public static class MigrationConstants
+    {
+        public const long DefaultWriteTickValue = -1L;
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Models
+{
+    public class DownloadDocumentForComparisonResult
+    {
+        public bool IsDownloadedSuccessfully { get; set; }
+
+        public string LocalFileName { get; set; }
+
+        public bool IsAlreadyOpened { get; set; }
+    }
+}

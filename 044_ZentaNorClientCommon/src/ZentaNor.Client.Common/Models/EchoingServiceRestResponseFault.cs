@@ -1,0 +1,23 @@
+using System.Net;
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Client.Common.Models
+{
+    [DataContract]
+    public class EchoingServiceRestResponseFault
+    {
+        [DataMember]
+        public string Message { get; set; }
+
+        [DataMember]
+        public string Url { get; set; }
+
+        [DataMember]
+        public int StatusCode { get; set; }
+
+        public override string ToString()
+        {
+            return $"{StatusCode} {((HttpStatusCode)this.StatusCode)}::{this.Message}::{this.Url}";
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Common.Models.Messages
+{
+    public class AddInInitializedMessage
+    {
+    }
+}

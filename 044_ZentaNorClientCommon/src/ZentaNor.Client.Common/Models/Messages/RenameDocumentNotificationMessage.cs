@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Common.Models.Messages
+{
+    public class RenameDocumentNotificationMessage
+    {
+        public string NotificationMessage { get; set; }
+    }
+}

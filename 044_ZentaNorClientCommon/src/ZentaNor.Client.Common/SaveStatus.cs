@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Models
+{
+    public enum SaveStatus
+    {
+        None,
+        Uploaded,
+        Failed,
+        Queued,
+        Uploading
+    }
+}

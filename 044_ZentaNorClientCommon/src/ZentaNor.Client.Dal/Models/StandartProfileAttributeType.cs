@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Dal.Models
+{
+    public enum StandartProfileAttributeType
+    {
+        Name,
+        Versions,
+        ModifiedDate,
+        DocId,
+        DocumentType
+    }
+}

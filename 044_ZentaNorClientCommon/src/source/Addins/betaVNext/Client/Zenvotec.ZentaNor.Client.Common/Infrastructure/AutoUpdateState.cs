@@ -1,0 +1,11 @@
+namespace ZentaNor.Client.Common.Infrastructure
+{
+    public enum AutoUpdateState
+    {
+        NoNewVersion,
+        NewVersionAvailable,
+        CheckingNewVersion,
+        CheckError,
+        Downloading,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.Common.Infrastructure
+{
+    public enum OverwriteConfirmationResult
+    {
+        New,
+        Replace,
+        Cancel,
+        NewForceFoldering
+    }
+}

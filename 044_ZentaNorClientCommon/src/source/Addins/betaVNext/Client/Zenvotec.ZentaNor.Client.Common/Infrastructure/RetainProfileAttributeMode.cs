@@ -1,0 +1,9 @@
+ namespace ZentaNor.Client.Common.Infrastructure
+{
+    public enum RetainProfileAttributeMode
+    {
+        DoNotRetain,
+        RetainAndShow,
+        SilentSave
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface IDateTimeHelper
+    {
+        DateTime Today { get; }
+
+        long ConvertUTCToLocalTicks(long UTCTicks);
+    }
+}

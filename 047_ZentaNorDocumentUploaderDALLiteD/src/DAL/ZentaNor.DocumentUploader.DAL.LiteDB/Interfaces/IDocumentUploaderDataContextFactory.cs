@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentUploader.DAL.LiteDB.Interfaces
+{
+    public interface IDocumentUploaderDataContextFactory
+    {
+        IDocumentUploaderDataContext GetDataContext();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Checksum.Enumerations;
+
+public enum ChecksumAlgorithm
+{
+    SHA256,
+    CRC64NVME
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Checksum.Enumerations;
+
+public enum OutputStringFormat
+{
+    Base64,
+    Hex
+}

@@ -1,0 +1,13 @@
+namespace ZentaNor.Client.COM.Models
+{
+    public abstract class BaseOperationResult
+    {
+        public bool ResultReady { get; protected set; }
+        public int Result { get; protected set; }
+
+        protected void SetResultReadyState()
+        {
+            ResultReady = true;
+        }
+    }
+}

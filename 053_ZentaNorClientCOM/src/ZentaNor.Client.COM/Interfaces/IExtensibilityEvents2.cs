@@ -1,0 +1,52 @@
+using System.Runtime.InteropServices;
+
+namespace ZentaNor.Client.COM.Interfaces
+{
+    [ComVisible(true)]
+    [Guid("CD8CB1F7-0A19-43D4-B4F1-7A88CFB7FE60")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IExtensibilityEvents2
+    {
+        [DispId(1)]
+        void SaveResultEvent(object sender, ISaveEventArg arg);
+
+        [DispId(2)]
+        void CheckInResultEvent(object sender, ICheckInEventArg arg);
+
+        [DispId(3)]
+        void CheckOutResultEvent(object sender, IProcessDocumentEventArg arg);
+
+        [DispId(4)]
+        void DownloadResultEvent(object sender, IDownloadEventArg arg);
+
+        [DispId(5)]
+        void DocumentImportedEvent(object sender, IDocumentImportedEventArg arg);
+
+        [DispId(6)]
+        void DocumentsImportFinishedEvent(object sender, IDocumentsImportFinishedEventArg arg);
+
+        [DispId(7)]
+        void EditProfileResultEvent(object sender, IEditProfileEventArg arg);
+
+        [DispId(8)]
+        void CheckOut2ResultEvent(object sender, IProcessDocumentEventArg arg);
+
+        [DispId(9)]
+        void Download2ResultEvent(object sender, IDownloadEventArg arg);
+
+        [DispId(10)]
+        void EditProfile2ResultEvent(object sender, IEditProfileEventArg arg);
+
+        [DispId(11)]
+        void CheckIn2ResultEvent(object sender, ICheckInEventArg arg);
+
+        [DispId(12)]
+        void DocumentImported2Event(object sender, IDocumentImportedEventArg arg);
+
+        [DispId(13)]
+        void DocumentsImportFinished2Event(object sender, IDocumentsImportFinishedEventArg arg);
+
+        [DispId(14)]
+        void Save2ResultEvent(object sender, ISaveEventArg arg);
+    }
+}

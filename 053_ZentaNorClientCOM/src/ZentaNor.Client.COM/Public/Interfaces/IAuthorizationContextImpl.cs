@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.COM.Interfaces;
+
+public interface IAuthorizationContextImpl : IAuthorizationContext
+{
+    event LoginResultEventHandler LoginResultEvent;
+
+    event LogoutEventHandler LogoutEvent;
+}

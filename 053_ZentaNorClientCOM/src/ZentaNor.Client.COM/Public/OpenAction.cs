@@ -1,0 +1,8 @@
+namespace ZentaNor.Client.COM;
+
+public enum OpenAction
+{
+    Edit,
+    View,
+    Print,
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.COM.Interfaces
+{
+    public interface ISplunkLoggingImpl : ISplunkLogging
+    {
+        event SplunkLoggingEventHandler SplunkLoggingResultEvent;
+    }
+}

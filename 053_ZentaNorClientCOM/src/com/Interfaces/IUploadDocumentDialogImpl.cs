@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.COM.Interfaces
+{
+    public interface IUploadDocumentDialogImpl : IUploadDocumentDialog
+    {
+        event UploadDocumentDialogResultEventHandler UploadDocumentDialogResultEvent;
+    }
+}

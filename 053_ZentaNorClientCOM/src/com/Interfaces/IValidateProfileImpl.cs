@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.COM.Interfaces
+{
+    public interface IValidateProfileImpl : IValidateProfile
+    {
+        event ValidateProfileEventHandler ValidateAsyncEvent;
+    }
+}

@@ -1,0 +1,9 @@
+using ZentaNor.Client.COM.Helpers;
+using ZentaNor.Client.COM.Models;
+using System.Runtime.InteropServices;
+
+namespace ZentaNor.Client.COM.Interfaces
+{
+    [ComVisible(false)]
+    public delegate void NdEditProfileEventHandler(object sender, ref NdDocumentInfo documentInfo);
+}

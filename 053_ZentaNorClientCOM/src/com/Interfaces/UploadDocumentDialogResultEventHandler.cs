@@ -1,0 +1,8 @@
+using ZentaNor.Client.COM.Helpers;
+using System.Runtime.InteropServices;
+
+namespace ZentaNor.Client.COM.Interfaces
+{
+    [ComVisible(false)]
+    public delegate void UploadDocumentDialogResultEventHandler(object sender, IUploadDocumentDialogResultEventArg arg);
+}

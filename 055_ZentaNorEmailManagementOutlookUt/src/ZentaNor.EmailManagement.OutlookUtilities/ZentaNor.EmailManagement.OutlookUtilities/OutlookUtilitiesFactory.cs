@@ -1,0 +1,35 @@
+namespace ZentaNor.EmailManagement.OutlookUtilities
+{
+	public class OutlookUtilitiesFactory : IOutlookUtilitiesFactory
+	{
+		#region Fields
+
+		private static readonly object lockerForGettingInstance = new object();
+
+		private IOutlookUtilities outlookUtilities;
+
+		#endregion
+
+		#region Properties
+
+		public IOutlookUtilities OutlookUtilitiesInstance
+		{
+			get
+			{
+				if (outlookUtilities == null)
+				{
+					lock (lockerForGettingInstance)
+					{
+						if (outlookUtilities == null)
+						{
+							outlookUtilities = new Services.OutlookUtilities(new RedemptionManager());
+						}
+					}
+				}
+				return outlookUtilities;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZentaNor.LDService.Common.Enums
+{
+    public enum ServiceProxyOptions
+    {
+        NoProxy,
+        Automatic,
+        Manual
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+
+namespace ZentaNor.LDService.Common.Enums
+{
+    public enum SyncLookupFrequency
+    {
+        [Description("Daily")]
+        Daily = 0,
+
+        [Description("Every 12 Hours")]
+        Every12Hours,
+
+        [Description("Every 8 Hours")]
+        Every8Hours,
+
+        [Description("Every 4 Hours")]
+        Every4Hours
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace ZentaNor.LDService.Common.Enums
+{
+    public enum Versioning
+    {
+        [Description("Official versions only")]
+        OfficialOnly = 1,
+
+        [Description("All versions")]
+        AllVersions = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.LDService.Common.Helpers
+{
+    public interface ITaskHelper
+    {
+        void Delay(int millisecondsDelay);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.LDService.Common.Security
+{
+    public static class ServiceClaimsNames
+    {
+        public const string ViewClaim = nameof(ViewClaim);
+        public const string AdminClaim = nameof(AdminClaim);
+    }
+}

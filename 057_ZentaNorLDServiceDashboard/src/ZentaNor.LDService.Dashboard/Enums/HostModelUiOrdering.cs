@@ -1,0 +1,13 @@
+namespace ZentaNor.LDService.Dashboard.Enums
+{
+    public enum HostModelsUiOrdering
+    {
+        VAULT = 0,
+        EU,
+        AU,
+        DE,
+        GOV,
+        DUCOT,
+        PREVIEW
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.LDService.Dashboard.Models
+{
+    public class RepositoryModel
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Nancy;
+
+namespace ZentaNor.LDService.Dashboard.Modules
+{
+  public partial class SettingsModule : NancyModule
+  {
+  }
+}

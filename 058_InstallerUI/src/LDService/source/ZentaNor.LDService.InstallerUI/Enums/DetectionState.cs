@@ -1,0 +1,10 @@
+namespace ZentaNor.LDService.InstallerUI.Enums
+{
+    public enum DetectionState
+    {
+        Unknown,
+        Absent,
+        Present,
+        Newer
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZentaNor.LDService.InstallerUI.Enums
+{
+    public enum InstallationState
+    {
+        Initializing,
+        Detected,
+        Applying,
+        Applied,
+        Failed,
+        Canceling,
+        Canceled
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.LDService.InstallerUI.WizardPages {
+    public partial class DashboardPortWizardPage : ValidateWizardPage {
+
+        public DashboardPortWizardPage() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System.Data.Entity;
+    using System.Data.Entity.Migrations;
+
+    public sealed partial class Configuration :DbMigrationsConfiguration<LdServiceStorageContext>
+    {
+        public Configuration()
+        {
+            AutomaticMigrationsEnabled = false;
+        }
+
+        protected override void Seed(LdServiceStorageContext context)
+        {
+        }
+    }
+}

@@ -1,0 +1,39 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class UpdateCredentialsDisplayNameLimit : DbMigration, IMigrationMetadata
+    {
+        public override void Up()
+        {
+            AlterColumn("dbo.Credentials", "UserDisplayName", c => c.String());
+        }
+        
+        public override void Down()
+        {
+            AlterColumn("dbo.Credentials", "UserDisplayName", c => c.String(maxLength: 100));
+        }
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202210260613147_UpdateCredentialsDisplayNameLimit"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+
+        private readonly ResourceManager Resources = new ResourceManager(typeof(UpdateCredentialsDisplayNameLimit));
+    }
+}

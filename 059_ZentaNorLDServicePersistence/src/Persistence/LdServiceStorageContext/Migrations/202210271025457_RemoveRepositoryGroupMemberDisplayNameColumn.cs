@@ -1,0 +1,37 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class RemoveRepositoryGroupMemberDisplayNameColumn : DbMigration, IMigrationMetadata
+    {
+        public override void Up()
+        {
+            DropColumn("dbo.RepositoryGroupMembers", "UserDisplayName");
+        }
+        
+        public override void Down()
+        {
+        }
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202210271025457_RemoveRepositoryGroupMemberDisplayNameColumn"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+
+        private readonly ResourceManager Resources = new ResourceManager(typeof(RemoveRepositoryGroupMemberDisplayNameColumn));
+    }
+}

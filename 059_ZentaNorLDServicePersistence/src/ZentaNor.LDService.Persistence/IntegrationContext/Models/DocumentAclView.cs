@@ -1,0 +1,27 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using ZentaNor.LDService.Persistence.LdServiceStorageContext.Models;
+
+namespace ZentaNor.LDService.Persistence.IntegrationContext.Models
+{
+    public class DocumentAclView : AccessLevel
+    {
+        public const string ViewName = "DocumentsAclView";
+
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public long Id { get; set; }
+
+        public long DocumentId { get; set; }
+
+        public bool CabinetDefault { get; set; }
+
+        [Required]
+        [Column(TypeName = "datetime2")]
+        public DateTime UpdatedUtc { get; set; }
+
+        [ForeignKey(nameof(DocumentId))]
+        public virtual DocumentView Document { get; set; }
+    }
+}

@@ -1,0 +1,40 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Data.Entity.Migrations.Builders;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class MigrateCustomProfileAttributesTableToBigIntIdentity : DbInsertIntoSelectFromDataMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(MigrateCustomProfileAttributesTableToBigIntIdentity));
+        
+        public MigrateCustomProfileAttributesTableToBigIntIdentity() : base("CustomProfileAttributes", null, false, "Id")
+        {
+            Columns = new string[] {
+                    "DocumentId",
+                    "ProfileAttributeDefinitionId",
+                    "Value",
+                    "Order",
+                    "UpdatedUtc"};
+        }
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211221122023_MigrateCustomProfileAttributesTableToBigIntIdentity"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Data.Entity.Migrations.Builders;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class DropOriginEmailProfileAttachmentsTable : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(DropOriginEmailProfileAttachmentsTable));
+        
+        public override void Up()
+        {
+            MigrationHelper.Logger.Trace("Drop 'dbo.EmailProfileAttachments_origin' table.");
+            DropTable("dbo.EmailProfileAttachments_origin");
+        }
+        
+        public override void Down()
+        {
+            throw new NotSupportedException("Downgrade migrations are not supported.");
+        }
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211221150001_DropOriginEmailProfileAttachmentsTable"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Data.Entity.Migrations.Builders;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class MigrateDocumentDocumentLocationsTableToBigIntIdentity : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(MigrateDocumentDocumentLocationsTableToBigIntIdentity));
+        
+        public override void Up()
+        {
+            MigrationHelper.Logger.Trace("Copying data from DocumentDocumentLocations_origin table to DocumentDocumentLocations.");
+            Sql(@"
+SELECT ISNULL(CAST([Document_Id] as bigint), -1) as Document_Id
+       ,[DocumentLocation_EnvelopeId]
+  INTO [dbo].[DocumentDocumentLocations]
+  FROM [dbo].[DocumentDocumentLocations_origin]
+");
+        }
+        
+        public override void Down()
+        {
+            throw new NotSupportedException("Downgrade migrations are not supported.");
+        }
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211221153218_MigrateDocumentDocumentLocationsTableToBigIntIdentity"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

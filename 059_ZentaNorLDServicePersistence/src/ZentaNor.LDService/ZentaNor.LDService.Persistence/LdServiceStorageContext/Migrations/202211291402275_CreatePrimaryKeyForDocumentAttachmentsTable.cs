@@ -1,0 +1,42 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Data.Entity.Migrations.Builders;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed class CreatePrimaryKeyForDocumentAttachmentsTable : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(CreatePrimaryKeyForDocumentAttachmentsTable));
+        
+        public override void Up()
+        {
+            MigrationHelper.Logger.Trace("Add primary key for dbo.DocumentAttachments table.");
+            AddPrimaryKey("dbo.DocumentAttachments", new string[]{"Id","AttachmentType"});
+        }
+        
+        public override void Down()
+        {
+            throw new NotSupportedException("Downgrade migrations are not supported.");
+        }
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211291402275_CreatePrimaryKeyForDocumentAttachmentsTable"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

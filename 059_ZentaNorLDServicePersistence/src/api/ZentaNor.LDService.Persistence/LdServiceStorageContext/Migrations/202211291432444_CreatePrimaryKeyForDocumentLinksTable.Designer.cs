@@ -1,0 +1,20 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System;
+    using System.Data.Entity.Migrations;
+
+    public sealed partial class CreatePrimaryKeyForDocumentLinksTable : DbMigration
+    {
+        public override void Up()
+        {
+            MigrationHelper.Logger.Trace("Add primary key for dbo.DocumentLinks table.");
+
+            AddPrimaryKey("dbo.DocumentLinks", "Id");
+        }
+        
+        public override void Down()
+        {
+            throw new NotSupportedException("Downgrade migrations are not supported.");
+        }
+    }
+}

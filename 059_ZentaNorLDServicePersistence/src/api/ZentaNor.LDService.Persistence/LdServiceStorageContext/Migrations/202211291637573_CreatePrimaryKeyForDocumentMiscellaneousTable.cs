@@ -1,0 +1,28 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed partial class CreatePrimaryKeyForDocumentMiscellaneousTable : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(CreatePrimaryKeyForDocumentMiscellaneousTable));
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211291637573_CreatePrimaryKeyForDocumentMiscellaneousTable"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed partial class CreateDocumentDocumentLocationsDocumentLocationsForeignKey : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(CreateDocumentDocumentLocationsDocumentLocationsForeignKey));
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202211301053086_CreateDocumentDocumentLocationsDocumentLocationsForeignKey"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

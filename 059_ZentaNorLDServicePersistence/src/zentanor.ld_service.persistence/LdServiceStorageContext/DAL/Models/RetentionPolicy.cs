@@ -1,0 +1,8 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Models
+{
+    public class RetentionPolicy
+    {
+        public int Period { get; set; }
+        public int Amount { get; set; }
+    }
+}

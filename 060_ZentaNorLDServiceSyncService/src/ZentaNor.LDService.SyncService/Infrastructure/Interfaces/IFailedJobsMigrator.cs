@@ -1,0 +1,7 @@
+namespace ZentaNor.LDService.SyncService.Infrastructure.Interfaces
+{
+    public interface IFailedJobsMigrator
+    {
+        void PopulateFailedJobsTracker();
+    }
+}

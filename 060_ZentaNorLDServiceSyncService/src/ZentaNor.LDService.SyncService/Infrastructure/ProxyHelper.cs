@@ -1,0 +1,48 @@
+using ZentaNor.LDService.Common.Enums;
+using ZentaNor.LDService.Common.Models;
+using ZentaNor.LDService.SyncService.Properties;
+using System;
+using NdProxySettings = ZentaNor.Rest.Client.DTO.ProxySettings;
+
+namespace ZentaNor.LDService.SyncService.Infrastructure
+{
+    public static class ProxyHelper
+    {
+        public static NdProxySettings ConvertProxySettings(ProxyModel proxySettings)
+        {
+            if (proxySettings.ProxyOption == ServiceProxyOptions.NotUseProxy)
+            {
+                return new NdProxySettings {ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.NotUseProxy};
+            }
+
+            if (proxySettings.ProxyOption == ServiceProxyOptions.UseCustomProxy)
+            {
+                if (Uri.CheckHostName(proxySettings.ProxyHost) != UriHostNameType.Unknown)
+                {
+                    return new NdProxySettings
+                    {
+                        ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.UseCustomProxy,
+                        Address = new UriBuilder(Uri.UriSchemeHttp, proxySettings.ProxyHost, proxySettings.ProxyPort).Uri
+                    };
+                }
+
+                throw new ArgumentException(Resource.ProxyHostNameIsNotValid);
+            }
+
+            return NdProxySettings.DefaultSettings;
+        }
+
+        public static int GetProxyHash(ProxyModel proxySettings)
+        {
+            if (proxySettings.ProxyOption == ServiceProxyOptions.UseDefaultProxy
+                || proxySettings.ProxyOption == ServiceProxyOptions.NotUseProxy)
+            {
+                return proxySettings.ProxyOption.GetHashCode();
+            }
+            else
+            {
+                return proxySettings.ProxyHost.GetHashCode() ^ proxySettings.ProxyOption.GetHashCode();
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Client.DTO
+{
+    [DataContract]
+    public class NdDocumentSyncItemWithProfileAttributes : IEquatable<NdDocumentSyncItemWithProfileAttributes>
+    {
+        [DataMember(Name = "customAttributes")]
+        public IEnumerable<NdDocumentAttribute> CustomAttributes { get; set; }
+
+        [DataMember(Name = "standardAttributes")]
+        public NdDocumentStat StandardAttributes { get; set; }
+
+        public bool Equals(NdDocumentSyncItemWithProfileAttributes other)
+        {
+            return StandardAttributes.Equals(other.StandardAttributes) && CustomAttributesAreEqual(other.CustomAttributes);
+            }
+
+        private bool CustomAttributesAreEqual(IEnumerable<NdDocumentAttribute> other)
+        {
+            if (CustomAttributes == null && other == null)
+                return true;
+            if (CustomAttributes == null && other != null || CustomAttributes != null && other == null)
+                return false;
+            var ndDocumentAttributeEqualityComparer = new NdDocumentAttributeEqualityComparerOnlyIdAndValue();
+
+            return  !CustomAttributes.Except(other, ndDocumentAttributeEqualityComparer).Any() &&
+                    !other.Except(CustomAttributes, ndDocumentAttributeEqualityComparer).Any();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Client.DTO
+{
+    public class NdEmailAttachment
+    {
+        [DataMember(Name = "name")]
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace ZentaNor.Rest.Client.DTO
+{
+    [DataContract]
+    public class NdSecurityTemplate
+    {
+        [DataMember(Name = "name")]
+        public string Name { get; set; }
+
+        [DataMember(Name = "permissions")]
+        public IEnumerable<NdDocumentPermission> Permissions { get; set; }
+    }
+}

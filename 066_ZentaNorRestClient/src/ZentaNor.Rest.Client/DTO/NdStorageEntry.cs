@@ -1,0 +1,55 @@
+using System;
+using System.Runtime.Serialization;
+
+using ZentaNor.Rest.Client.Enums;
+using ZentaNor.Rest.Client.Helpers;
+
+namespace ZentaNor.Rest.Client.DTO
+{
+    [DataContract]
+    [KnownType(typeof(NdDocumentSyncItem))]
+    public class NdStorageEntry : IEquatable<NdStorageEntry>
+    {
+        [DataMember(Name = "envId")]
+        public string EnvId { get; set; }
+
+        [DataMember(Name = "type")]
+        public string Type { get; set; }
+
+        [IgnoreDataMember]
+        public NdDocumentType DocumentType => NdDocumentTypeHelper.GetDocumentType(Type);
+
+        public override bool Equals(object obj)
+        {
+            var p = obj as NdStorageEntry;
+            return Equals(p);
+        }
+
+        public override int GetHashCode()
+        {
+            int hash = 17;
+            if (!string.IsNullOrEmpty(Type))
+            {
+                hash = (hash * 23) + Type.GetHashCode();
+            }
+
+            if (!string.IsNullOrEmpty(EnvId))
+            {
+                hash = (hash * 23) + EnvId.GetHashCode();
+            }
+
+            return hash;
+        }
+
+        public bool Equals(NdStorageEntry other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+
+            return string.Equals(EnvId, other.EnvId) && string.Equals(Type, other.Type);
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization.Json;
+using Newtonsoft.Json;
+using ZentaNor.Rest.Client.Security;
+
+namespace ZentaNor.Rest.Client
+{
+    public enum AdditionalHttpStatusCodes
+    {
+        TooManyRequests = 429,
+    }
+}
