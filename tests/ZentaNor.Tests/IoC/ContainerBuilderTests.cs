@@ -1,8 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
+using NLog.Config;
+using NLog.Targets;
 using SimpleInjector;
 using Xunit;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
+using ZentaNor.Logger.NLogImplementation;
+using ZentaNor.Logger.NLogImplementation.SimpleInjector;
 
 namespace ZentaNor.Tests.IoC
 {
@@ -24,10 +29,26 @@ namespace ZentaNor.Tests.IoC
                 new List<IRegistration> { RegistrationsFactory.TypeRegistration<IGreeter, Custom>(Lifestyle.Singleton) };
         }
 
+        public class Importer
+        {
+            public Importer(NLog.ILogger logger) => Logger = logger;
+            public NLog.ILogger Logger { get; }
+        }
+
+        public class Cleaner
+        {
+            public Cleaner(ZentaNor.Logger.ILogger logger) => Logger = logger;
+            public ZentaNor.Logger.ILogger Logger { get; }
+        }
+
         class Builder : InjectionContainerBuilderBase
         {
             public Builder(IInjectionContainer container, ISimpleInjectorRegistrationFactory factory)
-                : base(container, new RegistrationsComparer()) => Modules.Add(new GreeterModule(factory));
+                : base(container, new RegistrationsComparer())
+            {
+                Modules.Add(new GreeterModule(factory));
+                Modules.Add(new LoggingModule(factory));
+            }
         }
 
         [Fact]
@@ -38,6 +59,25 @@ namespace ZentaNor.Tests.IoC
             Assert.True(container.IsInitialized);
             Assert.Equal("custom", container.Resolve<IGreeter>().Greet());
             Assert.Same(container.Resolve<IGreeter>(), container.Resolve<IGreeter>());
+        }
+
+        [Fact]
+        public void LoggingModuleGivesEachConsumerItsOwnLogger()
+        {
+            var memory = new MemoryTarget { Layout = "${logger}|${level}|${message}" };
+            var configuration = new LoggingConfiguration();
+            configuration.AddRuleForAllLevels(memory);
+            NLog.LogManager.Configuration = configuration;
+            var container = new Builder(ContainerFactory.CreateContainer(), new SimpleInjectorRegistrationFactory()).InitializeContainer();
+
+            var importer = container.Resolve<Importer>();
+            var cleaner = container.Resolve<Cleaner>();
+            importer.Logger.Debug("imported {0}", 3);
+            cleaner.Logger.Info("cleaned");
+
+            Assert.IsType<LoggerProxy<Importer>>(importer.Logger);
+            Assert.IsType<LoggerProxy<Cleaner>>(cleaner.Logger);
+            Assert.Equal(new[] { typeof(Importer).FullName + "|Debug|imported 3", typeof(Cleaner).FullName + "|Info|cleaned" }, memory.Logs.ToArray());
         }
     }
 }

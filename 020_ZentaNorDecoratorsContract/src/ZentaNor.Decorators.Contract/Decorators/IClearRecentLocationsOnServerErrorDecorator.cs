@@ -1,0 +1,11 @@
+using DecoratorAddin.Decorators;
+
+namespace ZentaNor.Decorators.Contract
+{
+    /// <summary>
+    /// Clears a recent location which the server no longer knows
+    /// </summary>
+    public interface IClearRecentLocationsOnServerErrorDecorator : IMethodExitWithReturnValueDecorator
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using DecoratorAddin.Decorators;
+
+namespace ZentaNor.Decorators.Contract
+{
+    /// <summary>
+    /// Publishes the analytics (Splunk) events of an authentication call
+    /// </summary>
+    public interface ILogAnalyticsInfoDecorator : IMethodExitDecorator
+    {
+    }
+}
