@@ -5,7 +5,7 @@ using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.Common.Models;
 using ZentaNor.LorsaZa.Common.Models.DbCollections;
 using ZentaNor.Rest.Client.DTO;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;

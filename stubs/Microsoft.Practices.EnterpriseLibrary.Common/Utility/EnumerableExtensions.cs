@@ -1,0 +1,17 @@
+// Stand-in for Enterprise Library's EnumerableExtensions (Microsoft.Practices.EnterpriseLibrary.Common.Utility).
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Practices.EnterpriseLibrary.Common.Utility
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> sequence, Action<T> action)
+        {
+            foreach (var item in sequence)
+            {
+                action(item);
+            }
+        }
+    }
+}
