@@ -11,7 +11,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 			= new Lazy<TraceSource>(() => new TraceSource("ZentaNor.Client.COM"));
 
 		private static readonly Lazy<IEnvironmentHelper> EnvironmentHelper
-			= new Lazy<IEnvironmentHelper>(() => InjectionContainer.Current.Resolve<IEnvironmentHelper>());
+			= new Lazy<IEnvironmentHelper>(() => ZentaNor.Client.Common.Contracts.Infrastructure.InjectionContainer.Current.Resolve<IEnvironmentHelper>());
 
 
 		public static void WriteIfEnabled(string message)
