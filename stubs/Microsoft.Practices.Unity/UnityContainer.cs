@@ -32,6 +32,13 @@ namespace Microsoft.Practices.Unity
             var lifetime = lifetimeManager?.CreateUnityLifetime();
             var wrappers = injectionMembers.Where(member => member.WrapsBuiltObject).ToArray();
 
+            if (to.IsArray && from != to)
+            {
+                // Unity 5 fills an array with the named registrations of its element type only when the array type itself is resolved.
+                container.RegisterFactory(from, name, (c, t, n) => c.Resolve(to, null), (global::Unity.Lifetime.IFactoryLifetimeManager)lifetime);
+                return this;
+            }
+
             if (wrappers.Length == 0)
             {
                 container.RegisterType(from, to, name, (global::Unity.Lifetime.ITypeLifetimeManager)lifetime, members);
