@@ -13,7 +13,7 @@ namespace Microsoft.Practices.Unity.InterceptionExtension
     {
         private static readonly ProxyGenerator generator = new ProxyGenerator();
 
-        public object CreateProxy(Type interfaceType, object target, IEnumerable<IInterceptionBehavior> behaviors)
+        internal object CreateProxy(Type interfaceType, object target, IEnumerable<IInterceptionBehavior> behaviors)
         {
             var behaviorList = behaviors.ToList();
             var additionalInterfaces = behaviorList.SelectMany(behavior => behavior.GetRequiredInterfaces())

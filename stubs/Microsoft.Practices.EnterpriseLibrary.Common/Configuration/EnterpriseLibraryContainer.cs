@@ -6,7 +6,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
 {
     public class EnterpriseLibraryContainer
     {
-        public static EnterpriseLibraryContainer Current { get; set; } = new EnterpriseLibraryContainer();
+        public static EnterpriseLibraryContainer Current { get; } = new EnterpriseLibraryContainer();
 
         public T GetInstance<T>() => (T)Activator.CreateInstance(typeof(T));
     }
