@@ -20,6 +20,8 @@ namespace ZentaNor.Rest.Contracts
     {
         NoProxy,
         Automatic,
-        Manual
+        Manual,
+        SystemSettings = Automatic,
+        ManualSettings = Manual
     }
 }

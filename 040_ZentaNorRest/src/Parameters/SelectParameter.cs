@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using ZentaNor.Rest.Client.Helpers;
 using ZentaNor.Rest.Infrastructure.Helpers;
 using ZentaNor.Rest.Infrastructure.RequestParameters;
 

@@ -1,6 +1,6 @@
-using ZentaNor.Rest.Contracts.Controllers.ndThread;
+using ZentaNor.Rest.Contracts.Controllers.NdThread;
 
-namespace ZentaNor.Rest.ndThread
+namespace ZentaNor.Rest.NdThread
 {
     public class NdThreadFacade : INdThreadFacade
     {

@@ -4,6 +4,10 @@ namespace ZentaNor.Rest.Contracts.Enums
     {
         V1 = 0,
         V2 = 1,
-        NdThreadV2 = 2
+        NdThreadV2 = 2,
+        V3 = 3,
+        Undefined = 4,
+        v1 = V1,
+        Version2_0 = NdThreadV2
     }
 }

@@ -114,7 +114,7 @@ namespace ZentaNor.Rest.Contracts.Models
                     break;
             }
 
-            throw new NdException(source.StatusMessage, code: (HttpStatusCode)source.HttpStatusCode);
+            throw new NdException(source.StatusMessage, null, (HttpStatusCode)source.HttpStatusCode);
         }
 
         public static OperationResult<T> ToEmptyResult<T>(this OperationResult source) => new OperationResult<T>(source, default(T));

@@ -5,6 +5,7 @@ namespace ZentaNor.Rest.Contracts.Enums
         Undefined = 0,
         AccessToken = 1,
         RefreshToken = 2,
-        AuthorizationToken = 3
+        AuthorizationToken = 3,
+        access_token = AccessToken
     }
 }

@@ -1,11 +1,12 @@
 namespace ZentaNor.Rest.V1.Controllers
 {
-    using Client.Common.Extensions;
+    using ZentaNor.Client.Common.Extensions;
     using Contracts.Controllers.V1;
     using Contracts.Enums;
     using Contracts.Models;
     using Contracts.Models.V1;
     using Decorators.Contract.Attributes;
+    using ZentaNor.Rest.Client.Helpers;
     using Infrastructure.Helpers;
     using Infrastructure.Interfaces;
     using ZentaNor.Contexts;

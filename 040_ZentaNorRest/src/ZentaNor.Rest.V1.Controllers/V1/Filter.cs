@@ -13,7 +13,7 @@ namespace ZentaNor.Rest.V1.Controllers
   using Parameters.Helpers;
   using Infrastructure.netfx.System;
 
-  public class Filter : IFilter
+  public class Filter : IFilter, IControllerMetadata
   {
     private const string AclUriPart = "acl";
 

@@ -17,7 +17,7 @@ namespace ZentaNor.Rest.V1.Controllers
   using Parameters.Helpers;
   using Infrastructure.netfx.System;
 
-  public class Folder : IFolder
+  public class Folder : IFolder, IControllerMetadata
   {
     private const string InfoUriPart = "info";
 

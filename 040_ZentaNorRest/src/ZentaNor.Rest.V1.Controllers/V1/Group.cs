@@ -9,8 +9,10 @@ namespace ZentaNor.Rest.V1.Controllers
   using Infrastructure.Interfaces;
   using ZentaNor.Decorators.Contract.Attributes;
   using Infrastructure.netfx.System;
+  using NdUserGroup = ZentaNor.Rest.Client.DTO.NdUserGroup;
+  using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
-  public class Group : IGroup
+  public class Group : IGroup, IControllerMetadata
   {
     private const string InfoUriPart = "info";
 

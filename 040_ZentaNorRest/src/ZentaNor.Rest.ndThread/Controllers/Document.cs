@@ -1,6 +1,6 @@
 using DecoratorAddin.Decorators;
 using ZentaNor.Decorators.Contract;
-using ZentaNor.Rest.Contracts.Controllers.ndThread;
+using ZentaNor.Rest.Contracts.Controllers.NdThread;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;
@@ -10,7 +10,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 
-namespace ZentaNor.Rest.ndThread.Controllers
+namespace ZentaNor.Rest.NdThread.Controllers
 {
     public class Document : IDocument, IControllerMetadata
     {

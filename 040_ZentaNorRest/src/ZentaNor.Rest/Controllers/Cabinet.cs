@@ -9,6 +9,7 @@ using ZentaNor.Rest.Infrastructure.Interfaces;
 using ZentaNor.Rest.Infrastructure.RequestParameters;
 using ZentaNor.Rest.Infrastructure.netfx.System;
 using ZentaNor.Rest.V1.Parameters;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Rest.V1.Controllers
 {

@@ -10,7 +10,7 @@ namespace ZentaNor.Rest.V1.Parameters
     {
         public OrderByParameter() : base("$orderby", default, false) { }
 
-        public OrderByParameter SetValue(NdSearchOrderBy orderBy, ListSortDirection? orderByDirection)
+        public OrderByParameter SetValue(NdSearchOrderBy orderBy, ListSortDirection? orderByDirection = null)
         {
             var stringBuilder = new StringBuilder();
             switch (orderBy)
@@ -23,6 +23,9 @@ namespace ZentaNor.Rest.V1.Parameters
                     break;
                 case NdSearchOrderBy.Name:
                     stringBuilder.Append("name");
+                    break;
+                case NdSearchOrderBy.Id:
+                    stringBuilder.Append("id");
                     break;
                 default:
                     throw new NotSupportedException();

@@ -30,6 +30,12 @@ namespace ZentaNor.Rest.Client.DTO
         [DataMember(Name = "number")]
         public int Number { get; set; }
 
+        [DataMember(Name = "verName")]
+        public string VersionName { get; set; }
+
+        [DataMember(Name = "versionLabel")]
+        public string VersionLabel { get; set; }
+
         [DataMember(Name = "official")]
         public bool IsOfficial { get; set; }
 

@@ -1,5 +1,6 @@
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdRepositoryUserInfo = ZentaNor.Rest.Client.DTO.NdRepositoryUserInfo;
 
 namespace ZentaNor.Rest.Contracts.Controllers.V1
 {

@@ -1,4 +1,6 @@
-using ZentaNor.Rest.Contracts.Assets;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
+using NdRepositoryStatus = ZentaNor.Rest.Client.DTO.NdRepositoryStatus;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using NdUserGroup = ZentaNor.Rest.Client.DTO.NdUserGroup;
 
 namespace ZentaNor.Rest.Contracts.Models.V1
 {

@@ -1,6 +1,7 @@
 using System.Threading;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Rest.Contracts.Controllers.V1
 {

@@ -2,6 +2,7 @@ using System.Threading;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdParentChildLookupList = ZentaNor.Rest.Client.DTO.NdParentChildLookupList;
 
 namespace ZentaNor.Rest.Contracts.Controllers.V1
 {

@@ -18,6 +18,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The name
         /// </summary>
-        Name = 3
+        Name = 3,
+
+        /// <summary>
+        ///     The id
+        /// </summary>
+        Id = 4
     }
 }

@@ -7,7 +7,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
     {
         UnfileContent = 0,
         Delete = 1,
-        PermanentlyDelete = 2
+        PermanentlyDelete = 2,
+        DefaultForDocument = Delete
     }
 
 }

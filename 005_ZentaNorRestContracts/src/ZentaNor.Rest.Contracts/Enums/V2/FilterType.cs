@@ -18,6 +18,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     Exclude, Force
         /// </summary>
-        ExcludeForce = 2
+        ExcludeForce = 2,
+
+        /// <summary>
+        ///     Include only
+        /// </summary>
+        Whitelist = IncludeOnly
     }
 }

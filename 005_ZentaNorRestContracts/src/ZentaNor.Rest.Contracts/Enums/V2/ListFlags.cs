@@ -96,7 +96,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         /// Skip cabinet inbox
         /// </summary>
-        SkipCabinetInbox = (1 << 17)
+        SkipCabinetInbox = (1 << 17),
+        ExcludeSpecialCabinet = SkipCabinetInbox
     }
 
 }

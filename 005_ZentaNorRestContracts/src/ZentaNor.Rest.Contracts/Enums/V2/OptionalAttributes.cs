@@ -231,6 +231,81 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// able to select a folder or subfolder for filing resulting in a new folder being
         /// created or a feature workspace. 
         /// </summary>
-        IncludeClosedAttributeFiling = 0x800000000000
+        IncludeClosedAttributeFiling = 0x800000000000,
+
+        /// <summary>
+        /// Author (a column of the V2 document lists)
+        /// </summary>
+        Author = 0x1000000000000,
+
+        /// <summary>
+        /// Class (a column of the V2 document lists)
+        /// </summary>
+        Class = 0x2000000000000,
+
+        /// <summary>
+        /// Description (a column of the V2 document lists)
+        /// </summary>
+        Description = 0x4000000000000,
+
+        /// <summary>
+        /// EMail (a column of the V2 document lists)
+        /// </summary>
+        EMail = 0x8000000000000,
+
+        /// <summary>
+        /// Extension (a column of the V2 document lists)
+        /// </summary>
+        Extension = 0x10000000000000,
+
+        /// <summary>
+        /// HasAccess (a column of the V2 document lists)
+        /// </summary>
+        HasAccess = 0x20000000000000,
+
+        /// <summary>
+        /// IsCheckedOut (a column of the V2 document lists)
+        /// </summary>
+        IsCheckedOut = 0x40000000000000,
+
+        /// <summary>
+        /// IsLaunchLockedForEdit (a column of the V2 document lists)
+        /// </summary>
+        IsLaunchLockedForEdit = 0x80000000000000,
+
+        /// <summary>
+        /// IsLocal (a column of the V2 document lists)
+        /// </summary>
+        IsLocal = 0x100000000000000,
+
+        /// <summary>
+        /// IsSearchDocument (a column of the V2 document lists)
+        /// </summary>
+        IsSearchDocument = 0x200000000000000,
+
+        /// <summary>
+        /// LongName (a column of the V2 document lists)
+        /// </summary>
+        LongName = 0x400000000000000,
+
+        /// <summary>
+        /// MimeType (a column of the V2 document lists)
+        /// </summary>
+        MimeType = 0x800000000000000,
+
+        /// <summary>
+        /// Permissions (a column of the V2 document lists)
+        /// </summary>
+        Permissions = 0x1000000000000000,
+
+        /// <summary>
+        /// PlatformInfo (a column of the V2 document lists)
+        /// </summary>
+        PlatformInfo = 0x2000000000000000,
+
+        /// <summary>
+        /// Type (a column of the V2 document lists)
+        /// </summary>
+        Type = 0x4000000000000000
     }
 }

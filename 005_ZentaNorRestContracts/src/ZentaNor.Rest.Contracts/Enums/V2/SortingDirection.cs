@@ -13,6 +13,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     Descending
         /// </summary>
-        Descending = 1
+        Descending = 1,
+
+        /// <summary>
+        ///     Ascending
+        /// </summary>
+        Asc = Ascending
     }
 }

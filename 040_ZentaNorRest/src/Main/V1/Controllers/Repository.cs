@@ -8,6 +8,7 @@ using ZentaNor.Rest.Infrastructure.Interfaces;
 using ZentaNor.Rest.Infrastructure.netfx.System;
 using ZentaNor.Rest.Infrastructure.RequestParameters;
 using ZentaNor.Rest.V1.Parameters;
+using NdRepositoryUserInfo = ZentaNor.Rest.Client.DTO.NdRepositoryUserInfo;
 
 namespace ZentaNor.Rest.V1.Controllers
 {

@@ -8,7 +8,7 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Exceptions;
 using ZentaNor.Rest.Contracts.Models;
-using ZentaNor.Rest.Contracts.Models.AspNetCore.Response.V1;
+using NdParentChildLookupList = ZentaNor.Rest.Client.DTO.NdParentChildLookupList;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Infrastructure;
 using ZentaNor.Rest.Infrastructure.Interfaces;

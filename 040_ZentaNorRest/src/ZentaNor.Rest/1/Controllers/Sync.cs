@@ -12,6 +12,9 @@ using ZentaNor.Rest.Infrastructure.Interfaces;
 using ZentaNor.Rest.Infrastructure.netfx.System;
 using ZentaNor.Rest.Infrastructure.RequestParameters;
 using ZentaNor.Rest.V1.Parameters;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
+using NdRepositoryStatus = ZentaNor.Rest.Client.DTO.NdRepositoryStatus;
 
 namespace ZentaNor.Rest.V1.Controllers
 {

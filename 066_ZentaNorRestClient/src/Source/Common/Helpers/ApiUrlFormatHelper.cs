@@ -7,6 +7,7 @@ namespace ZentaNor.Rest.Client.Helpers
         private const int SUPPORTED_API_VERSION = 1;
         private const string BASE_URI_API_PREFIX = "api.";
         private const string BASE_URI_FORMAT_STRING = "https://{0}{1}/v{2}/";
+        private const string HOST_URI_FORMAT_STRING = "https://{0}{1}/";
 
         public static Uri GetApiUriForHost(string host)
         {
@@ -16,6 +17,17 @@ namespace ZentaNor.Rest.Client.Helpers
         public static string GetApiUrlForHost(string host)
         {
             return string.Format(BASE_URI_FORMAT_STRING, BASE_URI_API_PREFIX, host, SUPPORTED_API_VERSION);
+        }
+
+        /// <summary>
+        /// Address of the API of a host; a host given with its scheme (http://name:port) is called as it is.
+        /// </summary>
+        public static string GetUrlForHost(string host, bool useApiPrefix = true, bool withVersion = true)
+        {
+            var url = host.Contains(Uri.SchemeDelimiter)
+                ? new Uri(host).GetLeftPart(UriPartial.Authority) + "/"
+                : string.Format(HOST_URI_FORMAT_STRING, useApiPrefix ? BASE_URI_API_PREFIX : string.Empty, host);
+            return withVersion ? url + "v" + SUPPORTED_API_VERSION + "/" : url;
         }
 
         public static string GetApiHostForUri(Uri baseUri)

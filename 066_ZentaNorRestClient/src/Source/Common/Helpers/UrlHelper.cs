@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Web;
+using ZentaNor.Rest.Infrastructure.netfx.System;
 
 namespace ZentaNor.Rest.Client.Helpers {
     public static class UrlHelper {

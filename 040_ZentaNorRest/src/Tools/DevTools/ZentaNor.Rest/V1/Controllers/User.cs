@@ -15,6 +15,7 @@ using ZentaNor.Rest.V1.Parameters.Helpers;
 using static System.String;
 
 using static ZentaNor.Rest.Infrastructure.netfx.System.Guard;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Rest.V1.Controllers
 {

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Net.Http;
+
+namespace ZentaNor.Rest.Infrastructure.Interfaces
+{
+    public interface IContentFormatter
+    {
+        HttpContent GetContent(IEnumerable<IRequestParameter> parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Rest.Infrastructure.Interfaces
+{
+    public interface IContentFormattersFactory
+    {
+        T GetSpecific<T>() where T : IContentFormatter, new();
+    }
+}

@@ -1,0 +1,11 @@
+using ZentaNor.Rest.Contracts.Enums;
+
+namespace ZentaNor.Rest.Infrastructure.Interfaces
+{
+    public interface IControllerMetadata
+    {
+        ApiVersion ApiVersion { get; }
+
+        string BaseUrlPart { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.Rest.Infrastructure.Interfaces
+{
+    public interface IRequestBuilderFactory
+    {
+        IRequestBuilder Get();
+    }
+}

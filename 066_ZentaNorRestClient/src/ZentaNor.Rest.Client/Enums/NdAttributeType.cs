@@ -1,0 +1,28 @@
+namespace ZentaNor.Rest.Client.Enums
+{
+    /// <summary>
+    ///     NdAttributeType
+    /// </summary>
+    public enum NdAttributeType
+    {
+        /// <summary>
+        ///     The numeric
+        /// </summary>
+        Numeric = 1,
+
+        /// <summary>
+        ///     The text
+        /// </summary>
+        Text = 2,
+
+        /// <summary>
+        ///     The date
+        /// </summary>
+        Date = 3,
+
+        /// <summary>
+        ///     The notes
+        /// </summary>
+        Note = 4
+    }
+}

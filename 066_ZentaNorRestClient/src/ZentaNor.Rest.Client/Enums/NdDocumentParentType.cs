@@ -1,0 +1,28 @@
+namespace ZentaNor.Rest.Client.Enums
+{
+    /// <summary>
+    ///     NdDocumentParentType
+    /// </summary>
+    public enum NdDocumentParentType
+    {
+        /// <summary>
+        ///     The folder
+        /// </summary>
+        Folder = 0,
+
+        /// <summary>
+        ///     The workspace
+        /// </summary>
+        Workspace = 1,
+
+        /// <summary>
+        ///     The unknown
+        /// </summary>
+        Unknown = 2,
+
+        /// <summary>
+        ///     The collaboration space
+        /// </summary>
+        CollaborationSpace = 3
+    }
+}
