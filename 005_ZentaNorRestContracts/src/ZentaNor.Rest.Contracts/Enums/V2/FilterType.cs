@@ -21,8 +21,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         ExcludeForce = 2,
 
         /// <summary>
-        ///     Include only
+        ///     Include only (the name the V2 lists take)
         /// </summary>
-        Whitelist = IncludeOnly
+        Whitelist = 3
     }
 }

@@ -97,7 +97,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// Skip cabinet inbox
         /// </summary>
         SkipCabinetInbox = (1 << 17),
-        ExcludeSpecialCabinet = SkipCabinetInbox
+        ExcludeSpecialCabinet = (1 << 18)
     }
 
 }

@@ -1,0 +1,34 @@
+using System.Linq;
+using Xunit;
+using ZentaNor.Rest.Client;
+using ZentaNor.Rest.Client.Exceptions;
+
+namespace ZentaNor.Tests.Rest
+{
+    public class DradaZoTests
+    {
+        // Job F2: the legacy client reads a document's information with its bearer token, and throws the API's error.
+        [Fact]
+        public void DocumentInfoIsReadAndAMissingDocumentThrows()
+        {
+            using (var server = new FakeApiServer(request => request.PathAndQuery.Contains("/4811-1/")
+                ? FakeApiServer.Response.Json("{\"standardAttributes\":{\"id\":\"4811-1\",\"name\":\"Memo\",\"extension\":\"docx\",\"versions\":2}}")
+                : FakeApiServer.Response.Json("{\"error\":\"Document not found\"}", 404)))
+            {
+                var client = new DradaZo("token-9", server.BaseUrl);
+
+                var info = client.GetDocumentInfo("4811-1");
+
+                Assert.Equal("Memo", info.DocInfo.Name);
+                Assert.Equal(2, info.DocInfo.Versions);
+                var sent = server.Requests.Single();
+                Assert.Equal("GET", sent.Method);
+                Assert.Equal("/v1/Document/4811-1/info", sent.PathAndQuery);
+                Assert.Equal("Bearer token-9", sent.Authorization);
+                var error = Assert.Throws<NdException>(() => client.GetDocumentInfo("4811-2"));
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, error.StatusCode);
+                Assert.Equal("Document not found", error.Message);
+            }
+        }
+    }
+}
