@@ -4,6 +4,7 @@ using ZentaNor.Decorators.Contract;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Infrastructure;
 using ZentaNor.Rest.Infrastructure.Helpers;
+using ZentaNor.Rest.Client.Helpers;
 using System.Linq;
 using System.Net;
 
@@ -72,7 +73,7 @@ namespace ZentaNor.Decorators
 					if (retryContext.RetryCount % ErrorAttemptsCookiesResetCount == 0)
 					{
 						var apiUrl = NdApiUrlFormatHelper.GetApiUriForHost(hostSettingsProvider.GetCurrentSettings().Name);
-						var cookies = ZentaNor.Rest.Infrastructure.CookieContainer.Current.GetCookies(apiUrl).OfType<Cookie>();
+						var cookies = ZentaNor.Client.Common.Infrastructure.CookieContainer.Current.GetCookies(apiUrl).OfType<Cookie>();
 						foreach (var cookie in cookies)
 						{
 							cookie.Expired = true;

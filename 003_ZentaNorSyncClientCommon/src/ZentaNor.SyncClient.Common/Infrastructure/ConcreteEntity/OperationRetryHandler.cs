@@ -7,6 +7,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Infrastructure;
 using ZentaNor.Rest.Infrastructure.Helpers;
+using ZentaNor.Rest.Client.Helpers;
 using Trinet.Core.IO.Ntfs;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
@@ -58,7 +59,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                     if (errorAttemptsCount % ERROR_ATTEMPTS_COOKIES_RESET_COUNT == 0)
                     {
                         var uri = NdApiUrlFormatHelper.GetApiUriForHost(hostSettingsProvider.GetCurrentSettings().Name);
-                        var cookies = ZentaNor.Rest.Infrastructure.CookieContainer.Current.GetCookies(uri).OfType<Cookie>().ToList();
+                        var cookies = ZentaNor.Client.Common.Infrastructure.CookieContainer.Current.GetCookies(uri).OfType<Cookie>().ToList();
                         foreach (var cookie in cookies)
                         {
                             cookie.Expired = true;

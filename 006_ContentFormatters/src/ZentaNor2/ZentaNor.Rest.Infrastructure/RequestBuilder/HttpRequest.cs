@@ -71,12 +71,19 @@ namespace ZentaNor.Rest.Infrastructure.RequestBuilder
                         return GetFailedResult<T>(response);
                     }
 
-                    return new OperationResult<T>
+                    try
                     {
-                        Status = OperationStatus.Successful,
-                        HttpStatusCode = (int)response.StatusCode,
-                        Result = read(response)
-                    };
+                        return new OperationResult<T>
+                        {
+                            Status = OperationStatus.Successful,
+                            HttpStatusCode = (int)response.StatusCode,
+                            Result = read(response)
+                        };
+                    }
+                    catch (JsonException exception)
+                    {
+                        throw new DradaZoException($"The answer of {request.RequestUri} could not be read.", (int)response.StatusCode, exception);
+                    }
                 }
             }
             catch (OperationCanceledException) when (token.IsCancellationRequested)

@@ -12,6 +12,8 @@ using ZentaNor.Rest.Infrastructure.Interfaces;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Rest.Infrastructure.Helpers;
 using ZentaNor.Rest.Infrastructure.Proxy;
+using ZentaNor.Rest.Client.Helpers;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
 
 namespace ZentaNor.Client.BusinessLogic.Rest
 {
