@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using ZentaNor.Rest.Client.Extensions;
+using NdConflictType = ZentaNor.Rest.Contracts.Models.V1.NdConflictType;
 
 namespace ZentaNor.Rest.Client.DTO
 {
