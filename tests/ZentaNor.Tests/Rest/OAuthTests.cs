@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using Xunit;
+using ZentaNor.Authorization.PKCE.Helpers;
 
 namespace ZentaNor.Tests.Rest
 {
@@ -29,7 +30,8 @@ namespace ZentaNor.Tests.Rest
                 var clientData = new TestClientData(server.BaseUrl);
                 var api = new RestApi(clientData);
 
-                var tokens = api.OAuth.ObtainTokensByCode("code-1", "verifier-1", "http://localhost/cb", "client-id", "client-secret");
+                var verifier = AuthorizationHelper.CreateCodeVerifier();
+                var tokens = api.OAuth.ObtainTokensByCode("code-1", verifier, "http://localhost/cb", "client-id", "client-secret");
 
                 Assert.True(tokens.IsSuccessful, tokens.ToString());
                 Assert.Equal("access-2", tokens.Result.AccessToken);
@@ -39,7 +41,7 @@ namespace ZentaNor.Tests.Rest
                 Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("client-id:client-secret")), exchange.Authorization);
                 Assert.Equal("authorization_code", form["grant_type"]);
                 Assert.Equal("code-1", form["code"]);
-                Assert.Equal("verifier-1", form["code_verifier"]);
+                Assert.Equal(verifier, form["code_verifier"]);
                 Assert.Equal("http://localhost/cb", form["redirect_uri"]);
 
                 clientData.SaveTokens(tokens.Result, "client-id");
