@@ -22,6 +22,7 @@ namespace ZentaNor.Rest.Contracts
         Automatic,
         Manual,
         SystemSettings = Automatic,
-        ManualSettings = Manual
+        ManualSettings = Manual,
+        Proxy = Manual
     }
 }

@@ -23,6 +23,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The notes
         /// </summary>
-        Note = 4
+        Note = 4,
+
+        /// <summary>
+        ///     The date
+        /// </summary>
+        DateTime = Date
     }
 }
