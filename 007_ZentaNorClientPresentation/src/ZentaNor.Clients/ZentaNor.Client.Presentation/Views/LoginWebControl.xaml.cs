@@ -17,6 +17,7 @@ using ZentaNor.Client.Common.Infrastructure.Tracing;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
+using Runtime = EO.Base.Runtime;
 using WebView = EO.Wpf.WebView;
 
 namespace ZentaNor.Client.Presentation.Views

@@ -1,0 +1,65 @@
+// Stand-in for the Xceed WPF Toolkit: plain controls with the dependency properties that the views set; their templates
+// and visual behaviour are not rebuilt.
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Xceed.Wpf.Toolkit
+{
+    /// <summary>Shows BusyContent over its content while IsBusy is set.</summary>
+    public class BusyIndicator : ContentControl
+    {
+        public static readonly DependencyProperty IsBusyProperty = DependencyProperty.Register(nameof(IsBusy), typeof(bool),
+            typeof(BusyIndicator), new PropertyMetadata(false, (d, e) => ((BusyIndicator)d).OnIsBusyChanged(e)));
+
+        public static readonly DependencyProperty BusyContentProperty =
+            DependencyProperty.Register(nameof(BusyContent), typeof(object), typeof(BusyIndicator));
+
+        public bool IsBusy
+        {
+            get => (bool)GetValue(IsBusyProperty);
+            set => SetValue(IsBusyProperty, value);
+        }
+
+        public object BusyContent
+        {
+            get => GetValue(BusyContentProperty);
+            set => SetValue(BusyContentProperty, value);
+        }
+
+        protected virtual void OnIsBusyChanged(DependencyPropertyChangedEventArgs e) { }
+    }
+
+    /// <summary>A page of a wizard.</summary>
+    public class WizardPage : ContentControl
+    {
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register(nameof(Title), typeof(string), typeof(WizardPage));
+
+        public static readonly DependencyProperty DescriptionProperty =
+            DependencyProperty.Register(nameof(Description), typeof(string), typeof(WizardPage));
+
+        public string Title
+        {
+            get => (string)GetValue(TitleProperty);
+            set => SetValue(TitleProperty, value);
+        }
+
+        public string Description
+        {
+            get => (string)GetValue(DescriptionProperty);
+            set => SetValue(DescriptionProperty, value);
+        }
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
+{
+    // Part 007 imports this namespace (the property grid's editors); it uses none of its types.
+    internal static class NamespaceOfTheEditors { }
+}
+
+namespace Xceed.Wpf.Toolkit.PropertyGrid.Attributes
+{
+    // Part 044 imports this namespace (the property grid's attributes); it uses none of its types.
+    internal static class NamespaceOfTheAttributes { }
+}
