@@ -138,7 +138,7 @@ namespace Redemption
 
         public RDOFolderField Add(string Name, rdoUserPropertyType Type)
         {
-            var field = fields.FirstOrDefault(f => f.Name == Name) ?? new RDOFolderField { Name = Name, Type = Type };
+            var field = fields.FirstOrDefault(f => f.Name == Name) ?? new RDOFolderField(fields) { Name = Name, Type = Type };
             if (!fields.Contains(field)) fields.Add(field);
             return field;
         }
@@ -148,8 +148,14 @@ namespace Redemption
 
     public class RDOFolderField
     {
+        private readonly List<RDOFolderField> owner;
+
+        internal RDOFolderField(List<RDOFolderField> owner) => this.owner = owner;
+
         public string Name { get; set; }
         public rdoUserPropertyType Type { get; set; }
+
+        public void Delete() => owner.Remove(this);
     }
 
     public class RDOFolders : IEnumerable

@@ -27,6 +27,7 @@ namespace Tulpep.ActiveDirectoryObjectPicker
         public Locations AllowedLocations { get; set; } = Locations.All;
         public Locations DefaultLocations { get; set; }
         public bool SkipDomainControllerCheck { get; set; }
+        public bool MultiSelect { get; set; }
         public List<string> AttributesToFetch { get; } = new List<string>();
         public DirectoryObject SelectedObject => SelectedObjects.Length > 0 ? SelectedObjects[0] : null;
         public DirectoryObject[] SelectedObjects { get; private set; } = new DirectoryObject[0];
