@@ -1,7 +1,9 @@
 // Stand-in for the Xceed WPF Toolkit: plain controls with the dependency properties that the views set; their templates
 // and visual behaviour are not rebuilt.
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Xceed.Wpf.Toolkit
 {
@@ -27,6 +29,50 @@ namespace Xceed.Wpf.Toolkit
         }
 
         protected virtual void OnIsBusyChanged(DependencyPropertyChangedEventArgs e) { }
+    }
+
+    /// <summary>A message box shown inside a window: it keeps the message and the answer, and raises Closed when answered.</summary>
+    public class MessageBox : ContentControl
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register(nameof(Text), typeof(string), typeof(MessageBox));
+
+        public static readonly DependencyProperty CaptionProperty =
+            DependencyProperty.Register(nameof(Caption), typeof(string), typeof(MessageBox));
+
+        public event DragDeltaEventHandler HeaderDragDelta;
+        public event EventHandler Closed;
+
+        public string Text
+        {
+            get => (string)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
+        }
+
+        public string Caption
+        {
+            get => (string)GetValue(CaptionProperty);
+            set => SetValue(CaptionProperty, value);
+        }
+
+        public MessageBoxButton Button { get; private set; }
+        public MessageBoxImage ImageType { get; private set; }
+        public MessageBoxResult DefaultResult { get; private set; }
+        public MessageBoxResult MessageBoxResult { get; private set; } = MessageBoxResult.None;
+
+        public void ShowMessageBox(string messageText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
+        {
+            (Text, Caption, Button, ImageType, DefaultResult) = (messageText, caption, button, icon, defaultResult);
+            MessageBoxResult = MessageBoxResult.None;
+        }
+
+        /// <summary>Answers the message box (as a click on one of its buttons does) and closes it.</summary>
+        public void Close(MessageBoxResult result)
+        {
+            MessageBoxResult = result;
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void RaiseHeaderDragDelta(DragDeltaEventArgs e) => HeaderDragDelta?.Invoke(this, e);
     }
 
     /// <summary>A page of a wizard.</summary>
