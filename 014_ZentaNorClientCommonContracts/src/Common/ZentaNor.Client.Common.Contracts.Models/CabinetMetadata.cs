@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.Common.Contracts.Models
 {

@@ -2,6 +2,8 @@ using System;
 
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
 
 namespace ZentaNor.Client.Common.Contracts.Interfaces
 {

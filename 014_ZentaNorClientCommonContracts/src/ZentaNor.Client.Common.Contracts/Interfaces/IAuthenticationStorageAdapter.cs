@@ -1,6 +1,7 @@
 using System;
 
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
 
 namespace ZentaNor.Client.Common.Contracts.Interfaces
 {

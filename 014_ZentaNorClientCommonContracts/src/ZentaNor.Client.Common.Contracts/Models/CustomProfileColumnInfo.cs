@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Resources;
 using ZentaNor.Rest.Contracts.Models.V2;
 using System.Runtime.Serialization;
 

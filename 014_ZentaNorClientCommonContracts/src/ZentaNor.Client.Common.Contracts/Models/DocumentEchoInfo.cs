@@ -1,6 +1,5 @@
 using ZentaNor.Client.COM.Models;
 using ZentaNor.Client.COM.States;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Resources;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using System;
 using System.Runtime.Serialization;

@@ -1,5 +1,4 @@
 using ZentaNor.Client.Common.Contracts.Infrastructure;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Resources;
 using System.IO;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,4 @@
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Client.Common.Contracts.Resources;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models.V1;
 using System;

@@ -2,6 +2,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 {
     using System;
     using System.Collections.Concurrent;
+    using ConcurrentCollections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Reactive;

@@ -48,7 +48,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         /// <value>
         /// <c>true</c> if [do not show backstage]; otherwise, <c>false</c>.
         /// </value>
-        public bool DoNotShowBackstage(OfficeVersions officeVersion)
+        public bool DoNotShowBackstage(Contracts.Enums.OfficeVersions officeVersion)
         {
             var value = this.RegistryAdapter.GetValue<int?>(
                 RegistryHive.CurrentUser, 

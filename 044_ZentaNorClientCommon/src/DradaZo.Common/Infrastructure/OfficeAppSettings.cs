@@ -59,7 +59,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         /// <returns>
         /// <c>true</c> if [is keep unsaved changes enabled]; otherwise, <c>false</c>.
         /// </returns>
-        public bool IsKeepUnsavedChangesEnabled(OfficeVersions version, OfficeApplications application)
+        public bool IsKeepUnsavedChangesEnabled(Contracts.Enums.OfficeVersions version, Contracts.Enums.OfficeApplications application)
         {
             var value = this.RegistryAdapter.GetValue<int?>(
                 RegistryHive.CurrentUser, 
@@ -74,11 +74,11 @@ namespace ZentaNor.Client.Common.Infrastructure
         /// <param name="version">The office version.</param>
         /// <param name="application">The office application.</param>
         /// <param name="value">The value to set.</param>
-        public void SetDisableBootToOfficeStart(OfficeVersions version, OfficeApplications application, bool value)
+        public void SetDisableBootToOfficeStart(Contracts.Enums.OfficeVersions version, Contracts.Enums.OfficeApplications application, bool value)
         {
             this.RegistryAdapter.SetKeyValue(
                 RegistryHive.CurrentUser,
-                string.Format(application == OfficeApplications.VisioApplication ? VisioApplicationPathFormat : MsOfficeOptionsPathFormat, (int)version, application),
+                string.Format(application == Contracts.Enums.OfficeApplications.VisioApplication ? VisioApplicationPathFormat : MsOfficeOptionsPathFormat, (int)version, application),
                 DisableBootToOfficeStartKey,
                 value ? 1 : 0);
         }

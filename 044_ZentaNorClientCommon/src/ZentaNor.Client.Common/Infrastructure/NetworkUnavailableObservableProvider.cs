@@ -4,7 +4,7 @@ using System;
 using System.Net.NetworkInformation;
 using System.Reactive;
 using System.Reactive.Linq;
-using static ZentaNor.Decorators.DecoratorFactories;
+using ZentaNor.Decorators.DecoratorFactories;
 
 namespace ZentaNor.Client.Common.Infrastructure
 {

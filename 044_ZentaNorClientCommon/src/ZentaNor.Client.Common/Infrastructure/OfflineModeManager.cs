@@ -1,7 +1,7 @@
-using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Decorators;
 using System;
-using static ZentaNor.Decorators.DecoratorFactories;
+using ZentaNor.Decorators.DecoratorFactories;
 
 namespace ZentaNor.Client.Common.Infrastructure
 {

@@ -6,6 +6,7 @@ using ZentaNor.Client.Common.Models;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;
+using NdLookupOrderByType = ZentaNor.Rest.Contracts.Enums.V1.NdLookupOrderByType;
 
 namespace ZentaNor.Client.Common.Interfaces
 {

@@ -39,7 +39,11 @@ namespace ZentaNor.Client.Common.Contracts.Models
 
     MyCabinet = 65536,
 
-    CollaborationSpace = 1 << 17
+    CollaborationSpace = 1 << 17,
+
+    Repository = 1 << 18,
+
+    NoAccess = -1
   }
 
   public static class StorageItemTypeHelper

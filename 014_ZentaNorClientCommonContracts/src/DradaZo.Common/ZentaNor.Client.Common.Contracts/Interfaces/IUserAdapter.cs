@@ -2,6 +2,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.Common.Contracts.Interfaces
 {

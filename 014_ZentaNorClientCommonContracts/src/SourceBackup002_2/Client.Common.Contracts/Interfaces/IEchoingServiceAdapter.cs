@@ -15,6 +15,7 @@ using ZentaNor.Rest.Contracts.Models;
 
 using V1 = ZentaNor.Rest.Contracts.Models.V1;
 using V2 = ZentaNor.Rest.Contracts.Models.V2;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.Common.Contracts.Interfaces
 {
@@ -198,7 +199,7 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         ConnectionToZentaNorState GetConnectionToZentaNorState();
         OperationResult<List<V2.UserGroup>> GetCabinetUserGroups(string cabinetId);
         OperationResult<List<V2.UserGroupRights>> GetCabinetDefaultUserGroups(string cabinetId);
-        OperationResult<List<V1.NdUserInfo>> GetUserGroupMembers(string userGroupId);
+        OperationResult<List<NdUserInfo>> GetUserGroupMembers(string userGroupId);
         OperationResult<ItemPermissionsInfo> GetDefaultACL(string id, StorageItemType itemType, CabinetInfo cabinetInfo, IList<V2.ProfileValue> profileAttributes);
         OperationResult<DocumentInfo> UploadFile(
             string filePath,

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZentaNor.Rest.Client.Enums;
+using NdLookupOrderByType = ZentaNor.Rest.Contracts.Enums.V1.NdLookupOrderByType;
 
 namespace ZentaNor.Client.Common.Interfaces
 {

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Common.Contracts.Models.Messages.NotificationArea
+{
+    public interface IDocumentListMessage
+    {
+    }
+}
