@@ -99,7 +99,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         #region Static Methods
 
         /// <summary> Splits separated by semicolon into separate values. It takes into account the "Description" containing semicolon separation.</summary>
-        public static List<string> DivideToValues(string initialAttributeValue, bool trimEndSemicolons = false)
+        public static List<string> DivideToValues(this string initialAttributeValue, bool trimEndSemicolons = false)
         {
             return GetDividedValues(initialAttributeValue, AttributeValuesSeparator.ToString(), trimEndSemicolons);
         }

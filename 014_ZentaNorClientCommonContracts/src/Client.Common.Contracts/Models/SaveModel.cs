@@ -4,7 +4,6 @@ namespace ZentaNor.Client.Common.Contracts.Models
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
     using System.Runtime.Serialization;
-    using LegacyComponents.Models;
     using ZentaNor.Client.Common.Contracts.Enums;
     using ZentaNor.Client.Common.Contracts.Properties;
 

@@ -28,6 +28,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The date
         /// </summary>
-        DateTime = Date
+        DateTime = Date,
+
+        /// <summary>
+        ///     The long text
+        /// </summary>
+        LongText = Note
     }
 }

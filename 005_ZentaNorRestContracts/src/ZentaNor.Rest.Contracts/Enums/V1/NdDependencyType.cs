@@ -18,6 +18,11 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The determined by
         /// </summary>
-        DeterminedBy = 2
+        DeterminedBy = 2,
+
+        /// <summary>
+        ///     The child (its value is determined by another attribute)
+        /// </summary>
+        Child = DeterminedBy
     }
 }

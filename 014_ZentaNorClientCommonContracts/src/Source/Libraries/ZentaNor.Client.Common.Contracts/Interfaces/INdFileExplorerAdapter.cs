@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using ContainerPermission = ZentaNor.Rest.Contracts.Models.V2.ContainerPermission;
 using PublicApi = ZentaNor.Rest.Contracts.Enums.V2;
 using SecuredLinkModel = ZentaNor.Rest.Contracts.Models.V1.SecuredLinkModel;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
 
 namespace ZentaNor.Client.Common.Contracts.Interfaces
 {

@@ -1,7 +1,7 @@
 namespace ZentaNor.Client.Common.Contracts.Models.Messages
 {
     using System;
-    using DocumentImport.Contracts.Enumerations;
+    using ZentaNor.DocumentImport.Contracts.Enumerations;
     using Client.Common.Contracts.Enums;
 
     public class DocumentImportStatusMessage
