@@ -4,8 +4,8 @@ namespace ZentaNor.Client.Common.Contracts
 {
     public static class IfNotNullExtension
     {
-        public static TResult NullCheck<TInput, TResult>(this TInput x, Func<TInput, TResult> f, TResult defaultValue = default)
-        => (x != null) ? f(x): defaultValue;
+        public static TResult NullCheck<TInput, TResult>(this TInput x, Func<TInput, TResult> f, TResult result = default)
+        => (x != null) ? f(x): result;
 
         public static void NullCheck<TInput>(this TInput x, Action<TInput> a)
         {

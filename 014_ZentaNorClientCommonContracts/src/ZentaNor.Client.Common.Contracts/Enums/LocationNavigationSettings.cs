@@ -9,6 +9,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         RecentWorkspaces,
         Cabinet,
         Unknown,
-        SuggestedLocation
+        SuggestedLocation,
+        PersonalBin,
+        PersonalCabinet,
+        PersonalWorkspaceCabinet
     }
 }

@@ -197,7 +197,7 @@ namespace ZentaNor.Client.Common.Infrastructure
             {
                 if (observer != null)
                 {
-                    observers.Remove(observer);
+                    observers.TryRemove(observer);
                 }
             }
         }

@@ -56,6 +56,17 @@ namespace ZentaNor.Client.Common.Infrastructure
             };
         }
 
+        public static Rest.Client.DTO.ProxySettings ConvertProxySettings(Interfaces.IProxySettings proxy)
+        {
+            return new Rest.Client.DTO.ProxySettings
+            {
+                ProxyOption = proxy.ProxyOptionSetting,
+                Address = proxy.ProxyOptionSetting == Rest.Client.Enums.ProxyOptions.Manual && IsHostNameValid(proxy.ProxyHost)
+                    ? new UriBuilder(Uri.UriSchemeHttp, proxy.ProxyHost, proxy.ProxyPort).Uri
+                    : null
+            };
+        }
+
         public static bool IsHostNameValid(string proxyHost) => Uri.CheckHostName(proxyHost) > UriHostNameType.Unknown;
 
         public static void SetProxyForProcess(IInjectionContainer injectionContainer)

@@ -78,7 +78,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         {
             this.RegistryAdapter.SetKeyValue(
                 RegistryHive.CurrentUser,
-                string.Format(application == Contracts.Enums.OfficeApplications.VisioApplication ? VisioApplicationPathFormat : MsOfficeOptionsPathFormat, (int)version, application),
+                string.Format(application == Contracts.Enums.OfficeApplications.Visio ? VisioApplicationPathFormat : MsOfficeOptionsPathFormat, (int)version, application),
                 DisableBootToOfficeStartKey,
                 value ? 1 : 0);
         }

@@ -4,11 +4,11 @@ namespace ZentaNor.Client.Common.Infrastructure
 {
 	public static class LocationNavigationSettingsExtensions
 	{
-		public static bool IsCabinetRelated(this LocationNavigationSettings location)
+		public static bool IsCabinetRelated(this Contracts.Enums.LocationNavigationSettings location)
 		{
-			return location == LocationNavigationSettings.PersonalBin ||
-				   location == LocationNavigationSettings.PersonalCabinet ||
-				   location == LocationNavigationSettings.PersonalWorkspaceCabinet;
+			return location == Contracts.Enums.LocationNavigationSettings.PersonalBin ||
+				   location == Contracts.Enums.LocationNavigationSettings.PersonalCabinet ||
+				   location == Contracts.Enums.LocationNavigationSettings.PersonalWorkspaceCabinet;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
+using ZentaNor.Rest.Infrastructure.netfx.System;
 
 namespace ZentaNor.Client.Common.DocumentUploaderIntegration
 {

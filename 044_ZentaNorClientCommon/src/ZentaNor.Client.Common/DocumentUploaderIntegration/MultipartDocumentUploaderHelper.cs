@@ -240,22 +240,22 @@ namespace ZentaNor.Client.Common.DocumentUploaderIntegration
 		{
 			var documentUploaderContentProvider = new DocumentUploaderFileContentProvider(filePath, originalFileName, fileHelper);
 
-			var multipartUploadOptions = checkoutRequired ? MultipartUploadOptions.Checkout : MultipartUploadOptions.DontChangeCheckout;
+			var multipartUploadOptions = checkoutRequired ? MultipartUploadOptions.CheckoutRequired : MultipartUploadOptions.None;
 			if (addToRecent)
 			{
 				multipartUploadOptions |= MultipartUploadOptions.AddToRecent;
 			}
 			if (persistEmailMetadata)
 			{
-				multipartUploadOptions |= MultipartUploadOptions.PersistEmailMetadata;
+				multipartUploadOptions |= MultipartUploadOptions.PreserveEmail;
 			}
 			if (persistLastModified)
 			{
-				multipartUploadOptions |= MultipartUploadOptions.PersistLastModified;
+				multipartUploadOptions |= MultipartUploadOptions.DoNotUpdateModInfo;
 			}
 			if (setOfficial)
 			{
-				multipartUploadOptions |= MultipartUploadOptions.SetAsOfficial;
+				multipartUploadOptions |= MultipartUploadOptions.Official;
 			}
             
 			var uploadArguments = new InitiateMultipartUploadArguments
@@ -263,7 +263,7 @@ namespace ZentaNor.Client.Common.DocumentUploaderIntegration
 				TotalSize = documentUploaderContentProvider.Length,
 				Extension = fileHelper.GetFileExtension(originalFileName),
 				Options = multipartUploadOptions,
-				Action = MultipartUploadAction.Default.ToString(),
+				Action = MultipartUploadAction.Upload.ToString(),
 				Match = match
 			};
 

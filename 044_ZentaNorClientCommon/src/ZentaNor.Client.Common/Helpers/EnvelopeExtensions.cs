@@ -25,7 +25,7 @@ namespace ZentaNor.Client.Common.Helpers
                 envelope,
                 match =>
                 {
-                    if (match.Groups[1].Success && itemType==StorageItemType.CloudEmail && !match.Groups[2].Success)
+                    if (match.Groups[1].Success && itemType==StorageItemType.Email && !match.Groups[2].Success)
                     {
                         return match.Groups[1].Value + "|1" + match.Groups[3].Value;
                     }
@@ -73,7 +73,7 @@ namespace ZentaNor.Client.Common.Helpers
         {
             var itemType =
                 StorageItemInfo.TranslateItemTypeFromExtension(documentModel.Attributes?.Ext);
-            var docNumString = itemType == StorageItemType.CloudEmail ? $"|{documentModel.DocNum}" : string.Empty;
+            var docNumString = itemType == StorageItemType.Email ? $"|{documentModel.DocNum}" : string.Empty;
 
             return envelopeIdRegex.Replace(
                 documentModel.EnvId,

@@ -43,15 +43,15 @@ namespace ZentaNor.Client.Common.Helpers
         {
             if (fileSize > (maxSize ?? FileInfoHelper.MaxDocumentUploadFileSize))
             {
-                return UploadSizeValidationResult.FileTooBig;
+                return UploadSizeValidationResult.TooBig;
             }
 
             if (fileSize >= documentUploaderConfiguration.MultipartUploadMinDocSize && getRepositoryFunc()?.Options.HasFlag(RepositoryOptions.LargeFileEnabled) == true)
             {
-                return UploadSizeValidationResult.LargeFileUploadAvailable;
+                return UploadSizeValidationResult.MultipartUpload;
             }
 
-            return fileSize < FileInfoHelper.MaxFileSizeForV1Upload ? UploadSizeValidationResult.Success : UploadSizeValidationResult.FileTooBig;
+            return fileSize < FileInfoHelper.MaxFileSizeForV1Upload ? UploadSizeValidationResult.V1Upload : UploadSizeValidationResult.TooBig;
         }
     }
 }

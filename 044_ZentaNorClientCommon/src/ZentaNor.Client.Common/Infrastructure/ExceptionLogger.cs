@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
@@ -28,6 +29,11 @@ namespace ZentaNor.Client.Common.Infrastructure
 		protected IEventStream GlobalEvents { get; }
 
 		protected IEnvironmentHelper EnvironmentHelper { get; }
+
+		public static bool IsNdExceptionWithSuppressedHttpStatus(Exception e)
+		{
+			return ExceptionExtensions.IsNdExceptionWithSuppressedHttpStatus(e);
+		}
 
 		public void Process(Action action)
 		{

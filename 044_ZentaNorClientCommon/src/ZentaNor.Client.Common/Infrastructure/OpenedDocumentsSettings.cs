@@ -16,7 +16,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         public OpenedDocumentsSettings()
         {
             this.settings = Properties.Settings.Default;
-            JournalHelper.AddSettingsRecord("Settings has been loaded",
+            Contracts.Infrastructure.JournalHelper.AddSettingsRecord("Settings has been loaded",
                 new List<JournalSettingValue>
                 {
                     new JournalSettingValue

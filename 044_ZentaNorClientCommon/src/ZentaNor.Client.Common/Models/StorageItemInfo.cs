@@ -5,6 +5,7 @@ using ZentaNor.Client.Common.Infrastructure.Tracing;
 using System.Collections.Generic;
 using ZentaNor.Client.Common.Interfaces;
 using IO = System.IO;
+using static ZentaNor.Client.Common.Contracts.StringExtensions;
 
 namespace ZentaNor.Client.Common.Models
 {

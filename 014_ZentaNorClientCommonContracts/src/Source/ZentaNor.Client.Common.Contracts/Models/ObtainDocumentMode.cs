@@ -32,5 +32,15 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         CreateNewVersionForDocumentWithUnsupportedExtension,
         [EnumMember]
         AttachToEmail,
+        [EnumMember]
+        ObtainNdAttachments,
+        [EnumMember]
+        ObtainNdAttachmentsCopyOnly,
+        [EnumMember]
+        ObtainNdAttachmentsAndCopyToAttachmentsFolder,
+        [EnumMember]
+        ObtainNdAttachmentsAndCopyToAttachmentsFolderOnlyRest,
+        [EnumMember]
+        ObtainNdAttachmentsAndCopyToAttachmentsFolderRest,
     }
 }

@@ -6,6 +6,7 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Rest.Client.DTO;
+using static ZentaNor.Client.Common.Contracts.StringExtensions;
 
 namespace ZentaNor.Client.Common.Models
 {   

@@ -8,6 +8,7 @@ using Microsoft.Practices.Unity.InterceptionExtension;
 using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Common.Models.Messages;
 using ZentaNor.Rest.Client;
+using ZentaNor.Decorators.Extensions;
 
 namespace ZentaNor.Client.Common.Infrastructure
 {

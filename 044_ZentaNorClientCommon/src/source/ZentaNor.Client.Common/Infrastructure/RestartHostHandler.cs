@@ -13,6 +13,7 @@ namespace ZentaNor.Client.Common.Infrastructure
     using System.Threading;
 
     using Helpers;
+    using ZentaNor.Decorators.Extensions;
 
     public class RestartHostHandler : ICallHandler, IDisposable
     {

@@ -3,6 +3,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum AuthorizationMethod
     {
         DefaultBrowser,
-        BuiltInBrowser
+        BuiltInBrowser,
+        EOWP,
+        EmbeddedBrowser = BuiltInBrowser,
+        EO = BuiltInBrowser
     }
 }

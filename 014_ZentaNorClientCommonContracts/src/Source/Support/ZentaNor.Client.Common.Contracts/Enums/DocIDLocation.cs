@@ -3,6 +3,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum DocIDLocation
     {
         Back,
-        Front
+        Front,
+        AfterDescription = Back,
+        BeforeDescription = Front
     }
 }

@@ -4,6 +4,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static ZentaNor.Client.Common.Contracts.IfNotNullExtension;
 
 namespace ZentaNor.Client.Common.Helpers
 {
