@@ -54,7 +54,7 @@ namespace ZentaNor.Tests.ClientCommon
         [Fact]
         public void TheFileIsUploadedAsTheDocumentsVersionWithTheSaveOptions()
         {
-            var helper = CreateHelper(() => Task.FromResult(new OperationResult<DocumentModel> { Result = new DocumentModel { EnvId = "4811-1" } }));
+            var helper = CreateHelper(() => Task.FromResult(OperationResult.Successful(new DocumentModel { EnvId = "4811-1" })));
 
             var result = Upload(helper, false);
 

@@ -50,7 +50,7 @@ namespace ZentaNor.Tests.ClientCommon
                 new RestApi(new TestClientData(server.BaseUrl)).Facade,
                 new TaskFactoryHelper(),
                 logs,
-                new Fake<IUserAdapter>(call => new OperationResult<string> { Result = "user-7" }).Object,
+                new Fake<IUserAdapter>(call => OperationResult.Successful("user-7")).Object,
                 new EventStream(),
                 new Fake<IExceptionLogger>().Object);
 

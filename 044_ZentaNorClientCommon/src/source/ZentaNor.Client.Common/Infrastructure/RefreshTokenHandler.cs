@@ -12,6 +12,7 @@ namespace ZentaNor.Client.Common.Infrastructure
     using Microsoft.Practices.Unity;
     using Helpers;
     using Common.Helpers;
+    using ZentaNor.Decorators.Extensions;
 
     public class RefreshTokenHandler : ICallHandler, IDisposable
     {

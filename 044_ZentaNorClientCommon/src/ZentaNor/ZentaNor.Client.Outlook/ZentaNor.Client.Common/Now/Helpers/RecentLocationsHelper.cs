@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static ZentaNor.Client.Common.Contracts.IfNotNullExtension;
+using static ZentaNor.Rest.Contracts.Models.OperationResultExtensions;
 
 namespace ZentaNor.Client.Common.Helpers
 {
