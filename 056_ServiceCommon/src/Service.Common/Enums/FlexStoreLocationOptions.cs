@@ -11,6 +11,24 @@ namespace ZentaNor.LDService.Common.Enums
         Exclude,
 
         [Description("Include")]
-        Include
+        Include,
+
+        [Description("All")]
+        AllStores = All,
+
+        [Description("All")]
+        Everything = All,
+
+        [Description("All")]
+        None = All,
+
+        [Description("All")]
+        Dropbox = All,
+
+        [Description("Exclude")]
+        ExcludeStores = Exclude,
+
+        [Description("Exclude")]
+        Nowhere = Exclude
     }
 }

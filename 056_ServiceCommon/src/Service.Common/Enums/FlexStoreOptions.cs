@@ -9,5 +9,14 @@ namespace ZentaNor.LDService.Common.Enums
 
         [Description("Custom")]
         Custom,
+
+        [Description("All")]
+        AllStores = All,
+
+        [Description("All")]
+        NoFlexStores = All,
+
+        [Description("All")]
+        None = All
     }
 }

@@ -4,6 +4,13 @@ namespace ZentaNor.LDService.Common.Enums
     {
         NoProxy,
         Automatic,
-        Manual
+        Manual,
+
+        NotUseProxy = NoProxy,
+        SystemProxy = Automatic,
+        UseDefaultProxy = Automatic,
+        HttpProxy = Manual,
+        ManualProxyConfiguration = Manual,
+        UseCustomProxy = Manual
     }
 }

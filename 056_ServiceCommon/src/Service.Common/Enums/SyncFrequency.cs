@@ -17,6 +17,15 @@ namespace ZentaNor.LDService.Common.Enums
         Hourly,
 
         [Description("Every 30 Minutes")]
-        Every30Minutes
+        Every30Minutes,
+
+        [Description("Daily")]
+        EveryDay = Daily,
+
+        [Description("Hourly")]
+        EveryHour = Hourly,
+
+        [Description("Every 30 Minutes")]
+        HalfAHour = Every30Minutes
     }
 }

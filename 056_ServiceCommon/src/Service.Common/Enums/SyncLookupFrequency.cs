@@ -14,6 +14,10 @@ namespace ZentaNor.LDService.Common.Enums
         Every8Hours,
 
         [Description("Every 4 Hours")]
-        Every4Hours
+        Every4Hours,
+
+        // The default the settings fall back to; the schedule has no weekly run, so it runs daily.
+        [Description("Daily")]
+        EveryWeek = Daily
     }
 }

@@ -14,6 +14,9 @@ namespace ZentaNor.LDService.Common.Enums
         Every8Hours,
 
         [Description("Every 4 Hours")]
-        Every4Hours
+        Every4Hours,
+
+        [Description("Daily")]
+        EveryDay = Daily
     }
 }

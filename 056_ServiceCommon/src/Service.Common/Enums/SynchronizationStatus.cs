@@ -17,6 +17,24 @@ namespace ZentaNor.LDService.Common.Enums
         Deleting,
 
         [Description("Credentials Removed")]
-        CredentialsRemoved
+        CredentialsRemoved,
+
+        [Description("Scheduled")]
+        NotStarted = Scheduled,
+
+        [Description("Scheduled")]
+        Idle = Scheduled,
+
+        [Description("Running")]
+        InProcess = Running,
+
+        [Description("Paused")]
+        Protected = Paused,
+
+        [Description("Credentials Removed")]
+        Removing = CredentialsRemoved,
+
+        [Description("Credentials Removed")]
+        CabinetIsRemoved = CredentialsRemoved
     }
 }

@@ -8,6 +8,15 @@ namespace ZentaNor.LDService.Common.Enums
         OfficialOnly = 1,
 
         [Description("All versions")]
-        AllVersions = 2
+        AllVersions = 2,
+
+        [Description("All versions")]
+        All = AllVersions,
+
+        [Description("Official versions only")]
+        Official = OfficialOnly,
+
+        [Description("Official versions only")]
+        CurrentOnly = OfficialOnly
     }
 }

@@ -1,4 +1,4 @@
-namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Models
+namespace ZentaNor.LDService.Common.Models
 {
     public class RetentionPolicy
     {
