@@ -8,6 +8,8 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
     [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class InitialCreate : IMigrationMetadata
     {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(InitialCreate));
+        
         string IMigrationMetadata.Id
         {
             get { return "202211070208285_InitialCreate"; }

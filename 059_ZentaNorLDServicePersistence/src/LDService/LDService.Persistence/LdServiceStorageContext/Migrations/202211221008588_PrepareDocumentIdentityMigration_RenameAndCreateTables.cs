@@ -2,7 +2,6 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
 {
     using System.Data.Entity.Migrations;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.4.4")]
     public sealed partial class PrepareDocumentIdentityMigration_RenameAndCreateTables : DbMigration
     {
         private const string SchemaName = "dbo.";

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ZentaNor.LDService.Common.Models
+namespace ZentaNor.LDService.Common
 {
     /// <summary>
     /// Levels and sources (logger names) of the log records to show; null means all.

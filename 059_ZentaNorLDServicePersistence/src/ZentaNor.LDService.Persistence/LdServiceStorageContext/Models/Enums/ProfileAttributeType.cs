@@ -1,0 +1,10 @@
+namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Models.Enums
+{
+    public enum ProfileAttributeType
+    {
+        Text,
+        Numeric,
+        Date,
+        Bool
+    }
+}
