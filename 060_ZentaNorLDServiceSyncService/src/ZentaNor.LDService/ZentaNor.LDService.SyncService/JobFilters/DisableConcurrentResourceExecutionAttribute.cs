@@ -6,7 +6,6 @@ using Hangfire.Server;
 using Hangfire.States;
 using Hangfire.Storage;
 using ZentaNor.LDService.Common.Annotations;
-using ZentaNor.LDService.Persistence.Extensions;
 using ZentaNor.LDService.SyncService.Jobs;
 using ZentaNor.LDService.SyncService.Properties;
 
@@ -17,6 +16,7 @@ namespace ZentaNor.LDService.SyncService.JobFilters
 		private const string FilterContextDistributedLockItemName = "DisableConcurrentExecutionDistributedLock";
 		private readonly int timeoutInSeconds;
 		private readonly string resourceNameFormat;
+		private const int DefaultTimeoutInSeconds = 1;
 
 		internal static IDisposable AcquireDistributedLock(IStorageConnection connection, DisableConcurrentResourceExecutionAttribute attribute, Job job)
 		{
@@ -31,8 +31,10 @@ namespace ZentaNor.LDService.SyncService.JobFilters
 			return typeof(T).GetCustomAttributes(typeof(DisableConcurrentResourceExecutionAttribute), true).FirstOrDefault() as DisableConcurrentResourceExecutionAttribute;
 		}
 	    
-		public DisableConcurrentResourceExecutionAttribute([NotNullOrWhiteSpace] string resourceNameFormat, int timeoutInSeconds)
+		public DisableConcurrentResourceExecutionAttribute([NotNullOrWhiteSpace] string resource, int timeoutInSeconds = DefaultTimeoutInSeconds, int maxConcurrentRequests = 1)
 		{
+			var resourceNameFormat = resource;
+			ResourceCountAllowed = maxConcurrentRequests;
 			Ensure.String.IsNotNullOrWhiteSpace(resourceNameFormat, nameof(resourceNameFormat));
 			Ensure.Comparable.IsGte(timeoutInSeconds, 0, nameof(timeoutInSeconds));
 
@@ -77,6 +79,8 @@ namespace ZentaNor.LDService.SyncService.JobFilters
 			}
 		}
 
+		// How many jobs may hold the resource at once; every job here allows one.
+		public int ResourceCountAllowed { get; set; }
 		public DistributedLockPrefix Prefix { get; set; }
 		public DistributedLockTimeoutAction OnDistributedLockTimeout { get; set; }
 

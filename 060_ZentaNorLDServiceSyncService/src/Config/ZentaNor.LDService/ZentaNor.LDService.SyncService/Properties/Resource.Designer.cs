@@ -1349,6 +1349,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
             }
         }
         
+        internal static string SynchronizeDocumentLinksDisplayName {
+            get {
+                return ResourceManager.GetString("SynchronizeDocumentLinksDisplayName", resourceCulture);
+            }
+        }
+        
         internal static string SynchronizeDocumentDisplayName {
             get {
                 return ResourceManager.GetString("SynchronizeDocumentDisplayName", resourceCulture);
