@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace ZentaNor.LDService.Common
 {
@@ -16,6 +17,24 @@ namespace ZentaNor.LDService.Common
         public static string ToIsoString(this DateTime? dateTimeUtc)
         {
             return dateTimeUtc?.ToIsoString() ?? string.Empty;
+        }
+
+        /// <summary>
+        /// A duration as "1d 2h 3m 4s" without the leading zero units; null stays null.
+        /// </summary>
+        public static string ToHumanDuration(this TimeSpan? duration)
+        {
+            if (duration == null)
+            {
+                return null;
+            }
+
+            var value = duration.Value.Duration();
+            var parts = new[] { (value.Days, "d"), (value.Hours, "h"), (value.Minutes, "m"), (value.Seconds, "s") }
+                .SkipWhile(part => part.Item1 == 0)
+                .Select(part => part.Item1 + part.Item2)
+                .ToArray();
+            return parts.Length == 0 ? "0s" : string.Join(" ", parts);
         }
     }
 }

@@ -1,4 +1,5 @@
 using EnsureThat;
+using ZentaNor.LDService.Common;
 using ZentaNor.LDService.Common.Annotations;
 using ZentaNor.LDService.Common.Enums;
 using ZentaNor.LDService.Common.Helpers;

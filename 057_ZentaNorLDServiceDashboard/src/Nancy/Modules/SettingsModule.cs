@@ -1,6 +1,7 @@
 namespace ZentaNor.LDService.Dashboard.Modules
 {
     using System.Linq;
+    using Nancy;
     using Nancy.ModelBinding;
     using ZentaNor.LDService.Common;
 

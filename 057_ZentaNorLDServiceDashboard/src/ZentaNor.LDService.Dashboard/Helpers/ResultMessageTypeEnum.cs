@@ -4,6 +4,12 @@ namespace ZentaNor.LDService.Dashboard.Helpers
     {
         Successful = 0,
         Failed = 1,
-        Warning = 2
+        Warning = 2,
+
+        Success = Successful,
+        success = Successful,
+        Failure = Failed,
+        Error = Failed,
+        error = Failed
     }
 }

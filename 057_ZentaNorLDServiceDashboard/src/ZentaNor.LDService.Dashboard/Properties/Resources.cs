@@ -35,6 +35,10 @@ namespace ZentaNor.LDService.Dashboard.Properties
 
         public static string Audit_AccessLogRetentionPolicyPageKey => "AccessLogRetentionPolicyPage";
 
+        public static string Audit_AccessMaintenancePage => "Accessed the maintenance page.";
+
+        public static string Audit_AccessMaintenancePageKey => "AccessMaintenancePage";
+
         public static string Audit_AccessNetworkConfigurationPage => "Accessed the network configuration page.";
 
         public static string Audit_AccessNetworkConfigurationPageKey => "AccessNetworkConfigurationPage";

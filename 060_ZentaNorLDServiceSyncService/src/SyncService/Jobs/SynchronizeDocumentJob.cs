@@ -10,7 +10,7 @@ using Hangfire.Common;
 using Hangfire.Server;
 using Nancy.Extensions;
 using Newtonsoft.Json;
-using NDModel = ZentaNor.LDService.SyncService.Infrastructure.Rest.NdDocumentModel;
+using NDModel = ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.LDService.Persistence;
 using ZentaNor.LDService.Persistence.LdServiceStorageContext;

@@ -1,6 +1,7 @@
 using EnsureThat;
 using ZentaNor.LDService.Common.Annotations;
 using ZentaNor.LDService.SyncService.Infrastructure.Rest;
+using ZentaNor.Rest.Contracts.Enums.V2;
 using System;
 using System.Linq;
 using NdRepositoryInfo = ZentaNor.Rest.Client.DTO.NdRepositoryInfo;

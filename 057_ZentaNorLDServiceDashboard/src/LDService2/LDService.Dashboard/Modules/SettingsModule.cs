@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Nancy;
 using Nancy.ModelBinding;
-using ZentaNor.LDService.Dashboard.Extensions;
 using ZentaNor.LDService.Dashboard.Helpers;
 using ZentaNor.LDService.Dashboard.Models;
 using ZentaNor.LDService.Dashboard.Properties;

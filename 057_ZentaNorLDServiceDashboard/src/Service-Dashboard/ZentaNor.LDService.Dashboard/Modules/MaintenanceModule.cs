@@ -23,8 +23,8 @@ namespace ZentaNor.LDService.Dashboard.Modules {
             this.Get["/"] = x => {
                 var viewModel = new FailedJobsPageModel(storageService);
                 auditLogger.LogAuditAction(Context.CurrentUser.UserName,
-                    Properties.Audit_AccessMaintenancePageKey,
-                    Properties.Audit_AccessMaintenancePage);
+                    Properties.Resources.Audit_AccessMaintenancePageKey,
+                    Properties.Resources.Audit_AccessMaintenancePage);
                 return View[@"FailedJobsPage.cshtml", viewModel];
             };
 

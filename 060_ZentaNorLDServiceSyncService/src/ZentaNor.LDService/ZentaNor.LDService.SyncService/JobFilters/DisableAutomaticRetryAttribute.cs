@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Hangfire;
 using Hangfire.Common;
 using Hangfire.States;
 using ZentaNor.LDService.SyncService.Properties;

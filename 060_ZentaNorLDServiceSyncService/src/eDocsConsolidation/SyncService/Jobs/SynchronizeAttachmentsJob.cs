@@ -18,7 +18,7 @@ using ZentaNor.LDService.SyncService.Properties;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using NLog;
-using RestDocumentAttachment = ZentaNor.LDService.SyncService.Infrastructure.Rest.NdDocumentModel.DocumentAttachment;
+using RestDocumentAttachment = ZentaNor.Rest.Contracts.Models.V2.DocumentAttachment;
 
 namespace ZentaNor.LDService.SyncService.Jobs
 {

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using ZentaNor.Rest.Contracts.Enums.V2;
 
-namespace ZentaNor.LDService.SyncService.Infrastructure.ZentaNor.Rest.Client.DTO
+namespace ZentaNor.LDService.SyncService.Infrastructure.Rest
 {
     /// <summary>
     /// User Membership
@@ -73,6 +74,6 @@ namespace ZentaNor.LDService.SyncService.Infrastructure.ZentaNor.Rest.Client.DTO
     /// Admin Type
     /// </summary>
     [DataMember(Name = "AdminType")]
-    public int AdminType { get; set; }
+    public CabinetAdminType AdminType { get; set; }
   }
 }
