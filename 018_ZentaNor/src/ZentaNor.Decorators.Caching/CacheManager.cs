@@ -6,7 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.Caching;
 using DecoratorAddin.Decorators;
-using Decorators.Caching.CacheDataManagers;
+using ZentaNor.Decorators.Caching.CacheDataManagers;
 using Rest.Contracts.Models;
 
 public class CacheManager : ICacheManager

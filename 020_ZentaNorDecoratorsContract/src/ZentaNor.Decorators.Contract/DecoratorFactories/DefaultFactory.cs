@@ -1,3 +1,6 @@
+// Woven callers write DecoratorFactories.DefaultFactory beside "using ZentaNor.Decorators.Contract;".
+global using DecoratorFactories = ZentaNor.Decorators.Contract.DecoratorFactories;
+
 namespace ZentaNor.Decorators.Contract.DecoratorFactories
 {
     public static class DefaultFactory
