@@ -1,7 +1,6 @@
 // Stand-in for Nancy: DynamicDictionary (route parameters, Request.Query/Form, ViewBag) and DynamicDictionaryValue,
 // whose conversions turn a posted string into the type the module asks for.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Dynamic;
@@ -9,11 +8,9 @@ using System.Globalization;
 
 namespace Nancy
 {
-    public class DynamicDictionary : DynamicObject, IEnumerable<string>
+    public class DynamicDictionary : DynamicObject
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-
-        public static DynamicDictionary Empty => new DynamicDictionary();
 
         public dynamic this[string name]
         {
@@ -21,11 +18,10 @@ namespace Nancy
             set => values[name] = value is DynamicDictionaryValue dictionaryValue ? dictionaryValue.Value : (object)value;
         }
 
-        public IEnumerable<string> Keys => values.Keys;
+        // Internal, so that a posted field of that name is not hidden by them in a dynamic lookup.
+        internal IEnumerable<string> Keys => values.Keys;
 
-        public int Count => values.Count;
-
-        public bool ContainsKey(string name) => values.ContainsKey(name);
+        internal bool ContainsKey(string name) => values.ContainsKey(name);
 
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
@@ -52,12 +48,6 @@ namespace Nancy
         }
 
         public override IEnumerable<string> GetDynamicMemberNames() => values.Keys;
-
-        public IEnumerator<string> GetEnumerator() => values.Keys.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        internal IDictionary<string, object> ToDictionary() => new Dictionary<string, object>(values, StringComparer.OrdinalIgnoreCase);
     }
 
     public class DynamicDictionaryValue : DynamicObject, IEquatable<DynamicDictionaryValue>
