@@ -1,4 +1,4 @@
-using Ensure.That;
+using EnsureThat;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;

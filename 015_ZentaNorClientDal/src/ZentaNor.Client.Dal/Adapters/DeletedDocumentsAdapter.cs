@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ensure.That;
+using EnsureThat;
 using LiteDB;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Dal.Entities;

@@ -8,7 +8,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using System.Windows;
     using Client.Common.Contracts.Interfaces;
     using DAL.Models;
-    using Ensure.That;
+    using EnsureThat;
     using AbstractEntity;
     using DAL;
     using NDSyncStorageSynchronizer.Interfaces;

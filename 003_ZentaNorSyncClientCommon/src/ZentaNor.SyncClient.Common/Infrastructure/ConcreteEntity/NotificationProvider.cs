@@ -7,7 +7,7 @@ using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Properties;
 using ZentaNor.SyncClient.Common.Infrastructure.Messages;
-using Ensure.That;
+using EnsureThat;
 using ZentaNor.SyncClient.Common.Helpers;
 
 
