@@ -61,18 +61,6 @@ namespace Nancy
 
         public bool HasValue => Value != null;
 
-        public T TryParse<T>(T defaultValue = default(T))
-        {
-            try
-            {
-                return HasValue ? (T)ConvertTo(typeof(T)) : defaultValue;
-            }
-            catch (Exception exception) when (exception is FormatException || exception is InvalidCastException || exception is ArgumentException || exception is NotSupportedException)
-            {
-                return defaultValue;
-            }
-        }
-
         public override bool TryConvert(ConvertBinder binder, out object result)
         {
             result = ConvertTo(binder.Type);

@@ -48,8 +48,6 @@ namespace Nancy
         /// <summary>The query string, with its leading '?' when there is one.</summary>
         public string Query { get; set; } = string.Empty;
 
-        public bool IsSecure => string.Equals(Scheme, "https", StringComparison.OrdinalIgnoreCase);
-
         public string SiteBase => $"{Scheme}://{HostName}{(Port.HasValue ? ":" + Port : string.Empty)}";
 
         public override string ToString() => SiteBase + BasePath + Path + Query;
@@ -77,13 +75,12 @@ namespace Nancy
 
     public class Request
     {
-        public Request(string method, Url url, Stream body = null, IDictionary<string, IEnumerable<string>> headers = null, string userHostAddress = null)
+        public Request(string method, Url url, Stream body = null, IDictionary<string, IEnumerable<string>> headers = null)
         {
             Method = method;
             Url = url;
             Body = body ?? new MemoryStream();
             Headers = new RequestHeaders(headers);
-            UserHostAddress = userHostAddress;
             Query = Forms.ParseUrlEncoded(url.Query.TrimStart('?'));
             Cookies = Forms.ParseCookies(Headers["Cookie"]);
 
@@ -113,8 +110,6 @@ namespace Nancy
         public Stream Body { get; }
 
         public IDictionary<string, string> Cookies { get; }
-
-        public string UserHostAddress { get; }
 
         public ISession Session { get; set; } = new NullSession();
 

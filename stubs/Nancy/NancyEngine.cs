@@ -147,9 +147,9 @@ namespace Nancy
                 case DynamicDictionaryValue value:
                     return ToResponse(value.Value, context);
                 case Negotiator negotiator when negotiator.ViewName != null:
-                    return viewRenderer.RenderView(context, negotiator.ViewName, negotiator.Model).WithStatusCode(negotiator.StatusCode);
+                    return viewRenderer.RenderView(context, negotiator.ViewName, negotiator.Model);
                 case Negotiator negotiator:
-                    return new JsonResponse(negotiator.Model) { StatusCode = negotiator.StatusCode };
+                    return new JsonResponse(negotiator.Model);
                 default:
                     return new JsonResponse(result);
             }

@@ -53,8 +53,7 @@ namespace Nancy.Owin
                 (string)environment["owin.RequestMethod"],
                 url,
                 (Stream)environment["owin.RequestBody"],
-                headers.ToDictionary(pair => pair.Key, pair => (IEnumerable<string>)pair.Value),
-                environment.TryGetValue("server.RemoteIpAddress", out var address) ? (string)address : null);
+                headers.ToDictionary(pair => pair.Key, pair => (IEnumerable<string>)pair.Value));
         }
 
         private static void Write(Response response, IDictionary<string, object> environment)

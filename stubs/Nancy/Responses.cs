@@ -93,8 +93,6 @@ namespace Nancy.Responses.Negotiation
 
         public string ViewName { get; private set; }
 
-        public HttpStatusCode StatusCode { get; private set; } = HttpStatusCode.OK;
-
         public Negotiator WithModel(object model)
         {
             Model = model;
@@ -104,12 +102,6 @@ namespace Nancy.Responses.Negotiation
         public Negotiator WithView(string viewName)
         {
             ViewName = viewName;
-            return this;
-        }
-
-        public Negotiator WithStatusCode(HttpStatusCode statusCode)
-        {
-            StatusCode = statusCode;
             return this;
         }
     }
