@@ -3,6 +3,7 @@ using System.Linq;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.Rest.Client;
 using EnsureThat;
+using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Helpers;
 using System.Reflection;
 using System.Threading;
@@ -40,6 +41,12 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
         {
             var url = UrlHelper.AddUrlSegment(UrlHelper.AddUrlSegment(V2BaseUri.AbsoluteUri, "User"), "membership");
             return CallService<NdUserMembership>(url);
+        }
+
+        public OperationResult<NdRepositoryUserInfo[]> GetRepositoryUsers([NotNullOrWhiteSpace] string repositoryId)
+        {
+            var url = UrlHelper.AddUrlSegment(UrlHelper.AddUrlSegment(UrlHelper.AddUrlSegment(BaseUri.AbsoluteUri, "Repository"), repositoryId), "users");
+            return CallService<NdRepositoryUserInfo[]>(url);
         }
 
         public OperationResult<NdDocumentModel> GetDocumentInfo(

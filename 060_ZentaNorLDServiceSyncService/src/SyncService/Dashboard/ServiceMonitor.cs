@@ -6,6 +6,7 @@ using ZentaNor.LDService.Common.Logger;
 using ZentaNor.LDService.Dashboard.Models;
 using ZentaNor.LDService.Dashboard.Services;
 using ZentaNor.LDService.Persistence;
+using ZentaNor.LDService.Persistence.LdServiceStorageContext;
 using ZentaNor.LDService.SyncService.Infrastructure;
 using ZentaNor.LDService.SyncService.Infrastructure.Interception;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;

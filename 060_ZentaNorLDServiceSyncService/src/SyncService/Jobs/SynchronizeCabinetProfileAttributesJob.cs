@@ -13,7 +13,6 @@ using ZentaNor.LDService.SyncService.Dashboard;
 using ZentaNor.LDService.SyncService.Infrastructure.Extensions;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.LDService.SyncService.JobFilters;
-using ZentaNor.LDService.SyncService.Jobs.Helpers;
 using ZentaNor.LDService.SyncService.Properties;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;

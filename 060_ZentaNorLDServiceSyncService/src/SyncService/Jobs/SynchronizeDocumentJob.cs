@@ -11,6 +11,8 @@ using Hangfire.Server;
 using Nancy.Extensions;
 using Newtonsoft.Json;
 using NDModel = ZentaNor.Rest.Contracts.Models.V2;
+using ContainerType = ZentaNor.Rest.Contracts.Enums.V2.ContainerType;
+using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.LDService.Persistence;
 using ZentaNor.LDService.Persistence.LdServiceStorageContext;
@@ -21,7 +23,6 @@ using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.LDService.SyncService.Infrastructure.Rest;
 using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
-using ZentaNor.LDService.SyncService.Utils;
 using NLog;
 using Z.EntityFramework.Plus;
 using ZentaNor.LDService.Common;
@@ -313,7 +314,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
         private Document UpdateDocumentMetadata(
             string documentId,
             Cabinet cabinet,
-            NDModel ndDocumentModel,
+            NDModel.DocumentModel ndDocumentModel,
             long modificationNumber,
             bool storeCustomProfileAttributes)
         {
@@ -373,7 +374,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
 
         private static void StoreDocumentMetadata(
             Document document,
-            NDModel ndDocumentModel,
+            NDModel.DocumentModel ndDocumentModel,
             long modificationNumber,
             bool storeCustomProfileAttributes)
         {
@@ -452,10 +453,10 @@ namespace ZentaNor.LDService.SyncService.Jobs
         private static void StoreEmailProfileAttachments(
             LdServiceStorageDbContext dbContext,
             EmailProfileAttribute emailProfileAttribute,
-            IList<NDModel.EmailInformation.EmailAttachment> attachments)
+            IList<NDModel.EmailAttachment> attachments)
         {
             if (attachments == null)
-                attachments = new List<NDModel.EmailInformation.EmailAttachment>();
+                attachments = new List<NDModel.EmailAttachment>();
 
             var dbAttachments = new Stack<EmailProfileAttachment>(emailProfileAttribute.Attachments.Reverse());
             foreach (var ndAttachment in attachments)
@@ -745,7 +746,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
             return log;
         }
 
-        private List<NdVersionInformation> GetNdVersionInformationList(NDModel documentModel)
+        private List<NdVersionInformation> GetNdVersionInformationList(NDModel.DocumentModel documentModel)
         {
             return documentModel.Versions.Versions.Select(v =>
                 new NdVersionInformation

@@ -7,7 +7,6 @@ using ZentaNor.LDService.Persistence;
 using ZentaNor.LDService.Persistence.LdServiceStorageContext;
 using ZentaNor.LDService.SyncService.Infrastructure.Extensions;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
-using ZentaNor.LDService.SyncService.JobAttributes;
 using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
 

@@ -20,6 +20,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
     using Rest;
     using Rest.Client;
     using Rest.Client.DTO;
+    using Rest.Contracts.Enums.V2;
     using Properties;
 
     public class CredentialsService : ICredentialsService

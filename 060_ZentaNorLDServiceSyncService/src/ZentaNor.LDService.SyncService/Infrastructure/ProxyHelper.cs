@@ -8,11 +8,11 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
 {
     public static class ProxyHelper
     {
-        public static NdProxySettings ConvertProxySettings(ProxyModel proxySettings)
+        public static NdProxySettings ConvertProxySettings(this ProxyModel proxySettings)
         {
             if (proxySettings.ProxyOption == ServiceProxyOptions.NotUseProxy)
             {
-                return new NdProxySettings {ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.NotUseProxy};
+                return new NdProxySettings {ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.NoProxy};
             }
 
             if (proxySettings.ProxyOption == ServiceProxyOptions.UseCustomProxy)
@@ -21,7 +21,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
                 {
                     return new NdProxySettings
                     {
-                        ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.UseCustomProxy,
+                        ProxyOption = ZentaNor.Rest.Client.Enums.ProxyOptions.Manual,
                         Address = new UriBuilder(Uri.UriSchemeHttp, proxySettings.ProxyHost, proxySettings.ProxyPort).Uri
                     };
                 }
@@ -32,7 +32,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
             return NdProxySettings.DefaultSettings;
         }
 
-        public static int GetProxyHash(ProxyModel proxySettings)
+        public static int GetProxyHash(this ProxyModel proxySettings)
         {
             if (proxySettings.ProxyOption == ServiceProxyOptions.UseDefaultProxy
                 || proxySettings.ProxyOption == ServiceProxyOptions.NotUseProxy)

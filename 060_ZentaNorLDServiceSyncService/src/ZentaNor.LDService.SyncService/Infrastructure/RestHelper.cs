@@ -31,7 +31,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
                 });
         }
 
-        public static bool IsValsaLiaEnabledForRepository([NotNull] NdRepositoryInfo repositoryInfo)
+        public static bool IsValsaLiaEnabledForRepository([NotNull] this NdRepositoryInfo repositoryInfo)
         {
             Ensure.Any.IsNotNull(repositoryInfo, nameof(repositoryInfo));
 

@@ -55,7 +55,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
     protected string ContinueWith<T>([NotNullOrWhiteSpace] string parentId,
       [NotNullOrWhiteSpace] string jobName,
       [NotNull] Expression<Action<T>> action,
-      JobContinuationOptions options)
+      JobContinuationOptions options = JobContinuationOptions.OnlyOnSucceededState)
       where T : BaseServiceJob
     {
       Ensure.String.IsNotNullOrWhiteSpace(parentId, nameof(parentId));

@@ -65,7 +65,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
 
 				var groupMembers = operationalDradaZo
 					.GetGroupMembers(ndUserGroup.Id, cancellationToken: cancellationToken.ShutdownToken)
-					.ToResultOrExceptionWithLog(Logger, errorMessage: Resource.UnableToGetGroupMembers);
+					.ToResultOrExceptionWithLog(Logger, message: Resource.UnableToGetGroupMembers);
 
 
 				using(var dbContext = StorageContextFactory.GetStorageContext())

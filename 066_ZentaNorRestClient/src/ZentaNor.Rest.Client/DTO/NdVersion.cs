@@ -12,6 +12,9 @@ namespace ZentaNor.Rest.Client.DTO
         [DataMember(Name = "createdBy")]
         public string CreatedBy { get; set; }
 
+        [DataMember(Name = "createdByGuid")]
+        public string CreatedByGuid { get; set; }
+
         [DataMember(Name = "description")]
         public string Description { get; set; }
 
@@ -26,6 +29,9 @@ namespace ZentaNor.Rest.Client.DTO
 
         [DataMember(Name = "modifiedBy")]
         public string ModifiedBy { get; set; }
+
+        [DataMember(Name = "modifiedByGuid")]
+        public string ModifiedByGuid { get; set; }
 
         [DataMember(Name = "number")]
         public int Number { get; set; }

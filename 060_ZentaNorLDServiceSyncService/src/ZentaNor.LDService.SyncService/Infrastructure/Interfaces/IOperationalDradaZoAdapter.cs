@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using ZentaNor.LDService.SyncService.Infrastructure.Rest;
 using ZentaNor.Rest.Client;
+using ZentaNor.Rest.Client.DTO;
 
 namespace ZentaNor.LDService.SyncService.Infrastructure.Interfaces
 {
@@ -19,6 +20,8 @@ namespace ZentaNor.LDService.SyncService.Infrastructure.Interfaces
         void SetAuthorization(string accessToken, int credentialsId, string cabinetId);
 
         OperationResult<NdUserMembership> GetUserMembership();
+
+        OperationResult<NdRepositoryUserInfo[]> GetRepositoryUsers(string repositoryId);
 
         OperationResult<NdDocumentModel> GetDocumentInfo(string id, OptionalAttributes optionalAttributes = OptionalAttributes.None, CancellationToken? token = null);
 

@@ -1,6 +1,7 @@
 using EnsureThat;
 using ZentaNor.LDService.Common;
 using ZentaNor.LDService.Common.Annotations;
+using ZentaNor.LDService.Common.Extensions;
 using ZentaNor.LDService.Common.Exceptions;
 using ZentaNor.LDService.Common.Helpers;
 using ZentaNor.LDService.Common.Logger;

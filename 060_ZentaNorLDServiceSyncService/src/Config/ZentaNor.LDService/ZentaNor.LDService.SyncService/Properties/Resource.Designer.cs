@@ -1451,6 +1451,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
             }
         }
         
+        internal static string UnableToFindTheDocumentInTheDatabaseToSynchronizeLinks {
+            get {
+                return ResourceManager.GetString("UnableToFindTheDocumentInTheDatabaseToSynchronizeLinks", resourceCulture);
+            }
+        }
+        
         internal static string UnableToFindTheDocumentInTheDatabaseToSynchronizeAttachments {
             get {
                 return ResourceManager.GetString("UnableToFindTheDocumentInTheDatabaseToSynchronizeAttachments", resourceCulture);

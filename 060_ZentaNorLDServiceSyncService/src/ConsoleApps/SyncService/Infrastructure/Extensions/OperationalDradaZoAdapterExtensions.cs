@@ -17,13 +17,13 @@ using ZentaNor.Rest.Client.Exceptions;
 
 using NLog;
 
-using RestHelper = ZentaNor.LDService.Persistence.RestHelper;
+using RestHelper = ZentaNor.LDService.SyncService.Infrastructure.RestHelper;
 
 namespace ZentaNor.LDService.SyncService.Infrastructure.Extensions
 {
     public static class OperationalDradaZoAdapterExtensions
     {
-        public static void ThrowIfRefreshTokenNotValid([NotNull] Credentials credential)
+        public static void ThrowIfRefreshTokenNotValid([NotNull] this Credentials credential)
         {
             Ensure.Any.IsNotNull(credential, nameof(credential));
             
