@@ -14,9 +14,9 @@ namespace ZentaNor.LDService.Common
         public const string UserNameProperty = "UserName";
         public const string EventTypeProperty = "EventType";
 
-        public static void Log(this ILogger logger, string cabinetId, string documentId = null, LogLevel logLevel = null, string message = null)
+        public static void Log(this ILogger logger, string cabinetId, string objectId = null, LogLevel logLevel = null, string message = null)
         {
-            Log(logger, cabinetId, documentId, logLevel, null, message);
+            Log(logger, cabinetId, objectId, logLevel, null, message);
         }
 
         public static void Log(this ILogger logger, string cabinetId, LogLevel logLevel, string message)
@@ -24,11 +24,11 @@ namespace ZentaNor.LDService.Common
             Log(logger, cabinetId, null, logLevel, null, message);
         }
 
-        public static void Log(this ILogger logger, string cabinetId, string documentId, LogLevel logLevel, Exception exception, string message)
+        public static void Log(this ILogger logger, string cabinetId, string objectId, LogLevel logLevel, Exception exception, string message)
         {
             var logEvent = new LogEventInfo(logLevel ?? LogLevel.Info, logger.Name, message) { Exception = exception };
             logEvent.Properties[CabinetIdProperty] = cabinetId;
-            logEvent.Properties[DocumentIdProperty] = documentId;
+            logEvent.Properties[DocumentIdProperty] = objectId;
             logger.Log(logEvent);
         }
 

@@ -1,5 +1,6 @@
 using Hangfire;
 using Hangfire.Storage;
+using ZentaNor.LDService.Common;
 using ZentaNor.LDService.Common.Annotations;
 using ZentaNor.LDService.Common.Enums;
 using ZentaNor.LDService.Common.Logger;

@@ -13,6 +13,7 @@ using ZentaNor.LDService.SyncService.Dashboard;
 using ZentaNor.LDService.SyncService.Infrastructure.Extensions;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.LDService.SyncService.JobFilters;
+using ZentaNor.LDService.SyncService.Jobs.Helpers;
 using ZentaNor.LDService.SyncService.Properties;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;
@@ -139,10 +140,10 @@ namespace ZentaNor.LDService.SyncService.Jobs
 		{
 			switch (attributeType)
 			{
-				case NdAttributeType.NdAttrText: return ProfileAttributeType.Text;
-				case NdAttributeType.NdAttrNumeric: return ProfileAttributeType.Numeric;
-				case NdAttributeType.NdAttrDate: return ProfileAttributeType.Date;
-				case NdAttributeType.NdAttrBool: return ProfileAttributeType.Bool;
+				case NdAttributeType.Text: return ProfileAttributeType.Text;
+				case NdAttributeType.Numeric: return ProfileAttributeType.Numeric;
+				case NdAttributeType.Date: return ProfileAttributeType.Date;
+				case NdAttributeType.Note: return ProfileAttributeType.Bool;
 			}
 
 			throw new NotSupportedException();

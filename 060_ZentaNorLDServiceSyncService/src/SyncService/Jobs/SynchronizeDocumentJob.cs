@@ -21,6 +21,8 @@ using ZentaNor.LDService.Persistence.LdServiceStorageContext.Models.Enums;
 using ZentaNor.LDService.SyncService.Infrastructure.Extensions;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.LDService.SyncService.Infrastructure.Rest;
+using ZentaNor.LDService.SyncService.Jobs.Helpers;
+using ZentaNor.LDService.SyncService.Utils;
 using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
 using NLog;

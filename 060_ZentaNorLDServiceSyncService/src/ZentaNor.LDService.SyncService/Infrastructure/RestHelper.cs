@@ -11,7 +11,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
     public static class RestHelper
     {
         public static bool HasAdminRightsForCabinet(
-            [NotNull] NdUserMembership userMembership,
+            [NotNull] this NdUserMembership userMembership,
             [NotNullOrWhiteSpace] string cabinetId)
         {
             Ensure.Any.IsNotNull(userMembership, nameof(userMembership));

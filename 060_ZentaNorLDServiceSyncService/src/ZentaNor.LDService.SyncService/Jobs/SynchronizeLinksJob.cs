@@ -12,6 +12,7 @@ using ZentaNor.LDService.Persistence.LdServiceStorageContext;
 using ZentaNor.LDService.Persistence.LdServiceStorageContext.Models;
 using ZentaNor.LDService.SyncService.Infrastructure.Extensions;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
+using ZentaNor.LDService.SyncService.Infrastructure.Jobs;
 using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
 

@@ -1487,6 +1487,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
             }
         }
         
+        internal static string UnableToGetDocumentLinks {
+            get {
+                return ResourceManager.GetString("UnableToGetDocumentLinks", resourceCulture);
+            }
+        }
+        
         internal static string UnableToGetDocumentInfo {
             get {
                 return ResourceManager.GetString("UnableToGetDocumentInfo", resourceCulture);
