@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Web;
 using ZentaNor.Authorization.PKCE.Exceptions;
 using ZentaNor.Authorization.PKCE.Models;
 using ZentaNor.Authorization.PKCE.Models.PkceRequestModels;
@@ -88,8 +86,7 @@ namespace ZentaNor.Authorization.PKCE.Helpers
                 }
             }
 
-            var queryString = string.Join("&", query.Select(x => $"{Uri.EscapeDataString(x.Key)}={Uri.EscapeDataString(x.Value ?? string.Empty)}"));
-            request.AuthorizationUri = new Uri(string.Format(AuthorizationUriFormat, clientOptions.AuthorizationHost, queryString));
+            request.AuthorizationUri = new Uri(string.Format(AuthorizationUriFormat, clientOptions.AuthorizationHost, UrlHelper.CreateQueryString(query)));
             return request;
         }
 
@@ -98,7 +95,7 @@ namespace ZentaNor.Authorization.PKCE.Helpers
         /// </summary>
         public static string GetState(string response)
         {
-            var state = ParseResponse(response)[CommonConstants.StateParameterName];
+            var state = GetValue(ParseResponse(response), CommonConstants.StateParameterName);
             if (string.IsNullOrEmpty(state))
             {
                 throw new PkceException("The authorization response holds no state.");
@@ -114,18 +111,18 @@ namespace ZentaNor.Authorization.PKCE.Helpers
         {
             var parameters = ParseResponse(response);
 
-            var error = parameters[ErrorParameterName];
+            var error = GetValue(parameters, ErrorParameterName);
             if (error != null)
             {
-                throw new PkceException($"The authorization failed: {error} {parameters[ErrorDescriptionParameterName]}".TrimEnd());
+                throw new PkceException($"The authorization failed: {error} {GetValue(parameters, ErrorDescriptionParameterName)}".TrimEnd());
             }
 
-            if (parameters[CommonConstants.StateParameterName] != request.State)
+            if (GetValue(parameters, CommonConstants.StateParameterName) != request.State)
             {
                 throw new PkceException("The state of the authorization response does not match the request.");
             }
 
-            var code = parameters[CommonConstants.CodeParameterName];
+            var code = GetValue(parameters, CommonConstants.CodeParameterName);
             if (string.IsNullOrEmpty(code))
             {
                 throw new PkceException("The authorization response holds no code.");
@@ -134,7 +131,7 @@ namespace ZentaNor.Authorization.PKCE.Helpers
             return new AuthorizationDataModel { AuthorizationCode = code, CodeVerifier = request.CodeVerifier };
         }
 
-        private static NameValueCollection ParseResponse(string response)
+        private static Dictionary<string, string> ParseResponse(string response)
         {
             var uri = response ?? string.Empty;
             if (uri.StartsWith(CommonConstants.ProtocolHandlerCallbackPrefix, StringComparison.OrdinalIgnoreCase))
@@ -142,9 +139,13 @@ namespace ZentaNor.Authorization.PKCE.Helpers
                 uri = uri.Substring(CommonConstants.ProtocolHandlerCallbackPrefix.Length);
             }
 
-            var query = uri.Split('#')[0];
-            var queryStart = query.IndexOf('?');
-            return HttpUtility.ParseQueryString(queryStart < 0 ? string.Empty : query.Substring(queryStart + 1));
+            var queryStart = uri.IndexOf('?');
+            return UrlHelper.ParseQueryString(queryStart < 0 ? string.Empty : uri.Substring(queryStart));
+        }
+
+        private static string GetValue(Dictionary<string, string> parameters, string name)
+        {
+            return parameters.TryGetValue(name, out var value) ? value : null;
         }
 
         private static byte[] CreateRandomBytes(int count)
