@@ -91,7 +91,20 @@ namespace Nancy
         private static readonly Lazy<Type[]> Types = new Lazy<Type[]>(LoadTypes);
 
         public static IEnumerable<Type> Implementations<T>() =>
-            Types.Value.Where(type => typeof(T).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructors().Any());
+            Types.Value.Where(type => IsAssignable(typeof(T), type) && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructors().Any());
+
+        // A type whose base or fields come from an assembly this runtime lacks (WPF under Mono) cannot be one of them.
+        private static bool IsAssignable(Type target, Type type)
+        {
+            try
+            {
+                return target.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
 
         private static Type[] LoadTypes()
         {
