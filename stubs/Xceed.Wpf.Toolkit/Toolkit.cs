@@ -78,6 +78,16 @@ namespace Xceed.Wpf.Toolkit
     /// <summary>A page of a wizard.</summary>
     public class WizardPage : ContentControl
     {
+        // Raised when the page becomes the wizard's current page.
+        public static readonly RoutedEvent EnterEvent =
+            EventManager.RegisterRoutedEvent(nameof(Enter), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(WizardPage));
+
+        public event RoutedEventHandler Enter
+        {
+            add => AddHandler(EnterEvent, value);
+            remove => RemoveHandler(EnterEvent, value);
+        }
+
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register(nameof(Title), typeof(string), typeof(WizardPage));
 

@@ -38,6 +38,7 @@ namespace ZentaNor.LDService.InstallerUI.ViewModels {
 
             var parts = Model.ServiceLogonUser
                 .Split(new[] {'\\'}, 2)
+                .AsEnumerable()
                 .Reverse()
                 .ToList();
             var userName = parts.First();

@@ -207,7 +207,7 @@ namespace ZentaNor.LDService.InstallerUI.ViewModels {
 
                     errorFormat = Resources.CannotMigrateDatabaseMessage;
                     LogVerbose("Initializing database");
-                    PersistenceHelper.InitializeDatabase(allowAutoMigration: true);
+                    PersistenceHelper.InitializeDatabase(true);
 
                     LogVerbose("Initializing HangFire database");
                     new Hangfire.SqlServer.SqlServerStorage(
