@@ -1,0 +1,309 @@
+// Stand-in for the Outlook object model (Microsoft.Office.Interop.Outlook): the interfaces, enums and events that the
+// ZentaNor code uses, with no logic of Outlook. Types the first commit declares itself (AddressEntry, UserProperty,
+// UserProperties, _UserDefinedProperties, _ReportItem, _SharingItem, the ApplicationEvents_* delegates, COMAddIns) are
+// left out: a member that hands one of them back is typed dynamic here, as are the values Outlook hands back as variants.
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+	public interface Application
+	{
+		NameSpace Session { get; }
+		string Name { get; }
+		string Version { get; }
+		dynamic COMAddIns { get; }
+		NameSpace GetNamespace(string Type);
+		dynamic CreateItem(OlItemType ItemType);
+		Explorer ActiveExplorer();
+		Inspector ActiveInspector();
+	}
+
+	public interface _NameSpace
+	{
+		Application Application { get; }
+		Accounts Accounts { get; }
+		Store DefaultStore { get; }
+		Recipient CurrentUser { get; }
+		dynamic MAPIOBJECT { get; }
+		dynamic GetAddressEntryFromID(string ID);
+		MAPIFolder GetFolderFromID(string EntryIDFolder, [Optional] object EntryIDStore);
+		dynamic GetItemFromID(string EntryIDItem, [Optional] object EntryIDStore);
+		dynamic OpenSharedItem(string Path);
+	}
+
+	public interface NameSpace : _NameSpace { }
+
+	public interface Store
+	{
+		string StoreID { get; }
+		string DisplayName { get; }
+		MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
+	}
+
+	public interface Account
+	{
+		OlAccountType AccountType { get; }
+		Recipient CurrentUser { get; }
+		Store DeliveryStore { get; }
+		string DisplayName { get; }
+		string SmtpAddress { get; }
+		OlExchangeConnectionMode ExchangeConnectionMode { get; }
+	}
+
+	public interface Accounts : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface ExchangeUser
+	{
+		string ID { get; }
+		string PrimarySmtpAddress { get; }
+	}
+
+	public interface Recipient
+	{
+		string Name { get; }
+		string EntryID { get; }
+		bool Resolved { get; }
+		int Type { get; set; }
+		dynamic AddressEntry { get; }
+		PropertyAccessor PropertyAccessor { get; }
+	}
+
+	public interface Recipients : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] Recipient this[object Index] { get; }
+		Recipient Add(string Name);
+	}
+
+	public interface PropertyAccessor
+	{
+		dynamic GetProperty(string SchemaName);
+		void SetProperty(string SchemaName, object Value);
+		void DeleteProperty(string SchemaName);
+		string BinaryToString(object Value);
+	}
+
+	public interface Attachment
+	{
+		string DisplayName { get; set; }
+		string FileName { get; }
+		int Index { get; }
+		dynamic Parent { get; }
+		OlAttachmentType Type { get; }
+		PropertyAccessor PropertyAccessor { get; }
+		void SaveAsFile(string Path);
+	}
+
+	public interface Attachments : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] Attachment this[object Index] { get; }
+		Attachment Add(object Source, [Optional] object Type, [Optional] object Position, [Optional] object DisplayName);
+		void Remove(int Index);
+	}
+
+	/// <summary>The members that Outlook's mail, meeting, appointment, report and sharing items share.</summary>
+	public interface _OutlookItem
+	{
+		string EntryID { get; }
+		string Subject { get; set; }
+		string Body { get; set; }
+		string MessageClass { get; set; }
+		string ConversationID { get; }
+		string ConversationIndex { get; }
+		DateTime CreationTime { get; }
+		OlSensitivity Sensitivity { get; set; }
+		dynamic Parent { get; }
+		NameSpace Session { get; }
+		Attachments Attachments { get; }
+		PropertyAccessor PropertyAccessor { get; }
+		dynamic UserProperties { get; }
+		Conflicts Conflicts { get; }
+		void Save();
+	}
+
+	public interface MailItem : _MailItem { }
+
+	public interface _MailItem : _OutlookItem
+	{
+		string HTMLBody { get; set; }
+		OlBodyFormat BodyFormat { get; set; }
+		string To { get; set; }
+		string CC { get; set; }
+		string BCC { get; set; }
+		bool Sent { get; }
+		DateTime SentOn { get; }
+		string SenderEmailAddress { get; }
+		string SenderEmailType { get; }
+		string SenderName { get; }
+		dynamic Sender { get; set; }
+		string VotingResponse { get; set; }
+		Account SendUsingAccount { get; set; }
+		MAPIFolder SaveSentMessageFolder { get; set; }
+		Recipients Recipients { get; }
+		Inspector GetInspector { get; }
+		void Close(OlInspectorClose SaveMode);
+		void Delete();
+		void Send();
+		MailItem Forward();
+		MailItem Reply();
+		MailItem ReplyAll();
+	}
+
+	public interface MeetingItem : _OutlookItem
+	{
+		bool Sent { get; }
+		DateTime SentOn { get; }
+		string SenderEmailAddress { get; }
+		string SenderEmailType { get; }
+		Account SendUsingAccount { get; set; }
+		MAPIFolder SaveSentMessageFolder { get; set; }
+		Recipients Recipients { get; }
+		Inspector GetInspector { get; }
+		AppointmentItem GetAssociatedAppointment(bool AddToCalendar);
+		void Close(OlInspectorClose SaveMode);
+		void Delete();
+		MeetingItem Forward();
+		MailItem Reply();
+		MailItem ReplyAll();
+	}
+
+	public interface AppointmentItem : _OutlookItem
+	{
+		string Location { get; set; }
+		OlResponseStatus ResponseStatus { get; }
+		Account SendUsingAccount { get; set; }
+		Recipients Recipients { get; }
+		Inspector GetInspector { get; }
+		dynamic GetOrganizer();
+		void Close(OlInspectorClose SaveMode);
+		void Delete();
+	}
+
+	public interface ReportItem : _OutlookItem { }
+
+	public interface ContactItem : _OutlookItem { }
+
+	public interface TaskItem : _OutlookItem { }
+
+	public interface SharingItem : _OutlookItem
+	{
+		OlBodyFormat BodyFormat { get; set; }
+		string To { get; set; }
+		string CC { get; set; }
+		string BCC { get; set; }
+		bool Sent { get; }
+		DateTime SentOn { get; }
+		Recipients Recipients { get; }
+	}
+
+	public interface Conflicts : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface Inspector
+	{
+		dynamic CurrentItem { get; }
+		OlEditorType EditorType { get; }
+		dynamic WordEditor { get; }
+		void Display([Optional] object Modal);
+	}
+
+	public interface Explorer
+	{
+		dynamic ActiveInlineResponse { get; }
+		MAPIFolder CurrentFolder { get; set; }
+		Selection Selection { get; }
+	}
+
+	public interface Selection : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] dynamic this[object Index] { get; }
+	}
+
+	public interface MAPIFolder
+	{
+		string EntryID { get; }
+		string StoreID { get; }
+		Store Store { get; }
+		Items Items { get; }
+		dynamic CurrentView { get; }
+		UserDefinedProperties UserDefinedProperties { get; }
+	}
+
+	public interface Folder : MAPIFolder { }
+
+	public interface Items : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] dynamic this[object Index] { get; }
+		dynamic Find(string Filter);
+		dynamic FindNext();
+		Items Restrict(string Filter);
+	}
+
+	public delegate void ItemsEvents_ItemAddEventHandler(object Item);
+
+	public interface ItemsEvents_Event
+	{
+		event ItemsEvents_ItemAddEventHandler ItemAdd;
+	}
+
+	public interface UserDefinedProperties : IEnumerable
+	{
+		UserDefinedProperty Add(string Name, OlUserPropertyType Type, [Optional] object DisplayFormat, [Optional] object Formula);
+	}
+
+	public interface UserDefinedProperty
+	{
+		string Name { get; }
+		void Delete();
+	}
+
+	public interface ItemProperties : IEnumerable { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public interface InternetOnly { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public interface TableOperator { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public class ViewSwitchEventArgs : EventArgs { }
+
+	public enum OlItemType { olMailItem = 0, olAppointmentItem = 1 }
+
+	public enum OlMailRecipientType { olOriginator = 0, olTo = 1, olCC = 2, olBCC = 3 }
+
+	public enum OlSaveAsType { olTXT = 0, olRTF = 1, olMSG = 3, olHTML = 5, olMSGUnicode = 9, olMHTML = 10 }
+
+	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatPlain = 1, olFormatHTML = 2, olFormatRichText = 3 }
+
+	public enum OlDefaultFolders { olFolderOutbox = 4, olFolderSentMail = 5, olFolderInbox = 6 }
+
+	public enum OlUserPropertyType { olText = 1, olYesNo = 6 }
+
+	public enum OlSensitivity { olNormal = 0, olPersonal = 1, olPrivate = 2, olConfidential = 3 }
+
+	public enum OlResponseStatus { olResponseNone = 0, olResponseOrganized = 1, olResponseTentative = 2, olResponseAccepted = 3, olResponseDeclined = 4, olResponseNotResponded = 5 }
+
+	public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
+
+	public enum OlEditorType { olEditorText = 1, olEditorHTML = 2, olEditorRTF = 3, olEditorWord = 4 }
+
+	public enum OlExchangeConnectionMode { olNoExchange = 0, olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700, olOnline = 800 }
+
+	public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5 }
+
+	public enum OlAccountType { olExchange = 0, olOtherAccount = 5 }
+
+	public enum OlAttachmentType { olByValue = 1, olEmbeddeditem = 5, olOLE = 6 }
+}

@@ -1,0 +1,121 @@
+// Stand-in for the Word object model (Microsoft.Office.Interop.Word): the interfaces and enums that the ZentaNor code
+// uses, with no logic of Word. _Application, _Document, Window, Windows and WdWindowState are declared by the first
+// commit itself and are left out here: a member that hands one of them back is typed dynamic. The interfaces whose
+// methods the code calls with ref or left-out arguments are COM imports, as in Word's own assembly.
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Microsoft.Office.Core;
+
+namespace Microsoft.Office.Interop.Word
+{
+	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A01")]
+	public interface Application
+	{
+		string Name { get; }
+		bool Visible { get; set; }
+		WdAlertLevel DisplayAlerts { get; set; }
+		Documents Documents { get; }
+		Document ActiveDocument { get; }
+		Options Options { get; }
+		CommandBars CommandBars { get; }
+		void Activate();
+		object Run(string MacroName);
+		void Quit([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
+	}
+
+	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A02")]
+	public interface Documents : IEnumerable
+	{
+		int Count { get; }
+		Document Open(ref object FileName, [Optional] ref object ConfirmConversions, [Optional] ref object ReadOnly, [Optional] ref object AddToRecentFiles,
+			[Optional] ref object PasswordDocument, [Optional] ref object PasswordTemplate, [Optional] ref object Revert, [Optional] ref object WritePasswordDocument,
+			[Optional] ref object WritePasswordTemplate, [Optional] ref object Format, [Optional] ref object Encoding, [Optional] ref object Visible,
+			[Optional] ref object OpenAndRepair, [Optional] ref object DocumentDirection, [Optional] ref object NoEncodingDialog, [Optional] ref object XMLTransform);
+		Document Add([Optional] ref object Template, [Optional] ref object NewTemplate, [Optional] ref object DocumentType, [Optional] ref object Visible);
+	}
+
+	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A03")]
+	public interface Document
+	{
+		string Name { get; }
+		string FullName { get; }
+		string Path { get; }
+		bool Saved { get; set; }
+		bool ReadOnly { get; }
+		bool EmbedTrueTypeFonts { get; set; }
+		Application Application { get; }
+		Fields Fields { get; }
+		Sections Sections { get; }
+		Revisions Revisions { get; }
+		void Save();
+		void Close([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
+		void ExportAsFixedFormat(string OutputFileName, WdExportFormat ExportFormat, [Optional] bool OpenAfterExport,
+			[Optional] WdExportOptimizeFor OptimizeFor, [Optional] WdExportRange Range,
+			[Optional] int From, [Optional] int To, [Optional] WdExportItem Item, [Optional] bool IncludeDocProperties, [Optional] bool KeepIRM,
+			[Optional] WdExportCreateBookmarks CreateBookmarks, [Optional] bool DocStructureTags,
+			[Optional] bool BitmapMissingFonts, [Optional] bool UseISO19005_1, [Optional] ref object FixedFormatExtClassPtr);
+	}
+
+	public interface Options
+	{
+		bool WarnBeforeSavingPrintingSendingMarkup { get; set; }
+		[IndexerName("DefaultFilePath")] string this[WdDefaultFilePath Path] { get; set; }
+	}
+
+	public interface Range
+	{
+		string Text { get; set; }
+		Fields Fields { get; }
+	}
+
+	public interface Section
+	{
+		HeadersFooters Headers { get; }
+		HeadersFooters Footers { get; }
+	}
+
+	public interface Sections : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface HeadersFooters : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface HeaderFooter
+	{
+		Range Range { get; }
+	}
+
+	public interface Field
+	{
+		WdFieldType Type { get; }
+		Range Result { get; }
+	}
+
+	public interface Fields : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface Revisions : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public enum WdAlertLevel { wdAlertsNone = 0, wdAlertsMessageBox = -2, wdAlertsAll = -1 }
+	public enum WdCompareDestination { wdCompareDestinationOriginal = 0, wdCompareDestinationRevised = 1, wdCompareDestinationNew = 2 }
+	public enum WdDefaultFilePath { wdDocumentsPath = 0 }
+	public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks = 0, wdExportCreateHeadingBookmarks = 1, wdExportCreateWordBookmarks = 2 }
+	public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
+	public enum WdExportItem { wdExportDocumentContent = 0, wdExportDocumentWithMarkup = 7 }
+	public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0, wdExportOptimizeForOnScreen = 1 }
+	public enum WdExportRange { wdExportAllDocument = 0, wdExportSelection = 1, wdExportCurrentPage = 2, wdExportFromTo = 3 }
+	public enum WdFieldType { wdFieldFileName = 29 }
+	public enum WdGranularity { wdGranularityCharLevel = 0, wdGranularityWordLevel = 1 }
+	public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1, wdPromptToSaveChanges = -2 }
+}
