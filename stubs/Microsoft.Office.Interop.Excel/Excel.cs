@@ -26,7 +26,6 @@ namespace Microsoft.Office.Interop.Excel
 	public interface Workbooks : IEnumerable
 	{
 		int Count { get; }
-		[IndexerName("_Default")] Workbook this[object Index] { get; }
 		Workbook Open(string Filename, [Optional] object UpdateLinks, [Optional] object ReadOnly, [Optional] object Format, [Optional] object Password,
 			[Optional] object WriteResPassword, [Optional] object IgnoreReadOnlyRecommended, [Optional] object Origin, [Optional] object Delimiter,
 			[Optional] object Editable, [Optional] object Notify, [Optional] object Converter, [Optional] object AddToMru, [Optional] object Local,
@@ -71,10 +70,7 @@ namespace Microsoft.Office.Interop.Excel
 		XlWindowState WindowState { get; set; }
 	}
 
-	public interface RecentFiles : IEnumerable
-	{
-		int Count { get; }
-	}
+	public interface RecentFiles : IEnumerable { }
 
 	public interface RecentFile
 	{
@@ -82,7 +78,7 @@ namespace Microsoft.Office.Interop.Excel
 		void Delete();
 	}
 
-	public enum XlFixedFormatType { xlTypePDF = 0, xlTypeXPS = 1 }
-	public enum XlSaveAsAccessMode { xlNoChange = 1, xlShared = 2, xlExclusive = 3 }
+	public enum XlFixedFormatType { xlTypePDF = 0 }
+	public enum XlSaveAsAccessMode { xlNoChange = 1 }
 	public enum XlWindowState { xlMaximized = -4137, xlMinimized = -4140, xlNormal = -4143 }
 }

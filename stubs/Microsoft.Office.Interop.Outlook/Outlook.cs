@@ -18,7 +18,6 @@ namespace Microsoft.Office.Interop.Outlook
 		NameSpace GetNamespace(string Type);
 		dynamic CreateItem(OlItemType ItemType);
 		Explorer ActiveExplorer();
-		Inspector ActiveInspector();
 	}
 
 	public interface _NameSpace
@@ -241,7 +240,7 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface Folder : MAPIFolder { }
 
-	public interface Items : IEnumerable
+	public interface Items : IEnumerable, ItemsEvents_Event
 	{
 		int Count { get; }
 		[IndexerName("_Default")] dynamic this[object Index] { get; }
@@ -264,7 +263,6 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface UserDefinedProperty
 	{
-		string Name { get; }
 		void Delete();
 	}
 
@@ -279,27 +277,27 @@ namespace Microsoft.Office.Interop.Outlook
 	/// <summary>Named only by a using alias in the code.</summary>
 	public class ViewSwitchEventArgs : EventArgs { }
 
-	public enum OlItemType { olMailItem = 0, olAppointmentItem = 1 }
+	public enum OlItemType { olMailItem = 0 }
 
-	public enum OlMailRecipientType { olOriginator = 0, olTo = 1, olCC = 2, olBCC = 3 }
+	public enum OlMailRecipientType { olTo = 1, olCC = 2 }
 
-	public enum OlSaveAsType { olTXT = 0, olRTF = 1, olMSG = 3, olHTML = 5, olMSGUnicode = 9, olMHTML = 10 }
+	public enum OlSaveAsType { olTXT = 0, olMSGUnicode = 9 }
 
-	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatPlain = 1, olFormatHTML = 2, olFormatRichText = 3 }
+	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatHTML = 2 }
 
-	public enum OlDefaultFolders { olFolderOutbox = 4, olFolderSentMail = 5, olFolderInbox = 6 }
+	public enum OlDefaultFolders { olFolderOutbox = 4, olFolderSentMail = 5 }
 
 	public enum OlUserPropertyType { olText = 1, olYesNo = 6 }
 
-	public enum OlSensitivity { olNormal = 0, olPersonal = 1, olPrivate = 2, olConfidential = 3 }
+	public enum OlSensitivity { olNormal = 0 }
 
-	public enum OlResponseStatus { olResponseNone = 0, olResponseOrganized = 1, olResponseTentative = 2, olResponseAccepted = 3, olResponseDeclined = 4, olResponseNotResponded = 5 }
+	public enum OlResponseStatus { olResponseNone = 0 }
 
-	public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
+	public enum OlInspectorClose { olDiscard = 1, olPromptForSave = 2 }
 
-	public enum OlEditorType { olEditorText = 1, olEditorHTML = 2, olEditorRTF = 3, olEditorWord = 4 }
+	public enum OlEditorType { olEditorWord = 4 }
 
-	public enum OlExchangeConnectionMode { olNoExchange = 0, olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700, olOnline = 800 }
+	public enum OlExchangeConnectionMode { olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700, olOnline = 800 }
 
 	public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5 }
 

@@ -61,10 +61,10 @@ namespace Microsoft.Office.Interop.PowerPoint
 
 	public interface PrintRange { }
 
-	public enum PpWindowState { ppWindowNormal = 1, ppWindowMinimized = 2, ppWindowMaximized = 3 }
+	public enum PpWindowState { ppWindowNormal = 1, ppWindowMinimized = 2 }
 	public enum PpFixedFormatIntent { ppFixedFormatIntentScreen = 1, ppFixedFormatIntentPrint = 2 }
-	public enum PpFixedFormatType { ppFixedFormatTypeXPS = 1, ppFixedFormatTypePDF = 2 }
-	public enum PpPrintHandoutOrder { ppPrintHandoutVerticalFirst = 1, ppPrintHandoutHorizontalFirst = 2 }
+	public enum PpFixedFormatType { ppFixedFormatTypePDF = 2 }
+	public enum PpPrintHandoutOrder { ppPrintHandoutVerticalFirst = 1 }
 	public enum PpPrintOutputType { ppPrintOutputSlides = 1 }
 	public enum PpPrintRangeType { ppPrintAll = 1 }
 	public enum PpSaveAsFileType { ppSaveAsDefault = 11 }

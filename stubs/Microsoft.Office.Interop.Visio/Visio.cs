@@ -106,8 +106,8 @@ namespace Microsoft.Office.Interop.Visio
 	}
 
 	public enum VisOpenSaveArgs { visOpenRO = 2 }
-	public enum VisDocExIntent { visDocExIntentScreen = 0, visDocExIntentPrint = 1 }
-	public enum VisFixedFormatTypes { visFixedFormatPDF = 1, visFixedFormatXPS = 2 }
+	public enum VisDocExIntent { visDocExIntentScreen = 0 }
+	public enum VisFixedFormatTypes { visFixedFormatPDF = 1 }
 	public enum VisPrintOutRange { visPrintAll = 0 }
 	public enum VisMeasurementSystem { visMSDefault = 0 }
 	public enum VisRasterExportSizeUnits { }

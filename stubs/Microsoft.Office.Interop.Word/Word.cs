@@ -76,15 +76,9 @@ namespace Microsoft.Office.Interop.Word
 		HeadersFooters Footers { get; }
 	}
 
-	public interface Sections : IEnumerable
-	{
-		int Count { get; }
-	}
+	public interface Sections : IEnumerable { }
 
-	public interface HeadersFooters : IEnumerable
-	{
-		int Count { get; }
-	}
+	public interface HeadersFooters : IEnumerable { }
 
 	public interface HeaderFooter
 	{
@@ -97,25 +91,22 @@ namespace Microsoft.Office.Interop.Word
 		Range Result { get; }
 	}
 
-	public interface Fields : IEnumerable
-	{
-		int Count { get; }
-	}
+	public interface Fields : IEnumerable { }
 
 	public interface Revisions : IEnumerable
 	{
 		int Count { get; }
 	}
 
-	public enum WdAlertLevel { wdAlertsNone = 0, wdAlertsMessageBox = -2, wdAlertsAll = -1 }
-	public enum WdCompareDestination { wdCompareDestinationOriginal = 0, wdCompareDestinationRevised = 1, wdCompareDestinationNew = 2 }
+	public enum WdAlertLevel { wdAlertsNone = 0 }
+	public enum WdCompareDestination { wdCompareDestinationNew = 2 }
 	public enum WdDefaultFilePath { wdDocumentsPath = 0 }
-	public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks = 0, wdExportCreateHeadingBookmarks = 1, wdExportCreateWordBookmarks = 2 }
-	public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
+	public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks = 0 }
+	public enum WdExportFormat { wdExportFormatPDF = 17 }
 	public enum WdExportItem { wdExportDocumentContent = 0, wdExportDocumentWithMarkup = 7 }
-	public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0, wdExportOptimizeForOnScreen = 1 }
-	public enum WdExportRange { wdExportAllDocument = 0, wdExportSelection = 1, wdExportCurrentPage = 2, wdExportFromTo = 3 }
+	public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0 }
+	public enum WdExportRange { wdExportAllDocument = 0 }
 	public enum WdFieldType { wdFieldFileName = 29 }
 	public enum WdGranularity { wdGranularityCharLevel = 0, wdGranularityWordLevel = 1 }
-	public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1, wdPromptToSaveChanges = -2 }
+	public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
 }

@@ -23,5 +23,5 @@ namespace Microsoft.Office.Core
 		bool GetEnabledMso(string idMso);
 	}
 
-	public enum MsoTriState { msoTrue = -1, msoFalse = 0, msoCTrue = 1, msoTriStateToggle = -3, msoTriStateMixed = -2 }
+	public enum MsoTriState { msoTrue = -1, msoFalse = 0, msoTriStateMixed = -2 }
 }
