@@ -107,7 +107,7 @@ namespace Microsoft.Office.Interop.Outlook
 		void Remove(int Index);
 	}
 
-	/// <summary>The members that Outlook's mail, meeting, appointment, report and sharing items share.</summary>
+	/// <summary>The members that Outlook's items share.</summary>
 	public interface _OutlookItem
 	{
 		string EntryID { get; }
@@ -124,7 +124,12 @@ namespace Microsoft.Office.Interop.Outlook
 		PropertyAccessor PropertyAccessor { get; }
 		dynamic UserProperties { get; }
 		Conflicts Conflicts { get; }
+		Recipients Recipients { get; }
+		Account SendUsingAccount { get; set; }
+		Inspector GetInspector { get; }
 		void Save();
+		void Close(OlInspectorClose SaveMode);
+		void Delete();
 	}
 
 	public interface MailItem : _MailItem { }
@@ -143,12 +148,7 @@ namespace Microsoft.Office.Interop.Outlook
 		string SenderName { get; }
 		dynamic Sender { get; set; }
 		string VotingResponse { get; set; }
-		Account SendUsingAccount { get; set; }
 		MAPIFolder SaveSentMessageFolder { get; set; }
-		Recipients Recipients { get; }
-		Inspector GetInspector { get; }
-		void Close(OlInspectorClose SaveMode);
-		void Delete();
 		void Send();
 		MailItem Forward();
 		MailItem Reply();
@@ -161,13 +161,8 @@ namespace Microsoft.Office.Interop.Outlook
 		DateTime SentOn { get; }
 		string SenderEmailAddress { get; }
 		string SenderEmailType { get; }
-		Account SendUsingAccount { get; set; }
 		MAPIFolder SaveSentMessageFolder { get; set; }
-		Recipients Recipients { get; }
-		Inspector GetInspector { get; }
 		AppointmentItem GetAssociatedAppointment(bool AddToCalendar);
-		void Close(OlInspectorClose SaveMode);
-		void Delete();
 		MeetingItem Forward();
 		MailItem Reply();
 		MailItem ReplyAll();
@@ -177,12 +172,7 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		string Location { get; set; }
 		OlResponseStatus ResponseStatus { get; }
-		Account SendUsingAccount { get; set; }
-		Recipients Recipients { get; }
-		Inspector GetInspector { get; }
 		dynamic GetOrganizer();
-		void Close(OlInspectorClose SaveMode);
-		void Delete();
 	}
 
 	public interface ReportItem : _OutlookItem { }
@@ -199,7 +189,6 @@ namespace Microsoft.Office.Interop.Outlook
 		string BCC { get; set; }
 		bool Sent { get; }
 		DateTime SentOn { get; }
-		Recipients Recipients { get; }
 	}
 
 	public interface Conflicts : IEnumerable
