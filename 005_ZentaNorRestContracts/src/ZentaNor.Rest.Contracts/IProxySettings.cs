@@ -20,6 +20,9 @@ namespace ZentaNor.Rest.Contracts
     {
         NoProxy,
         Automatic,
-        Manual
+        Manual,
+        SystemSettings = Automatic,
+        ManualSettings = Manual,
+        Proxy = Manual
     }
 }
