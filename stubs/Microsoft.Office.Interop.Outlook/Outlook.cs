@@ -1,0 +1,296 @@
+// Stand-in for the Outlook object model (Microsoft.Office.Interop.Outlook): the interfaces, enums and events that the
+// ZentaNor code uses, with no logic of Outlook. Types the first commit declares itself (AddressEntry, UserProperty,
+// UserProperties, _UserDefinedProperties, _ReportItem, _SharingItem, the ApplicationEvents_* delegates, COMAddIns) are
+// left out: a member that hands one of them back is typed dynamic here, as are the values Outlook hands back as variants.
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+	public interface Application
+	{
+		NameSpace Session { get; }
+		string Name { get; }
+		string Version { get; }
+		dynamic COMAddIns { get; }
+		NameSpace GetNamespace(string Type);
+		dynamic CreateItem(OlItemType ItemType);
+		Explorer ActiveExplorer();
+	}
+
+	public interface _NameSpace
+	{
+		Application Application { get; }
+		Accounts Accounts { get; }
+		Store DefaultStore { get; }
+		Recipient CurrentUser { get; }
+		dynamic MAPIOBJECT { get; }
+		dynamic GetAddressEntryFromID(string ID);
+		MAPIFolder GetFolderFromID(string EntryIDFolder, [Optional] object EntryIDStore);
+		dynamic GetItemFromID(string EntryIDItem, [Optional] object EntryIDStore);
+		dynamic OpenSharedItem(string Path);
+	}
+
+	public interface NameSpace : _NameSpace { }
+
+	public interface Store
+	{
+		string StoreID { get; }
+		string DisplayName { get; }
+		MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
+	}
+
+	public interface Account
+	{
+		OlAccountType AccountType { get; }
+		Recipient CurrentUser { get; }
+		Store DeliveryStore { get; }
+		string DisplayName { get; }
+		string SmtpAddress { get; }
+		OlExchangeConnectionMode ExchangeConnectionMode { get; }
+	}
+
+	public interface Accounts : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface ExchangeUser
+	{
+		string ID { get; }
+		string PrimarySmtpAddress { get; }
+	}
+
+	public interface Recipient
+	{
+		string Name { get; }
+		string EntryID { get; }
+		bool Resolved { get; }
+		int Type { get; set; }
+		dynamic AddressEntry { get; }
+		PropertyAccessor PropertyAccessor { get; }
+	}
+
+	public interface Recipients : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] Recipient this[object Index] { get; }
+		Recipient Add(string Name);
+	}
+
+	public interface PropertyAccessor
+	{
+		dynamic GetProperty(string SchemaName);
+		void SetProperty(string SchemaName, object Value);
+		void DeleteProperty(string SchemaName);
+		string BinaryToString(object Value);
+	}
+
+	public interface Attachment
+	{
+		string DisplayName { get; set; }
+		string FileName { get; }
+		int Index { get; }
+		dynamic Parent { get; }
+		OlAttachmentType Type { get; }
+		PropertyAccessor PropertyAccessor { get; }
+		void SaveAsFile(string Path);
+	}
+
+	public interface Attachments : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] Attachment this[object Index] { get; }
+		Attachment Add(object Source, [Optional] object Type, [Optional] object Position, [Optional] object DisplayName);
+		void Remove(int Index);
+	}
+
+	/// <summary>The members that Outlook's items share.</summary>
+	public interface _OutlookItem
+	{
+		string EntryID { get; }
+		string Subject { get; set; }
+		string Body { get; set; }
+		string MessageClass { get; set; }
+		string ConversationID { get; }
+		string ConversationIndex { get; }
+		DateTime CreationTime { get; }
+		OlSensitivity Sensitivity { get; set; }
+		dynamic Parent { get; }
+		NameSpace Session { get; }
+		Attachments Attachments { get; }
+		PropertyAccessor PropertyAccessor { get; }
+		dynamic UserProperties { get; }
+		Conflicts Conflicts { get; }
+		Recipients Recipients { get; }
+		Account SendUsingAccount { get; set; }
+		Inspector GetInspector { get; }
+		void Save();
+		void Close(OlInspectorClose SaveMode);
+		void Delete();
+	}
+
+	public interface MailItem : _MailItem { }
+
+	public interface _MailItem : _OutlookItem
+	{
+		string HTMLBody { get; set; }
+		OlBodyFormat BodyFormat { get; set; }
+		string To { get; set; }
+		string CC { get; set; }
+		string BCC { get; set; }
+		bool Sent { get; }
+		DateTime SentOn { get; }
+		string SenderEmailAddress { get; }
+		string SenderEmailType { get; }
+		string SenderName { get; }
+		dynamic Sender { get; set; }
+		string VotingResponse { get; set; }
+		MAPIFolder SaveSentMessageFolder { get; set; }
+		void Send();
+		MailItem Forward();
+		MailItem Reply();
+		MailItem ReplyAll();
+	}
+
+	public interface MeetingItem : _OutlookItem
+	{
+		bool Sent { get; }
+		DateTime SentOn { get; }
+		string SenderEmailAddress { get; }
+		string SenderEmailType { get; }
+		MAPIFolder SaveSentMessageFolder { get; set; }
+		AppointmentItem GetAssociatedAppointment(bool AddToCalendar);
+		MeetingItem Forward();
+		MailItem Reply();
+		MailItem ReplyAll();
+	}
+
+	public interface AppointmentItem : _OutlookItem
+	{
+		string Location { get; set; }
+		OlResponseStatus ResponseStatus { get; }
+		dynamic GetOrganizer();
+	}
+
+	public interface ReportItem : _OutlookItem { }
+
+	public interface ContactItem : _OutlookItem { }
+
+	public interface TaskItem : _OutlookItem { }
+
+	public interface SharingItem : _OutlookItem
+	{
+		OlBodyFormat BodyFormat { get; set; }
+		string To { get; set; }
+		string CC { get; set; }
+		string BCC { get; set; }
+		bool Sent { get; }
+		DateTime SentOn { get; }
+	}
+
+	public interface Conflicts : IEnumerable
+	{
+		int Count { get; }
+	}
+
+	public interface Inspector
+	{
+		dynamic CurrentItem { get; }
+		OlEditorType EditorType { get; }
+		dynamic WordEditor { get; }
+		void Display([Optional] object Modal);
+	}
+
+	public interface Explorer
+	{
+		dynamic ActiveInlineResponse { get; }
+		MAPIFolder CurrentFolder { get; set; }
+		Selection Selection { get; }
+	}
+
+	public interface Selection : IEnumerable
+	{
+		int Count { get; }
+		[IndexerName("_Default")] dynamic this[object Index] { get; }
+	}
+
+	public interface MAPIFolder
+	{
+		string EntryID { get; }
+		string StoreID { get; }
+		Store Store { get; }
+		Items Items { get; }
+		dynamic CurrentView { get; }
+		UserDefinedProperties UserDefinedProperties { get; }
+	}
+
+	public interface Folder : MAPIFolder { }
+
+	public interface Items : IEnumerable, ItemsEvents_Event
+	{
+		int Count { get; }
+		[IndexerName("_Default")] dynamic this[object Index] { get; }
+		dynamic Find(string Filter);
+		dynamic FindNext();
+		Items Restrict(string Filter);
+	}
+
+	public delegate void ItemsEvents_ItemAddEventHandler(object Item);
+
+	public interface ItemsEvents_Event
+	{
+		event ItemsEvents_ItemAddEventHandler ItemAdd;
+	}
+
+	public interface UserDefinedProperties : IEnumerable
+	{
+		UserDefinedProperty Add(string Name, OlUserPropertyType Type, [Optional] object DisplayFormat, [Optional] object Formula);
+	}
+
+	public interface UserDefinedProperty
+	{
+		void Delete();
+	}
+
+	public interface ItemProperties : IEnumerable { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public interface InternetOnly { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public interface TableOperator { }
+
+	/// <summary>Named only by a using alias in the code.</summary>
+	public class ViewSwitchEventArgs : EventArgs { }
+
+	public enum OlItemType { olMailItem = 0 }
+
+	public enum OlMailRecipientType { olTo = 1, olCC = 2 }
+
+	public enum OlSaveAsType { olTXT = 0, olMSGUnicode = 9 }
+
+	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatHTML = 2 }
+
+	public enum OlDefaultFolders { olFolderOutbox = 4, olFolderSentMail = 5 }
+
+	public enum OlUserPropertyType { olText = 1, olYesNo = 6 }
+
+	public enum OlSensitivity { olNormal = 0 }
+
+	public enum OlResponseStatus { olResponseNone = 0 }
+
+	public enum OlInspectorClose { olDiscard = 1, olPromptForSave = 2 }
+
+	public enum OlEditorType { olEditorWord = 4 }
+
+	public enum OlExchangeConnectionMode { olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700, olOnline = 800 }
+
+	public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5 }
+
+	public enum OlAccountType { olExchange = 0, olOtherAccount = 5 }
+
+	public enum OlAttachmentType { olByValue = 1, olEmbeddeditem = 5, olOLE = 6 }
+}
