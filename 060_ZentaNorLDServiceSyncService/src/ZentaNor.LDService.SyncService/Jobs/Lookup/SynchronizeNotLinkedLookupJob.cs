@@ -10,7 +10,6 @@ using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
 using ResX = ZentaNor.LDService.SyncService.Properties.Resource;
 using ZentaNor.Rest.Client.Enums;
-using ZentaNor.Rest.Contracts.Enums.V1;
 
 namespace ZentaNor.LDService.SyncService.Jobs.Lookup {
   [DisableConcurrentResourceExecution(@"Lookup:{0}:{1}")]

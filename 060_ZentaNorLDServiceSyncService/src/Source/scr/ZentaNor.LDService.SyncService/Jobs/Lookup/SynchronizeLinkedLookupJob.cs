@@ -12,7 +12,6 @@ using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;
 using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;
-using ZentaNor.Rest.Contracts.Enums.V1;
 
 namespace ZentaNor.LDService.SyncService.Jobs.Lookup
 {
