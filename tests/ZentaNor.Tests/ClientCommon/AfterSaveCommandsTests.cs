@@ -20,9 +20,9 @@ namespace ZentaNor.Tests.ClientCommon
         private readonly List<string> done = new List<string>();
         private readonly IInjectionContainer container = ContainerFactory.CreateContainer();
         private readonly CommandExecutorHelper executorHelper;
-        private bool saveFails;
+        private string failingDocument;
 
-        // The add-in's registrations of the after-save commands (DocumentAddInModule), with the Office application and the message boxes faked.
+        // The add-in's registrations of the after-save commands (DocumentAddInModule), with the Office application faked.
         private class AfterSaveModule : BaseSimpleInjectorModule
         {
             private readonly AfterSaveCommandsTests test;
@@ -31,20 +31,17 @@ namespace ZentaNor.Tests.ClientCommon
 
             public override ICollection<IRegistration> GetRegistrations()
             {
-                var document = new Fake<IDocument>(call => call.Method.Name == "get_FileName" ? "Memo.docx" : null).Object;
-                var messageProvider = new Fake<IMessageProvider>(call => test.Done("message: " + call.Arguments[0])).Object;
+                var application = new Fake<IMultiDocumentApplication>(call =>
+                    new Fake<IDocument>(documentCall => documentCall.Method.Name == "get_FileName" ? call.Arguments[0] : null).Object);
                 return new List<IRegistration>
                 {
                     RegistrationsFactory.InstanceRegistration(test.executorHelper, Lifestyle.Singleton),
                     RegistrationsFactory.TypeRegistration<SaveDocumentCommand>(Lifestyle.Transient),
-                    RegistrationsFactory.TypeRegistration<ShowUnofficialCreatedCommand>(Lifestyle.Transient),
-                    RegistrationsFactory.InstanceRegistration(new Fake<IMultiDocumentApplication>(call => document).Object),
+                    RegistrationsFactory.InstanceRegistration(application.Object),
                     RegistrationsFactory.InstanceRegistration(new Fake<IDocumentSaveProcessesManager>(call =>
-                        test.saveFails ? throw new InvalidOperationException("read-only") : test.Done("saved: " + ((IDocument)call.Arguments[0]).FileName))
-                        .Object),
-                    RegistrationsFactory.InstanceRegistration(messageProvider),
+                        test.Save(((IDocument)call.Arguments[0]).FileName)).Object),
                     RegistrationsFactory.InstanceRegistration<IExceptionLogger>(
-                        new ExceptionLogger(messageProvider, new EventStream(), new Fake<IEnvironmentHelper>().Object)),
+                        new ExceptionLogger(null, new EventStream(), new Fake<IEnvironmentHelper>().Object)),
                 };
             }
         }
@@ -56,47 +53,52 @@ namespace ZentaNor.Tests.ClientCommon
                 CommandMapping = new Dictionary<Type, Type>
                 {
                     { typeof(SaveDocumentCommand), typeof(SaveDocumentCommandExecutor) },
-                    { typeof(ShowUnofficialCreatedCommand), typeof(ShowUnofficialCreatedCommandExecutor) },
+                    { typeof(BaseAfterSaveCommand), typeof(EmptyCommandExecutor) },
                 }
             };
             container.AddModule(new AfterSaveModule(this));
         }
 
-        private object Done(string what)
+        private object Save(string fileName)
         {
-            done.Add(what);
+            if (fileName == failingDocument)
+            {
+                throw new InvalidOperationException(fileName + " is read-only");
+            }
+
+            done.Add(fileName);
             return null;
         }
 
         [Fact]
-        public void TheSaveRunsFirstAndItsOnSuccessCommandAfterIt()
+        public void TheSaveRunsFirstAndTheCommandsOnSuccessAfterIt()
         {
             var command = new SaveDocumentCommand
             {
-                FullFileName = @"C:\Echo\Memo.docx",
-                OnSuccess = new ShowUnofficialCreatedCommand { FileName = "Memo.docx" },
-                OnFail = new ShowUnofficialCreatedCommand { FileName = "never" }
+                FullFileName = "Memo.docx",
+                OnSuccess = new BaseAfterSaveCommand { OnSuccess = new SaveDocumentCommand { FullFileName = "Memo copy.docx" } },
+                OnFail = new SaveDocumentCommand { FullFileName = "never.docx" }
             };
 
             Assert.True(executorHelper.GetExecutor(command).Execute());
 
-            Assert.Equal(new[] { "saved: Memo.docx", "message: " + string.Format(Client.Common.Properties.Resources.AnotherUserHasUpdatedDocument, "Memo.docx") }, done);
+            Assert.Equal(new[] { "Memo.docx", "Memo copy.docx" }, done);
         }
 
         [Fact]
         public void AFailingSaveRunsTheOnFailCommandInstead()
         {
-            saveFails = true;
+            failingDocument = "Memo.docx";
             var command = new SaveDocumentCommand
             {
-                FullFileName = @"C:\Echo\Memo.docx",
-                OnSuccess = new ShowUnofficialCreatedCommand { FileName = "never" },
-                OnFail = new ShowUnofficialCreatedCommand { FileName = "Memo.docx" }
+                FullFileName = "Memo.docx",
+                OnSuccess = new SaveDocumentCommand { FullFileName = "never.docx" },
+                OnFail = new SaveDocumentCommand { FullFileName = "Memo backup.docx" }
             };
 
             Assert.False(executorHelper.GetExecutor(command).Execute());
 
-            Assert.Equal(new[] { "message: " + string.Format(Client.Common.Properties.Resources.AnotherUserHasUpdatedDocument, "Memo.docx") }, done);
+            Assert.Equal(new[] { "Memo backup.docx" }, done);
         }
     }
 }

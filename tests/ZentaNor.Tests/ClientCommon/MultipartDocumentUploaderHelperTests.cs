@@ -41,7 +41,7 @@ namespace ZentaNor.Tests.ClientCommon
                 return uploader;
             }).Object;
             var converter = new Fake<IResponseConverter<StorageItemInfo, DocumentModel>>(call =>
-                new StorageItemInfo { Name = ((OperationResult<DocumentModel>)call.Arguments[0]).Result.EnvId }).Object;
+                new StorageItemInfo { Name = ((DocumentModel)call.Arguments[0]).EnvId }).Object;
 
             return new MultipartDocumentUploaderHelper(new FileInfoHelper(), factory, null, cleanup.Object, null, converter);
         }
