@@ -20,6 +20,7 @@ namespace ZentaNor.Client.Common.Properties
         public static string CheckAutoUpdateReturnedError => "Checking for updates failed.";
         public static string CollaborationSpaceContainerLabel => "Collaboration space";
         public static string CollaborationSpacesTitle => "Collaboration Spaces";
+        public static string ConnectionIssueLogItem => "Connection issue: {0}";
         public static string ConnectionIssueWithProfileUpdateAttributes => "The profile attributes could not be updated because of a connection issue.";
         public static string ContainsPuntuation => "The value must not contain punctuation.";
         public static string CreatedByColumnCaption => "Created By";
@@ -71,6 +72,7 @@ namespace ZentaNor.Client.Common.Properties
         public static string NoConnectionToExhangeServerError => "There is no connection to the Exchange server.";
         public static string NoDataAvailable => "No data available";
         public static string NoInternetMessage => "There is no connection to the ZentaNor server.";
+        public static string NotAllItemsInLink => "Not all selected items could be included in the link.";
         public static string NotLastOrOfficialVesionUpload => "'{0}' is not the latest or official version. Your changes were saved as a new version.";
         public static string OfficialVersionCustomColumnCaption => "Official Version";
         public static string OfflineConfirmation => "The ZentaNor server cannot be reached. Do you want to work offline?";
@@ -103,6 +105,7 @@ namespace ZentaNor.Client.Common.Properties
         public static string UnableToModifyContainerAccessMessage => "The access of the container could not be changed.";
         public static string VersionCustomColumnCaption => "Version";
         public static string ViewLinkText => "View";
+        public static string WarningTitle => "Warning";
         public static string WorkspaceContainerLabel => "Workspace";
         public static string ZeroBytesFileUploadErrorMessage => "The file is empty.";
     }

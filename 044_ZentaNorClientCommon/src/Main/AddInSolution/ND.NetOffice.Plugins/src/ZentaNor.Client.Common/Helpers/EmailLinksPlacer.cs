@@ -5,16 +5,10 @@ using System.Management;
 using System.Text;
 using System.Windows.Input;
 using Microsoft.Office.Interop.Outlook;
-using ZentaNor.Client.Common.Contracts.Data;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Properties;
-using ZentaNor.Contracts;
-using ZentaNor.Decorators.Handlers;
-using ZentaNor.Decorators.Implementations;
-using ZentaNor.Decorators.Implementations.SyncWrapper;
 using ZentaNor.Rest.Contracts.Models.V2;
-using ZentaNor.Rest.Infrastructure.Utils;
 using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
 
