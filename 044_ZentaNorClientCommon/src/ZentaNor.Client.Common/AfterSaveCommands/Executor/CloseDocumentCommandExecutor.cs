@@ -1,6 +1,5 @@
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
-using ZentaNor.Client.Common.Contracts.COMInterop;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.IoC.Interfaces;
 

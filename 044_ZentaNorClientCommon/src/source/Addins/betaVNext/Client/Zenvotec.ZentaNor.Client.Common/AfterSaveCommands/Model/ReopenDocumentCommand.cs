@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace ZentaNor.Client.Common.AfterSaveCommands.Model
 {
     [DataContract]
-    public class ReopenDocumentCommand : BaseAfterSaveCommand
+    public class ReopenDocumentCommand : Contracts.AfterSaveCommands.Model.BaseAfterSaveCommand
     {
         public ReopenDocumentCommand()
         {
