@@ -45,7 +45,7 @@ namespace Z.EntityFramework.Plus
         }
 
         // A query made from a DbSet is a DbQuery<T>, whose internal query knows the DbContext that owns it.
-        private static DbContext GetDbContext<T>(IQueryable<T> query)
+        internal static DbContext GetDbContext<T>(IQueryable<T> query)
         {
             var internalQuery = query.GetType().GetProperty("InternalQuery", Members)?.GetValue(query);
             var internalContext = internalQuery?.GetType().GetProperty("InternalContext", Members)?.GetValue(internalQuery);

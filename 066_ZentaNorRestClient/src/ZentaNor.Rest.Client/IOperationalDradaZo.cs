@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading;
 using ZentaNor.Rest.Client.Common;
 using ZentaNor.Rest.Client.DTO;
+using ZentaNor.Rest.Client.Enums;
 
 namespace ZentaNor.Rest.Client
 {
@@ -69,6 +70,10 @@ namespace ZentaNor.Rest.Client
         OperationResult<NdUserInfo[]> GetGroupMembers(string groupId, CancellationToken? cancellationToken = null);
 
         OperationResult<NdLookupList> GetLookup(string repositoryId, int attributeId, string parentAttributeValue, string filter, int skip, int top);
+
+        OperationResult<NdLookupList> GetLookup(string repositoryId, int attributeId, string parentValue, string filter, NdLookupOrderByType orderBy, NdLookupColumnName[] selectColumns, int skip, int top, CancellationToken? cancellationToken = null);
+
+        OperationResult<NdParentChildLookupList> GetParentChildLookup(string repositoryId, int childAttributeId, int top, string skipToken, NdParentChildLookupColumnName[] selectColumns, CancellationToken? cancellationToken = null);
 
         OperationResult<NdList> GetFolderContent(string parentFolderId, bool foldersOnly, string documentTypeFilter);
 

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using ZentaNor.Rest.Client.Common;
 using ZentaNor.Rest.Client.DTO;
+using ZentaNor.Rest.Client.Enums;
 using ZentaNor.Rest.Client.Extensions;
 using ZentaNor.Rest.Client.Helpers;
 using ZentaNor.Rest.Client.Security;
@@ -271,6 +272,49 @@ namespace ZentaNor.Rest.Client
             }
 
             return CallService<NdLookupList>(Url(Query(path, query.ToArray())), null);
+        }
+
+        public OperationResult<NdLookupList> GetLookup(string repositoryId, int attributeId, string parentValue, string filter,
+            NdLookupOrderByType orderBy, NdLookupColumnName[] selectColumns, int skip, int top, CancellationToken? cancellationToken = null)
+        {
+            var path = string.IsNullOrWhiteSpace(parentValue)
+                ? Path("attributes", repositoryId, attributeId.ToString())
+                : Path("attributes", repositoryId, attributeId.ToString(), UrlEncodingHelper.GetUrlEncodedAttributeValue(parentValue));
+            var query = new List<string>();
+            if (!string.IsNullOrWhiteSpace(filter))
+            {
+                query.AddRange(new[] { "$filter", filter });
+            }
+
+            if (orderBy != NdLookupOrderByType.Default)
+            {
+                query.AddRange(new[] { "$orderby", orderBy.ToString().ToLowerInvariant() });
+            }
+
+            if (selectColumns != null && selectColumns.Any())
+            {
+                query.AddRange(new[] { "$select", string.Join(",", selectColumns.Select(column => column.ToString().ToLowerInvariant())) });
+            }
+
+            query.AddRange(new[] { "$skip", skip.ToString(), "$top", top.ToString() });
+            return CallService<NdLookupList>(Url(Query(path, query.ToArray())), cancellationToken);
+        }
+
+        public OperationResult<NdParentChildLookupList> GetParentChildLookup(string repositoryId, int childAttributeId, int top, string skipToken,
+            NdParentChildLookupColumnName[] selectColumns, CancellationToken? cancellationToken = null)
+        {
+            var query = new List<string> { "$top", top.ToString() };
+            if (!string.IsNullOrEmpty(skipToken))
+            {
+                query.AddRange(new[] { "$skiptoken", skipToken });
+            }
+
+            if (selectColumns != null && selectColumns.Any())
+            {
+                query.AddRange(new[] { "$select", string.Join(",", selectColumns) });
+            }
+
+            return CallService<NdParentChildLookupList>(Url(Query(Path("attributes", repositoryId, "all", childAttributeId.ToString()), query.ToArray())), cancellationToken);
         }
 
         #endregion

@@ -15,6 +15,7 @@ using ZentaNor.LDService.SyncService.JobFilters;
 using ZentaNor.LDService.SyncService.Properties;
 using ZentaNor.Rest.Client.Common;
 using ZentaNor.Rest.Client.DTO;
+using Z.EntityFramework.Plus;
 using RepositoryGroup = ZentaNor.LDService.Persistence.LdServiceStorageContext.Models.RepositoryGroup;
 
 namespace ZentaNor.LDService.SyncService.Jobs
