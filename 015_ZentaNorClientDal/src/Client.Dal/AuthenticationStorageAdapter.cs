@@ -10,6 +10,7 @@ using ZentaNor.Client.Dal.Security;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.Rest.Client.DTO;
 
 namespace ZentaNor.Client.Dal
 {

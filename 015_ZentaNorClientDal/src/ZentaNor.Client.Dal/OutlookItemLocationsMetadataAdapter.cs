@@ -8,7 +8,6 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Client.Dal.Abstract;
 
 namespace ZentaNor.Client.Dal
 {

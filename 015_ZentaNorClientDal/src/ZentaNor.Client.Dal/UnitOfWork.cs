@@ -1,9 +1,9 @@
 using LiteDB;
-using ZentaNor.Client.Dal.Common.Attributes;
 using ZentaNor.Client.Dal.ConnectionManagement;
 using ZentaNor.Client.Dal.ConnectionManagement.Interfaces;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Client.Dal.Repositories.Interfaces;
+using ZentaNor.DocumentImport.DAL.Models;
 using ZentaNor.IoC.Interfaces;
 using System;
 using System.Linq.Expressions;

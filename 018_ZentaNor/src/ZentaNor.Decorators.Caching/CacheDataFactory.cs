@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using DecoratorAddin.Decorators;
-using Decorators.Caching.CacheDataManagers;
+using ZentaNor.Decorators.Caching.CacheDataManagers;
 using IoC.Interfaces;
 using MethodArgumentTransformation;
 using Rest.Contracts.Enums.V2;
@@ -32,12 +32,12 @@ public class CacheDataFactory : ICacheDataFactory
         // Конфигурируем цепочку формирования ключа кеширования метода
         cacheSimpleMethodArgumentConversionChainHandler.ConfigureChainHandler(
             this.methodArgumentConvertor,
-            cacheCollectionMethodArgumentConversionChainHandler);
+            cacheCollectionMethodArgumentConversionChainHandler, null, null);
         cacheCollectionMethodArgumentConversionChainHandler.ConfigureChainHandler(
             this.methodArgumentConvertor,
-            cacheComplexMethodArgumentConversionChainHandler);
+            cacheComplexMethodArgumentConversionChainHandler, null, null);
         cacheComplexMethodArgumentConversionChainHandler.ConfigureChainHandler(
-            this.methodArgumentConvertor);
+            this.methodArgumentConvertor, null, null, null);
         this.defaultType = typeof(CacheDataManager); 
         this.cacheDataMap = new Dictionary<Type, Type>
                                 {{typeof(DocumentModel), typeof(DocumentModelCacheDataManager)},

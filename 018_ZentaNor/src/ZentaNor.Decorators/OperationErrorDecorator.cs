@@ -5,7 +5,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Contracts.Properties;
-using ZentaNor.Client.Common.Contracts.Proxies.Dtos;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.Attributes;
 using ZentaNor.Rest.Contracts.Enums;

@@ -83,7 +83,7 @@ public class EchoingAttachmentsDataAdapter : IEchoingAttachmentsDataAdapter
                     SaveStatus = SaveStatus.Locked,
                     Type = type,
                     IsEcho = isEcho,
-                    StateValue = attachmentState
+                    StateValue = (FileState)attachmentState
                 };
                 unitOfWork.DocumentAttachmentEchoInfoRepository.Insert(entity);
                 result = GetDocumentAttachmentEchoInfoDto(entity);
@@ -174,7 +174,7 @@ public class EchoingAttachmentsDataAdapter : IEchoingAttachmentsDataAdapter
                 var info = unitOfWork.DocumentAttachmentEchoInfoRepository.GetById(new BsonValue(documentAttachmentPath));
                 if (info != null)
                 {
-                    info.StateValue = attachmentState;
+                    info.StateValue = (FileState)attachmentState;
                     unitOfWork.DocumentAttachmentEchoInfoRepository.Update(info);
                 }
             }
@@ -433,7 +433,7 @@ public class EchoingAttachmentsDataAdapter : IEchoingAttachmentsDataAdapter
                 LaseUsedUtcTicks = documentAttachmentEchoInfoEntity.LaseUsedUtcTicks,
                 SaveStatus = documentAttachmentEchoInfoEntity.SaveStatus,
                 BackupFileName = documentAttachmentEchoInfoEntity.BackupFileName,
-                AttachmentState = documentAttachmentEchoInfoEntity.StateValue,
+                AttachmentState = (EchoingFileState)documentAttachmentEchoInfoEntity.StateValue,
                 IsEcho = documentAttachmentEchoInfoEntity.IsEcho,
                 AttachmentType = documentAttachmentEchoInfoEntity.Type
             };

@@ -5,6 +5,7 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Decorators.Contract;
 

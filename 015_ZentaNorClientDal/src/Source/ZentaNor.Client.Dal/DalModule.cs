@@ -14,6 +14,7 @@ using ZentaNor.Client.Dal.Migrations;
 using ZentaNor.Client.Dal.Repositories;
 using ZentaNor.Client.Dal.Repositories.Interfaces;
 using ZentaNor.Client.Dal.Security;
+using ZentaNor.DocumentImport.DAL.Models;
 using ZentaNor.IoC;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
@@ -94,7 +95,7 @@ namespace ZentaNor.Client.Dal
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<DocumentStatusEntity>, DocumentStatusesRepository>());
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<DocumentVersionStatusEntity>, DocumentVersionStatusesRepository>());
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<ExtensibilityInfoEntity>, ExtensibilityInfoRepository>());
-			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<ExtensibilitySaveAsOperationResultEntity>, ExtensibilitySaveAsOperationResultRepository>());
+			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<ExtensibilitySaveAsOperationResultEntity>, ExtensibilitySaveAsOperationResulRepository>());
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<FailedSplunkLogEntity>, FailedSplunkLogRepository>());
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<ImportedWebSitesInfoEntity>, ImportedWebSitesInfoRepository>());
 			registrations.Add(RegistrationsFactory.TypeRegistration<IDataBaseRepository<LocalCachedDocumentEntity>, LocalCachedDocumentsRepository>());

@@ -7,6 +7,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.Rest.Client.DTO;
 using System.Threading.Tasks;
 
 namespace ZentaNor.Decorators

@@ -92,7 +92,7 @@ namespace ZentaNor.Decorators
 
         private string GetResultString(CallInformation callInformation, object result)
         {
-            if (callInformation.Method.ReturnType == typeof(void))
+            if ((callInformation.Method as System.Reflection.MethodInfo)?.ReturnType == typeof(void))
             {
                 return Void;
             }

@@ -36,6 +36,6 @@ namespace ZentaNor.Client.Dal.ConnectionManagement.Interfaces
         /// Not strictly necessary, but nice to have. 
         /// Frees the connection to the LiteDB database if there are no instances of the application for this user running.
         /// </summary>
-        abstract public void ReleaseConnectionIfNeeded();
+        abstract public void ReleaseConnectionIfNeeded(ILiteDatabase connection);
     }
 }

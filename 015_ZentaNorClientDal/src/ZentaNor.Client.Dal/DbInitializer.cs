@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Dal
+{
+    public class DbInitializer : IDbInitializer
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using LiteDB;
+
+namespace ZentaNor.Client.Dal.Entities
+{
+    public class DeletedDocumentEntity
+    {
+        [BsonId]
+        public string FileName { get; set; }
+    }
+}

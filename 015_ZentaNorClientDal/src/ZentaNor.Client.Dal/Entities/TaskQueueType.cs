@@ -1,0 +1,7 @@
+namespace ZentaNor.Client.Dal.Entities
+{
+    public enum TaskQueueType
+    {
+        Add
+    }
+}

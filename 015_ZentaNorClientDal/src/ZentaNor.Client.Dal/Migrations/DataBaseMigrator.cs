@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Dal.Migrations
+{
+    public class DataBaseMigrator : IDataBaseMigrator<IUnitOfWork>
+    {
+    }
+}
