@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using DecoratorAddin.Decorators.Contract.Attributes;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Infrastructure.Exceptions;
