@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZentaNor.Client.BusinessLogic.Converters;
-using ZentaNor.Client.BusinessLogic.Helpers;
 using ZentaNor.Client.BusinessLogic.ProfileAttributes;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;

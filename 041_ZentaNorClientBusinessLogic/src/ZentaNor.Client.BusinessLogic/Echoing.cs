@@ -36,7 +36,6 @@ namespace ZentaNor.Client.BusinessLogic
     using Rest.Contracts.Models;
     using Rest.Contracts.Models.V1;
     using Rest.Contracts.Models.V2;
-    using Rest.Contracts.WorkflowTask.Steps.Models;
     using Rest.Infrastructure.Interfaces;
     using Uploading;
 

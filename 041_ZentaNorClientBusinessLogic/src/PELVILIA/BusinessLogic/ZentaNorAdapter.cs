@@ -14,7 +14,6 @@ using ZentaNor.Client.Common.Processors;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
-using ZentaNor.Rest.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;

@@ -10,9 +10,7 @@ using System.Threading;
 using System.Web;
 
 using DecoratorAddin.Attributes;
-using DecoratorAddin.Attributes.Lambdas;
 
-using ZentaNor.Client.BusinessLogic.Cache;
 using ZentaNor.Client.BusinessLogic.Converters;
 using ZentaNor.Client.BusinessLogic.Converters.Interfaces;
 using ZentaNor.Decorators.Contract;
@@ -31,9 +29,6 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
-using ZentaNor.Rest.Contracts.Requests;
-using ZentaNor.Rest.Contracts.Requests.V1;
-using ZentaNor.Rest.Contracts.Responses;
 using SearchFacetResults = ZentaNor.Client.Common.Contracts.SearchFacetResults;
 
 namespace ZentaNor.Client.BusinessLogic

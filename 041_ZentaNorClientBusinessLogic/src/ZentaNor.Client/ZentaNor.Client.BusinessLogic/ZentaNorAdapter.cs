@@ -24,8 +24,6 @@ using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;
 using ZentaNor.Rest.V2.Parameters;
 
 using ZentaNor.Client.Common.Contracts.Models.ManageVersions;
-using ZentaNor.Rest.Contracts.Models.PreAuthorization;
-using ZentaNor.Rest.Contracts.Models.V2.BulkOperations;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -21,7 +21,6 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
-using ZentaNor.Rest.V2.Parameters.Document;
 
 namespace ZentaNor.Client.BusinessLogic
 {

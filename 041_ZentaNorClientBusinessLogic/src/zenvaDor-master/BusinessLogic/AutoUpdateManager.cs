@@ -10,7 +10,6 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Common.Models.Messages;
 using ZentaNor.Client.Common.Properties;
-using ZentaNor.Client.COM.Installers.Internal;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Setup.Extentions;

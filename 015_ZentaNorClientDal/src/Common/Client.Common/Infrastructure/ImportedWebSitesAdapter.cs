@@ -9,7 +9,6 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
-using ZentaNor.NdClick.Contracts.Interfaces;
 
 namespace ZentaNor.Client.Dal
 {

@@ -10,10 +10,8 @@ namespace ZentaNor.Client.BusinessLogic
 
     using DocumentUploader.Contracts.Controllers;
     using DocumentUploader.Contracts.Infrastructure;
-    using ExtensionsMethods;
 
     using ZentaNor.Decorators.Contract;
-    using ZentaNor.Decorators.Contract.Results;
     using ZentaNor.Rest.Contracts.Controllers;
     using ZentaNor.Rest.Contracts.Controllers.V1;
     using ZentaNor.Rest.Contracts.Controllers.V2;

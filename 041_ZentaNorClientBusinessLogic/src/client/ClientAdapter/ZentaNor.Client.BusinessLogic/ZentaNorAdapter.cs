@@ -16,7 +16,6 @@ using ZentaNor.Rest;
 using ZentaNor.Rest.Contracts;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Contracts.Enums.V2;
-using ZentaNor.Rest.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Infrastructure.Enums;
 using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;

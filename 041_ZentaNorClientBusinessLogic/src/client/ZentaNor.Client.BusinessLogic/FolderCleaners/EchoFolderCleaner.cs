@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Threading;
-using ZentaNor.Client.COM.Integration.Delphi;
-using ZentaNor.Client.COM.Integration.Delphi.DocumentLock;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.COM.States;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZentaNor.Client.BusinessLogic.Exceptions;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;

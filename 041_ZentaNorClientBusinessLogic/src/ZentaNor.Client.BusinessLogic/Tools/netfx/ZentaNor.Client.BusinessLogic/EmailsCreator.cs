@@ -22,10 +22,8 @@ namespace ZentaNor.Client.BusinessLogic
     using ZentaNor.Client.Common.Contracts.Models;
     using ZentaNor.Client.Common.Helpers;
     using ZentaNor.Client.Common.Properties;
-    using ZentaNor.NdClick.Contracts.Models;
     using ZentaNor.Rest.Contracts.Exceptions;
     using ZentaNor.Rest.Contracts.Models;
-    using ZentaNor.Rest.Contracts.Models.Cabinet;
     using ZentaNor.Rest.Contracts.Models.V1;
 
     using Action = System.Action;

@@ -12,15 +12,12 @@ using ZentaNor.Client.Common.Infrastructure.Cancellation;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Caching;
 using ZentaNor.Decorators.Contract;
-using ZentaNor.Extensions;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
-using ZentaNor.Rest.Infrastructure.EntityFramework.Enums;
-using ZentaNorApi;
 using ClientSortedBy = ZentaNor.Client.Common.Contracts.Enums.V2.ClientSortedBy;
 using SortDirection = ZentaNor.Client.Common.Contracts.Enums.V2.SortDirection;
 
