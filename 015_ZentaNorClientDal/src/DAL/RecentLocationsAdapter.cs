@@ -1,5 +1,6 @@
 namespace ZentaNor.Client.Dal
 {
+    using Common.Contracts;
     using Common.Contracts.Infrastructure;
     using Common.Contracts.Interfaces;
     using Common.Contracts.Models;

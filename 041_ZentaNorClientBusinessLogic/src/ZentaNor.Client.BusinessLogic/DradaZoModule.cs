@@ -42,7 +42,7 @@ namespace ZentaNor.Client.BusinessLogic
                 RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentInformation, DocumentModel>, NdDocumentInformationConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentStat, DocumentModel>, NdDocumentStatConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IResponseConverter<DocumentInfo, DocumentModel>, DocumentInfoConverter>(Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentPermission, Rest.Contracts.Models.V2.Permission>, PermissionConverter>(Lifestyle.Singleton), 
+                RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentPermission, ZentaNor.Rest.Contracts.Models.V2.Permission>, PermissionConverter>(Lifestyle.Singleton), 
                 RegistrationsFactory.TypeRegistration<IResponseConverter<List<DlpRules>, DocumentModel>, DLPConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDlpConverter, DLPConverter>(Lifestyle.Singleton),
 

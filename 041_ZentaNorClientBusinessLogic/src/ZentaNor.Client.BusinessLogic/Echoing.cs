@@ -18,7 +18,6 @@ namespace ZentaNor.Client.BusinessLogic
     using Common.Contracts.Models.ObtainDocument;
     using Common.Contracts.Models.Splunk;
     using Common.Contracts.netfx.System.Reactive;
-    using Common.Contracts.Storages;
     using Common.Helpers;
     using Common.Infrastructure;
     using Common.Infrastructure.Tracing;
@@ -30,14 +29,16 @@ namespace ZentaNor.Client.BusinessLogic
     using NotificationArea = Common.Contracts.Models.Messages.NotificationArea;
     using OpenDocuments;
     using Properties;
-    using Rest.Contracts.Enums;
-    using Rest.Contracts.Enums.V2;
-    using Rest.Contracts.Exceptions;
-    using Rest.Contracts.Models;
-    using Rest.Contracts.Models.V1;
-    using Rest.Contracts.Models.V2;
-    using Rest.Infrastructure.Interfaces;
+    using ZentaNor.Rest.Contracts.Enums;
+    using ZentaNor.Rest.Contracts.Enums.V2;
+    using ZentaNor.Rest.Contracts.Exceptions;
+    using ZentaNor.Rest.Contracts.Models;
+    using ZentaNor.Rest.Contracts.Models.V1;
+    using ZentaNor.Rest.Contracts.Models.V2;
+    using ZentaNor.Rest.Infrastructure.Interfaces;
     using Uploading;
+    using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
+    using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
 
     public class Echoing : IEchoingProcess, IDisposable
     {

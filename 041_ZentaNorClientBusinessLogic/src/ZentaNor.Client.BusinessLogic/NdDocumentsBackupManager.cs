@@ -12,6 +12,7 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
+using JournalHelper = ZentaNor.Client.Common.Contracts.Infrastructure.JournalHelper;
 
 namespace ZentaNor.Client.BusinessLogic
 {

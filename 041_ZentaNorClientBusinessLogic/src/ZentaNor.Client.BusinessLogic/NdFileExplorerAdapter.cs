@@ -20,6 +20,7 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -2,6 +2,8 @@ using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using System;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -5,7 +5,6 @@ using System.Threading;
 
 using ZentaNor.Client.BusinessLogic.Extensions;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Caching;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;

@@ -6,7 +6,6 @@ using System.Threading;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Extensions;
-using ZentaNor.Client.Common.Contracts.Helpers;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Decorators;

@@ -8,6 +8,7 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Decorators.Contract;
+using ZentaNor.Client.Common.Contracts;
 
 namespace ZentaNor.Client.Dal
 {

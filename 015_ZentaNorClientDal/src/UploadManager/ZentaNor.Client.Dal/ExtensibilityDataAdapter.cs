@@ -2,7 +2,6 @@
 
 using System;
 using System.Linq;
-using ZentaNor.Client.Common.Enums;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.IoC.Interfaces;
 using System.Reflection;

@@ -9,8 +9,6 @@ using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
-using ZentaNor.Client.Common.Infrastructure.Utilities;
-using ZentaNor.Client.Common.Logging;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.Contracts.Models;

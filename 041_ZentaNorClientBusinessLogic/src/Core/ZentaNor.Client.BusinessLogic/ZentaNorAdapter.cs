@@ -86,22 +86,22 @@ namespace ZentaNor.Client.BusinessLogic
 
         private readonly Common.Contracts.Interfaces.Converters.IDlpConverter dlpConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<Rest.Contracts.Models.V1.NdVersionList, Rest.Contracts.Models.V2.DocumentModel> versionsConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ZentaNor.Rest.Contracts.Models.V1.NdVersionList, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> versionsConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<List<DocumentContainer>, Rest.Contracts.Models.V2.DocumentModel> documentContainersConverter;
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<DocumentInfo, Rest.Contracts.Models.V2.DocumentModel> documentConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<List<DocumentContainer>, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> documentContainersConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<DocumentInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> documentConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<Rest.Contracts.Models.V1.NdDocumentInformation, Rest.Contracts.Models.V2.DocumentModel> ndDocumentInformationConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> ndDocumentInformationConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, Rest.Contracts.Models.V2.DocumentModel> itemPermissionsInfoConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> itemPermissionsInfoConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, Rest.Contracts.Models.V2.AclInheritanceResponse> containerDefaultACLConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, ZentaNor.Rest.Contracts.Models.V2.AclInheritanceResponse> containerDefaultACLConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<LocationsTree, Rest.Contracts.Models.V2.DocumentModel> locationsTreeConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<LocationsTree, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> locationsTreeConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<List<RecentLocationStorageInfo>, Rest.Contracts.Models.V2.ListViewResponse> recentLocationsConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<List<RecentLocationStorageInfo>, ZentaNor.Rest.Contracts.Models.V2.ListViewResponse> recentLocationsConverter;
 
-        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<StorageItemInfo, Rest.Contracts.Models.V2.DocumentModel> storageItemInfoConverter;
+        private readonly Common.Contracts.Interfaces.Converters.IResponseConverter<StorageItemInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> storageItemInfoConverter;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ZentaNorAdapter"/> class.
@@ -128,15 +128,15 @@ namespace ZentaNor.Client.BusinessLogic
             ITaskFactoryHelper taskFactoryHelper,
             IDateTimeHelper dateTimeHelper,
             ZentaNor.Client.Common.Contracts.Interfaces.Converters.IDlpConverter dlpConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<DocumentInfo, Rest.Contracts.Models.V2.DocumentModel> documentConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<Rest.Contracts.Models.V1.NdVersionList, Rest.Contracts.Models.V2.DocumentModel> versionsConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<Rest.Contracts.Models.V1.NdDocumentInformation, Rest.Contracts.Models.V2.DocumentModel> ndDocumentInformationConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<List<DocumentContainer>, Rest.Contracts.Models.V2.DocumentModel> documentContainersConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, Rest.Contracts.Models.V2.DocumentModel> itemPermissionsInfoConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<LocationsTree, Rest.Contracts.Models.V2.DocumentModel> locationsTreeConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<List<RecentLocationStorageInfo>, Rest.Contracts.Models.V2.ListViewResponse> recentLocationsConverter,
-            Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, Rest.Contracts.Models.V2.AclInheritanceResponse> containerDefaultAclConverter,
-            ZentaNor.Client.Common.Contracts.Interfaces.Converters.IResponseConverter<StorageItemInfo, Rest.Contracts.Models.V2.DocumentModel> storageItemInfoConverter)
+            Common.Contracts.Interfaces.Converters.IResponseConverter<DocumentInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> documentConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<ZentaNor.Rest.Contracts.Models.V1.NdVersionList, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> versionsConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> ndDocumentInformationConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<List<DocumentContainer>, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> documentContainersConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> itemPermissionsInfoConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<LocationsTree, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> locationsTreeConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<List<RecentLocationStorageInfo>, ZentaNor.Rest.Contracts.Models.V2.ListViewResponse> recentLocationsConverter,
+            Common.Contracts.Interfaces.Converters.IResponseConverter<ItemPermissionsInfo, ZentaNor.Rest.Contracts.Models.V2.AclInheritanceResponse> containerDefaultAclConverter,
+            ZentaNor.Client.Common.Contracts.Interfaces.Converters.IResponseConverter<StorageItemInfo, ZentaNor.Rest.Contracts.Models.V2.DocumentModel> storageItemInfoConverter)
         {
             this.hostSettingsProvider = hostSettingsProvider;
             this.cacheManager = cacheManager;
@@ -199,14 +199,14 @@ namespace ZentaNor.Client.BusinessLogic
         /// <param name="excludeEmptyDates">if set to <c>true</c> [exclude empty dates].</param>
         /// <param name="excludeNotEditableAttributes">if set to <c>true</c> [exclude not editable attributes].</param>
         /// <returns>List of attributes.</returns>
-        private List<Rest.Contracts.Models.V1.NdDocumentAttribute> CreateNdAttributes(IEnumerable<ProfileAttribute> attributes, bool excludeEmptyDates, bool excludeNotEditableAttributes)
+        private List<ZentaNor.Rest.Contracts.Models.V1.NdDocumentAttribute> CreateNdAttributes(IEnumerable<ProfileAttribute> attributes, bool excludeEmptyDates, bool excludeNotEditableAttributes)
         {
             if (attributes == null || !attributes.Any())
             {
                 return null;
             }
 
-            var ndAttributes = new List<Rest.Contracts.Models.V1.NdDocumentAttribute>();
+            var ndAttributes = new List<ZentaNor.Rest.Contracts.Models.V1.NdDocumentAttribute>();
             foreach (ProfileAttribute attribute in attributes)
             {
                 if (!attribute.IsActive)
@@ -219,7 +219,7 @@ namespace ZentaNor.Client.BusinessLogic
                     continue;
                 }
 
-                Rest.Contracts.Models.V1.NdDocumentAttribute ndAttribute = attribute.ToNdDocumentAttribute(!excludeEmptyDates, false);
+                ZentaNor.Rest.Contracts.Models.V1.NdDocumentAttribute ndAttribute = attribute.ToNdDocumentAttribute(!excludeEmptyDates, false);
                 if (ndAttribute != null)
                 {
                     ndAttributes.Add(ndAttribute);
@@ -234,7 +234,7 @@ namespace ZentaNor.Client.BusinessLogic
         /// </summary>
         /// <param name="documentStat">NdDocumentStat.</param>
         /// <param name="info">StorageItemInfo.</param>
-        private void FillStorageItemInfoFrom(Rest.Contracts.Models.V1.NdDocumentStat documentStat, StorageItemInfo info)
+        private void FillStorageItemInfoFrom(ZentaNor.Rest.Contracts.Models.V1.NdDocumentStat documentStat, StorageItemInfo info)
         {
             info.Id = documentStat.Envelope.GetFormattedEnvelope(documentStat.Extension);
             info.Identifier = documentStat.Id;
@@ -262,7 +262,7 @@ namespace ZentaNor.Client.BusinessLogic
         /// </summary>
         /// <param name="ndDocumentAttribute">The ND document attribute.</param>
         /// <returns>New created short attribute.</returns>
-        private ProfileAttributeShort GenerateProfileAttributeShortFromNdDocumentAttribute(Rest.Contracts.Models.V1.NdDocumentAttribute ndDocumentAttribute)
+        private ProfileAttributeShort GenerateProfileAttributeShortFromNdDocumentAttribute(ZentaNor.Rest.Contracts.Models.V1.NdDocumentAttribute ndDocumentAttribute)
         {
             return new ProfileAttributeShort
                        {
@@ -275,11 +275,11 @@ namespace ZentaNor.Client.BusinessLogic
         }
 
         /// <summary>
-        /// Creates a new <see cref="StorageItemInfo"/> using <see cref="Rest.Contracts.Models.V1.NdDocumentStat"/>.
+        /// Creates a new <see cref="StorageItemInfo"/> using <see cref="ZentaNor.Rest.Contracts.Models.V1.NdDocumentStat"/>.
         /// </summary>
-        /// <param name="documentStat"><see cref="Rest.Contracts.Models.V1.NdDocumentStat"/>.</param>
+        /// <param name="documentStat"><see cref="ZentaNor.Rest.Contracts.Models.V1.NdDocumentStat"/>.</param>
         /// <returns>New <see cref="StorageItemInfo"/>.</returns>
-        private StorageItemInfo CreateStorageItemInfo(Rest.Contracts.Models.V1.NdDocumentStat documentStat)
+        private StorageItemInfo CreateStorageItemInfo(ZentaNor.Rest.Contracts.Models.V1.NdDocumentStat documentStat)
         {
             var item = new StorageItemInfo();
             FillStorageItemInfoFrom(documentStat, item);
@@ -289,9 +289,9 @@ namespace ZentaNor.Client.BusinessLogic
         /// <summary>
         /// Creates a new <see cref="DocumentInfo"/>.
         /// </summary>
-        /// <param name="source"><see cref="Rest.Contracts.Models.V1.NdDocumentInformation"/>.</param>
+        /// <param name="source"><see cref="ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation"/>.</param>
         /// <returns><see cref="DocumentInfo"/>.</returns>
-        private DocumentInfo CreateDocumentInfoFrom(Rest.Contracts.Models.V1.NdDocumentInformation source)
+        private DocumentInfo CreateDocumentInfoFrom(ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation source)
         {
             var documentInfo = new DocumentInfo();
 
@@ -314,7 +314,7 @@ namespace ZentaNor.Client.BusinessLogic
                 documentInfo.CheckedoutDate = source.CheckedOut.When;
             }
 
-            Rest.Contracts.Models.V1.NdDocumentPermission ndDocumentPermission = source.Permissions.NullCheck(
+            ZentaNor.Rest.Contracts.Models.V1.NdDocumentPermission ndDocumentPermission = source.Permissions.NullCheck(
                 p => p.SingleOrDefault(permission => string.IsNullOrEmpty(permission.User)),
                 null);
 
@@ -327,10 +327,10 @@ namespace ZentaNor.Client.BusinessLogic
         /// <summary>
         /// Creates a new <see cref="ProfileAttributeDefinition"/>.
         /// </summary>
-        /// <param name="attribute"><see cref="Rest.Contracts.Models.V2.CustomAttributeDefinition"/>.</param>
+        /// <param name="attribute"><see cref="ZentaNor.Rest.Contracts.Models.V2.CustomAttributeDefinition"/>.</param>
         /// <param name="cabinetInfo">Instance of <see cref="CabinetInfoWithWorkspaceOrganizedAttributeData"/>.</param>
         /// <returns>New object of type <see cref="ProfileAttributeDefinition"/>.</returns>
-        private ProfileAttributeDefinition CreateProfileAttributeDefinition(Rest.Contracts.Models.V2.CustomAttributeDefinition attribute, CabinetInfoWithWorkspaceOrganizedAttributeData cabinetInfo)
+        private ProfileAttributeDefinition CreateProfileAttributeDefinition(ZentaNor.Rest.Contracts.Models.V2.CustomAttributeDefinition attribute, CabinetInfoWithWorkspaceOrganizedAttributeData cabinetInfo)
         {
             return new ProfileAttributeDefinition
                        {
@@ -399,10 +399,10 @@ namespace ZentaNor.Client.BusinessLogic
         /// Gets the items with skip token.
         /// Skip token is used to get the next set of items.
         /// </summary>
-        /// <param name="ndContentItemsList">A list of instances of <see cref="Rest.Contracts.Models.V1.NdContentItemsListWithAttributes"/>.</param>
+        /// <param name="ndContentItemsList">A list of instances of <see cref="ZentaNor.Rest.Contracts.Models.V1.NdContentItemsListWithAttributes"/>.</param>
         /// <param name="suppressContainerId">ContainerId to suppress from returning items.</param>
         /// <returns>Skip token and list of items in specified container.</returns>
-        private Tuple<string, List<StorageItemInfo>> GetItemsWithSkipToken(Rest.Contracts.Models.V1.NdContentItemsListWithAttributes ndContentItemsList, string suppressContainerId = null)
+        private Tuple<string, List<StorageItemInfo>> GetItemsWithSkipToken(ZentaNor.Rest.Contracts.Models.V1.NdContentItemsListWithAttributes ndContentItemsList, string suppressContainerId = null)
         {
             if (ndContentItemsList?.NdContentItemWithAttributes == null)
             {
@@ -413,7 +413,7 @@ namespace ZentaNor.Client.BusinessLogic
                                    ? HttpUtility.ParseQueryString(ndContentItemsList.Next)[SkipToken]
                                    : null;
 
-            IEnumerable<Rest.Contracts.Models.V1.NdContentItemWithAttributes> items = string.IsNullOrWhiteSpace(suppressContainerId)
+            IEnumerable<ZentaNor.Rest.Contracts.Models.V1.NdContentItemWithAttributes> items = string.IsNullOrWhiteSpace(suppressContainerId)
                                                                                    ? ndContentItemsList.NdContentItemWithAttributes
                                                                                    : ndContentItemsList.NdContentItemWithAttributes.Where(
                                                                                        ndContentItemWithAttributes => ndContentItemWithAttributes.StandardAttributes.Envelope != suppressContainerId);

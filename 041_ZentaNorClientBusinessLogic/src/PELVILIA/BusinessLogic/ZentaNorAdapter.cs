@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DecoratorAddin.Attributes;
-using ZentaNor.Client.Common.Constants;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;
-using ZentaNor.Client.Common.Logging;
-using ZentaNor.Client.Common.Mappers;
-using ZentaNor.Client.Common.Processors;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
@@ -21,6 +17,7 @@ using ZentaNor.Rest.V2.Parameters;
 using LocalModels = ZentaNor.Client.Common.Contracts.Models;
 using RestEnums = ZentaNor.Rest.Contracts.Enums;
 using RestHelpers = ZentaNor.Rest.Infrastructure.Helpers;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -15,21 +15,21 @@ using ZentaNor.Client.BusinessLogic.Converters;
 using ZentaNor.Client.BusinessLogic.Converters.Interfaces;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.AttributesDependency;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Settings;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Cancellation;
 using ZentaNor.Client.Common.Models;
-using ZentaNor.Client.Common.Utils;
 
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using SearchFacetResults = ZentaNor.Client.Common.Contracts.SearchFacetResults;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
+using ProfileAttributeDefinition = ZentaNor.Client.Common.Contracts.Models.ProfileAttributeDefinition;
+using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+using StorageItemType = ZentaNor.Client.Common.Contracts.Models.StorageItemType;
 
 namespace ZentaNor.Client.BusinessLogic
 {

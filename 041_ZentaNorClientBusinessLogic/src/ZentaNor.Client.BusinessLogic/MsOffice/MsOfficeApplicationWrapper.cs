@@ -1,8 +1,6 @@
 using ZentaNor.Client.BusinessLogic;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
-using ZentaNor.Client.Common.Contracts.Services;
-using ZentaNor.Client.Common.Contracts.Services.FileSystem;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Word;
 

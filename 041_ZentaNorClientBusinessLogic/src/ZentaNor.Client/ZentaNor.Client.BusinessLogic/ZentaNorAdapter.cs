@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.Recently;
 using ZentaNor.Client.Common.Contracts.Models.Search;
 
 using ZentaNor.Rest.Contracts.Controllers;
@@ -23,7 +21,6 @@ using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;
 
 using ZentaNor.Rest.V2.Parameters;
 
-using ZentaNor.Client.Common.Contracts.Models.ManageVersions;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -232,12 +232,12 @@ namespace ZentaNor.Client.BusinessLogic
             return MetadataPersistenceManager.Save(model);
         }
 
-        public OperationResult UpdateDocumentPermissions(string envelopeId, ICollection<Rest.Contracts.Models.V1.NdDocumentPermission> permissions, bool? freezeAcl)
+        public OperationResult UpdateDocumentPermissions(string envelopeId, ICollection<ZentaNor.Rest.Contracts.Models.V1.NdDocumentPermission> permissions, bool? freezeAcl)
         {
             return MetadataPersistenceManager.UpdateDocumentPermissions(envelopeId, permissions, freezeAcl);
         }
 
-        public OperationResult UpdateContainerPermissions(string cabinetId, string containerId, ICollection<Rest.Contracts.Models.V1.NdDocumentPermission> permissions)
+        public OperationResult UpdateContainerPermissions(string cabinetId, string containerId, ICollection<ZentaNor.Rest.Contracts.Models.V1.NdDocumentPermission> permissions)
         {
             return ZentaNorAdapter.SetContainerPermissions(cabinetId, containerId, permissions);
         }

@@ -6,7 +6,6 @@ using System.Threading;
 using ZentaNor.Client.BusinessLogic.ProfileAttributes;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Filters;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;

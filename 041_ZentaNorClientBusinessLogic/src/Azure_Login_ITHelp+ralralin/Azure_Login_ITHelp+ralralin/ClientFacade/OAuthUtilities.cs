@@ -15,6 +15,8 @@ using ZentaNor.Rest.Contracts.Exceptions;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Infrastructure.Interfaces;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.BusinessLogic
 {
@@ -36,11 +38,11 @@ namespace ZentaNor.Client.BusinessLogic
         private readonly IExceptionLogger exceptionLogger;
         private readonly IEventStream globalEvents;
         private readonly ILoginSettings loginSettings;
-        private readonly Rest.Contracts.Controllers.IOAuth oAuth;
+        private readonly ZentaNor.Rest.Contracts.Controllers.IOAuth oAuth;
 
         public OAuthUtilities(IHostSettingsProvider hostSettingsProvider,
             ILoginSettings loginSettings,
-            Rest.Contracts.Controllers.IOAuth oAuth,
+            ZentaNor.Rest.Contracts.Controllers.IOAuth oAuth,
             IAuthenticationStorageAdapter authenticationStorageAdapter,
             IExceptionLogger exceptionLogger,
             IEventStream globalEvents,

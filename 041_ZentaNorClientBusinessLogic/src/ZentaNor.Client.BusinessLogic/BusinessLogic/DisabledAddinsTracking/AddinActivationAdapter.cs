@@ -13,6 +13,9 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
 using System.Management;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
+using OfficeApplications = ZentaNor.Client.Common.Contracts.Enums.OfficeApplications;
+using AddinDisabledType = ZentaNor.Client.Common.Contracts.Enums.AddinDisabledType;
+using OfficeApplicationType = ZentaNor.Client.Common.Contracts.Enums.OfficeApplicationType;
 
 namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
 {

@@ -8,8 +8,6 @@ namespace ZentaNor.Client.BusinessLogic
     using System.Linq;
     using System.Text;
 
-    using DocumentUploader.Contracts.Controllers;
-    using DocumentUploader.Contracts.Infrastructure;
 
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Rest.Contracts.Controllers;
@@ -24,16 +22,9 @@ namespace ZentaNor.Client.BusinessLogic
     using Common.Contracts;
     using Common.Contracts.Interfaces;
     using Common.Contracts.Models;
-    using Common.Contracts.Models.Ndc;
-    using Common.Contracts.Models.NdObjects;
-    using Common.Contracts.Notifications;
-    using Common.Contracts.Services;
-    using Common.Contracts.Services.NetDocument;
     using Common.Properties;
-    using Common.Resources;
-    using Common.Utilities;
 
-    using static Rest.Contracts.Constants.ApplicationConstants;
+    using static ZentaNor.Rest.Contracts.Constants.ApplicationConstants;
 
     public partial class ZentaNorAdapter : IZentaNorAdapter, ICacheControl
     {

@@ -1,11 +1,6 @@
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.Diagnostics;
 using System.Threading;
-using ZentaNor.Client.Common.Contracts.Filters;
-using ZentaNor.Client.Common.Contracts.Services;
-using ZentaNor.Client.Common.Contracts.Services.FileSystem;
-using ZentaNor.Client.Common.Contracts.Services.FileSystem.Cabinets;
 
 namespace ZentaNor.Client.BusinessLogic.OpenDocuments
 {

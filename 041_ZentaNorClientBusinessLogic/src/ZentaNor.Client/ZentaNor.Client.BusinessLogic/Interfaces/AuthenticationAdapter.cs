@@ -6,6 +6,8 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Infrastructure.Interfaces;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Helpers;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;

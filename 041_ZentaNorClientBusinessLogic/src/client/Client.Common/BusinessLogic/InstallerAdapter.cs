@@ -36,7 +36,7 @@ namespace ZentaNor.Client.BusinessLogic
             this.loggingSettings = loggingSettings;
         }
 
-        public string Download(Rest.Infrastructure.IInstallerPackageAdapter installerPackageAdapter,
+        public string Download(ZentaNor.Rest.Infrastructure.IInstallerPackageAdapter installerPackageAdapter,
             InstallerPackageInfo installerPackageInfo,
             string downloadFolderPath)
         {

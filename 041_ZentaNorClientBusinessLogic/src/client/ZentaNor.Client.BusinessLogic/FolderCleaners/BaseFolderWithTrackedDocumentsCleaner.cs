@@ -7,8 +7,6 @@ using System.Threading;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Cryptography;
-using ZentaNor.Client.Common.Infrastructure.Debugging;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 
 namespace ZentaNor.Client.BusinessLogic.FolderCleaners

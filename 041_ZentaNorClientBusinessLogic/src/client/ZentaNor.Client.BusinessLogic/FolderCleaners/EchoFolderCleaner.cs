@@ -10,7 +10,6 @@ using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Common.Contracts.Models.Messages.NotificationArea;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Debugging;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 
 namespace ZentaNor.Client.BusinessLogic.FolderCleaners

@@ -2,7 +2,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using System.Reactive.Concurrency;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Debugging;
 
 namespace ZentaNor.Client.BusinessLogic.FolderCleaners
 {

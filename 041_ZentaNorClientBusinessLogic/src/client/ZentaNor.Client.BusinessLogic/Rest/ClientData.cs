@@ -14,6 +14,7 @@ using ZentaNor.Rest.Infrastructure.Helpers;
 using ZentaNor.Rest.Infrastructure.Proxy;
 using ZentaNor.Rest.Client.Helpers;
 using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
 
 namespace ZentaNor.Client.BusinessLogic.Rest
 {

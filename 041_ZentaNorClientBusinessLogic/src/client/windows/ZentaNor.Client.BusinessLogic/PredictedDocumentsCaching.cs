@@ -9,6 +9,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages.NotificationArea;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Rest.Contracts.Models;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.BusinessLogic
 {

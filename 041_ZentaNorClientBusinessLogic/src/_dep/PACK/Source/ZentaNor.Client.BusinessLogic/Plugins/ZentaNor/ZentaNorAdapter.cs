@@ -8,7 +8,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;
-using ZentaNor.Client.Common.Infrastructure.Cancellation;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Caching;
 using ZentaNor.Decorators.Contract;
