@@ -7,7 +7,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
     {
         public DocumentAttachmentUploadObject(string userId, string documentId, string attachmentName, string attachmentExtension,
             string attachmentDescription, string localPath, string attachmentType)
-            : base(userId, localPath, true)
+            : base(userId, localPath, false)
         {
             DocumentId = documentId;
             AttachmentName = attachmentName;
