@@ -5,8 +5,10 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Decorators.Contract;
+using ZentaNor.Client.Common.Contracts;
 
 namespace ZentaNor.Client.Dal
 {
