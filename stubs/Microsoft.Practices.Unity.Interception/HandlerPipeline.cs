@@ -51,4 +51,10 @@ namespace Microsoft.Practices.Unity.InterceptionExtension
             return (input, _) => behaviors[index].Invoke(input, () => Step(index + 1, target));
         }
     }
+
+    /// <summary>Unity 4's keeper of the handler pipelines per method; 044's NotificationAreaInterceptionBehavior takes one
+    /// from the container and builds its own pipeline.</summary>
+    public class PipelineManager
+    {
+    }
 }

@@ -116,6 +116,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
 
 namespace Xceed.Wpf.Toolkit.PropertyGrid.Attributes
 {
-    // Part 044 imports this namespace (the property grid's attributes); it uses none of its types.
-    internal static class NamespaceOfTheAttributes { }
+    // Marks a property that the property grid shows as an expandable object (044's ProfileAttribute).
+    [System.AttributeUsage(System.AttributeTargets.Property)]
+    public class ExpandableObjectAttribute : System.Attribute { }
 }
