@@ -21,6 +21,9 @@ namespace ZentaNor.Tests.ClientCore
     // itself waits for NavigationSettingsAdapter), on a password-protected LiteDB file in a folder of its own.
     public sealed class LocalDatabase : IDisposable
     {
+        // The database folder is a setting of the whole client: the tests that use it run one after the other.
+        public const string Collection = "Local database";
+
         private class PasswordSettings : IDataBasePasswordSettings
         {
             public string DataBaseProtectionPassword => "local-db-password";

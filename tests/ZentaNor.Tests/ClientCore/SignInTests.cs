@@ -13,6 +13,7 @@ using Settings = ZentaNor.Client.Common.Properties.Settings;
 
 namespace ZentaNor.Tests.ClientCore
 {
+    [Collection(LocalDatabase.Collection)]
     public class SignInTests
     {
         // Job A2: the code of the browser's redirect is exchanged for tokens, the tokens are kept in the local database

@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using DecoratorAddin.Decorators;
+using SimpleInjector;
+using Xunit;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.Dal;
+using ZentaNor.Contexts;
+using ZentaNor.Decorators;
+using ZentaNor.Decorators.Contract;
+using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
+using ZentaNor.IoC.SimpleInjector;
+using ZentaNor.Rest.Contracts.Enums;
+using ZentaNor.Rest.Contracts.Models;
+using ZentaNor.Rest.Infrastructure;
+using ZentaNor.Rest.Infrastructure.Helpers;
+using ZentaNor.Rest.Infrastructure.Interfaces;
+using ZentaNor.Tests.Rest;
+using NdThread = ZentaNor.Rest.NdThread.Controllers;
+using Settings = ZentaNor.Client.Common.Properties.Settings;
+
+namespace ZentaNor.Tests.ClientCore
+{
+    [Collection(LocalDatabase.Collection)]
+    public class DecoratorTests
+    {
+        // The ndThread host is reached without its host prefix here: the fake API answers on 127.0.0.1.
+        private class PrefixlessClientData : TestClientData, IClientData
+        {
+            public PrefixlessClientData(string baseUrl) : base(baseUrl) { }
+
+            string IClientData.HostName => null;
+        }
+
+        private class DecoratorRegistrations : BaseSimpleInjectorModule
+        {
+            private readonly IHostSettingsProvider hostSettingsProvider;
+
+            public DecoratorRegistrations(ISimpleInjectorRegistrationFactory factory, IHostSettingsProvider hostSettingsProvider) : base(factory)
+            {
+                this.hostSettingsProvider = hostSettingsProvider;
+            }
+
+            // As DecoratorsModule registers the retry decorator, with what it is built from.
+            public override ICollection<IRegistration> GetRegistrations() => new List<IRegistration>
+            {
+                RegistrationsFactory.TypeRegistration<IOperationRetryDecorator, OperationRetryDecorator>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ITaskFactoryHelper, TaskFactoryHelper>(Lifestyle.Singleton),
+                RegistrationsFactory.InstanceRegistration(hostSettingsProvider, Lifestyle.Singleton),
+            };
+        }
+
+        private class Builder : InjectionContainerBuilderBase
+        {
+            public Builder(IInjectionContainer container, ISimpleInjectorRegistrationFactory factory, IHostSettingsProvider hostSettingsProvider)
+                : base(container, new RegistrationsComparer())
+            {
+                Modules.Add(new DecoratorRegistrations(factory, hostSettingsProvider));
+            }
+        }
+
+        // Job F5: a woven call that the server could not serve (503) is retried by the retry decorator that the call
+        // takes from the decorators' container, and returns the answer of the second attempt.
+        [Fact]
+        public void WovenCallIsRetriedAfterServiceUnavailable()
+        {
+            var attempts = 0;
+            using (var server = new FakeApiServer(request => ++attempts == 1
+                ? FakeApiServer.Response.Json("{}", 503)
+                : FakeApiServer.Response.Json("{\"previewUrl\":\"https://preview/1\"}")))
+            {
+                var settings = Settings.Default;
+                var hosts = new HostInfoCollection { new HostInfo { Name = "zentanor.test", IsInternal = "false" } };
+                DecoratorsInjectionContainer.Current = new Builder(ContainerFactory.CreateContainer(), new SimpleInjectorRegistrationFactory(),
+                    new HostSettingsProvider(settings, settings, hosts)).InitializeContainer();
+                var clientData = new PrefixlessClientData(server.BaseUrl);
+                var requestBuilderFactory = new RequestBuilderFactory(clientData);
+                var oAuth = new RestApi(clientData).OAuth;
+                var document = new NdThread.Document(requestBuilderFactory,
+                    new ClientProvider(clientData, oAuth, new OAuthLocker(), new ContextManager<IRestApiContext>()), clientData, new NdThreadUrlFormatHelper());
+
+                var result = document.Preview(new DocumentPreviewRequest { DocumentId = "4812-0001", DocumentVersion = "1" });
+
+                Assert.True(result.IsSuccessful, result.ToString());
+                Assert.Equal(2, server.Requests.Count);
+                Assert.All(server.Requests, request => Assert.EndsWith("/documents/4812-0001/versions/1/preview", request.PathAndQuery));
+            }
+        }
+
+        // The refresh token decorator asks for a retry once when the call was unauthorized, after it renewed the tokens
+        // with the stored refresh token; it asks for no second retry, and none without a stored refresh token.
+        [Fact]
+        public void RefreshTokenDecoratorRenewsTokensOnceOnUnauthorized()
+        {
+            using (var database = new LocalDatabase())
+            using (var server = new FakeApiServer(request => FakeApiServer.Response.Json("{\"access_token\":\"access-2\",\"refresh_token\":\"refresh-2\",\"expires_in\":3600}")))
+            {
+                var settings = Settings.Default;
+                settings.StoreRefreshToken = true;
+                var clientData = new TestClientData(server.BaseUrl);
+                var storage = new AuthenticationStorageAdapter(database.Container, LocalDatabase.CreateCryptographer(), settings);
+                var logger = new RecordingExceptionLogger();
+                var decorator = new RefreshTokenDecorator(storage, clientData, logger, new RestApi(clientData).OAuth, new OAuthLocker());
+                var unauthorized = new OperationResult { Status = OperationStatus.Unauthorized };
+
+                Assert.False(decorator.ShouldRetry(new CallInformation(), new RetryContext { ExecutionResult = unauthorized }));
+                Assert.Empty(server.Requests);
+
+                storage.SaveTokens(new ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse { AccessToken = "access-1", RefreshToken = "refresh-1", ExpiresIn = 3600 }, "client-id");
+                var retryContext = new RetryContext { ExecutionResult = unauthorized };
+
+                Assert.True(decorator.ShouldRetry(new CallInformation(), retryContext));
+                var refresh = server.Requests.Select(request => HttpUtility.ParseQueryString(request.Body)).Single(form => form["grant_type"] == "refresh_token");
+                Assert.Equal("refresh-1", refresh["refresh_token"]);
+                Assert.Equal("access-2", storage.GetAccessToken("client-id"));
+                Assert.Equal("refresh-2", storage.GetRefreshToken("client-id"));
+
+                Assert.False(decorator.ShouldRetry(new CallInformation(), retryContext));
+                Assert.Empty(logger.Logged);
+            }
+        }
+    }
+}
