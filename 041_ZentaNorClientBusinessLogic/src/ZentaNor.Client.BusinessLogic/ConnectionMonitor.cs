@@ -90,7 +90,7 @@ namespace ZentaNor.Client.BusinessLogic
                     return false;
                 }
 
-                var result = user.GetUserInfo();
+                var result = user.GetUserInfo(null);
                 return result.Status != OperationStatus.CommunicationError;
             }
             catch (Exception ex)

@@ -10,6 +10,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V2;
 using System;
 using System.Collections.Concurrent;
+using ConcurrentCollections;
 using System.Threading;
 
 namespace ZentaNor.Client.BusinessLogic.Uploading
