@@ -548,7 +548,7 @@ namespace ZentaNor.Client.Dal
         [TraceLogCall]
         public NdDocumentEchoInfo UpdateNdDocument(string documentId, DocumentInfo info)
         {
-            NdDocumentEchoInfoEntity docRecord;
+            NdDocumentEchoInfo docRecord;
 
             using (var unitOfWork = container.Resolve<IUnitOfWork>())
             {

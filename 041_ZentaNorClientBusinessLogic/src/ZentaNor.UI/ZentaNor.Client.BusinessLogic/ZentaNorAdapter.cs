@@ -20,6 +20,8 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using Newtonsoft.Json;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -6,6 +6,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.BusinessLogic {
     public class CabinetManagementAdapter: ICabinetManagementAdapter, IAreaAwareClass {

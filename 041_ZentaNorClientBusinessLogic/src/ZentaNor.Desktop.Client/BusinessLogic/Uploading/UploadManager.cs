@@ -161,7 +161,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
 					// test case: update file on seconds resolution lvel and touch it
 					long currentUploadTicks = fileInfoHelper.GetLastWriteTimeTicksUtc(sourceFileName);
 					lastUploadedWriteTicks.AddOrUpdate(sourceFileName, s => currentUploadTicks, (s, l) => currentUploadTicks);
-					queuedFiles.Remove(sourceFileName);
+					queuedFiles.TryRemove(sourceFileName);
 					var fileExists = fileInfoHelper.Exists(sourceFileName);
 					var fileLength = fileExists
 						? fileInfoHelper.GetFileSize(sourceFileName)
@@ -324,7 +324,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
 
 				uploadQueue.Dispose();
 			}
-			queuedFiles?.Dispose();
+			queuedFiles?.Clear();
 			GC.SuppressFinalize(this);
 		}
 
@@ -406,7 +406,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
 					uploadObject.UploadCancellation.Cancel();
 				}
 			}
-			queuedFiles?.Remove(fileName);
+			queuedFiles?.TryRemove(fileName);
 		}
 
 		#endregion Public Methods
