@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using ReactiveUI;
-using ZentaNor.Client.Presentation.ViewModels.NavigationSample;
 
 namespace ZentaNor.Client.Presentation.Controls
 {

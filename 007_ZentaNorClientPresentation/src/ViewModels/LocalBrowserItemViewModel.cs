@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Unity.Utility;
-using ZentaNor.Client.Common.Enums;
 using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Common.Models;
-using ZentaNor.Client.Common.Models.UploadDownload;
 using ZentaNor.Client.Presentation.Interfaces;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ValidationRules;
 using System.Windows.Media.Imaging;
 using ValidationResult = Microsoft.Practices.EnterpriseLibrary.Validation.ValidationResult;
 using System.Windows;
-using ZentaNor.Client.Common.Utils;
-using ZentaNor.Rest.Model.DocumentHeaderTypes;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

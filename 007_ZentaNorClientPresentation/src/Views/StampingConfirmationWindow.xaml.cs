@@ -1,7 +1,6 @@
 using System.Windows;
 using ZentaNor.Client.Presentation.Controls;
 using ZentaNor.Client.Presentation.ViewModels;
-using ZentaNor.Client.Presentation.ViewModels.Utility;
 
 namespace ZentaNor.Client.Presentation.Views
 {

@@ -11,7 +11,6 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.StorageItems.Base;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;

@@ -15,7 +15,6 @@ using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Extensions;
-using ZentaNor.Client.Common.Contracts.Helpers;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;

@@ -5,7 +5,6 @@ using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Models;
 
 using ZentaNor.Client.Presentation.ViewModels;
-using ZentaNor.Client.Presentation.ViewModels.Base;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 

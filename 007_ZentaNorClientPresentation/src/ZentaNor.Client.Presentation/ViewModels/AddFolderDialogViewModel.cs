@@ -1,5 +1,4 @@
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Constants;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;

@@ -10,18 +10,13 @@ using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Extensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.ApiEnums;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
-using ZentaNor.Client.Common.Contracts.Net;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Versioning;
 using ZentaNor.Client.Presentation.Views;
-using ZentaNor.Client.Presentation.Views.Base;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
-using ZentaNor.Client.Presentation.Views.Controls.Repository.RepositoryDialog;
 using ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel;
 
 namespace ZentaNor.Client.Presentation.ViewModels

@@ -1,8 +1,6 @@
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.Events;
-using ZentaNor.Client.Common.Contracts.MVVM;
 using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Presentation.Controls;
 using ZentaNor.Client.Presentation.Properties;

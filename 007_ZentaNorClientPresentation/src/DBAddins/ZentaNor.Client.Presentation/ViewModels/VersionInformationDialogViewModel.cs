@@ -1,8 +1,6 @@
 using ZentaNor.Authorization.PKCE.Contracts;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Constants;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Events;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;

@@ -1,7 +1,6 @@
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.VersionItems;
 using ZentaNor.IoC.Interfaces;
 
 using System;

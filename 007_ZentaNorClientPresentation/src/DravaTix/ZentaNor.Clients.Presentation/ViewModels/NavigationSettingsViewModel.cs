@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Helpers;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;

@@ -7,7 +7,6 @@ using System.Reactive.Linq;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.Tools.Templates;
 using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels

@@ -10,7 +10,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Infrastructure;
-using ZentaNor.Client.Presentation.Presenters;
 using ZentaNor.Client.Presentation.Tools;
 using ReactiveUI;
 

@@ -2,7 +2,6 @@ using ZentaNor.Client.Common.Extensions;
 using ReactiveUI;
 using System;
 using System.Collections.Generic;
-using ZentaNor.Client.Common.Extensions.ReactiveUI;
 using System.Linq;
 using ZentaNor.Client.Presentation.Tools;
 

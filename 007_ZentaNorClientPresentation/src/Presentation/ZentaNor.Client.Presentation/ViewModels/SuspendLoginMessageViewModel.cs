@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Media.Imaging;
 using ReactiveUI;
-using ZentaNor.Client.Common.Extensions.ReactiveUI;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Common.Extensions;
-using ZentaNor.Client.Presentation.Controls.CustomControls;
 using System.Collections.Generic;
 using System.Linq;
 

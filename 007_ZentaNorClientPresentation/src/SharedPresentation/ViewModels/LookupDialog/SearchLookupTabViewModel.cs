@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using ZentaNor.Client.Common.Badge.SharedViewModels;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;

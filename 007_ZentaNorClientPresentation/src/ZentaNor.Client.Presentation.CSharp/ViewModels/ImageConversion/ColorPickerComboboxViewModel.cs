@@ -8,7 +8,6 @@ using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Interfaces;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ImageConversion.Messages;
 using ZentaNor.Client.Presentation.Views.ImageConversion;
 using ReactiveUI;
 

@@ -1,4 +1,3 @@
-using ZentaNor.Client.Presentation.ViewModels.DetailsPanel;
 using ReactiveUI;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;

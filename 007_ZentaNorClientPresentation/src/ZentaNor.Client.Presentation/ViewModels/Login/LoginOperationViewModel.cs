@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Windows;
 using ZentaNor.Authorization.PKCE.Models;
 using ZentaNor.Authorization.PKCE.Models.PkceResponseModels;
-using ZentaNor.Client.Common.Contracts.Constants;
 using ZentaNor.Client.Common.Contracts.Extensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.Messages;

@@ -2,9 +2,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
   using ZentaNor.Client.Common.Contracts.Interfaces;
   using ZentaNor.Client.Common.Contracts.Models;
-  using ZentaNor.Client.Common.Contracts.Models.Enums;
   using ZentaNor.Client.Common.Infrastructure;
-  using ZentaNor.Client.Common.Infrastructure.Utils;
   using ZentaNor.Client.Presentation.Helpers;
   using ZentaNor.Client.Presentation.Properties;
   using ZentaNor.Client.Presentation.Tools;

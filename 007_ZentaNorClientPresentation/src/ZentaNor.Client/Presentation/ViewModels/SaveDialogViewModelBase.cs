@@ -22,7 +22,6 @@ using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
-using ZentaNor.Client.Common.Contracts.Interfaces.Enums;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -7,7 +7,6 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
   using ZentaNor.Client.Common.Contracts.Models.Messages.DocumentImport;
   using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
   using ZentaNor.Client.Common.Extensions;
-  using ZentaNor.Client.Presentation.ComponentModel;
   using ZentaNor.Client.Common.Infrastructure;
   using ReactiveUI;
 

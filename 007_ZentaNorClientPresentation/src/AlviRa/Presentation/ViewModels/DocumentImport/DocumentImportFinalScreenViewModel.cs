@@ -16,7 +16,6 @@ using ZentaNor.DocumentImport.Contracts.Interfaces;
 using ZentaNor.DocumentImport.Contracts.Models;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
-using ZentaNor.Client.Presentation.Commands;
 using ZentaNor.Client.Presentation.Properties;
 using ReactiveUI;
 

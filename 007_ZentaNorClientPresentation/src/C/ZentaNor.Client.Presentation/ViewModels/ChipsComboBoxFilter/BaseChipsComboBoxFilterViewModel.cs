@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
-using ZentaNor.Client.Presentation.Factories.Filters;
 using ZentaNor.Client.Presentation.Tools;
 using ReactiveUI;
 

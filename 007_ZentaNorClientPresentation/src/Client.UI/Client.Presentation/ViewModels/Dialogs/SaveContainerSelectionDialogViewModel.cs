@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;

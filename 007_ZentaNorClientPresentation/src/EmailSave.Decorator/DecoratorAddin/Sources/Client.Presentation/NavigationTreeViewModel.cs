@@ -17,7 +17,6 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.Drag;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;

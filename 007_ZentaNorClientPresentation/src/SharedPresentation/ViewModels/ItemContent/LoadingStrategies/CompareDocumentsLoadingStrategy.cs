@@ -7,7 +7,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
-using ZentaNor.Client.Presentation.ViewModels.Search;
 using ZentaNor.Rest.Contracts.Models;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies

@@ -2,7 +2,6 @@ using System.Windows.Media.Imaging;
 using JetBrains.Annotations;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.Commands;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation {
     public class NdDirectoryItemViewModel : ItemViewModel {

@@ -8,7 +8,6 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ChipsComboBoxFilter;
-using ZentaNor.Client.Presentation.ViewModels.DataGridFilter;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;

@@ -2,8 +2,6 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Properties;
-using ZentaNor.Client.Presentation.Common;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.FileBrowser;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media.Imaging;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.FileBrowser;
 using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation

@@ -3,7 +3,6 @@ using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Annotations;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.FileBrowser;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {

@@ -4,7 +4,6 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.Client.Presentation.Annotations;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.FileBrowser;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {

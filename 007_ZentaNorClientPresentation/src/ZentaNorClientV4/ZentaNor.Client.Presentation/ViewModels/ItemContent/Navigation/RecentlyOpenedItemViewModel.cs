@@ -2,7 +2,6 @@ using System.Windows.Media.Imaging;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Annotations;
 using ZentaNor.Client.Presentation.Properties;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.FileBrowser;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {

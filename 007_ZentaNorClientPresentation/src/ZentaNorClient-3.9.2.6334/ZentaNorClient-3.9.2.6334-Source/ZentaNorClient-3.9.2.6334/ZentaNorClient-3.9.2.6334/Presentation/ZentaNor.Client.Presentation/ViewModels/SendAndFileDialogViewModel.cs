@@ -10,11 +10,9 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Logging;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.BaseTypes;
 using ZentaNor.Client.Presentation.Properties;
 
 namespace ZentaNor.Client.Presentation.ViewModels
