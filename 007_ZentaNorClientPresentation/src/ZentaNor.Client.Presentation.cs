@@ -76,7 +76,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
         public List<AddressBarItemViewModel> AddressBarItems {
             get { return addressBaritems; }
             set {
-                this.RaiseAndSetIfChanged(ref addressBaritems, value);
+                this.RaiseAndSetIfChanged(ref addressBaritems, AddressBarItemViewModel.LinkItems(value));
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZentaNor.Client.Common.Interfaces;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Presentation.ViewModels.ActivityCenter;
 using ZentaNor.Client.Presentation.Tools;
 using ReactiveUI;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Linq;
-using ZentaNor.Client.Common.Interfaces;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Presentation.ViewModels.ActivityCenter;
 using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels
@@ -10,14 +11,18 @@ namespace ZentaNor.Client.Presentation.ViewModels
         readonly ObservableAsPropertyHelper<bool> isEmptyPropertyHelper;
         IReactiveDerivedList<DocumentVersionNotificationViewModel> entries;
         string header;
+        string automationId;
+        bool isExpanded = true;
 
         public NotificationsFilterViewModel(
             string header, 
+            string automationId,
             Func<int, bool> dateFilter, 
             IReactiveList<DocumentVersionNotificationViewModel> source,
             IDateTimeHelper dateTimeHelper)
         {
             this.header = header;
+            this.automationId = automationId;
 
             this.entries = source.CreateDerivedCollection(
                 x => x,
@@ -49,6 +54,30 @@ namespace ZentaNor.Client.Presentation.ViewModels
             set
             {
                 this.RaiseAndSetIfChanged(ref this.header, value);
+            }
+        }
+
+        public string AutomationId
+        {
+            get
+            {
+                return this.automationId;
+            }
+            set
+            {
+                this.RaiseAndSetIfChanged(ref this.automationId, value);
+            }
+        }
+
+        public bool IsExpanded
+        {
+            get
+            {
+                return this.isExpanded;
+            }
+            set
+            {
+                this.RaiseAndSetIfChanged(ref this.isExpanded, value);
             }
         }
 

@@ -102,7 +102,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }
             set
             {
-                this.RaiseAndSetIfChanged(ref addressBarItems, value);
+                this.RaiseAndSetIfChanged(ref addressBarItems, AddressBarItemViewModel.LinkItems(value));
             }
         }
 

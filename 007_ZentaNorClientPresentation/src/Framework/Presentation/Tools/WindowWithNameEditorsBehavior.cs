@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;
 using System.Windows.Interactivity;
 using ZentaNor.Client.Common;

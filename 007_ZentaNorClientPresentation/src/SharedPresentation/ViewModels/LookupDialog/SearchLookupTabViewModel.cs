@@ -52,7 +52,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.LookupDialog
                 if (result?.IsSuccessful == true && result?.HasResult == true)
                 {
                     lookupItems.AddRange(result.Result);
-                    lookupItems = lookupItems.OrderBy(item => order == NdLookupOrderByType.BY_DESC ? item.Description : item.Key).ToList();
+                    lookupItems = lookupItems.OrderBy(item => order == NdLookupOrderByType.Description ? item.Description : item.Key).ToList();
                 }
             }
             Items = lookupItems;

@@ -57,6 +57,37 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
         private const string AUTOMATION_DOCUMENT_NAME_FORMAT = "{0}.{1} v.{2} {3}";
 
+        public DocumentVersionNotificationViewModel(IEchoingServiceAdapter echoingServiceAdapter,
+            IExceptionLogger exceptionLogger,
+            IDialogFactory dialogFactory,
+            ViewModelFactory viewModelFactory,
+            IEventStream eventStream,
+            INdFileExplorerAdapter ndFileExplorerAdapter,
+            INotificationsSettingsAdapter notificationsSettingsAdapter,
+            IInjectionContainer container,
+            IKeyboardHelper keyboardHelper,
+            IEnvironmentHelper environmentHelper,
+            ISplunkEventsPublisher splunkEventsPublisher,
+            IDlpRuleChecker dlpRuleChecker,
+            IModifyAccessHelper modifyAccessHelper,
+            IDocumentActualityOfContentConfirmationHelper documentActualityOfContentConfirmationHelper,
+            IDateTimeHelper dateTimeHelper,
+            IDocumentStatusesAdapter documentStatusesAdapter,
+            IEchoingProcess echoingProcess,
+            IDocumentUploaderCleanupService documentUploaderCleanupService)
+            : base(echoingServiceAdapter, exceptionLogger, dialogFactory, viewModelFactory, eventStream, ndFileExplorerAdapter, notificationsSettingsAdapter, container, keyboardHelper, environmentHelper, splunkEventsPublisher, dlpRuleChecker, modifyAccessHelper, documentActualityOfContentConfirmationHelper)
+        {
+            this.dialogFactory = dialogFactory;
+            this.exceptionLogger = exceptionLogger;
+            this.eventStream = eventStream;
+            this.dateTimeHelper = dateTimeHelper;
+            this.documentStatusesAdapter = documentStatusesAdapter;
+            this.echoingProcess = echoingProcess;
+            this.container = container;
+            this.documentUploaderCleanupService = documentUploaderCleanupService;
+            messagesProcessingSemaphore = new SemaphoreSlim(1, 1);
+        }
+
         public void Initialize(string envelopeId, int versionNumber, string versionLabel)
         {
             VersionLabel = versionLabel;
