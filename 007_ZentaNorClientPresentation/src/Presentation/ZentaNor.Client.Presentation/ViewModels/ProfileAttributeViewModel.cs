@@ -13,7 +13,6 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using DecoratorAddin.Infrastructure.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Extensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Windows.Media.Imaging;
-using DocumentState = ZentaNor.Client.Presentation.ViewModels.CheckInOutControlViewModel.DocumentState;
 using ZentaNor.Client.Common.Contracts;
 
 namespace ZentaNor.Client.Presentation.Tools

@@ -35,8 +35,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent
             else if (Model?.IsCheckedOut == true)
             {
                 itemStatusImage = documentStateImageProvider.GetImage(Model.SelfCheckedout
-                                          ? DocumentState.DocumentSelfCheckout
-                                          : DocumentState.DocumentCheckout);
+                                          ? DocumentState.SelfCheckedOut
+                                          : DocumentState.CheckedOut);
             }
 
             ProfileAttributeShorts = model?.ProfileAttributesShort?.ToDictionary(attribute => attribute.Id)
@@ -66,8 +66,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent
             else if (Model?.IsCheckedOut == true)
             {
                 ItemStatusImage = documentStateImageProvider.GetImage(Model.SelfCheckedout
-                                          ? DocumentState.DocumentSelfCheckout
-                                          : DocumentState.DocumentCheckout);
+                                          ? DocumentState.SelfCheckedOut
+                                          : DocumentState.CheckedOut);
             }
             else
                 ItemStatusImage = null;
