@@ -5,7 +5,7 @@ namespace ZentaNor.Client.Presentation
 {
     public static class VisualTreeChildAccessHelper
     {
-        public static T GetChildOfType<T>(DependencyObject depObj) where T : DependencyObject
+        public static T GetChildOfType<T>(this DependencyObject depObj) where T : DependencyObject
         {
             if (depObj == null) return default(T);
 
