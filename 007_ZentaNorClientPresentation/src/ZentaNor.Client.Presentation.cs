@@ -22,6 +22,7 @@ using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Presentation.ViewModels {
     public abstract class BaseRepositoryBrowserViewModel : ViewModelReactiveObject {

@@ -10,6 +10,7 @@ using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Extensions;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Presentation.ViewModels.OpenedDocuments
 {

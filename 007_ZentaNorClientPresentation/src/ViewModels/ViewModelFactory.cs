@@ -26,6 +26,8 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ReactiveUI;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
+using FileItemViewModel = ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.FileItemViewModel;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -38,6 +38,21 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
+using OverwriteConfirmationResult = ZentaNor.Client.Common.Contracts.Enums.OverwriteConfirmationResult;
+using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using StorageItemType = ZentaNor.Client.Common.Contracts.Models.StorageItemType;
+using SavingProcessState = ZentaNor.Client.Common.Contracts.Models.SavingProcessState;
+using NdDirectoryMetadata = ZentaNor.Client.Common.Contracts.Models.NdDirectoryMetadata;
+using DocumentTypeFilterItem = ZentaNor.Client.Common.Contracts.Models.DocumentTypeFilterItem;
+using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
+using CabinetMetadata = ZentaNor.Client.Common.Contracts.Models.CabinetMetadata;
+using SaveModel = ZentaNor.Client.Common.Contracts.Models.SaveModel;
+using NotifyStatusModel = ZentaNor.Client.Common.Contracts.Models.NotifyStatusModel;
+using NotificationStatus = ZentaNor.Client.Common.Contracts.Models.NotificationStatus;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
+using DialogVisualParameters = ZentaNor.Client.Common.Contracts.Models.DialogVisualParameters;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

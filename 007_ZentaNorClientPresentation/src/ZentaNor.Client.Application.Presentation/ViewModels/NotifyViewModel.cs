@@ -26,6 +26,10 @@ using ZentaNor.Client.Presentation.ViewModels.OpenedDocuments;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
+using AddinStateAction = ZentaNor.Client.Common.Contracts.Enums.AddinStateAction;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
+using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -14,6 +14,7 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
+using DlpRuleCheckResult = ZentaNor.Client.Common.Contracts.Models.DlpRuleCheckResult;
 
 namespace ZentaNor.Client.Presentation.Helpers
 {

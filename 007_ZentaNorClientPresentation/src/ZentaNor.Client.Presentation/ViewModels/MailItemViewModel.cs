@@ -14,6 +14,7 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using System.IO;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

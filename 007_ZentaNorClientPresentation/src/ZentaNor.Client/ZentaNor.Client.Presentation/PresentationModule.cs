@@ -19,6 +19,7 @@ using ReactiveUI;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
+using FileNameValidator = ZentaNor.Client.Common.Helpers.FileNameValidator;
 
 namespace ZentaNor.Client.Presentation
 {

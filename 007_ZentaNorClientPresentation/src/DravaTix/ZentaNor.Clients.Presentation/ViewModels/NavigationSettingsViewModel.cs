@@ -11,6 +11,7 @@ using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

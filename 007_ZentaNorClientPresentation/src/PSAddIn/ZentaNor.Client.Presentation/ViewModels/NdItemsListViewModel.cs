@@ -35,6 +35,7 @@ using ZentaNor.Logger;
 using ReactiveUI;
 using DocumentModel = ZentaNor.Client.Common.Contracts.Infrastructure.DocumentModel;
 using FileHelper = ZentaNor.Client.Presentation.Helpers.FileHelper;
+using WorkspacesViewTypes = ZentaNor.Client.Common.Contracts.Infrastructure.WorkspacesViewTypes;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

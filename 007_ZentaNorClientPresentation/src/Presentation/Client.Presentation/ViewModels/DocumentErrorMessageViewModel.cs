@@ -12,6 +12,7 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
 using ReactiveUI;
+using FileNameInfo = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -15,6 +15,7 @@ using ZentaNor.Client.COM;
 using ZentaNor.Client.Presentation.Properties;
 using ReactiveUI;
 using UserInfo = ZentaNor.Client.Common.Contracts.Models.UserInfo;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

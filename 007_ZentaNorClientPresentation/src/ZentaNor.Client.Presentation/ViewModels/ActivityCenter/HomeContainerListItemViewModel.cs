@@ -20,6 +20,7 @@ using System.Reactive;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter;

@@ -13,6 +13,7 @@ using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ReactiveUI;
 using SimpleInjector;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

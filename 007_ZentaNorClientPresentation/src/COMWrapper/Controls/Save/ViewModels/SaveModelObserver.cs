@@ -13,6 +13,7 @@ using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Enums;
 using Resources = ZentaNor.Client.Common.Properties.Resources;
+using ValidationResult = Microsoft.Practices.EnterpriseLibrary.Validation.ValidationResult;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -17,6 +17,7 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -22,6 +22,8 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
 using OptionalAttributes = ZentaNor.Rest.Contracts.Enums.V2.OptionalAttributes;
+using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 {

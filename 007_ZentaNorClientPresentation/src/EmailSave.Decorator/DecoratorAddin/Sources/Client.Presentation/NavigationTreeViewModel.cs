@@ -24,6 +24,7 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
 using ObservableExtensions = ZentaNor.Client.Presentation.Tools.ObservableExtensions;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

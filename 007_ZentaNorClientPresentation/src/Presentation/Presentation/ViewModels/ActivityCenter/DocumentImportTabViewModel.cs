@@ -32,6 +32,8 @@ using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Presentation.Interfaces;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Rest.Contracts.Models.V1;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
+using DialogResult = ZentaNor.Client.Common.Contracts.Models.DialogResult;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {

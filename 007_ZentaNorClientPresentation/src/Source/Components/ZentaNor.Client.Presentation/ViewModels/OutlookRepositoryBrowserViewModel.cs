@@ -33,6 +33,8 @@ using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

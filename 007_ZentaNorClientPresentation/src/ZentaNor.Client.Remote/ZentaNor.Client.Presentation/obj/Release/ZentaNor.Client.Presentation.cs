@@ -182,7 +182,7 @@ namespace ZentaNor.Client.Presentation {
             // block current thread while login process is not finished
             this.loginProcessLocker.Wait();
             // prevent everyone to enter login process until the current one finish
-            this.loginProcessLocker.ResetIfSet();
+            ZentaNor.Decorators.Extensions.ManualResetEventSlimExtensions.ResetIfSet(this.loginProcessLocker);
         }
         
         public void ExitLoginProcess()
@@ -456,7 +456,7 @@ namespace ZentaNor.Client.Presentation {
                 return;
             }
             
-            string top = saveStatus == ZentaNor.Client.Common.Contracts.Models.SaveStatus.Saving ? ZentaNor.Client.Presentation.Properties.Resources.DocumentAttachmentUploadingMessage : ZentaNor.Client.Presentation.Properties.Resources.DocumentAttachmentUploadedMessage;
+            string top = saveStatus == ZentaNor.Client.Common.Contracts.Models.SaveStatus.Uploading ? ZentaNor.Client.Presentation.Properties.Resources.DocumentAttachmentUploadingMessage : ZentaNor.Client.Presentation.Properties.Resources.DocumentAttachmentUploadedMessage;
             string text = attachmentName + System.Environment.NewLine + top;
 
             this.notificationIcon.Value.ShowBalloonTip(NotificationTimeout, ZentaNor.Client.Presentation.Properties.Resources.ZentaNor, text, System.Windows.Forms.ToolTipIcon.Info);

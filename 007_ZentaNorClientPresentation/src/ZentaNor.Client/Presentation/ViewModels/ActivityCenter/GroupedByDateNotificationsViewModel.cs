@@ -25,6 +25,7 @@ using Resources = ZentaNor.Client.Presentation.Properties.Resources;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {

@@ -23,6 +23,8 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.EmailData.Contracts;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
+using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {

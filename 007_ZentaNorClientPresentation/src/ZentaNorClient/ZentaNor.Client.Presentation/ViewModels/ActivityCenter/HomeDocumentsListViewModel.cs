@@ -1,5 +1,3 @@
-extern alias netfx;
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +17,7 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ReactiveUI;
-using netfx::System.Reactive;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 using CommonResources = ZentaNor.Client.Presentation.Properties.Resources;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter

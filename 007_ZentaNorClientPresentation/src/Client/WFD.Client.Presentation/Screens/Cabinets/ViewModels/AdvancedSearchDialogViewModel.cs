@@ -19,6 +19,8 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
+using FileNameInfo = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameInfo;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -14,6 +14,7 @@ using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.Properties;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
