@@ -14,7 +14,6 @@ using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ReactiveUI;
-using C = ZentaNor.Client.Common.Contracts.Constants;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -29,7 +28,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         {SortDescending = CurrentSortColumnInfo.SortDirection, SortField = CurrentSortColumnInfo.SortField.Value};
                 }
 
-                var items = await itemContentProvider.GetContent(directory, sort && sortingInfo == null, sortingInfo: sortingInfo, operationId: operationId, cancellationToken: cancellationTokenSource.Token);
+                var items = await itemContentProvider.GetContent(directory, sort && sortingInfo == null, sortingInfo: sortingInfo, itemTypesToIgnore: null, operationId: operationId, token: cancellationTokenSource.Token);
                 var newContent = new LoadDirectoryContentResult
                 {
                     IsResultOfLoadingNewPortionOfItems = isResultOfLoadingNewPortionOfItems,

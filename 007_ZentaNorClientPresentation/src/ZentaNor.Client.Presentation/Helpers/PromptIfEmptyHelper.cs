@@ -11,7 +11,6 @@ namespace ZentaNor.Client.Presentation.Helpers
     using Interfaces;
     using Properties;
     using ViewModels;
-    using ViewModels.Base;
     using Views;
 
     public class PromptIfEmptyHelper : IPromptIfEmptyHelper

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
+using ItemViewModel = ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.ItemViewModel;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -210,12 +210,12 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 if (checkedVersionsAndAttachments != null)
                 {
                     needToWarn = checkedVersionsAndAttachments.Versions
-                        .Where(i => !i.Extension.IsSupportedExtension()).ToList().Any();
+                        .Where(i => !PdfConversionHelper.IsSupportedExtension(i.Extension)).ToList().Any();
                 }
                 else
                 {
                     needToWarn = selectedFiles
-                        .Where(i => !i.Model.Extension.IsSupportedExtension()).ToList().Any();
+                        .Where(i => !PdfConversionHelper.IsSupportedExtension(i.Model.Extension)).ToList().Any();
                 }
 
                 if (needToWarn)

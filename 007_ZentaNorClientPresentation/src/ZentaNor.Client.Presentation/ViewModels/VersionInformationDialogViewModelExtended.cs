@@ -16,5 +16,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
         }
 
         public string AutomationIdPrefix { get; set; }
+
+        /// <summary>Gets or sets whether the document's profile was changed through the dialog.</summary>
+        public bool WereProfileAttributeChanged { get; protected set; }
     }
 }

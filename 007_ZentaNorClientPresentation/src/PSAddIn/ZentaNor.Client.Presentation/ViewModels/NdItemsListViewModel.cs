@@ -33,8 +33,6 @@ using ZentaNor.DocumentUploader.Contracts.Models;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Logger;
 using ReactiveUI;
-using DocumentModel = ZentaNor.Client.Common.Contracts.Infrastructure.DocumentModel;
-using FileHelper = ZentaNor.Client.Presentation.Helpers.FileHelper;
 using WorkspacesViewTypes = ZentaNor.Client.Common.Contracts.Infrastructure.WorkspacesViewTypes;
 
 namespace ZentaNor.Client.Presentation.ViewModels
@@ -157,11 +155,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     return Observable
                         .FromAsync(() =>
                         {
-                            return NdDataService.Get<NdVersionList>(SelectedItem.GetDocVersionsOrAttachmentsLink());
+                            return System.Threading.Tasks.Task.Run(() => ndFileExplorerAdapter.GetVersionsList(SelectedItem.Model.Id));
                         })
                         .Catch<OperationResult<NdVersionList>, Exception>(ex =>
                         {
-                            return Observable.Return(new OperationResult<NdVersionList>() { Success = false, Exceptions = new Rest.Contracts.Models.Common.Exception[] { new(ex) }, StatusCode = HttpStatusCode.InternalServerError });
+                            return Observable.Return(new OperationResult(ex.Message, Rest.Contracts.Enums.OperationStatus.Failed, (int)HttpStatusCode.InternalServerError).ToEmptyResult<NdVersionList>());
                         }).Select(operationResult =>
                         {
                             return Tuple.Create(operationResult, (Exception)null);

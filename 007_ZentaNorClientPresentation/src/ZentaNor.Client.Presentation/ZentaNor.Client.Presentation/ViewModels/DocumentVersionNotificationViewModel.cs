@@ -14,6 +14,7 @@ using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.Views;
 using ReactiveUI;
 using System.Reactive;
+using EntryNameViewModel = ZentaNor.Client.Presentation.ViewModels.Renaming.EntryNameViewModel;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -198,7 +199,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             set { this.RaiseAndSetIfChanged(ref document, value); }
         }
 
-        public ZentaNor.Client.Presentation.ViewModels.EntryNameViewModel DocumentNameViewModel
+        public ZentaNor.Client.Presentation.ViewModels.Renaming.EntryNameViewModel DocumentNameViewModel
         {
             get { return documentNameViewModel; }
             set { this.RaiseAndSetIfChanged(ref documentNameViewModel, value); }

@@ -13,7 +13,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Extensions;
 using ReactiveUI;
-using IView = ZentaNor.Client.Common.Contracts.Interfaces.IView;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Properties;

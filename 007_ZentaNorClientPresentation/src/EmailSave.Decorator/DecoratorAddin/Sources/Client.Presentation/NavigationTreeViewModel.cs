@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using System.Reactive.Windows.Threading;
 using System.Threading;
 using System.Threading.Tasks;
 using GongSolutions.Wpf.DragDrop;

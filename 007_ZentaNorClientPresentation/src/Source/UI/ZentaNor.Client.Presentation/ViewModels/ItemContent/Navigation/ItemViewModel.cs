@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {
     public abstract partial class ItemViewModel : FlatTreeItemViewModel<ItemViewModel>
     {
-        private readonly WaitItemViewModel dummyChild = new WaitItemViewModel();
+        private static readonly WaitItemViewModel dummyChild = new WaitItemViewModel();
         private readonly SynchronizedObservableCollection<ItemViewModel> children;
         private readonly Lazy<BitmapSource> image;
         private readonly Lazy<BitmapSource> largeImage;

@@ -90,5 +90,11 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent
 		public bool HasAttachments { get; protected set; }
 
 		public bool ShowRepositoryInPath { get; set; }
+
+		/// <summary>Gets whether the entry has no repository item behind it (nothing that the profile describes, so nothing to print).</summary>
+		public bool IsUnsupportedByStandardProfile => Model == null;
+
+		/// <summary>Gets or sets how many versions and attachments of the item are loaded for its context menu (0: not loaded yet).</summary>
+		public int CurrentVersionsAndAttachmentsCount { get; set; }
 	}
 }
