@@ -15,7 +15,7 @@ namespace ZentaNor.Client.Presentation.Infrastructure
         {
             LocationCabinetInfo = locationCabinetInfo;
             LocationCabinetMetadata = locationCabinetMetadata;
-            CabinetSettings = cabinetSettings;
+            LocationCabinetSettings = cabinetSettings;
             LocationProfile = locationProfile;
             DocumentInfo = documentInfo;
             AllowClosedAttributes = allowClosedAttributes;
@@ -25,7 +25,7 @@ namespace ZentaNor.Client.Presentation.Infrastructure
 
         public CabinetMetadata LocationCabinetMetadata { get; }
 
-        public NdCabinetSettings CabinetSettings { get; }
+        public NdCabinetSettings LocationCabinetSettings { get; }
 
         public List<ProfileAttribute> LocationProfile { get; }
 

@@ -12,6 +12,12 @@ namespace ZentaNor.Client.Presentation.Tools
     {
         public override event NotifyCollectionChangedEventHandler CollectionChanged;
 
+        /// <summary>Tells the collection's listeners that the selection it stands for changed (a reset).</summary>
+        public void SelectedItemsChanged(object change)
+        {
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             var collectionChanged = CollectionChanged;

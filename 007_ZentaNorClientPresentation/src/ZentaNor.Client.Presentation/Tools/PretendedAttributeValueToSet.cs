@@ -13,6 +13,9 @@ namespace ZentaNor.Client.Presentation.Tools
 
         public string PretendedValue { get; set; }
 
+        /// <summary>Gets or sets the parent attribute's value the typed value is looked up under (null: the parent's current value).</summary>
+        public string ParentForPretendedValue { get; set; }
+
         /// <summary>Gets or sets whether the typed value may match the start of a lookup value only.</summary>
         public bool PartialSearch { get; set; }
 

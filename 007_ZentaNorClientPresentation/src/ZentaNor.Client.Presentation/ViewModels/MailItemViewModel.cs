@@ -291,7 +291,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public void ApplySelectionRule(QuickSelectionRule selectionRule)
         {
-            if (selectionRule == QuickSelectionRule.AllMails)
+            if (selectionRule == QuickSelectionRule.Messages)
             {
                 IsChecked = true;
 
@@ -306,7 +306,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public void CancelSelectionRule(QuickSelectionRule selectionRule)
         {
-            if (selectionRule == QuickSelectionRule.AllMails)
+            if (selectionRule == QuickSelectionRule.Messages)
             {
                 IsChecked = false;
 

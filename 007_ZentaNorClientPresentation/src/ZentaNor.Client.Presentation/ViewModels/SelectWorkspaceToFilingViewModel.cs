@@ -125,14 +125,14 @@ namespace ZentaNor.Client.Presentation.ViewModels {
         }
 
         public bool UseBeginWithSearch {
-            get => useBeginWithSearch;
-            set => useBeginWithSearch = value;
+            get => enableLookup;
+            set => enableLookup = value;
         }
         
         public bool IncludeClosedItems
         {
-            get => includeClosedItems;
-            set => includeClosedItems = value;
+            get => allowClosedLookupValues;
+            set => allowClosedLookupValues = value;
         }
     }
 }

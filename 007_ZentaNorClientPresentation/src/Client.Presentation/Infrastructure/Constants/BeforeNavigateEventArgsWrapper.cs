@@ -7,7 +7,7 @@ namespace ZentaNor.Client.Presentation.Infrastructure
     [Serializable]
     public delegate void LoginBeforeNavigateHandler(object sender, BeforeNavigateEventArgsWrapper e);
 
-    public class BeforeNavigateEventArgsWrapper : EventArgs
+    public partial class BeforeNavigateEventArgsWrapper : EventArgs
     {
         public string Url { get; set; }
         public int HttpResponseCode { get; set; }

@@ -27,8 +27,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
     public void InitializeViewModel(StorageItemInfo cabinet, bool useBeginWithSearch = true, bool includeClosedItems = true)
     {
       SelectedCabinet = cabinet;
-      _searchTypeUseBeginWith = useBeginWithSearch;
-      _includeClosedItems     = includeClosedItems;
+      enableLookup = useBeginWithSearch;
+      allowClosedLookupValues = includeClosedItems;
     }
 
     protected override OperationResult<StorageItemInfo> CreateWorkspace(string cabinetId, string parentAttributeValue, string childAttributeValue)

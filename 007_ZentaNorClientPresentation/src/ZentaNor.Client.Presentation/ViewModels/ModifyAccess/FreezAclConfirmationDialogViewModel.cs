@@ -14,12 +14,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
             ConfirmCommand = ReactiveCommand.Create()
                 .OnExecuteCompletedSafe(_ =>
                 {
-                    IsConfirmed = true;
+                    FreezeAccessList = true;
                     CloseDialogCommand?.Execute(true);
                 }, exceptionLogger);
         }
 
-        public bool IsConfirmed { get; private set; }
+        public bool FreezeAccessList { get; private set; }
 
         public IReactiveCommand<object> ConfirmCommand { get; }
     }

@@ -83,8 +83,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 		{
 			this.repositories = repositories;
 			this.currentNavigatedItem = currentNavigatedItem;
-			this.useBeginWithSearch = useBeginWithSearch;
-			this.includeClosedItems = includeClosedItems;
+			this.enableLookup = useBeginWithSearch;
+			this.allowClosedLookupValues = includeClosedItems;
 		}
 
 		protected override void InitializeDialogParameters()
