@@ -8,6 +8,7 @@ using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
+using DataTransferEventArgs = System.Windows.Data.DataTransferEventArgs;
 
 namespace ZentaNor.Client.Presentation.Controls
 {

@@ -67,6 +67,8 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string CompareDocumentsInvalidExtensionError => "Compare documents invalid extension error.";
         public static string ComparedDocumentsItemName => "Compared documents item";
         public static string ComparisonDocumentPathTooLong => "Comparison document path too long";
+        public static string ComrasionOf2DocumentsDescriptionFormat => "Comparison of {0} and {1}";
+        public static string ComrasionOf2DocumentsVerionsDescriptionFormat => "Comparison of {0} versions {1} and {2}";
         public static string ConfirmLeavingSecuredLinksText => "Confirm leaving secured links";
         public static string ConfirmNotOpeningLatestAndOfficialVersionMessage => "Confirm not opening latest and official version.";
         public static string ConfirmNotOpeningLatestVersionMessage => "Confirm not opening latest version.";
@@ -79,6 +81,7 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string ContainerLinkHasBeenCopied => "The location link has been copied to the clipboard.";
         public static string ContainerProfileDetailsReadOnlyToolTip => "Container profile details read only tool tip";
         public static string ContinueButtonCaption => "Continue";
+        public static string ContinueSaveButtonCaption => "Continue saving";
         public static string ConvertToPDFCaptionAddition => "Convert to PDF caption addition";
         public static string CopyContainerId => "The location ID has been copied to the clipboard.";
         public static string CopyMultipleIds => "The document IDs have been copied to the clipboard.";
@@ -347,6 +350,8 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string RecentlyOpenedDocumentsWording => "Recently opened documents wording";
         public static string RecentlyOpenedTitle => "Recently opened";
         public static string RenviDexComparison => "ZentaNor comparison";
+        public static string RequiredAttributesConfirmation => "The following required profile attributes are empty:{0}\r\n\r\nDo you want to continue?";
+        public static string ReturnButtonCaption => "Return";
         public static string RevisedDocumentCaption => "Revised document";
         public static string RgbColorFormatText => "Rgb color";
         public static string RleDataCompressionText => "Rle data compression";

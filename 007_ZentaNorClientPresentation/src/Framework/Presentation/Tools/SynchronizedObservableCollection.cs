@@ -57,7 +57,7 @@ namespace ZentaNor.Client.Presentation.Tools
                 base.RemoveItem(index);
         }
 
-        public IEnumerable<T> ToListSafe()
+        public List<T> ToListSafe()
         {
             lock (@lock)
                 return this.ToList();

@@ -10,7 +10,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
     public class MultiCheckedCollectionViewModel : ReactiveObject
     {
         private const string CHECKED_FIELD_NAME = nameof(BaseListItemViewModel.IsChecked);
-        private const string MULTI_CHECKED_FIELD_NAME = nameof(OpenItemViewModel.IsMultiChecked);
+        private const string MULTI_CHECKED_FIELD_NAME = nameof(BaseListItemViewModel.IsMultiChecked);
 
         public ReactiveList<BaseListItemViewModel> Items
         {

@@ -1245,7 +1245,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         #region Public methods
 
-        public void DisableProfileAttribute(string disabledTooltip, bool isDisabeledAsWorkspaceBasedAttribute, bool ignoreValidation = false)
+        public void DisableProfileAttribute(string disabledTooltip = null, bool isDisabeledAsWorkspaceBasedAttribute = false, bool ignoreValidation = false)
         {
             IsDisabeledAsWorkspaceBasedAttribute = isDisabeledAsWorkspaceBasedAttribute;
             DisabledTooltip = disabledTooltip;

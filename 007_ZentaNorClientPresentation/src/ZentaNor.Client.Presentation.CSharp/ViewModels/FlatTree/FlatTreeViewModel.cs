@@ -183,10 +183,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.FlatTree
 							ShowChildItems(item);
 						}
 
-						if (ChildItems != null)
+						if (item.Children != null)
 						{
-							ChildItems.CollectionChanged -= ChildItemsOnCollectionChanged;
-							ChildItems.CollectionChanged += ChildItemsOnCollectionChanged;
+							item.Children.CollectionChanged -= ChildItemsOnCollectionChanged;
+							item.Children.CollectionChanged += ChildItemsOnCollectionChanged;
 						}
 					}
 				});

@@ -277,7 +277,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                 {
                                     var list = versionsListResult.Result.Items.Select(i =>
                                     {
-                                        var version = new VersionItemViewModel(i, document.Document)
+                                        var version = new VersionItemViewModel(i, document.Document, DocumentTypeFilter)
                                         {
                                             ShowVersionInfoCommand = ReactiveCommand.Create()
                                         };
@@ -341,7 +341,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                 if (_ != null && _.HasResult)
                                 {
                                     attachmentsList = new List<AttachmentItemViewModel>(
-                                        _.Result.Select(a => new AttachmentItemViewModel(a, exceptionLogger)
+                                        _.Result.Select(a => new AttachmentItemViewModel(a, exceptionLogger, DocumentTypeFilter)
                                         {
                                             FileItemId = document.Document.Model.Id,
                                             FileItemIdentifier = document.Document.Model.Identifier

@@ -144,7 +144,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
                 }
                 catch (Exception exception)
                 {
-                    exceptionLogger.Log(exception, filterUnimportant: true, showToUser: false);
+                    exceptionLogger.Log(exception, true, false);
                     ShowLoadingError(result);
                     return result;
                 }

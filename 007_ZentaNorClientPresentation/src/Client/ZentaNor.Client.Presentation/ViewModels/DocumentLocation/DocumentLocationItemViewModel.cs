@@ -33,7 +33,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentLocation
         public BitmapSource Image => image.Value;
         public int Level => parent != null ? parent.Level + 1 : 0;
         public int Indent => 19;
-        public bool Enabled => model != null && model.Type != NdPathItemType.RepositoryTopLevelTenant;
+        public bool Enabled => model != null && model.Type != StorageItemType.Repository;
 
         public string AutomationId => parent == null ? Model?.Id : $"{parent.AutomationId}>{Model?.Id}";
     }

@@ -35,7 +35,7 @@ using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
-  public abstract class BaseNavigationTreeViewModel : FlatTree.FlatTreeViewModel<ItemViewModel>
+  public abstract partial class BaseNavigationTreeViewModel : FlatTree.FlatTreeViewModel<ItemViewModel>
   {
     private readonly INdFileExplorerAdapter ndFileExplorerAdapter;
     private readonly ViewModelFactory viewModelFactory;
@@ -266,7 +266,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         return null;
       }
 
-      var repositoryCabinets = repository.Children;
+      IEnumerable<ItemViewModel> repositoryCabinets = repository.Children;
       repository.IsExpanded = true;
 
       if (!repository.WasChildrenListExpanded)

@@ -196,7 +196,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                         }
                         catch (Exception ex)
                         {
-                            if (registrySettingsReader.ReadBooleanValue(SUPPRESS_SECURE_LINK_COPY_ERROR_SETTING))
+                            if (registrySettingsReader.ReadBooleanValue(SUPPRESS_SECURE_LINK_COPY_ERROR_SETTING, false))
                             {
                                 exceptionLogger.Log(ex);
                             }
@@ -231,7 +231,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                      }
                      catch (Exception ex)
                      {
-                         if (registrySettingsReader.ReadBooleanValue(SUPPRESS_SECURE_LINK_COPY_ERROR_SETTING))
+                         if (registrySettingsReader.ReadBooleanValue(SUPPRESS_SECURE_LINK_COPY_ERROR_SETTING, false))
                          {
                              exceptionLogger.Log(ex);
                          }
@@ -290,7 +290,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                     }
 
                     dialogFactory.ShowMessageBox(Resources.FailedToCreateSecuredLinksEmail, Resources.ErrorCaption,
-                        MessageBoxButton.OK);
+                        MessageBoxButton.OK, MessageBoxImage.Error);
                 }, exceptionLogger)
                 .DisposeWith(this);
 
