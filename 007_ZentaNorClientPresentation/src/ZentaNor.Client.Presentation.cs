@@ -228,7 +228,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
                               }
 
                               ItemViewModel loadedSearchContainer =
-                                  await this.NavigationTreeViewModel.NavigateToSearchContainer(this.SearchViewModel.SearchContainer, wasSearchContainerChanged: wasSearchContainerChanged);
+                                  await this.NavigationTreeViewModel.NavigateToSearchContainer(this.SearchViewModel.SearchContainer, forceCabinetNavigation: wasSearchContainerChanged);
                               if (wasSearchContainerChanged) {
                                   this.SearchViewModel.InitializeSearchContainer(loadedSearchContainer);
                               }

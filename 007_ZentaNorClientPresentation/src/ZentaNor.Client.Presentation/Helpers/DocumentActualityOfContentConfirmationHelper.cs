@@ -138,7 +138,7 @@ namespace ZentaNor.Client.Presentation.Helpers
                 var checkResult = dlpRuleChecker.CheckRule(
                     new EnvelopeIdDescription { StringRepresentation = documentId, VersionNumber = versionData.VersionInfo.Number },
                     DlpRules.AttachDocument);
-                if (!checkResult.IsSuccessful || !checkResult.Result.RulePermitted)
+                if (!checkResult.IsSuccessful || !checkResult.Result.HasPassed)
                 {
                     DlpHelper.ShowViolationMessage(checkResult.Result, dialogFactory);
                     return false;

@@ -16,6 +16,7 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ReactiveUI;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {
@@ -160,7 +161,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
         private bool IsPermittedByDlp(DlpRules rule)
         {
             var checkResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = EnvelopeId, VersionNumber = GetEmailVersionNumber() }, rule);
-            if (checkResult.IsSuccessful && checkResult.Result.RulePermitted)
+            if (checkResult.IsSuccessful && checkResult.Result.HasPassed)
             {
                 return true;
             }

@@ -82,7 +82,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.Renaming
         public bool IsRenamingInProgress
         {
             get { return isRenamingInProgress; }
-            private set { this.RaiseAndSetIfChanged(ref isRenamingInProgress, value); }
+            set { this.RaiseAndSetIfChanged(ref isRenamingInProgress, value); }
         }
 
         public bool IsFocusInTextBox

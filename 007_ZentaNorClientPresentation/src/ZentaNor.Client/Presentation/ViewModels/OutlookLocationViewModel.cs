@@ -227,7 +227,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     ProfileTemplatesViewModel.InitializeProfileTemplates(result.LocationCabinetMetadata.Id, result.ProfileTemplates);
                     SecurityTemplatesViewModel.LoadSecurityTemplates(result.LocationCabinetMetadata.Id, Location.Model);
                     bool isMaintained = false;
-                    if(suggestedLocationsLoadingData.RetainProfileAttributesMode != RetainProfileAttributeMode.None)
+                    if(suggestedLocationsLoadingData.RetainProfileAttributesMode != RetainProfileAttributeMode.DoNotRetain)
                     {
                         var maintainedProfileAttributes = NdFileExplorerAdapter.GetLocationRetainedAttributes(suggestedLocationsLoadingData.EmailAddress, Location.Id);
                         if(maintainedProfileAttributes?.HasResult == true)

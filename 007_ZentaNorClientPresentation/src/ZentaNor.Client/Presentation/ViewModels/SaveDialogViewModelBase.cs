@@ -390,7 +390,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             bool profileAttributesApplied = false;
             if (!String.IsNullOrEmpty(suggestedLocationsLoadingData?.EmailAddress) && Model.SelectedDirectoryModel != null)
             {
-                if (suggestedLocationsLoadingData?.RetainProfileAttributesMode != RetainProfileAttributesMode.False)
+                if (suggestedLocationsLoadingData?.RetainProfileAttributesMode != RetainProfileAttributeMode.DoNotRetain)
                 {
                     OperationResult<NdProfileTemplate> result =
                         ndFileExplorerAdapter.GetLocationRetainedAttributes(

@@ -160,7 +160,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             NdDocumentPreviewPanelViewModel.PreviewNotLoadedCaption = Resources.PreviewIsUnavaliable;
 
-            InitializeComponents(navigationTreeViewModel, ndItemsListViewModel, searchViewModel);
+            InitializeComponents(navigationTreeViewModel, ndItemsListViewModel, searchViewModel, null);
 
             ndItemsListViewModel.OnDirectorySelected = ReactiveCommandHelper.CreateSyncCommand((item) =>
             {
