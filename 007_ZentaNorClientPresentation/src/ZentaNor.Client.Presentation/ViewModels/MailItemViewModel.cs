@@ -14,6 +14,7 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using System.IO;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -290,7 +291,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public void ApplySelectionRule(QuickSelectionRule selectionRule)
         {
-            if (selectionRule == QuickSelectionRule.AllMails)
+            if (selectionRule == QuickSelectionRule.Messages)
             {
                 IsChecked = true;
 
@@ -305,7 +306,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public void CancelSelectionRule(QuickSelectionRule selectionRule)
         {
-            if (selectionRule == QuickSelectionRule.AllMails)
+            if (selectionRule == QuickSelectionRule.Messages)
             {
                 IsChecked = false;
 

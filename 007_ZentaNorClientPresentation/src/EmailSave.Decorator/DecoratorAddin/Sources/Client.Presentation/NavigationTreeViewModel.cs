@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using System.Reactive.Windows.Threading;
 using System.Threading;
 using System.Threading.Tasks;
 using GongSolutions.Wpf.DragDrop;
@@ -17,7 +16,6 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.Drag;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;
@@ -25,6 +23,7 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
 using ObservableExtensions = ZentaNor.Client.Presentation.Tools.ObservableExtensions;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -12,32 +12,29 @@ using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.ClientSettings;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Presentation.Controls;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.ClientSettings;
-using ZentaNor.Client.Presentation.ViewModels.Common;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.Login;
 using ZentaNor.Client.Presentation.ViewModels.SecuredLinks;
-using ZentaNor.Client.Presentation.ViewModels.Search;
 using ZentaNor.Rest.Contracts;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -163,7 +160,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             NdDocumentPreviewPanelViewModel.PreviewNotLoadedCaption = Resources.PreviewIsUnavaliable;
 
-            InitializeComponents(navigationTreeViewModel, ndItemsListViewModel, searchViewModel);
+            InitializeComponents(navigationTreeViewModel, ndItemsListViewModel, searchViewModel, null);
 
             ndItemsListViewModel.OnDirectorySelected = ReactiveCommandHelper.CreateSyncCommand((item) =>
             {
