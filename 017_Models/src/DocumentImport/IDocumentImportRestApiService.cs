@@ -14,8 +14,8 @@ namespace ZentaNor.DocumentImport.Contracts.Interfaces
         Task<NdDocumentInformation> SearchExistingFolderByNameAsync(string folderName, string containerId, CancellationToken cancellationToken);
         Task<AclInheritanceResponse> GetContainerInheritanceAclAsync(string containerId, CancellationToken cancellationToken);
 
-        Task<NdDocumentInformation> CreateDocumentAsync(string fileName, string destinationId, List<ProfileAttribute> profileAttributes, bool allowClosed, CancellationToken cancellationToken);
-        Task<NdDocumentInformation> CreateEmailAsync(string fileName, string destinationId, List<ProfileAttribute> profileAttributes, bool allowClosed, string emailMetadataJson, CancellationToken cancellationToken);
+        Task<NdDocumentInformation> CreateDocumentAsync(string name, string destinationId, List<ProfileAttribute> attributes, bool allowImportToClosedAttributes, CancellationToken cancellationToken);
+        Task<NdDocumentInformation> CreateEmailAsync(string name, string destinationId, List<ProfileAttribute> attributes, bool allowImportToClosedAttributes, string emailMetadataJson, CancellationToken cancellationToken);
         Task<DocumentModel> GetDocumentInfoAsync(string documentId, CancellationToken cancellationToken);
         Task<string> UploadDocumentAsync(string envelopeId, string filePath, long fileSize, Guid entityId, string contentHash, string contentHashAlgorithm, bool persistEmailMetadata, bool persistLastModified, DateTime createdDate, DateTime modifiedDate, CancellationToken cancellationToken);
         Task PurgeDocumentAsync(string documentId, CancellationToken cancellationToken);

@@ -34,9 +34,9 @@ namespace ZentaNor.DocumentImport.Contracts.Interfaces
 
         Task<FileSystemEntryEntity> GetEntityAsync(string userId, Guid entityId, CancellationToken cancellationToken);
 
-        Task<IEnumerable<FileSystemEntryEntity>> GetSessionEntitiesAsync(string userId, Guid sessionId, CancellationToken cancellationToken, int skip = 0, int limit = int.MaxValue);
+        Task<IEnumerable<FileSystemEntryEntity>> GetSessionEntitiesAsync(string userId, Guid sessionId, CancellationToken cancellationToken, int skip = 0, int take = int.MaxValue);
         
-        Task<IEnumerable<FileSystemEntryEntity>> GetSessionEntitiesAsync(string userId, Guid sessionId, Expression<Func<FileSystemEntryEntity, bool>> predicate, CancellationToken cancellationToken, int skip = 0, int limit = int.MaxValue);
+        Task<IEnumerable<FileSystemEntryEntity>> GetSessionEntitiesAsync(string userId, Guid sessionId, Expression<Func<FileSystemEntryEntity, bool>> predicate, CancellationToken cancellationToken, int skip = 0, int take = int.MaxValue);
 
         Task<IEnumerable<FileSystemEntryEntity>> GetSessionEntitiesFromDataFileAsync(Guid sessionId, Expression<Func<FileSystemEntryEntity, bool>> predicate,
             CancellationToken cancellationToken, int skip = 0, int limit = int.MaxValue);

@@ -10,18 +10,18 @@ namespace ZentaNor.DocumentImport.Extensions
         {
             switch (state)
             {
-                case ImportSessionItemState.NotStarted:
-                    return ImportEntryState.NotStarted;
-                case ImportSessionItemState.InProgress:
-                    return ImportEntryState.NotStartedButPartFailed;
+                case ImportSessionItemState.New:
+                    return ImportEntryState.Pending;
+                case ImportSessionItemState.Uploading:
+                    return ImportEntryState.StartedUpload;
                 case ImportSessionItemState.Failed:
                     return ImportEntryState.Failed;
-                case ImportSessionItemState.Skipped:
-                    return ImportEntryState.Skipped;
-                case ImportSessionItemState.Finished:
-                    return ImportEntryState.Finished;
-                case ImportSessionItemState.Details:
-                    return ImportEntryState.Stopped;
+                case ImportSessionItemState.InvalidItem:
+                    return ImportEntryState.InvalidItem;
+                case ImportSessionItemState.Uploaded:
+                    return ImportEntryState.Completed;
+                case ImportSessionItemState.Canceled:
+                    return ImportEntryState.Canceled;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(state), state, null);
             }
@@ -29,8 +29,8 @@ namespace ZentaNor.DocumentImport.Extensions
 
         public static bool IsCompleted(this ImportSessionItemState state)
         {
-            return state == ImportSessionItemState.Finished || state == ImportSessionItemState.Details ||
-                   state == ImportSessionItemState.Skipped || state == ImportSessionItemState.Failed;
+            return state == ImportSessionItemState.Uploaded || state == ImportSessionItemState.Canceled ||
+                   state == ImportSessionItemState.InvalidItem || state == ImportSessionItemState.Failed;
         }
     }
 }

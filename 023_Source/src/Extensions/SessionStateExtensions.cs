@@ -11,16 +11,16 @@ namespace ZentaNor.DocumentImport.Extensions
             switch (state)
             {
                 case SessionState.New:
-                    return ImportSessionState.New;
-                case SessionState.Scanning:
-                    return ImportSessionState.Scanning;
-                case SessionState.QueuedForUpload:
-                    return ImportSessionState.QueuedForUpload;
-                case SessionState.UploadingInProgress:
-                case SessionState.UploadingFailed:
-                    return ImportSessionState.UploadingInProgress;
-                case SessionState.UploadingFinished:
-                    return ImportSessionState.UploadingFinished;
+                    return ImportSessionState.ReadyToUpload;
+                case SessionState.ImportInProgress:
+                    return ImportSessionState.Uploading;
+                case SessionState.Canceling:
+                    return ImportSessionState.Canceling;
+                case SessionState.UploadFinished:
+                case SessionState.Canceled:
+                    return ImportSessionState.Finalizing;
+                case SessionState.Done:
+                    return ImportSessionState.Completed;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(state), state, null);
             }

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace ZentaNor.DocumentImport.DAL.LiteDB
 {
@@ -47,8 +48,7 @@ namespace ZentaNor.DocumentImport.DAL.LiteDB
             Ensure.That(predicate, nameof(predicate)).IsNotNull();
 
             Expression<Func<DocumentImportSessionEntity, bool>> userPredicate = (e => e.UserId == userId);
-            var filterPredicate = Expression.Lambda<Func<DocumentImportSessionEntity, bool>>(
-                Expression.AndAlso(userPredicate.Body, predicate.Body), userPredicate.Parameters.Single());
+            var filterPredicate = ExpressionExtensions.AndAlso(userPredicate, predicate);
 
             using (var dataContext = dataContextFactory.GetDataContext())
                 return Task.FromResult(dataContext.SessionEntriesCollection.Find(filterPredicate, skip, limit));
@@ -59,7 +59,7 @@ namespace ZentaNor.DocumentImport.DAL.LiteDB
             Ensure.That(userId, nameof(userId)).IsNotNullOrEmpty();
 
             using (var dataContext = dataContextFactory.GetDataContext())
-                return Task.FromResult(dataContext.SessionEntriesCollection.Find(s => s.UserId == userId && s.State != (SessionState.Completed), 0, int.MaxValue));
+                return Task.FromResult(dataContext.SessionEntriesCollection.Find(s => s.UserId == userId && s.State != (SessionState.Done), 0, int.MaxValue));
         }
 
         public Task<bool> UpdateAsync(DocumentImportSessionEntity entity, CancellationToken cancellationToken)
@@ -422,10 +422,10 @@ namespace ZentaNor.DocumentImport.DAL.LiteDB
 
         private static readonly List<ImportEntryState> finalStates = new List<ImportEntryState>
         {
-            ImportEntryState.Successful,
+            ImportEntryState.Completed,
             ImportEntryState.Failed,
-            ImportEntryState.Cancelled,
-            ImportEntryState.Cleaned
+            ImportEntryState.Canceled,
+            ImportEntryState.InvalidItem
         };
     }
 }

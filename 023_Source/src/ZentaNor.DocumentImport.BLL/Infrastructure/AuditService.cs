@@ -96,12 +96,11 @@ namespace ZentaNor.DocumentImport.Infrastructure
 			{
 				switch (fileSystemEntryEntity.State)
 				{
-					case ImportEntryState.Removing:
-					case ImportEntryState.Removed:
+					case ImportEntryState.Failed:
 						failedCount++;
 						continue;
 
-					case ImportEntryState.Cancelled:
+					case ImportEntryState.Canceled:
 						cancelledCount++;
 						continue;
 

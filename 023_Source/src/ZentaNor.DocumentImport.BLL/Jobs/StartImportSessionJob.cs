@@ -43,7 +43,7 @@ namespace ZentaNor.DocumentImport.Jobs
 				return;
 			}
 
-			SetState(session, SessionState.InProgress);
+			SetState(session, SessionState.ImportInProgress);
 
 			var sessionEntities = await StorageService.GetSessionEntitiesAsync(session.UserId, session.Id,
 				e => e.ParentId == null, cancellationContext.Token).ConfigureAwait(false);
@@ -52,7 +52,7 @@ namespace ZentaNor.DocumentImport.Jobs
 
 			if (result == 0)
 			{
-				SetState(session, SessionState.Completed);
+				SetState(session, SessionState.UploadFinished);
 
 				// Raise SessionUpload finished
 				EventManager.RaiseSessionUploadFinished(new Contracts.EventArgs.SessionUploadFinishedEventArgs
@@ -65,7 +65,7 @@ namespace ZentaNor.DocumentImport.Jobs
 
 		private static bool IsImportCompleted(DocumentImportSessionEntity entity)
 		{
-			return entity.State == SessionState.Completed || entity.State == SessionState.Failed || entity.State == SessionState.Cancelled;
+			return entity.State == SessionState.UploadFinished || entity.State == SessionState.Done || entity.State == SessionState.Canceled;
 		}
 
 		private void SetState(DocumentImportSessionEntity entity, SessionState newState)

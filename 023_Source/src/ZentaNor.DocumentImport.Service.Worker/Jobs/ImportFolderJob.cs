@@ -65,7 +65,7 @@ namespace ZentaNor.DocumentImport.Jobs
                 return;
             }
 
-            SetState(folder, ImportEntryState.Preparing);
+            SetState(folder, ImportEntryState.StartedUpload);
 
             await CreateFolderAsync(folder, cancellationContext.Token).ConfigureAwait(false);
 
@@ -77,7 +77,7 @@ namespace ZentaNor.DocumentImport.Jobs
 
             if (EnqueueEntities(children, cancellationContext) == 0)
             {
-                SetState(folder, ImportEntryState.Scanned);
+                SetState(folder, ImportEntryState.Completed);
             }
         }
     }

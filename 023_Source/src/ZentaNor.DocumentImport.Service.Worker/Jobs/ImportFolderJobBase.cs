@@ -106,7 +106,7 @@ namespace ZentaNor.DocumentImport.Jobs
 
             if (!string.Equals(folderModel.DocInfo.Name, folder.SanitizedName))
             {
-                throw new EntityAttributesValidationException(new ValidationError(nameof(folder.Name), folder.SanitizedName, folderModel.DocInfo.Name, Enumerations.ValidationErrorType.InvalidName));
+                throw new EntityAttributesValidationException(new ValidationError(nameof(folder.SanitizedName), folder.SanitizedName, folderModel.DocInfo.Name, Enumerations.ValidationErrorType.InvalidName));
             }
         }
     }

@@ -117,7 +117,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                         return false;
                     }
 
-                    activeSession.State = SessionState.Cancelling;
+                    activeSession.State = SessionState.Canceling;
                     await this.storageService.UpdateAsync(activeSession, CancellationToken.None).ConfigureAwait(false);
 
                     var activeEntities = await this.storageService.GetSessionEntitiesAsync(
@@ -146,7 +146,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                         return false;
                     }
 
-                    activeSession.State = SessionState.Idle;
+                    activeSession.State = SessionState.Canceled;
                     await this.storageService.UpdateAsync(activeSession, CancellationToken.None).ConfigureAwait(false);
                     this.logger.Trace($"Session {activeSession.Id} canceled.");
                     return true;
@@ -320,7 +320,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                     this.IsSessionUploadFinished(task.Result.ToList(), jobModel.UserId))
                 {
                     this.storageService
-                        .SetSessionStateAsync(jobModel.UserId, jobModel.SessionId, SessionState.Completed);
+                        .SetSessionStateAsync(jobModel.UserId, jobModel.SessionId, SessionState.UploadFinished);
                     this.eventManager.RaiseSessionUploadFinished(new SessionUploadFinishedEventArgs
                     {
                         SessionId = jobModel.SessionId,
@@ -355,7 +355,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                 return failedParentIds;
             }
 
-            FileSystemEntryEntity parentEntity = this.storageService.GetEntityAsync(userId, entity.ParentId.Value)
+            FileSystemEntryEntity parentEntity = this.storageService.GetEntityAsync(userId, entity.ParentId.Value, CancellationToken.None)
                 .GetAwaiter().GetResult();
             if (parentEntity == null)
             {

@@ -107,7 +107,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                     }
 
                     if (entity.State != ImportEntryState.Failed 
-                        && entity.State != ImportEntryState.Uploaded
+                        && entity.State != ImportEntryState.StartedUpload
                         && (entity.ParentId == null || !failedFolders.Contains(entity.ParentId.Value)))
                     {
                         continue;

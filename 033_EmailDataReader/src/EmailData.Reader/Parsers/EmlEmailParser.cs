@@ -51,7 +51,7 @@ namespace ZentaNor.EmailData.Parsers
             var emlModel = new EmailInfo();
             
             emlModel.MessageId = eml.Id;
-            emlModel.SentDate = InvokeFunctionSafe(() => eml.Headers.DateSent, "SentDate" );
+            emlModel.SentDate = InvokeFunctionSafe(() => eml.Headers.DateSent.UtcDateTime, "SentDate" );
             emlModel.Subject = InvokeFunctionSafe(() => eml.Headers.Subject, "Subject");
             emlModel.ConversationId = InvokeFunctionSafe(() => GetConversationId(eml), "ConversationId");
             emlModel.EmlConversationId = InvokeFunctionSafe(() => GetEmlConversationId(eml) ?? emlModel.ConversationId, "EmlConversationId");

@@ -38,7 +38,7 @@ namespace ZentaNor.EmailData.Parsers
                 var msgModel = new EmailInfo();
 
                 msgModel.MessageId = msg.Id;
-                msgModel.SentDate = InvokeFunctionSafe(() => msg.SentOn, "SentDate");
+                msgModel.SentDate = InvokeFunctionSafe(() => msg.SentOn?.UtcDateTime, "SentDate");
                 msgModel.Subject = InvokeFunctionSafe(() => msg.Subject, "Subject");
                 msgModel.ConversationId = InvokeFunctionSafe( () => GetConversationId( msg ), "ConversationId" );
                 msgModel.EmlConversationId = InvokeFunctionSafe( () => GetEmlConversationId( msg ) ?? msgModel.ConversationId, "EmlConversationId" );

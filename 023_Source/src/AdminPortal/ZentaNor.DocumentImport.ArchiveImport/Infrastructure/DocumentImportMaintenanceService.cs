@@ -3,6 +3,7 @@ using ZentaNor.DocumentImport.Configuration;
 using ZentaNor.DocumentImport.Contracts.Interfaces;
 using ZentaNor.DocumentImport.Contracts.Models;
 using ZentaNor.DocumentImport.DAL.Models;
+using ZentaNor.DocumentImport.DAL.Models.Enumerations;
 using ZentaNor.DocumentImport.Interfaces;
 using ZentaNor.DocumentImport.Jobs.Maintenance;
 using ZentaNor.DocumentImport.Models;
@@ -97,7 +98,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
 
                 var finishedSessions = storageService.GetSessionsAsync(
                         userId,
-                        s => s.State == ImportSessionState.Finished,
+                        s => s.State == SessionState.Done,
                         CancellationToken.None,
                         skip: 0,
                         limit: this.purgeConfiguration.GetSessionsBatchSize)
@@ -197,11 +198,11 @@ namespace ZentaNor.DocumentImport.Infrastructure
                             }
 
                             var job = new EnqueuedImportJobModel(
-                                ownerUserId: session.UserId,
-                                importSessionId: session.ObjectId,
-                                jobId: session.ObjectId,
+                                userId: session.UserId,
+                                sessionId: session.ObjectId,
+                                entityId: session.ObjectId,
                                 jobType: typeof(PurgeImportSessionJob),
-                                jobCancellationContext: new JobCancellationContext(new List<ReasonedCancellationToken>
+                                cancellationContext: new JobCancellationContext(new List<ReasonedCancellationToken>
                                 {
                                     new ReasonedCancellationToken
                                     {

@@ -10,20 +10,20 @@ namespace ZentaNor.DocumentImport.Extensions
         {
             switch (entryState)
             {
-                case ImportEntryState.NotStarted:
-                    return ImportSessionItemState.NotStarted;
-                case ImportEntryState.NotStartedButPartFailed:
-                case ImportEntryState.Paused:
-                case ImportEntryState.FinishedButPartFailed:
-                    return ImportSessionItemState.InProgress;
+                case ImportEntryState.Undefined:
+                case ImportEntryState.Pending:
+                case ImportEntryState.Retry:
+                    return ImportSessionItemState.New;
+                case ImportEntryState.StartedUpload:
+                    return ImportSessionItemState.Uploading;
                 case ImportEntryState.Failed:
                     return ImportSessionItemState.Failed;
-                case ImportEntryState.Skipped:
-                    return ImportSessionItemState.Skipped;
-                case ImportEntryState.Finished:
-                    return ImportSessionItemState.Finished;
-                case ImportEntryState.Stopped:
-                    return ImportSessionItemState.Details;
+                case ImportEntryState.InvalidItem:
+                    return ImportSessionItemState.InvalidItem;
+                case ImportEntryState.Completed:
+                    return ImportSessionItemState.Uploaded;
+                case ImportEntryState.Canceled:
+                    return ImportSessionItemState.Canceled;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(entryState), entryState, null);
             }
@@ -31,8 +31,8 @@ namespace ZentaNor.DocumentImport.Extensions
 
         public static bool ShouldOverride(this ImportEntryState state)
         {
-            return state != ImportEntryState.Skipped
-                   && state != ImportEntryState.Finished
+            return state != ImportEntryState.InvalidItem
+                   && state != ImportEntryState.Completed
                    && state != ImportEntryState.Failed;
         }
     }

@@ -88,7 +88,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
             if (!string.IsNullOrWhiteSpace(userId))
             {
                 var activeSession = this.storageService.GetActiveSessionAsync(userId, default).GetAwaiter().GetResult();
-                documentImportSessionReportFolderPath = activeSession != null && activeSession.State != SessionState.Ended
+                documentImportSessionReportFolderPath = activeSession != null && activeSession.State != SessionState.Done
                     ? activeSession.ReportsFolderPath
                     : string.Empty;
             }
@@ -103,7 +103,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
                 throw new Exception("Document import session does not exist.");
             }
 
-            if (documentImportSession.State != SessionState.Completed && documentImportSession.State != SessionState.Idle)
+            if (documentImportSession.State != SessionState.UploadFinished && documentImportSession.State != SessionState.Canceled)
             {
                 throw new Exception("Report can not be generated for incomplete session.");
             }
@@ -142,7 +142,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
         {
             var currentFolder = folderEntities.First(x => x.Id == folderId);
             var newFolderPath = string.Empty;
-            var hasFolderChainCreationError = currentFolder.State == ImportEntryState.ImportFailure;
+            var hasFolderChainCreationError = currentFolder.State == ImportEntryState.Failed;
 
             var folderImportState = Enum.IsDefined(typeof(ErrorCode), currentFolder.ErrorCode) ? (ErrorCode)currentFolder.ErrorCode : ErrorCode.Unknown;
             var folderSessionState = currentFolder.State.ToImportSessionItemState();
@@ -157,7 +157,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
                 if (parentFolderData.HasFolderChainCreationError)
                 {
                     folderImportState = parentFolderData.ErrorCode;
-                    folderSessionState = ImportSessionItemState.Failure;
+                    folderSessionState = ImportSessionItemState.Failed;
                 }
 
                 hasFolderChainCreationError = hasFolderChainCreationError || parentFolderData.HasFolderChainCreationError;
@@ -185,7 +185,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
                 sessionEntity.State, importResult, sessionEntity.Errors, folderData?.State, folderData?.ErrorCode, sessionState, sessionEntity.ManualRetryInfo.IsExplicitlyCanceled);
             var reportRecord = new ReportRecord
             {
-                IsSuccessfullyImported = sessionEntity.State == ImportEntryState.Imported,
+                IsSuccessfullyImported = sessionEntity.State == ImportEntryState.Completed,
                 FilePath = sessionEntity.Path,
                 FileName = sessionEntity.SanitizedName,
                 FileSize = this.GetFileSizeString(sessionEntity.Size),

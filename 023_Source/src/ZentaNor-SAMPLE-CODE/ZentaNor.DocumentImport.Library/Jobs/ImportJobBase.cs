@@ -111,7 +111,7 @@ namespace ZentaNor.DocumentImport.Jobs
                     var oldErrorCode = fileSystemEntryEntity.ErrorCode;
                     SetErrorCode(fileSystemEntryEntity, GetErrorCodeFromException(e));
 
-                    if (fileSystemEntryEntity.ErrorCode != (int)ErrorCode.RetriesExhaustedError &&
+                    if (fileSystemEntryEntity.ErrorCode != (int)ErrorCode.RetriesExhausted &&
                         (fileSystemEntryEntity.ErrorCode != oldErrorCode ||
                          !string.Equals(fileSystemEntryEntity.Errors.Last().Message, latestErrorMessage)))
                     {
@@ -121,7 +121,7 @@ namespace ZentaNor.DocumentImport.Jobs
                     if (ShouldRetry(jobModel, e))
                     {
                         Logger.Debug($"Retrying {EntityName} entity {jobModel.EntityId} (attempts {fileSystemEntryEntity.Attempt}).");
-                        SetState(fileSystemEntryEntity, ImportEntryState.Waiting);
+                        SetState(fileSystemEntryEntity, ImportEntryState.Retry);
 
                         return true;
                     }
@@ -227,25 +227,25 @@ namespace ZentaNor.DocumentImport.Jobs
         {
             if (ex is RetriesExhaustedException)
             {
-                return (int)ErrorCode.RetriesExhaustedError;
+                return (int)ErrorCode.RetriesExhausted;
             }
 
             if (ex is EntityAttributesValidationException validationException)
             {
                 if (validationException.ValidationErrors.Any(error => error.Type == ValidationErrorType.InvalidProfiles))
                 {
-                    return (int)ErrorCode.AdditionalProfilesError;
+                    return (int)ErrorCode.InvalidProfiles;
                 }
 
                 if (!validationException.ValidationErrors.Any(error => error.Type == ValidationErrorType.InvalidContentHash))
                 {
-                    return (int)ErrorCode.ContentHashError;
+                    return (int)ErrorCode.InvalidMetadata;
                 }
 
-                return (int)ErrorCode.GeneralError;
+                return (int)ErrorCode.Unknown;
             }
 
-            return (int)ErrorCode.GeneralError;
+            return (int)ErrorCode.Unknown;
         }
 
         protected int EnqueueEntities(IEnumerable<FileSystemEntryEntity> entityCollection, JobCancellationContext cancellationContext)

@@ -69,7 +69,7 @@ namespace ZentaNor.DocumentImport.Jobs
             }
 
             await CreateFolderAsync(folder, cancellationContext.Token).ConfigureAwait(false);
-            SetState(folder, ImportEntryState.ReadyForQueue);
+            SetState(folder, ImportEntryState.Pending);
         }
 
         protected override void RaiseCancellationEvent(EnqueuedImportJobModel jobModel, FileSystemEntryEntity fileSystemEntryEntity)
@@ -134,9 +134,9 @@ namespace ZentaNor.DocumentImport.Jobs
 
                 EventManager.RaiseImportError(new ImportErrorEventArgs
                 {
-                    ErrorCode = fileSystemEntryEntity.ErrorCode == (int)ErrorCode.RetriesExhaustedError
-                                    ? ErrorCode.ParentFolderError
-                                    : ErrorCode.FolderCreationError,
+                    ErrorCode = fileSystemEntryEntity.ErrorCode == (int)ErrorCode.RetriesExhausted
+                                    ? ErrorCode.ParentFolderRetriesExhausted
+                                    : ErrorCode.ParentFolderFailedToCreate,
                     Exception = new RetriesExhaustedException(Properties.Resources.DocumentImportParentFolderFailureGroupHeader),
                     ItemId = jobModel.ContinuationJob.EntityId,
                     ItemSize = fileSystemEntryEntity.Size,

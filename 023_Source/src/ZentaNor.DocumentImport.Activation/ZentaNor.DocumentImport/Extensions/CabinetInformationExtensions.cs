@@ -14,7 +14,7 @@ namespace ZentaNor.DocumentImport.Extensions
         /// <param name="cabinetInfo">Information about cabinet.</param>
         public static bool IsUesrFullCabinetAdmin(this CabinetInformation cabinetInfo)
         {
-            return cabinetInfo.AdminType.HasFlag(CabinetAdminType.CabinetAdmin);
+            return cabinetInfo.AdminType.HasFlag(CabinetAdminType.FullAdmin);
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace ZentaNor.DocumentImport.Extensions
         /// <param name="cabinetInfo">Information about cabinet.</param>
         public static bool PurgeRestrictedToCabinetAdmins(this CabinetInformation cabinetInfo)
         {
-            return cabinetInfo.Options.HasFlag(CabinetOptions.PurgeRestrictedToCabinetAdmins);
+            return cabinetInfo.Options.HasFlag(CabinetOptions.DeleteAdminOnly);
         }
     }
 }

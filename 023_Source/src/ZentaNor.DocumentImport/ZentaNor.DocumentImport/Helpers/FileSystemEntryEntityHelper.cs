@@ -59,7 +59,7 @@ namespace ZentaNor.DocumentImport.Helpers
             // to avoid error IllegalParamValueSms in caller code
             if (!Enum.IsDefined(typeof(ErrorCode), errorCode))
             {
-                return ErrorCode.ImportUnspecifiedError;
+                return ErrorCode.Unknown;
             }
 
             return (ErrorCode)errorCode;

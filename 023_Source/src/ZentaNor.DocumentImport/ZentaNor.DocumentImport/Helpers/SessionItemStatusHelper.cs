@@ -47,18 +47,17 @@ namespace ZentaNor.DocumentImport.Helpers
 
             // override the session item state if error happened in the parent
             if ((!isExplicitlyCanceled && importSessionItemState.ShouldOverride())
-                && ((parentSessionItemState == ImportSessionItemState.ParentStateFailure && parentSessionItemErrorCode != null)
-                || (sessionState.ToImportSessionState() == ImportSessionState.Failure && parentSessionItemState == default(ImportSessionItemState))))
+                && (parentSessionItemState == ImportSessionItemState.Failed && parentSessionItemErrorCode != null))
             {
-                sessionItemStatusDescription.State = ImportSessionItemState.ParentStateFailure;
+                sessionItemStatusDescription.State = ImportSessionItemState.Failed;
 
-                sessionItemStatusDescription.ErrorCode = parentSessionItemErrorCode == ErrorCode.ImportRetriesExhaustedError ||
-                                                         parentSessionItemErrorCode == ErrorCode.ImportParentStateSkippedError
-                        ? ErrorCode.ImportParentStateSkippedError
-                        : ErrorCode.ImportParentStateFailure;
+                sessionItemStatusDescription.ErrorCode = parentSessionItemErrorCode == ErrorCode.RetriesExhausted ||
+                                                         parentSessionItemErrorCode == ErrorCode.ParentFolderRetriesExhausted
+                        ? ErrorCode.ParentFolderRetriesExhausted
+                        : ErrorCode.ParentFolderFailedToCreate;
             }
 
-            var failureCategory = FailureCategory.NoFailure;
+            var failureCategory = FailureCategory.GenericError;
             string errorMessage = string.Empty;
             bool shouldRetryImportFailure = true;
 
@@ -69,24 +68,24 @@ namespace ZentaNor.DocumentImport.Helpers
                     errorMessage = Resources.DocumentImportCanceledError;
                     break;
 
-                case ImportSessionItemState.Ignored:
-                    failureCategory = FailureCategory.Validation;
+                case ImportSessionItemState.InvalidItem:
+                    failureCategory = FailureCategory.InvalidItem;
                     switch (importSessionItemErrorCode)
                     {
-                        case ErrorCode.ImportZeroSizeWarning:
+                        case ErrorCode.ZeroSizeFile:
                             errorMessage = Resources.DocumentImportZeroByteSizeError;
                             break;
 
-                        case ErrorCode.ImportTooBigWarning:
+                        case ErrorCode.FileTooBig:
                             errorMessage = Resources.DocumentImportFileTooBigError;
                             break;
 
-                        case ErrorCode.ImportInvalidExtensionWarning:
-                        case ErrorCode.TxtEmeError:
+                        case ErrorCode.InvalidFileExtension:
+                        case ErrorCode.EmptyFileExtension:
                             errorMessage = Resources.DocumentImportInvalidExtensionError;
                             break;
 
-                        case ErrorCode.ImportFileIsTooBigForDestination:
+                        case ErrorCode.FileTooBigForDestination:
                             errorMessage = Resources.DocumentImportFileTooBigForDestinationError;
                             break;
                     }
@@ -97,37 +96,37 @@ namespace ZentaNor.DocumentImport.Helpers
                 default:
                     switch (sessionItemStatusDescription.ErrorCode)
                     {
-                        case ErrorCode.ImportParentStateFailure:
-                            failureCategory = FailureCategory.ParentFolder;
+                        case ErrorCode.ParentFolderFailedToCreate:
+                            failureCategory = FailureCategory.ParentFolderFailedToCreate;
                             errorMessage = Resources.DocumentImportParentFolderFailureGroupHeader;
                             break;
 
-                        case ErrorCode.ImportExceptionError:
-                            failureCategory = FailureCategory.ImportException;
+                        case ErrorCode.InvalidProfiles:
+                            failureCategory = FailureCategory.InvalidProfileAttributes;
                             errorMessage = importSessionItemErrors?.LastOrDefault()?.Message; // use last error message
                             break;
 
-                        case ErrorCode.ImportRemovedFromZentaNorError:
-                            failureCategory = FailureCategory.RemovedFromND;
+                        case ErrorCode.InvalidMetadata:
+                            failureCategory = FailureCategory.InvalidMetadata;
                             errorMessage = importSessionItemErrors?.LastOrDefault()?.Message; // use last error message
                             shouldRetryImportFailure = false;
                             break;
 
-                        case ErrorCode.ImportRetriesExhaustedError:
-                            failureCategory = FailureCategory.RetryLimitExceeded;
+                        case ErrorCode.RetriesExhausted:
+                            failureCategory = FailureCategory.RetriesExhausted;
                             errorMessage = Resources.DocumentImportRetriesExhaustedError
                                            + "\n" + importSessionItemErrors?.LastOrDefault()?.Message; // use last error message
                             shouldRetryImportFailure = false;
                             break;
 
-                        case ErrorCode.ImportParentStateSkippedError:
-                            failureCategory = FailureCategory.RetryLimitExceeded;
+                        case ErrorCode.ParentFolderRetriesExhausted:
+                            failureCategory = FailureCategory.RetriesExhausted;
                             errorMessage = Resources.DocumentImportParentFolderFailureGroupHeader;
                             shouldRetryImportFailure = false;
                             break;
 
                         default:
-                            failureCategory = FailureCategory.NoFailure;
+                            failureCategory = FailureCategory.GenericError;
                             errorMessage = importSessionItemErrors?.LastOrDefault()?.Message ?? Resources.PreviousErrorIsFixedMessage; // use last error message
                             break;
                     }

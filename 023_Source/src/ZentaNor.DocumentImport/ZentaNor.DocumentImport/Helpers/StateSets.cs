@@ -17,9 +17,8 @@ namespace ZentaNor.DocumentImport.Helpers
                 new[]
                 {
                     ImportEntryState.Completed,
-                    ImportEntryState.Failure,
-                    ImportEntryState.ParentStateSkipped,
-                    ImportEntryState.Ignored,
+                    ImportEntryState.Failed,
+                    ImportEntryState.InvalidItem,
                     ImportEntryState.Canceled,
                 });
 
@@ -30,8 +29,7 @@ namespace ZentaNor.DocumentImport.Helpers
             new ReadOnlyCollection<ImportEntryState>(
                 new[]
                 {
-                    ImportEntryState.Failure,
-                    ImportEntryState.ParentStateFailure
+                    ImportEntryState.Failed
                 });
     }
 }

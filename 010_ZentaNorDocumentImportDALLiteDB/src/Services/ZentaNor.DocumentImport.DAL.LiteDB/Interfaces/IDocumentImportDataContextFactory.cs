@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentImport.DAL.LiteDB.Interfaces
+{
+    public interface IDocumentImportDataContextFactory
+    {
+        IDocumentImportDataContext GetDataContext();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.DocumentUploader.ParallelExecutor
+{
+    public interface IParallelExecutorFactory
+    {
+        IParallelExecutor Create();
+    }
+}
