@@ -1,10 +1,14 @@
+using System;
 using System.Reflection;
 using EnsureThat;
 using ZentaNor.DocumentImport.Configuration;
 using ZentaNor.DocumentImport.Helpers;
 using ZentaNor.DocumentImport.Infrastructure;
 using ZentaNor.DocumentImport.Interfaces;
+using ZentaNor.DocumentImport.Jobs;
+using ZentaNor.DocumentImport.Jobs.Maintenance;
 using ZentaNor.DocumentImport.ReportGeneration;
+using ZentaNor.DocumentImport.Validators;
 using SimpleInjector;
 using IDocumentImportMaintenanceService = ZentaNor.DocumentImport.Contracts.Interfaces.IDocumentImportMaintenanceService;
 using IImportSessionManager = ZentaNor.DocumentImport.Contracts.Interfaces.IImportSessionManager;
@@ -16,6 +20,20 @@ namespace ZentaNor.DocumentImport.SimpleInjector
     /// </summary>
     public static class DocumentImportBootstrapper
     {
+        // The suite is built as one library, so its assembly holds every program's types (the WPF views among them):
+        // the validators and jobs of document import are named here rather than looked up in the whole assembly.
+        private static readonly Type[] DocumentValidatorTypes =
+        {
+            typeof(ChecksumValidator), typeof(DatesValidator), typeof(EmailMetadataValidator),
+            typeof(ExtensionValidator), typeof(NameValidator), typeof(ProfileAttributesValidator)
+        };
+
+        private static readonly Type[] JobTypes =
+        {
+            typeof(StartImportSessionJob), typeof(ImportFolderJob), typeof(ImportDocumentJob),
+            typeof(RetryImportDocumentJob), typeof(RetryParentFolderJob), typeof(PurgeImportSessionJob)
+        };
+
         /// <summary>
         /// Gets the Document Import assembly name
         /// </summary>
@@ -54,7 +72,7 @@ namespace ZentaNor.DocumentImport.SimpleInjector
             container.RegisterSingleton<IAuditService, AuditService>();
             container.RegisterSingleton<ISplunkService, SplunkService>();
             container.RegisterSingleton<IDocumentCleanupHelper, DocumentCleanupHelper>();
-            container.Collection.Register<IDocumentValidator>(typeof(IDocumentValidator).Assembly);
+            container.Collection.Register<IDocumentValidator>(DocumentValidatorTypes);
             container.RegisterSingleton<IEmailMetadataJsonSerializer, EmailMetadataJsonSerializer>();
 
             foreach (var configuration in ConfigurationReader.Load(externalConfiguration))
@@ -67,7 +85,7 @@ namespace ZentaNor.DocumentImport.SimpleInjector
                     container.RegisterInstance(currentInterface, configuration);
             }
 
-            var jobs = container.GetTypesToRegister<Interfaces.IJob>(typeof(IJob).Assembly);
+            var jobs = JobTypes;
 
             foreach (var currentJob in jobs)
                 container.Register(currentJob);
