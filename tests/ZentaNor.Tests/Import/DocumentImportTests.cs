@@ -51,7 +51,7 @@ namespace ZentaNor.Tests.Import
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("LOCALAPPDATA", folder);
             LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
-            database = new LiteDatabase(Path.Combine(folder, "client.db"));
+            database = new LiteDatabase(Path.Combine(folder, "client.db"), LiteDbMappings.Global);
         }
 
         public void Dispose()
@@ -63,11 +63,7 @@ namespace ZentaNor.Tests.Import
         [Fact]
         public void ScannedFolderIsImportedReportedAndPurged()
         {
-            var docs = Path.Combine(folder, "docs");
-            Directory.CreateDirectory(Path.Combine(docs, "sub"));
-            File.WriteAllText(Path.Combine(docs, "a.txt"), "alpha");
-            File.WriteAllText(Path.Combine(docs, "empty.txt"), "");
-            File.WriteAllText(Path.Combine(docs, "sub", "b.txt"), "beta");
+            var docs = CreateFiles("a.txt", "empty.txt", "sub/b.txt");
 
             using (var server = new FakeApiServer(api.Answer))
             {
@@ -75,18 +71,14 @@ namespace ZentaNor.Tests.Import
                 var manager = container.GetInstance<IImportSessionManager>();
                 var maintenance = container.GetInstance<IDocumentImportMaintenanceService>();
                 var splunk = container.GetInstance<ISplunkService>();
-                var finished = new ManualResetEventSlim();
-                container.GetInstance<IDocumentImportEvents>().SessionUploadFinished += (sender, args) => finished.Set();
+                var finished = OnSessionUploadFinished(container);
 
                 // as the client's DocumentImportService.Start starts it
                 manager.Start(UserId);
                 maintenance.Start(UserId);
                 splunk.Start();
 
-                var items = manager.CreateNewItems(new List<TreeItem> { new TreeItem { Path = docs, IsFolder = true } }, CancellationToken.None);
-                var session = manager.SaveNewSession(UserId, "dest-1", 0, "Matter 1", "cab-1", "repo-1", null, items, CancellationToken.None);
-                manager.QueueSession(UserId, session.SessionId);
-                manager.EnqueueActiveImportSession(UserId);
+                var session = StartSession(manager, docs);
 
                 Assert.True(finished.Wait(TimeSpan.FromSeconds(60)), "the session upload did not finish");
                 var progress = manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None);
@@ -115,6 +107,102 @@ namespace ZentaNor.Tests.Import
                 maintenance.Stop();
                 manager.Stop(UserId);
             }
+        }
+
+        // A document whose upload keeps failing ends failed after the automatic attempts; the user's retry imports it
+        // into the envelope made the first time.
+        [Fact]
+        public void FailedDocumentIsImportedOnRetry()
+        {
+            var docs = CreateFiles("a.txt");
+            api.FailParts = true;
+
+            using (var server = new FakeApiServer(api.Answer))
+            {
+                var container = BuildContainer(server);
+                var manager = container.GetInstance<IImportSessionManager>();
+                var finished = OnSessionUploadFinished(container);
+                var errors = new List<ErrorCode>();
+                container.GetInstance<IDocumentImportEvents>().ImportError += (sender, args) => errors.Add(args.ErrorCode);
+
+                var session = StartSession(manager, docs);
+
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(60)), "the session upload did not finish");
+                Assert.Equal(1, manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None).FailedFilesCount);
+                Assert.Equal(ErrorCode.Unknown, Assert.Single(errors));
+                var failed = manager.GetActiveSession(UserId, CancellationToken.None).RootItems.Single().ChildItems.Single();
+                Assert.Equal(ImportSessionItemState.Failed, failed.State);
+                Assert.True(failed.ImportFailureDetails.IsRetriable);
+
+                api.FailParts = false;
+                finished.Reset();
+                manager.Retry(UserId, new[] { failed.Id }, true);
+
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(60)), "the retry did not finish");
+                Assert.Equal(1, manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None).UploadedFilesCount);
+                Assert.Single(api.Created, created => created.StartsWith("a.txt"));
+                manager.Stop(UserId);
+            }
+        }
+
+        // Cancelling the upload stops the document being sent and cancels the ones not imported yet.
+        [Fact]
+        public async System.Threading.Tasks.Task CanceledSessionCancelsTheDocumentsNotImported()
+        {
+            var docs = CreateFiles("a.txt", "b.txt");
+            api.HoldParts = true;
+
+            using (var server = new FakeApiServer(api.Answer))
+            {
+                var container = BuildContainer(server);
+                var manager = container.GetInstance<IImportSessionManager>();
+                var canceled = new List<Guid>();
+                container.GetInstance<IDocumentImportEvents>().DocumentProcessingCancelled += (sender, args) => canceled.Add(args.ItemId);
+
+                var session = StartSession(manager, docs);
+                Assert.True(api.PartStarted.Wait(TimeSpan.FromSeconds(60)), "no part upload started");
+
+                var canceledUpload = await manager.CancelSessionUpload(UserId);
+                api.ReleaseParts.Set();
+
+                Assert.True(canceledUpload);
+
+                var progress = manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None);
+                Assert.Equal(2, progress.CanceledFilesCount);
+                Assert.NotEmpty(canceled);
+                Assert.Equal(ImportSessionState.Finalizing, manager.GetSession(UserId, session.SessionId, CancellationToken.None).SessionState);
+                manager.Stop(UserId);
+            }
+        }
+
+        private string CreateFiles(params string[] names)
+        {
+            var docs = Path.Combine(folder, "docs");
+            foreach (var name in names)
+            {
+                var path = Path.Combine(docs, name);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, name.StartsWith("empty") ? "" : "content of " + name);
+            }
+
+            return docs;
+        }
+
+        private static ManualResetEventSlim OnSessionUploadFinished(Container container)
+        {
+            var finished = new ManualResetEventSlim();
+            container.GetInstance<IDocumentImportEvents>().SessionUploadFinished += (sender, args) => finished.Set();
+            return finished;
+        }
+
+        // The folder chosen in the Import tab, scanned, saved as the session and queued for upload.
+        private static ImportSession StartSession(IImportSessionManager manager, string docs)
+        {
+            var items = manager.CreateNewItems(new List<TreeItem> { new TreeItem { Path = docs, IsFolder = true } }, CancellationToken.None);
+            var session = manager.SaveNewSession(UserId, "dest-1", 0, "Matter 1", "cab-1", "repo-1", null, items, CancellationToken.None);
+            manager.QueueSession(UserId, session.SessionId);
+            manager.EnqueueActiveImportSession(UserId);
+            return session;
         }
 
         private Container BuildContainer(FakeApiServer server)
@@ -155,8 +243,28 @@ namespace ZentaNor.Tests.Import
 
             public List<string> SplunkEvents { get; } = new List<string>();
 
+            public bool FailParts { get; set; }
+
+            public bool HoldParts { get; set; }
+
+            public ManualResetEventSlim PartStarted { get; } = new ManualResetEventSlim();
+
+            public ManualResetEventSlim ReleaseParts { get; } = new ManualResetEventSlim();
+
             public FakeApiServer.Response Answer(FakeApiServer.Request request)
             {
+                if (request.Method == "PUT" && HoldParts)
+                {
+                    // the part stays in flight until the test lets it go
+                    PartStarted.Set();
+                    ReleaseParts.Wait(TimeSpan.FromSeconds(10));
+                }
+
+                if (request.Method == "PUT" && FailParts)
+                {
+                    return new FakeApiServer.Response { Status = 500 };
+                }
+
                 lock (this)
                 {
                     var initiate = Regex.Match(request.PathAndQuery, "^/v2/Document/([^/]+)/1/upload$");

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Threading.Tasks;
 using LiteDB;
 using Xunit;
 using ZentaNor.Checksum;
@@ -19,6 +21,7 @@ using ZentaNor.DocumentUploader.Helpers;
 using ZentaNor.DocumentUploader.ParallelExecutor;
 using ZentaNor.Logger.NLogImplementation;
 using ZentaNor.Rest.Contracts.Models.V2;
+using ZentaNor.Tests.Import;
 using ZentaNor.Tests.Rest;
 
 namespace ZentaNor.Tests.Upload
@@ -36,7 +39,7 @@ namespace ZentaNor.Tests.Upload
         public MultipartUploadTests()
         {
             Directory.CreateDirectory(folder);
-            database = new LiteDatabase(Path.Combine(folder, "uploads.db"));
+            database = new LiteDatabase(Path.Combine(folder, "uploads.db"), LiteDbMappings.Global);
             storage = new DocumentUploaderStorageService(new DataContextFactory(database));
         }
 
@@ -47,7 +50,7 @@ namespace ZentaNor.Tests.Upload
         }
 
         [Fact]
-        public void ContentIsUploadedInPartsAndCleanedByItsKey()
+        public async Task ContentIsUploadedInPartsAndCleanedByItsKey()
         {
             var uploadId = Guid.NewGuid();
             using (var server = new FakeApiServer(request => Answer(request, uploadId, failPart: 0)))
@@ -56,7 +59,7 @@ namespace ZentaNor.Tests.Upload
                 var progress = new List<decimal>();
                 uploader.UploadProgressChanged += (sender, args) => { lock (progress) progress.Add(args.ProgressPercentage); };
 
-                var result = uploader.Upload(CancellationToken.None).GetAwaiter().GetResult();
+                var result = await uploader.Upload(CancellationToken.None);
 
                 Assert.True(result.IsSuccessful, result.ToString());
                 Assert.Equal(WholeChecksum(), result.Result.Checksum);
@@ -78,13 +81,13 @@ namespace ZentaNor.Tests.Upload
         }
 
         [Fact]
-        public void FailedUploadGoesOnWithThePartsNotSent()
+        public async Task FailedUploadGoesOnWithThePartsNotSent()
         {
             var uploadId = Guid.NewGuid();
             using (var server = new FakeApiServer(request => Answer(request, uploadId, failPart: 2)))
             using (var uploader = CreateUploader(server, "key-2"))
             {
-                var result = uploader.Upload(CancellationToken.None).GetAwaiter().GetResult();
+                var result = await uploader.Upload(CancellationToken.None);
 
                 Assert.False(result.IsSuccessful);
                 Assert.Equal(UploadStatus.Failed, storage.GetUploadEntity(entity => entity.Id == uploadId).Single().Status);
@@ -93,7 +96,7 @@ namespace ZentaNor.Tests.Upload
             using (var server = new FakeApiServer(request => Answer(request, Guid.NewGuid(), failPart: 0)))
             using (var uploader = CreateUploader(server, "key-2"))
             {
-                var result = uploader.Upload(CancellationToken.None).GetAwaiter().GetResult();
+                var result = await uploader.Upload(CancellationToken.None);
 
                 Assert.True(result.IsSuccessful, result.ToString());
                 Assert.Equal(new[] { $"PUT /v2/Document/upload/{uploadId}/2?isLast=false", $"POST /v2/Document/upload/{uploadId}/complete" },

@@ -339,6 +339,8 @@ namespace ZentaNor.DocumentImport.Infrastructure
                     entity.ManualRetryInfo.Attempt++;
                 }
 
+                // out of the final states until the retry is done, so that the session does not count as finished meanwhile
+                entity.State = ImportEntryState.Retry;
                 entity.ManualRetryInfo.RescheduleManualRetry = true;
                 entity.ManualRetryInfo.IsExplicitlyCanceled = false;
                 this.storageService.UpdateAsync(entity, CancellationToken.None).GetAwaiter().GetResult();
@@ -366,6 +368,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                     continue;
                 }
 
+                entity.State = ImportEntryState.Canceled;
                 entity.ManualRetryInfo.RescheduleManualRetry = false;
                 entity.ManualRetryInfo.IsExplicitlyCanceled = true;
                 this.storageService.UpdateAsync(entity, CancellationToken.None).GetAwaiter().GetResult();
