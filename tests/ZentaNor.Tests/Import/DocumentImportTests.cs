@@ -175,6 +175,33 @@ namespace ZentaNor.Tests.Import
             }
         }
 
+        // A session saved while another is active waits with its entries in its data file until it is activated.
+        [Fact]
+        public void SessionSavedBehindTheActiveOneIsActivatedWithItsEntries()
+        {
+            var docs = CreateFiles("a.txt", "sub/b.txt");
+
+            using (var server = new FakeApiServer(api.Answer))
+            {
+                var manager = BuildContainer(server).GetInstance<IImportSessionManager>();
+                var items = manager.CreateNewItems(new List<TreeItem> { new TreeItem { Path = docs, IsFolder = true } }, CancellationToken.None);
+                var first = manager.SaveNewSession(UserId, "dest-1", 0, "Matter 1", "cab-1", "repo-1", null, items, CancellationToken.None);
+                var second = manager.SaveNewSession(UserId, "dest-2", 0, "Matter 2", "cab-1", "repo-1", null, items, CancellationToken.None);
+
+                Assert.True(first.IsActive);
+                Assert.False(second.IsActive);
+                Assert.Equal(2, manager.GetSessionItems(UserId, second.SessionId, CancellationToken.None).Single().FilesCount);
+
+                manager.FinishImportSession(UserId, false);
+                manager.ActivateSession(UserId, second.SessionId, CancellationToken.None).GetAwaiter().GetResult();
+
+                var active = manager.GetActiveSession(UserId, CancellationToken.None);
+                Assert.Equal(second.SessionId, active.SessionId);
+                Assert.Equal(new[] { "a.txt", "sub" }, active.RootItems.Single().ChildItems.Select(item => Path.GetFileName(item.FullPath)).OrderBy(name => name));
+                Assert.Equal(2, manager.GetImportSessionProgressInfo(UserId, second.SessionId, CancellationToken.None).TotalFilesCount);
+            }
+        }
+
         private string CreateFiles(params string[] names)
         {
             var docs = Path.Combine(folder, "docs");

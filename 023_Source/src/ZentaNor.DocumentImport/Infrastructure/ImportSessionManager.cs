@@ -432,7 +432,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                 : this.fileSystemOperationWrapper.GetFileNameWithoutExtension(item.FullPath);
             var entity = new FileSystemEntryEntity
             {
-                Id = item.Id == Guid.Empty ? Guid.NewGuid() : item.Id,
+                Id = Guid.NewGuid(),
                 UserId = session.UserId,
                 ParentId = parentId,
                 ImportSessionId = session.Id,
