@@ -63,7 +63,7 @@ namespace ZentaNor.Tests.Import
         [Fact]
         public void ScannedFolderIsImportedReportedAndPurged()
         {
-            var docs = CreateFiles("a.txt", "empty.txt", "sub/b.txt");
+            var docs = CreateFiles("a.txt", "empty.txt", "sub/b.txt", "mail.eml");
 
             using (var server = new FakeApiServer(api.Answer))
             {
@@ -82,10 +82,11 @@ namespace ZentaNor.Tests.Import
 
                 Assert.True(finished.Wait(TimeSpan.FromSeconds(60)), "the session upload did not finish");
                 var progress = manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None);
-                Assert.Equal(3, progress.TotalFilesCount);
-                Assert.Equal(2, progress.UploadedFilesCount);
+                Assert.Equal(4, progress.TotalFilesCount);
+                Assert.Equal(3, progress.UploadedFilesCount);
                 Assert.Equal(1, progress.FailedFilesCount);
-                Assert.Equal(new[] { "docs in dest-1", "sub in docs", "a.txt in docs", "b.txt in sub" }.OrderBy(x => x), api.Created.OrderBy(x => x));
+                Assert.Equal(new[] { "docs in dest-1", "sub in docs", "a.txt in docs", "b.txt in sub", "mail.eml in docs" }.OrderBy(x => x), api.Created.OrderBy(x => x));
+                Assert.Equal("Quarterly report", (string)Newtonsoft.Json.Linq.JObject.Parse(api.Emails.Values.Single())["subject"]);
                 var empty = manager.GetActiveSession(UserId, CancellationToken.None).RootItems.Single().ChildItems.Single(item => item.FullPath.EndsWith("empty.txt"));
                 Assert.Equal(ErrorCode.ZeroSizeFile, empty.ErrorCode);
 
@@ -95,11 +96,11 @@ namespace ZentaNor.Tests.Import
 
                 var closed = manager.FinishImportSession(UserId, true);
                 Assert.Equal(ImportSessionState.Completed, closed.SessionState);
-                Assert.Equal(2, closed.ImportSessionReport.Where(record => record.IsSuccessful).Sum(record => record.NumberOfFiles));
+                Assert.Equal(3, closed.ImportSessionReport.Where(record => record.IsSuccessful).Sum(record => record.NumberOfFiles));
 
                 splunk.Stop(true);
                 Assert.True(SpinWait.SpinUntil(() => api.SplunkEvents.Count(e => e.Contains("SessionFinished")) == 1, TimeSpan.FromSeconds(10)));
-                Assert.Single(api.SplunkEvents, e => e.Contains("\"EventName\":\"SessionStarted\"") && e.Contains("\"FilesCount\":3"));
+                Assert.Single(api.SplunkEvents, e => e.Contains("\"EventName\":\"SessionStarted\"") && e.Contains("\"FilesCount\":4"));
 
                 Assert.True(SpinWait.SpinUntil(() => manager.GetSession(UserId, session.SessionId, CancellationToken.None) == null, TimeSpan.FromSeconds(30)),
                     "the finished session was not purged");
@@ -209,7 +210,7 @@ namespace ZentaNor.Tests.Import
             {
                 var path = Path.Combine(docs, name);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, name.StartsWith("empty") ? "" : "content of " + name);
+                File.WriteAllText(path, name.StartsWith("empty") ? "" : name.EndsWith(".eml") ? EmailDataReaderTests.Eml : "content of " + name);
             }
 
             return docs;
@@ -270,6 +271,8 @@ namespace ZentaNor.Tests.Import
 
             public List<string> SplunkEvents { get; } = new List<string>();
 
+            public Dictionary<string, string> Emails { get; } = new Dictionary<string, string>();
+
             public bool FailParts { get; set; }
 
             public bool HoldParts { get; set; }
@@ -314,18 +317,24 @@ namespace ZentaNor.Tests.Import
                     return FakeApiServer.Response.Json("{\"DocId\":\"" + upload[0] + "\",\"Version\":1" +
                         ",\"Attributes\":{\"Name\":\"" + Path.GetFileNameWithoutExtension(names[upload[0]]) + "\"" +
                         ",\"Ext\":" + Value(arguments, "Extension") + ",\"Created\":" + Value(arguments, "CreatedDate") + ",\"Modified\":" + Value(arguments, "ModifiedDate") + "}" +
-                        ",\"Checksum\":" + Value(request.Body, "checksum") + ",\"ChecksumAlgorithm\":\"" + upload[1] + "\"}");
+                        ",\"Checksum\":" + Value(request.Body, "checksum") + ",\"ChecksumAlgorithm\":\"" + upload[1] + "\"" +
+                        (Emails.TryGetValue(upload[0], out var email) ? ",\"Email\":" + email : "") + "}");
                 }
             }
 
             private static string Value(string json, string name) => Regex.Match(json, "\"" + name + "\":(\"[^\"]*\")").Groups[1].Value;
 
-            private System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation> Create(string name, string destinationId)
+            private System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation> Create(string name, string destinationId, string emailMetadataJson = null)
             {
                 lock (this)
                 {
                     var id = "4811-" + ++counter;
                     names[id] = name;
+                    if (emailMetadataJson != null)
+                    {
+                        Emails[id] = emailMetadataJson;
+                    }
+
                     Created.Add(name + " in " + (names.TryGetValue(destinationId, out var destination) ? destination : destinationId));
                     return System.Threading.Tasks.Task.FromResult(new ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation
                     {
@@ -346,7 +355,7 @@ namespace ZentaNor.Tests.Import
 
             public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdDocumentInformation> CreateEmailAsync(string name, string destinationId,
                 List<ZentaNor.DocumentImport.DAL.Models.ProfileAttribute> attributes, bool allowImportToClosedAttributes, string emailMetadataJson, CancellationToken cancellationToken)
-                => Create(name, destinationId);
+                => Create(name, destinationId, emailMetadataJson);
 
             public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V2.MembershipModel> GetUserMembershipAsync(CancellationToken cancellationToken)
                 => System.Threading.Tasks.Task.FromResult(new ZentaNor.Rest.Contracts.Models.V2.MembershipModel

@@ -10,7 +10,7 @@ namespace ZentaNor.Tests.Import
     // Job B11: the e-mail data of an .eml file, read by the parser that takes its extension.
     public class EmailDataReaderTests
     {
-        private const string Eml =
+        public const string Eml =
             "From: \"Ann Smith\" <ann@example.com>\r\n" +
             "To: bob@example.com, \"Carl Jones\" <carl@example.com>\r\n" +
             "Cc: dan@example.com\r\n" +
