@@ -1,11 +1,13 @@
 using Hangfire;
 using Hangfire.Storage;
+using ZentaNor.LDService.Common;
 using ZentaNor.LDService.Common.Annotations;
 using ZentaNor.LDService.Common.Enums;
 using ZentaNor.LDService.Common.Logger;
 using ZentaNor.LDService.Dashboard.Models;
 using ZentaNor.LDService.Dashboard.Services;
 using ZentaNor.LDService.Persistence;
+using ZentaNor.LDService.Persistence.LdServiceStorageContext;
 using ZentaNor.LDService.SyncService.Infrastructure;
 using ZentaNor.LDService.SyncService.Infrastructure.Interception;
 using ZentaNor.LDService.SyncService.Infrastructure.Interfaces;

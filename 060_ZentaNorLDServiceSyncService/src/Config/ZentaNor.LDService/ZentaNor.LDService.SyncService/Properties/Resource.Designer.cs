@@ -1349,6 +1349,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
             }
         }
         
+        internal static string SynchronizeDocumentLinksDisplayName {
+            get {
+                return ResourceManager.GetString("SynchronizeDocumentLinksDisplayName", resourceCulture);
+            }
+        }
+        
         internal static string SynchronizeDocumentDisplayName {
             get {
                 return ResourceManager.GetString("SynchronizeDocumentDisplayName", resourceCulture);
@@ -1445,6 +1451,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
             }
         }
         
+        internal static string UnableToFindTheDocumentInTheDatabaseToSynchronizeLinks {
+            get {
+                return ResourceManager.GetString("UnableToFindTheDocumentInTheDatabaseToSynchronizeLinks", resourceCulture);
+            }
+        }
+        
         internal static string UnableToFindTheDocumentInTheDatabaseToSynchronizeAttachments {
             get {
                 return ResourceManager.GetString("UnableToFindTheDocumentInTheDatabaseToSynchronizeAttachments", resourceCulture);
@@ -1472,6 +1484,12 @@ namespace ZentaNor.LDService.SyncService.Properties {
         internal static string UnableToGetDocumentAttachmentsList {
             get {
                 return ResourceManager.GetString("UnableToGetDocumentAttachmentsList", resourceCulture);
+            }
+        }
+        
+        internal static string UnableToGetDocumentLinks {
+            get {
+                return ResourceManager.GetString("UnableToGetDocumentLinks", resourceCulture);
             }
         }
         
