@@ -38,7 +38,7 @@ namespace ZentaNor.Tests.Import
 {
     // Job A14: a folder scanned into an import session, kept in LiteDB, imported through the REST facade, reported,
     // finished and purged, with the library joined into SimpleInjector as the client's DocumentImportModule does.
-    // one at a time with the other tests that log through NLog's one configuration
+    // Runs one at a time with the other tests that log through NLog's one configuration.
     [Collection("NLog configuration")]
     public class DocumentImportTests : IDisposable
     {

@@ -27,7 +27,7 @@ using ZentaNor.Tests.Rest;
 namespace ZentaNor.Tests.Upload
 {
     // Job A15: a content uploaded in parts through the REST facade, its upload and parts kept in LiteDB and cleaned by key.
-    // one at a time with the other tests that log through NLog's one configuration
+    // Runs one at a time with the other tests that log through NLog's one configuration.
     [Collection("NLog configuration")]
     public class MultipartUploadTests : IDisposable
     {
