@@ -2,7 +2,7 @@ namespace ZentaNor.SyncClient.Common.DAL
 {
     using System;
     using System.Data.Entity;
-    using DocumentUploader.DAL.Models;
+    using ZentaNor.DocumentUploader.DAL.Models;
     using Models;
 
     public interface INdSyncStorage : IDisposable, IDbContext

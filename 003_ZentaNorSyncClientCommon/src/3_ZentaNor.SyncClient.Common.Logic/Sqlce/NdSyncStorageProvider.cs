@@ -1,5 +1,4 @@
 using Microsoft.Practices.Unity;
-using ZentaNor.SyncClient.Common.DAL.Contract;
 
 namespace ZentaNor.SyncClient.Common.DAL
 {

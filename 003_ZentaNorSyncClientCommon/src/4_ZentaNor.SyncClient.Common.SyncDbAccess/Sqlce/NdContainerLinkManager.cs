@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZentaNor.SyncClient.Common.DAL.Contract;
-using ZentaNor.SyncClient.Common.DAL.DbSetExtensions.NdContainersDbSetExtensions;
-using ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
+using static ZentaNor.SyncClient.Common.DAL.DbSetExtensions.NdContainersDbSetExtensions;
+using static ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
 
 namespace ZentaNor.SyncClient.Common.DAL

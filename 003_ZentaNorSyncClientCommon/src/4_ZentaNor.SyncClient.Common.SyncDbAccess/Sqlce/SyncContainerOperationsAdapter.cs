@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.SyncClient.Common.DAL.Contract;
 using ZentaNor.SyncClient.Common.DAL.Models;
 
 namespace ZentaNor.SyncClient.Common.DAL

@@ -1,4 +1,4 @@
-namespace ZentaNor.SyncClient.Common.Infrastructure.Evenets
+namespace ZentaNor.SyncClient.Common.Helpers
 {
     public static class ActionTextHelper
     {

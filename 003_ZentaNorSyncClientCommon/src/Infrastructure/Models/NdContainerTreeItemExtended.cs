@@ -4,6 +4,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Models
 {
   using System;
   using ZentaNor.Rest.Contracts.Models.V1;
+  using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
 
   internal class NdContainerTreeItemExtended : IEquatable<NdContainerTreeItemExtended>
   {

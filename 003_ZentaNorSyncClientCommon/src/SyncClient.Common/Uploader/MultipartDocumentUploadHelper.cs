@@ -14,6 +14,8 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.DocumentUploader
 {

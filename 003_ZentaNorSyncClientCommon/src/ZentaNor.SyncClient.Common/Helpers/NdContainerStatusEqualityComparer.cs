@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
 
 namespace ZentaNor.SyncClient.Common.Helpers
 {

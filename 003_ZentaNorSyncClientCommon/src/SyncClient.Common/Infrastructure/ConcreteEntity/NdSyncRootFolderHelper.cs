@@ -15,6 +15,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using NDSyncStorageSynchronizer.Model;
     using Properties;
     using Microsoft.Practices.Unity;
+    using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
     /// <inheritdoc/>
     public class NdSyncRootFolderHelper : INdSyncRootFolderHelper

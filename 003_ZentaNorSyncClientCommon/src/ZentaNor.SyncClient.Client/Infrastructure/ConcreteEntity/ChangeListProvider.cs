@@ -5,6 +5,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
+using V1 = ZentaNor.Rest.Contracts.Models.V1;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

@@ -6,9 +6,12 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
-using ZentaNor.SyncClient.Common.Infrastructure.WebResources;
 using System.Collections.Generic;
 using System.Threading;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
+using NdRepositoryStatus = ZentaNor.Rest.Client.DTO.NdRepositoryStatus;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
 {

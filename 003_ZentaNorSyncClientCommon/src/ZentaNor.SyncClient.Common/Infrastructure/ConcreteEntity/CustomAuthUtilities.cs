@@ -3,13 +3,13 @@ using ZentaNor.Authorization.PKCE.Models.PkceRequestModels;
 using ZentaNor.Client.BusinessLogic;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Client.Common.Contracts.Security.Interfaces;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Infrastructure.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity

@@ -14,6 +14,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using System.IO;
     using System.Linq;
     using System.Runtime.InteropServices;
+    using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+    using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
     public class EnvironmentHelperWrapper : IEnvironmentHelper
     {

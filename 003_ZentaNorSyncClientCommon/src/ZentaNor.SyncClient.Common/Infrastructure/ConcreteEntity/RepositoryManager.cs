@@ -9,7 +9,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
-using ZentaNor.SyncClient.Common.DAL.Models.Enums;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
@@ -17,6 +16,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interf
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
 using ZentaNor.SyncClient.Common.Properties;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

@@ -13,6 +13,7 @@ using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

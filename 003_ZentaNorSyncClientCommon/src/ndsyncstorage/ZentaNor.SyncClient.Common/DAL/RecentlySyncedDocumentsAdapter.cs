@@ -11,6 +11,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Messages;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.DAL
 {

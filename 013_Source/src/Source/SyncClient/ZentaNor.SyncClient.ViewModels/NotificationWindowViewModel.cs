@@ -25,7 +25,6 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Exceptions;
 using ZentaNor.SyncClient.Common.Infrastructure.Messages;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing;
-using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Utils;
 using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Infrastructure.AbstractEntity;
@@ -35,6 +34,9 @@ using ZentaNor.SyncClient.ViewModels.Enums;
 using ZentaNor.SyncClient.Views;
 using ZentaNor.SyncClient.Properties;
 using ReactiveUI;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
+using IInjectionContainer = ZentaNor.IoC.Interfaces.IInjectionContainer;
 
 namespace ZentaNor.SyncClient.ViewModels
 {

@@ -1,5 +1,5 @@
 using ZentaNor.SyncClient.Common.DAL;
-using ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
+using static ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;

@@ -11,6 +11,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

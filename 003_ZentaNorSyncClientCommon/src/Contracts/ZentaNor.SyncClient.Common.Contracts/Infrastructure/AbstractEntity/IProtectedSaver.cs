@@ -1,6 +1,8 @@
 using System;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
 {

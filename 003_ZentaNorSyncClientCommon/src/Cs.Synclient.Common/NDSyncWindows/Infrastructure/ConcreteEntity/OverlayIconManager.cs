@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Rest.Contracts.Interfaces;
+using ConcurrentCollections;
 using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
@@ -14,6 +14,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

@@ -14,6 +14,8 @@ using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
 using ZentaNor.SyncClient.Cryptographer;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {

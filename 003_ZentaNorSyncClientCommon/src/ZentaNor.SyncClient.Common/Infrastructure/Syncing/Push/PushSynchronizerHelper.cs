@@ -1,5 +1,5 @@
 using ZentaNor.SyncClient.Common.DAL;
-using ZentaNor.SyncClient.Common.DAL.DbSetExtensions.NdContainersDbSetExtensions;
+using static ZentaNor.SyncClient.Common.DAL.DbSetExtensions.NdContainersDbSetExtensions;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using System;

@@ -12,7 +12,6 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using ZentaNor.SyncClient.Common.Infrastructure.Messages;
     using ZentaNor.SyncClient.Common.Infrastructure.Models;
 
-    using EventStreamExtensions = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.EventStreamExtensions;
     using ObservableExtensions = ZentaNor.Client.Common.Infrastructure.ObservableExtensions;
 
     public class CircuitBreakerStateManager : ICircuitBreakerStateManager, IDisposable
@@ -39,12 +38,12 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             this.disableTimer = new Lazy<Timer>(this.CreateDisableTimer);
 
             ObservableExtensions.SubscribeSafe(
-                EventStreamExtensions.Of<LoginMessage>(this.globalEvents)
+                this.globalEvents.Of<LoginMessage>()
                     .Where(_ => circuitBreakerStatePersistence.GetPersistedCircuitBreakerState()),
                 _ => this.TriggerCircuitBreaker(CircuitBreakerStateChangeReason.RestoringPersistedCircuitBreakerState),
                 this.exceptionLogger);
             ObservableExtensions.SubscribeSafe(
-                EventStreamExtensions.Of<LogoutMessage>(this.globalEvents),
+                this.globalEvents.Of<LogoutMessage>(),
                 _ => this.ResetState(),
                 this.exceptionLogger);
         }

@@ -15,8 +15,6 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Contracts;
-using ZentaNor.Contexts.Logging;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
@@ -34,6 +32,12 @@ using ZentaNor.SyncClient.Common.Infrastructure.NDSyncClientSynchronizer;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
 using ZentaNor.SyncClient.Common.DocumentUploader.Interfaces;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
+using NdRepositoryStatus = ZentaNor.Rest.Client.DTO.NdRepositoryStatus;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
 

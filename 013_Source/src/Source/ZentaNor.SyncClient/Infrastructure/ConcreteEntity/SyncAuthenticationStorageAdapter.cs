@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
 
 namespace ZentaNor.SyncClient.Infrastructure.ConcreteEntity
 {

@@ -4,6 +4,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Infrastructure.ConcreteEntity
 {

@@ -8,6 +8,7 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.SyncClient.Common.Infrastructure.Messages;
 using ZentaNor.SyncClient.Properties;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 using static ZentaNor.Client.Presentation.Tools.ObservableExtensions;
 
 namespace ZentaNor.SyncClient.ViewModels

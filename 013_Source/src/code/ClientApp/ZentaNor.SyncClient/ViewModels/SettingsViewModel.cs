@@ -25,6 +25,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.ViewModels
 {
@@ -555,7 +556,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private async void CheckUpdate()
         {
-            actionLogger.Log(ActionTextHelper.UserActionCheckForUpdatesMessage);
+            actionLogger.Log(ActionTextHelper.UserActionCheckUpdateMessage);
             if (IsAutoUpdateDisabledControlEnabled && AutoUpdateDisabled && autoUpdateManager.State != AutoUpdateState.NewVersionReady)
             {
                 IsAutoUpdateInfoLoading = true;

@@ -10,7 +10,6 @@ using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Tools;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.Models;
@@ -23,6 +22,7 @@ using ZentaNor.SyncClient.Properties;
 using ZentaNor.SyncClient.ViewModels.Factories;
 using ZentaNor.SyncClient.Views;
 using ReactiveUI;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.ViewModels
 {

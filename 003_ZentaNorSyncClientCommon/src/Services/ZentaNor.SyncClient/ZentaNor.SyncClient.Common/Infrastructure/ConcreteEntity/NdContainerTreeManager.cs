@@ -23,6 +23,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
     using ChangeCommand = DAL.Models.ChangeCommand;
     using SyncItem = DAL.Models.SyncItem;
+    using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+    using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
 
     public class NdContainerTreeManager : AbstractEntity.INdContainerTreeManager
     {

@@ -14,6 +14,8 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.DAL.Models;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 {

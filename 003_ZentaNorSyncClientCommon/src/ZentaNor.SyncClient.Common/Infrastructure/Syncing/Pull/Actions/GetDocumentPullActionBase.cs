@@ -7,6 +7,8 @@ using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Providers.Container
 using Microsoft.Practices.Unity;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 {

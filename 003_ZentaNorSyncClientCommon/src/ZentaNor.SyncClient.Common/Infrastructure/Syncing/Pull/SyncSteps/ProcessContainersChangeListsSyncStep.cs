@@ -11,6 +11,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Providers.Container
 using System.Linq;
 using System.Collections.Generic;
 using ZentaNor.Rest.Contracts.Models;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.SyncSteps
 {

@@ -11,6 +11,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interf
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Providers;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.DataConsistency
 {

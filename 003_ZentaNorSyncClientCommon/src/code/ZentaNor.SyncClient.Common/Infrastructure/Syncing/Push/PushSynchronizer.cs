@@ -12,7 +12,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.Messages;
-using ZentaNor.SyncClient.Common.Infrastructure.Syncing.ConflictProcessors;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Providers;
 using ZentaNor.SyncClient.Common.DAL.Models;

@@ -9,9 +9,8 @@ using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
-using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.Exceptions;
-using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.Exceptions.InfoModels;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrategies.WebPushActionStrategies
 {

@@ -16,6 +16,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
     using Rest.Contracts.Models;
     using Rest.Contracts.Models.V1;
     using TempFile;
+    using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+    using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
     /// <summary>
     ///     Represent of 'Update' pull action type
