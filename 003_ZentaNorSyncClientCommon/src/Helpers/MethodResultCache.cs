@@ -51,7 +51,7 @@ namespace ZentaNor.SyncClient.Common.Helpers
                         AbsoluteExpiration = DateTimeOffset.Now.AddSeconds(lifetime),
                     };
 
-                    this.cache.Set(key, operationResult ?? DBNull.Value, policy);
+                    this.cache.Set(key, (object)operationResult ?? DBNull.Value, policy);
                 }
 
                 return operationResult;

@@ -42,7 +42,7 @@ namespace ZentaNor.SyncClient.ViewModels
                 if (!string.IsNullOrWhiteSpace(parentContainerRelativePath))
                 {
                     if (parentContainerFullPath.Length <
-                        LongPathHelper.GetPathMaxLength() - MinLengthOfFolderLevelInPath &&
+                        LongPathHelper.GetPathMaxLength(false) - MinLengthOfFolderLevelInPath &&
                         DoesChildItemFitInPathLengthLimitsWithParentContainerNamedToMinLengthName(
                             containerDeepestChildDocumentSyncItem))
                     {
@@ -120,7 +120,7 @@ namespace ZentaNor.SyncClient.ViewModels
             var proposedContainerNewFullPath = Path.Combine(parentContainerFullPath, FullName);
 
             var countOfExcessiveCharactersInProposedContainerFullPath =
-                proposedContainerNewFullPath.Length - LongPathHelper.GetPathMaxLength() + 1;
+                proposedContainerNewFullPath.Length - LongPathHelper.GetPathMaxLength(false) + 1;
 
             var rootDocPath = pathHelper.GetRootDocPath(proposedContainerNewFullPath);
             var countOfExcessiveCharactersInExistingContainerChildContainerFullPath =

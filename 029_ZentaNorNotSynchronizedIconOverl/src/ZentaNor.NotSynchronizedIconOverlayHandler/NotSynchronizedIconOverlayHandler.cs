@@ -21,7 +21,7 @@ namespace ZentaNor.NotSynchronizedIconOverlayHandler
                 return false;
 
             var overlayIconType = serviceAdapter.CallServiceWithResult(client => client.GetOverlayIconType(path));
-			return overlayIconType == NdSynchronizationService.OverlayIconType.NotSynchronized;
+			return overlayIconType == SyncServiceClient.NdSynchronizationService.OverlayIconType.NotSynced;
 		}
 
 		protected override Icon GetOverlayIcon()

@@ -29,7 +29,7 @@ namespace ZentaNor.NdSynchronizedContainerLimitIconOverlayHandler
             OverlayIconType overlayIconType =
                 serviceAdapter.CallServiceWithResult<OverlayIconType>(client => client.GetOverlayIconType(path));
 
-            return overlayIconType == OverlayIconType.ContainerLimit;
+            return overlayIconType == OverlayIconType.ContainerSyncedLimit;
         }
 
         protected override int GetPriority()

@@ -21,7 +21,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         {
             try
             {
-                Logger.Write(logEntry);
+                Microsoft.Practices.EnterpriseLibrary.Logging.Logger.Write(logEntry);
             }
             catch (Exception e)
             {

@@ -6,6 +6,8 @@ namespace ZentaNor.SyncClient.Common.DAL.Models
         Renamed,
         Moved,
         Deleted,
-        ErrorSyncing
+        ErrorSyncing,
+        CheckedIn,
+        CheckedOut
     }
 }

@@ -57,7 +57,7 @@ namespace ZentaNor.SyncClient.Common.Migrations
 
             foreach (var userId in userIds)
             {
-                Sql(string.Format(INSERT_USER_RECENTLY_SYNCED_DOCUMENTS_QUERY_FORMAT, userId.Replace("'", "''"), (int)DocumentStatus.None, 50));
+                Sql(string.Format(INSERT_USER_RECENTLY_SYNCED_DOCUMENTS_QUERY_FORMAT, userId.Replace("'", "''"), (int)DAL.Models.RecentlySyncedDocumentStatus.Synced, 50));
             }
         }
         

@@ -16,7 +16,7 @@ namespace ZentaNor.SyncClient.Common.Migrations {
 
         private readonly ResourceManager Resources = new ResourceManager(typeof(SetRepositoryIsLinkedValueForAllNdContainersWithinRepository));
 
-        private static readonly String repositoryItemTypeValueInDb = ((int)NdContainerItemType.Repository).ToString().SqlEscape();
+        private static readonly String repositoryItemTypeValueInDb = ((int)ZentaNor.Client.Common.Contracts.Models.StorageItemType.Repository).ToString().SqlEscape();
         private static readonly String selectRepositoriesQuery = $"SELECT * FROM [NdContainers] WHERE [ItemType] = '{repositoryItemTypeValueInDb}'";
         private static readonly String selectRepositoryNdContainers = "SELECT * FROM [NdContainers] WHERE [ContainerNdPath] LIKE '{0}%'";
         private const String updateNdContainerIsLinkedValueQueryFormat = "UPDATE NdContainers SET [IsLinked] = '{0}' WHERE [UserId] = '{1}' AND [EnvelopeId] = '{2}'";

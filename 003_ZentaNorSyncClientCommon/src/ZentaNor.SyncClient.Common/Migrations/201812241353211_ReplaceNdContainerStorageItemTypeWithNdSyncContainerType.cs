@@ -96,16 +96,13 @@ namespace ZentaNor.SyncClient.Common.Migrations
             {
                 case StorageItemType.Repository:
                     return Models.NdSyncContainerType.Repository;
-                case StorageItemType.RepositoryCabinet:
                 case StorageItemType.Cabinet:
                     return Models.NdSyncContainerType.Cabinet;
                 case StorageItemType.Workspace:
-                case StorageItemType.NotSelectable:
-                case StorageItemType.SharedWorkspace:
                     return Models.NdSyncContainerType.Workspace;
                 case StorageItemType.Filter:
                     return Models.NdSyncContainerType.Filter;
-                case StorageItemType.CabinetFolder:
+                case StorageItemType.CabinetFolders:
                     return Models.NdSyncContainerType.CabinetFolder;
                 default:
                     return Models.NdSyncContainerType.Folder;
@@ -125,7 +122,7 @@ namespace ZentaNor.SyncClient.Common.Migrations
                 case Models.NdSyncContainerType.Filter:
                     return StorageItemType.Filter;
                 case Models.NdSyncContainerType.CabinetFolder:
-                    return StorageItemType.CabinetFolder;
+                    return StorageItemType.CabinetFolders;
                 default:
                     return StorageItemType.Folder;
             }

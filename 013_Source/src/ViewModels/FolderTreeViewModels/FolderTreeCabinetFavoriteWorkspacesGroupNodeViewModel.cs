@@ -23,7 +23,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             : base(folderTreeNodeViewModelFactory, dialogFactory, exceptionLogger, ndSyncClient, ndContainerImageProvider, actionLogger)
         {
         }
-        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.FavoriteWorkspaces;
+        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.Workspace;
 
         public override FolderTreeNodeViewModelBase Initialize(FolderTreeNodeViewModelBase cabinetFolderTreeNodeViewModel)
         {

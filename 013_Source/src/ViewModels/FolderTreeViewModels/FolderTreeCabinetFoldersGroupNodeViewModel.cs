@@ -32,7 +32,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             return this;
         }
 
-        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.Folders;
+        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.CabinetFolder;
 
         protected override OperationResult<NdList> GetCabinetGroupContent(INdSyncClient ndSyncClient, string cabinetId)
         {

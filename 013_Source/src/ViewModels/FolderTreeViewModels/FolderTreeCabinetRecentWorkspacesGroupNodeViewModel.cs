@@ -31,7 +31,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             Name = Resources.RecentWorkspacesCaption;
             return this;
         }
-        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.FavoriteWorkspaces;
+        protected override NdSyncContainerType CabinetGroupContainerType => NdSyncContainerType.Workspace;
 
         protected override bool ShouldSortNodeContent => false;
 

@@ -33,7 +33,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             this.ndSyncClient = ndSyncClient;
         }
 
-        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Folders, true);
+        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Folder, true);
 
         public FolderTreeFolderNodeViewModel Initialize(FolderTreeNodeViewModelBase parentFolderTreeNodeViewModel, NdDocumentStat folderInformation)
         {

@@ -84,7 +84,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         public override bool IsLinked { get; set; }
 
-        public override string Status => RecentlySyncedDocumentStatus.Added.ToString();
+        public override string Status => RecentlySyncedDocumentStatus.Synced.ToString();
 
         public override bool IsDeleted => false;
 

@@ -45,8 +45,8 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private static readonly RecentlySyncedDocumentStatus[] statusesForWhichTrackModificationSource =
         {
-            RecentlySyncedDocumentStatus.Created,
-            RecentlySyncedDocumentStatus.ModifiedButNotSynced,
+            RecentlySyncedDocumentStatus.Synced,
+            RecentlySyncedDocumentStatus.ErrorSyncing,
             RecentlySyncedDocumentStatus.Deleted
         };
 
@@ -133,7 +133,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         public override BitmapSource IconImage => documentIconImage;
 
-        public override OverlayIconType OverlayIconType => OverlayIconType.SynchronizedDocument;
+        public override OverlayIconType OverlayIconType => OverlayIconType.Synced;
 
         public override IEnumerable<MenuItem> ContextMenuItems
         {

@@ -96,8 +96,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             if (pushActionResult.WasExecutedOnWeb)
             {
                 return pushActionResult.WasSuccessfullyExecuted
-                    ? CircuitBreakerSyncStatus.Success
-                    : CircuitBreakerSyncStatus.Failure;
+                    ? CircuitBreakerSyncStatus.SuccessfullySynced
+                    : CircuitBreakerSyncStatus.SyncedUnsuccessfully;
             }
 
             if (!pushActionResult.WasSuccessfullyExecuted)

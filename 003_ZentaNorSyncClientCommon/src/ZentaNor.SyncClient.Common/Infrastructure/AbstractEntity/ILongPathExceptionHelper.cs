@@ -4,7 +4,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
 {
     public interface ILongPathExceptionHelper
     {
-        bool CheckIfLongPathException(Exception exception, string itemFullPath, bool isItemFile);
+        bool CheckIfLongPathException(Exception exception, string itemFullPath, bool isItemFile = false);
 
         void ThrowPathTooLongException(Exception innerException = null);
     }

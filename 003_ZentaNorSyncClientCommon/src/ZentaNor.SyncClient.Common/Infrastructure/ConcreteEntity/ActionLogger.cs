@@ -179,7 +179,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             ExtendLogPropertiesWithExceptionDetails(logEntry, exception);
 
-            actionLoggerHelper.Log(logEntry, isError: true);
+            actionLoggerHelper.Log(logEntry, actionFromExceptionLog: true);
         }
 
         #region private

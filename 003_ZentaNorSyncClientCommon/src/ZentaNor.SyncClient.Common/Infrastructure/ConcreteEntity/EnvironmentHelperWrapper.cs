@@ -63,7 +63,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         public bool DoesFileSizeFitInNdWebSizeLimit(string fileFullPath, string cabinetId)
         {
             var fileSize = fileInfoHelper.GetFileSize(fileFullPath);
-            return repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize) != UploadSizeValidationResult.Denied;
+            return repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize) != UploadSizeValidationResult.TooBig;
         }
 
         public double GetFreeSpaceInMb(string fullPath) => EnvironmentHelper.GetFreeSpaceInMb(fullPath);

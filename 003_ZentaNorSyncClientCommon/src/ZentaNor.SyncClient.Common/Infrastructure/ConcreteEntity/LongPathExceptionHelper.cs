@@ -14,7 +14,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             areLongPathsSupported = environmentHelper.CheckIfLongPathsAreSupported();
         }
 
-        public bool CheckIfLongPathException(Exception exception, string itemFullPath, bool isItemFile)
+        public bool CheckIfLongPathException(Exception exception, string itemFullPath, bool isItemFile = false)
         {
             if (exception is PathTooLongException)
             {

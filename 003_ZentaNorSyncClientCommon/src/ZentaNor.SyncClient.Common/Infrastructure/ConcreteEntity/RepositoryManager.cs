@@ -163,7 +163,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (skippedRepository.IsRepositoryWithSkippedFolder && !pathHelper.DirectoryExists(skippedRepositoryFullPath))
             {
-                ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(skippedRepositoryFullPath, skippedRepository);
+                ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(skippedRepositoryFullPath, skippedRepository, null);
                 skippedRepository.ContainerLocalPath = skippedRepository.LocalName;
                 
                 ndSyncStorage.SaveChanges();

@@ -118,7 +118,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
         public void RevertFolderName(SyncItem containerSyncItem, string containerFolderCurrentName, INdSyncStorage ndSyncStorage)
         {
-            var containerNdContainer = ndSyncStorage.NdContainers.GetNdContainerForSyncItem(containerSyncItem, requireNdContainer: true);
+            var containerNdContainer = ndSyncStorage.NdContainers.GetNdContainerForSyncItem(containerSyncItem);
 
             if (containerNdContainer == null)
             {

@@ -50,20 +50,20 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             if (fileSize > (maxSize ?? 50L * 1024L * 1024L * 1024L))
             {
-                return UploadSizeValidationResult.NotAllowed;
+                return UploadSizeValidationResult.TooBig;
             }
             else if (fileSize >= documentUploaderConfiguration.MultipartUploadMinDocSize)
             {
                 var repository = getRepositoryFunc.Invoke();
                 if (repository?.Options.HasFlag(RepositoryOptions.zip) == true)
                 {
-                    return UploadSizeValidationResult.AllowedWithZipIncreaseTo10Gb;
+                    return UploadSizeValidationResult.MultipartUpload;
                 }
             }
 
             return fileSize >= 2L * 1024L * 1024L * 1024L
-                ? UploadSizeValidationResult.NotAllowed
-                : UploadSizeValidationResult.Allowed;
+                ? UploadSizeValidationResult.TooBig
+                : UploadSizeValidationResult.V1Upload;
         }
 
         private OperationResult<MembershipModel> GetMembership()

@@ -36,11 +36,11 @@ namespace ZentaNor.SyncClient.ViewModels
 
             switch (suspiciousActivitySyncStatus.Value)
             {
-                case CircuitBreakerSyncStatus.Synced:
+                case CircuitBreakerSyncStatus.SuccessfullySynced:
                     return Resources.SyncedSuspiciousActivitySyncStatusCaption;
-                case CircuitBreakerSyncStatus.Rejected:
+                case CircuitBreakerSyncStatus.RejectedByClient:
                     return Resources.RejectedSuspiciousActivitySyncStatusCaption;
-                case CircuitBreakerSyncStatus.NeverSynced:
+                case CircuitBreakerSyncStatus.SyncNotAttempted:
                     return Resources.NeverSyncedSuspciousActivitySyncStatusCaption;
                 default:
                     return string.Empty;

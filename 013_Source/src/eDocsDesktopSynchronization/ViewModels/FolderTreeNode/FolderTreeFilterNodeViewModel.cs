@@ -28,7 +28,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 
         public override bool CanBeExpanded => false;
 
-        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Division, true);
+        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Filter, true);
 
         public FolderTreeFilterNodeViewModel Initialize(FolderTreeNodeViewModelBase parentFolderTreeNodeViewModel, NdDocumentStat filterInformation)
         {

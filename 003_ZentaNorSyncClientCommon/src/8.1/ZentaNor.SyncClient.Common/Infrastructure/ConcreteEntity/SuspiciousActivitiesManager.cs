@@ -438,8 +438,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
 
             CircuitBreakerActivityType removalActivityType = isDocumentDeletedOnWeb
-                ? CircuitBreakerActivityType.ItemDeletedOnWeb
-                : CircuitBreakerActivityType.ItemDeletedLocally;
+                ? CircuitBreakerActivityType.Delete
+                : CircuitBreakerActivityType.Delete;
 
             suspiciousActivity.Type |= removalActivityType;
             ndSyncStorage.SaveChanges();

@@ -74,7 +74,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 							.Select(notSyncedDocument =>
 								new PushActionInfo(
 									notSyncedDocument.CheckIfHasLocalNotSyncedItemId()
-										? PushActionType.PossibleLocallyCreatedItemSync
+										? PushActionType.RetryCreate
 										: PushActionType.Update,
 									notSyncedDocument.RelativePath,
 									notSyncedDocument.UserId)

@@ -22,7 +22,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.FileSystemListener.M
 		{
 			var path = pathHelper.GetFileSystemFullPath(ItemRelativePath);
 
-			var pushInfo = new PushActionInfo(PushActionType.New, ItemRelativePath, userId)
+			var pushInfo = new PushActionInfo(PushActionType.Create, ItemRelativePath, userId)
 			{
 				IsItemFile = pathHelper.IsPathToFile(path).GetValueOrDefault()
 			};

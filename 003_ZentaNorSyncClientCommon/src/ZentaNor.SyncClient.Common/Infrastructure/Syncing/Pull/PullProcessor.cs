@@ -151,7 +151,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
                     return; // sync process cancelled
                 }
 
-                exceptionLogger.Log(exception, isNonCritical: true);
+                exceptionLogger.Log(exception);
             }
             finally
             {

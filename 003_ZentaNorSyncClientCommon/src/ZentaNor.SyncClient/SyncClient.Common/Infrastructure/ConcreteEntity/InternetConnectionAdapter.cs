@@ -31,7 +31,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 return NativeMethods.IsInternetConnected();
             }
 
-            return this.restApiFacade.V1.User.GetUserInfo().Status != OperationStatus.CommunicationError;
+            return this.restApiFacade.V1.User.GetUserInfo(null).Status != OperationStatus.CommunicationError;
         }
 
         public string GetConnectionIssueMessage()

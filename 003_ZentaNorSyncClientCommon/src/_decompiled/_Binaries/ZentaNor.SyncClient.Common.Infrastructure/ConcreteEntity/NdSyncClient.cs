@@ -122,7 +122,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetFolderContent(string parentFolderId, bool foldersOnly, string documentTypeFilter)
 	{
-		return restApiFacade.V1.Folder.GetFolderContent(parentFolderId, foldersOnly, documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.Folder.GetFolderContent(parentFolderId, foldersOnly, documentTypeFilter, null).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<NdList> GetUserRecentWorkspaces(string cabinetId)
@@ -417,9 +417,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentInformation> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentInformation>(restApiFacade.V1.Document.UploadDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy.FullPath, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentInformation>(multipartDocumentUploadHelper.CreateAndUploadNewDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentInformation>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentInformation>(restApiFacade.V1.Document.UploadDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy.FullPath, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentInformation>(multipartDocumentUploadHelper.CreateAndUploadNewDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentInformation>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -441,9 +441,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			OperationResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => restApiFacade.V1.Document.UploadDocumentVersion(id, documentTempCopy.FullPath, documentExtensionWithoutDot, isOfficial), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => multipartDocumentUploadHelper.UploadNewVersion(id, documentTempCopy, documentExtensionWithoutDot, isOfficial, cancellationToken), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => restApiFacade.V1.Document.UploadDocumentVersion(id, documentTempCopy.FullPath, documentExtensionWithoutDot, isOfficial), 
+				UploadSizeValidationResult.MultipartUpload => multipartDocumentUploadHelper.UploadNewVersion(id, documentTempCopy, documentExtensionWithoutDot, isOfficial, cancellationToken), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -496,9 +496,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocument(id, replica.ReplicaID, documentTempCopy.FullPath, checkOutRequired, documentModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadOfficialVersion(id, replica.ReplicaID, documentTempCopy, documentModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocument(id, replica.ReplicaID, documentTempCopy.FullPath, checkOutRequired, documentModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadOfficialVersion(id, replica.ReplicaID, documentTempCopy, documentModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -521,9 +521,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocumentVersion(id, versionNumber, replica.ReplicaID, documentTempCopy.FullPath, modifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadVersion(id, versionNumber, replica.ReplicaID, documentTempCopy, modifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocumentVersion(id, versionNumber, replica.ReplicaID, documentTempCopy.FullPath, modifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadVersion(id, versionNumber, replica.ReplicaID, documentTempCopy, modifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -778,9 +778,9 @@ public class NdSyncClient : INdSyncClient
 		case NdSavedSearchExtension:
 			return StorageItemType.SavedSearch;
 		case NdWorkspaceExtension:
-			return StorageItemType.MatterContainer;
+			return StorageItemType.Workspace;
 		case NdFilterExtension:
-			return StorageItemType.ReportQuery;
+			return StorageItemType.Filter;
 		default:
 			return StorageItemType.File;
 		}

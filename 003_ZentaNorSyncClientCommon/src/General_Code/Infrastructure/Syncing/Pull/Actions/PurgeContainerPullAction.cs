@@ -21,7 +21,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
         protected override void DeleteNdContainerFolder(NdContainer ndContainerToDelete, INdSyncStorage ndSyncStorage)
         {
-            this.SyncItemRemover.DeleteNdContainerWithChildContainers(ndContainerToDelete, ndSyncStorage, legallyHold: false);
+            this.SyncItemRemover.DeleteNdContainerWithChildContainers(ndContainerToDelete, ndSyncStorage, isContainerDeletedOnWeb: true);
         }
     }
 }

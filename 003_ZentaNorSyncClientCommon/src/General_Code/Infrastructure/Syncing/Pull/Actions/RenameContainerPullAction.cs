@@ -22,7 +22,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
         protected override NdContainer GetTargetNdContainer(INdSyncStorage ndSyncStorage)
         {
             var ndContainerToRename = ndSyncStorage.NdContainers.GetTargetNdContainer(
-                ChangeCommand, target: true, friendlyContainerUriValidationEnabled: false);
+                ChangeCommand, true, false);
             return ndContainerToRename;
         }
 

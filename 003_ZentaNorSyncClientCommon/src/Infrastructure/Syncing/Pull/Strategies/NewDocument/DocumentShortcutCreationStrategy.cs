@@ -37,7 +37,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Strategies.NewD
             lock (parentContainerLock)
             {
                 var shortcutFullPath = ndSyncFileSystemOperationHelper.GetUniqueFullPathToFile(shortcutFolderFullPath, shortcutInitialLocalName);
-                ndSyncFileSystemOperationHelper.CreateShortcut(shortcutTargetPath, shortcutFullPath, preventFileOverwrite: true);
+                ndSyncFileSystemOperationHelper.CreateShortcut(shortcutTargetPath, shortcutFullPath);
 
                 return shortcutFullPath;
             }

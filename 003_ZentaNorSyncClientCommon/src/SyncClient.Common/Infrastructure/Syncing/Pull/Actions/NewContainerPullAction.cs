@@ -49,7 +49,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
         protected override void ExecutePullAction(INdSyncStorage ndSyncStorage)
         {
-            syncContainerOperationsAdapter.DeleteContainerOperation(ChangeCommand.ItemId, ChangeCommand.UserId);
+            syncContainerOperationsAdapter.DeleteContainerOperation(ChangeCommand.ItemId, ChangeCommand.UserId, true);
             
 
 

@@ -84,7 +84,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             var isPathTruncated = false;
             var documentName = ChangeCommand.Name;
 
-            if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ChangeCommand.Name))
+            if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ChangeCommand.Name, true))
             {
                 var truncatedName = pathHelper.GetTruncatedName(ChangeCommand.Name, ChangeCommand.ItemIdentifier);
 

@@ -77,7 +77,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(
                 fileSystemLocalPath,
-                ndSyncContainer);
+                ndSyncContainer,
+                null);
 
             ndSyncContainer.ContainerLocalPath = localName;
 

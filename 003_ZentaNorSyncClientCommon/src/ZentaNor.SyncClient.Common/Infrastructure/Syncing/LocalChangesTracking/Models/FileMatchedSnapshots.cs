@@ -25,7 +25,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking
             {
                 string oldName = Path.GetFileName(ItemSnapshotFromStorage.RelativePath);
 
-                yield return new PushActionInfo(PushActionType.Rename, ItemSnapshotFromFileSystem.RelativePath, ItemSnapshotFromFileSystem.UserId, oldItemName: oldName)
+                yield return new PushActionInfo(PushActionType.Rename, ItemSnapshotFromFileSystem.RelativePath, ItemSnapshotFromFileSystem.UserId, itemPreviousName: oldName)
                 {
                     ItemEnvelopeId = ItemSnapshotFromStorage.EnvelopeId,
                     ParentContainerEnvelopeId = ItemSnapshotFromStorage.ParentContainerEnvelopeId,

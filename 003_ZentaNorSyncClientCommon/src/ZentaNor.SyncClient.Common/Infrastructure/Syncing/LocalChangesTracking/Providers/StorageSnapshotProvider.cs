@@ -87,7 +87,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking
 
         private ItemSnapshot GetNdContainerSnapshot(INdSyncStorage ndSyncStorage, string ndContainerRelativePath, string userId)
         {
-            var ndContainer = ndSyncStorage.NdContainers.GetNdContainerByLocalPath(ndContainerRelativePath, userId, includeParentContainer: false, includeChildContainers: false);
+            var ndContainer = ndSyncStorage.NdContainers.GetNdContainerByLocalPath(ndContainerRelativePath, userId, includeParentContainerNavigationProperty: false, includeChildContainersNavigationProperty: false);
             if (ndContainer != null)
             {
                 return ToItemSnapshot(ndContainer);
@@ -98,7 +98,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking
 
         private IEnumerable<ItemSnapshot> GetFolderNdContainersSnapshots(INdSyncStorage ndSyncStorage, string folderRelativePath, string userId, CancellationToken token)
         {
-            var ndContainer = ndSyncStorage.NdContainers.GetNdContainerByLocalPath(folderRelativePath, userId, includeParentContainer: false, includeChildContainers: true);
+            var ndContainer = ndSyncStorage.NdContainers.GetNdContainerByLocalPath(folderRelativePath, userId, includeParentContainerNavigationProperty: false, includeChildContainersNavigationProperty: true);
 
             return ndContainer?.ChildContainers.Select(ToItemSnapshot).WithCancellation(token) ?? Enumerable.Empty<ItemSnapshot>();
         }

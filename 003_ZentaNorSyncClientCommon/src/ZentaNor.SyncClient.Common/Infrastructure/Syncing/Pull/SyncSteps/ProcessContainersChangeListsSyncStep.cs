@@ -146,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.SyncSteps
             }
             catch (Exception exception)
             {
-                exceptionLogger.Log(exception, isNonCritical: true);
+                exceptionLogger.Log(exception);
             }
 
             return containerChangeListResponse.Result;

@@ -1,6 +1,7 @@
 using System.Threading;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
+using ZentaNor.Rest.Contracts.Models;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.SyncSteps
 {

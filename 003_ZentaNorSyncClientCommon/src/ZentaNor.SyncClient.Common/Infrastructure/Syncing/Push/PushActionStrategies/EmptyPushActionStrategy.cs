@@ -14,7 +14,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
         public PushActionResult Execute(CancellationToken token = default)
         {
-            return new PushActionResult(HasSucceeded: true, IsSyncAllowed: true, IsRefreshAllowed: false, ToBeRetried: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
                 if (IsItemFile)
                 {
                     actionLogger.Log(ActionTextHelper.CauseForPushActionResolvedStrategyMessage, "Default resolve for item");
-                    return unityContainer.Resolve<RenameDocumentPushActionStrategy>().Initialize(ItemSyncInfo, itemNewName, ItemRelativePath, ndSyncStorage, softExceptionForItemCreation: true);
+                    return unityContainer.Resolve<RenameDocumentPushActionStrategy>().Initialize(ItemSyncInfo, itemNewName, ItemRelativePath, ndSyncStorage, renamePermanently: true);
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
                     if (targetRenamedNdContainer != null)
                     {
                         actionLogger.Log(ActionTextHelper.CauseForPushActionResolvedStrategyMessage, "Default resolve for container");
-                        return unityContainer.Resolve<RenameContainerPushActionStrategy>().Initialize(ItemSyncInfo, itemNewName, ItemRelativePath, ndSyncStorage, targetRenamedNdContainer, softExceptionForItemCreation: true);
+                        return unityContainer.Resolve<RenameContainerPushActionStrategy>().Initialize(ItemSyncInfo, itemNewName, ItemRelativePath, ndSyncStorage, targetRenamedNdContainer, renamePermanently: true);
                     }
                 }
             }

@@ -65,7 +65,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
             if (pullAction.IsTargetItemContainer)
                 return false;
 
-            return pullAction.Type == PullActionType.Add || pullAction.Type == PullActionType.Delete;
+            return pullAction.Type == PullActionType.Create || pullAction.Type == PullActionType.Delete;
         }
 
         private bool ShouldCheckForDiskSpaceLeft(PullActionBase pullAction)

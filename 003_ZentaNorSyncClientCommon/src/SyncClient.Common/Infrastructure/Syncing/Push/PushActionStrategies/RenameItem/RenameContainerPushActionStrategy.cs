@@ -53,7 +53,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
       }
 
       containerFolderNewFullPath = pathHelper.CombinePathAndName(parentDirectory, newContainerName);
-      if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(newContainerName))
+      if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(newContainerName, false))
       {
         initialName = newContainerName;
         string truncatedName = pathHelper.GetTruncatedName(newContainerName, containerSyncItem.Identifier, false);

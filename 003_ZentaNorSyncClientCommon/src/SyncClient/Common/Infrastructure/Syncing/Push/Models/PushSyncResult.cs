@@ -40,7 +40,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models
                 return;
             }
 
-            if (pushActionInfoWithResult.PushActionInfo.ActionType == PushActionType.Creation)
+            if (pushActionInfoWithResult.PushActionInfo.ActionType == PushActionType.Create)
             {
                 ProcessCreationPushActionResult(pushActionInfoWithResult);
             }

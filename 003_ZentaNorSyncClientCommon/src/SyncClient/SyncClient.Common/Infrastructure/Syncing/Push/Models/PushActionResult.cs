@@ -10,7 +10,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models
 		public bool IsItemPlacedInNotSyncedContainer{ get; }
 
 
-		public PushActionResult(bool wasSkipped, bool wasSuccessfullyExecuted, bool wasExecutedOnWeb, bool shouldItemOverlayIconBeUpdated = false, bool isItemPlacedInNotSyncedContainer = false)
+		public PushActionResult(bool wasSkipped, bool wasSuccessfullyExecuted = false, bool wasExecutedOnWeb = false, bool shouldItemOverlayIconBeUpdated = false, bool isItemPlacedInNotSyncedContainer = false)
 		{
 			WasSkipped                      = wasSkipped;
 			WasSuccessfullyExecuted         = wasSuccessfullyExecuted;

@@ -36,7 +36,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
                 }
             }
 
-            return new PushActionResult(HasSucceeded: false, IsSyncAllowed: true, IsRefreshAllowed: false, ToBeRetried: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false);
         }
     }
 }

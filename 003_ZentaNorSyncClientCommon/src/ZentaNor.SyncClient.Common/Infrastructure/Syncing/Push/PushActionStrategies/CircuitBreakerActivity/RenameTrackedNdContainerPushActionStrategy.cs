@@ -39,7 +39,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             ndSyncStorage.SyncItems.UpdateChildLocalPathsAfterChangingParentFolderPath(oldContainerPath, renamedNdContainer.ContainerLocalPath, renamedNdContainer.UserId);
 
-            return new PushActionResult(HasSucceeded: false, IsSyncAllowed: true, IsRefreshAllowed: false, ToBeRetried: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false);
         }
     }
 }

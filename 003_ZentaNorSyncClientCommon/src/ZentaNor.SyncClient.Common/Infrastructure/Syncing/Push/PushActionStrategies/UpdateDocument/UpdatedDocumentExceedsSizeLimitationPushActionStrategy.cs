@@ -48,7 +48,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             {
                 ProcessDocumentUnsync();
             }
-            return new PushActionResult(HasSucceeded: false, IsSyncAllowed: true, IsRefreshAllowed: false, ToBeRetried: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false);
         }
 
         void RemoveDocumentFromSynchronizationList()

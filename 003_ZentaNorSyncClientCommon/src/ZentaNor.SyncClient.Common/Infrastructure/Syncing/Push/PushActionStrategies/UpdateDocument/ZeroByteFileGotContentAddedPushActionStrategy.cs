@@ -36,7 +36,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             pushSynchronizer.Enqueue(GetRetryCreatePushActionInfo());
 
-            return new PushActionResult(HasSucceeded: true, IsSyncAllowed: true, IsRefreshAllowed: false, ToBeRetried: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true);
         }
 
         PushActionInfo GetRetryCreatePushActionInfo()

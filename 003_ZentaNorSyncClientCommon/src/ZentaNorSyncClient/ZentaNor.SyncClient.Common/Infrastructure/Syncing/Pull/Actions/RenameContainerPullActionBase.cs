@@ -101,7 +101,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             var parentFolderFullPath = GetParentFolderFullPath();
             var containerNewName = ChangeCommand.Name;
-            if (PathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(containerNewName))
+            if (PathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(containerNewName, false))
             {
                 var truncatedContainerName = PathHelper.GetTruncatedName(containerNewName, ChangeCommand.ItemIdentifier);
                 containerNewName = PathHelper.GetFileSystemName(truncatedContainerName, parentFolderFullPath);

@@ -284,7 +284,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             var fileSize = FileInfoHelper.GetFileSize(this.FileFullPath);
 
-            if (repositoryOptionsHelper.CheckUploadAllowedByCabinet(GetDocumentCabinet(ndDocumentInformation), fileSize) != Client.Common.Contracts.Enums.UploadSizeValidationResult.IsAllowed) {
+            if (repositoryOptionsHelper.CheckUploadAllowedByCabinet(GetDocumentCabinet(ndDocumentInformation), fileSize) != Client.Common.Contracts.Enums.UploadSizeValidationResult.V1Upload) {
                 return status;
             }
             

@@ -34,7 +34,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         {
             notificationProvider.ShowErrorBalloonMessageForItem(ancestorNdContainer.LocalName, Resources.DoNotHaveRightMessage);
             syncItemRestorer.RestoreContainer(ancestorNdContainer, ndSyncStorage);
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

@@ -44,14 +44,14 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         {
             actionLogger.Log(ActionTextHelper.DeleteDocumentRestrictedFailedFormat, ndSyncItem.LocalPath);
             var errorCaption = string.Format(Resources.DeleteRestrictedMessageFormat, ndSyncItem.LocalName);
-            notificationProvider.ShowErrorBalloonMessageForItem(Resources.DeletionProhibited, errorCaption, isRedMessage: true);
+            notificationProvider.ShowErrorBalloonMessageForItem(Resources.DeletionProhibited, errorCaption);
             var filePath = pathHelper.GetFileSystemFullPath(ndSyncItem.LocalPath);
             if (!pathHelper.DirectoryExists(Path.GetDirectoryName(filePath)))
             {
-                return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: false, isDeleteSelfTreeAction: false);
+                return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false, wasExecutedOnWeb: false);
             }
-            syncItemRestorer.RestoreDocument(ndSyncItem, ndSyncStorage, isModified: false);
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            syncItemRestorer.RestoreDocument(ndSyncItem, ndSyncStorage, doesDocumentFileExist: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

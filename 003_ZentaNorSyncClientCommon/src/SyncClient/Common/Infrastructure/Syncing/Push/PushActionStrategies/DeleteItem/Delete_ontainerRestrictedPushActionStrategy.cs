@@ -38,9 +38,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         {
             actionLogger.Log(ActionTextHelper.DeleteСontainerRestrictedFailedFormat, ndContainer.ContainerLocalPath);
             var errorCaption = string.Format(Resources.DeleteRestrictedMessageFormat, ndContainer.LocalName);
-            notificationProvider.ShowErrorBalloonMessageForItem(ndContainer.LocalName, errorCaption, isRedMessage: true);
+            notificationProvider.ShowErrorBalloonMessageForItem(ndContainer.LocalName, errorCaption);
             syncItemRestorer.RestoreContainer(ndContainer, ndSyncStorage);
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

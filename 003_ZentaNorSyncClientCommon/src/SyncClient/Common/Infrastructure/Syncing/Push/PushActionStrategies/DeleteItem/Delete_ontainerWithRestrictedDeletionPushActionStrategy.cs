@@ -36,7 +36,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             var errorCaption = string.Format(Resources.DeleteTopLevelNDContainerErrorMessageFormat, topLevelNdContainer.ContainerType.ToDisplayString());
             notificationProvider.ShowErrorBalloonMessageForItem(topLevelNdContainer.LocalName, errorCaption);
             syncItemRestorer.RestoreContainer(topLevelNdContainer, ndSyncStorage);
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

@@ -28,8 +28,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
         public PushActionResult Execute(CancellationToken token = default)
         {
-            syncItemRestorer.RestoreDocument(documentSyncItem, ndSyncStorage, isModified: false);
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            syncItemRestorer.RestoreDocument(documentSyncItem, ndSyncStorage, doesDocumentFileExist: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             {
                 actionLogger.Log(ActionTextHelper.CauseForPullActionResolvedStrategyMessage, parentSyncItem, "Synchronize parent folder after fail move");
                 pullSynchronizer.RunPartialPullSynchronization(parentSyncItem);
-                return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: false, isDeleteSelfTreeAction: false);
+                return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false, wasExecutedOnWeb: false);
             }
 
             if (syncItem.IsContainer)
@@ -112,15 +112,15 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
                 {
                     actionLogger.Log(ActionTextHelper.CauseForPullActionResolvedStrategyMessage, parentSyncItem, "Synchronize parent folder after fail move");
                     pullSynchronizer.RunPartialPullSynchronization(parentSyncItem);
-                    return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: false, isDeleteSelfTreeAction: false);
+                    return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false, wasExecutedOnWeb: false);
                 }
 
-                syncItemRestorer.RestoreDocument(syncItem, ndSyncStorage, isModified: false);
+                syncItemRestorer.RestoreDocument(syncItem, ndSyncStorage, doesDocumentFileExist: false);
             }
 
             var errorCaption = Path.GetFileName(fileFullPath);
             notificationProvider.ShowErrorBalloonMessageForItem(errorCaption, string.Format(Resources.UndoMoveItemMessageFormat, Path.GetFileName(fileRelativePath)));
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }

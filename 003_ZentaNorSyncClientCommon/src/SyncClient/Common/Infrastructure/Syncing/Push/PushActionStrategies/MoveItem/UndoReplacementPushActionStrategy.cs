@@ -84,7 +84,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             {
                 if (targetDirectoryName == null)
                 {
-                    return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: false, isDeleteSelfTreeAction: false);
+                    return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false, wasExecutedOnWeb: false);
                 }
 
                 ndSyncFileSystemOperationHelper.CreateDirectoryTree(new DirectoryInfo(targetDirectoryName));
@@ -103,7 +103,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             }
             var errorCaption = Path.GetFileName(fileFullPath);
             notificationProvider.ShowErrorBalloonMessageForItem(errorCaption, string.Format(Resources.UndoReplacementItemMessageFormat, Path.GetFileName(fileRelativePath)));
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }
