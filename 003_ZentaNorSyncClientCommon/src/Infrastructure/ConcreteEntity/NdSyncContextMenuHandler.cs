@@ -20,6 +20,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using ZentaNor.SyncClient.Common.Properties;
+using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
 using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity

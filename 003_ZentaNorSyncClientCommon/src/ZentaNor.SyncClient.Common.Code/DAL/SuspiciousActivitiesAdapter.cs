@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions;
-using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
+using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push;
 
 namespace ZentaNor.SyncClient.Common.DAL
 {

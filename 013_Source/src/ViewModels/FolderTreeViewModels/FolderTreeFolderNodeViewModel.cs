@@ -45,7 +45,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 
         protected override OperationResult<ICollection<FolderTreeNodeViewModelBase>> GetContent()
         {
-            return ndSyncClient.GetFolderContent(Id, true)
+            return ndSyncClient.GetFolderContent(Id, true, null)
                 .ContinueWith(folderContent => ToSelectionTreeItemViewModels(folderContent.Results));
         }
 

@@ -110,7 +110,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure
       Container.RegisterType<INdSyncContextMenuHandler, NdSyncContextMenuHandler>(new ContainerControlledLifetimeManager());
       Container.RegisterType<IUserSettingsAdapter, UserSettingsAdapter>(new ContainerControlledLifetimeManager());
       Container.RegisterType<ISynchronizationNotificationManager, SynchronizationNotificationManager>(new ContainerControlledLifetimeManager());
-      Container.RegisterType<IAutoUpdateManager, NdSyncAutoUpdateManager>(new ContainerControlledLifetimeManager());
+      Container.RegisterType<IAutoUpdateManager, MilaRixAutoUpdateManager>(new ContainerControlledLifetimeManager());
       Container.RegisterType<IInstallerAdapter, InstallerAdapter>(new ContainerControlledLifetimeManager());
       Container.RegisterType<IThreadingTimer, ThreadingTimer>();
       Container.RegisterType<IAssemblyVersionProvider, AssemblyVersionProvider>();

@@ -174,7 +174,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             using (directoryAccessManager.UnlockDirectories(folderNdContainer))
             {
-                ndSyncFileSystemOperationHelper.RenameItem(oldFilePath, newFilePath, isFile: false, pretendThatNameIsChanged: true);
+                ndSyncFileSystemOperationHelper.RenameItem(oldFilePath, newFilePath, isFile: false);
             }
 
             var newContainerLocalPath = pathHelper.GetRootDocPath(newFilePath);
@@ -207,7 +207,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ndFileName, true))
             {
-                var truncatedNdFileName = pathHelper.GetTruncatedName(ndFileName, documentSyncItem.Identifier);
+                var truncatedNdFileName = pathHelper.GetTruncatedName(ndFileName, documentSyncItem.Identifier, true);
                 ndFileName = pathHelper.GetFileSystemName(truncatedNdFileName, parentContainerLocalPath);
 
                 documentSyncItem.ItemHasTooLongName = true;
@@ -233,7 +233,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             actionLogger.Log(ActionTextHelper.RevertingFileNameFormat, oldFilePath, documentFileCurrentName);
 
             var newFilePath = pathHelper.GetFileSystemFullPath(documentSyncItem.LocalPath, documentFileCurrentName);
-            ndSyncFileSystemOperationHelper.RenameItem(newFilePath, oldFilePath, isFile: true, pretendThatNameIsChanged: true);
+            ndSyncFileSystemOperationHelper.RenameItem(newFilePath, oldFilePath, isFile: true);
 
             documentSyncItem.LocalName = Path.GetFileName(oldFilePath);
 
@@ -251,7 +251,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(documentFileSystemName, true))
             {
-                var truncatedNdFileName = pathHelper.GetTruncatedName(documentFileSystemName, originalDocumentSyncItem.Identifier);
+                var truncatedNdFileName = pathHelper.GetTruncatedName(documentFileSystemName, originalDocumentSyncItem.Identifier, true);
                 documentFileSystemName = pathHelper.GetFileSystemName(truncatedNdFileName, shortcutDirectory);
 
                 originalDocumentSyncItem.ItemHasTooLongName = true;

@@ -55,7 +55,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
             else if (fileSize >= documentUploaderConfiguration.MultipartUploadMinDocSize)
             {
                 var repository = getRepositoryFunc.Invoke();
-                if (repository?.Options.HasFlag(RepositoryOptions.zip) == true)
+                if (repository?.Options.HasFlag(RepositoryOptions.AllowLargeFiles) == true)
                 {
                     return UploadSizeValidationResult.MultipartUpload;
                 }

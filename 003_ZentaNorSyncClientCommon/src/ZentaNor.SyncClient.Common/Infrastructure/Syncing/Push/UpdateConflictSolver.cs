@@ -296,7 +296,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
                 var savedSyncItem = ndSyncStorage.SyncItems.SaveNotSynchronizedItem(
                     pathHelper.GetRootDocPath(unofficialVersionLocalDocumentFullPath),
                     parentContainerEnvelopeId, fileInfoHelper.GetCreationTimeUtc(unofficialVersionLocalDocumentFullPath),
-                    fileInfoHelper.GetLastWriteTimeUtc(unofficialVersionLocalDocumentFullPath), userId);
+                    fileInfoHelper.GetLastWriteTimeUtc(unofficialVersionLocalDocumentFullPath), userId, false);
                 savedSyncItem.UnsyncReason = UnsyncReasonEntity.DocumentUnofficialVersionCopy;
                 alternateDataStreamManager.CreateAltStream(unofficialVersionLocalDocumentFullPath,
                     "EnvId", savedSyncItem.EnvelopeId);
@@ -315,7 +315,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
                 var savedSyncItem = ndSyncStorage.SyncItems.SaveNotSynchronizedItem(
                     pathHelper.GetRootDocPath(unsavedLocalDocumentFullPath),
                     parentContainerEnvelopeId, fileInfoHelper.GetCreationTimeUtc(unsavedLocalDocumentFullPath),
-                    fileInfoHelper.GetLastWriteTimeUtc(unsavedLocalDocumentFullPath), userId);
+                    fileInfoHelper.GetLastWriteTimeUtc(unsavedLocalDocumentFullPath), userId, false);
                 savedSyncItem.UnsyncReason = UnsyncReasonEntity.DocumentLocked;
                 alternateDataStreamManager.CreateAltStream(unsavedLocalDocumentFullPath,
                     "EnvId", savedSyncItem.EnvelopeId);

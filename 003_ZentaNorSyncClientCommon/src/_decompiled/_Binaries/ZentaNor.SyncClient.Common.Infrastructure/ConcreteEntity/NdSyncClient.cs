@@ -142,7 +142,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetFilterContent(string filterId, bool foldersOnly, string documentTypeFilter)
 	{
-		return restApiFacade.V1.Filter.GetFilterContent(filterId, foldersOnly, documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.Filter.GetFilterContent(filterId, foldersOnly, documentTypeFilter, null, null).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<ListViewResponse> GetContainerSummaryContainers(string containerId)
@@ -452,7 +452,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdDocumentStat> CreateDocumentVersionFromOfficialVersion(string id, string versionExtension, bool isOfficial, bool checkOut)
 	{
-		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, allowReadOnly: false, allowSame: true, CheckOutState.AllowCheckout, checkOut);
+		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, allowReadOnly: false, allowSame: true, CheckOutState.None, checkOut);
 	}
 
 	public OperationResult DeleteItem(string id, bool isDocument, bool isForceDelete)

@@ -143,7 +143,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         {
             var itemOldPath = itemOldRelativePath + "\\" + Path.GetFileName(itemFullPath);
 
-            var moveActionInfo = new PushActionInfo(PushActionType.Move, pathHelper.GetRootDocPath(itemFullPath), createdContainerSyncItem.UserId, remoteItemPath: itemOldPath)
+            var moveActionInfo = new PushActionInfo(PushActionType.Move, pathHelper.GetRootDocPath(itemFullPath), createdContainerSyncItem.UserId, itemOldRelativePath: itemOldPath)
             {
                 IsItemFile = pathHelper.IsPathToFile(itemFullPath)
             };

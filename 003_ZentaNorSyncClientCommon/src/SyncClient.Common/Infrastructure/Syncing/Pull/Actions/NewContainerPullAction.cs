@@ -146,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             do
             {
-                var localName = ndSyncFileSystemOperationHelper.GetUniqueLocalName(fileSystemLocalPath, name);
+                var localName = ndSyncFileSystemOperationHelper.GetUniqueLocalName(fileSystemLocalPath, name, false);
                 fullLocalPath = Path.Combine(fileSystemLocalPath, localName);
 
                 folderSuccessfullyCreated = ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(fullLocalPath, folderNdContainerInfo, parentNdContainerInfo);

@@ -86,7 +86,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ChangeCommand.Name, true))
             {
-                var truncatedName = pathHelper.GetTruncatedName(ChangeCommand.Name, ChangeCommand.ItemIdentifier);
+                var truncatedName = pathHelper.GetTruncatedName(ChangeCommand.Name, ChangeCommand.ItemIdentifier, true);
 
                 documentName = pathHelper.GetFileSystemName(truncatedName, fileSystemRootPath);
                 isPathTruncated = true;
@@ -95,7 +95,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             var localFileName = pathHelper.GetFileSystemName(documentName, fileSystemRootPath);
             var uniqueFullPathToDocumentFile = ndSyncFileSystemOperationHelper.GetUniqueFullPathToFile(fileSystemRootPath, localFileName);
 
-            if (pathHelper.CheckIfItemPathIsTooLong(uniqueFullPathToDocumentFile))
+            if (pathHelper.CheckIfItemPathIsTooLong(uniqueFullPathToDocumentFile, true))
             {
                 longPathExceptionHelper.ThrowPathTooLongException();
                 return null;

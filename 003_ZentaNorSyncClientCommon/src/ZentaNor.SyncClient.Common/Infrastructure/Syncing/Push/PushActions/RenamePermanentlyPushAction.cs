@@ -84,7 +84,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
 
         private NdContainer GetRenamedNdContainer(INdSyncStorage ndSyncStorage)
         {
-            return !string.IsNullOrWhiteSpace(ActionInfo.ItemEnvelopeId) ? ndSyncStorage.NdContainers.GetTargetNdContainer(ActionInfo, useFullPath: true) : ndSyncStorage.NdContainers.GetNdContainerByLocalPath(ItemOldRelativePath, UserId, useFullPath: true);
+            return !string.IsNullOrWhiteSpace(ActionInfo.ItemEnvelopeId) ? ndSyncStorage.NdContainers.GetTargetNdContainer(ActionInfo) : ndSyncStorage.NdContainers.GetNdContainerByLocalPath(ItemOldRelativePath, UserId);
         }
     }
 }

@@ -161,7 +161,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
         protected virtual SyncItem StoreCreatedDocumentInformation(NdDocumentInformation ndDocumentInformation)
         {
-            return SaveSyncrhonizedItem(ndDocumentInformation, FileFullPath, ParentContainerSyncItem, ndSyncStorage);
+            return SaveSyncrhonizedItem(ndDocumentInformation, FileFullPath, ParentContainerSyncItem, ndSyncStorage, false);
         }
 
         public override void HandleNotSuccessfulResult(

@@ -72,7 +72,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
           pathHelper.CombinePathAndName(
             pathHelper.GetFileSystemFullPath(
               Path.GetDirectoryName(containerOldRelativePath)), newContainerName);
-        if (pathHelper.CheckIfItemPathIsTooLong(newContainerPath))
+        if (pathHelper.CheckIfItemPathIsTooLong(newContainerPath, false))
         {
           initialName = newContainerName;
           int lengthOfCharsAllowedForName = pathHelper.GetLengthOfCharactersAllowedForFileName(newContainerPath);

@@ -103,7 +103,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             var containerNewName = ChangeCommand.Name;
             if (PathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(containerNewName, false))
             {
-                var truncatedContainerName = PathHelper.GetTruncatedName(containerNewName, ChangeCommand.ItemIdentifier);
+                var truncatedContainerName = PathHelper.GetTruncatedName(containerNewName, ChangeCommand.ItemIdentifier, false);
                 containerNewName = PathHelper.GetFileSystemName(truncatedContainerName, parentFolderFullPath);
 
                 ndContainerInfo.ItemHasTooLongName = true;

@@ -146,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             if (localCheckedOutDocument == null)
             {
-                return CheckOutState.No;
+                return CheckOutState.Disabled;
             }
 
             var isCheckedOutBySameUser = documentNdCheckedOutInfo != null
@@ -155,10 +155,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             if (!isCheckedOutBySameUser)
             {
                 this.NdSyncStorage.CheckedOutDocuments.Remove(localCheckedOutDocument);
-                return CheckOutState.No;
+                return CheckOutState.Disabled;
             }
 
-            return CheckOutState.Yes;
+            return CheckOutState.Enabled;
         }
 
         public override void HandleSuccessfulResult(DocumentUploadResult<NdDocumentStat> updateDocumentSuccessfulResult, CancellationToken token = default(CancellationToken))

@@ -89,7 +89,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
                 ndSyncFileSystemOperationHelper.CreateDirectoryTree(new DirectoryInfo(targetDirectoryName));
             }
-            ndSyncFileSystemOperationHelper.CopyFile(fileFullPath, fileOldFullPath);
+            ndSyncFileSystemOperationHelper.CopyFile(fileFullPath, fileOldFullPath, true);
             //synchronize document
             var syncItem = ndSyncStorage.SyncItems.GetTrackedItemsByPath(fileRelativePath, userId).FirstOrDefault();
 
