@@ -260,7 +260,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             var uniqueFilePath = ndSyncFileSystemOperationHelper.GetUniqueFullPathToFile(shortcutDirectory, documentFileSystemName);
 
-            ndSyncFileSystemOperationHelper.CopyFile(originalDocumentFilePath, uniqueFilePath, doesShowProgress: false);
+            ndSyncFileSystemOperationHelper.CopyFile(originalDocumentFilePath, uniqueFilePath, overwrite: false);
 
             fileInfoHelper.SetLastWriteTimeUtc(uniqueFilePath, fileInfoHelper.GetLastWriteTimeUtc(originalDocumentFilePath));
 

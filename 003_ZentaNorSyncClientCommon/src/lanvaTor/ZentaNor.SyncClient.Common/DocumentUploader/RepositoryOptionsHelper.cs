@@ -68,8 +68,8 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
 
         private OperationResult<MembershipModel> GetMembership()
         {
-            var select = new List<OptionalAttributes> { OptionalAttributes.cabinets, OptionalAttributes.zip, OptionalAttributes.zipEx };
-            var membership = new List<Membership> { Membership.internalMembership, Membership.externalMembership, Membership.wlegMembership };
+            var select = new List<OptionalAttributes> { OptionalAttributes.IncludeRepositoryInformation, OptionalAttributes.IncludeCabinetInformation };
+            var membership = new List<Membership> { Membership.IncludeRepositoryInformation, Membership.IncludeCabinetInformation };
 
             return restApiMethodResultCache.Get(() => restApiFacade.V2.User.GetMembership(select, membership, default), MembershipLifeTime, null, false);
         }

@@ -239,7 +239,7 @@ public class NdSyncClient : INdSyncClient
 		}
 		lock (syncClientLocker.GetLockObject(containerId))
 		{
-			return restApiFacade.V1.Sync.GetChangeList(userNdSyncReplica.ReplicaID, containerId, serverAddCount).ContinueWith((NdChangeCommand[] ndChangeCommands) => NormalizeChangeCommandsNdPaths(ndChangeCommands)).ContinueWith((NdChangeCommand[] ndChangeCommands) => PopulateMissingParentContainerIds(ndChangeCommands, containerId))
+			return restApiFacade.V1.Sync.GetChangeList(userNdSyncReplica.ReplicaID, containerId, serverAddCount, null).ContinueWith((NdChangeCommand[] ndChangeCommands) => NormalizeChangeCommandsNdPaths(ndChangeCommands)).ContinueWith((NdChangeCommand[] ndChangeCommands) => PopulateMissingParentContainerIds(ndChangeCommands, containerId))
 				.ContinueWith(NormalizeEnvelopeIds);
 		}
 	}

@@ -561,7 +561,7 @@ namespace ZentaNor.SyncClient.ViewModels
             {
                 IsAutoUpdateInfoLoading = true;
                 IsCircuitBreakerEnabled = false;
-                var checkResult = await autoUpdateManager.GetNewVersion();
+                var checkResult = await Task.Run(() => autoUpdateManager.HasNewVersion());
                 dialogFactory.ShowDialog<AutoUpdateView>(new AutoUpdateViewModel(autoUpdateManager));
                 if (checkResult)
                 {

@@ -14,6 +14,7 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.DAL.Models;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
+using ZentaNor.DocumentUploader.DAL.Models.Enumerations;
 using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
@@ -152,7 +153,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
         {
             var activeUploadEntities = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.UserId, userId) 
                                                                         && string.Equals(i.DocumentId, documentId) 
-                                                                        && i.Status != UploadStatus.Complete);
+                                                                        && i.Status != UploadStatus.Successful);
 
             return activeUploadEntities.Any();
         }

@@ -194,7 +194,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             }
             
             createdDocumentSyncItem = SaveLocalNotSyncedItem(
-                FileFullPath, ParentContainerSyncItem, ndSyncStorage);
+                FileFullPath, ParentContainerSyncItem, ndSyncStorage, false);
 
             StoreItemIdOnFileSystem(FileFullPath, createdDocumentSyncItem.EnvelopeId);
             DeleteTemporaryAlternateStream(FileFullPath, TempAlternateStreamValue);

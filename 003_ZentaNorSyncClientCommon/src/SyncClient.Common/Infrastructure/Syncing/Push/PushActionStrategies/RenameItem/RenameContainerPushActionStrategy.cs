@@ -75,7 +75,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         if (pathHelper.CheckIfItemPathIsTooLong(newContainerPath, false))
         {
           initialName = newContainerName;
-          int lengthOfCharsAllowedForName = pathHelper.GetLengthOfCharactersAllowedForFileName(newContainerPath);
+          int lengthOfCharsAllowedForName = pathHelper.GetLengthOfCharactersAllowedForFileName(newContainerPath, false);
           newContainerName = newContainerName.Substring(0, lengthOfCharsAllowedForName);
           isNameTruncated = true;
           containerFolderNewFullPath = pathHelper.CombinePathAndName(parentDirectory, newContainerName);

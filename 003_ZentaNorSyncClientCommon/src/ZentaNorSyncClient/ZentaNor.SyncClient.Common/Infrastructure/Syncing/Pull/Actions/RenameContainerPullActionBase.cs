@@ -131,7 +131,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             using (directoryAccessManager.UnlockDirectories(NdContainerToRename))
             {
                 var containerFolderCurrentFullPath = PathHelper.GetFileSystemFullPath(NdContainerToRename.ContainerLocalPath);
-                ndSyncFileSystemOperationHelper.RenameItem(containerFolderCurrentFullPath, containerFolderNewFullPath, overwrite: false);
+                ndSyncFileSystemOperationHelper.RenameItem(containerFolderCurrentFullPath, containerFolderNewFullPath, isFile: false);
 
                 if (NdContainerToRename.ShouldContainerFolderBeLocked)
                 {

@@ -1,8 +1,9 @@
 using System;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
+using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 
-namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
+namespace ZentaNor.SyncClient.Common.Infrastructure
 {
     public static class NdSyncClientExtensions
     {

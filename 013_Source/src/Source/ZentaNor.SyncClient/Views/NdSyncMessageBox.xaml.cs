@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace ZentaNor.SyncClient.Views
+{
+    public partial class NdSyncMessageBox : Window
+    {
+        public NdSyncMessageBox()
+        {
+            InitializeComponent();
+        }
+    }
+}
