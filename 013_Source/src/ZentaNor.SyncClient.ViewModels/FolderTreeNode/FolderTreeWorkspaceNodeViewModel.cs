@@ -97,7 +97,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 			}
 			catch (Exception ex)
 			{
-				ExceptionLogger.Log(ex, showMessage:true);
+				ExceptionLogger.Handle(ex);
 				return true;
 			}
 		}
@@ -110,7 +110,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 			}
 			catch (Exception ex)
 			{
-				ExceptionLogger.Log(ex, showMessage: true);
+				ExceptionLogger.Handle(ex);
 			}
 		}
 

@@ -269,7 +269,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             ndSyncStorage.SaveChanges();
 
-            ndSyncFileSystemOperationHelper.DeleteItem(shortcutFilePath, isFile: true, pretendThatItemIsDeleted: true);
+            ndSyncFileSystemOperationHelper.DeleteItem(shortcutFilePath, isFile: true);
         }
 
         public void CreateItemOnNextSync(SyncItem syncItem, INdSyncStorage ndSyncStorage)

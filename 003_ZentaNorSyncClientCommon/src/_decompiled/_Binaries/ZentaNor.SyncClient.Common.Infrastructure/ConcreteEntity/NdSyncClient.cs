@@ -294,7 +294,7 @@ public class NdSyncClient : INdSyncClient
 		}
 		ITempFile tempFile = tempFileProvider.GetTempFile();
 		using Stream stream = tempFile.Open(FileAccess.ReadWrite);
-		return restApiFacade.V1.Document.ReadDocument(id, stream).WithResult(tempFile);
+		return restApiFacade.V1.Document.ReadDocument(id, stream, false, false).WithResult(tempFile);
 	}
 
 	public List<string?>? GetSynchronizedContainers()

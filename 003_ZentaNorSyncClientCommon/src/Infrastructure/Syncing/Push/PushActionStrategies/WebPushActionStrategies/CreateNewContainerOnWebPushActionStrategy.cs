@@ -145,7 +145,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             var moveActionInfo = new PushActionInfo(PushActionType.Move, pathHelper.GetRootDocPath(itemFullPath), createdContainerSyncItem.UserId, itemOldRelativePath: itemOldPath)
             {
-                IsItemFile = pathHelper.IsPathToFile(itemFullPath)
+                IsItemFile = pathHelper.IsPathToFile(itemFullPath) == true
             };
 
             return moveActionInfo;
@@ -155,7 +155,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
         {
             var creationActionInfo = new PushActionInfo(PushActionType.Create, pathHelper.GetRootDocPath(itemFullPath), createdContainerSyncItem.UserId)
             {
-                IsItemFile = pathHelper.IsPathToFile(itemFullPath)
+                IsItemFile = pathHelper.IsPathToFile(itemFullPath) == true
             };
 
             return creationActionInfo;

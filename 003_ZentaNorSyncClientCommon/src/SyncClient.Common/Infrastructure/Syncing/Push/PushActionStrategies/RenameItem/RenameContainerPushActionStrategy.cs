@@ -83,7 +83,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
       }
 
       var newContainerFolderName = Path.GetFileName(containerFolderNewFullPath);
-      string validNewContainerFolderName = LongPathHelper.GetValidItemName(Path.GetFileName(containerFolderNewFullPath));
+      string validNewContainerFolderName = LongPathHelper.GetValidItemName(Path.GetFileName(containerFolderNewFullPath), false);
       if (Path.GetFileName(containerFolderNewFullPath) != validNewContainerFolderName)
         newContainerFolderName = pathHelper.CombinePathAndName(parentDirectory, validNewContainerFolderName);
       
