@@ -140,10 +140,10 @@ namespace ZentaNor.LDService.SyncService.Jobs
 		{
 			switch (attributeType)
 			{
-				case NdAttributeType.NdAttrText: return ProfileAttributeType.Text;
-				case NdAttributeType.NdAttrNumeric: return ProfileAttributeType.Numeric;
-				case NdAttributeType.NdAttrDate: return ProfileAttributeType.Date;
-				case NdAttributeType.NdAttrBool: return ProfileAttributeType.Bool;
+				case NdAttributeType.Text: return ProfileAttributeType.Text;
+				case NdAttributeType.Numeric: return ProfileAttributeType.Numeric;
+				case NdAttributeType.Date: return ProfileAttributeType.Date;
+				case NdAttributeType.Note: return ProfileAttributeType.Bool;
 			}
 
 			throw new NotSupportedException();

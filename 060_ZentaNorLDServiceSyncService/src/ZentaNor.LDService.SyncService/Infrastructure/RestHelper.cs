@@ -1,6 +1,7 @@
 using EnsureThat;
 using ZentaNor.LDService.Common.Annotations;
 using ZentaNor.LDService.SyncService.Infrastructure.Rest;
+using ZentaNor.Rest.Contracts.Enums.V2;
 using System;
 using System.Linq;
 using NdRepositoryInfo = ZentaNor.Rest.Client.DTO.NdRepositoryInfo;
@@ -10,7 +11,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
     public static class RestHelper
     {
         public static bool HasAdminRightsForCabinet(
-            [NotNull] NdUserMembership userMembership,
+            [NotNull] this NdUserMembership userMembership,
             [NotNullOrWhiteSpace] string cabinetId)
         {
             Ensure.Any.IsNotNull(userMembership, nameof(userMembership));
@@ -30,7 +31,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
                 });
         }
 
-        public static bool IsValsaLiaEnabledForRepository([NotNull] NdRepositoryInfo repositoryInfo)
+        public static bool IsValsaLiaEnabledForRepository([NotNull] this NdRepositoryInfo repositoryInfo)
         {
             Ensure.Any.IsNotNull(repositoryInfo, nameof(repositoryInfo));
 
