@@ -51,7 +51,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             try
             {
                 var serverSynchronizedContainerContents = ndSyncClient.GetContainerSynchronizedDocuments(containerId)
-                    .ToResultOrException(handleOptimizedResponse: false);
+                    .ToResultOrException();
 
                 var clientSynchronizedContainerContents = ndSyncStorage.SyncItems.GetChildren(containerId, userId)
                     .Where(syncItem => syncItem.IsSynchronized && !syncItem.IsContainer)

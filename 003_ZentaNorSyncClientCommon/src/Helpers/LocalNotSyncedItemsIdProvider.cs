@@ -11,7 +11,7 @@ namespace ZentaNor.SyncClient.Common.Helpers
             return $"{IdPrefix}:{localNotSyncedItem.LocalName}:{localNotSyncedItem.ParentContainerEnvelopeId}:{localNotSyncedItem.CreationDateUtcTicks.GetValueOrDefault()}";
         }
 
-        public static bool CheckIfHasLocalNotSyncedItemId(SyncItem syncItem)
+        public static bool CheckIfHasLocalNotSyncedItemId(this SyncItem syncItem)
         {
             return string.IsNullOrWhiteSpace(syncItem.EnvelopeId) || syncItem.EnvelopeId.StartsWith(IdPrefix);
         }

@@ -33,7 +33,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         private readonly IDocumentUploaderCleanupService documentUploaderCleanupService;
         private static readonly List<OptionalAttributes> officialVersionsAttributesList = new List<OptionalAttributes>
         {
-            OptionalAttributes.DocLatestVersionNumberOfficial,
+            OptionalAttributes.Versions,
         };
 
         public MultipartDocumentUploadHelper(IMultipartDocumentUploaderFactory multipartDocumentUploaderFactory, 

@@ -14,6 +14,7 @@ using ZentaNor.SyncClient.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Properties;
 using ZentaNor.SyncClient.ViewModels.Factories;
 using ZentaNor.SyncClient.Views;
+using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
 
 namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 {

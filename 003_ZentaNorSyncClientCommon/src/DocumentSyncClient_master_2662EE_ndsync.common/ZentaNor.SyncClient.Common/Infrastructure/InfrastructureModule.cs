@@ -46,6 +46,10 @@ using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Providers;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
 using ZentaNor.SyncClient.Cryptographer;
+using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
+using FileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity.FileInfoHelper;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure
 {

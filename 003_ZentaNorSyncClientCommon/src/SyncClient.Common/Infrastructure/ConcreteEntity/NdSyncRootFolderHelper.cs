@@ -224,7 +224,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             var uniquestRootFolderName = this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
                 this.parentFolderOfNdSyncRootFolder,
-                defaultUserRootFolderName);
+                defaultUserRootFolderName,
+                false);
 
             return this.GetNewNdSyncRootFolderPath(uniquestRootFolderName);
         }
@@ -241,7 +242,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 var rootFolderNameForRenaming = string.Format(UserNdSyncRootFolderNameFormat, this.ndSyncRootFolderName, "old");
                 var rootFolderPathForRenaming = this.GetNewNdSyncRootFolderPath(this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
                     this.parentFolderOfNdSyncRootFolder,
-                    rootFolderNameForRenaming));
+                    rootFolderNameForRenaming,
+                    false));
                 this.RenameRootFolder(this.ndSyncRootFolderPath, rootFolderPathForRenaming);
             }
 

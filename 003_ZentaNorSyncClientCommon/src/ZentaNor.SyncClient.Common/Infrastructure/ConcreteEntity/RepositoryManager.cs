@@ -116,7 +116,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                     if (!environmentHelper.ContainsChildDirectories(repositoryToSkipFullPath))
                     {
                         // Repository does not contain child directories -> can be deleted
-                        ndSyncFileSystemOperationHelper.DeleteItem(repositoryToSkipFullPath);
+                        ndSyncFileSystemOperationHelper.DeleteItem(repositoryToSkipFullPath, false);
                         repositoryToSkip.ContainerLocalPath = string.Empty;
 
                         ndSyncStorage.SaveChanges();

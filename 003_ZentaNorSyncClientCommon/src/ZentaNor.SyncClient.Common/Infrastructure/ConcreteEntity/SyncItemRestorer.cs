@@ -374,7 +374,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
             catch (Exception e)
             {
-                exceptionLogger.Log(e, dontForgetExceptionToSend: true);
+                exceptionLogger.Log(e, forcePublishToSplunkIgnoreSettings: true);
 
                 var checkedSyncItem = ndSyncStorage.SyncItems
                     .FirstOrDefault(k => k.EnvelopeId == syncItem.EnvelopeId);

@@ -80,7 +80,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             {
                 // We create the nd-shared folder. No locking/unlocking needed
                 fileSystemOperationHelper.CreateFolder(folderFullPath);
-                ContainerIconManager.CreateDesktopIniFile(folderFullPath, ZentaNor.Contracts.Enums.NdSyncDesktopFolder);
+                ContainerIconManager.CreateDesktopIniFile(folderFullPath, ConstantValues.NdSyncFolderIconIndex);
                 directoryAccessManager.LockDirectory(folderFullPath);
                 return true;
             }

@@ -154,7 +154,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
             finally
             {
-                activeContainerContentOperations.Remove(containerRelativePath);
+                activeContainerContentOperations.TryRemove(containerRelativePath);
             }
         }
 

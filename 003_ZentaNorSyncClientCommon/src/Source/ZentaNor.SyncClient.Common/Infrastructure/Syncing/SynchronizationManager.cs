@@ -24,6 +24,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
     using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push;
     using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
     using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
+    using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
 
     public class SynchronizationManager : ISynchronizationManager
     {

@@ -374,7 +374,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetUserRecentlyAccessedDocuments(string documentTypeFilter)
 	{
-		return restApiFacade.V1.User.GetUserRecentlyAccessedDocuments(documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.User.GetUserRecentlyAccessedDocuments(documentTypeFilter, null, false).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<NdList[]> GetUserHomePage(string documentTypeFilter)

@@ -26,6 +26,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
 
 namespace ZentaNor.SyncClient.ViewModels
 {
