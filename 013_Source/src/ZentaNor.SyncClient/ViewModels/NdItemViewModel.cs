@@ -136,10 +136,10 @@ namespace ZentaNor.SyncClient.ViewModels
 
             notSynchronizedNdItemContextMenuItems = new[]
             {
-                new NdSyncContextMenuItem(Resources.GetLinkMenuItemCaption, NdSyncContextMenuActionType.GetLink, true, new[] { item }),
+                new NdSyncContextMenuItem(Resources.GetLinkMenuItemCaption, NdSyncContextMenuActionType.GetItemLink, true, new[] { item }),
                 new NdSyncContextMenuItem(
                     Resources.ShowDocumentUsingInlineViewerOnTheWebMenuItemCaption,
-                    NdSyncContextMenuActionType.OpenInlineViewer,
+                    NdSyncContextMenuActionType.ShowDocumentUsingInlineViewerOnWeb,
                     true,
                     new[] { item })
             };
