@@ -63,7 +63,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             var contentProvider = new DocumentUploaderFileContentProvider(file, fileInfoHelper);
             var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(file.OriginalFilePath);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension);
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
             {
@@ -89,7 +89,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             var contentProvider = new DocumentUploaderFileContentProvider(file, fileInfoHelper);
             var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(file.OriginalFilePath);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension);
 
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
@@ -121,7 +121,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         public OperationResult<NdDocumentStat> UploadNewVersion(string id, ITempFile tempFile, string extension, bool isOfficial, CancellationToken cancellationToken = default)
         {
             var contentProvider = new DocumentUploaderFileContentProvider(tempFile, fileInfoHelper);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension, isOfficial);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension, isOfficial);
 
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
@@ -163,7 +163,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
             return GetNewDocumentForMultipartUpload(contentProvider, fileName, parentDirectoryId, replicaId, addToRecent, createdDateUtc, modifiedDateUtc).ContinueWith(info =>
             {
                 var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(tempFile.OriginalFilePath);
-                var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension, modifiedDate: modifiedDateUtc);
+                var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension, modifiedDate: modifiedDateUtc);
                 var cleanupKey = Guid.NewGuid().ToString();
                 using (var fileUploader = multipartDocumentUploaderFactory.CreateUploader(
                            documentUploaderRestApiService,

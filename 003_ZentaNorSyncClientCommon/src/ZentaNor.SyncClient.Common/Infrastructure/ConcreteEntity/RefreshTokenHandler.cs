@@ -63,7 +63,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
                         try
                         {
-                            oAuth.RevokeToken(accessToken, accessToken);
+                            oAuth.RevokeToken(accessToken, accessToken, ZentaNor.Rest.Contracts.Enums.TokenTypeHint.AccessToken);
                         }
                         catch (Exception exception)
                         {

@@ -251,7 +251,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 try
                 {
                     environmentHelper.UnlockAllDirectories(cabinetCurrentFullPath);
-                    ndSyncFileSystemOperationHelper.MoveItem(cabinetCurrentFullPath, destinationFullPath);
+                    ndSyncFileSystemOperationHelper.MoveItem(cabinetCurrentFullPath, destinationFullPath, isFile: false);
                 }
                 catch (IOException)
                 {

@@ -379,7 +379,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList[]> GetUserHomePage(string documentTypeFilter)
 	{
-		return restApiFacade.V1.User.GetUserHomePage(documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes[] result) => (from ndContentItemsListWithAttributes in result
+		return restApiFacade.V1.User.GetUserHomePage(documentTypeFilter, false).ContinueWith((NdContentItemsListWithAttributes[] result) => (from ndContentItemsListWithAttributes in result
 			select GetNdList(ndContentItemsListWithAttributes)).ToArray());
 	}
 
