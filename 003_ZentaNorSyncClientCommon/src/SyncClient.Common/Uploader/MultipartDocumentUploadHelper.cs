@@ -189,7 +189,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
             DateTime createdDateUtc,
             DateTime modifiedDateUtc)
         {
-            var existingMultipartUploadDocumentInfo = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.ContentSourceId, contentProvider.SourceId) && i.Status != ZentaNor.DocumentUploader.DAL.Models.UploadEntityStatus.Finished).FirstOrDefault();
+            var existingMultipartUploadDocumentInfo = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.ContentSourceId, contentProvider.SourceId) && i.Status != ZentaNor.DocumentUploader.DAL.Models.Enumerations.UploadStatus.Successful).FirstOrDefault();
             if (existingMultipartUploadDocumentInfo != null)
             {
                 return OperationResult.Successful(new MultipartUploadCreatedDocumentInfo(

@@ -17,6 +17,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using ConstantValues = ZentaNor.SyncClient.Common.ConstantValues;
 
 namespace ZentaNor.SyncClient.ViewModels
 {

@@ -197,7 +197,7 @@ namespace ZentaNor.SyncClient.ViewModels
             bool CheckIfDeletedByServer()
             {
                 return documentStatus == RecentlySyncedDocumentStatus.Deleted &&
-                       documentModificationSource == ModificationSourceEntity.Server;
+                       documentModificationSource == ModificationSourceEntity.PullSync;
             }
         }
 
@@ -210,7 +210,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private string GetModificationSourcePart()
         {
-            return documentModificationSource != ModificationSourceEntity.Server
+            return documentModificationSource != ModificationSourceEntity.PullSync
                 ? Resources.ComputerSourceCaption
                 : Resources.ServerSourceCaption;
         }

@@ -101,7 +101,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             NdUserInfo userInfo = null;
             if (!string.IsNullOrEmpty(accessToken))
             {
-                userInfo = oAuth.GetUserInfo(accessToken: accessToken).ToResult();
+                userInfo = oAuth.GetUserInfo(userId: null, accessToken: accessToken).ToResult();
             }
 
             return userInfo;

@@ -11,6 +11,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Infrastructure.Interfaces;
+using ZentaNor.Decorators.Extensions;
 using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity

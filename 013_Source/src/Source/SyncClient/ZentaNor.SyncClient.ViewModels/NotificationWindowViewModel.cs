@@ -34,9 +34,12 @@ using ZentaNor.SyncClient.ViewModels.Enums;
 using ZentaNor.SyncClient.Views;
 using ZentaNor.SyncClient.Properties;
 using ReactiveUI;
+using System.Data.Entity;
+using ZentaNor.SyncClient.Common.Infrastructure.Models;
 using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 using IInjectionContainer = ZentaNor.IoC.Interfaces.IInjectionContainer;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
 
 namespace ZentaNor.SyncClient.ViewModels
 {
@@ -322,7 +325,7 @@ namespace ZentaNor.SyncClient.ViewModels
                IsBusy = true;
                ListLoadedWithErrors = false;
 
-               DisplayedInformationType = showHomePageItems ? ActivityListDisplayedInformation.HomePageItems : ActivityListDisplayedInformation.RecentlyAccessedDocuments;
+               DisplayedInformationType = showHomePageItems ? ActivityListDisplayedInformation.HomePageContent : ActivityListDisplayedInformation.RecentlyAccessedDocuments;
             })
             .Select(showHomePageItems => Observable.Start(() => new NdItemsGroupsResultInfo(showHomePageItems, showHomePageItems ? GetHomePageItems() : GetRecentDocuments()), asyncSchedulerInstance)
                .Catch((Exception ex) => Observable.Return(new NdItemsGroupsResultInfo(showHomePageItems, exception: ex))))
@@ -620,7 +623,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
       private ReactiveList<NdItemsGroupViewModel> GetHomePageItems()
       {
-         var homePageInformation = ndSyncClient.GetUserHomePage().ToResultOrException();
+         var homePageInformation = ndSyncClient.GetUserHomePage(documentTypeFilter: null).ToResultOrException();
          var userLinkedSyncItems = GetUserLinkedSyncItems();
 
          return new GroupedByCategoryItemsViewModel(homePageInformation, userLinkedSyncItems, viewModelFactory);
@@ -641,7 +644,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
       private ReactiveList<NdItemsGroupViewModel> GetRecentDocuments()
       {
-         var recentDocumentsStats = ndSyncClient.GetUserRecentlyAccessedDocuments().ToResultOrException();
+         var recentDocumentsStats = ndSyncClient.GetUserRecentlyAccessedDocuments(documentTypeFilter: null).ToResultOrException();
          var userLinkedSyncItems = GetUserLinkedSyncItems();
 
          var recentDocumentsViewModels = recentDocumentsStats.Results?

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using ZentaNor.Client.Common.Contracts;
 
 namespace ZentaNor.SyncClient.ViewModels
 {

@@ -22,6 +22,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
     using ZentaNor.SyncClient.Common.Infrastructure.Syncing.OpenedDocumentsManager;
     using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
     using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push;
+    using ZentaNor.Decorators.Extensions;
     using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
     using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
     using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;

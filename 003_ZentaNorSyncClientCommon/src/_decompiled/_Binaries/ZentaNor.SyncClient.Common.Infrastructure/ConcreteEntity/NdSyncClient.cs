@@ -385,7 +385,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdDocumentInformation> GetDocumentInfo(string id, bool useLongName = false)
 	{
-		return restApiFacade.V1.Document.GetDocumentInfo(id, includeAttributes: true, default(CancellationToken), includeRecent: false, useLongName);
+		return restApiFacade.V1.Document.GetDocumentInfo(id, getHold: false, default(CancellationToken), getVersions: false, useLongName);
 	}
 
 	public OperationResult<NdDocumentInformation> CreateFolder(string folderName, string directoryId, string cabinetId)
@@ -452,7 +452,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdDocumentStat> CreateDocumentVersionFromOfficialVersion(string id, string versionExtension, bool isOfficial, bool checkOut)
 	{
-		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, allowReadOnly: false, allowSame: true, CheckOutState.None, checkOut);
+		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, isSubVersion: false, addToRecent: false, CheckOutState.None, checkOut);
 	}
 
 	public OperationResult DeleteItem(string id, bool isDocument, bool isForceDelete)

@@ -27,6 +27,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
 
 namespace ZentaNor.SyncClient.ViewModels
 {
@@ -350,7 +351,7 @@ namespace ZentaNor.SyncClient.ViewModels
             get
             {
                 Error = string.Empty;
-                if (selectedProxyOption != ProxyOptions.ManualWithAuthProxy)
+                if (selectedProxyOption != ProxyOptions.Manual)
                 {
                     return string.Empty;
                 }
@@ -533,14 +534,14 @@ namespace ZentaNor.SyncClient.ViewModels
         {
             if (IsUserLoggedIn)
             {
-                userSettingsAdapter.SetShowWorkspaceSyncWarning(currentUserId, showWarning: true);
+                userSettingsAdapter.SetShowWorkspaceSyncWarning(currentUserId, shouldShowWorkspaceSyncWarning: true);
                 DeleteSuppressedLongPathItems();
 
                 dialogFactory.ShowMessageBox(
                     Resources.ReenableNotificationsConfirmationMessage,
                     Resources.NdSyncCaption,
                     button: MessageBoxButton.OK,
-                    image: MessageBoxImage.Information);
+                    icon: MessageBoxImage.Information);
             }
         }
 
@@ -558,7 +559,7 @@ namespace ZentaNor.SyncClient.ViewModels
         private async void CheckUpdate()
         {
             actionLogger.Log(ActionTextHelper.UserActionCheckUpdateMessage);
-            if (IsAutoUpdateDisabledControlEnabled && AutoUpdateDisabled && autoUpdateManager.State != AutoUpdateState.NewVersionReady)
+            if (IsAutoUpdateDisabledControlEnabled && AutoUpdateDisabled && autoUpdateManager.State != AutoUpdateState.NewVersionAvailable)
             {
                 IsAutoUpdateInfoLoading = true;
                 IsCircuitBreakerEnabled = false;
@@ -568,14 +569,14 @@ namespace ZentaNor.SyncClient.ViewModels
                 {
                     globalEvents.Push(new AutoUpdateStatusMessage
                     {
-                        ShowNotification = true, State = AutoUpdateState.NewVersionReady
+                        ShowNotification = true, State = AutoUpdateState.NewVersionAvailable
                     });
                 }
                 else
                 {
                     globalEvents.Push(new AutoUpdateStatusMessage
                     {
-                        ShowNotification = true, State = AutoUpdateState.Error
+                        ShowNotification = true, State = AutoUpdateState.CheckError
                     });
                 }
 
@@ -599,13 +600,13 @@ namespace ZentaNor.SyncClient.ViewModels
                     CheckUpdateTitle = Resources.AutoUpdateDownloadingTitle;
                     CheckUpdateControlEnabled = false;
                     break;
-                case AutoUpdateState.NewVersionReady:
+                case AutoUpdateState.NewVersionAvailable:
                     CheckUpdateTitle = Resources.AutoUpdateNewVersionTitle;
                     CheckUpdateControlEnabled = true;
                     break;
-                case AutoUpdateState.Initial:
-                case AutoUpdateState.Ready:
-                case AutoUpdateState.Error:
+                case AutoUpdateState.NoNewVersion:
+                case AutoUpdateState.CheckingNewVersion:
+                case AutoUpdateState.CheckError:
                     CheckUpdateTitle = Resources.AutoUpdateCheckNewVersionTitle;
                     CheckUpdateControlEnabled = true;
                     break;
@@ -626,7 +627,7 @@ namespace ZentaNor.SyncClient.ViewModels
             if (ex is IOException || ex is UnauthorizedAccessException)
             {
                 dialogFactory.ShowMessageBox(Resources.ExportToCsvFileFailedMessage, Resources.NdSyncMessageBoxCaption, button: MessageBoxButton.OK,
-                    image: MessageBoxImage.Information);
+                    icon: MessageBoxImage.Information);
             }
             else
             {
@@ -652,7 +653,7 @@ namespace ZentaNor.SyncClient.ViewModels
                 MessageBoxImage.Information,
                 exceptionLogger,
                 actionLogger,
-                onOpenLocalContentInvoke: OpenDocumentsDownloadFolder);
+                linkCommandHandler: OpenDocumentsDownloadFolder);
             dialogFactory.ShowDialog<NdSyncMessageBox>(messageBoxViewModel);
             CloseDialogCommand?.Execute(null);
         }
