@@ -806,7 +806,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
             var ransomwareDialogViewModel = unityContainer.Resolve<RansomwareDialogViewModel>();
 
-            if (circuitBreakerStateMessage.StateChangeReason == CircuitBreakerStateChangeReason.CircuitBreakerTriggered &&
+            if (circuitBreakerStateMessage.StateChangeReason == CircuitBreakerStateChangeReason.CircuitBreakerCriteriaHaveBeenMet &&
                 ransomwareDialogViewModel.SuspiciousActivities.Any())
             {
                UploadDocumentWithSuspiciousActivities(ransomwareDialogViewModel.SuspiciousActivities);
