@@ -39,6 +39,10 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
 using System.Collections.Generic;
 using System.Linq;
+using Service = ZentaNor.Rest.V2.Controllers.Service;
+using MethodResultCache = ZentaNor.SyncClient.Common.Helpers.MethodResultCache;
+using RefreshTokenHandler = ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity.RefreshTokenHandler;
+using OperationRetryHandler = ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity.OperationRetryHandler;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure
 {

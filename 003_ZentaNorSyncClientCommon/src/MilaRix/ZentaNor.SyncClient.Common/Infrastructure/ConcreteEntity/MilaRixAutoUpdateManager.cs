@@ -85,7 +85,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             base.UpdateDownloadFailed(exception, installerPackageInfo);
             dialogFactory.ShowMessageBox(
                 Resources.AutoUpdateDownloadFailedMessage,
-                Resources.MilaRixCaption, 
+                Resources.NdSyncCaption, 
                 MessageBoxButton.OK,
                 MessageBoxImage.Error,
                 MessageBoxResult.None,
