@@ -33,7 +33,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             this.ndSyncClient = ndSyncClient;
         }
 
-        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Folders, true);
+        public override BitmapSource Icon => ndContainerImageProvider.GetImage(NdSyncContainerType.Folder, true);
 
         public FolderTreeFolderNodeViewModel Initialize(FolderTreeNodeViewModelBase parentFolderTreeNodeViewModel, NdDocumentStat folderInformation)
         {
@@ -45,7 +45,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 
         protected override OperationResult<ICollection<FolderTreeNodeViewModelBase>> GetContent()
         {
-            return ndSyncClient.GetFolderContent(Id, true)
+            return ndSyncClient.GetFolderContent(Id, true, null)
                 .ContinueWith(folderContent => ToSelectionTreeItemViewModels(folderContent.Results));
         }
 

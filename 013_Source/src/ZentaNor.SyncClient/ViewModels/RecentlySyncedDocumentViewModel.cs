@@ -15,6 +15,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
 using ZentaNor.SyncClient.Properties;
 using ReactiveUI;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.ViewModels
 {
@@ -44,8 +45,8 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private static readonly RecentlySyncedDocumentStatus[] statusesForWhichTrackModificationSource =
         {
-            RecentlySyncedDocumentStatus.Created,
-            RecentlySyncedDocumentStatus.ModifiedButNotSynced,
+            RecentlySyncedDocumentStatus.Synced,
+            RecentlySyncedDocumentStatus.ErrorSyncing,
             RecentlySyncedDocumentStatus.Deleted
         };
 
@@ -132,7 +133,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         public override BitmapSource IconImage => documentIconImage;
 
-        public override OverlayIconType OverlayIconType => OverlayIconType.SynchronizedDocument;
+        public override OverlayIconType OverlayIconType => OverlayIconType.Synced;
 
         public override IEnumerable<MenuItem> ContextMenuItems
         {
@@ -196,7 +197,7 @@ namespace ZentaNor.SyncClient.ViewModels
             bool CheckIfDeletedByServer()
             {
                 return documentStatus == RecentlySyncedDocumentStatus.Deleted &&
-                       documentModificationSource == ModificationSourceEntity.Server;
+                       documentModificationSource == ModificationSourceEntity.PullSync;
             }
         }
 
@@ -209,7 +210,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private string GetModificationSourcePart()
         {
-            return documentModificationSource != ModificationSourceEntity.Server
+            return documentModificationSource != ModificationSourceEntity.PullSync
                 ? Resources.ComputerSourceCaption
                 : Resources.ServerSourceCaption;
         }

@@ -15,6 +15,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using NDSyncStorageSynchronizer.Model;
     using Properties;
     using Microsoft.Practices.Unity;
+    using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
     /// <inheritdoc/>
     public class NdSyncRootFolderHelper : INdSyncRootFolderHelper
@@ -223,7 +224,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             var uniquestRootFolderName = this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
                 this.parentFolderOfNdSyncRootFolder,
-                defaultUserRootFolderName);
+                defaultUserRootFolderName,
+                false);
 
             return this.GetNewNdSyncRootFolderPath(uniquestRootFolderName);
         }
@@ -240,7 +242,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 var rootFolderNameForRenaming = string.Format(UserNdSyncRootFolderNameFormat, this.ndSyncRootFolderName, "old");
                 var rootFolderPathForRenaming = this.GetNewNdSyncRootFolderPath(this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
                     this.parentFolderOfNdSyncRootFolder,
-                    rootFolderNameForRenaming));
+                    rootFolderNameForRenaming,
+                    false));
                 this.RenameRootFolder(this.ndSyncRootFolderPath, rootFolderPathForRenaming);
             }
 

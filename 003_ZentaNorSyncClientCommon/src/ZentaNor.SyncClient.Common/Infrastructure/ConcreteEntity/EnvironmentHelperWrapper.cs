@@ -14,6 +14,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
     using System.IO;
     using System.Linq;
     using System.Runtime.InteropServices;
+    using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+    using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
     public class EnvironmentHelperWrapper : IEnvironmentHelper
     {
@@ -61,7 +63,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         public bool DoesFileSizeFitInNdWebSizeLimit(string fileFullPath, string cabinetId)
         {
             var fileSize = fileInfoHelper.GetFileSize(fileFullPath);
-            return repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize) != UploadSizeValidationResult.Denied;
+            return repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize) != UploadSizeValidationResult.TooBig;
         }
 
         public double GetFreeSpaceInMb(string fullPath) => EnvironmentHelper.GetFreeSpaceInMb(fullPath);

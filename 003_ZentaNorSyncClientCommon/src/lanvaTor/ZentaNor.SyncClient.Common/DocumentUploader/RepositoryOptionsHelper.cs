@@ -50,26 +50,26 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             if (fileSize > (maxSize ?? 50L * 1024L * 1024L * 1024L))
             {
-                return UploadSizeValidationResult.NotAllowed;
+                return UploadSizeValidationResult.TooBig;
             }
             else if (fileSize >= documentUploaderConfiguration.MultipartUploadMinDocSize)
             {
                 var repository = getRepositoryFunc.Invoke();
-                if (repository?.Options.HasFlag(RepositoryOptions.zip) == true)
+                if (repository?.Options.HasFlag(RepositoryOptions.AllowLargeFiles) == true)
                 {
-                    return UploadSizeValidationResult.AllowedWithZipIncreaseTo10Gb;
+                    return UploadSizeValidationResult.MultipartUpload;
                 }
             }
 
             return fileSize >= 2L * 1024L * 1024L * 1024L
-                ? UploadSizeValidationResult.NotAllowed
-                : UploadSizeValidationResult.Allowed;
+                ? UploadSizeValidationResult.TooBig
+                : UploadSizeValidationResult.V1Upload;
         }
 
         private OperationResult<MembershipModel> GetMembership()
         {
-            var select = new List<OptionalAttributes> { OptionalAttributes.cabinets, OptionalAttributes.zip, OptionalAttributes.zipEx };
-            var membership = new List<Membership> { Membership.internalMembership, Membership.externalMembership, Membership.wlegMembership };
+            var select = new List<OptionalAttributes> { OptionalAttributes.IncludeRepositoryInformation, OptionalAttributes.IncludeCabinetInformation };
+            var membership = new List<Membership> { Membership.IncludeRepositoryInformation, Membership.IncludeCabinetInformation };
 
             return restApiMethodResultCache.Get(() => restApiFacade.V2.User.GetMembership(select, membership, default), MembershipLifeTime, null, false);
         }

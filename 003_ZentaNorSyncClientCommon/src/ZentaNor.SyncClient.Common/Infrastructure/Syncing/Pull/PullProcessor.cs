@@ -10,6 +10,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Providers.ContainersLocks;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
 {
@@ -150,7 +151,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
                     return; // sync process cancelled
                 }
 
-                exceptionLogger.Log(exception, isNonCritical: true);
+                exceptionLogger.Log(exception);
             }
             finally
             {

@@ -101,9 +101,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             var parentFolderFullPath = GetParentFolderFullPath();
             var containerNewName = ChangeCommand.Name;
-            if (PathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(containerNewName))
+            if (PathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(containerNewName, false))
             {
-                var truncatedContainerName = PathHelper.GetTruncatedName(containerNewName, ChangeCommand.ItemIdentifier);
+                var truncatedContainerName = PathHelper.GetTruncatedName(containerNewName, ChangeCommand.ItemIdentifier, false);
                 containerNewName = PathHelper.GetFileSystemName(truncatedContainerName, parentFolderFullPath);
 
                 ndContainerInfo.ItemHasTooLongName = true;
@@ -131,7 +131,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             using (directoryAccessManager.UnlockDirectories(NdContainerToRename))
             {
                 var containerFolderCurrentFullPath = PathHelper.GetFileSystemFullPath(NdContainerToRename.ContainerLocalPath);
-                ndSyncFileSystemOperationHelper.RenameItem(containerFolderCurrentFullPath, containerFolderNewFullPath, overwrite: false);
+                ndSyncFileSystemOperationHelper.RenameItem(containerFolderCurrentFullPath, containerFolderNewFullPath, isFile: false);
 
                 if (NdContainerToRename.ShouldContainerFolderBeLocked)
                 {

@@ -9,9 +9,8 @@ using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
-using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.Exceptions;
-using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.Exceptions.InfoModels;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrategies.WebPushActionStrategies
 {
@@ -147,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             if (localCheckedOutDocument == null)
             {
-                return CheckOutState.No;
+                return CheckOutState.Disabled;
             }
 
             var isCheckedOutBySameUser = documentNdCheckedOutInfo != null
@@ -156,10 +155,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             if (!isCheckedOutBySameUser)
             {
                 this.NdSyncStorage.CheckedOutDocuments.Remove(localCheckedOutDocument);
-                return CheckOutState.No;
+                return CheckOutState.Disabled;
             }
 
-            return CheckOutState.Yes;
+            return CheckOutState.Enabled;
         }
 
         public override void HandleSuccessfulResult(DocumentUploadResult<NdDocumentStat> updateDocumentSuccessfulResult, CancellationToken token = default(CancellationToken))
@@ -285,7 +284,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
 
             var fileSize = FileInfoHelper.GetFileSize(this.FileFullPath);
 
-            if (repositoryOptionsHelper.CheckUploadAllowedByCabinet(GetDocumentCabinet(ndDocumentInformation), fileSize) != Client.Common.Contracts.Enums.UploadSizeValidationResult.IsAllowed) {
+            if (repositoryOptionsHelper.CheckUploadAllowedByCabinet(GetDocumentCabinet(ndDocumentInformation), fileSize) != Client.Common.Contracts.Enums.UploadSizeValidationResult.V1Upload) {
                 return status;
             }
             

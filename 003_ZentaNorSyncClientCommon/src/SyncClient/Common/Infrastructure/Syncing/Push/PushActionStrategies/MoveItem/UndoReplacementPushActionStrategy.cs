@@ -84,12 +84,12 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             {
                 if (targetDirectoryName == null)
                 {
-                    return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: false, isDeleteSelfTreeAction: false);
+                    return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: false, wasExecutedOnWeb: false);
                 }
 
                 ndSyncFileSystemOperationHelper.CreateDirectoryTree(new DirectoryInfo(targetDirectoryName));
             }
-            ndSyncFileSystemOperationHelper.CopyFile(fileFullPath, fileOldFullPath);
+            ndSyncFileSystemOperationHelper.CopyFile(fileFullPath, fileOldFullPath, true);
             //synchronize document
             var syncItem = ndSyncStorage.SyncItems.GetTrackedItemsByPath(fileRelativePath, userId).FirstOrDefault();
 
@@ -103,7 +103,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
             }
             var errorCaption = Path.GetFileName(fileFullPath);
             notificationProvider.ShowErrorBalloonMessageForItem(errorCaption, string.Format(Resources.UndoReplacementItemMessageFormat, Path.GetFileName(fileRelativePath)));
-            return new PushActionResult(isExecutedOnWeb: false, isSuccessfullyExecuted: true, isDeleteSelfTreeAction: false);
+            return new PushActionResult(wasSkipped: false, wasSuccessfullyExecuted: true, wasExecutedOnWeb: false);
         }
     }
 }
