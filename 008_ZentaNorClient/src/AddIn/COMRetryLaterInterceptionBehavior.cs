@@ -1,3 +1,5 @@
+// Its callers name it ComRetryLaterInterceptionBehavior (the two Outlook ones COMRetryLaterInterceptionBehavior).
+global using ComRetryLaterInterceptionBehavior = ZentaNor.Client.AddIn.COMRetryLaterInterceptionBehavior;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -9,6 +11,8 @@ using ZentaNor.Client.Common.Interfaces;
 
 namespace ZentaNor.Client.AddIn
 {
+    using Logger = Microsoft.Practices.EnterpriseLibrary.Logging.Logger;
+
     public class COMRetryLaterInterceptionBehavior : IInterceptionBehavior
     {
         private const int RPC_E_SERVERCALL_RETRYLATER = unchecked((int) 0x8001010A);
@@ -65,6 +69,24 @@ namespace ZentaNor.Client.AddIn
                 }
             }
         }
+
+        public static T RetryNumberOfTimes<T>(Func<T> calleeMethod, int retryCount)
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    return calleeMethod.Invoke();
+                }
+                catch (COMException e) when (e.ErrorCode == RPC_E_SERVERCALL_RETRYLATER && attempt < retryCount)
+                {
+                    Thread.Sleep(RETRY_TIMEOUT);
+                }
+            }
+        }
+
+        public static void RetryNumberOfTimes(Action action, int retryCount)
+            => RetryNumberOfTimes(() => { action.Invoke(); return true; }, retryCount);
 
         public static void SuppressVbaEIgnoreException(Action action)
         {

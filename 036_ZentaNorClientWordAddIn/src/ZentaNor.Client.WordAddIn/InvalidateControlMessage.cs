@@ -4,6 +4,6 @@ namespace ZentaNor.Client.WordAddIn
     {
 		public string[] controlsIds;
 
-        public InvalidateControlMessage(string[] ids) => controlsIds = ids;
+        public InvalidateControlMessage(params string[] ids) => controlsIds = ids;
     }
 }

@@ -121,7 +121,7 @@ namespace ZentaNor.Client.AddIn
 		            openCommand = OPEN_COMMAND;
 		            return;
 		        case OfficeVersions.Office2013:
-		        case OfficeVersions.OfficePro2016:
+		        case OfficeVersions.Office2016:
 		            openCommand = OPEN_COMMAND_USING_BACKSTAGE;
 		            break;
 		    }

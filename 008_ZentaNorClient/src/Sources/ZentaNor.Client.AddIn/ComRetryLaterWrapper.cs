@@ -17,6 +17,8 @@ using ZentaNor.Client.Common.Contracts.Infrastructure;
 
 namespace ZentaNor.Client.AddIn
 {
+    using Logger = Microsoft.Practices.EnterpriseLibrary.Logging.Logger;
+
     public class ComRetryLaterWrapper<T> : DynamicObject
     {
         private const string CALL_MESSAGE_FORMAT = "RPC_E_SERVERCALL_RETRYLATER:{0} -> [{1}][{2}][{3}] {4}[{5}]";

@@ -488,7 +488,7 @@ namespace ZentaNor.Client.WordAddIn
 					return "14.0";
 				case OfficeVersions.Office2013:
 					return "15.0";
-				case OfficeVersions.Office2016AndHigher:
+				case OfficeVersions.Office2016:
 					return "16.0";
 			}
 			throw new ArgumentException();
