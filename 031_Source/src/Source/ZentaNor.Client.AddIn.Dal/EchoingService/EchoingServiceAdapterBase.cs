@@ -6,7 +6,6 @@ using ZentaNor.Client.AddIn.Dal.Cancellation;
 using ZentaNor.Client.AddIn.Dal.EchoingService;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Exceptions;
-using TaskConfigurations = ZentaNor.Client.Common.Contracts.TaskConfigurations;
 
 namespace ZentaNor.Client.AddIn.Dal
 {
