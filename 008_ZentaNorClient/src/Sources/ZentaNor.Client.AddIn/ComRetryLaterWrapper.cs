@@ -10,6 +10,7 @@ using System;
 using System.Dynamic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -73,7 +74,7 @@ namespace ZentaNor.Client.AddIn
                     result = property.GetValue(_wrappedObject);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -84,7 +85,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 
@@ -145,7 +146,7 @@ namespace ZentaNor.Client.AddIn
                     property.SetValue(_wrappedObject, value);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -156,7 +157,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 
@@ -183,7 +184,7 @@ namespace ZentaNor.Client.AddIn
                     result = method.Invoke(_wrappedObject, args);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -194,7 +195,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 
