@@ -144,11 +144,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.GetShortCabinetMetadataAsync(cabinetId);
         }
         
-        public ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Contracts.Models.V1.NdSecurityTemplate>> GetSecurityTemplates(string cabinetId) {
+        public ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Client.DTO.NdSecurityTemplate>> GetSecurityTemplates(string cabinetId) {
             return base.Channel.GetSecurityTemplates(cabinetId);
         }
         
-        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Contracts.Models.V1.NdSecurityTemplate>>> GetSecurityTemplatesAsync(string cabinetId) {
+        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Client.DTO.NdSecurityTemplate>>> GetSecurityTemplatesAsync(string cabinetId) {
             return base.Channel.GetSecurityTemplatesAsync(cabinetId);
         }
         
@@ -514,11 +514,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.GetCabinetDefaultUserGroupsAsync(cabinetId);
         }
         
-        public ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Contracts.Models.V1.NdUserInfo>> GetUserGroupMembers(string userGroupId) {
+        public ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Client.DTO.NdUserInfo>> GetUserGroupMembers(string userGroupId) {
             return base.Channel.GetUserGroupMembers(userGroupId);
         }
         
-        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Contracts.Models.V1.NdUserInfo>>> GetUserGroupMembersAsync(string userGroupId) {
+        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.OperationResult<System.Collections.Generic.List<ZentaNor.Rest.Client.DTO.NdUserInfo>>> GetUserGroupMembersAsync(string userGroupId) {
             return base.Channel.GetUserGroupMembersAsync(userGroupId);
         }
         
@@ -666,11 +666,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.GetOutlookNavigationPaneRegionStateAsync();
         }
         
-        public ZentaNor.Rest.Contracts.Models.V1.NdUserInfo GetUserInfoByToken(string accessToken) {
+        public ZentaNor.Rest.Client.DTO.NdUserInfo GetUserInfoByToken(string accessToken) {
             return base.Channel.GetUserInfoByToken(accessToken);
         }
         
-        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdUserInfo> GetUserInfoByTokenAsync(string accessToken) {
+        public System.Threading.Tasks.Task<ZentaNor.Rest.Client.DTO.NdUserInfo> GetUserInfoByTokenAsync(string accessToken) {
             return base.Channel.GetUserInfoByTokenAsync(accessToken);
         }
         
@@ -754,11 +754,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.UpdateNdLocationColumnInfoAsync(folderId, viewName, hasBeenAdded);
         }
         
-        public ZentaNor.Rest.Contracts.Models.V1.NdRefreshTokenResponse ObtainAccessToken(ZentaNor.Client.Common.Contracts.Models.PkceAuthorizationData authorizationData, string clientId, string clientSecret) {
+        public ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse ObtainAccessToken(ZentaNor.Client.Common.Contracts.Models.PkceAuthorizationData authorizationData, string clientId, string clientSecret) {
             return base.Channel.ObtainAccessToken(authorizationData, clientId, clientSecret);
         }
         
-        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdRefreshTokenResponse> ObtainAccessTokenAsync(ZentaNor.Client.Common.Contracts.Models.PkceAuthorizationData authorizationData, string clientId, string clientSecret) {
+        public System.Threading.Tasks.Task<ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse> ObtainAccessTokenAsync(ZentaNor.Client.Common.Contracts.Models.PkceAuthorizationData authorizationData, string clientId, string clientSecret) {
             return base.Channel.ObtainAccessTokenAsync(authorizationData, clientId, clientSecret);
         }
         
@@ -1298,11 +1298,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.ProcessSavePkceAccessTokenAsync(authorizationData);
         }
         
-        public void ProcessSaveTokenFor3dParty(ZentaNor.Rest.Contracts.Models.V1.NdRefreshTokenResponse ndTokens, string clientId, string clientSecret) {
+        public void ProcessSaveTokenFor3dParty(ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse ndTokens, string clientId, string clientSecret) {
             base.Channel.ProcessSaveTokenFor3dParty(ndTokens, clientId, clientSecret);
         }
         
-        public System.Threading.Tasks.Task ProcessSaveTokenFor3dPartyAsync(ZentaNor.Rest.Contracts.Models.V1.NdRefreshTokenResponse ndTokens, string clientId, string clientSecret) {
+        public System.Threading.Tasks.Task ProcessSaveTokenFor3dPartyAsync(ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse ndTokens, string clientId, string clientSecret) {
             return base.Channel.ProcessSaveTokenFor3dPartyAsync(ndTokens, clientId, clientSecret);
         }
         
@@ -1714,11 +1714,11 @@ namespace ZentaNor.Client.AddIn.Dal.EchoingService {
             return base.Channel.GetAuthenticatedUserInfoAsync();
         }
         
-        public ZentaNor.Rest.Contracts.Models.V1.NdUserInfo GetUserInfo(System.Uri redirectUri, string clientId, string clientSecret) {
+        public ZentaNor.Rest.Client.DTO.NdUserInfo GetUserInfo(System.Uri redirectUri, string clientId, string clientSecret) {
             return base.Channel.GetUserInfo(redirectUri, clientId, clientSecret);
         }
         
-        public System.Threading.Tasks.Task<ZentaNor.Rest.Contracts.Models.V1.NdUserInfo> GetUserInfoAsync(System.Uri redirectUri, string clientId, string clientSecret) {
+        public System.Threading.Tasks.Task<ZentaNor.Rest.Client.DTO.NdUserInfo> GetUserInfoAsync(System.Uri redirectUri, string clientId, string clientSecret) {
             return base.Channel.GetUserInfoAsync(redirectUri, clientId, clientSecret);
         }
         
