@@ -10,7 +10,6 @@ using ZentaNor.Client.VisioAddIn.Extensions;
 using ZentaNor.Decorators.Contract;
 using System;
 using System.Collections.Generic;
-using DecoratorFactories = ZentaNor.Decorators.Contract.DecoratorFactories;
 
 namespace ZentaNor.Client.VisioAddIn
 {
@@ -460,7 +459,7 @@ namespace ZentaNor.Client.VisioAddIn
                 {
                     VisioDocument.ITraceLogCallDecorator.Value.OnEntry(__callInfo);
 
-                    ComRetryLaterInterceptionBehavior.Retry<object>(
+                    ComRetryLaterInterceptionBehavior.Retry(
                                                             () => document.Application.CommandBars.ExecuteMso("FileSaveAs"));
                     __result = false;
                 }

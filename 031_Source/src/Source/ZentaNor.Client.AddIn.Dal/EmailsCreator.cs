@@ -12,7 +12,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.NdClick.Contracts.Models;
-using static ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.Decorators.Contract.DecoratorFactories;
 
 
 namespace ZentaNor.Client.AddIn.Dal

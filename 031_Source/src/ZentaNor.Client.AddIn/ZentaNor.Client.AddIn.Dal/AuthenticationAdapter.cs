@@ -7,6 +7,8 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using DecoratorAddin.Attributes;
 using DecoratorAddin.Decorators;
 using ZentaNor.Decorators.Contract;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 #pragma warning disable CS0618
 #pragma warning disable SA1636

@@ -25,6 +25,8 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.Client.WordAddIn.Properties;
 using ZentaNor.IoC.Interfaces;
 using tom = Microsoft.Office.Interop.Word;
+using ConcurrentCollections;
+using OfficeVersions = ZentaNor.Client.Common.Contracts.Enums.OfficeVersions;
 
 namespace ZentaNor.Client.WordAddIn
 {
