@@ -18,7 +18,7 @@ namespace Microsoft.Office.Interop.Excel
 		Workbooks Workbooks { get; }
 		RecentFiles RecentFiles { get; }
 		CommandBars CommandBars { get; }
-		object ExecuteExcel4Macro(string String);
+		dynamic ExecuteExcel4Macro(string String);
 		void Quit();
 	}
 
