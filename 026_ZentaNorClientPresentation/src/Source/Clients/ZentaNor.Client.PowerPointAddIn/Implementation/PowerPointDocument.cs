@@ -17,12 +17,9 @@ using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Utilities;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.PowerPointAddIn.Properties;
-using ZentaNor.Client.Common.Helpers.ImageManipulation;
 using ZentaNor.Decorators.Contract;
-using ZentaNor.Client.Common.Helpers.WinForm;
 using ZentaNor.Client.COM;
 
 
