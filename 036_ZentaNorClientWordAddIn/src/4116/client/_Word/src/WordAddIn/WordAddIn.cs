@@ -15,7 +15,6 @@ using ZentaNor.Client.Common.AfterSaveCommands;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.DlpRules;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Helpers;
