@@ -10,6 +10,7 @@ using System;
 using System.Dynamic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -17,6 +18,8 @@ using ZentaNor.Client.Common.Contracts.Infrastructure;
 
 namespace ZentaNor.Client.AddIn
 {
+    using Logger = Microsoft.Practices.EnterpriseLibrary.Logging.Logger;
+
     public class ComRetryLaterWrapper<T> : DynamicObject
     {
         private const string CALL_MESSAGE_FORMAT = "RPC_E_SERVERCALL_RETRYLATER:{0} -> [{1}][{2}][{3}] {4}[{5}]";
@@ -71,7 +74,7 @@ namespace ZentaNor.Client.AddIn
                     result = property.GetValue(_wrappedObject);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -82,7 +85,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 
@@ -143,7 +146,7 @@ namespace ZentaNor.Client.AddIn
                     property.SetValue(_wrappedObject, value);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -154,7 +157,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 
@@ -181,7 +184,7 @@ namespace ZentaNor.Client.AddIn
                     result = method.Invoke(_wrappedObject, args);
                     break;
                 }
-                catch (COMException e)
+                catch (TargetInvocationException invocationException) when (invocationException.InnerException is COMException e)
                 {
                     if (e.NullCheck(ex => ex.ErrorCode == RPC_E_SERVERCALL_RETRYLATER))
                     {
@@ -192,7 +195,7 @@ namespace ZentaNor.Client.AddIn
                         continue;
                     }
 
-                    throw;
+                    ExceptionDispatchInfo.Capture(e).Throw();
                 }
             }
 

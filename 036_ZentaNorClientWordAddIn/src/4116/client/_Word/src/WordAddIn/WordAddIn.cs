@@ -15,7 +15,6 @@ using ZentaNor.Client.Common.AfterSaveCommands;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.DlpRules;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Helpers;
@@ -25,6 +24,8 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.Client.WordAddIn.Properties;
 using ZentaNor.IoC.Interfaces;
 using tom = Microsoft.Office.Interop.Word;
+using ConcurrentCollections;
+using OfficeVersions = ZentaNor.Client.Common.Contracts.Enums.OfficeVersions;
 
 namespace ZentaNor.Client.WordAddIn
 {
@@ -488,7 +489,7 @@ namespace ZentaNor.Client.WordAddIn
 					return "14.0";
 				case OfficeVersions.Office2013:
 					return "15.0";
-				case OfficeVersions.Office2016AndHigher:
+				case OfficeVersions.Office2016:
 					return "16.0";
 			}
 			throw new ArgumentException();
