@@ -4,15 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Threading;
-using ZentaNor.Client.COM.Integration.Delphi;
-using ZentaNor.Client.COM.Integration.Delphi.DocumentLock;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Common.Contracts.Models.Messages.NotificationArea;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Debugging;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 
 namespace ZentaNor.Client.BusinessLogic.FolderCleaners
