@@ -33,7 +33,7 @@ namespace Nancy
         ServiceUnavailable = 503,
     }
 
-    public class Url
+    public partial class Url
     {
         public string Scheme { get; set; } = "http";
 

@@ -25,6 +25,7 @@ using ZentaNor.NdClickClient.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
+using IOfflineModeManager = ZentaNor.Client.Common.Contracts.Interfaces.IOfflineModeManager;
 
 namespace ZentaNor.NdClickClient
 {

@@ -1,3 +1,4 @@
+extern alias Nancy2;
 using System;
 using System.IO;
 using System.Linq;
@@ -12,8 +13,8 @@ using Microsoft.AspNetCore.Owin;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.AspNetCore.Server.Kestrel.Https;
 using Microsoft.Extensions.DependencyInjection;
-using Nancy;
-using Nancy.Owin;
+using Nancy2::Nancy;
+using Nancy2::Nancy.Owin;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClickServer.Infrastructure;

@@ -1,13 +1,14 @@
+extern alias Nancy2;
 using System;
 using System.Linq;
 using System.Web;
-using Nancy;
-using Nancy.Bootstrapper;
+using Nancy2::Nancy;
+using Nancy2::Nancy.Bootstrapper;
 using Newtonsoft.Json;
 using ZentaNor.NdClick.Contracts.Enums;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
-using Url = Nancy.Url;
+using Url = Nancy2::Nancy.Url;
 
 namespace ZentaNor.NdClickServer
 {

@@ -16,5 +16,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         CollaborationSpaces = (1 << 8),
         OfficeOnline = (1 << 9),
         AttachDocument = (1 << 10),
+        DocumentVersionDownload = DownloadDocument,
+        EchoDocument = Echoing,
     }
 }

@@ -26,6 +26,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using OperationStatus = ZentaNor.Rest.Contracts.Enums.OperationStatus;
+using IDocument = ZentaNor.NdClick.Contracts.Interfaces.Api.IDocument;
 
 namespace ZentaNor.NdClickClient.Api
 {
@@ -118,11 +119,11 @@ namespace ZentaNor.NdClickClient.Api
 			var uploadedFileSize = this.fileInfoHelper.GetFileSize(docLocation);
 			switch (repositoryOptionsHelper.CheckUploadAllowedRepositoryId(repositoryId, uploadedFileSize))
 			{
-				case UploadSizeValidationResult.Success:
+				case UploadSizeValidationResult.V1Upload:
 					return await CallV1Upload(newVersion, documentId, addToRecent, version, docLocation, description,
 						extension, contentServerSupported, isSubVersion, verName, isOfficial, modified);
 
-				case UploadSizeValidationResult.ChunkedV2 when newVersion:
+				case UploadSizeValidationResult.MultipartUpload when newVersion:
 					return await Task.Run(() => multipartDocumentUploaderHelper.CreateNewVersionAndCallMultipartUpload<NdDocumentStat>(
 						documentId,
 						version,
@@ -132,7 +133,7 @@ namespace ZentaNor.NdClickClient.Api
 						description,
 						verName,
 						isSubVersion,
-						CheckOutState.CheckedOut,
+						CheckOutState.ShouldBeCheckedOutByCurrentUser,
 						addToRecent,
 						false,
 						false,
@@ -143,7 +144,7 @@ namespace ZentaNor.NdClickClient.Api
 						(sender, args) => this.ProgressCallback(documentId, version, args),
 						this.documentModelConverter, true, true,
 						Guid.NewGuid().ToString()));
-				case UploadSizeValidationResult.ChunkedV2:
+				case UploadSizeValidationResult.MultipartUpload:
 					return await Task.Run(() => multipartDocumentUploaderHelper.CallMultipartUpload<NdDocumentStat>(
 						documentId,
 						version,
@@ -158,7 +159,7 @@ namespace ZentaNor.NdClickClient.Api
 						docLocation,
 						(sender, args) => this.ProgressCallback(documentId, version, args),
 						this.documentModelConverter, false, true, Guid.NewGuid().ToString()));
-				case UploadSizeValidationResult.NotAllowed:
+				case UploadSizeValidationResult.TooBig:
 					return OperationResultExtensions.ToEmptyResult<NdDocumentStat>(new OperationResult(Resources.FileTooBigUploadErrorMessage,
 						OperationStatus.BadRequest));
 				default:
@@ -192,7 +193,7 @@ namespace ZentaNor.NdClickClient.Api
 		{
 			int progressPercentage = (int) Math.Floor(args.ProgressPercentage);
 
-			SaveStatus progressStatus = progressPercentage < 100 ? SaveStatus.Saving : SaveStatus.Completed;
+			SaveStatus progressStatus = progressPercentage < 100 ? SaveStatus.Uploading : SaveStatus.Uploaded;
 
 			long utcTicks = this.dateTimeHelper.GetCurrentUtcTicks();
 			long localTicks = this.dateTimeHelper.ConvertUTCToLocalTicks(utcTicks);

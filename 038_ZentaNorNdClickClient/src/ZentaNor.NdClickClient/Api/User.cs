@@ -7,6 +7,7 @@ using System.Linq.Expressions;
 using ZentaNor.NdClickClient.BusinessLogic.Infrastructure.Interfaces;
 using ZentaNor.Decorators.Caching;
 using ZentaNor.Rest.Contracts.Controllers.V2;
+using IUser = ZentaNor.NdClick.Contracts.Interfaces.Api.IUser;
 
 namespace ZentaNor.NdClickClient.Api
 {

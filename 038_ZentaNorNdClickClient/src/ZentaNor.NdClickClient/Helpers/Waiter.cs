@@ -36,6 +36,20 @@ namespace ZentaNor.NdClickClient.Helpers
             ForResult(condition, 180000);
         }
 
+        public static void For(Func<bool> condition, int timeoutMilliSeconds, string timeoutExceptionMessage, int retryRateDelay)
+        {
+            var startDateTime = DateTime.Now;
+            while (!condition())
+            {
+                if ((DateTime.Now - startDateTime).TotalMilliseconds >= timeoutMilliSeconds)
+                {
+                    throw new TimeoutException(timeoutExceptionMessage);
+                }
+
+                Thread.Sleep(retryRateDelay);
+            }
+        }
+
         #endregion
 
         #region Private methods

@@ -1,19 +1,15 @@
+extern alias Nancy2;
 using System;
-using Nancy;
-using Nancy.IO;
+using Nancy2::Nancy;
+using Nancy2::Nancy.IO;
 using ZentaNor.IoC;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
-using Modules=ZentaNor.NdClick.Contracts.Infrastructure.Constants.Modules;
 using ZentaNor.NdClick.Contracts.Models;
 
 namespace ZentaNor.NdClickServer.Modules {
     public sealed partial class DocumentModule : NancyModule {
-        private readonly IDocumentService documentService;
-        private readonly IOfflineModeManager offlineModeManager;
-        private readonly INdClickLogger Logger;
-
         private System.Collections.Generic.IEnumerable<DocumentTypeInfo> FileTypes(dynamic arg)
         {
             Logger.Debug("Document FileTypes call was received");

@@ -1,6 +1,7 @@
+extern alias Nancy2;
 using System;
 using System.IO;
-using Nancy;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
 
@@ -8,14 +9,6 @@ namespace ZentaNor.NdClickServer.Modules
 {
 	public sealed partial class DocumentModule : NancyModule
 	{
-		#region Fields
-
-		private readonly IDocumentService documentService;
-
-		private readonly INdClickLogger Logger;
-
-		#endregion
-
 		#region Private Methods
 
 		private object Delete(dynamic args)

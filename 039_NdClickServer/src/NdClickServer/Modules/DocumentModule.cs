@@ -1,13 +1,9 @@
+extern alias Nancy2;
 using System;
-using Nancy;
+using Nancy2::Nancy;
 using Nancy.Extensions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
-using ZentaNor.NdClick.Contracts.Request.Document;
-using ZentaNor.NdClick.Contracts.Request.Email;
-using ZentaNor.NdClick.Contracts.Response.Document;
-using ZentaNor.NdClick.Contracts.Response.Email;
-using ZentaNor.NdClickServer.Extensions;
 
 namespace ZentaNor.NdClickServer.Modules
 {

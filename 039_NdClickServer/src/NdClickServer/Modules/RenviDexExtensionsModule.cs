@@ -1,13 +1,14 @@
 namespace ZentaNor.NdClickServer.Modules
 {
-    using Nancy;
+    extern alias Nancy2;
+    using Nancy2::Nancy;
     using ZentaNor.NdClick.Contracts.Interfaces;
     using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
     using Microsoft.CSharp.RuntimeBinder;
     using System;
     using System.IO;
     using System.Linq;
-    using Nancy.Responses;
+    using Nancy2::Nancy.Responses;
     using System.Diagnostics.Contracts;
 
     using Newtonsoft.Json;
@@ -270,10 +271,10 @@ namespace ZentaNor.NdClickServer.Modules
                 this.logger.Debug("RenviDex is not available.");
                 if (skipErrorMessage)
                 {
-                    throw new RenviDexNotInstalledException(true);
+                    throw new RenviDexNotinstalledException(true);
                 }
 
-                throw new RenviDexNotInstalledException(false);
+                throw new RenviDexNotinstalledException(false);
             }
         }
 

@@ -1,6 +1,7 @@
+extern alias Nancy2;
 using System;
 using System.Threading.Tasks;
-using Nancy;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
@@ -9,10 +10,6 @@ namespace ZentaNor.NdClickServer.Modules
 {
     public sealed partial class DocumentModule : NancyModule
     {
-        private readonly IDocumentService documentService;
-        private readonly IOfflineModeManager offlineModeManager;
-        private readonly INdClickLogger Logger;
-
         private async Task<object> Upload(dynamic args)
         {
             this.Logger.Debug("Document Upload call was received");

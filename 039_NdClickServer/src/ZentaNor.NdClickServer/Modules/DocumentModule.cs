@@ -1,14 +1,12 @@
+extern alias Nancy2;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
-using Nancy;
+using Nancy2::Nancy;
 
 namespace ZentaNor.NdClickServer.Modules
 {
     public sealed partial class DocumentModule : NancyModule
     {
-        private readonly IDocumentService documentService;
-        private readonly INdClickLogger Logger;
-
 
         private dynamic Forget(dynamic args)
         {
@@ -35,7 +33,7 @@ namespace ZentaNor.NdClickServer.Modules
         private dynamic ForgetPaths(dynamic args)
         {
             Logger.Debug("ForgetPaths call was received");
-            string requestBody = ReadRequestBudyAsString(Nancy.IO.RequestStream.FromStream(Request.Body), null);
+            string requestBody = ReadRequestBudyAsString(Nancy2::Nancy.IO.RequestStream.FromStream(Request.Body), null);
             return this.documentService.ForgetPaths(requestBody);
         }
     }

@@ -1,5 +1,6 @@
+extern alias Nancy2;
 using Microsoft.CSharp.RuntimeBinder;
-using Nancy;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.Api;
 using ZentaNor.NdClick.Contracts.Models;

@@ -62,6 +62,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// StatusAttributes
         /// </summary>
         StatusAttributes = 0x00000200,
+        Status = StatusAttributes,
 
         /// <summary>
         /// Favorite
@@ -77,6 +78,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// EchoAllowed
         /// </summary>
         EchoAllowed = 0x00001000,
+        Echo = EchoAllowed,
 
         /// <summary>
         /// Source
@@ -104,6 +106,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// DocAttachments
         /// </summary>
         DocAttachments = 0x00020000,
+        Attachments = DocAttachments,
+        DocumentAttachments = DocAttachments,
 
         /// <summary>
         /// CustomAttributes

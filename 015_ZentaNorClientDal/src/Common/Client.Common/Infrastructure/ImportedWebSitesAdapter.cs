@@ -9,6 +9,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Dal.Entities;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
+using INdClickLogger = ZentaNor.NdClick.Contracts.Interfaces.INdClickLogger;
 
 namespace ZentaNor.Client.Dal
 {

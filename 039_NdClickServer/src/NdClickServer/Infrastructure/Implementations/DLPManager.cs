@@ -148,8 +148,8 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
                         specifyRemoteFolder,
                         envId,
                         true,
-                        versionNumber: version,
-                        fileLocation: doc.Location,
+                        version: version,
+                        docLocation: doc.Location,
                         repositoryId: doc.Info.Locations?.Repositories?.FirstOrDefault()?.Guid,
                         contentServerSupported: haveContentServerSupported);
 

@@ -1,6 +1,7 @@
+extern alias Nancy2;
 using System;
 using System.Threading.Tasks;
-using Nancy;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;

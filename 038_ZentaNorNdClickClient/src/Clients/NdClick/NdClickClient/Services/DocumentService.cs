@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.NdClick.Contracts.Constants;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
@@ -19,6 +18,7 @@ using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
 using ZentaNor.NdClick.Contracts.Interfaces.Api;
 using ZentaNor.NdClick.Contracts.Models;
+using EmailAttachment = ZentaNor.NdClick.Contracts.Models.EmailAttachment;
 
 namespace ZentaNor.NdClickClient.Services
 {
@@ -493,8 +493,8 @@ namespace ZentaNor.NdClickClient.Services
                 var fileModifiedDate = string.IsNullOrWhiteSpace(location) ? default(DateTime?) : File.GetLastWriteTimeUtc(newLocalDoc.Location);
                 var repositoryGuid = newLocalDoc.Info.Locations?.Repositories?.FirstOrDefault()?.Guid ?? apiClient.Document.GetDocumentInfo(envId, new List<OptionalAttributes> { OptionalAttributes.Locations }, null)?.Result?.Locations?.Repositories?.FirstOrDefault()?.Guid;
 
-                putDocumentResult = apiClient.Document.PutDocument(newver, envId, noNewVersion: string.IsNullOrWhiteSpace(location),
-                    version: ver, file: newLocalDoc.Location, cabinetId: repositoryGuid, description: description, ext: newLocalDoc.Info.Attributes.Ext, contentServerSupported: contentServerSupported, allocateSubVersion: allocatesubversion, versionLabel: verName, official: official, fileModifiedDate: fileModifiedDate).Result.Result;
+                putDocumentResult = apiClient.Document.PutDocument(newver, envId, addToRecent: string.IsNullOrWhiteSpace(location),
+                    version: ver, docLocation: newLocalDoc.Location, repositoryId: repositoryGuid, description: description, extension: newLocalDoc.Info.Attributes.Ext, contentServerSupported: contentServerSupported, isSubVersion: allocatesubversion, verName: verName, isOfficial: official, modified: fileModifiedDate).Result.Result;
 
 
                 List<OptionalAttributes> oaList = new List<OptionalAttributes>

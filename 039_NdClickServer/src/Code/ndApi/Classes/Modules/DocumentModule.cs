@@ -1,12 +1,10 @@
-using Nancy;
+extern alias Nancy2;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces.ModuleServices;
 
 namespace ZentaNor.NdClickServer.Modules {
     public sealed partial class DocumentModule : NancyModule {
-        private readonly IDocumentService documentService;
-        private readonly INdClickLogger Logger;
-
         private dynamic DocumentOpened(dynamic args) {
             Logger.Debug("Document DocumentOpened call was made");
             string doc = ((string)args.doc).Trim();

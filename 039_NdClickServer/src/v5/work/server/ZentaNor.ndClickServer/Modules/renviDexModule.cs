@@ -1,4 +1,5 @@
-using Nancy;
+extern alias Nancy2;
+using Nancy2::Nancy;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using System;

@@ -1,0 +1,7 @@
+namespace ZentaNor.NdClick.Contracts.Enums
+{
+    public enum ErrorCode
+    {
+        FileSizeExceeded
+    }
+}

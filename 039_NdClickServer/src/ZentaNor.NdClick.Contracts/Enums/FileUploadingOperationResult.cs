@@ -1,0 +1,10 @@
+namespace ZentaNor.NdClick.Contracts.Enums
+{
+    public enum FileUploadingOperationResult
+    {
+        Unknown,
+        Uploaded,
+        Skipped,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZentaNor.NdClick.Contracts.Enums
+{
+    public enum Schema
+    {
+        http,
+        https
+    }
+}

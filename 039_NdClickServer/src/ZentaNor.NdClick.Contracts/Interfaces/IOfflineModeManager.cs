@@ -1,0 +1,7 @@
+namespace ZentaNor.NdClick.Contracts.Interfaces
+{
+    public interface IOfflineModeManager
+    {
+        bool IsOffline();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZentaNor.NdClick.Contracts.Models.Api
+{
+    public class NdClickInfo
+    {
+        public string NdClickVersion { get; set; }
+    }
+}
