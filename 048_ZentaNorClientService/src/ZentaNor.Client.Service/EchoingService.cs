@@ -18,6 +18,11 @@ using ZentaNor.Client.Common.Contracts.Models.Search;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Rest.Contracts.Models.V2;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
+using DlpRuleCheckResult = ZentaNor.Client.Common.Contracts.Models.DlpRuleCheckResult;
 
 namespace ZentaNor.Client.Service
 {

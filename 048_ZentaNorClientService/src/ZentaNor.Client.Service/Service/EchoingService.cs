@@ -10,7 +10,6 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Models.Search;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
-using ZentaNor.Client.Service.Interfaces;
 using ZentaNor.EmailManagement.AttachMatch.SplunkModels;
 using ZentaNor.IoC.SimpleInjector;
 using ZentaNor.Rest.Contracts.Enums;
@@ -24,6 +23,11 @@ using GrantAccessRequestInfo = ZentaNor.Rest.Contracts.Models.V1.GrantAccessRequ
 using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using System.Threading.Tasks;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
+using NdRefreshTokenResponse = ZentaNor.Rest.Client.DTO.NdRefreshTokenResponse;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
+using DlpRuleCheckResult = ZentaNor.Client.Common.Contracts.Models.DlpRuleCheckResult;
 
 namespace ZentaNor.Client.Service
 {

@@ -1,0 +1,45 @@
+// The settings of the client host renviDex (Visual Studio's Settings.settings class, written out by hand): the keys that
+// the host's modules read, with their defaults.
+using System.Configuration;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.Extensibility;
+
+namespace ZentaNor.Client.Properties
+{
+    public sealed class Settings : ApplicationSettingsBase, IProcessesSettings, IFolderCleaningSettings, IDataBasePasswordSettings
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        /// <summary>How often, in milliseconds, the echoing looks for documents that were closed.</summary>
+        [UserScopedSetting][DefaultSettingValue(@"5000")]
+        public int ClosedFilesCheckInterval
+        {
+            get { return (int)this[nameof(ClosedFilesCheckInterval)]; }
+            set { this[nameof(ClosedFilesCheckInterval)] = value; }
+        }
+
+        /// <summary>How often, in seconds, the echo, backup and attachment folders are cleaned of expired files.</summary>
+        [UserScopedSetting][DefaultSettingValue(@"3600")]
+        public int ExpirationCheckInterval
+        {
+            get { return (int)this[nameof(ExpirationCheckInterval)]; }
+            set { this[nameof(ExpirationCheckInterval)] = value; }
+        }
+
+        /// <summary>The processes that the host injects into; none unless the administrator names them.</summary>
+        [UserScopedSetting]
+        public ProcessInfoCollection InjectProcesses
+        {
+            get { return (ProcessInfoCollection)this[nameof(InjectProcesses)] ?? new ProcessInfoCollection(); }
+            set { this[nameof(InjectProcesses)] = value; }
+        }
+
+        /// <summary>The password of the client's local database.</summary>
+        [ApplicationScopedSetting][DefaultSettingValue(@"renviDex-local-store")]
+        public string DataBaseProtectionPassword
+        {
+            get { return (string)this[nameof(DataBaseProtectionPassword)]; }
+        }
+    }
+}
