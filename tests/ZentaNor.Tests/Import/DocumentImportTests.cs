@@ -38,8 +38,7 @@ namespace ZentaNor.Tests.Import
 {
     // Job A14: a folder scanned into an import session, kept in LiteDB, imported through the REST facade, reported,
     // finished and purged, with the library joined into SimpleInjector as the client's DocumentImportModule does.
-    // Runs one at a time with the other tests that log through NLog's one configuration.
-    [Collection("NLog configuration")]
+    [Collection(RunAlone.Name)]
     public class DocumentImportTests : IDisposable
     {
         private const string UserId = "user-1";
@@ -138,11 +137,11 @@ namespace ZentaNor.Tests.Import
                 Assert.True(failed.ImportFailureDetails.IsRetriable);
 
                 api.FailParts = false;
-                finished.Reset();
                 manager.Retry(UserId, new[] { failed.Id }, true);
 
-                Assert.True(finished.Wait(TimeSpan.FromSeconds(60)), "the retry did not finish");
-                Assert.Equal(1, manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None).UploadedFilesCount);
+                // (the end of the upload is told again at each idle moment of the workers: the document's state is awaited)
+                Assert.True(SpinWait.SpinUntil(() => manager.GetImportSessionProgressInfo(UserId, session.SessionId, CancellationToken.None).UploadedFilesCount == 1,
+                    TimeSpan.FromSeconds(60)), "the retry did not import the document");
                 Assert.Single(api.Created, created => created.StartsWith("a.txt"));
                 manager.Stop(UserId);
             }
@@ -246,7 +245,7 @@ namespace ZentaNor.Tests.Import
             container.RegisterSingleton<IDocumentImportStorageService, DocumentImportStorageService>();
             container.RegisterInstance<IDocumentImportRestApiService>(api);
             container.RegisterInstance<IDocumentUploaderRestApiService>(new DocumentUploaderRestApiService(new RestApi(new TestClientData(server.BaseUrl)).Facade));
-            container.RegisterInstance<IDocumentUploaderDataContextFactory>(new DataContextFactory(database));
+            container.RegisterInstance<IDocumentUploaderDataContextFactory>(new DocumentUploaderDataContextFactory(new LocalConnector(database)));
             container.RegisterSingleton<IDocumentUploaderStorageService, DocumentUploaderStorageService>();
             container.RegisterInstance<IDocumentUploaderConfiguration>(settings);
             container.RegisterInstance<IParallelExecutorConfiguration>(settings);
@@ -421,7 +420,7 @@ namespace ZentaNor.Tests.Import
             public string GetCurrentUserId() => UserId;
         }
 
-        private class DataContextFactory : IDocumentImportDataContextFactory, IDocumentUploaderDataContextFactory
+        private class DataContextFactory : IDocumentImportDataContextFactory
         {
             private readonly ILiteDatabase database;
 
@@ -431,8 +430,6 @@ namespace ZentaNor.Tests.Import
             }
 
             public IDocumentImportDataContext GetDataContext() => new DocumentImportDataContext(database, false);
-
-            IDocumentUploaderDataContext IDocumentUploaderDataContextFactory.GetDataContext() => new DocumentUploaderDataContext(database, false);
         }
     }
 }

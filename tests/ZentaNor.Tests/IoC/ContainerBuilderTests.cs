@@ -12,8 +12,7 @@ using ZentaNor.Logger.NLogImplementation.SimpleInjector;
 namespace ZentaNor.Tests.IoC
 {
     // Job F6: a container built from modules, as the client's container builders do it.
-    // Runs one at a time with the other tests that log through NLog's one configuration.
-    [Collection("NLog configuration")]
+    [Collection(Import.RunAlone.Name)]
     public class ContainerBuilderTests
     {
         public interface IGreeter { string Greet(); }

@@ -15,7 +15,6 @@ using ZentaNor.Client.Common.DocumentUploaderIntegration;
 using ZentaNor.DocumentUploader;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.DAL.LiteDB;
-using ZentaNor.DocumentUploader.DAL.LiteDB.Interfaces;
 using ZentaNor.DocumentUploader.DAL.Models.Enumerations;
 using ZentaNor.DocumentUploader.Helpers;
 using ZentaNor.DocumentUploader.ParallelExecutor;
@@ -27,8 +26,7 @@ using ZentaNor.Tests.Rest;
 namespace ZentaNor.Tests.Upload
 {
     // Job A15: a content uploaded in parts through the REST facade, its upload and parts kept in LiteDB and cleaned by key.
-    // Runs one at a time with the other tests that log through NLog's one configuration.
-    [Collection("NLog configuration")]
+    [Collection(RunAlone.Name)]
     public class MultipartUploadTests : IDisposable
     {
         private static readonly byte[] Content = Encoding.ASCII.GetBytes("0123456789");
@@ -42,7 +40,7 @@ namespace ZentaNor.Tests.Upload
         {
             Directory.CreateDirectory(folder);
             database = new LiteDatabase(Path.Combine(folder, "uploads.db"), LiteDbMappings.Global);
-            storage = new DocumentUploaderStorageService(new DataContextFactory(database));
+            storage = new DocumentUploaderStorageService(new DocumentUploaderDataContextFactory(new LocalConnector(database)));
         }
 
         public void Dispose()
@@ -156,18 +154,6 @@ namespace ZentaNor.Tests.Upload
             public string ContentId => "content-1";
             public long Length => Content.Length;
             public Stream GetContentStream() => new MemoryStream(Content);
-        }
-
-        private class DataContextFactory : IDocumentUploaderDataContextFactory
-        {
-            private readonly ILiteDatabase database;
-
-            public DataContextFactory(ILiteDatabase database)
-            {
-                this.database = database;
-            }
-
-            public IDocumentUploaderDataContext GetDataContext() => new DocumentUploaderDataContext(database, false);
         }
     }
 }
