@@ -310,6 +310,51 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         /// Type (a column of the V2 document lists)
         /// </summary>
-        Type = 0x4000000000000000
+        Type = 0x4000000000000000,
+
+        // The named select values of the newer API that the client asks for (044 OptionalAttributesHolder, the 018 cache
+        // managers): sent by name, one at a time, never combined as flags.
+        Profile = 0x8000000000000000 + 1,
+        Title = 0x8000000000000000 + 2,
+        Path = 0x8000000000000000 + 3,
+        Area = 0x8000000000000000 + 4,
+        Version = 0x8000000000000000 + 5,
+        Is_Folder = 0x8000000000000000 + 6,
+        Is_Container = 0x8000000000000000 + 7,
+        Is_Private = 0x8000000000000000 + 8,
+        Has_Child_Folder = 0x8000000000000000 + 9,
+        File_Type = 0x8000000000000000 + 10,
+        Workflow_Status = 0x8000000000000000 + 11,
+        OnHoldState = 0x8000000000000000 + 12,
+        Create_Date = 0x8000000000000000 + 13,
+        Modify_Date = 0x8000000000000000 + 14,
+        Version_Update_Date = 0x8000000000000000 + 15,
+        Email = 0x8000000000000000 + 16,
+        Email_Attachments = 0x8000000000000000 + 17,
+        Email_Counterparty_Addresses = 0x8000000000000000 + 18,
+        Echoing_Permessions = 0x8000000000000000 + 19,
+        Echoing_Actions = 0x8000000000000000 + 20,
+        Custom_4 = 0x8000000000000000 + 21,
+        CustomAttributes_Extended = 0x8000000000000000 + 22,
+        PAAttributes = 0x8000000000000000 + 23,
+        Container = 0x8000000000000000 + 24,
+        Locations_Extended = 0x8000000000000000 + 25,
+        Locations_Path = 0x8000000000000000 + 26,
+        Versions_Extended = 0x8000000000000000 + 27,
+        Status_General = 0x8000000000000000 + 28,
+        Status_Favorite = 0x8000000000000000 + 29,
+        Status_Hold = 0x8000000000000000 + 30,
+        Status_Echo = 0x8000000000000000 + 31,
+        Status_Deleted = 0x8000000000000000 + 32,
+        LockDocument = 0x8000000000000000 + 33,
+        CheckOutInfo = 0x8000000000000000 + 34,
+        Login = 0x8000000000000000 + 35,
+        OwnerInfo = 0x8000000000000000 + 36,
+        Other = 0x8000000000000000 + 37,
+        DlpPolicies = 0x8000000000000000 + 38,
+        DataClassificationInfo = 0x8000000000000000 + 39,
+        Cabinets_DefaultCabinetSaveDisabled = 0x8000000000000000 + 40,
+        MyRepositories_LegalHold = 0x8000000000000000 + 41,
+        MyRepositories_Options2 = 0x8000000000000000 + 42
     }
 }

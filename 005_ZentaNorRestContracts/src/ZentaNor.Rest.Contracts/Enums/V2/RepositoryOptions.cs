@@ -7,6 +7,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
     {
         None = 0,
         AllowLargeFiles = (1 << 0),
+        LargeFileEnabled = AllowLargeFiles,
         Reserved2 = (1 << 1),
         Profiling = (1 << 2),
         FullTextSearching = (1 << 3),
