@@ -8,7 +8,7 @@ namespace ZentaNor.EmailManagement.FilingIndicator
     /// <summary>
     /// Provides cryptographic hashing utilities.
     /// </summary>
-    internal class SecurityProvider : ISecurityProvider
+    internal class SecurityProvider : ISecurityProvider, ZentaNor.LorsaZa.Common.Interfaces.ISecurityProvider
     {
         /// <summary>
         /// Computes a SHA-512 hash of the supplied input string.

@@ -16,6 +16,11 @@ namespace ZentaNor.EmailManagement.FilingIndicator
         /// Performs security-related actions
         /// </summary>
         private readonly ISecurityProvider securityProvider = new SecurityProvider();
+
+        /// <summary>
+        /// Reads and writes the custom properties of Outlook items
+        /// </summary>
+        private IOutlookUtilities outlookUtilities;
         #endregion
 
         #region Public methods

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using ZentaNor.EmailManagement.OutlookUtilities.JSONData;
 using ZentaNor.EmailManagement.OutlookUtilities.Logging;
 using Microsoft.Office.Interop.Outlook;
 using System.Reflection;

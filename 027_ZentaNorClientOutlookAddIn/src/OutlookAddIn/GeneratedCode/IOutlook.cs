@@ -63,6 +63,24 @@ namespace Microsoft.Office.Interop.Outlook
             set;
         }
         
+        [DispId(12291)]
+        string Address
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [DispId(12291)]
+            get;
+        }
+
+        [DispId(12302)]
+        string Type
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            [DispId(12302)]
+            get;
+        }
+
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.Interface)]
         [DispId(64241)]

@@ -1,5 +1,4 @@
 using Microsoft.Office.Interop.Outlook;
-using ZentaNor.EmailManagement.OutlookUtilities.Core.Helpers;
 using ZentaNor.EmailManagement.OutlookUtilities.Logging;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
 {
 	internal sealed partial class OutlookUtilities : IOutlookUtilities
     {
-        public (List<string> recipientsToEmailAddresses, List<string> recipientsCcEmailAddresses) GetRecipientsEmailAddresses(dynamic outlookItem, int? recipientsLimit = null, string entryIdFromRdoItem = null)
+        public (List<string> to, List<string> cc) GetRecipientsEmailAddresses(dynamic outlookItem, int? recipientsLimit = null, string entryIdFromRdoItem = null)
         {
             if (AreParametersValid(outlookItem))
             {

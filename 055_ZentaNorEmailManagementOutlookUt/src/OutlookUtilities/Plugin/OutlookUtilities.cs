@@ -2,10 +2,7 @@ using System;
 using System.Diagnostics;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Outlook;
-using ZentaNor.EmailManagement.OutlookUtilities.Constants;
 using ZentaNor.EmailManagement.OutlookUtilities.Logging;
-using ZentaNor.EmailManagement.OutlookUtilities.RDOObjects;
-using ZentaNor.EmailManagement.OutlookUtilities.Wrappers;
 using RedemptionDotNET.RedemptionDotNETEx;
 using RedemptionDotNET.RedemptionDotNETEx.Wrappers;
 

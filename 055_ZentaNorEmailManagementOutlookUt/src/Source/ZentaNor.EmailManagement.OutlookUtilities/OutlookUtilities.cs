@@ -1,5 +1,3 @@
-using ZentaNor.EmailManagement.OutlookUtilities.Constants;
-using ZentaNor.EmailManagement.OutlookUtilities.Extensions;
 using ZentaNor.EmailManagement.OutlookUtilities.Logging;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -9,11 +7,8 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
     using System.Diagnostics;
     using Office = Microsoft.Office.Core;
     using Redemption;
-    using OOMUtil = ZentaNor.EmailManagement.OutlookUtilities.OOMUtil;
     using System.Reflection;
-    using ZentaNor.EmailManagement.OutlookUtilities.Types;
     using System.Linq;
-    using ZentaNor.EmailManagement.OutlookUtilities.Constants.Exceptions;
 
     internal sealed partial class OutlookUtilities : IOutlookUtilities
     {

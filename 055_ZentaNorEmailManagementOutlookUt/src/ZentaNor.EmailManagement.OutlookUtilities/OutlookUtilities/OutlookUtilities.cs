@@ -34,7 +34,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
                         }
                         else if (typeof(T) == typeof(String))
                         {
-                            result = userProperty?.Value.ToString() ?? string.Empty;
+                            result = (T)(object)(userProperty?.Value.ToString() ?? string.Empty);
                         }
                     }
                     catch (System.Exception ex)

@@ -22,7 +22,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
 					{
 						if (outlookUtilities == null)
 						{
-							outlookUtilities = new Services.OutlookUtilities(new RedemptionManager());
+							outlookUtilities = new OutlookUtilities(new RedemptionManager());
 						}
 					}
 				}

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using ZentaNor.LorsaZa.AddIn.Dal.Cancellation;
 using ZentaNor.LorsaZa.AddIn.Dal.LorsaZaService;
 using ZentaNor.LorsaZa.Common.Infrastructure;
-using ZentaNor.LorsaZa.Common.Infrastructure.Exceptions;
 using ZentaNor.LorsaZa.Common.Models;
 using ZentaNor.Rest.Client.Exceptions;
 using System.ServiceModel;

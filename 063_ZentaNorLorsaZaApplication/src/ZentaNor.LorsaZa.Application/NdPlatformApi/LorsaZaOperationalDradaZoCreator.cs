@@ -10,6 +10,7 @@ using ZentaNor.LorsaZa.Common.Models;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using Unity;
+using CookieContainer = ZentaNor.Client.Common.Infrastructure.CookieContainer;
 
 namespace ZentaNor.LorsaZa.Application.NdPlatformApi
 {

@@ -9,8 +9,6 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
 {
     internal sealed partial class OutlookUtilities : IOutlookUtilities
     {
-        private readonly IRedemptionManager redemptionManager;
-
         private (List<string> recipientsTo, List<string> recipientsCc) GetRecipientsByRedemption(dynamic outlookItem, int? recipientsLimit, string entryIdFromRdoItem = null)
         {
             var recipientsTo = new List<string>();
@@ -104,7 +102,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
             string entryId = (string)outlookItem.EntryID;
             if (!string.IsNullOrEmpty(entryId))
             {
-                messageId = redemptionManager.TryGetMessageIdByRedemption(entryId, trySearchInCurrentFolderOnly: false);
+                messageId = redemptionManager.TryGetMessageIdByRedemption(entryId, forceConnectToExchangeServer: false);
                 
                 if (string.IsNullOrEmpty(messageId))
                     "Couldn't get message id by Redemption from cached items". Log(TraceEventType.Warning);

@@ -1,0 +1,8 @@
+namespace ZentaNor.LorsaZa.OutlookAddIn.Models
+{
+    public enum SubsriptionAction
+    {
+        Subscribe,
+        Unsubscribe
+    }
+}
