@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZentaNor.Client.BusinessLogic.Converters;
-using ZentaNor.Client.BusinessLogic.Helpers;
 using ZentaNor.Client.BusinessLogic.ProfileAttributes;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
@@ -43,7 +42,7 @@ namespace ZentaNor.Client.BusinessLogic
                 RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentInformation, DocumentModel>, NdDocumentInformationConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentStat, DocumentModel>, NdDocumentStatConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IResponseConverter<DocumentInfo, DocumentModel>, DocumentInfoConverter>(Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentPermission, Rest.Contracts.Models.V2.Permission>, PermissionConverter>(Lifestyle.Singleton), 
+                RegistrationsFactory.TypeRegistration<IResponseConverter<NdDocumentPermission, ZentaNor.Rest.Contracts.Models.V2.Permission>, PermissionConverter>(Lifestyle.Singleton), 
                 RegistrationsFactory.TypeRegistration<IResponseConverter<List<DlpRules>, DocumentModel>, DLPConverter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDlpConverter, DLPConverter>(Lifestyle.Singleton),
 

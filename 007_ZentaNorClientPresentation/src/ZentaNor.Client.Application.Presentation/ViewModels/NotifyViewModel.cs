@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Extensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
@@ -19,7 +18,6 @@ using ZentaNor.Client.Common.Contracts.Models.Messages.OpenedDocuments;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Messaging;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ActivityCenter;
@@ -28,6 +26,10 @@ using ZentaNor.Client.Presentation.ViewModels.OpenedDocuments;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
+using AddinStateAction = ZentaNor.Client.Common.Contracts.Enums.AddinStateAction;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
+using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -1,40 +1,25 @@
-using ZentaNor.Client.Common.Application;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Client.Common.Grids;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Presentation.Command;
 using ZentaNor.Client.Presentation.Controls;
-using ZentaNor.Client.Presentation.DynamicConfiguration.ConfigurableControlsFactory;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Interfaces;
-using ZentaNor.Client.Presentation.LookupConfiguration;
-using ZentaNor.Client.Presentation.LookupConfiguration.Providers;
-using ZentaNor.Client.Presentation.LookupConfiguration.SearchConnection;
-using ZentaNor.Client.Presentation.LookupConfiguration.SearchConnection.Scopes;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.ViewModels.ChipsComboBoxFilter;
 using ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel;
-using ZentaNor.Client.Presentation.ViewModels.FileConvert;
-using ZentaNor.Client.Presentation.ViewModels.DocumentList.TabSwitch;
 using ZentaNor.Client.Presentation.ViewModels.ImageConversion;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.OpenedDocuments;
-using ZentaNor.Client.Presentation.ViewModels.ToolbarOpenedItems;
-using ZentaNor.Client.Presentation.ViewModels.ToolbarSearchHistory;
-using ZentaNor.Client.Presentation.ViewModels.ToolbarFavoriteFolders;
-using ZentaNor.Client.Presentation.ViewModels.ToolbarRecentFolders;
-using ZentaNor.Client.Presentation.ViewModels.ToolbarSavedSearches;
-using ZentaNor.Client.Presentation.ViewModels.Workspaces.Views;
 using ZentaNor.IoC.SimpleInjector;
 using ReactiveUI;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
+using FileNameValidator = ZentaNor.Client.Common.Helpers.FileNameValidator;
 
 namespace ZentaNor.Client.Presentation
 {

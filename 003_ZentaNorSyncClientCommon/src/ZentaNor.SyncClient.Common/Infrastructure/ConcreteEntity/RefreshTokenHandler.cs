@@ -11,6 +11,8 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Infrastructure.Interfaces;
+using ZentaNor.Decorators.Extensions;
+using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {
@@ -62,7 +64,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
                         try
                         {
-                            oAuth.RevokeToken(accessToken, accessToken);
+                            oAuth.RevokeToken(accessToken, accessToken, ZentaNor.Rest.Contracts.Enums.TokenTypeHint.AccessToken);
                         }
                         catch (Exception exception)
                         {

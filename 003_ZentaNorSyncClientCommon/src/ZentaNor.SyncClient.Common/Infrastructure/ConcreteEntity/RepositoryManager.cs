@@ -9,7 +9,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
-using ZentaNor.SyncClient.Common.DAL.Models.Enums;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Models;
@@ -17,6 +16,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interf
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
 using ZentaNor.SyncClient.Common.Properties;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {
@@ -116,7 +116,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                     if (!environmentHelper.ContainsChildDirectories(repositoryToSkipFullPath))
                     {
                         // Repository does not contain child directories -> can be deleted
-                        ndSyncFileSystemOperationHelper.DeleteItem(repositoryToSkipFullPath);
+                        ndSyncFileSystemOperationHelper.DeleteItem(repositoryToSkipFullPath, false);
                         repositoryToSkip.ContainerLocalPath = string.Empty;
 
                         ndSyncStorage.SaveChanges();
@@ -163,7 +163,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (skippedRepository.IsRepositoryWithSkippedFolder && !pathHelper.DirectoryExists(skippedRepositoryFullPath))
             {
-                ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(skippedRepositoryFullPath, skippedRepository);
+                ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(skippedRepositoryFullPath, skippedRepository, null);
                 skippedRepository.ContainerLocalPath = skippedRepository.LocalName;
                 
                 ndSyncStorage.SaveChanges();
@@ -251,7 +251,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 try
                 {
                     environmentHelper.UnlockAllDirectories(cabinetCurrentFullPath);
-                    ndSyncFileSystemOperationHelper.MoveItem(cabinetCurrentFullPath, destinationFullPath);
+                    ndSyncFileSystemOperationHelper.MoveItem(cabinetCurrentFullPath, destinationFullPath, isFile: false);
                 }
                 catch (IOException)
                 {

@@ -13,6 +13,7 @@ using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer.Model;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {
@@ -117,7 +118,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
         public void RevertFolderName(SyncItem containerSyncItem, string containerFolderCurrentName, INdSyncStorage ndSyncStorage)
         {
-            var containerNdContainer = ndSyncStorage.NdContainers.GetNdContainerForSyncItem(containerSyncItem, requireNdContainer: true);
+            var containerNdContainer = ndSyncStorage.NdContainers.GetNdContainerForSyncItem(containerSyncItem);
 
             if (containerNdContainer == null)
             {
@@ -173,7 +174,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             using (directoryAccessManager.UnlockDirectories(folderNdContainer))
             {
-                ndSyncFileSystemOperationHelper.RenameItem(oldFilePath, newFilePath, isFile: false, pretendThatNameIsChanged: true);
+                ndSyncFileSystemOperationHelper.RenameItem(oldFilePath, newFilePath, isFile: false);
             }
 
             var newContainerLocalPath = pathHelper.GetRootDocPath(newFilePath);
@@ -206,7 +207,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ndFileName, true))
             {
-                var truncatedNdFileName = pathHelper.GetTruncatedName(ndFileName, documentSyncItem.Identifier);
+                var truncatedNdFileName = pathHelper.GetTruncatedName(ndFileName, documentSyncItem.Identifier, true);
                 ndFileName = pathHelper.GetFileSystemName(truncatedNdFileName, parentContainerLocalPath);
 
                 documentSyncItem.ItemHasTooLongName = true;
@@ -232,7 +233,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             actionLogger.Log(ActionTextHelper.RevertingFileNameFormat, oldFilePath, documentFileCurrentName);
 
             var newFilePath = pathHelper.GetFileSystemFullPath(documentSyncItem.LocalPath, documentFileCurrentName);
-            ndSyncFileSystemOperationHelper.RenameItem(newFilePath, oldFilePath, isFile: true, pretendThatNameIsChanged: true);
+            ndSyncFileSystemOperationHelper.RenameItem(newFilePath, oldFilePath, isFile: true);
 
             documentSyncItem.LocalName = Path.GetFileName(oldFilePath);
 
@@ -250,7 +251,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(documentFileSystemName, true))
             {
-                var truncatedNdFileName = pathHelper.GetTruncatedName(documentFileSystemName, originalDocumentSyncItem.Identifier);
+                var truncatedNdFileName = pathHelper.GetTruncatedName(documentFileSystemName, originalDocumentSyncItem.Identifier, true);
                 documentFileSystemName = pathHelper.GetFileSystemName(truncatedNdFileName, shortcutDirectory);
 
                 originalDocumentSyncItem.ItemHasTooLongName = true;
@@ -259,7 +260,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             var uniqueFilePath = ndSyncFileSystemOperationHelper.GetUniqueFullPathToFile(shortcutDirectory, documentFileSystemName);
 
-            ndSyncFileSystemOperationHelper.CopyFile(originalDocumentFilePath, uniqueFilePath, doesShowProgress: false);
+            ndSyncFileSystemOperationHelper.CopyFile(originalDocumentFilePath, uniqueFilePath, overwrite: false);
 
             fileInfoHelper.SetLastWriteTimeUtc(uniqueFilePath, fileInfoHelper.GetLastWriteTimeUtc(originalDocumentFilePath));
 
@@ -268,7 +269,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             ndSyncStorage.SaveChanges();
 
-            ndSyncFileSystemOperationHelper.DeleteItem(shortcutFilePath, isFile: true, pretendThatItemIsDeleted: true);
+            ndSyncFileSystemOperationHelper.DeleteItem(shortcutFilePath, isFile: true);
         }
 
         public void CreateItemOnNextSync(SyncItem syncItem, INdSyncStorage ndSyncStorage)
@@ -373,7 +374,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
             catch (Exception e)
             {
-                exceptionLogger.Log(e, dontForgetExceptionToSend: true);
+                exceptionLogger.Log(e, forcePublishToSplunkIgnoreSettings: true);
 
                 var checkedSyncItem = ndSyncStorage.SyncItems
                     .FirstOrDefault(k => k.EnvelopeId == syncItem.EnvelopeId);

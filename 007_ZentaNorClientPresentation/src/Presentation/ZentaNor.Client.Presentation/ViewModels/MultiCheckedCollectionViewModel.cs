@@ -2,7 +2,6 @@ using ZentaNor.Client.Common.Extensions;
 using ReactiveUI;
 using System;
 using System.Collections.Generic;
-using ZentaNor.Client.Common.Extensions.ReactiveUI;
 using System.Linq;
 using ZentaNor.Client.Presentation.Tools;
 
@@ -11,7 +10,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
     public class MultiCheckedCollectionViewModel : ReactiveObject
     {
         private const string CHECKED_FIELD_NAME = nameof(BaseListItemViewModel.IsChecked);
-        private const string MULTI_CHECKED_FIELD_NAME = nameof(OpenItemViewModel.IsMultiChecked);
+        private const string MULTI_CHECKED_FIELD_NAME = nameof(BaseListItemViewModel.IsMultiChecked);
 
         public ReactiveList<BaseListItemViewModel> Items
         {

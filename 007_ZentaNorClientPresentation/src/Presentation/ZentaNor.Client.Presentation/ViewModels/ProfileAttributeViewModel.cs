@@ -13,14 +13,12 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using DecoratorAddin.Infrastructure.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Extensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Presentation.Constants;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.Views;
@@ -1247,7 +1245,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         #region Public methods
 
-        public void DisableProfileAttribute(string disabledTooltip, bool isDisabeledAsWorkspaceBasedAttribute, bool ignoreValidation = false)
+        public void DisableProfileAttribute(string disabledTooltip = null, bool isDisabeledAsWorkspaceBasedAttribute = false, bool ignoreValidation = false)
         {
             IsDisabeledAsWorkspaceBasedAttribute = isDisabeledAsWorkspaceBasedAttribute;
             DisabledTooltip = disabledTooltip;

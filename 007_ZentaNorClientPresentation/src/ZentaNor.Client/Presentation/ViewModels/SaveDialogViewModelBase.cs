@@ -13,7 +13,6 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Extensions;
 using ReactiveUI;
-using IView = ZentaNor.Client.Common.Contracts.Interfaces.IView;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Properties;
@@ -22,7 +21,6 @@ using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
-using ZentaNor.Client.Common.Contracts.Interfaces.Enums;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -392,7 +390,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             bool profileAttributesApplied = false;
             if (!String.IsNullOrEmpty(suggestedLocationsLoadingData?.EmailAddress) && Model.SelectedDirectoryModel != null)
             {
-                if (suggestedLocationsLoadingData?.RetainProfileAttributesMode != RetainProfileAttributesMode.False)
+                if (suggestedLocationsLoadingData?.RetainProfileAttributesMode != RetainProfileAttributeMode.DoNotRetain)
                 {
                     OperationResult<NdProfileTemplate> result =
                         ndFileExplorerAdapter.GetLocationRetainedAttributes(

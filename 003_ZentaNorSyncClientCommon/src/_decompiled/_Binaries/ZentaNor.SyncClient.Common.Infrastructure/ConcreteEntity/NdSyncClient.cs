@@ -15,8 +15,6 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Contracts;
-using ZentaNor.Contexts.Logging;
 using ZentaNor.Rest.Contracts.Controllers;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
@@ -34,6 +32,12 @@ using ZentaNor.SyncClient.Common.Infrastructure.NDSyncClientSynchronizer;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
 using ZentaNor.SyncClient.Common.DocumentUploader.Interfaces;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
+using NdContainerStatus = ZentaNor.Rest.Client.DTO.NdContainerStatus;
+using NdContainerTreeItem = ZentaNor.Rest.Client.DTO.NdContainerTreeItem;
+using NdRepositoryStatus = ZentaNor.Rest.Client.DTO.NdRepositoryStatus;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
 
@@ -118,7 +122,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetFolderContent(string parentFolderId, bool foldersOnly, string documentTypeFilter)
 	{
-		return restApiFacade.V1.Folder.GetFolderContent(parentFolderId, foldersOnly, documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.Folder.GetFolderContent(parentFolderId, foldersOnly, documentTypeFilter, null).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<NdList> GetUserRecentWorkspaces(string cabinetId)
@@ -138,7 +142,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetFilterContent(string filterId, bool foldersOnly, string documentTypeFilter)
 	{
-		return restApiFacade.V1.Filter.GetFilterContent(filterId, foldersOnly, documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.Filter.GetFilterContent(filterId, foldersOnly, documentTypeFilter, null, null).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<ListViewResponse> GetContainerSummaryContainers(string containerId)
@@ -235,7 +239,7 @@ public class NdSyncClient : INdSyncClient
 		}
 		lock (syncClientLocker.GetLockObject(containerId))
 		{
-			return restApiFacade.V1.Sync.GetChangeList(userNdSyncReplica.ReplicaID, containerId, serverAddCount).ContinueWith((NdChangeCommand[] ndChangeCommands) => NormalizeChangeCommandsNdPaths(ndChangeCommands)).ContinueWith((NdChangeCommand[] ndChangeCommands) => PopulateMissingParentContainerIds(ndChangeCommands, containerId))
+			return restApiFacade.V1.Sync.GetChangeList(userNdSyncReplica.ReplicaID, containerId, serverAddCount, null).ContinueWith((NdChangeCommand[] ndChangeCommands) => NormalizeChangeCommandsNdPaths(ndChangeCommands)).ContinueWith((NdChangeCommand[] ndChangeCommands) => PopulateMissingParentContainerIds(ndChangeCommands, containerId))
 				.ContinueWith(NormalizeEnvelopeIds);
 		}
 	}
@@ -290,7 +294,7 @@ public class NdSyncClient : INdSyncClient
 		}
 		ITempFile tempFile = tempFileProvider.GetTempFile();
 		using Stream stream = tempFile.Open(FileAccess.ReadWrite);
-		return restApiFacade.V1.Document.ReadDocument(id, stream).WithResult(tempFile);
+		return restApiFacade.V1.Document.ReadDocument(id, stream, false, false).WithResult(tempFile);
 	}
 
 	public List<string?>? GetSynchronizedContainers()
@@ -370,18 +374,18 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdList> GetUserRecentlyAccessedDocuments(string documentTypeFilter)
 	{
-		return restApiFacade.V1.User.GetUserRecentlyAccessedDocuments(documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
+		return restApiFacade.V1.User.GetUserRecentlyAccessedDocuments(documentTypeFilter, null, false).ContinueWith((NdContentItemsListWithAttributes result) => GetNdList(result));
 	}
 
 	public OperationResult<NdList[]> GetUserHomePage(string documentTypeFilter)
 	{
-		return restApiFacade.V1.User.GetUserHomePage(documentTypeFilter).ContinueWith((NdContentItemsListWithAttributes[] result) => (from ndContentItemsListWithAttributes in result
+		return restApiFacade.V1.User.GetUserHomePage(documentTypeFilter, false).ContinueWith((NdContentItemsListWithAttributes[] result) => (from ndContentItemsListWithAttributes in result
 			select GetNdList(ndContentItemsListWithAttributes)).ToArray());
 	}
 
 	public OperationResult<NdDocumentInformation> GetDocumentInfo(string id, bool useLongName = false)
 	{
-		return restApiFacade.V1.Document.GetDocumentInfo(id, includeAttributes: true, default(CancellationToken), includeRecent: false, useLongName);
+		return restApiFacade.V1.Document.GetDocumentInfo(id, getHold: false, default(CancellationToken), getVersions: false, useLongName);
 	}
 
 	public OperationResult<NdDocumentInformation> CreateFolder(string folderName, string directoryId, string cabinetId)
@@ -413,9 +417,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentInformation> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentInformation>(restApiFacade.V1.Document.UploadDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy.FullPath, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentInformation>(multipartDocumentUploadHelper.CreateAndUploadNewDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentInformation>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentInformation>(restApiFacade.V1.Document.UploadDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy.FullPath, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentInformation>(multipartDocumentUploadHelper.CreateAndUploadNewDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentInformation>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -437,9 +441,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			OperationResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => restApiFacade.V1.Document.UploadDocumentVersion(id, documentTempCopy.FullPath, documentExtensionWithoutDot, isOfficial), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => multipartDocumentUploadHelper.UploadNewVersion(id, documentTempCopy, documentExtensionWithoutDot, isOfficial, cancellationToken), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => restApiFacade.V1.Document.UploadDocumentVersion(id, documentTempCopy.FullPath, documentExtensionWithoutDot, isOfficial), 
+				UploadSizeValidationResult.MultipartUpload => multipartDocumentUploadHelper.UploadNewVersion(id, documentTempCopy, documentExtensionWithoutDot, isOfficial, cancellationToken), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -448,7 +452,7 @@ public class NdSyncClient : INdSyncClient
 
 	public OperationResult<NdDocumentStat> CreateDocumentVersionFromOfficialVersion(string id, string versionExtension, bool isOfficial, bool checkOut)
 	{
-		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, allowReadOnly: false, allowSame: true, CheckOutState.AllowCheckout, checkOut);
+		return restApiFacade.V1.Document.CreateDocumentVersionFromOfficialVersion(id, versionExtension, string.Empty, string.Empty, isOfficial, isSubVersion: false, addToRecent: false, CheckOutState.None, checkOut);
 	}
 
 	public OperationResult DeleteItem(string id, bool isDocument, bool isForceDelete)
@@ -492,9 +496,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocument(id, replica.ReplicaID, documentTempCopy.FullPath, checkOutRequired, documentModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadOfficialVersion(id, replica.ReplicaID, documentTempCopy, documentModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocument(id, replica.ReplicaID, documentTempCopy.FullPath, checkOutRequired, documentModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadOfficialVersion(id, replica.ReplicaID, documentTempCopy, documentModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -517,9 +521,9 @@ public class NdSyncClient : INdSyncClient
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
 			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
 			{
-				UploadSizeValidationResult.AllowedOnSingleCall => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocumentVersion(id, versionNumber, replica.ReplicaID, documentTempCopy.FullPath, modifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
-				UploadSizeValidationResult.AllowedOnMultipleCalls => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadVersion(id, versionNumber, replica.ReplicaID, documentTempCopy, modifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
-				UploadSizeValidationResult.TooBigAndDisallowed => CreateFileTooBigResult<NdDocumentStat>(), 
+				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocumentVersion(id, versionNumber, replica.ReplicaID, documentTempCopy.FullPath, modifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
+				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadVersion(id, versionNumber, replica.ReplicaID, documentTempCopy, modifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
+				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
 			return result;
@@ -774,9 +778,9 @@ public class NdSyncClient : INdSyncClient
 		case NdSavedSearchExtension:
 			return StorageItemType.SavedSearch;
 		case NdWorkspaceExtension:
-			return StorageItemType.MatterContainer;
+			return StorageItemType.Workspace;
 		case NdFilterExtension:
-			return StorageItemType.ReportQuery;
+			return StorageItemType.Filter;
 		default:
 			return StorageItemType.File;
 		}

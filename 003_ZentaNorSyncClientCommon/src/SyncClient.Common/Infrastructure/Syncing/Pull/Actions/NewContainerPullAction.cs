@@ -8,6 +8,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Models;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 {
@@ -48,7 +49,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
         protected override void ExecutePullAction(INdSyncStorage ndSyncStorage)
         {
-            syncContainerOperationsAdapter.DeleteContainerOperation(ChangeCommand.ItemId, ChangeCommand.UserId);
+            syncContainerOperationsAdapter.DeleteContainerOperation(ChangeCommand.ItemId, ChangeCommand.UserId, true);
             
 
 
@@ -145,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
             do
             {
-                var localName = ndSyncFileSystemOperationHelper.GetUniqueLocalName(fileSystemLocalPath, name);
+                var localName = ndSyncFileSystemOperationHelper.GetUniqueLocalName(fileSystemLocalPath, name, false);
                 fullLocalPath = Path.Combine(fileSystemLocalPath, localName);
 
                 folderSuccessfullyCreated = ndSyncFileSystemOperationHelper.CreateNdContainerFolderIfNotExists(fullLocalPath, folderNdContainerInfo, parentNdContainerInfo);

@@ -11,6 +11,7 @@ using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Providers.Container
 using System.Linq;
 using System.Collections.Generic;
 using ZentaNor.Rest.Contracts.Models;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.SyncSteps
 {
@@ -145,7 +146,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.SyncSteps
             }
             catch (Exception exception)
             {
-                exceptionLogger.Log(exception, isNonCritical: true);
+                exceptionLogger.Log(exception);
             }
 
             return containerChangeListResponse.Result;

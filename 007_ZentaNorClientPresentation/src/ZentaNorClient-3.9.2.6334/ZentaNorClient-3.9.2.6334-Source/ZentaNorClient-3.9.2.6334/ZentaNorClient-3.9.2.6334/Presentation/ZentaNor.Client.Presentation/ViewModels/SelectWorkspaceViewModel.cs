@@ -12,25 +12,15 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Helpers;
-using ZentaNor.Client.Common.HelpersExtensions;
-using ZentaNor.Client.Presentation.Events;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.Search;
-using ZentaNor.Client.Presentation.ViewModels.NavTree;
-using ZentaNor.Client.Presentation.ViewModels.ProfileAttribute;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using System.Reactive.Subjects;
 using System.Windows;
-using ZentaNor.Client.Common.Delegates;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.BaseTypes;
-using ZentaNor.Client.Presentation.ViewModels.Factories;
 using ZentaNor.Client.Presentation.Properties;
-using ZentaNor.Client.Common.Logging;
 using ZentaNor.Rest.Contracts.Models;
-using ZentaNor.Client.Presentation.ViewModels.ItemContent.ValidationAssistant;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models.V2;
 
@@ -93,8 +83,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 		{
 			this.repositories = repositories;
 			this.currentNavigatedItem = currentNavigatedItem;
-			this.useBeginWithSearch = useBeginWithSearch;
-			this.includeClosedItems = includeClosedItems;
+			this.enableLookup = useBeginWithSearch;
+			this.allowClosedLookupValues = includeClosedItems;
 		}
 
 		protected override void InitializeDialogParameters()
