@@ -12,6 +12,8 @@ namespace ZentaNor.Client.OutlookAddIn
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public partial class AddinUtilities : StandardOleMarshalObject, IAddinUtilities
     {
+        private readonly IOutlookUtilities outlookUtilities;
+
         public AddinUtilities(IOutlookUtilitiesFactory outlookUtilitiesFactory)
         {
             outlookUtilities = outlookUtilitiesFactory.OutlookUtilitiesInstance;

@@ -9,6 +9,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 	{
 		private const string DecryptedItemsHiddenFolder = "renviDexSMimeDecryptedItems";
 		private readonly IMarshalWrapper marshalWrapper;
+		private readonly IOutlookUtilities outlookUtilities;
 		private readonly object syncObject = new object();
 		private readonly Dictionary<string, CopiedItemDescription> copiesMap;
 
