@@ -1,5 +1,6 @@
 // Stand-in for the Excel object model (Microsoft.Office.Interop.Excel): the interfaces and enums that the ZentaNor code
-// uses, with no logic of Excel. Values that Excel hands back as variants are typed dynamic, as the code reads them.
+// uses, with no logic of Excel. Values that Excel hands back as variants are typed dynamic, as the code reads them; an optional
+// variant parameter defaults to null, so that a call that leaves it out (Type.Missing) through reflection also binds under Mono.
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
@@ -26,10 +27,10 @@ namespace Microsoft.Office.Interop.Excel
 	public interface Workbooks : IEnumerable
 	{
 		int Count { get; }
-		Workbook Open(string Filename, [Optional] object UpdateLinks, [Optional] object ReadOnly, [Optional] object Format, [Optional] object Password,
-			[Optional] object WriteResPassword, [Optional] object IgnoreReadOnlyRecommended, [Optional] object Origin, [Optional] object Delimiter,
-			[Optional] object Editable, [Optional] object Notify, [Optional] object Converter, [Optional] object AddToMru, [Optional] object Local,
-			[Optional] object CorruptLoad);
+		Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null, object Password = null,
+			object WriteResPassword = null, object IgnoreReadOnlyRecommended = null, object Origin = null, object Delimiter = null,
+			object Editable = null, object Notify = null, object Converter = null, object AddToMru = null, object Local = null,
+			object CorruptLoad = null);
 	}
 
 	[ComImport, Guid("3B8E2B61-6C55-4E0F-8D0E-2A1F7C9E5B03")]
@@ -45,15 +46,15 @@ namespace Microsoft.Office.Interop.Excel
 		dynamic ActiveSheet { get; }
 		void Activate();
 		void Save();
-		void SaveCopyAs([Optional] object Filename);
-		void SaveAs([Optional] object Filename, [Optional] object FileFormat, [Optional] object Password, [Optional] object WriteResPassword,
-			[Optional] object ReadOnlyRecommended, [Optional] object CreateBackup, [Optional] XlSaveAsAccessMode AccessMode,
-			[Optional] object ConflictResolution, [Optional] object AddToMru, [Optional] object TextCodepage, [Optional] object TextVisualLayout,
-			[Optional] object Local);
-		void Close([Optional] object SaveChanges, [Optional] object Filename, [Optional] object RouteWorkbook);
-		void ExportAsFixedFormat(XlFixedFormatType Type, [Optional] object Filename, [Optional] object Quality, [Optional] object IncludeDocProperties,
-			[Optional] object IgnorePrintAreas, [Optional] object From, [Optional] object To, [Optional] object OpenAfterPublish,
-			[Optional] object FixedFormatExtClassPtr);
+		void SaveCopyAs(object Filename = null);
+		void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
+			object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
+			object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null,
+			object Local = null);
+		void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
+		void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+			object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null,
+			object FixedFormatExtClassPtr = null);
 	}
 
 	public interface Windows : IEnumerable

@@ -1,13 +1,8 @@
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Castle.DynamicProxy;
-using SimpleInjector;
 using Xunit;
 using ZentaNor.Client.AddIn;
-using ZentaNor.Client.Common.Contracts.Infrastructure;
-using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Tests.OfficeAddIns
 {
@@ -49,20 +44,7 @@ namespace ZentaNor.Tests.OfficeAddIns
             }
         }
 
-        private class NoTracing : IInterceptor
-        {
-            public void Intercept(IInvocation invocation) => invocation.ReturnValue =
-                invocation.Method.ReturnType.IsValueType ? Activator.CreateInstance(invocation.Method.ReturnType) : null;
-        }
-
-        public ComRetryLaterWrapperTests()
-        {
-            // The add-in's start puts its container here; the wrapper asks it whether retries are traced.
-            var container = new SimpleInjectorWrapper(new Container());
-            container.AddRegistration(new SimpleInjectorRegistrationFactory().InstanceRegistration(
-                new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IEnvironmentHelper>(new NoTracing())));
-            InjectionContainer.Current = container;
-        }
+        public ComRetryLaterWrapperTests() => AddInTestHost.Start();
 
         [Fact]
         public void A_busy_answer_is_asked_again_and_another_error_is_not()
