@@ -22,6 +22,7 @@ using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Presentation.ViewModels {
     public abstract class BaseRepositoryBrowserViewModel : ViewModelReactiveObject {
@@ -76,7 +77,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
         public List<AddressBarItemViewModel> AddressBarItems {
             get { return addressBaritems; }
             set {
-                this.RaiseAndSetIfChanged(ref addressBaritems, value);
+                this.RaiseAndSetIfChanged(ref addressBaritems, AddressBarItemViewModel.LinkItems(value));
             }
         }
 
@@ -227,7 +228,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
                               }
 
                               ItemViewModel loadedSearchContainer =
-                                  await this.NavigationTreeViewModel.NavigateToSearchContainer(this.SearchViewModel.SearchContainer, wasSearchContainerChanged: wasSearchContainerChanged);
+                                  await this.NavigationTreeViewModel.NavigateToSearchContainer(this.SearchViewModel.SearchContainer, forceCabinetNavigation: wasSearchContainerChanged);
                               if (wasSearchContainerChanged) {
                                   this.SearchViewModel.InitializeSearchContainer(loadedSearchContainer);
                               }

@@ -12,6 +12,7 @@ using ZentaNor.Logger.NLogImplementation.SimpleInjector;
 namespace ZentaNor.Tests.IoC
 {
     // Job F6: a container built from modules, as the client's container builders do it.
+    [Collection(Import.RunAlone.Name)]
     public class ContainerBuilderTests
     {
         public interface IGreeter { string Greet(); }

@@ -14,6 +14,8 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.TempFile;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.DocumentUploader
 {
@@ -31,7 +33,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         private readonly IDocumentUploaderCleanupService documentUploaderCleanupService;
         private static readonly List<OptionalAttributes> officialVersionsAttributesList = new List<OptionalAttributes>
         {
-            OptionalAttributes.DocLatestVersionNumberOfficial,
+            OptionalAttributes.Versions,
         };
 
         public MultipartDocumentUploadHelper(IMultipartDocumentUploaderFactory multipartDocumentUploaderFactory, 
@@ -61,7 +63,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             var contentProvider = new DocumentUploaderFileContentProvider(file, fileInfoHelper);
             var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(file.OriginalFilePath);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension);
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
             {
@@ -87,7 +89,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         {
             var contentProvider = new DocumentUploaderFileContentProvider(file, fileInfoHelper);
             var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(file.OriginalFilePath);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension);
 
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
@@ -119,7 +121,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
         public OperationResult<NdDocumentStat> UploadNewVersion(string id, ITempFile tempFile, string extension, bool isOfficial, CancellationToken cancellationToken = default)
         {
             var contentProvider = new DocumentUploaderFileContentProvider(tempFile, fileInfoHelper);
-            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension, isOfficial);
+            var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension, isOfficial);
 
             var userIdResult = userAdapter.GetCurrentUserId();
             if (!userIdResult.IsSuccessful)
@@ -161,7 +163,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
             return GetNewDocumentForMultipartUpload(contentProvider, fileName, parentDirectoryId, replicaId, addToRecent, createdDateUtc, modifiedDateUtc).ContinueWith(info =>
             {
                 var extension = environmentHelper.GetFileExtensionWithoutLeadingDot(tempFile.OriginalFilePath);
-                var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.CreateVersion, extension, modifiedDate: modifiedDateUtc);
+                var arguments = GetUploadArguments(contentProvider, MultipartUploadAction.Upload, extension, modifiedDate: modifiedDateUtc);
                 var cleanupKey = Guid.NewGuid().ToString();
                 using (var fileUploader = multipartDocumentUploaderFactory.CreateUploader(
                            documentUploaderRestApiService,
@@ -187,7 +189,7 @@ namespace ZentaNor.SyncClient.Common.DocumentUploader
             DateTime createdDateUtc,
             DateTime modifiedDateUtc)
         {
-            var existingMultipartUploadDocumentInfo = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.ContentSourceId, contentProvider.SourceId) && i.Status != ZentaNor.DocumentUploader.DAL.Models.UploadEntityStatus.Finished).FirstOrDefault();
+            var existingMultipartUploadDocumentInfo = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.ContentSourceId, contentProvider.SourceId) && i.Status != ZentaNor.DocumentUploader.DAL.Models.Enumerations.UploadStatus.Successful).FirstOrDefault();
             if (existingMultipartUploadDocumentInfo != null)
             {
                 return OperationResult.Successful(new MultipartUploadCreatedDocumentInfo(

@@ -7,20 +7,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.Keyboard;
-using ZentaNor.Client.Common.Contracts.Models.Options;
-using ZentaNor.Client.Common.Contracts.Models.Options.OperationContexts;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Keyboard;
 using ZentaNor.Client.Presentation.Infrastructure;
-using ZentaNor.Client.Presentation.Tools.GridViewSort;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
-using ZentaNor.Rest.Contracts.Models.JsonRpc;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ReactiveUI;
-using C = ZentaNor.Client.Common.Contracts.Constants;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -35,7 +28,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         {SortDescending = CurrentSortColumnInfo.SortDirection, SortField = CurrentSortColumnInfo.SortField.Value};
                 }
 
-                var items = await itemContentProvider.GetContent(directory, sort && sortingInfo == null, sortingInfo: sortingInfo, operationId: operationId, cancellationToken: cancellationTokenSource.Token);
+                var items = await itemContentProvider.GetContent(directory, sort && sortingInfo == null, sortingInfo: sortingInfo, itemTypesToIgnore: null, operationId: operationId, token: cancellationTokenSource.Token);
                 var newContent = new LoadDirectoryContentResult
                 {
                     IsResultOfLoadingNewPortionOfItems = isResultOfLoadingNewPortionOfItems,

@@ -8,15 +8,11 @@ using ZentaNor.Client.COM;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.Echoing;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Helpers;
-using ZentaNor.Client.Presentation.Behaviors;
-using ZentaNor.Client.Presentation.DocumentTypes;
 using ZentaNor.Client.Presentation.Extensions;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Infrastructure;
-using ZentaNor.Client.Presentation.Logging;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
@@ -214,12 +210,12 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 if (checkedVersionsAndAttachments != null)
                 {
                     needToWarn = checkedVersionsAndAttachments.Versions
-                        .Where(i => !i.Extension.IsSupportedExtension()).ToList().Any();
+                        .Where(i => !PdfConversionHelper.IsSupportedExtension(i.Extension)).ToList().Any();
                 }
                 else
                 {
                     needToWarn = selectedFiles
-                        .Where(i => !i.Model.Extension.IsSupportedExtension()).ToList().Any();
+                        .Where(i => !PdfConversionHelper.IsSupportedExtension(i.Model.Extension)).ToList().Any();
                 }
 
                 if (needToWarn)

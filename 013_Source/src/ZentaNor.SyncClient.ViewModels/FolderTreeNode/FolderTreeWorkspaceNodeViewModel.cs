@@ -14,6 +14,7 @@ using ZentaNor.SyncClient.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Properties;
 using ZentaNor.SyncClient.ViewModels.Factories;
 using ZentaNor.SyncClient.Views;
+using IUserSettingsAdapter = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IUserSettingsAdapter;
 
 namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 {
@@ -97,7 +98,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 			}
 			catch (Exception ex)
 			{
-				ExceptionLogger.Log(ex, showMessage:true);
+				ExceptionLogger.Handle(ex);
 				return true;
 			}
 		}
@@ -110,7 +111,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
 			}
 			catch (Exception ex)
 			{
-				ExceptionLogger.Log(ex, showMessage: true);
+				ExceptionLogger.Handle(ex);
 			}
 		}
 

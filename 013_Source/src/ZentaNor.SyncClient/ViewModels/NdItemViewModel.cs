@@ -84,7 +84,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         public override bool IsLinked { get; set; }
 
-        public override string Status => RecentlySyncedDocumentStatus.Added.ToString();
+        public override string Status => RecentlySyncedDocumentStatus.Synced.ToString();
 
         public override bool IsDeleted => false;
 
@@ -136,10 +136,10 @@ namespace ZentaNor.SyncClient.ViewModels
 
             notSynchronizedNdItemContextMenuItems = new[]
             {
-                new NdSyncContextMenuItem(Resources.GetLinkMenuItemCaption, NdSyncContextMenuActionType.GetLink, true, new[] { item }),
+                new NdSyncContextMenuItem(Resources.GetLinkMenuItemCaption, NdSyncContextMenuActionType.GetItemLink, true, new[] { item }),
                 new NdSyncContextMenuItem(
                     Resources.ShowDocumentUsingInlineViewerOnTheWebMenuItemCaption,
-                    NdSyncContextMenuActionType.OpenInlineViewer,
+                    NdSyncContextMenuActionType.ShowDocumentUsingInlineViewerOnWeb,
                     true,
                     new[] { item })
             };

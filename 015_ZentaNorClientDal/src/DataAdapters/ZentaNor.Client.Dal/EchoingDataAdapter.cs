@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using DecoratorAddin.Decorators.Contract.Attributes;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Client.Common.Contracts.netfx.System.Reflection;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.COM.Models;
@@ -551,7 +548,7 @@ namespace ZentaNor.Client.Dal
         [TraceLogCall]
         public NdDocumentEchoInfo UpdateNdDocument(string documentId, DocumentInfo info)
         {
-            NdDocumentEchoInfoEntity docRecord;
+            NdDocumentEchoInfo docRecord;
 
             using (var unitOfWork = container.Resolve<IUnitOfWork>())
             {

@@ -6,7 +6,6 @@ using System.Threading;
 using ZentaNor.Client.BusinessLogic.ProfileAttributes;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.Filters;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;
@@ -21,7 +20,6 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
-using ZentaNor.Rest.V2.Parameters.Document;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -12,39 +12,28 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts;
-using ZentaNor.Client.Common.Contracts.FileSystemItemFormat;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts;
-using ZentaNor.Rest.Contracts.IntegrationDataModel.Models;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Subscription;
-using ZentaNor.Client.Common.Services;
 using ZentaNor.Client.COM;
 using ZentaNor.Client.Presentation.Extensions;
-using ZentaNor.Client.Presentation.Flyout_prompts;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.Tools.GridViewSort;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
 using ZentaNor.Client.Presentation.ViewModels.ModifyAccess;
 using ZentaNor.Client.Presentation.ViewModels.Renaming;
-using ZentaNor.Client.Resources;
-using ZentaNor.Client.Common.Services.CPC;
-using ZentaNor.Client.Presentation.FlyoutPrompts;
-using ZentaNor.Client.Common.Services.AttachToEmail;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.Contracts.Models;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Logger;
 using ReactiveUI;
-using DocumentModel = ZentaNor.Client.Common.Contracts.Infrastructure.DocumentModel;
-using FileHelper = ZentaNor.Client.Presentation.Helpers.FileHelper;
+using WorkspacesViewTypes = ZentaNor.Client.Common.Contracts.Infrastructure.WorkspacesViewTypes;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -166,11 +155,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     return Observable
                         .FromAsync(() =>
                         {
-                            return NdDataService.Get<NdVersionList>(SelectedItem.GetDocVersionsOrAttachmentsLink());
+                            return System.Threading.Tasks.Task.Run(() => ndFileExplorerAdapter.GetVersionsList(SelectedItem.Model.Id));
                         })
                         .Catch<OperationResult<NdVersionList>, Exception>(ex =>
                         {
-                            return Observable.Return(new OperationResult<NdVersionList>() { Success = false, Exceptions = new Rest.Contracts.Models.Common.Exception[] { new(ex) }, StatusCode = HttpStatusCode.InternalServerError });
+                            return Observable.Return(new OperationResult(ex.Message, Rest.Contracts.Enums.OperationStatus.Failed, (int)HttpStatusCode.InternalServerError).ToEmptyResult<NdVersionList>());
                         }).Select(operationResult =>
                         {
                             return Tuple.Create(operationResult, (Exception)null);

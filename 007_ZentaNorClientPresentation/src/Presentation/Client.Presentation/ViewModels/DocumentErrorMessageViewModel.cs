@@ -10,9 +10,9 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Infrastructure;
-using ZentaNor.Client.Presentation.Presenters;
 using ZentaNor.Client.Presentation.Tools;
 using ReactiveUI;
+using FileNameInfo = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using ZentaNor.Client.Common.Badge.SharedViewModels;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;
@@ -53,7 +52,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.LookupDialog
                 if (result?.IsSuccessful == true && result?.HasResult == true)
                 {
                     lookupItems.AddRange(result.Result);
-                    lookupItems = lookupItems.OrderBy(item => order == NdLookupOrderByType.BY_DESC ? item.Description : item.Key).ToList();
+                    lookupItems = lookupItems.OrderBy(item => order == NdLookupOrderByType.Description ? item.Description : item.Key).ToList();
                 }
             }
             Items = lookupItems;

@@ -1,5 +1,5 @@
 using ZentaNor.SyncClient.Common.DAL;
-using ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
+using static ZentaNor.SyncClient.Common.DAL.DbSetExtensions.SyncItemsDbSetExtensions;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Helpers;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
@@ -438,8 +438,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
 
             CircuitBreakerActivityType removalActivityType = isDocumentDeletedOnWeb
-                ? CircuitBreakerActivityType.ItemDeletedOnWeb
-                : CircuitBreakerActivityType.ItemDeletedLocally;
+                ? CircuitBreakerActivityType.Delete
+                : CircuitBreakerActivityType.Delete;
 
             suspiciousActivity.Type |= removalActivityType;
             ndSyncStorage.SaveChanges();

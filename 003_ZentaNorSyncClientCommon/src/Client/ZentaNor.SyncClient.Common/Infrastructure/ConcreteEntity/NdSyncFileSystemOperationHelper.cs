@@ -10,6 +10,8 @@ using System;
 using System.Data.Entity;
 using System.IO;
 using System.Windows;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 {
@@ -78,7 +80,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             {
                 // We create the nd-shared folder. No locking/unlocking needed
                 fileSystemOperationHelper.CreateFolder(folderFullPath);
-                ContainerIconManager.CreateDesktopIniFile(folderFullPath, ZentaNor.Contracts.Enums.NdSyncDesktopFolder);
+                ContainerIconManager.CreateDesktopIniFile(folderFullPath, ConstantValues.NdSyncFolderIconIndex);
                 directoryAccessManager.LockDirectory(folderFullPath);
                 return true;
             }

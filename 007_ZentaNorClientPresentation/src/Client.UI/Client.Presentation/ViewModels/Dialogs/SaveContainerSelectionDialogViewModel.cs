@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
@@ -18,6 +17,7 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
+using LocationNavigationSettings = ZentaNor.Client.Common.Contracts.Enums.LocationNavigationSettings;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -10,9 +10,7 @@ using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.EventArgs;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Presentation.EventArgs;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.Views;
@@ -22,6 +20,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ReactiveUI;
+using FileNameInfo = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
@@ -278,7 +277,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                 {
                                     var list = versionsListResult.Result.Items.Select(i =>
                                     {
-                                        var version = new VersionItemViewModel(i, document.Document)
+                                        var version = new VersionItemViewModel(i, document.Document, DocumentTypeFilter)
                                         {
                                             ShowVersionInfoCommand = ReactiveCommand.Create()
                                         };
@@ -342,7 +341,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                 if (_ != null && _.HasResult)
                                 {
                                     attachmentsList = new List<AttachmentItemViewModel>(
-                                        _.Result.Select(a => new AttachmentItemViewModel(a, exceptionLogger)
+                                        _.Result.Select(a => new AttachmentItemViewModel(a, exceptionLogger, DocumentTypeFilter)
                                         {
                                             FileItemId = document.Document.Model.Id,
                                             FileItemIdentifier = document.Document.Model.Identifier

@@ -22,6 +22,8 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
 using OptionalAttributes = ZentaNor.Rest.Contracts.Enums.V2.OptionalAttributes;
+using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 {
@@ -142,7 +144,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
                 }
                 catch (Exception exception)
                 {
-                    exceptionLogger.Log(exception, filterUnimportant: true, showToUser: false);
+                    exceptionLogger.Log(exception, true, false);
                     ShowLoadingError(result);
                     return result;
                 }

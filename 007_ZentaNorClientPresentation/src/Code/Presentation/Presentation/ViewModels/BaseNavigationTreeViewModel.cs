@@ -14,7 +14,6 @@ using System.Windows.Threading;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Helpers;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
@@ -22,11 +21,9 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.Tools.Navigation;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Client.Presentation.Views;
-using ZentaNor.IoC.Contracts;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
@@ -38,7 +35,7 @@ using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
-  public abstract class BaseNavigationTreeViewModel : FlatTree.FlatTreeViewModel<ItemViewModel>
+  public abstract partial class BaseNavigationTreeViewModel : FlatTree.FlatTreeViewModel<ItemViewModel>
   {
     private readonly INdFileExplorerAdapter ndFileExplorerAdapter;
     private readonly ViewModelFactory viewModelFactory;
@@ -269,7 +266,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         return null;
       }
 
-      var repositoryCabinets = repository.Children;
+      IEnumerable<ItemViewModel> repositoryCabinets = repository.Children;
       repository.IsExpanded = true;
 
       if (!repository.WasChildrenListExpanded)

@@ -14,6 +14,9 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.DocumentUploader.Contracts.Interfaces;
 using ZentaNor.DocumentUploader.DAL.Models;
 using ZentaNor.SyncClient.Common.DAL.DbSetExtensions;
+using ZentaNor.DocumentUploader.DAL.Models.Enumerations;
+using IEnvironmentHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IEnvironmentHelper;
+using IFileInfoHelper = ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity.IFileInfoHelper;
 
 namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 {
@@ -82,9 +85,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             var isPathTruncated = false;
             var documentName = ChangeCommand.Name;
 
-            if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ChangeCommand.Name))
+            if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(ChangeCommand.Name, true))
             {
-                var truncatedName = pathHelper.GetTruncatedName(ChangeCommand.Name, ChangeCommand.ItemIdentifier);
+                var truncatedName = pathHelper.GetTruncatedName(ChangeCommand.Name, ChangeCommand.ItemIdentifier, true);
 
                 documentName = pathHelper.GetFileSystemName(truncatedName, fileSystemRootPath);
                 isPathTruncated = true;
@@ -93,7 +96,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
             var localFileName = pathHelper.GetFileSystemName(documentName, fileSystemRootPath);
             var uniqueFullPathToDocumentFile = ndSyncFileSystemOperationHelper.GetUniqueFullPathToFile(fileSystemRootPath, localFileName);
 
-            if (pathHelper.CheckIfItemPathIsTooLong(uniqueFullPathToDocumentFile))
+            if (pathHelper.CheckIfItemPathIsTooLong(uniqueFullPathToDocumentFile, true))
             {
                 longPathExceptionHelper.ThrowPathTooLongException();
                 return null;
@@ -150,7 +153,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
         {
             var activeUploadEntities = documentUploaderStorageService.GetUploadEntity(i => string.Equals(i.UserId, userId) 
                                                                         && string.Equals(i.DocumentId, documentId) 
-                                                                        && i.Status != UploadStatus.Complete);
+                                                                        && i.Status != UploadStatus.Successful);
 
             return activeUploadEntities.Any();
         }

@@ -8,7 +8,6 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ChipsComboBoxFilter;
-using ZentaNor.Client.Presentation.ViewModels.DataGridFilter;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
@@ -20,6 +19,8 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
+using FileNameInfo = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameInfo;
+using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -53,7 +53,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
       }
 
       containerFolderNewFullPath = pathHelper.CombinePathAndName(parentDirectory, newContainerName);
-      if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(newContainerName))
+      if (pathHelper.CheckIfItemPathIsTooLongWithSupportedLongPaths(newContainerName, false))
       {
         initialName = newContainerName;
         string truncatedName = pathHelper.GetTruncatedName(newContainerName, containerSyncItem.Identifier, false);
@@ -72,10 +72,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
           pathHelper.CombinePathAndName(
             pathHelper.GetFileSystemFullPath(
               Path.GetDirectoryName(containerOldRelativePath)), newContainerName);
-        if (pathHelper.CheckIfItemPathIsTooLong(newContainerPath))
+        if (pathHelper.CheckIfItemPathIsTooLong(newContainerPath, false))
         {
           initialName = newContainerName;
-          int lengthOfCharsAllowedForName = pathHelper.GetLengthOfCharactersAllowedForFileName(newContainerPath);
+          int lengthOfCharsAllowedForName = pathHelper.GetLengthOfCharactersAllowedForFileName(newContainerPath, false);
           newContainerName = newContainerName.Substring(0, lengthOfCharsAllowedForName);
           isNameTruncated = true;
           containerFolderNewFullPath = pathHelper.CombinePathAndName(parentDirectory, newContainerName);
@@ -83,7 +83,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
       }
 
       var newContainerFolderName = Path.GetFileName(containerFolderNewFullPath);
-      string validNewContainerFolderName = LongPathHelper.GetValidItemName(Path.GetFileName(containerFolderNewFullPath));
+      string validNewContainerFolderName = LongPathHelper.GetValidItemName(Path.GetFileName(containerFolderNewFullPath), false);
       if (Path.GetFileName(containerFolderNewFullPath) != validNewContainerFolderName)
         newContainerFolderName = pathHelper.CombinePathAndName(parentDirectory, validNewContainerFolderName);
       

@@ -10,12 +10,11 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Logging;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.BaseTypes;
 using ZentaNor.Client.Presentation.Properties;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {
