@@ -23,7 +23,8 @@ namespace ImpromptuInterface
 
         private sealed class DynamicForwarder : IInterceptor
         {
-            private static readonly ConcurrentDictionary<MethodInfo, Delegate> Calls = new ConcurrentDictionary<MethodInfo, Delegate>();
+            private static readonly ConcurrentDictionary<MethodInfo, Func<object[], object>> Calls =
+                new ConcurrentDictionary<MethodInfo, Func<object[], object>>();
             private readonly IDynamicMetaObjectProvider target;
 
             public DynamicForwarder(IDynamicMetaObjectProvider target) => this.target = target;
@@ -31,11 +32,12 @@ namespace ImpromptuInterface
             public void Intercept(IInvocation invocation)
             {
                 var call = Calls.GetOrAdd(invocation.Method, MakeCall);
-                var result = call.DynamicInvoke(new object[] { target }.Concat(invocation.Arguments).ToArray());
+                var result = call(new object[] { target }.Concat(invocation.Arguments).ToArray());
                 if (invocation.Method.ReturnType != typeof(void)) invocation.ReturnValue = result;
             }
 
-            private static Delegate MakeCall(MethodInfo method)
+            // The arguments go in as one array, so that a Type.Missing among them reaches the target as it is, unbound by reflection.
+            private static Func<object[], object> MakeCall(MethodInfo method)
             {
                 var count = method.GetParameters().Length;
                 var names = Enumerable.Repeat(CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null), count + 1).ToArray();
@@ -47,8 +49,9 @@ namespace ImpromptuInterface
                 else
                     binder = Binder.InvokeMember(CSharpBinderFlags.None, method.Name, null, typeof(Impromptu), names);
 
-                var parameters = Enumerable.Range(0, count + 1).Select(i => Expression.Parameter(typeof(object), "a" + i)).ToArray();
-                return Expression.Lambda(Expression.Dynamic(binder, typeof(object), parameters), parameters).Compile();
+                var arguments = Expression.Parameter(typeof(object[]), "arguments");
+                var values = Enumerable.Range(0, count + 1).Select(i => Expression.ArrayIndex(arguments, Expression.Constant(i)));
+                return Expression.Lambda<Func<object[], object>>(Expression.Dynamic(binder, typeof(object), values), arguments).Compile();
             }
         }
     }
