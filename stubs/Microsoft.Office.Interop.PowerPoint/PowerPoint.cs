@@ -1,5 +1,5 @@
 // Stand-in for the PowerPoint object model (Microsoft.Office.Interop.PowerPoint): the interfaces and enums that the
-// ZentaNor code uses, with no logic of PowerPoint.
+// ZentaNor code uses, with no logic of PowerPoint. The variant left out with Type.Missing defaults to null (it binds under Mono).
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
@@ -44,7 +44,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 			[Optional] PpPrintOutputType OutputType, [Optional] MsoTriState PrintHiddenSlides,
 			[Optional] PrintRange PrintRange, [Optional] PpPrintRangeType RangeType, [Optional] string SlideShowName,
 			[Optional] bool IncludeDocProperties, [Optional] bool KeepIRMSettings, [Optional] bool DocStructureTags, [Optional] bool BitmapMissingFonts,
-			[Optional] bool UseISO19005_1, [Optional] object ExternalExporter);
+			[Optional] bool UseISO19005_1, object ExternalExporter = null);
 	}
 
 	public interface DocumentWindows : IEnumerable

@@ -1,6 +1,7 @@
 // Stand-in for the Visio object model (Microsoft.Office.Interop.Visio): the interfaces and enums that the ZentaNor code
 // uses, with no logic of Visio. Shape cells, which Visio reaches by an indexed property, are handed back as dynamic, and so
-// are the raster-export flip and rotation, which the code sets from and reads into its own enums.
+// are the raster-export flip and rotation, which the code sets from and reads into its own enums. The variant left out with Type.Missing
+// defaults to null (it binds under Mono).
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
@@ -51,7 +52,7 @@ namespace Microsoft.Office.Interop.Visio
 		void Close();
 		void ExportAsFixedFormat(VisFixedFormatTypes FixedFormat, string OutputFileName, VisDocExIntent Intent, VisPrintOutRange PrintRange,
 			[Optional] int FromPage, [Optional] int ToPage, [Optional] bool ColorAsBitmap, [Optional] bool IncludeBackground, [Optional] bool IncludeDocumentProperties,
-			[Optional] bool IncludeStructureTags, [Optional] bool UseISO19005_1, [Optional] object FixedFormatExtClass);
+			[Optional] bool IncludeStructureTags, [Optional] bool UseISO19005_1, object FixedFormatExtClass = null);
 	}
 
 	public interface Window
