@@ -9,6 +9,7 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Decorators.Contract;
 using DecoratorAddin.Decorators;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.AddIn.Dal
 {

@@ -1,6 +1,5 @@
 using System;
 using ZentaNor.Client.AddIn.Interfaces;
-using ZentaNor.Client.Common.Contracts.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Rest.Contracts.Models;

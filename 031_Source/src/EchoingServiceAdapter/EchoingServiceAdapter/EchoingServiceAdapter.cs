@@ -12,13 +12,9 @@ using ZentaNor.Client.AddIn.Dal.EchoingService;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.SupportingInterfaces;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC;
 using ZentaNor.IoC.SimpleInjector;
-using ZentaNor.NdClick.Contracts.Services;
-using ZentaNor.Rest.Contracts.Results;
-using ZentaNor.Rest.Contracts.Services;
 
 #endregion
 

@@ -6,7 +6,6 @@ using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.TraceLogger;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
-using ZentaNor.Rest.Contracts.Models.Requests.Data;
 using ZentaNor.Rest.Contracts.Models.V2;
 using System;
 using System.Collections.Generic;

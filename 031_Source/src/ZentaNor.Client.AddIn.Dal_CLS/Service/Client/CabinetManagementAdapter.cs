@@ -4,16 +4,13 @@ namespace ZentaNor.Client.AddIn.Dal
 	using System.Collections.Generic;
     using System.Reflection;
 
-	using ZentaNor.Client.Common.Contracts.Attributes;
     using ZentaNor.Client.Common.Contracts.Enums;
     using ZentaNor.Client.Common.Contracts.Interfaces;
 	using ZentaNor.Client.Common.Contracts.Models;
 
-	using ZentaNor.Client.Common.Contracts.Wcf;
 
 	using ZentaNor.Rest.Contracts.Models;
 	using Rest.Contracts.Models.V1;
-    using ZentaNor.Decorators.Extension;
     using System.Collections.Concurrent;
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Decorators.Contract.DecoratorFactories;
