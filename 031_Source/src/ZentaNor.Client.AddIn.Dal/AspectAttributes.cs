@@ -27,6 +27,11 @@ namespace ZentaNor.Client.AddIn.Dal
         public Type[] ExceptionTypes { get; }
     }
 
+    /// <summary>The session has expired and signing in again did not renew it: the call ends with it (CarryThroughExceptions).</summary>
+    public class OperationUnauthenticatedException : Exception
+    {
+    }
+
     /// <summary>Aspect: retries the call when the connection to ZentaNor fails.</summary>
     public class RetryAfterWebExceptionAttribute : AspectAttribute
     {

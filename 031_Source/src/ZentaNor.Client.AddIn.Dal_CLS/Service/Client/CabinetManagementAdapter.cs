@@ -18,8 +18,9 @@ namespace ZentaNor.Client.AddIn.Dal
     using ZentaNor.Rest.Contracts.Models.V2;
 
     using DecoratorAddin.Decorators;
+    using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
-    public class CabinetManagementAdapter : EchoingServiceAdapterBase<EchoingService.IEchoingService>, ICabinetManagementAdapter, IAreaAwareClass
+    public class CabinetManagementAdapter : EchoingServiceAdapterBase, ICabinetManagementAdapter, IAreaAwareClass
 	{
         private static readonly Lazy<IOperationConnectionIssueDecorator> OperationConnectionIssueDecorator =
             new Lazy<IOperationConnectionIssueDecorator>(DefaultFactory.GetDecorator<IOperationConnectionIssueDecorator>);
