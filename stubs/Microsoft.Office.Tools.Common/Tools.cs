@@ -1,7 +1,8 @@
 // Stand-in for the VSTO runtime (Microsoft.Office.Tools.Common): the types that the ZentaNor Outlook add-in and its
 // generated VSTO code name. Microsoft.Office.Tools.Factory and CustomTaskPaneCollection are declared by the first commit
-// itself (027 Microsoft/Office/Tools/Factory.cs) and are left out here.
+// itself (027 Microsoft/Office/Tools/Factory.cs) and are left out here, so AddInBase takes the factory as an object.
 using System;
+using System.ComponentModel;
 
 namespace Microsoft.Office.Tools
 {
@@ -23,6 +24,35 @@ namespace Microsoft.Office.Tools
 		void StopCaching(object hostItem, string memberName);
 		bool IsCached(object hostItem, string memberName);
 		bool NeedsFill(object hostItem, string memberName);
+	}
+
+	/// <summary>
+	/// The base of an application-level add-in (Excel, Visio, Word, PowerPoint): the loader (VSTO in Office) hands in the factory
+	/// and the service provider, calls Initialize, and raises Startup and Shutdown; the host item comes from that provider.
+	/// </summary>
+	public class AddInBase : ISupportInitialize
+	{
+		private readonly IServiceProvider serviceProvider;
+
+		protected AddInBase(object factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
+			=> this.serviceProvider = serviceProvider;
+
+		public event EventHandler Startup;
+
+		public event EventHandler Shutdown;
+
+		public void BeginInit() { }
+
+		public void EndInit() { }
+
+		protected virtual void Initialize() { }
+
+		protected virtual void OnStartup() => Startup?.Invoke(this, EventArgs.Empty);
+
+		protected virtual void OnShutdown() => Shutdown?.Invoke(this, EventArgs.Empty);
+
+		protected T GetHostItem<T>(Type primaryType, string primaryCookie)
+			=> (T)((IHostItemProvider)serviceProvider.GetService(typeof(IHostItemProvider))).GetHostObject(primaryType, primaryCookie);
 	}
 }
 

@@ -47,7 +47,7 @@ namespace ZentaNor.Client.VisioAddIn
                     RasterExportSize = (RasterExportSize)rasterExportSize,
                     RasterExportSizeWidth = rasterExportSizeWidth,
                     RasterExportSizeHeight = rasterExportSizeHeight,
-                    RasterExportSizeUnits = (RasterExportSizeUnits?)rasterExportSizeUnits,
+                    RasterExportSizeUnits = (RasterExportSizeUnits)rasterExportSizeUnits,
                     RasterExportTransparencyColor = settings.RasterExportTransparencyColor,
                     RasterExportUseTransparencyColor = settings.RasterExportUseTransparencyColor
                 };
