@@ -149,7 +149,7 @@ namespace ZentaNor.Client.DocumentImport
 				Id = e.ItemId,
 				ItemSize = e.ItemSize,
 				Progress = (decimal)e.ProgressPercentage,
-				Status = DocumentImportProgressStatus.InProgress
+				Status = DocumentImportProgressStatus.Uploading
 			});
 		}
 
@@ -160,7 +160,7 @@ namespace ZentaNor.Client.DocumentImport
 				Id = e.ItemId,
 				ItemSize = e.ItemSize,
 				Progress = 100,
-				Status = DocumentImportProgressStatus.Completed
+				Status = DocumentImportProgressStatus.SuccessfullyFinished
 			});
 		}
 
@@ -180,7 +180,7 @@ namespace ZentaNor.Client.DocumentImport
 			_eventStream.Push(new DocumentImportStatusMessage
 			{
 				Id = e.ItemId,
-				Status = DocumentImportProgressStatus.Finalizing,
+				Status = DocumentImportProgressStatus.MultipartUploadFinalizing,
 				ItemSize = e.ItemSize,
 				Progress = 100
 			});

@@ -46,6 +46,7 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.Infrastructure;
 using ReactiveUI;
 using SimpleInjector;
+using INotifyAboutOngoingUploads = ZentaNor.Client.Common.Contracts.Interfaces.INotifyAboutOngoingUploads;
 
 namespace ZentaNor.Client.IoCModules
 {

@@ -5,6 +5,8 @@ using Microsoft.Practices.EnterpriseLibrary.Logging;
 
 namespace ZentaNor.Client
 {
+	using Logger = Microsoft.Practices.EnterpriseLibrary.Logging.Logger;
+
 	/// <summary>
 	/// Enterprise Library Trace Listener redirects the TraceSource output to Enterprise Library Logger output.
 	/// </summary>

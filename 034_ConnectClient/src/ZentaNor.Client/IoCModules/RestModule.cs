@@ -27,6 +27,8 @@ using ZentaNor.Rest.V2.Controllers;
 
 namespace ZentaNor.Client.IoCModules
 {
+    using SimpleInjector = global::SimpleInjector;
+
     public class RestModule : BaseSimpleInjectorModule
     {
         public RestModule(ISimpleInjectorRegistrationFactory registrationsFactory)

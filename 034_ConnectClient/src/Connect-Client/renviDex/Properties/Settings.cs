@@ -4,10 +4,12 @@ using System.Configuration;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Extensibility;
+using ZentaNor.DocumentUploader.Contracts.Interfaces;
 
 namespace ZentaNor.Client.Properties
 {
-    public sealed class Settings : ApplicationSettingsBase, IProcessesSettings, IFolderCleaningSettings, IDataBasePasswordSettings
+    public sealed class Settings : ApplicationSettingsBase, IProcessesSettings, IFolderCleaningSettings, IDataBasePasswordSettings,
+        IParallelExecutorConfiguration, IParallelExecutorFactoryConfiguration
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
@@ -40,6 +42,34 @@ namespace ZentaNor.Client.Properties
         public string DataBaseProtectionPassword
         {
             get { return (string)this[nameof(DataBaseProtectionPassword)]; }
+        }
+
+        /// <summary>The ZentaNor hosts the client signs in to, each with its OAuth client; the configuration file names them.</summary>
+        [ApplicationScopedSetting]
+        public HostInfoCollection Hosts
+        {
+            get { return (HostInfoCollection)this[nameof(Hosts)] ?? new HostInfoCollection(); }
+        }
+
+        /// <summary>How long, in minutes, the user's information read from the server is kept in the local database.</summary>
+        [ApplicationScopedSetting][DefaultSettingValue(@"60")]
+        public int UserCacheLifeTime
+        {
+            get { return (int)this[nameof(UserCacheLifeTime)]; }
+        }
+
+        /// <summary>How many parts of a multipart upload are sent at once.</summary>
+        [ApplicationScopedSetting][DefaultSettingValue(@"4")]
+        public int MaxThreads
+        {
+            get { return (int)this[nameof(MaxThreads)]; }
+        }
+
+        /// <summary>Whether all multipart uploads share one executor.</summary>
+        [ApplicationScopedSetting][DefaultSettingValue(@"False")]
+        public bool UseSingleExecutor
+        {
+            get { return (bool)this[nameof(UseSingleExecutor)]; }
         }
     }
 }

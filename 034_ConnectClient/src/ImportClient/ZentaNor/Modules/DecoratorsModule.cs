@@ -8,6 +8,8 @@ using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Client.IoCModules
 {
+    using SimpleInjector = global::SimpleInjector;
+
     public class DecoratorsModule : BaseSimpleInjectorModule
     {
         public DecoratorsModule(ISimpleInjectorRegistrationFactory registrationsFactory)

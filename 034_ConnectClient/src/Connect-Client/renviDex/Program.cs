@@ -1,0 +1,103 @@
+using System;
+using System.ServiceModel;
+using System.Threading;
+using System.Windows;
+using ReactiveUI;
+using SimpleInjector;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.ContainerBuilders;
+using ZentaNor.Client.Presentation.ViewModels;
+using ZentaNor.Client.Service;
+using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
+using ZentaNor.IoC.SimpleInjector;
+using ZentaNor.NdClickClient;
+using ClientSettings = ZentaNor.Client.Properties.Settings;
+using CommonSettings = ZentaNor.Client.Common.Properties.Settings;
+using InjectionContainer = ZentaNor.Client.Common.Contracts.Infrastructure.InjectionContainer;
+
+namespace ZentaNor.Client
+{
+	/// <summary>
+	/// The start of the client host renviDex, one for each Windows user: builds the container, publishes the COM services,
+	/// opens the WCF services for the add-ins on their named pipes, starts the NdClick server and the echoing (which starts
+	/// the document import for the signed-in user) and shows the tray until the Exit command.
+	/// </summary>
+	internal static class Program
+	{
+		[STAThread]
+		private static void Main()
+		{
+			IEnvironmentHelper environmentHelper = new EnvironmentHelper();
+			using (new Mutex(true, environmentHelper.EchoingClientMutexName, out var isFirstInstance))
+			{
+				if (!isFirstInstance)
+				{
+					return;
+				}
+
+				var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+				var exitCommand = ReactiveCommand.Create();
+				exitCommand.Subscribe(_ => app.Shutdown());
+
+				var container = BuildContainer(app, exitCommand);
+				app.Container = container;
+
+				ComServerInitializer.InitializeComServer(container);
+
+				using (OpenServiceHost<EchoingService, IEchoingService>(environmentHelper.EchoingNamedPipeUri))
+				using (OpenServiceHost<NotificationService, INotificationService>(environmentHelper.NotificationNamedPipeUri))
+				{
+					var ndClickServerController = new NdClickServerController(container);
+					ndClickServerController.InitServer();
+					ndClickServerController.InitializeContext();
+
+					var echoing = container.Resolve<IEchoingProcess>();
+					echoing.Start();
+
+					container.Resolve<NotifyViewModel>().InitializeNotificationAreaWindow();
+					app.Run();
+
+					echoing.Stop(false);
+					ndClickServerController.StopServer();
+					ndClickServerController.DisposeServer();
+				}
+			}
+		}
+
+		internal static IInjectionContainer BuildContainer(App app, IReactiveCommand<object> exitCommand)
+		{
+			var container = new SimpleInjectorWrapper(new Container());
+			new EchoingClientContainerBuilder(
+				container,
+				new SimpleInjectorRegistrationFactory(),
+				CommonSettings.Default,
+				app,
+				CommonSettings.Default,
+				ClientSettings.Default.Hosts,
+				exitCommand,
+				app,
+				ClientSettings.Default,
+				CommonSettings.Default,
+				ClientSettings.Default.UserCacheLifeTime,
+				new RegistrationsComparer(),
+				CommonSettings.Default,
+				ClientSettings.Default,
+				ClientSettings.Default).InitializeContainer();
+
+			// The services that the COM and WCF runtimes create, and the woven decorators, find the container here.
+			InjectionContainer.Current = container;
+			DecoratorsInjectionContainer.Current = container;
+			return container;
+		}
+
+		private static ServiceHost OpenServiceHost<TService, TContract>(Uri address)
+		{
+			var serviceHost = new ServiceHost(typeof(TService));
+			serviceHost.AddServiceEndpoint(typeof(TContract), new NetNamedPipeBinding(), address);
+			serviceHost.Open();
+			return serviceHost;
+		}
+	}
+}
