@@ -14,6 +14,8 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
 using SimpleInjector;
+using ITaskFactoryHelper = ZentaNor.Client.Common.Contracts.Interfaces.ITaskFactoryHelper;
+using TaskFactoryHelper = ZentaNor.Client.Common.Infrastructure.TaskFactoryHelper;
 
 namespace ZentaNor.Client.IoCModules
 {
