@@ -2,7 +2,6 @@ using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Contracts;
 using System;
 using System.ComponentModel;
 using ZentaNor.Client.COM.Interfaces;

@@ -2,11 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Exceptions;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 
-using static ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.Decorators.Contract.DecoratorFactories;
 
 namespace ZentaNor.Client
 {
