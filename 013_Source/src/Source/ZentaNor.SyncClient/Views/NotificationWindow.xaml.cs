@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ZentaNor.Client.Common.Models;
 using ZentaNor.Client.Presentation;
+using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.SyncClient.Infrastructure.Helpers;
 using ZentaNor.SyncClient.ViewModels;
 
@@ -57,7 +58,7 @@ namespace ZentaNor.SyncClient.Views
         private void HeaderSiteMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ClickCount != 2) return;
-            var element = (sender as DependencyObject)?.FindParent<Expander>();
+            var element = (sender as DependencyObject)?.GetVisualParent<Expander>();
             if (element != null)
                 element.IsExpanded = !element.IsExpanded;
         }
