@@ -106,7 +106,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure
                 .RegisterType<IContextManager<IRestApiContext>, ContextManager<IRestApiContext>>(
                     new ContainerControlledLifetimeManager()
                 )
-                .RegisterType<IService, Service>(new ContainerControlledLifetimeManager())
+                .RegisterType<IService, Rest.V2.Controllers.Service>(new ContainerControlledLifetimeManager())
                 .RegisterType<IHomePage, HomePage>(new ContainerControlledLifetimeManager())
                 .RegisterType<IAdmin, Admin>(new ContainerControlledLifetimeManager())
                 .RegisterType<IRepositoryOptionsHelper, RepositoryOptionsHelper>(
