@@ -13,6 +13,7 @@ using ZentaNor.SyncClient.Service.Concrete;
 namespace ZentaNor.Tests.NdSync
 {
     // Job D6: the pipe service answers the Explorer extensions from the running ndSync (handled in process here).
+    [Collection("ndSync service")]
     public class SynchronizationServiceTests
     {
         [Fact]
