@@ -47,6 +47,9 @@ using ReactiveUI;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using SyncSettings = ZentaNor.SyncClient.Common.Properties.Settings;
+using InjectionContainer = ZentaNor.Client.Common.Contracts.Infrastructure.InjectionContainer;
+using IEnvironmentHelper = ZentaNor.Client.Common.Contracts.Interfaces.IEnvironmentHelper;
+using InternetConnectionAdapter = ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity.InternetConnectionAdapter;
 
 namespace ZentaNor.SyncClient
 {
