@@ -60,4 +60,10 @@ namespace ZentaNor.Tests.NdSync
             }
         }
     }
+
+    // The tests that set the client's one InjectionContainer.Current run one at a time, with no other test beside them.
+    [CollectionDefinition("ndSync service", DisableParallelization = true)]
+    public class NdSyncServiceCollection
+    {
+    }
 }
