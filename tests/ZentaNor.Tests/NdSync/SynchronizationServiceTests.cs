@@ -13,6 +13,7 @@ using ZentaNor.SyncClient.Service.Concrete;
 namespace ZentaNor.Tests.NdSync
 {
     // Job D6: the pipe service answers the Explorer extensions from the running ndSync (handled in process here).
+    [Collection("ndSync service")]
     public class SynchronizationServiceTests
     {
         [Fact]
@@ -58,5 +59,11 @@ namespace ZentaNor.Tests.NdSync
                 InjectionContainer.Current = previousContainer;
             }
         }
+    }
+
+    // The tests that set the client's one InjectionContainer.Current run one at a time, with no other test beside them.
+    [CollectionDefinition("ndSync service", DisableParallelization = true)]
+    public class NdSyncServiceCollection
+    {
     }
 }
