@@ -6,7 +6,7 @@ namespace ZentaNor.Client.COM.Models
     [global::System.Runtime.InteropServices.ComDefaultInterface(typeof(global::ZentaNor.Client.COM.Interfaces.ISaveWithSubVersioningResult))]
     [global::System.Runtime.InteropServices.Guid("4B74B2F1-B4E5-4145-A21B-BE1F33ED432A")]
     [global::System.Runtime.InteropServices.ProgId("ZentaNor.SaveWithSubVersioningResult")]
-    public class SaveWithSubVersioningResult : global::ZentaNor.Client.COM.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISaveWithSubVersioningResult
+    public class SaveWithSubVersioningResult : global::ZentaNor.Client.COM.Models.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISaveWithSubVersioningResult
     {
         public string OriginalFileName { get; private set; }
 

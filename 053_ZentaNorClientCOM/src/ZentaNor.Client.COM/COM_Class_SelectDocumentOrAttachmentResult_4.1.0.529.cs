@@ -6,7 +6,7 @@ namespace ZentaNor.Client.COM.Models
     [global::System.Runtime.InteropServices.ComDefaultInterface(typeof(global::ZentaNor.Client.COM.Interfaces.ISelectDocumentOrAttachmentResult))]
     [global::System.Runtime.InteropServices.Guid("571DDBD6-7187-4607-8943-83FDF38FB6D2")]
     [global::System.Runtime.InteropServices.ProgId("ZentaNor.SelectDocumentOrAttachmentResult")]
-    public class SelectDocumentOrAttachmentResult : global::ZentaNor.Client.COM.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISelectDocumentOrAttachmentResult
+    public class SelectDocumentOrAttachmentResult : global::ZentaNor.Client.COM.Models.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISelectDocumentOrAttachmentResult
     {
         public global::ZentaNor.Client.COM.Interfaces.IDocumentInfoCollection SelectedDocuments { get; private set; }
 

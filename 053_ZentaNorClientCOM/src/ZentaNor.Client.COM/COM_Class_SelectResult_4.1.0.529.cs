@@ -6,7 +6,7 @@ namespace ZentaNor.Client.COM.Models
     [global::System.Runtime.InteropServices.ComDefaultInterface(typeof(global::ZentaNor.Client.COM.Interfaces.ISelectResult))]
     [global::System.Runtime.InteropServices.Guid("50BE522F-F818-42E2-ACC6-C7FAE0BA65AF")]
     [global::System.Runtime.InteropServices.ProgId("ZentaNor.SelectResult")]
-    public class SelectResult : global::ZentaNor.Client.COM.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISelectResult
+    public class SelectResult : global::ZentaNor.Client.COM.Models.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.ISelectResult
     {
         public global::ZentaNor.Client.COM.Interfaces.IDocumentInfoCollection SelectedDocuments { get; private set; }
 

@@ -6,7 +6,7 @@ namespace ZentaNor.Client.COM.Models
     [global::System.Runtime.InteropServices.ComDefaultInterface(typeof(global::ZentaNor.Client.COM.Interfaces.IValidateContainersForSavingResult))]
     [global::System.Runtime.InteropServices.Guid("66CD7C48-773A-4C12-BD7B-58E4E520BED8")]
     [global::System.Runtime.InteropServices.ProgId("ZentaNor.ValidateContainersForSavingResult")]
-    public class ValidateContainersForSavingResult : global::ZentaNor.Client.COM.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.IValidateContainersForSavingResult
+    public class ValidateContainersForSavingResult : global::ZentaNor.Client.COM.Models.BaseOperationResult, global::ZentaNor.Client.COM.Interfaces.IValidateContainersForSavingResult
     {
         public global::ZentaNor.Client.COM.Interfaces.ILocationInfoCollection Locations { get; private set; }
 

@@ -1,4 +1,3 @@
-using ZentaNor.Client.COM.Facades;
 using System.Collections;
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,3 @@
-using ZentaNor.Client.COM.Facades;
 using ZentaNor.Client.COM.Models;
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,3 @@
-using ZentaNor.Client.COM.Facades;
 using System.Runtime.InteropServices;
 
 namespace ZentaNor.Client.COM.Interfaces

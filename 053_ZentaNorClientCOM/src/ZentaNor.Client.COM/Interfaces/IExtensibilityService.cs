@@ -1,4 +1,3 @@
-using ZentaNor.Client.COM.Facades;
 using ZentaNor.Client.COM.Helpers;
 using System;
 using System.Runtime.InteropServices;

@@ -1,5 +1,4 @@
 using ZentaNor.Client.COM.Models;
-using ZentaNor.Client.COM.Models.Parsing;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.Messages;

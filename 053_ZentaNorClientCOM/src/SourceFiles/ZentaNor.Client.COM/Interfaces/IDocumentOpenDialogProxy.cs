@@ -3,7 +3,6 @@ using ZentaNor.Client.COM.Interfaces;
 using System;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
-using static ZentaNor.Client.COM.Helpers.EventRaisingHelpers;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

@@ -2,7 +2,6 @@ using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.COM.Interfaces;
 using System;
 using System.Runtime.InteropServices;
-using static ZentaNor.Client.COM.Helpers.EventRaisingHelpers;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

@@ -1,6 +1,5 @@
 using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.COM.Interfaces;
-using static ZentaNor.Client.COM.Helpers.EventRaisingHelpers;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

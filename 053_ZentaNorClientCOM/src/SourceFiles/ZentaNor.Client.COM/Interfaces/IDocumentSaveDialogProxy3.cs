@@ -1,7 +1,6 @@
 using ZentaNor.Client.COM.Helpers;
 using System;
 using System.Runtime.Remoting.Messaging;
-using static ZentaNor.Client.COM.Helpers.EventRaisingHelpers;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

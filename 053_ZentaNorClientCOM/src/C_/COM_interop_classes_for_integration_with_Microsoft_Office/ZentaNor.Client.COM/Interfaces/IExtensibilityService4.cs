@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using ZentaNor.Client.COM.Directories;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

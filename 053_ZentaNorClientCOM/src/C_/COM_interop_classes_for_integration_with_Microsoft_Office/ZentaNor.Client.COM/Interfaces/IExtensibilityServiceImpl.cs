@@ -36,6 +36,10 @@ namespace ZentaNor.Client.COM.Interfaces
 		event DocumentDeletedShellEventHandler DocumentDeletedShellEvent;
 	}
 
+	public interface IExtensibilityServiceImpl4 : IExtensibilityService4
+	{
+	}
+
 	public interface IExtensibilityServiceImpl5 : IExtensibilityService5
 	{
 		event ProcessDocumentEventHandler CheckOut2ResultEvent;

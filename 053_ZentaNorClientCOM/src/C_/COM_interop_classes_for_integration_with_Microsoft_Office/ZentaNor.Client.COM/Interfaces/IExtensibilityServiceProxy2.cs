@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using ZentaNor.Client.COM.Directories;
 using ZentaNor.Client.COM.Helpers;
 
 namespace ZentaNor.Client.COM.Interfaces

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.COM.Interfaces
+{
+    public interface IDocumentSaveDialogImpl3 : IDocumentSaveDialog3
+    {
+    }
+}

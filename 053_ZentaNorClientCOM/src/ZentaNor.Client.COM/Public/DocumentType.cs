@@ -1,0 +1,10 @@
+namespace ZentaNor.Client.COM;
+
+/// <summary>
+/// What an open operation handed to the COM client: a document or an attachment of a document.
+/// </summary>
+public enum DocumentType
+{
+    Document,
+    Attachment,
+}
