@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Extensibility
     using System.Linq;
     using System.Reflection;
     using ZentaNor.Client.COM;
+    using ZentaNor.Client.COM.Helpers;
     using ZentaNor.Client.COM.Interfaces;
     using ZentaNor.Client.COM.Models;
     using ZentaNor.Client.Common.Contracts;

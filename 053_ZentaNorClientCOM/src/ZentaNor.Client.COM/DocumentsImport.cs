@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Helpers;
+using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Client.COM.Interfaces;
 
 namespace ZentaNor.Client.COM.Infrastructure

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using ZentaNor.Client.COM.Models;
 
 namespace ZentaNor.Client.COM.Interfaces
 {

@@ -18,5 +18,13 @@ namespace ZentaNor.Client.Extensibility.Helpers
                     EventTraceFormat, eventObject.Method.Name, argType.Name, arg.NullCheck(i => i.ToString())));
             }
         }
+
+        /// <summary>
+        /// Traces a message of the COM registration functions, which run without the client's container.
+        /// </summary>
+        public static void TraceInfo(string message)
+        {
+            System.Diagnostics.Trace.TraceInformation(message);
+        }
     }
 }

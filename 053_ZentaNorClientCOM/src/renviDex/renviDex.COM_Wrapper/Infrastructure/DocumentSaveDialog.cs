@@ -4,6 +4,7 @@ namespace ZentaNor.Client.COM.Infrastructure
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using Helpers;
+    using Extensibility.Helpers;
     using Interfaces;
 
     [Guid("F7707281-9E12-4A46-A7E9-C6429CD3629B")]

@@ -4,6 +4,7 @@ namespace ZentaNor.Client.COM.Infrastructure
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using Helpers;
+    using Extensibility.Helpers;
     using Interfaces;
 
     [Guid("838F97EB-13B0-46E4-B537-737F9F6C9FFC")]

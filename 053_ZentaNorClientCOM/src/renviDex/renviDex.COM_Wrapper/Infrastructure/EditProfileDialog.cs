@@ -4,6 +4,7 @@ namespace ZentaNor.Client.COM.Infrastructure
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using Helpers;
+    using Extensibility.Helpers;
     using Interfaces;
 
     [Guid("E81FC4E4-1950-436D-B2F7-B231DC4839EB")]

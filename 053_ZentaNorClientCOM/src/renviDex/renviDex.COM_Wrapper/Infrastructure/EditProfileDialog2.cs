@@ -4,6 +4,7 @@ namespace ZentaNor.Client.COM.Infrastructure
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using Helpers;
+    using Extensibility.Helpers;
     using Interfaces;
 
     [Guid("B6AC9BBB-6186-4BF2-92A4-0A83896E593D")]

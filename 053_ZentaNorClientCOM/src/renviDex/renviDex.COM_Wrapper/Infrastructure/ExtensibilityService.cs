@@ -4,6 +4,7 @@ namespace ZentaNor.Client.COM.Infrastructure
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using Helpers;
+    using Extensibility.Helpers;
     using Interfaces;
 
     [Guid("F4F5BBD9-53D5-4F0B-B4BE-8C9B7C8DB2EE")]
