@@ -19,7 +19,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Implementation of the <see cref="IDocumentOpenDialogProxy" /> interface.
     /// </summary>
-    public class DocumentOpenDialogProxy : AutorizationContextBase, IDocumentOpenDialogProxy
+    public class DocumentOpenDialogProxy : Common.Contracts.AutorizationContextBase, IDocumentOpenDialogProxy
     {
         #region private variables
 

@@ -24,7 +24,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Extensibility dialog proxy class. Provides extensibility functionality based on internal project implementation
     /// </summary>
-    public abstract class DocumentSaveDialogProxyBase : AutorizationContextBase
+    public abstract class DocumentSaveDialogProxyBase : Common.Contracts.AutorizationContextBase
     {
         private readonly IInjectionContainer container;
         private readonly IExceptionLogger exceptionLogger;

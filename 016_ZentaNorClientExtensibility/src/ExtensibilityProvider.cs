@@ -42,13 +42,14 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using Constants = ZentaNor.Client.Presentation.Helpers.Constants;
 using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 using System.Windows.Interop;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Extensibility
 {
     /// <summary>
     /// The extensibility provider.
     /// </summary>
-    public class ExtensibilityProvider : AutorizationContextBase, IExtensibilityProvider
+    public class ExtensibilityProvider : Common.Contracts.AutorizationContextBase, IExtensibilityProvider
     {
         #region Fields
 

@@ -23,8 +23,9 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Rest.Contracts.Models;
     using ZentaNor.Rest.Contracts.Enums.V2;
     using ZentaNor.Rest.Contracts.Enums;
+    using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 
-    public class ExtensibilityServiceProxy6 : AutorizationContextBase, IExtensibilityServiceProxy6
+    public class ExtensibilityServiceProxy6 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy6
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly ITaskFactoryHelper taskFactoryHelper;

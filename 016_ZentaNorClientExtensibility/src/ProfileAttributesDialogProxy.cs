@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.IoC.Interfaces;
     using ZentaNor.Rest.Contracts.Models.V1;
 
-    public class ProfileAttributesDialogProxy : AutorizationContextBase, IProfileAttributesDialogProxy
+    public class ProfileAttributesDialogProxy : Common.Contracts.AutorizationContextBase, IProfileAttributesDialogProxy
     {
         private readonly IExtensibilityDialogFactory dialogFactory;
         private readonly AsyncEventHelper asyncEventHelper;

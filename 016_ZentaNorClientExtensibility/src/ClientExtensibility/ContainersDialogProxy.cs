@@ -19,7 +19,7 @@ using System.Linq;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ContainersDialogProxy : AutorizationContextBase, IContainersDialogProxy
+    public class ContainersDialogProxy : Common.Contracts.AutorizationContextBase, IContainersDialogProxy
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly IExtensibilityDialogFactory dialogFactory;

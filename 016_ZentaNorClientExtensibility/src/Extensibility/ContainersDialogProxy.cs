@@ -19,7 +19,7 @@ using ZentaNor.Decorators.Contract;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ContainersDialogProxy4 : AutorizationContextBase, IContainersDialogProxy4
+    public class ContainersDialogProxy4 : Common.Contracts.AutorizationContextBase, IContainersDialogProxy4
     {
         #region Private fields
 

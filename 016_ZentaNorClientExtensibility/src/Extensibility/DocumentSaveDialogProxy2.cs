@@ -16,6 +16,7 @@ using ZentaNor.Client.COM.Models;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
+using DocumentInfo = ZentaNor.Client.COM.Models.DocumentInfo;
 
 namespace ZentaNor.Client.Extensibility
 {

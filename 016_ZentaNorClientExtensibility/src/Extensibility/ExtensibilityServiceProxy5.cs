@@ -28,7 +28,7 @@ using RestResult = ZentaNor.Client.Common.Contracts.Models.RestResult;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ExtensibilityServiceProxy5 : AutorizationContextBase, IExtensibilityServiceProxy5
+    public class ExtensibilityServiceProxy5 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy5
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly ITaskFactoryHelper taskFactoryHelper;

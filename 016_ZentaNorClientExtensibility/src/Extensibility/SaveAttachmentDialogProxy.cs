@@ -18,7 +18,7 @@ namespace ZentaNor.Client.Extensibility
 	using ZentaNor.IoC.Interfaces;
 	using ZentaNor.Rest.Contracts.Enums.V2;
 
-	public class SaveAttachmentDialogProxy : AutorizationContextBase, ISaveAttachmentDialogProxy
+	public class SaveAttachmentDialogProxy : Common.Contracts.AutorizationContextBase, ISaveAttachmentDialogProxy
 	{
 		private readonly AsyncEventHelper asyncEventHelper;
 		private readonly IMessageProvider messageProvider;

@@ -20,10 +20,11 @@ using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class EditProfileDialogProxy : AutorizationContextBase, IEditProfileDialogProxy
+    public class EditProfileDialogProxy : Common.Contracts.AutorizationContextBase, IEditProfileDialogProxy
     {
         private readonly IExtensibilityDialogFactory dialogFactory;
 

@@ -16,7 +16,7 @@ using ZentaNor.Client.COM.Helpers;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ContainersDialogProxy5 : AutorizationContextBase, IContainersDialogProxy5
+    public class ContainersDialogProxy5 : Common.Contracts.AutorizationContextBase, IContainersDialogProxy5
     {
 
         private readonly AsyncEventHelper asyncEventHelper;

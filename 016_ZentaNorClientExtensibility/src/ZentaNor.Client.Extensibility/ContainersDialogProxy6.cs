@@ -16,7 +16,7 @@ using ZentaNor.Client.COM.Helpers;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ContainersDialogProxy6 : AutorizationContextBase, IContainersDialogProxy6
+    public class ContainersDialogProxy6 : Common.Contracts.AutorizationContextBase, IContainersDialogProxy6
     {
 
         private readonly AsyncEventHelper asyncEventHelper;

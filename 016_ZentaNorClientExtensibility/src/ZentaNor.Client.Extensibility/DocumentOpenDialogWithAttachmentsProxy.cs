@@ -20,7 +20,7 @@ using ZentaNor.Decorators.Contract.DecoratorFactories;
 namespace ZentaNor.Client.Extensibility
 {
     // ReSharper disable once UnusedMember.Global - used in COM
-    public class DocumentOpenDialogWithAttachmentsProxy : AutorizationContextBase, IDocumentOpenDialogWithAttachmentsProxy
+    public class DocumentOpenDialogWithAttachmentsProxy : Common.Contracts.AutorizationContextBase, IDocumentOpenDialogWithAttachmentsProxy
     {
 
         private readonly IExceptionLogger exceptionLogger;

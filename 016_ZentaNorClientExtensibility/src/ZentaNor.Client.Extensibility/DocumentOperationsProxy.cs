@@ -9,7 +9,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 namespace ZentaNor.Client.Extensibility
 {
     // ReSharper disable once UnusedMember.Global - used in COM
-    public class DocumentOperationsProxy : AutorizationContextBase, IDocumentOperationsProxy
+    public class DocumentOperationsProxy : Common.Contracts.AutorizationContextBase, IDocumentOperationsProxy
     {
         private readonly IExceptionLogger exceptionLogger;
         private readonly IEchoingServiceAdapter adapter;

@@ -8,7 +8,7 @@ using System;
 namespace ZentaNor.Client.Extensibility
 {
     // ReSharper disable once UnusedMember.Global - used in COM
-    public class DocumentOperationsProxy2 : AutorizationContextBase, IDocumentOperations2Proxy
+    public class DocumentOperationsProxy2 : Common.Contracts.AutorizationContextBase, IDocumentOperations2Proxy
     {
         private readonly IExceptionLogger exceptionLogger;
         private readonly IEchoingServiceAdapter echoingServiceAdapter;

@@ -18,7 +18,7 @@ using System;
 namespace ZentaNor.Client.Extensibility
 {
     [Lazy(typeof(IExtensibilityJournalDecorator), typeof(DecoratorFactories.ExtensibilityFactory), nameof(DecoratorFactories.ExtensibilityFactory.GetDecorator))]
-    public partial class ContainersDialogProxy2 : AutorizationContextBase, IContainersDialogProxy2
+    public partial class ContainersDialogProxy2 : Common.Contracts.AutorizationContextBase, IContainersDialogProxy2
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly IZentaNorAdapter documentsAdapter;

@@ -67,7 +67,7 @@ namespace ZentaNor.Client.Common.Contracts
 		{
 			var returnValue = new List<NdDocumentAttribute>();
 
-			foreach (var attribute in attributes)
+			foreach (NdProfileAttribute attribute in attributes)
 			{
 				var restModelForAttribute = new NdDocumentAttribute
 				                            {

@@ -19,6 +19,7 @@ using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using Newtonsoft.Json;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Dal
 {

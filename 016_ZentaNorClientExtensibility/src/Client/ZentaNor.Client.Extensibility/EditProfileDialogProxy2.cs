@@ -27,7 +27,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Edit profile dialog - proxy v2
     /// </summary>
-    public class EditProfileDialogProxy2 : AutorizationContextBase, IEditProfileDialogProxy2
+    public class EditProfileDialogProxy2 : Common.Contracts.AutorizationContextBase, IEditProfileDialogProxy2
     {
         private readonly IExtensibilityDialogFactory dialogFactory;
         private readonly ITaskFactoryHelper taskFactoryHelper;

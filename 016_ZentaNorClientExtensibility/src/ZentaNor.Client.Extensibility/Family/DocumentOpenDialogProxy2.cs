@@ -13,7 +13,7 @@ using System.Reflection;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class DocumentOpenDialogProxy2 : AutorizationContextBase, IDocumentOpenDialogProxy2
+    public class DocumentOpenDialogProxy2 : Common.Contracts.AutorizationContextBase, IDocumentOpenDialogProxy2
     {
         private readonly IExceptionLogger exceptionLogger;
         private readonly IExtensibilityDialogFactory dialogFactory;

@@ -20,7 +20,7 @@ using ZentaNor.EmailData.Contracts;
 
 namespace ZentaNor.Client.Extensibility
 {
-	public class UploadDocumentDialogProxy : AutorizationContextBase, IUploadDocumentDialogProxy
+	public class UploadDocumentDialogProxy : Common.Contracts.AutorizationContextBase, IUploadDocumentDialogProxy
 	{
 		#region "Lazy"
 		private readonly static Lazy<IExtensibilityJournalDecorator>

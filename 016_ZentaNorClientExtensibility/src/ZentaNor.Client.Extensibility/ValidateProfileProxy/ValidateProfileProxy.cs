@@ -22,7 +22,7 @@ using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 
 namespace ZentaNor.Client.Extensibility
 {
-	public class ValidateProfileProxy : AutorizationContextBase, IValidateProfileProxy
+	public class ValidateProfileProxy : Common.Contracts.AutorizationContextBase, IValidateProfileProxy
 	{
 		#region "Lazy"
 		private readonly static Lazy<IExtensibilityJournalDecorator>

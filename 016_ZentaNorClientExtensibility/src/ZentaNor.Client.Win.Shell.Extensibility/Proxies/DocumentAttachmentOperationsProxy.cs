@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Represents a proxy for document attachment operations.
     /// </summary>
-    public class DocumentAttachmentOperationsProxy : AutorizationContextBase, IDocumentAttachmentOperationsProxy
+    public class DocumentAttachmentOperationsProxy : Common.Contracts.AutorizationContextBase, IDocumentAttachmentOperationsProxy
     {
         private static readonly Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator =
             new Lazy<IExtensibilityJournalDecorator>(ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>);

@@ -28,7 +28,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Represents a proxy for Document Backup Usage Optonsd dialog which shows when unable to open or edit a document.
     /// </summary>
-    public class DocumentBackupDialogProxy : AutorizationContextBase, IDocumentBackupDialogProxy
+    public class DocumentBackupDialogProxy : Common.Contracts.AutorizationContextBase, IDocumentBackupDialogProxy
     {
         private static readonly Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator =
             new Lazy<IExtensibilityJournalDecorator>(ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>);

@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Represents a proxy for the document deleted shell dialog which shows when unable to open a document that was recently deleted.
     /// </summary>
-    public class DocumentDeletedShellDialogProxy : AutorizationContextBase, IDocumentDeletedShellDialogProxy
+    public class DocumentDeletedShellDialogProxy : Common.Contracts.AutorizationContextBase, IDocumentDeletedShellDialogProxy
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly IExceptionLogger exceptionLogger;

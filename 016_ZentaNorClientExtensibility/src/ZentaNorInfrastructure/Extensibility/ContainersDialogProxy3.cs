@@ -24,10 +24,11 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ContainerPermission = ZentaNor.Rest.Contracts.Models.V2.ContainerPermission;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ContainersDialogProxy3 : AutorizationContextBase, IContainersDialogProxy3
+    public class ContainersDialogProxy3 : Common.Contracts.AutorizationContextBase, IContainersDialogProxy3
     {
         private static Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new(ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>);
 

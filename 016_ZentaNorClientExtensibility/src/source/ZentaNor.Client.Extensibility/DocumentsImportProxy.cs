@@ -20,7 +20,7 @@ using ZentaNor.Rest.Contracts.Models.ServiceResponses;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class DocumentsImportProxy : AutorizationContextBase, Client.COM.Interfaces.IDocumentsImportProxy
+    public class DocumentsImportProxy : Common.Contracts.AutorizationContextBase, Client.COM.Interfaces.IDocumentsImportProxy
     {
         private readonly AsyncEventHelper asyncEventHelper;
         private readonly ITaskFactoryHelper taskFactoryHelper;

@@ -10,6 +10,7 @@ using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Common.Helpers;
 using DocumentInfo = ZentaNor.Client.COM.Models.DocumentInfo;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Extensibility.Helpers
 {

@@ -4,6 +4,7 @@ namespace ZentaNor.Client.Common.Contracts.Models.COM
     using System.Collections.Generic;
     using System.Runtime.Serialization;
     using Client.COM.Models;
+    using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
     [DataContract]
     public class ComDocumentInfo

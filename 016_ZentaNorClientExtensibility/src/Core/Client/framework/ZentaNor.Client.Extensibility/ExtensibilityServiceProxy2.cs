@@ -40,7 +40,7 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Rest.Contracts.Models.V1;
 
     [SuppressMessage("Microsoft.Maintainability", "CA1506", Justification = "Interface implementation")]
-    public class ExtensibilityServiceProxy2 : AutorizationContextBase, IExtensibilityServiceProxy2
+    public class ExtensibilityServiceProxy2 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy2
     {
         private readonly CommandExecutorHelper commandExecutorHelper;
         private readonly IEchoingServiceAdapter echoingServiceAdapter;

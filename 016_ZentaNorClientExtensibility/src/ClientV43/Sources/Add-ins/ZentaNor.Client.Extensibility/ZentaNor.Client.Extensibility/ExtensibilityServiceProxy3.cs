@@ -13,7 +13,7 @@ using System.Reflection;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ExtensibilityServiceProxy3 : AutorizationContextBase, IExtensibilityServiceProxy3
+    public class ExtensibilityServiceProxy3 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy3
     {
         private static readonly Lazy<Decorators.Contract.IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<Decorators.Contract.IExtensibilityJournalDecorator>(ExtensibilityFactory.GetDecorator<Decorators.Contract.IExtensibilityJournalDecorator>);
 

@@ -12,7 +12,7 @@ using System.Reflection;
 
 namespace ZentaNor.Client.Extensibility
 {
-    public class ExtensibilityServiceProxy4 : AutorizationContextBase, IExtensibilityServiceProxy4
+    public class ExtensibilityServiceProxy4 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy4
     {
         private static readonly Lazy<Decorators.Contract.IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<Decorators.Contract.IExtensibilityJournalDecorator>(ExtensibilityFactory.GetDecorator<Decorators.Contract.IExtensibilityJournalDecorator>);
 
