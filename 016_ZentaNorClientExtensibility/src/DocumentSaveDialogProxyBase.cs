@@ -18,6 +18,7 @@ using ZentaNor.Client.Presentation;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
+using BaseAfterSaveCommand = ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model.BaseAfterSaveCommand;
 
 namespace ZentaNor.Client.Extensibility
 {

@@ -1,7 +1,6 @@
 using System.Reflection;
 using DecoratorAddin.Decorators;
 using ZentaNor.Client.COM;
-using ZentaNor.Client.COM.Constants;
 using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;

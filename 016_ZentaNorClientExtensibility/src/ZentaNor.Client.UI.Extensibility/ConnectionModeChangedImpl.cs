@@ -5,6 +5,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Presentation.Tools;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Client.Extensibility
 {

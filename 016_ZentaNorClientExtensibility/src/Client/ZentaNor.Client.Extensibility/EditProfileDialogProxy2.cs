@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using DecoratorAddin.Decorators;
 using ZentaNor.Client.COM;
-using ZentaNor.Client.COM.Exceptions;
 using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.COM.Models;

@@ -15,7 +15,6 @@ using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.ViewModels;
-using ZentaNor.Client.Extensibility.Infrastructure;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using DialogResult = ZentaNor.Client.Common.Contracts.Models.DialogResult;

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.COM.Interfaces
+{
+    public interface IDataLossPreventionImpl : IDataLossPrevention
+    {
+    }
+}

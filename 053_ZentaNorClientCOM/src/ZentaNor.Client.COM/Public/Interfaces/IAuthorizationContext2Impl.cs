@@ -1,0 +1,5 @@
+namespace ZentaNor.Client.COM.Interfaces;
+
+public interface IAuthorizationContext2Impl : IAuthorizationContext2
+{
+}

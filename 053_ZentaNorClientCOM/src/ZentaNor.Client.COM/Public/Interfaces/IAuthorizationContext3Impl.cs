@@ -1,0 +1,5 @@
+namespace ZentaNor.Client.COM.Interfaces;
+
+public interface IAuthorizationContext3Impl : IAuthorizationContext3
+{
+}
