@@ -28,6 +28,8 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ReactiveUI;
 using SearchRequest = ZentaNor.Client.Common.Contracts.Models.SearchRequest;
 using FileItemViewModel = ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.FileItemViewModel;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -5,6 +5,7 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using System;
 using System.Collections.Generic;
 using System.Reactive;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.Presentation.Helpers
 {

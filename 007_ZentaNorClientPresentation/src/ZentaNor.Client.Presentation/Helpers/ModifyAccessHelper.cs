@@ -15,6 +15,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using DlpRuleCheckResult = ZentaNor.Client.Common.Contracts.Models.DlpRuleCheckResult;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.Presentation.Helpers
 {

@@ -20,6 +20,7 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ReactiveUI;
 using System.Reactive.Concurrency;
+using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -13,5 +13,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             get { return closeDialogCommand; }
             set { Set(() => CloseDialogCommand, ref closeDialogCommand, value); }
         }
+
+        public bool IsForceClosed { get; set; }
     }
 }

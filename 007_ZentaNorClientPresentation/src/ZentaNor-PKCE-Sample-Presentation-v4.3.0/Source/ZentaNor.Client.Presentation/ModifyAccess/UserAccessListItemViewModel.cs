@@ -1,6 +1,7 @@
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
 {
