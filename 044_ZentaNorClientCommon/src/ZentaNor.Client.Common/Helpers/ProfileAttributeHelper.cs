@@ -15,7 +15,7 @@ namespace ZentaNor.Client.Common.Helpers
 	{
 		public static NdProfileAttribute FromProfileAttribute(this ProfileAttribute profileAttribute)
 		{
-			Guard.NotNull(() => profileAttribute, profileAttribute);
+			Guard.ArgumentNotNull(() => profileAttribute, profileAttribute);
 			return new NdProfileAttribute()
 			{
 				Id = profileAttribute.Id,
@@ -34,7 +34,7 @@ namespace ZentaNor.Client.Common.Helpers
 		/// <returns>Profile attribute instance which implements COM's abstraction (interface).</returns>
 		public static IProfileAttribute ToExtensibilityProfileAttribute(this ProfileAttribute profileAttribute)
 		{
-			Guard.NotNull(() => profileAttribute, profileAttribute);
+			Guard.ArgumentNotNull(() => profileAttribute, profileAttribute);
 			return new COM.Models.ProfileAttribute()
 			{
 				Id = profileAttribute.Id,
@@ -84,7 +84,7 @@ namespace ZentaNor.Client.Common.Helpers
 		/// </returns>
 		public static COM.Models.ProfileAttribute FromNdProfileAttribute(this NdProfileAttribute profileAttribute)
 		{
-			Guard.NotNull(() => profileAttribute, profileAttribute);
+			Guard.ArgumentNotNull(() => profileAttribute, profileAttribute);
 			return new COM.Models.ProfileAttribute
 			{
 				Id = profileAttribute.Id,

@@ -8,6 +8,7 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         Checkout,
         [EnumMember]
         ReadOnly,
+        Locked = ReadOnly,
         [EnumMember]
         DoNotCheckoutDocument,
         [EnumMember]

@@ -3,6 +3,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum DocumentOpenMethod
     {
         Default,
-        CommandLine
+        CommandLine,
+        ByExplorer
     }
 }

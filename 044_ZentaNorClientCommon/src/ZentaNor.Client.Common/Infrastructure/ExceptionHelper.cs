@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Threading;
+using ZentaNor.Client.Common.Infrastructure.Tracing;
+
+namespace ZentaNor.Client.Common.Infrastructure
+{
+	/// <summary>
+	/// File operations retried while another process holds the file (a sharing or lock violation), and deletes that
+	/// only trace their failure.
+	/// </summary>
+	public static class ExceptionHelper
+	{
+		private const int ErrorSharingViolation = 32;
+		private const int ErrorLockViolation = 33;
+		private const int DefaultRetryCount = 5;
+		private static readonly TimeSpan RetryDelay = TimeSpan.FromMilliseconds(500);
+
+		/// <summary>Runs the action, again up to <paramref name="retryCount"/> times while the file it works on is locked.</summary>
+		public static void RetryIfFileLocked(Action action, int retryCount = DefaultRetryCount)
+		{
+			for (var attempt = 0; ; attempt++)
+			{
+				try
+				{
+					action();
+					return;
+				}
+				catch (IOException exception) when (IsFileLockedException(exception) && attempt < retryCount)
+				{
+					Thread.Sleep(RetryDelay);
+				}
+			}
+		}
+
+		/// <summary>As <see cref="RetryIfFileLocked"/>; a failure is traced and answered with false.</summary>
+		public static bool SafeRetryIfFileLocked(Action action, int retryCount = DefaultRetryCount)
+		{
+			try
+			{
+				RetryIfFileLocked(action, retryCount);
+				return true;
+			}
+			catch (Exception exception)
+			{
+				TracingHelper.WriteIfEnabled("SafeRetryIfFileLocked: {0}", exception);
+				return false;
+			}
+		}
+
+		/// <summary>Whether another process still holds the file after <paramref name="retryCount"/> retries.</summary>
+		public static bool IsFileLocked(string path, int retryCount = DefaultRetryCount)
+		{
+			try
+			{
+				RetryIfFileLocked(() => File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(), retryCount);
+				return false;
+			}
+			catch (IOException exception) when (IsFileLockedException(exception))
+			{
+				return true;
+			}
+		}
+
+		public static void DeleteFileSafe(string path)
+		{
+			SafeRetryIfFileLocked(() => File.Delete(path), 0);
+		}
+
+		public static void DeleteFileSafeWithRetrysIfFileLocked(string path)
+		{
+			SafeRetryIfFileLocked(() => File.Delete(path));
+		}
+
+		private static bool IsFileLockedException(IOException exception)
+		{
+			var code = exception.HResult & 0xFFFF;
+			return code == ErrorSharingViolation || code == ErrorLockViolation;
+		}
+	}
+}
