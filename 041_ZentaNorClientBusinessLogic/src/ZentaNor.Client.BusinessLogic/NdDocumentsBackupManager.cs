@@ -13,6 +13,7 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 using JournalHelper = ZentaNor.Client.Common.Contracts.Infrastructure.JournalHelper;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -19,6 +19,8 @@ using ZentaNor.Decorators.Contract;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using Newtonsoft.Json;
+using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.Dal
 {

@@ -1,4 +1,3 @@
-using ZentaNor.Client.BusinessLogic.Shell;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Decorators.Contract;

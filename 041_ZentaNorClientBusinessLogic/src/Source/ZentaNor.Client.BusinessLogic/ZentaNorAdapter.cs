@@ -25,7 +25,6 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
-using SearchFacetResults = ZentaNor.Client.Common.Contracts.SearchFacetResults;
 using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 using ProfileAttributeDefinition = ZentaNor.Client.Common.Contracts.Models.ProfileAttributeDefinition;
 using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;

@@ -1,4 +1,3 @@
-using ZentaNor.Client.BusinessLogic.ComImplementations.Base;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 

@@ -5,6 +5,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 using ZentaNor.Rest.Contracts.Models;
 
 namespace ZentaNor.Client.BusinessLogic;

@@ -16,6 +16,12 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
+using ZentaNor.Client.Dal;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
+using WorkspacesViewTypes = ZentaNor.Client.Common.Contracts.Infrastructure.WorkspacesViewTypes;
+using RetainProfileAttributeMode = ZentaNor.Client.Common.Contracts.Infrastructure.RetainProfileAttributeMode;
+using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.BusinessLogic
 {
@@ -151,7 +157,7 @@ namespace ZentaNor.Client.BusinessLogic
         public OperationResult<ObtainDocumentResult> ObtainDocumentAttachment(StorageItemAttacmentInfo info)
         {
             return Echoing.ObtainDocumentAttachment(info, 
-                isObtainingFormIndependentProcess: false);
+                false);
         }
 
         public OperationResult<DocumentEchoInfo> CreateMessage(bool isCabinetDestination, string directoryId, DocumentInfo documentInfo, EmailMetadata messageInfo, DateTime? modified = null, bool? allowClosedAttributes = null, string operationId = null)

@@ -7,6 +7,7 @@ using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.BusinessLogic.MsOffice
 {
@@ -163,7 +164,7 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
                 var workbook = (Workbook)workBookEnumerator.Current;
                 objectToDispose.Add(workbook);
 
-                if (workbook.FullName.GetFullPath().Equals(fileName, StringComparison.OrdinalIgnoreCase))
+                if (FileNameNormalization.GetFullPath(workbook.FullName).Equals(fileName, StringComparison.OrdinalIgnoreCase))
                 {
                     workbookToActivate = workbook;
                 }

@@ -9,6 +9,7 @@ using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using Office = Microsoft.Office.Core;
 using ZentaNor.Client.Common.Infrastructure;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.BusinessLogic.MsOffice
 {
@@ -71,7 +72,7 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
                     objectToDispose.Add(powerPointPresentationsCollection);
 
                     var readOnly = shouldOpenReadOnly ? Office.MsoTriState.msoTrue : Office.MsoTriState.msoFalse;
-                    var openTemplateState = templateExtensions.Contains(fileName.GetFileExtensionWithoutDot(), StringComparer.OrdinalIgnoreCase) ? Office.MsoTriState.msoTrue : Office.MsoTriState.msoFalse;
+                    var openTemplateState = templateExtensions.Contains(FileNameNormalization.GetFileExtensionWithoutDot(fileName), StringComparer.OrdinalIgnoreCase) ? Office.MsoTriState.msoTrue : Office.MsoTriState.msoFalse;
                     var powerPointPresentation = powerPointPresentationsCollection.Open(fileName, readOnly, openTemplateState, Office.MsoTriState.msoTrue);
                     objectToDispose.Add(powerPointPresentation);
 

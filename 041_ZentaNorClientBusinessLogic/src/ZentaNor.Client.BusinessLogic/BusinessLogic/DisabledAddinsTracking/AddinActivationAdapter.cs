@@ -16,6 +16,7 @@ using ZentaNor.Client.Common.Contracts.Models.Messages;
 using OfficeApplications = ZentaNor.Client.Common.Contracts.Enums.OfficeApplications;
 using AddinDisabledType = ZentaNor.Client.Common.Contracts.Enums.AddinDisabledType;
 using OfficeApplicationType = ZentaNor.Client.Common.Contracts.Enums.OfficeApplicationType;
+using AddinStateAction = ZentaNor.Client.Common.Contracts.Enums.AddinStateAction;
 
 namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
 {

@@ -6,6 +6,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
 using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Models;
 using ZentaNor.Rest.Contracts.Models;

@@ -237,7 +237,7 @@ namespace ZentaNor.Client.BusinessLogic
 		{
 			try
 			{
-				Echoing.Stop(isLogout: true);
+				Echoing.Stop(true);
 				if (saveTokenAction() && Echoing.ObtainAndSaveCurrentUserInfo().Result)
 				{
 					Echoing.Start();

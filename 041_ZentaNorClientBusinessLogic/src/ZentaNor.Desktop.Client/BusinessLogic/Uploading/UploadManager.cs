@@ -166,7 +166,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
 					var fileLength = fileExists
 						? fileInfoHelper.GetFileSize(sourceFileName)
 						: (long?)null;
-					var isFileTooBig = repositoryOptionsHelper.CheckUploadAllowedByCabinet(uploadObject.CabinetId, fileLength ?? 0, uploader.MaxUploadSize) == UploadSizeValidationResult.TooLarge;
+					var isFileTooBig = repositoryOptionsHelper.CheckUploadAllowedByCabinet(uploadObject.CabinetId, fileLength ?? 0, uploader.MaxUploadSize) == UploadSizeValidationResult.TooBig;
 					var isZeroByteFile = fileLength == 0;
 					if (fileExists && (isFileTooBig || notificationsSettingsAdapter.ShowZeroByteError && isZeroByteFile))
 					{

@@ -13,6 +13,7 @@ using ZentaNor.Rest.Infrastructure;
 using IInstallerPackageAdapter = ZentaNor.Rest.Infrastructure.IInstallerPackageAdapter;
 using InstallerPackageAdapter = ZentaNor.Rest.Infrastructure.InstallerPackageAdapter;
 using ProxySettings = ZentaNor.Rest.Infrastructure.Proxy.ProxySettings;
+using AutoUpdateState = ZentaNor.Client.Common.Contracts.Enums.AutoUpdateState;
 
 namespace ZentaNor.Client.BusinessLogic
 {

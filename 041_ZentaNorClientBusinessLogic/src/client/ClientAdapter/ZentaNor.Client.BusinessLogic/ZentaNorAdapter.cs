@@ -17,7 +17,6 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Infrastructure.Enums;
 using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;
-using ApiProfileAttribute = ZentaNor.Rest.Contracts.Models.V1.ApiProfileAttribute;
 using ListViewResponse = ZentaNor.Rest.Contracts.Models.V2.ListViewResponse;
 using MembershipModel = ZentaNor.Rest.Contracts.Models.V2.MembershipModel;
 using NdContentItemsListWithAttributes = ZentaNor.Rest.Contracts.Models.V1.NdContentItemsListWithAttributes;

@@ -52,7 +52,7 @@ namespace ZentaNor.Client.BusinessLogic.Rest
         public bool IsContentServerEnabled => environmentHelper.IsContentServerEnabled;
         
         public ProxySettings ProxySettings => 
-            hostSettingsProvider.ProxySettings.ConvertProxySettings();
+            ProxyHelper.ConvertProxySettings(hostSettingsProvider.ProxySettings);
 
         public string GetUserAgentString()
         {

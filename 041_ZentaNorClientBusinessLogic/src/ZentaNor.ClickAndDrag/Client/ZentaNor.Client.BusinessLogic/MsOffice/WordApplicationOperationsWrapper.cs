@@ -7,6 +7,7 @@ using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
 using Word = Microsoft.Office.Interop.Word;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.BusinessLogic.MsOffice
 {

@@ -28,6 +28,7 @@ namespace ZentaNor.Client.BusinessLogic
 
     using Action = System.Action;
     using Application = Microsoft.Office.Interop.Outlook.Application;
+    using EmailAttachment = ZentaNor.NdClick.Contracts.Models.EmailAttachment;
     using Exception = System.Exception;
     using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 

@@ -17,8 +17,6 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
-using ClientSortedBy = ZentaNor.Client.Common.Contracts.Enums.V2.ClientSortedBy;
-using SortDirection = ZentaNor.Client.Common.Contracts.Enums.V2.SortDirection;
 
 namespace ZentaNor.Client.BusinessLogic
 {
