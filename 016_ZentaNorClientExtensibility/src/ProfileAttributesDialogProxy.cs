@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Extensibility
     using System.Linq;
     using System.Reflection;
     using ZentaNor.Client.COM;
+    using ZentaNor.Client.COM.Helpers;
     using ZentaNor.Client.COM.Interfaces;
     using ZentaNor.Client.COM.Models;
     using ZentaNor.Client.Common.Contracts;
@@ -20,7 +21,7 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.IoC.Interfaces;
     using ZentaNor.Rest.Contracts.Models.V1;
 
-    public class ProfileAttributesDialogProxy : AutorizationContextBase, IProfileAttributesDialogProxy
+    public class ProfileAttributesDialogProxy : Common.Contracts.AutorizationContextBase, IProfileAttributesDialogProxy
     {
         private readonly IExtensibilityDialogFactory dialogFactory;
         private readonly AsyncEventHelper asyncEventHelper;
