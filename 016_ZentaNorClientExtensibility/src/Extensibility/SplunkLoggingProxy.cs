@@ -16,7 +16,7 @@ namespace ZentaNor.Client.Extensibility
 	using ZentaNor.Client.COM.Models;
 	using ZentaNor.Client.Common.Helpers;
 
-	public class SplunkLoggingProxy : AutorizationContextBase, ISplunkLoggingProxy
+	public class SplunkLoggingProxy : Common.Contracts.AutorizationContextBase, ISplunkLoggingProxy
 	{
 		private static Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator =
 			new Lazy<IExtensibilityJournalDecorator>(ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>);

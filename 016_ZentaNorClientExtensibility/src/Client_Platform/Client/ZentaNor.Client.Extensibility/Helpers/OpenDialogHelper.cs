@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
+using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.COM.Models;
 using ZentaNor.Client.Common.Contracts;
