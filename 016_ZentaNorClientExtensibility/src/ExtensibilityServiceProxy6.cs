@@ -101,7 +101,7 @@ namespace ZentaNor.Client.Extensibility
 
                     var lastResult = ExtensibilityResult.Success;
 
-                    foreach (var uploadDto in documentsUploadDto)
+                    foreach (IDocumentNewVersionUploadDto uploadDto in documentsUploadDto)
                     {
                         if (string.IsNullOrWhiteSpace(uploadDto.LocalDocumentPath) ||
                             string.IsNullOrWhiteSpace(uploadDto.DocumentId))

@@ -113,7 +113,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
         {
             if (raiseEvent)
             {
-                var eventArg = new SaveWithSubVersioningEventArg(result, originalFilePath, string.Empty);
+                var eventArg = new SaveWithSubVersioningEventArg(result, originalFilePath, string.Empty, null);
                 TraceHelper.TraceEvent(callBack, typeof(SaveEventArg), eventArg);
                 asyncEventHelper.RaiseAsyncEvent(() => callBack != null,
                                                  () => callBack(eventSender, eventArg));
