@@ -22,6 +22,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
         private readonly IEmailHelper emailHelper;
         private readonly IMarshalWrapper marshalWrapper;
         private readonly IFilingIndicatorManager filingIndicatorManager;
+        private readonly IOutlookUtilities outlookUtilities;
         private readonly object locker;
         private Timer filingPropertiesSettingTimer;
         private List<FilingPropertiesData> itemsForFilingPropertiesSet;

@@ -13,5 +13,8 @@ namespace ZentaNor.Client.OutlookAddIn
 
 		[DllImport("MAPI32.DLL", CharSet = CharSet.Ansi, EntryPoint = "MAPIFreeBuffer@4")]
 		public static extern void MAPIFreeBuffer(nint lpBuffer);
+
+		[DllImport("msi.dll", CharSet = CharSet.Unicode)]
+		public static extern uint MsiEnumRelatedProducts(string lpUpgradeCode, uint dwReserved, uint iProductIndex, System.Text.StringBuilder lpProductBuf);
 	}
 }
