@@ -18,13 +18,14 @@ using ZentaNor.Client.Presentation;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
+using BaseAfterSaveCommand = ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model.BaseAfterSaveCommand;
 
 namespace ZentaNor.Client.Extensibility
 {
     /// <summary>
     /// Extensibility dialog proxy class. Provides extensibility functionality based on internal project implementation
     /// </summary>
-    public abstract class DocumentSaveDialogProxyBase : AutorizationContextBase
+    public abstract class DocumentSaveDialogProxyBase : Common.Contracts.AutorizationContextBase
     {
         private readonly IInjectionContainer container;
         private readonly IExceptionLogger exceptionLogger;
