@@ -18,19 +18,20 @@ namespace ZentaNor.Tests.OfficeAddIns
     internal static class AddInTestHost
     {
         private static readonly ProxyGenerator Generator = new ProxyGenerator();
+        private static readonly SimpleInjectorWrapper Container = new SimpleInjectorWrapper(new Container());
 
         static AddInTestHost()
         {
-            var container = new SimpleInjectorWrapper(new Container());
             var registrations = new SimpleInjectorRegistrationFactory();
-            container.AddRegistration(registrations.InstanceRegistration(Fake<IEnvironmentHelper>(new List<string>())));
-            container.AddRegistration(registrations.InstanceRegistration<ITraceLogCallDecorator>(new PassingTraceDecorator()));
-            InjectionContainer.Current = container;
-            DecoratorsInjectionContainer.Current = container;
+            Container.AddRegistration(registrations.InstanceRegistration(Fake<IEnvironmentHelper>(new List<string>())));
+            Container.AddRegistration(registrations.InstanceRegistration<ITraceLogCallDecorator>(new PassingTraceDecorator()));
         }
 
+        /// <summary>Puts the add-in's containers in place; the tests that do so are of the collection that runs alone.</summary>
         public static void Start()
         {
+            InjectionContainer.Current = Container;
+            DecoratorsInjectionContainer.Current = Container;
         }
 
         /// <summary>A service of the host that records the names of the members called and answers their default values.</summary>

@@ -2,12 +2,14 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
+using ZentaNor.Tests.Import;
 using ZentaNor.Client.AddIn;
 
 namespace ZentaNor.Tests.OfficeAddIns
 {
     // Jobs B6-B10: the add-ins wrap the Office objects of a document (ExcelDocument's workbook) so that a call Office answers
     // with RPC_E_SERVERCALL_RETRYLATER, while it is busy, is made again; any other COM error goes to the caller at once.
+    [Collection(RunAlone.Name)]
     public class ComRetryLaterWrapperTests
     {
         private const int RPC_E_SERVERCALL_RETRYLATER = unchecked((int)0x8001010A);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using Xunit;
+using ZentaNor.Tests.Import;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
@@ -14,6 +15,7 @@ namespace ZentaNor.Tests.OfficeAddIns
 {
     // Job B7: the Excel add-in saves a workbook through ExcelDocument: to another file format, to an export (PDF) that is
     // then opened, and it writes the ZentaNor title (name, document id, version) into the workbook's window.
+    [Collection(RunAlone.Name)]
     public class ExcelDocumentTests
     {
         private readonly List<string> calls = new List<string>();

@@ -1,8 +1,8 @@
-using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using Xunit;
+using ZentaNor.Tests.Import;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.PowerPointAddIn;
@@ -11,6 +11,7 @@ namespace ZentaNor.Tests.OfficeAddIns
 {
     // Job B9: the PowerPoint add-in saves a presentation through PowerPointDocument: in its own format when none is chosen, in
     // the chosen format, or as an export (PDF, printed intent) that is opened once the presentation is closed.
+    [Collection(RunAlone.Name)]
     public class PowerPointDocumentTests
     {
         [Fact]

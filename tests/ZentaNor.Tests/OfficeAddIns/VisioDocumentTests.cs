@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Visio;
 using Xunit;
+using ZentaNor.Tests.Import;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.VisioAddIn;
@@ -10,6 +11,7 @@ namespace ZentaNor.Tests.OfficeAddIns
 {
     // Job B8: the Visio add-in saves a drawing through VisioDocument: an image format (raster or vector) is exported from the
     // active page and opened, a fixed format (PDF) is exported and opened once the drawing is closed, any other format is saved.
+    [Collection(RunAlone.Name)]
     public class VisioDocumentTests
     {
         [Fact]
