@@ -14,10 +14,10 @@ namespace ZentaNor.Client.AddIn.Dal
 {
 	public partial class NdFileExplorerAdapter : EchoingServiceAdapterBase, INdFileExplorerAdapter, IAreaAwareClass
 	{
-		private static Lazy<ITraceLogCallDecorator> ITraceLogCallDecorator = new Lazy<ITraceLogCallDecorator>(() => IoCContainer.Default.CreateDecorator<ITraceLogCallDecorator>());
-		private static Lazy<IRestartHostDecorator> IRestartHostDecorator = new Lazy<IRestartHostDecorator>(() => IoCContainer.Default.CreateDecorator<IRestartHostDecorator>());
-		private static Lazy<IOperationUnauthenticatedDecorator> IOperationUnauthenticatedDecorator = new Lazy<IOperationUnauthenticatedDecorator>(() => IoCContainer.Default.CreateDecorator<IOperationUnauthenticatedDecorator>());
-		private static Lazy<IOperationConnectionIssueDecorator> IOperationConnectionIssueDecorator = new Lazy<IOperationConnectionIssueDecorator>(() => IoCContainer.Default.CreateDecorator<IOperationConnectionIssueDecorator>());
+		private static Lazy<ITraceLogCallDecorator> ITraceLogCallDecorator = new Lazy<ITraceLogCallDecorator>(() => DecoratorFactories.DefaultFactory.GetDecorator<ITraceLogCallDecorator>());
+		private static Lazy<IRestartHostDecorator> IRestartHostDecorator = new Lazy<IRestartHostDecorator>(() => DecoratorFactories.DefaultFactory.GetDecorator<IRestartHostDecorator>());
+		private static Lazy<IOperationUnauthenticatedDecorator> IOperationUnauthenticatedDecorator = new Lazy<IOperationUnauthenticatedDecorator>(() => DecoratorFactories.DefaultFactory.GetDecorator<IOperationUnauthenticatedDecorator>());
+		private static Lazy<IOperationConnectionIssueDecorator> IOperationConnectionIssueDecorator = new Lazy<IOperationConnectionIssueDecorator>(() => DecoratorFactories.DefaultFactory.GetDecorator<IOperationConnectionIssueDecorator>());
 
 		public NdFileExplorerAdapter(IEventStream globalEvents, IEnvironmentHelper environmentHelper) : base(environmentHelper)
 		{
