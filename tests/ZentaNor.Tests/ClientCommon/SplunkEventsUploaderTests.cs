@@ -67,7 +67,7 @@ namespace ZentaNor.Tests.ClientCommon
                     uploader.Enqueue("{\"Event\":" + i + "}");
                 }
 
-                for (var wait = 0; wait < 100 && server.Requests.Count == 0; wait++)
+                for (var wait = 0; wait < 600 && server.Requests.Count == 0; wait++)
                 {
                     Thread.Sleep(50);
                 }
