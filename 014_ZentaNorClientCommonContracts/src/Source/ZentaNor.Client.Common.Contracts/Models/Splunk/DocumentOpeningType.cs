@@ -52,6 +52,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         AddinExtensibility,
         [EnumMember]
         OpenDocumentWarningDialog,
+        [EnumMember]
+        Print,
     }
 
     public enum BackupFileType

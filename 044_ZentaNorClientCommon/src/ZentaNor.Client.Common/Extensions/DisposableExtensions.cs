@@ -1,0 +1,17 @@
+using System;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+
+namespace ZentaNor.Client.Common.Extensions
+{
+	/// <summary>
+	///     Ties a resource to the life of its owner: the owner releases it when it is disposed.
+	/// </summary>
+	public static class DisposableExtensions
+	{
+		public static T DisposeWith<T>(this T resource, IHierarchicalDisposable disposable) where T : IDisposable
+		{
+			disposable.ResourcesToRelease.AddResource(resource);
+			return resource;
+		}
+	}
+}
