@@ -14,6 +14,7 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.ViewModels.Login;
 using ZentaNor.Client.Presentation.Views;
+using ZentaNor.Decorators.Extensions;
 using ZentaNor.IoC.Interfaces;
 
 namespace ZentaNor.Client.Presentation

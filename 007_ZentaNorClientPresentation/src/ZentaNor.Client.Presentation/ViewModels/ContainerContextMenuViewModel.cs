@@ -140,7 +140,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     var permissions = echoingServiceAdapter.GetItemPermissions(containerInfo);
 
                     var lowLevelSecurityTemplate = permissions.HasResult
-                    ? new Rest.Contracts.Models.V1.NdSecurityTemplate
+                    ? new Rest.Client.DTO.NdSecurityTemplate
                     {
                         Permissions = permissions.Result
                     }

@@ -40,50 +40,50 @@ namespace ZentaNor.Client.Presentation
             return new List<IoC.Interfaces.IRegistration>
             {
                 //application level
-                RegistrationsFactory.TypeRegistration<IMessageProvider, MessageProvider>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration(typeof(IMessageBoxHelper), messageBoxHelperType, SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IMessageProvider, MessageProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration(typeof(IMessageBoxHelper), messageBoxHelperType, global::SimpleInjector.Lifestyle.Singleton),
                 
-                RegistrationsFactory.TypeRegistration<RequestLoginProvider>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IRequestLoginProvider, RequestLoginProvider>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IDateTimeHelper, DateTimeHelper>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<INotifyIconAdapter, NotifyIconAdapter>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<RequestLoginProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IRequestLoginProvider, RequestLoginProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDateTimeHelper, DateTimeHelper>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<INotifyIconAdapter, NotifyIconAdapter>(global::SimpleInjector.Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<ProfileAttributeViewModel>(),
 
                 RegistrationsFactory.InstanceRegistration<IScheduler>(Scheduler.Default),
                 
-                RegistrationsFactory.TypeRegistration<IKeyboardHelper, KeyboardHelper>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IDocumentStateImageProvider, DocumentStateImageProvider>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IKeyboardHelper, KeyboardHelper>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDocumentStateImageProvider, DocumentStateImageProvider>(global::SimpleInjector.Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration(dialogFactory),
-                RegistrationsFactory.TypeRegistration<ICommandManagerHelper, CommandManagerHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ICommandManagerHelper, CommandManagerHelper>(global::SimpleInjector.Lifestyle.Singleton),
 
                 RegistrationsFactory.TypeRegistration<MultipleSelectedDocumentsVersionsViewModel>(),
                 RegistrationsFactory.TypeRegistration<IViewItemVisibilityHelper, ViewItemVisibilityHelper>(),
-                RegistrationsFactory.TypeRegistration<IEmailAttachmentHelper, EmailAttachmentHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IEmailAttachmentHelper, EmailAttachmentHelper>(global::SimpleInjector.Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<ISearchNodeHelper,  SearchNodeHelper>(), 
                 RegistrationsFactory.TypeRegistration<INdProfileAttributesGroupAdapter, NdProfileAttributesGroupAdapter>(
-                    SimpleInjector.Lifestyle.Singleton),
+                    global::SimpleInjector.Lifestyle.Singleton),
 
-                RegistrationsFactory.TypeRegistration<RxExceptionHandler>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<RxExceptionHandler>(global::SimpleInjector.Lifestyle.Singleton),
 
-                RegistrationsFactory.TypeRegistration<OpenDocumentsWarningDialogViewModel>(SimpleInjector.Lifestyle.Transient),
+                RegistrationsFactory.TypeRegistration<OpenDocumentsWarningDialogViewModel>(global::SimpleInjector.Lifestyle.Transient),
                 RegistrationsFactory.TypeRegistration<RecentDocumentsItemViewModel>(),
                 RegistrationsFactory.TypeRegistration<AdvancedSearchParametersViewModel>(),
                 RegistrationsFactory.TypeRegistration<DateRangeViewModel>(),
                 RegistrationsFactory.TypeRegistration<ExtensionsFilterViewModel>(),
                 RegistrationsFactory.TypeRegistration<AddFolderDialogViewModel>(),
-                RegistrationsFactory.TypeRegistration<IPanelSectionProvider, PanelSectionProvider>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IModifyAccessHelper, ModifyAccessHelper>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IPromptIfEmptyHelper, PromptIfEmptyHelper>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<ViewModelFactory>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IPanelSectionProvider, PanelSectionProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IModifyAccessHelper, ModifyAccessHelper>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IPromptIfEmptyHelper, PromptIfEmptyHelper>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ViewModelFactory>(global::SimpleInjector.Lifestyle.Singleton),
 
-                RegistrationsFactory.TypeRegistration<IDocumentActualityOfContentConfirmationHelper, DocumentActualityOfContentConfirmationHelper>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDocumentActualityOfContentConfirmationHelper, DocumentActualityOfContentConfirmationHelper>(global::SimpleInjector.Lifestyle.Singleton),
 
-                RegistrationsFactory.TypeRegistration<IDefaultColorsProvider, DefaultColorsProvider>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IWebBrowserHelper, WebBrowserHelper>(SimpleInjector.Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IFileNameValidator, FileNameValidator>(SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDefaultColorsProvider, DefaultColorsProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IWebBrowserHelper, WebBrowserHelper>(global::SimpleInjector.Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IFileNameValidator, FileNameValidator>(global::SimpleInjector.Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<INetDocumentLookupViewModel, NetDocumentLookupViewModel>(),
 
-                RegistrationsFactory.TypeRegistration<IRepositoryOptionsHelper, RepositoryOptionsHelper>(SimpleInjector.Lifestyle.Singleton)
+                RegistrationsFactory.TypeRegistration<IRepositoryOptionsHelper, RepositoryOptionsHelper>(global::SimpleInjector.Lifestyle.Singleton)
             };
         }
     }

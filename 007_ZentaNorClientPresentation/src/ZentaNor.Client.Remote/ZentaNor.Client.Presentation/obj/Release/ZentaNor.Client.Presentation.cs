@@ -136,9 +136,9 @@ namespace ZentaNor.Client.Presentation {
         protected virtual System.Collections.Generic.IEnumerable<ZentaNor.IoC.Interfaces.IRegistration> GetContentProviders()
         {
             return (new System.Collections.Generic.List<ZentaNor.IoC.Interfaces.IRegistration>() {
-                    base.RegistrationsFactory.TypeRegistration<ZentaNor.Client.Presentation.ViewModels.ItemContent.IItemContentProvider<ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.DirectoryContentItemViewModel>, ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.DirectoryContentProvider>(SimpleInjector.Lifestyle.Singleton),
-                    base.RegistrationsFactory.TypeRegistration<ZentaNor.Client.Presentation.ViewModels.ItemContent.IItemContentProvider<ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.ItemViewModel>, ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.NavigationContentProvider>(SimpleInjector.Lifestyle.Singleton),
-                    base.RegistrationsFactory.TypeRegistration(typeof(ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies.IContentLoadingStrategy<>), typeof(ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies.IContentLoadingStrategy<>), SimpleInjector.Lifestyle.Transient)});
+                    base.RegistrationsFactory.TypeRegistration<ZentaNor.Client.Presentation.ViewModels.ItemContent.IItemContentProvider<ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.DirectoryContentItemViewModel>, ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent.DirectoryContentProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                    base.RegistrationsFactory.TypeRegistration<ZentaNor.Client.Presentation.ViewModels.ItemContent.IItemContentProvider<ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.ItemViewModel>, ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation.NavigationContentProvider>(global::SimpleInjector.Lifestyle.Singleton),
+                    base.RegistrationsFactory.TypeRegistration(typeof(ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies.IContentLoadingStrategy<>), typeof(ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies.IContentLoadingStrategy<>), global::SimpleInjector.Lifestyle.Transient)});
         }
         
         public override System.Collections.Generic.ICollection<ZentaNor.IoC.Interfaces.IRegistration> GetRegistrations()

@@ -673,7 +673,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
         private void About()
         {
-            dialogFactory.ShowDialog<AboutWindow>();
+            dialogFactory.ShowDialog<AboutWindow>(null);
         }
 
         private void ViewEcho()

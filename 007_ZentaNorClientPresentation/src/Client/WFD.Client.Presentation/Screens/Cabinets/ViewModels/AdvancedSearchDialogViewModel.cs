@@ -602,7 +602,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             IsLoading = true;
             IObservable<Tuple<StorageItemInfo, StorageItemInfo>> cabinetLoading = string.IsNullOrEmpty(searchContainerInfo?.CabinetId)
-                ? Observable.Start(() => ndFileExplorerAdapter.GetDirectories().ContinueWith((List<StorageItemInfo> repos) => Tuple.Create(repos.First(), ndFileExplorerAdapter.GetDirectories(repos.First()).ToResultOrException().First())).ToResultOrException(), asyncSchedulerInstance)
+                ? Observable.Start(() => ndFileExplorerAdapter.GetDirectories(null).ContinueWith((List<StorageItemInfo> repos) => Tuple.Create(repos.First(), ndFileExplorerAdapter.GetDirectories(repos.First()).ToResultOrException().First())).ToResultOrException(), asyncSchedulerInstance)
                 : Observable.Empty<Tuple<StorageItemInfo, StorageItemInfo>>();
             cabinetLoading.Do(delegate (Tuple<StorageItemInfo, StorageItemInfo> result)
             {
@@ -624,11 +624,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
             {
                 SetTitle(searchContainerInfo, setContainerTitle: false);
                 IsLoadedCabinetInfoSuccessfully = true;
-            }, delegate
+            }, exceptionLogger, delegate
             {
                 IsLoading = false;
                 IsLoadedCabinetInfoSuccessfully = false;
-            }, exceptionLogger);
+            });
             ContinueAfter(cabinetLoading).SelectMany(_ => Observable.Start(delegate
             {
                 OperationResult<List<FlexStoreLocationInfo>> flexStoreLocations = (IsSearchByFlexStoreLocationVisible ? ndFileExplorerAdapter.GetFlexStoreLocations(searchContainerInfo.RepositoryId) : null);
@@ -649,7 +649,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                      if (item3.ProfileAttributes.Any())
                      {
                          List<ProfileAttributeViewModel> list = item3.ProfileAttributes.ConvertAll((ProfileAttribute attribute) => viewModelFactory.CreateProfileAttributeViewModel(attribute, true, true, true, true));
-                         list.ResolveLinkedAttributes();
+                         ProfileAttributesHelper.ResolveLinkedAttributes(list);
                          IEnumerable<ProfileAttributeViewModel> pAttributes = list.Select(delegate (ProfileAttributeViewModel attr)
                          {
                              attr.InitializeDateRangeObserver();
@@ -669,10 +669,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
                  {
                      IsLoading = false;
                  }
-             }, delegate
+             }, exceptionLogger, delegate
              {
                  IsLoading = false;
-             }, exceptionLogger);
+             });
             this.ObservableForProperty((AdvancedSearchDialogViewModel x) => x.IsContainerSearch).SubscribeUISafe(delegate
             {
                 UpdateShowCollaborationSpacesFilterIndicator();
