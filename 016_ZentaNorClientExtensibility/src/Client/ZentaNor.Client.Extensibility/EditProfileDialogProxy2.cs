@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using DecoratorAddin.Decorators;
 using ZentaNor.Client.COM;
-using ZentaNor.Client.COM.Exceptions;
 using ZentaNor.Client.COM.Helpers;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.COM.Models;
@@ -27,7 +26,7 @@ namespace ZentaNor.Client.Extensibility
     /// <summary>
     /// Edit profile dialog - proxy v2
     /// </summary>
-    public class EditProfileDialogProxy2 : AutorizationContextBase, IEditProfileDialogProxy2
+    public class EditProfileDialogProxy2 : Common.Contracts.AutorizationContextBase, IEditProfileDialogProxy2
     {
         private readonly IExtensibilityDialogFactory dialogFactory;
         private readonly ITaskFactoryHelper taskFactoryHelper;
