@@ -5,7 +5,8 @@ namespace ZentaNor.Client.Common.Infrastructure
     using System.Text;
 
     /// <summary>
-    /// The Windows functions that <see cref="ProcessesHelper"/>, ParentProcessUtilities and the window owners call.
+    /// The Windows functions that <see cref="ProcessesHelper"/>, ParentProcessUtilities, the window owners and the
+    /// tray window's sizing call.
     /// </summary>
     internal static class NativeMethods
     {
@@ -40,5 +41,25 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         [DllImport("user32.dll")]
         public static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr MonitorFromWindow(IntPtr hwnd, uint dwFlags);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetMonitorInfo(IntPtr hMonitor, ref MonitorInfo lpmi);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetWindowInfo(IntPtr hwnd, ref WindowInfo pwi);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetDesktopWindow();
+
+        [DllImport("user32.dll")]
+        public static extern int GetSystemMetrics(SystemMetric smIndex);
     }
 }

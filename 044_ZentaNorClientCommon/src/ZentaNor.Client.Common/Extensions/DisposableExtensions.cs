@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 
 namespace ZentaNor.Client.Common.Extensions
 {
 	/// <summary>
-	///     Ties a resource to the life of its owner: the owner releases it when it is disposed.
+	///     Ties a resource (or each of several) to the life of its owner: the owner releases it when it is disposed.
 	/// </summary>
 	public static class DisposableExtensions
 	{
@@ -12,6 +13,12 @@ namespace ZentaNor.Client.Common.Extensions
 		{
 			disposable.ResourcesToRelease.AddResource(resource);
 			return resource;
+		}
+
+		public static IEnumerable<T> DisposeWith<T>(this IEnumerable<T> resources, IHierarchicalDisposable disposable) where T : IDisposable
+		{
+			disposable.ResourcesToRelease.AddResource(resources);
+			return resources;
 		}
 	}
 }
