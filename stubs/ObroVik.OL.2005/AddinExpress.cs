@@ -71,7 +71,6 @@ namespace ObroVik.OL
         public ADXOlExplorerLayout ExplorerLayout { get; set; }
         public ADXOlExplorerItemTypes ExplorerItemTypes { get; set; }
         public ADXOlInspectorLayout InspectorLayout { get; set; }
-        public ADXOlInspectorItemTypes InspectorItemTypes { get; set; }
         public ADXOlInspectorMode InspectorMode { get; set; }
         public ADXOlExplorerAllowedDropRegions ExplorerAllowedDropRegions { get; set; }
         public ADXOlInspectorAllowedDropRegions InspectorAllowedDropRegions { get; set; }
@@ -90,6 +89,7 @@ namespace ObroVik.OL
         public ADXOlForm GetForm(object explorer) => explorer != null && forms.TryGetValue(explorer, out var form) ? form : null;
 
         public void AddForm(object explorer, ADXOlForm form) => forms[explorer] = form;
+
     }
 
     public class ADXOlFormsCollection : Collection<ADXOlFormsCollectionItem> { }
