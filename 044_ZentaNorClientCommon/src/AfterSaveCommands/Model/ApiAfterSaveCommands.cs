@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Common.AfterSaveCommands.Model
 	using COM;
 	using COM.Interfaces;
 	using COM.Models;
+	using DocumentInfo = COM.Models.DocumentInfo;
 
 	using Interfaces;
 

@@ -38,5 +38,11 @@ namespace ZentaNor.Client.COM.States
         /// document in read only mode
         /// </summary>
         Downloading = 6,
+
+        ReadOnly = 7,
+
+        Offline = 8,
+
+        Checkout = 9,
     }
 }
