@@ -10,6 +10,7 @@ using ProfileAttribute = ZentaNor.Client.Common.Models.ProfileAttribute;
 namespace ZentaNor.Client.Common.Helpers
 {
 	using Rest.Client.Enums;
+	using NdAttributeType = ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType;
 
 	public static class ProfileAttributeHelper
 	{

@@ -8,6 +8,7 @@ using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;
+using NdAttributeType = ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
 namespace ZentaNor.Client.Common.Models

@@ -1,4 +1,5 @@
 using ZentaNor.Rest.Client.Enums;
+using NdAttributeType = ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType;
 using System;
 using System.Runtime.Serialization;
 

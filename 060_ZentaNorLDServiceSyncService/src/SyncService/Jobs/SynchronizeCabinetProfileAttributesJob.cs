@@ -17,6 +17,7 @@ using ZentaNor.LDService.SyncService.Jobs.Helpers;
 using ZentaNor.LDService.SyncService.Properties;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Enums;
+using NdAttributeType = ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType;
 
 namespace ZentaNor.LDService.SyncService.Jobs
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.Serialization;
 using ZentaNor.Rest.Client.Enums;
+using NdAttributeType = ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType;
+using NdDependencyType = ZentaNor.Rest.Contracts.Enums.V1.NdDependencyType;
 
 namespace ZentaNor.Rest.Client.DTO
 {

@@ -1,6 +1,7 @@
 using System.Runtime.Serialization;
 
 using ZentaNor.Rest.Client.Enums;
+using NdDocumentParentType = ZentaNor.Rest.Contracts.Enums.V1.NdDocumentParentType;
 
 namespace ZentaNor.Rest.Client.DTO
 {

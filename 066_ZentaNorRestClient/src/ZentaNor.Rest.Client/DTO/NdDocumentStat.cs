@@ -2,6 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 using ZentaNor.Rest.Client.Enums;
+using NdDocumentType = ZentaNor.Rest.Contracts.Enums.V1.NdDocumentType;
 using ZentaNor.Rest.Client.Helpers;
 
 namespace ZentaNor.Rest.Client.DTO

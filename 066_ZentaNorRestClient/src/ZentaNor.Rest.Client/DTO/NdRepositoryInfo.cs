@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using ZentaNor.Rest.Client.Enums;
+using NDSyncMode = ZentaNor.Rest.Contracts.Enums.V1.NDSyncMode;
 using ZentaNor.Rest.Client.Extensions;
 
 namespace ZentaNor.Rest.Client.DTO

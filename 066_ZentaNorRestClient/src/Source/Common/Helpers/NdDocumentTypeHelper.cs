@@ -1,4 +1,5 @@
 using ZentaNor.Rest.Client.Enums;
+using NdDocumentType = ZentaNor.Rest.Contracts.Enums.V1.NdDocumentType;
 
 namespace ZentaNor.Rest.Client.Helpers
 {

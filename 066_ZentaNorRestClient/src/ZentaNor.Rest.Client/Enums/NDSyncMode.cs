@@ -1,9 +1,0 @@
-namespace ZentaNor.Rest.Client.Enums
-{
-    public enum NDSyncMode
-    {
-        None = 0,
-        OneWay = 1,
-        TwoWay = 2
-    }
-}
