@@ -7,6 +7,7 @@ namespace ZentaNor.Client.Common.Models
         Editing,
         Update,
         Create,
-        Downloading
+        Downloading,
+        Viewed
     }
 }

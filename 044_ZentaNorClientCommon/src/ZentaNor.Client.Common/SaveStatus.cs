@@ -6,6 +6,7 @@ namespace ZentaNor.Client.Common.Models
         Uploaded,
         Failed,
         Queued,
-        Uploading
+        Uploading,
+        Backup
     }
 }

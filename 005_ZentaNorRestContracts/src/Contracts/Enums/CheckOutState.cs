@@ -13,6 +13,8 @@ namespace ZentaNor.Rest.Contracts.Enums
         /// <summary>Check-out is required.</summary>
         Enabled,
         /// <summary>Check-out is not required.</summary>
-        Disabled
+        Disabled,
+        Unchecked,
+        Unedited
     }
 }

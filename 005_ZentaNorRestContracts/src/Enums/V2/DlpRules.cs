@@ -18,5 +18,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
+        AllowCached = 2048,
+        NoDownload = 4096,
+        NoEcho = 8192
     }
 }

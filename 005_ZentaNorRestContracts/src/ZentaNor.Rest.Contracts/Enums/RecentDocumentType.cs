@@ -24,5 +24,7 @@ namespace ZentaNor.Rest
         /// Edited
         /// </summary>
         Edited = 3,
+        Created = 4,
+        Viewed = 5
     }
 }

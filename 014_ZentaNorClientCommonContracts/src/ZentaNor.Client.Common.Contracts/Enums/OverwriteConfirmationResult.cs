@@ -5,6 +5,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         New,
         Replace,
         Cancel,
-        NewForceFoldering
+        NewForceFoldering,
+        DoNotOverwrite,
+        SaveAsNew,
+        Undefined
     }
 }

@@ -4,6 +4,10 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
     {
         Successful,
         NotCurrentUser,
-        DataEmpty
+        DataEmpty,
+        DifferentUser,
+        Error,
+        Failed,
+        Successed
     }
 }

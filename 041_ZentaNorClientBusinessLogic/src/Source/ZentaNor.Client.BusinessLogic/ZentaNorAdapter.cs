@@ -29,6 +29,8 @@ using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 using ProfileAttributeDefinition = ZentaNor.Client.Common.Contracts.Models.ProfileAttributeDefinition;
 using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
 using StorageItemType = ZentaNor.Client.Common.Contracts.Models.StorageItemType;
+using NdDirectoryMetadata = ZentaNor.Client.Common.Contracts.Models.NdDirectoryMetadata;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -38,5 +38,15 @@ namespace ZentaNor.Client.COM.States
         /// document in read only mode
         /// </summary>
         Downloading = 6,
+        Checkedout = 7,
+        DeletedFromZentaNor = 8,
+        DeletedLocally = 9,
+        NotActual = 10,
+        ObtainedForNonEditing = 11,
+        OnHold = 12,
+        TooBigForUpload = 13,
+        UpdatedOnZentaNor = 14,
+        UploadingById = 15,
+        UploadingByIdAndForcedProfiling = 16
     }
 }

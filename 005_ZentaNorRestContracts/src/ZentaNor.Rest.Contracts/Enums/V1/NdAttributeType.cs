@@ -33,6 +33,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The long text
         /// </summary>
-        LongText = Note
+        LongText = Note,
+        Large = 5
     }
 }

@@ -23,6 +23,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The collaboration space
         /// </summary>
-        CollaborationSpace = 3
+        CollaborationSpace = 3,
+        Cabinet = 4
     }
 }

@@ -176,6 +176,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// When on, only an Admin or an Admin with WSM rights can create, or assign 
         /// an ACL to, a first-level top-level folder.
         /// </summary>
-        AllTopFoldersAdminOnly = (1 << 30)
+        AllTopFoldersAdminOnly = (1 << 30),
+        GenerateVersionNameOnApplication = (1u << 31)
     }
 }

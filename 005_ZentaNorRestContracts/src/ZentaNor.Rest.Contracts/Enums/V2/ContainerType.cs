@@ -51,6 +51,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         ///     Collaboration space
         /// </summary>
         [Description("Collaboration Space")]  
-        CollaborationSpace = 7
+        CollaborationSpace = 7,
+        MatterCenter = 8
     }
 }

@@ -38,6 +38,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     The bit
         /// </summary>
-        Bit = 4
+        Bit = 4,
+        System = 5
     }
 }

@@ -23,6 +23,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     Include only (the name the V2 lists take)
         /// </summary>
-        Whitelist = 3
+        Whitelist = 3,
+        AnyMatch = 4,
+        and = 5
     }
 }

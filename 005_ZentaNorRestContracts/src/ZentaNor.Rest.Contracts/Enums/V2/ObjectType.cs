@@ -33,6 +33,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     The collaboration space
         /// </summary>
-        CollaborationSpace = 5
+        CollaborationSpace = 5,
+        Sync = 6
     }
 }

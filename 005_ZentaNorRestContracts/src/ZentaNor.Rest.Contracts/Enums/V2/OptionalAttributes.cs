@@ -355,6 +355,25 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         DataClassificationInfo = 0x8000000000000000 + 39,
         Cabinets_DefaultCabinetSaveDisabled = 0x8000000000000000 + 40,
         MyRepositories_LegalHold = 0x8000000000000000 + 41,
-        MyRepositories_Options2 = 0x8000000000000000 + 42
+        MyRepositories_Options2 = 0x8000000000000000 + 42,
+        AttributeGroups = 0x8000000000000000 + 43,
+        Cabinet = 0x8000000000000000 + 44,
+        CabinetFolders = 0x8000000000000000 + 45,
+        CabinetOptions = 0x8000000000000000 + 46,
+        ContentSupport = 0x8000000000000000 + 47,
+        CurrentVersion = 0x8000000000000000 + 48,
+        FieldSidebarInformation = 0x8000000000000000 + 49,
+        HostSettings = 0x8000000000000000 + 50,
+        IncludeStandardFields = 0x8000000000000000 + 51,
+        MatterSize = 0x8000000000000000 + 52,
+        ParentContainerPath = 0x8000000000000000 + 53,
+        ParentFolder = 0x8000000000000000 + 54,
+        Profiles = 0x8000000000000000 + 55,
+        ReferenceRepositoryIds = 0x8000000000000000 + 56,
+        ReturnContainerInfo = 0x8000000000000000 + 57,
+        ReturnCustomAttributes = 0x8000000000000000 + 58,
+        ReturnEmailAttributes = 0x8000000000000000 + 59,
+        StorageAssignments = 0x8000000000000000 + 60,
+        SystemWideMetadata = 0x8000000000000000 + 61
     }
 }

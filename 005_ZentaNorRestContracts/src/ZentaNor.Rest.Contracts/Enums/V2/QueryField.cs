@@ -323,6 +323,14 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
             CustomAttr97Description,
             CustomAttr98Description,
             CustomAttr99Description,
-        Divider = 999999  /* MUST BE LAST */
+        Divider = 999999,  /* MUST BE LAST */
+        DocumentName = Title,
+        DOCNAME = Title,
+        versionname = VersionTitles,
+        VersionNameFirstOnly = VersionTitle,
+        InternetMessageID = MessageId,
+        DocumentFormat = Extension,
+        DocumentType = ItemType,
+        Name = Title
     }
 }

@@ -3,7 +3,7 @@ using System;
 namespace ZentaNor.Rest.Contracts.Enums.V2
 {
     [Flags]
-    public enum RepositoryOptions : uint
+    public enum RepositoryOptions : ulong
     {
         None = 0,
         AllowLargeFiles = (1 << 0),
@@ -38,6 +38,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         OCRActiveMonitoring = (1 << 28),
         Reserved5 = (1 << 29),
         Reserved6 = (1 << 30),
-        DoNotUse = (1u << 31)
+        DoNotUse = (1u << 31),
+        FlexStores = (1ul << 32),
+        IsSensitivityEnabled = (1ul << 33),
+        PreventNewPrimaryVersion = (1ul << 34)
     }
 }

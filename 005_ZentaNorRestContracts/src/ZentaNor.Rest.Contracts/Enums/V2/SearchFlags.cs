@@ -55,6 +55,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         PLSearch = 1u << 31,
         UtcTimes = 1ul << 32,
         RespectTimes = 1ul << 33,
-        AggregateResults = 1ul << 34
+        AggregateResults = 1ul << 34,
+        IncludeVersions = 1ul << 35,
+        PreferPrimaryVersions = 1ul << 36
     }
 }

@@ -18,6 +18,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// <summary>
         ///     Ascending
         /// </summary>
-        Asc = Ascending
+        Asc = Ascending,
+        Desc = 2
     }
 }

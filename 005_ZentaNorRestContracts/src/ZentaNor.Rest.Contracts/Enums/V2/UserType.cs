@@ -8,7 +8,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         Internal = 0,
         FullAdmin = 1,
         External = 2,
-        MemberAdmin = 3
+        MemberAdmin = 3,
+        Externanl = 4,
+        FileRoom = 5
     }
 
 }

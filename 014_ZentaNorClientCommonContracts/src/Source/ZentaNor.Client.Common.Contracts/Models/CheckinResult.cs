@@ -5,5 +5,10 @@ namespace ZentaNor.Client.Common.Contracts.Models
         None,
         Checkin,
         Release,
+        CheckinNotAllowedOnReadOnly,
+        ReleasedContainerAndFileWasNotOfficial,
+        ReleasedFile,
+        ReleasedFileAndContainerAlreadyReleased,
+        Success
     }
 }

@@ -4,5 +4,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
     {
         DocumentsView,
         EmailsAndDocumentsView,
+        Default,
+        Tree
     }
 }

@@ -5,6 +5,11 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Stopped,
         Starting,
         Started,
-        Stopping
+        Stopping,
+        Echoed,
+        Initialized,
+        NotInitialized,
+        StartingInProgress,
+        StopingInProgress
     }
 }

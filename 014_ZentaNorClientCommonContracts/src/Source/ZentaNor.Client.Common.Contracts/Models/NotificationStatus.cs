@@ -10,5 +10,12 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Uploaded,
         DropUploadingState,
         CheckinFailedWithConnectionIssue,
+        InProgress,
+        Info,
+        Loading,
+        MovedToBackup,
+        Rejected,
+        Success,
+        Warning
     }
 }

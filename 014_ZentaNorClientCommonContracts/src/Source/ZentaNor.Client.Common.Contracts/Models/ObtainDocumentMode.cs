@@ -43,5 +43,18 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         ObtainNdAttachmentsAndCopyToAttachmentsFolderOnlyRest,
         [EnumMember]
         ObtainNdAttachmentsAndCopyToAttachmentsFolderRest,
+        CheckOut,
+        DownloadAndOpenNdAttachment,
+        DownloadNotSupportedExtension,
+        DownloadNotSupportedExtensionReadOnly,
+        Obtain,
+        Open,
+        OpenAsNewVersionOfExistingFile,
+        OpenDocument,
+        OpenForNonEditing,
+        OpenReadOnly,
+        SelectForNdAttachment_PreviewOnWebViewForm,
+        SelectForNdAttachment_WindowsExplorer,
+        SendOriginalAsAttachment
     }
 }

@@ -11,5 +11,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         NotLastOrOfficialVersion,
         DoesNotExist,
         DocumentLoked,
+        CreateAttachmentToVersionOfFileCopyForEdit,
+        DocumentIsReadOnly,
+        DocumentLocked
     }
 }

@@ -7,6 +7,23 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Failed,
         Queued,
         Uploading,
-        FinalizingMultipartUpload
+        FinalizingMultipartUpload,
+        Changed,
+        Created,
+        Done,
+        Error,
+        False,
+        Locked,
+        NeedToBeUploaded,
+        NewFile,
+        Padding,
+        PostProcessing,
+        Reset,
+        SaveInProcess,
+        Saved,
+        True,
+        UploadFailed,
+        View,
+        WaitingForCompleteUploadNotification
     }
 }

@@ -11,6 +11,11 @@ namespace ZentaNor.Client.Common.Contracts.Models
         DocumentType,
         ImportedBy,
         EmailFrom,
-        EmailTo
+        EmailTo,
+        CreatedBy,
+        Id,
+        LastModifiedDate,
+        Version,
+        VersionType
     }
 }

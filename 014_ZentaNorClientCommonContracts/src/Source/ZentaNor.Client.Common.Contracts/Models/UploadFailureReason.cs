@@ -4,6 +4,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
     {
         Default,
         FileTooBig,
-        ZeroBytesFile
+        ZeroBytesFile,
+        Other,
+        TooBigFileInEmailClient,
+        UploadingIsBlockedByRepository
     }
 }

@@ -3,6 +3,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
     public enum VersionCustomColumnType
     {
         OfficialVersion,
-        CurrentVersion
+        CurrentVersion,
+        Document
     }
 }

@@ -5,5 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         HardDisable,
         SoftDisable,
         PolicyDisable,
+        ByPolicy,
+        Hard,
+        Soft
     }
 }

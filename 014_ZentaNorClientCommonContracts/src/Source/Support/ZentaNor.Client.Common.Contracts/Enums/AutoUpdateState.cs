@@ -6,6 +6,11 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         NewVersionAvailable,
         CheckingNewVersion,
         CheckError,
-        Downloading
+        Downloading,
+        Checking,
+        Initial,
+        NewVersionAvaiable,
+        Running,
+        UpdateCheckFailed
     }
 }

@@ -4,6 +4,11 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     {
         Delete,
         UpdateMetaData,
-        UpdateMetaDataAndContent
+        UpdateMetaDataAndContent,
+        Deleting,
+        Download,
+        Downloading,
+        EditMetaData,
+        Updating
     }
 }

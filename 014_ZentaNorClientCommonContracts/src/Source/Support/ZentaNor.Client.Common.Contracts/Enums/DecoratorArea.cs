@@ -5,6 +5,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         OfficeAddIn,
         EchoingService,
         Extensibility,
-        NotificationArea
+        NotificationArea,
+        Background,
+        Foundation,
+        Session
     }
 }

@@ -54,11 +54,13 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         OpenDocumentWarningDialog,
         [EnumMember]
         Print,
+        ZentaNorClickLocalClientFacade
     }
 
     public enum BackupFileType
     {
         Document,
         Attachment,
+        Original
     }
 }

@@ -4,13 +4,17 @@ namespace ZentaNor.Client.Common.Infrastructure
     {
         Enabled,
         Disabled,
-        None
+        None,
+        Disable,
+        Enable,
+        Skipped
     }
 
     public enum AddinStateAction
     {
         UpdateInfo,
-        Activate
+        Activate,
+        Update
     }
 
     public enum AddinDisabledType
@@ -18,5 +22,8 @@ namespace ZentaNor.Client.Common.Infrastructure
         HardDisable,
         SoftDisable,
         PolicyDisable,
+        HKey,
+        Policy,
+        Registry
     }
 }

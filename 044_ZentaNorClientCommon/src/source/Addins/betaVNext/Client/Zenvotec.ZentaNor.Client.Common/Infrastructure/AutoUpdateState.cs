@@ -7,5 +7,10 @@ namespace ZentaNor.Client.Common.Infrastructure
         CheckingNewVersion,
         CheckError,
         Downloading,
+        Checking,
+        Error,
+        NewVersion,
+        Skipped,
+        Updating
     }
 }

@@ -8,7 +8,8 @@ namespace ZentaNor.Client.Common.Infrastructure
         Word,
         Excel,
         PowerPoint,
-        Outlook
+        Outlook,
+        OUTLOOK
     }
 
     public enum OfficeApplications

@@ -1,0 +1,6 @@
+namespace ZentaNor.Client.Common.Interfaces
+{
+    public interface IEmailFolderCleaner : IFolderCleaner
+    {
+    }
+}
