@@ -87,7 +87,7 @@ namespace ZentaNor.Client.Extensibility
 				},
 				ex =>
 				{
-					this.exceptionLogger.Log(ex, suppressException: true, notifyUser: false);
+					this.exceptionLogger.Log(ex);
 					this.PopulateResult(ExtensibilityResult.SaveOperationFail, raiseEvent);
 				});
 		}

@@ -43,7 +43,7 @@ namespace ZentaNor.Client.Extensibility
         public IDlpRules GetRules([JournalParameter(Name = "doc id")] string documentId)
         {
             IExtensibilityJournalDecorator.Value.OnEntry(new CallInformation() { Instance = this, Method = MethodBase.GetCurrentMethod(), MethodArguments = new object[] { documentId } });
-            var documentInfo = ndFileExplorerAdapter.GetDocumentInfo(documentId, attributes: new List<OptionalAttributes> { OptionalAttributes.dlpRules, OptionalAttributes.profileAttributes, OptionalAttributes.restricted });
+            var documentInfo = ndFileExplorerAdapter.GetDocumentInfo(documentId, optionalAttributes: new List<OptionalAttributes> { OptionalAttributes.dlpRules, OptionalAttributes.profileAttributes, OptionalAttributes.restricted });
             return documentInfo.HasResult && documentInfo.IsSuccessful ? ConvertDlpRulesToExtensibilityDlpRules(documentInfo.Result.DLPRules) : new DlpRules();
         }
 

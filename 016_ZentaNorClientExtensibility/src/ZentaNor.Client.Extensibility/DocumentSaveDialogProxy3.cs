@@ -9,6 +9,7 @@ using ZentaNor.Client.Common;
 using ZentaNor.Client.Common.AfterSaveCommands;
 using ZentaNor.Client.Common.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;

@@ -18,5 +18,14 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
+        Link = DeliverSecureLink,
+        Download = DownloadDocument,
+        Copy = CopyDocument,
+        Move = MoveDocument,
+        Print = PrintDocument,
+        AvvEdit = ModifyAccess,
+        ShoInCollab = CollaborationSpaces,
+        O365 = OfficeOnline,
+        Attach = AttachDocument,
     }
 }

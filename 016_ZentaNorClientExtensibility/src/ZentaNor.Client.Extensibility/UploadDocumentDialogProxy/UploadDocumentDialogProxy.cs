@@ -70,7 +70,7 @@ namespace ZentaNor.Client.Extensibility
 				if (!TryAuthenticate(operationResult =>
 				{
 					PopulateResult(operationResult, null, raiseEvent);
-				}, handleByTemporaryOfflineMode: true, parentWindowHandle: parentWindowHandle))
+				}, parentWindowHandle: parentWindowHandle))
 				{
 					return;
 				}

@@ -16,7 +16,6 @@ using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.DocumentImport.Contracts.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
-using ZentaNor.Rest.Contracts.Models.ServiceResponses;
 
 namespace ZentaNor.Client.Extensibility
 {
@@ -68,7 +67,7 @@ namespace ZentaNor.Client.Extensibility
 
             async void CallInit()
             {
-                if (!TryAuthenticate(operationResult => PopulateImportSessionInitializationResult(operationResult, raiseEvent), true))
+                if (!TryAuthenticate(operationResult => PopulateImportSessionInitializationResult(operationResult, raiseEvent), autoLogin: true))
                 {
                     ExtensibilityTracingHelper.WriteIfEnabled("InitializeImportSession: Com object is not authenticated.");
                     return;
@@ -136,7 +135,7 @@ namespace ZentaNor.Client.Extensibility
             if (userSettingsAdapter.GetSelectedDocumentImportMode() == DocumentImportMode.Simple)
             {
                 var userId = userAdapter.GetCurrentUserId().ToResultOrException();
-                var activeSession = await documentImportStorageService.GetActiveSessionAsync(userId).ConfigureAwait(false);
+                var activeSession = await documentImportStorageService.GetActiveSessionAsync(userId, default).ConfigureAwait(false);
                 return activeSession != null;
             }
 

@@ -5,4 +5,5 @@ public enum OpenAction
     Edit,
     View,
     Print,
+    Open,
 }

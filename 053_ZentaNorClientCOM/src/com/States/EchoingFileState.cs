@@ -44,5 +44,9 @@ namespace ZentaNor.Client.COM.States
         Offline = 8,
 
         Checkout = 9,
+        CheckedIn = 10,
+        CheckedOut = Checkout,
+        LinkedToAnotherApplication = 11,
+        SoftLocked = 12,
     }
 }

@@ -355,6 +355,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         DataClassificationInfo = 0x8000000000000000 + 39,
         Cabinets_DefaultCabinetSaveDisabled = 0x8000000000000000 + 40,
         MyRepositories_LegalHold = 0x8000000000000000 + 41,
-        MyRepositories_Options2 = 0x8000000000000000 + 42
+        MyRepositories_Options2 = 0x8000000000000000 + 42,
+        dlpRules = 0x8000000000000000 + 43,
+        profileAttributes = 0x8000000000000000 + 44,
+        restricted = 0x8000000000000000 + 45
     }
 }

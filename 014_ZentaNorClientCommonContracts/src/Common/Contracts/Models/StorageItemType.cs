@@ -43,7 +43,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
 
     Repository = 1 << 18,
 
-    NoAccess = -1
+    NoAccess = -1,
+
+    SubWorkspace = 1 << 19
   }
 
   public static class StorageItemTypeHelper

@@ -9,6 +9,7 @@ using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Common.Helpers;
+using ZentaNor.Rest.Contracts.Models;
 using DocumentInfo = ZentaNor.Client.COM.Models.DocumentInfo;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 
@@ -119,7 +120,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                                                  () => callBack(eventSender, eventArg));
             }
 
-            saveResult.NullCheck(i => i.InitializeResult(result, originalFilePath, string.Empty));
+            saveResult.NullCheck(i => i.InitializeResult(result, originalFilePath, string.Empty, null));
         }
 
         /// <summary>

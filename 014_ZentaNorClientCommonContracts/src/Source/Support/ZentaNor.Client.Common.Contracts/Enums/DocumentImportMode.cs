@@ -3,6 +3,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum DocumentImportMode
     {
         SingleSession,
-        MultipleSessions
+        MultipleSessions,
+        Simple
     }
 }

@@ -54,7 +54,7 @@ namespace ZentaNor.Client.Extensibility
 
             deletedShellResult = new DeletedShellResult();
 
-            if (!TryAuthenticate(operationResult => RaiseDeletedShellEvent(operationResult), false))
+            if (!TryAuthenticate(operationResult => RaiseDeletedShellEvent(operationResult), autoLogin: false))
             {
                 return false;
             }
@@ -90,7 +90,7 @@ namespace ZentaNor.Client.Extensibility
 
             taskFactoryHelper.StartNew(() =>
             {
-                if (!TryAuthenticate(operationResult => RaiseDeletedShellEvent(operationResult, raiseEvent: true), true))
+                if (!TryAuthenticate(operationResult => RaiseDeletedShellEvent(operationResult, raiseEvent: true), autoLogin: true))
                 {
                     return;
                 }
@@ -126,7 +126,7 @@ namespace ZentaNor.Client.Extensibility
             var operationResult = ExtensibilityResult.UnhandledError;
             result.InitializeResult(operationResult, null);
 
-            if (!TryAuthenticate(tokenOperationResult => result.InitializeResult(tokenOperationResult, null), false, processMissingRefreshTokenException: true))
+            if (!TryAuthenticate(tokenOperationResult => result.InitializeResult(tokenOperationResult, null), autoLogin: false))
             {
                 return result;
             }

@@ -44,7 +44,7 @@ namespace ZentaNor.Client.Extensibility
 
             try
             {
-                if (TryAuthenticate(tokenOperationResult => operationResult = tokenOperationResult, true))
+                if (TryAuthenticate(tokenOperationResult => operationResult = tokenOperationResult, autoLogin: true))
                 {
                     var documentInfoOperationResult = documentsAdapter.GetDocumentInfo(documentId, version, true, null, false, true, Common.Helpers.OptionalAttributesHolder.ExtensibilityServiceGetDocumentInfo, true, false);
 
