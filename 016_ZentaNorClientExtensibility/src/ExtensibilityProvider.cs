@@ -43,6 +43,7 @@ using Constants = ZentaNor.Client.Presentation.Helpers.Constants;
 using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 using System.Windows.Interop;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using BaseAfterSaveCommand = ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model.BaseAfterSaveCommand;
 
 namespace ZentaNor.Client.Extensibility
 {

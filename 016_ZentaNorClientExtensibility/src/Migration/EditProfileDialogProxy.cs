@@ -21,6 +21,7 @@ using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 
 namespace ZentaNor.Client.Extensibility
 {

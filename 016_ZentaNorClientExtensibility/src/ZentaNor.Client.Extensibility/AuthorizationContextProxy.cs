@@ -13,7 +13,6 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Client.Extensions;
 using ZentaNor.Client.Presentation;

@@ -8,7 +8,6 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Client.Common.Contracts.Interfaces;
     using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
     using ZentaNor.Client.Common.Helpers;
-    using ZentaNor.Client.Common.Interfaces;
     using ZentaNor.Client.Extensibility.Helpers;
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Decorators.Contract.DecoratorFactories;

@@ -32,7 +32,6 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Client.Presentation.Properties;
     using ZentaNor.Client.Presentation.Tools;
     using ZentaNor.Client.Presentation.ViewModels;
-    using ZentaNor.Client.Presentation.ViewModels.Extensibility;
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Decorators.Contract.DecoratorFactories;
     using ZentaNor.Rest.Contracts.Enums.V2;
