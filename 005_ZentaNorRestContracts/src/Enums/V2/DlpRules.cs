@@ -20,6 +20,15 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         EchoDocument = Echoing,
         AllowCached = 2048,
         NoDownload = 4096,
-        NoEcho = 8192
+        NoEcho = 8192,
+        Link = DeliverSecureLink,
+        Download = DownloadDocument,
+        Copy = CopyDocument,
+        Move = MoveDocument,
+        Print = PrintDocument,
+        AvvEdit = ModifyAccess,
+        ShoInCollab = CollaborationSpaces,
+        O365 = OfficeOnline,
+        Attach = AttachDocument,
     }
 }

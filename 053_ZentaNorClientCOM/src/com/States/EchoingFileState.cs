@@ -50,6 +50,10 @@ namespace ZentaNor.Client.COM.States
         TooBigForUpload = 16,
         UpdatedOnZentaNor = 17,
         UploadingById = 18,
-        UploadingByIdAndForcedProfiling = 19
+        UploadingByIdAndForcedProfiling = 19,
+        CheckedIn = 20,
+        CheckedOut = Checkout,
+        LinkedToAnotherApplication = 21,
+        SoftLocked = 22
     }
 }

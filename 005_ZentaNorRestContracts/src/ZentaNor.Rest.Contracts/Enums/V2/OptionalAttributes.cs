@@ -374,6 +374,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         ReturnCustomAttributes = 0x8000000000000000 + 58,
         ReturnEmailAttributes = 0x8000000000000000 + 59,
         StorageAssignments = 0x8000000000000000 + 60,
-        SystemWideMetadata = 0x8000000000000000 + 61
+        SystemWideMetadata = 0x8000000000000000 + 61,
+        dlpRules = 0x8000000000000000 + 62,
+        profileAttributes = 0x8000000000000000 + 63,
+        restricted = 0x8000000000000000 + 64
     }
 }

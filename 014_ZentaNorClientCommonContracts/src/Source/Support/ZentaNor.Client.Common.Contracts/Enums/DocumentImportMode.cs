@@ -4,6 +4,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     {
         SingleSession,
         MultipleSessions,
-        Move
+        Move,
+        Simple
     }
 }
