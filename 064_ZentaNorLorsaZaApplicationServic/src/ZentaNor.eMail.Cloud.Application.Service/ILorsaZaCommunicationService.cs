@@ -9,6 +9,10 @@ namespace ZentaNor.LorsaZa.Application.Service
     using System.Collections.Generic;
     using System.ServiceModel;
     using System.Threading.Tasks;
+    using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+    using EchoingServiceFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceFault;
+    using HostInfo = ZentaNor.Client.Common.Contracts.Models.HostInfo;
+    using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
     [ServiceContract]
     public interface ILorsaZaCommunicationService

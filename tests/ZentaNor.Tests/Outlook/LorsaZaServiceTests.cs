@@ -9,6 +9,7 @@ using ZentaNor.LorsaZa.Application.NdPlatformApi;
 using ZentaNor.LorsaZa.Application.Service;
 using ZentaNor.LorsaZa.Common.Enums;
 using ZentaNor.LorsaZa.Common.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 using ZentaNor.LorsaZa.Common.Models.DbCollections;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;

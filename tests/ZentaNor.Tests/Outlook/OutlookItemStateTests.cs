@@ -4,6 +4,7 @@ using Microsoft.Office.Interop.Outlook;
 using Moq;
 using Xunit;
 using ZentaNor.LorsaZa.Common.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 using ZentaNor.LorsaZa.Common.Models.DbCollections;
 using ZentaNor.LorsaZa.OutlookAddIn;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;

@@ -13,6 +13,11 @@ namespace ZentaNor.LorsaZa.AddIn.Dal.LorsaZaService
     using ZentaNor.LorsaZa.Common.Models.ConversationFiling;
     using ZentaNor.LorsaZa.Common.Models.DbCollections;
     using ZentaNor.Rest.Client.DTO;
+    using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+    using EchoingServiceFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceFault;
+    using EchoingServiceRestResponseFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceRestResponseFault;
+    using HostInfo = ZentaNor.Client.Common.Contracts.Models.HostInfo;
+    using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
     [ServiceContract(ConfigurationName = "LorsaZaService.ILorsaZaCommunicationService")]
     public interface ILorsaZaCommunicationService

@@ -8,6 +8,7 @@ using ZentaNor.LorsaZa.Common.Models;
 using ZentaNor.Rest.Client.Exceptions;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using EchoingServiceRestResponseFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceRestResponseFault;
 
 namespace ZentaNor.LorsaZa.AddIn.Dal.ServiceAdapters;
 public abstract class LorsaZaServiceAdapterBase

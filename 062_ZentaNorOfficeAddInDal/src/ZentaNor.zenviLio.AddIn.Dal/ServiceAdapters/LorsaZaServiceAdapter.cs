@@ -10,6 +10,7 @@ namespace ZentaNor.LorsaZa.AddIn.Dal.ServiceAdapters
     using ZentaNor.LorsaZa.Common.Models;
     using ZentaNor.LorsaZa.Common.Models.ConversationFiling;
     using ZentaNor.LorsaZa.Common.Models.DbCollections;
+    using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
 
     public class LorsaZaServiceAdapter : LorsaZaServiceAdapterBase, ILorsaZaServiceAdapter
     {

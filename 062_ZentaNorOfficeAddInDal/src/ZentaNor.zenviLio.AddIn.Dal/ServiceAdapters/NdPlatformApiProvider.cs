@@ -7,6 +7,8 @@ namespace ZentaNor.LorsaZa.AddIn.Dal.ServiceAdapters
     using ZentaNor.LorsaZa.Common.Infrastructure;
     using ZentaNor.LorsaZa.Common.Interfaces;
     using ZentaNor.LorsaZa.Common.Models;
+    using HostInfo = ZentaNor.Client.Common.Contracts.Models.HostInfo;
+    using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
     public class NdPlatformApiProvider : LorsaZaServiceAdapterBase, INdPlatformApiProvider
     {

@@ -11,6 +11,7 @@ using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
 using Unity;
 using CookieContainer = ZentaNor.Client.Common.Infrastructure.CookieContainer;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.Application.NdPlatformApi
 {

@@ -11,6 +11,9 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using ZentaNor.LorsaZa.Common.Models.ConversationFiling;
+using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+using HostInfo = ZentaNor.Client.Common.Contracts.Models.HostInfo;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
 namespace ZentaNor.LorsaZa.Application.Service
 {

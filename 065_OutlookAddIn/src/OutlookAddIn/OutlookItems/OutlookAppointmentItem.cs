@@ -4,6 +4,7 @@ using ZentaNor.LorsaZa.OutlookAddIn.Extensions;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
 using System;
 using Appointment = Microsoft.Office.Interop.Outlook.AppointmentItem;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

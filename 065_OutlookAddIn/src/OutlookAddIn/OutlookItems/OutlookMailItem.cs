@@ -3,6 +3,7 @@ using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.OutlookAddIn.Extensions;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
 using Microsoft.Office.Interop.Outlook;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

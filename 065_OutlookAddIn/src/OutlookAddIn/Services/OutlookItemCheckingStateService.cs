@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

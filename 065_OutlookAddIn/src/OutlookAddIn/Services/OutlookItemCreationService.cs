@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Outlook;
 using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

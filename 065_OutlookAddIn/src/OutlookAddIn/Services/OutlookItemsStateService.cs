@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using ZentaNor.LorsaZa.Common.Interfaces;
 using ZentaNor.LorsaZa.Common.Models.DbCollections;
 using ZentaNor.LorsaZa.OutlookAddIn.Interfaces;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn
 {

@@ -7,14 +7,12 @@ using ZentaNor.LorsaZa.Common.Models.ConversationFiling;
 using ZentaNor.LorsaZa.Common.Models.DbCollections;
 using ZentaNor.Rest.Client;
 using ZentaNor.Rest.Client.DTO;
+using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
+using HostInfo = ZentaNor.Client.Common.Contracts.Models.HostInfo;
+using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 
 namespace ZentaNor.LorsaZa.Common.Interfaces
 {
-    public interface IExceptionLogger
-    {
-        void Log(Exception exception);
-    }
-
     public interface ISecurityProvider
     {
         string GetSha512Hash(string input);

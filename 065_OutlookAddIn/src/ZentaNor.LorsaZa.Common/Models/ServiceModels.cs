@@ -2,8 +2,6 @@
 // the service hand them on as they are; only the members that they read or set are declared.
 namespace ZentaNor.LorsaZa.Common.Models
 {
-    public class StorageItemInfo { }
-
     public class FilingLocation { }
 
     public class SelectionResult { }
@@ -22,13 +20,9 @@ namespace ZentaNor.LorsaZa.Common.Models
 
     public class FileItemResult { }
 
-    public class HostInfo { }
-
     public class FullPathRequest { }
 
     public class FilterConfiguration { }
-
-    public class CabinetInfo { }
 
     public class LocationInfoResponse { }
 
@@ -39,26 +33,6 @@ namespace ZentaNor.LorsaZa.Common.Models
     public class Cabinet
     {
         public string Id { get; set; }
-    }
-
-    /// <summary>
-    /// The fault the LorsaZa application answers when the ZentaNor client (the echoing service) did not serve its request.
-    /// </summary>
-    public class EchoingServiceFault
-    {
-        public string Message { get; set; }
-    }
-
-    /// <summary>
-    /// The fault the LorsaZa application answers when the ZentaNor platform refused a REST request.
-    /// </summary>
-    public class EchoingServiceRestResponseFault
-    {
-        public string Message { get; set; }
-
-        public string Url { get; set; }
-
-        public int StatusCode { get; set; }
     }
 }
 

@@ -4,6 +4,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
+using EchoingServiceRestResponseFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceRestResponseFault;
 
 namespace ZentaNor.LorsaZa.Application.Service
 {

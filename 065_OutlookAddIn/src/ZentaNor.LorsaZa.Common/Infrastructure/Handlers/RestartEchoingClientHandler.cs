@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using ZentaNor.LorsaZa.Common.Models;
+using EchoingServiceFault = ZentaNor.Client.Common.Contracts.Models.EchoingServiceFault;
 
 namespace ZentaNor.LorsaZa.Common.Infrastructure.Handlers
 {

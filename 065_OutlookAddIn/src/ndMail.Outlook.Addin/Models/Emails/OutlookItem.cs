@@ -19,6 +19,7 @@ using ZentaNor.ndMail.Common.ContainerInjection;
 using Exception = System.Exception;
 using Action = System.Action;
 using FileAccess = ZentaNor.LorsaZa.Common.Enums.FileAccess;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.LorsaZa.OutlookAddIn {
     public abstract partial class OutlookItem : IOutlookItem {
