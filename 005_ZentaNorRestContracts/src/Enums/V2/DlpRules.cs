@@ -18,5 +18,6 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
+        MicrosoftOfficeDocumentWriteAuthorization = (1 << 11),
     }
 }

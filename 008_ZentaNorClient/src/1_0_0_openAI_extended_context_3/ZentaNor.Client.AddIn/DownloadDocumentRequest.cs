@@ -22,7 +22,7 @@ namespace ZentaNor.Client.AddIn
 
 		public bool IsCreatedFormIndependentProcess { get; private set; }
 
-		public DownloadDocumentRequest(StorageItemVersionInfo document, ObtainProcessInitializedPlace obtainProcessInitializedPlace, bool isCreatedFormIndependentProcess)
+		public DownloadDocumentRequest(StorageItemVersionInfo document, ObtainProcessInitializedPlace obtainProcessInitializedPlace, bool isCreatedFormIndependentProcess = false)
 		{
 			this.document = document;
 			ObtainDocumentMode = ObtainDocumentMode.Normal;

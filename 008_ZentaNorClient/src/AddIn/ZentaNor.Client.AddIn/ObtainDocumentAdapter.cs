@@ -31,11 +31,11 @@ namespace ZentaNor.Client.AddIn
                 var result = getResult.ToResult<ObtainDocumentResult>();
 
                 return result != null 
-                    ? new DownloadDocumentResult(result.Document.StorageItem.Identifier, result.Document.FileName, 
+                    ? new DownloadDocumentResult(result.Document.Identifier, result.Document.FileName, 
                         result.LocalFileName, result.Document.CabinetId, result.Document.Version, 
                                                 result.Warning == ObtainDocumentWarning.VersionObtainedIsNotTheMostActual,
                                                 result.Warning == ObtainDocumentWarning.OriginalFileSavedHasBeenSent, 
-                                                success: true, null,result.Document.VersionLabel)
+                                                isDownloaded: true, null,result.Document.VersionLabel)
                     : errorResult;
             }
             catch (Exception ex)

@@ -136,7 +136,7 @@ namespace ZentaNor.Client.AddIn.Dal {
         try {
           try {
             ITraceLogCallDecorator.Value.OnEntry(_callInformation);
-            returnValue = CreateEmailWithDocumentsLinksExtendedCore(
+            returnValue = CreateEmailWithDocumentLinksAsync(
               documentLinksInfo,
               hostName,
               userName,
@@ -169,6 +169,7 @@ namespace ZentaNor.Client.AddIn.Dal {
       return returnValue;
     }
 
+#if MULTI_FILE_LINK_OPERATIONS // the client's IEchoingService contract has no multi-file link operations: the client builds the links (CreateEmailWithDocumentsLinksExtendedAsync)
     private async Task CreateEmailWithDocumentsLinksExtendedCore(
       List<DocumentLinkInfo> documentLinksInfo,
       string hostName,
@@ -227,6 +228,7 @@ namespace ZentaNor.Client.AddIn.Dal {
           : Task.FromResult(true);
       });
     }
+#endif
 
     public string GetCurrentUserName()
     {

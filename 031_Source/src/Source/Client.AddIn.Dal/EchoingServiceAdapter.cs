@@ -179,6 +179,9 @@ namespace ZentaNor.Client.AddIn.Dal
             return result;
         }
 
+        private Task CreateEmailWithDocumentsLinksInternal(List<DocumentLinkInfo> documentLinksInfo)
+            => CallServiceAsync(client => client.CreateEmailWithDocumentsLinksAsync(documentLinksInfo));
+
         public Task CreateEmailWithDocumentsLinks(List<DocumentLinkInfo> documentLinksInfo)
         {
             Task result = default(Task);

@@ -43,5 +43,7 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         ObtainNdAttachmentsAndCopyToAttachmentsFolderOnlyRest,
         [EnumMember]
         ObtainNdAttachmentsAndCopyToAttachmentsFolderRest,
+        [EnumMember]
+        Normal,
     }
 }

@@ -11,5 +11,7 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         NotLastOrOfficialVersion,
         DoesNotExist,
         DocumentLoked,
+        VersionObtainedIsNotTheMostActual,
+        OriginalFileSavedHasBeenSent,
     }
 }

@@ -5,6 +5,10 @@ namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
         RasterUseScreenResolution,
         RasterUsePrinterResolution,
         RasterUseSourceResolution,
-        RasterUseCustomResolution
+        RasterUseCustomResolution,
+        ScreenResolution = RasterUseScreenResolution,
+        PrinterResolution = RasterUsePrinterResolution,
+        DrawingResolution = RasterUseSourceResolution,
+        CustomResolution = RasterUseCustomResolution
     }
 }

@@ -3,6 +3,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
     public enum RasterExportResolutionUnits
     {
         RasterPixelsPerInch,
-        RasterPixelsPerCm
+        RasterPixelsPerCm,
+        PixelsPerInch = RasterPixelsPerInch,
+        DotsPerInch = RasterPixelsPerInch,
+        PixelsPerCentimeter = RasterPixelsPerCm
     }
 }

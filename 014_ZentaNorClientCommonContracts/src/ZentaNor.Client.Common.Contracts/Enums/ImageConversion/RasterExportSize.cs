@@ -6,5 +6,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
         RasterFitToPrinterSize,
         RasterFitToSourceSize,
         RasterFitToCustomSize,
+        EmbeddedPagePrintSetupPageSz = RasterFitToScreenSize,
+        ActivePrinterPaperSize = RasterFitToPrinterSize,
+        DrawingSize = RasterFitToSourceSize,
+        CustomSize = RasterFitToCustomSize,
     }
 }

@@ -4,6 +4,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums.ImageConversion
     {
         RasterPixel,
         RasterCm,
-        RasterInch
+        RasterInch,
+        Pixels = RasterPixel,
+        Centimeters = RasterCm,
+        Inches = RasterInch
     }
 }

@@ -9,7 +9,7 @@ namespace ZentaNor.Client.AddIn.Dal
     using ZentaNor.IoC.Interfaces;
     using ZentaNor.IoC.SimpleInjector;
 
-    using SimpleInjector;
+    using global::SimpleInjector;
 
     public class DalModule : BaseSimpleInjectorModule
     {
