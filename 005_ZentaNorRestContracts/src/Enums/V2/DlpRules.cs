@@ -30,5 +30,6 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         ShoInCollab = CollaborationSpaces,
         O365 = OfficeOnline,
         Attach = AttachDocument,
+        MicrosoftOfficeDocumentWriteAuthorization = (1 << 14),
     }
 }

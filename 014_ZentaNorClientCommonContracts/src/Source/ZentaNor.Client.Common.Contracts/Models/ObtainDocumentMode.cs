@@ -55,6 +55,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         OpenReadOnly,
         SelectForNdAttachment_PreviewOnWebViewForm,
         SelectForNdAttachment_WindowsExplorer,
-        SendOriginalAsAttachment
+        SendOriginalAsAttachment,
+        [EnumMember]
+        Normal,
     }
 }

@@ -13,6 +13,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         DocumentLoked,
         CreateAttachmentToVersionOfFileCopyForEdit,
         DocumentIsReadOnly,
-        DocumentLocked
+        DocumentLocked,
+        VersionObtainedIsNotTheMostActual,
+        OriginalFileSavedHasBeenSent,
     }
 }
