@@ -40,7 +40,7 @@ namespace ZentaNor.Client.COM
             }
             else
             {
-                echoingClientFacade.OpenDocument(envelopeId, action);
+                echoingClientFacade.OpenDocument(envelopeId, action, null);
             }
         }
     }

@@ -19,6 +19,8 @@ using System.Windows.Forms;
 using ErrorCode = ZentaNor.NdClick.Contracts.Enums.ErrorCode;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
+using DialogResult = System.Windows.Forms.DialogResult;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 
 namespace ZentaNor.NdClickClient
 {

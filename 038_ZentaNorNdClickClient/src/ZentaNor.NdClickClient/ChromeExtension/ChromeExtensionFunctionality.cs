@@ -6,17 +6,15 @@ using System.Runtime.Remoting.Channels;
 using System.Threading;
 using System.Windows.Forms;
 using ZentaNor.Client.COM.Interfaces;
-using ZentaNor.Client.Common.Contracts.Constants;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using ZentaNor.NdClick.Contracts.Models;
 using ZentaNor.NdClickClient.ChromeExtension.Interfaces;
 using ZentaNor.NdClickClient.Helpers;
-using ZentaNor.NdClickClient.Properties;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.NdClick.Contracts.Enums;
-using ZentaNor.Rest.Contracts.Constants;
+using OperationResult = ZentaNor.Client.COM.ExtensibilityResult;
 
 namespace ZentaNor.NdClickClient.ChromeExtension
 {
@@ -68,14 +66,8 @@ namespace ZentaNor.NdClickClient.ChromeExtension
 
                 NativeMethods.SetForegroundWindow(windowParentHandle);
 
-                documentOpenDialog.OpenReadOnlyPdf(fromEmail: null,
-                    emailMessage: null,
-                    fileExtension: null,
-                    displayDescription: true,
-                    multiSelect: allowMultiSelection,
-                    showAllVersions: true,
-                    forceFulltextIndexing: false,
-                    parentWindow: windowParentHandle);
+                documentOpenDialog.OpenReadOnlyPdf(allowMultiSelection: allowMultiSelection,
+                    parentWindowHandle: windowParentHandle);
 
                 logger.Debug("Opening the IP Court Filing Dialog OpenReadOnlyPdf");
 

@@ -61,5 +61,8 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         [DllImport("user32.dll")]
         public static extern int GetSystemMetrics(SystemMetric smIndex);
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        public static extern uint MsiEnumRelatedProducts(string lpUpgradeCode, uint dwReserved, uint iProductIndex, StringBuilder lpProductBuf);
     }
 }

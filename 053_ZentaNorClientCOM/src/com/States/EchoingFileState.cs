@@ -44,5 +44,7 @@ namespace ZentaNor.Client.COM.States
         Offline = 8,
 
         Checkout = 9,
+
+        Modified = 10,
     }
 }

@@ -16,5 +16,6 @@ public enum SaveFailureReason
     NoEditRights = 3,
     DocumentCheckedOut = 4,
     RenviDexIsOffline = 5,
-    ConnectionIssues = 6
+    ConnectionIssues = 6,
+    NotSet = 7
 }

@@ -1,3 +1,5 @@
+using ConcurrentCollections;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 using DecoratorAddin.Decorators;
 using Microsoft.Office.Core;
 using ZentaNor.Client.COM;
@@ -404,7 +406,7 @@ namespace ZentaNor.Client
                         {
                             ActivateDocumentInAppropriateApplication(result, result.DocumentResult.Result.LocalFileName);
                         }
-                        alreadyOpenedMessages.Remove(key);
+                        alreadyOpenedMessages.TryRemove(key);
                     }
                 }
             }
@@ -444,7 +446,7 @@ namespace ZentaNor.Client
                         ActivateDocumentInAppropriateApplication(result, result.DocumentResult.Result.AttachmentFilePath);
                     }
 
-                    alreadyOpenedMessages.Remove(alreadyOpenedKey);
+                    alreadyOpenedMessages.TryRemove(alreadyOpenedKey);
                 }
             }
             catch (Exception ex)
