@@ -6,7 +6,7 @@ namespace ZentaNor.Client.COM.Models
     [Serializable]
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]
-    [Guid("B6DDE63D-B554-4183-B8F8-8D5E1523DD35")]
+    [Guid("1C48C265-05F3-41CB-A924-EE697142091B")]
     [ProgId("ZentaNor.SaveTargetSelectedEventArg")]
     [ComDefaultInterface(typeof(Interfaces.ISaveTargetSelectedEventArg))]
     public class SaveTargetSelectedEventArg : Interfaces.ISaveTargetSelectedEventArg
@@ -18,12 +18,6 @@ namespace ZentaNor.Client.COM.Models
         }
 
         public string SourceFileName { get; private set; }
-
         public string DestinationFileName { get; private set; }
-
-        public override string ToString()
-        {
-            return $"SourceFileName: {SourceFileName}, DestinationFileName: {DestinationFileName}";
-        }
     }
 }

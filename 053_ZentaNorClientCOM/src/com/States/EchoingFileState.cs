@@ -54,6 +54,7 @@ namespace ZentaNor.Client.COM.States
         CheckedIn = 20,
         CheckedOut = Checkout,
         LinkedToAnotherApplication = 21,
-        SoftLocked = 22
+        SoftLocked = 22,
+        Modified = 23
     }
 }
