@@ -68,7 +68,7 @@ namespace ZentaNor.Client.BusinessLogic
             if(IsAutoUpdateEnabled)
             {
                 checkTimer.Change(TimeSpan.FromSeconds(checkDelay), TimeSpan.FromMinutes(checkInterval));
-                State = AutoUpdateState.Initial;
+                State = AutoUpdateState.NoNewVersion;
             }
             else
             {
@@ -111,7 +111,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public bool HasNewVersion()
         {
-            if(State == AutoUpdateState.Initial || State == AutoUpdateState.UpdateCheckFailed)
+            if(State == AutoUpdateState.NoNewVersion || State == AutoUpdateState.CheckError)
             {
                 CheckNewVersion();
             }
@@ -122,17 +122,17 @@ namespace ZentaNor.Client.BusinessLogic
                 State = State,
             });
 
-            return State == AutoUpdateState.NewVersionAvaiable;
+            return State == AutoUpdateState.NewVersionAvailable;
         }
 
         public void StartDownloadAndInstall()
         {
-            if(State != AutoUpdateState.NewVersionAvaiable)
+            if(State != AutoUpdateState.NewVersionAvailable)
             {
                 return;
             }
 
-            State = AutoUpdateState.Running;
+            State = AutoUpdateState.Downloading;
             globalEvents.Push(new AutoUpdateStatusMessage
             {
                 ShowNotification = true,
@@ -153,7 +153,7 @@ namespace ZentaNor.Client.BusinessLogic
             exceptionLogger.Log(exception, true, false);
 
             State = installerPackageInfo == null
-                ? AutoUpdateState.NewVersionAvaiable
+                ? AutoUpdateState.NewVersionAvailable
                 : CheckNewVersionFromPackageInfo(installerPackageInfo);
 
             globalEvents.Push(new AutoUpdateStatusMessage { ShowNotification = false, State = State });
@@ -161,7 +161,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         private void CheckNewVersion()
         {
-            State = AutoUpdateState.Checking;
+            State = AutoUpdateState.CheckingNewVersion;
 
             try
             {
@@ -171,7 +171,7 @@ namespace ZentaNor.Client.BusinessLogic
             catch(Exception ex)
             {
                 exceptionLogger.Log(ex, true, false);
-                State = AutoUpdateState.UpdateCheckFailed;
+                State = AutoUpdateState.CheckError;
             }
         }
 
@@ -184,19 +184,19 @@ namespace ZentaNor.Client.BusinessLogic
                 Version.TryParse(installerPackageInfo.Version, out serverVersion);
             }
 
-            return serverVersion != null && serverVersion > InstalledVersion ? AutoUpdateState.NewVersionAvaiable : AutoUpdateState.Initial;
+            return serverVersion != null && serverVersion > InstalledVersion ? AutoUpdateState.NewVersionAvailable : AutoUpdateState.NoNewVersion;
         }
 
         private void TimerTick(object s)
         {
             exceptionLogger.Process(() =>
             {
-                if(State == AutoUpdateState.Initial || State == AutoUpdateState.UpdateCheckFailed)
+                if(State == AutoUpdateState.NoNewVersion || State == AutoUpdateState.CheckError)
                 {
                     CheckNewVersion();
                     globalEvents.Push(new AutoUpdateStatusMessage
                     {
-                        ShowNotification = State == AutoUpdateState.NewVersionAvaiable,
+                        ShowNotification = State == AutoUpdateState.NewVersionAvailable,
                         State = State,
                     });
                 }
@@ -226,7 +226,7 @@ namespace ZentaNor.Client.BusinessLogic
                 installerAdapter.Install(installerFilePath, installerPackageInfo, InstallerProcessOnExited, IsAllUsersInstallation);
             }, () =>
             {
-                State = AutoUpdateState.UpdateCheckFailed;
+                State = AutoUpdateState.CheckError;
                 globalEvents.Push(new AutoUpdateStatusMessage
                 {
                     ShowNotification = false,
@@ -242,12 +242,12 @@ namespace ZentaNor.Client.BusinessLogic
             if (process != null)
             {
                 State = process.ExitCode == 0
-                    ? AutoUpdateState.Initial
-                    : AutoUpdateState.UpdateCheckFailed;
+                    ? AutoUpdateState.NoNewVersion
+                    : AutoUpdateState.CheckError;
             }
             else
             {
-                State = AutoUpdateState.UpdateCheckFailed;
+                State = AutoUpdateState.CheckError;
             }
 
             globalEvents.Push(new AutoUpdateStatusMessage { ShowNotification = false, State = State });
