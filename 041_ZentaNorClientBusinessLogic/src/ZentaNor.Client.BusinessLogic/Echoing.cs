@@ -39,6 +39,8 @@ namespace ZentaNor.Client.BusinessLogic
     using Uploading;
     using ConnectionToZentaNorState = ZentaNor.Client.Common.Contracts.Enums.ConnectionToZentaNorState;
     using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
+    using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+    using JournalHelper = ZentaNor.Client.Common.Contracts.Infrastructure.JournalHelper;
 
     public class Echoing : IEchoingProcess, IDisposable
     {
@@ -260,8 +262,8 @@ namespace ZentaNor.Client.BusinessLogic
             if (uploadObject is DocumentUploadObject documentUploadObject)
             {
                 this.PushPendingUploadWarning(
-                    documentUploadObject.FullFileName.GetFileNameWithoutDot(),
-                       documentUploadObject.FullFileName.GetFileExtensionWithoutDot(),
+                    FileNameNormalization.GetFileNameWithoutDot(documentUploadObject.FullFileName),
+                       FileNameNormalization.GetFileExtensionWithoutDot(documentUploadObject.FullFileName),
                        documentUploadObject.Version,
                        documentUploadObject.VersionLabel);
             }
@@ -269,8 +271,8 @@ namespace ZentaNor.Client.BusinessLogic
             {
                 var documentAttachmentUploadObject = uploadObject as DocumentAttachmentUploadObject;
                 this.PushPendingUploadWarning(
-                    documentAttachmentUploadObject.FullFileName.GetFileNameWithoutDot(),
-                       documentAttachmentUploadObject.FullFileName.GetFileExtensionWithoutDot());
+                    FileNameNormalization.GetFileNameWithoutDot(documentAttachmentUploadObject.FullFileName),
+                       FileNameNormalization.GetFileExtensionWithoutDot(documentAttachmentUploadObject.FullFileName));
             }
         }
 
@@ -431,7 +433,7 @@ namespace ZentaNor.Client.BusinessLogic
                             {
                                 Id = args.UploadObject.Id,
                                 Name = Path.GetFileNameWithoutExtension(docName),
-                                Extension = localFileName.GetFileExtensionWithoutDot(),
+                                Extension = FileNameNormalization.GetFileExtensionWithoutDot(localFileName),
                                 IsVersionSpecific = true,
                                 IsTopMostWindow = true,
                                 Message = message,
@@ -449,7 +451,7 @@ namespace ZentaNor.Client.BusinessLogic
                 this.DeleteIfNeeded(operationResult.IsSuccessful, args.UploadObject, localFileName);
                 this.Checkin(
                     localFileName,
-                    this.renviDexHandOffManager.ShouldBeClosedOnCheckIn(localFileName.GetFileExtensionWithoutDot()));
+                    this.renviDexHandOffManager.ShouldBeClosedOnCheckIn(FileNameNormalization.GetFileExtensionWithoutDot(localFileName)));
             }
         }
 
@@ -560,7 +562,7 @@ namespace ZentaNor.Client.BusinessLogic
                     break;
             }
 
-            if (this.renviDexHandOffManager.ShouldBeClosedOnCheckIn(fileFullName.GetFileExtensionWithoutDot()))
+            if (this.renviDexHandOffManager.ShouldBeClosedOnCheckIn(FileNameNormalization.GetFileExtensionWithoutDot(fileFullName)))
             {
                 this.fileCacheManager.ReleaseDocumentAttachment(docAttachment, true);
             }
@@ -607,8 +609,8 @@ namespace ZentaNor.Client.BusinessLogic
                     foreach (DocumentEchoInfo documentEchoInfo in this.dataAdapter.ReadAllWithoutNestedProperties(this.currentUserId, this.uploadingStates))
                     {
                         this.PushPendingUploadWarning(
-                         documentEchoInfo.LocalFileName.GetFileNameWithoutDot(),
-                         documentEchoInfo.LocalFileName.GetFileExtensionWithoutDot(),
+                         FileNameNormalization.GetFileNameWithoutDot(documentEchoInfo.LocalFileName),
+                         FileNameNormalization.GetFileExtensionWithoutDot(documentEchoInfo.LocalFileName),
                          documentEchoInfo.Version,
                          documentEchoInfo.VersionLabel);
                     }
@@ -1442,7 +1444,7 @@ namespace ZentaNor.Client.BusinessLogic
                 return this.zentaNorAdapter.GetDocumentInfo(
                     id,
                     version,
-                    optionalAttribute:
+                    optionalAttributes:
                     OptionalAttributesHolder.AddAttributesToCheckDeletedDocumentOrVersion(
                         attributes,
                         checkDocumentOrVersionIsDeleted),

@@ -16,6 +16,8 @@ using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
 using IZentaNorAdapter = ZentaNor.Client.Common.Contracts.Interfaces.IZentaNorAdapter;
 using IEchoingDataAdapter = ZentaNor.Client.Common.Contracts.Interfaces.IEchoingDataAdapter;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+using JournalHelper = ZentaNor.Client.Common.Contracts.Infrastructure.JournalHelper;
 
 namespace ZentaNor.Client.BusinessLogic.Uploading
 {

@@ -18,6 +18,7 @@ using LocalModels = ZentaNor.Client.Common.Contracts.Models;
 using RestEnums = ZentaNor.Rest.Contracts.Enums;
 using RestHelpers = ZentaNor.Rest.Infrastructure.Helpers;
 using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
+using SearchRequest = ZentaNor.Rest.Contracts.Models.V2.SearchRequest;
 
 namespace ZentaNor.Client.BusinessLogic
 {

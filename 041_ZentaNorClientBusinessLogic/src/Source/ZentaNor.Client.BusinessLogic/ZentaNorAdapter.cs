@@ -31,6 +31,7 @@ using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
 using StorageItemType = ZentaNor.Client.Common.Contracts.Models.StorageItemType;
 using NdDirectoryMetadata = ZentaNor.Client.Common.Contracts.Models.NdDirectoryMetadata;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using LookupItem = ZentaNor.Client.Common.Contracts.Models.LookupItem;
 
 namespace ZentaNor.Client.BusinessLogic
 {

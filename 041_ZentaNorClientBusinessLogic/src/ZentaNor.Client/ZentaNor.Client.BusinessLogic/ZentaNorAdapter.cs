@@ -20,6 +20,7 @@ using ZentaNor.Rest.Infrastructure.Enums;
 using ZentaNor.Rest.Infrastructure.Helpers.Interfaces;
 
 using ZentaNor.Rest.V2.Parameters;
+using SearchRequest = ZentaNor.Rest.Contracts.Models.V2.SearchRequest;
 
 
 namespace ZentaNor.Client.BusinessLogic

@@ -239,7 +239,7 @@ namespace ZentaNor.Client.BusinessLogic
         }
 
         [BypassOfflineMode]
-        public OperationResult<NdUserInfo> GetUserInfo(string id)
+        public OperationResult<NdUserInfo> GetUserInfo(string id = null)
         {
             return restApiFacade.V1.User.GetUserInfo(id);
         }

@@ -114,7 +114,7 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         OperationResult<StorageItemInfo> Checkout(string id, bool addToRecent, int version, string currentUser);
         OperationResult<List<StorageItemInfo>> GetRecentWorkspaces(string cabinetId);
         OperationResult<List<StorageItemInfo>> GetFavoriteWorkspaces(string cabinetId);
-        OperationResult<NdUserInfo> GetUserInfo(string id);
+        OperationResult<NdUserInfo> GetUserInfo(string id = null);
 
         OperationResult<NdDirectoryMetadata> GetProfileAttributes(string id, StorageItemType storageItemType, bool loadDefaultings = false);
         OperationResult<NdDirectoryMetadata> GetEmailProfileAttributes(string id, StorageItemType storageItemType, bool loadDefaultings = false);
@@ -201,7 +201,7 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         OperationResult<Tuple<List<DocumentInfo>, string>> GetPredictedLocalCachingDocuments(string operationId = null);
         OperationResult<LocationsTree> GetDocumentLocationsTree(string id);
         OperationResult LinkDocuments(string documentId, IEnumerable<string> documentsForLinking);
-        OperationResult<ContainerPermission> GetUserPermission(string userId, string containerId, string operationId);
+        OperationResult<ContainerPermission> GetUserPermission(string userId, string containerId, string operationId = null);
         OperationResult<HomePageLayout> GetHomePageLayout(string userId, string operationId = null, bool clearCache = false);
         OperationResult<HomePageSectionInfo> GetHomePageSectionInfo(string userId, string sectionName, string operationId = null, List<OptionalAttributes> optionalAttributes = null, bool clearCache = false);
         OperationResult AddFavorites(string envelopeId, string userId = null, string category = null, string insertAfter = null, int? insertAt = null, string operationId = null);

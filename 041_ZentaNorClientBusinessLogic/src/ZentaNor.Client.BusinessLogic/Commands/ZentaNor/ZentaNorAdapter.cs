@@ -24,7 +24,7 @@ namespace ZentaNor.Client.BusinessLogic
     using Common.Contracts.Models;
     using Common.Properties;
 
-    //TMPusing static ZentaNor.Rest.Contracts.Constants.ApplicationConstants;
+    using static ZentaNor.Rest.Contracts.Constants.ApplicationConstants;
 
     public partial class ZentaNorAdapter : IZentaNorAdapter, ICacheControl
     {

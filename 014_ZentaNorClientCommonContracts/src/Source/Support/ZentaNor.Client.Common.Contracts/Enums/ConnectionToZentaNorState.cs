@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         LoggedOut,
         Connected,
         Disconnected,
-        ConnectionNotEstablished
+        ConnectionNotEstablished,
+        NoInternet
     }
 }

@@ -268,7 +268,7 @@ namespace ZentaNor.Client.BusinessLogic
             InvalidateDocumentInfoFromCache(id);
         }
 
-        public OperationResult<ContainerPermission> GetUserPermission(string userId, string containerId, string operationId)
+        public OperationResult<ContainerPermission> GetUserPermission(string userId, string containerId, string operationId = null)
         {
             var cancellationToken = ObtainCancellationToken(operationId);
 
