@@ -5,5 +5,5 @@ public enum OpenAction
     Edit,
     View,
     Print,
-    Open,
+    Open
 }

@@ -44,9 +44,9 @@ namespace ZentaNor.Client.COM.States
         Offline = 8,
 
         Checkout = 9,
-        CheckedIn = 10,
+        CheckedIn = 17,
         CheckedOut = Checkout,
-        LinkedToAnotherApplication = 11,
-        SoftLocked = 12,
+        LinkedToAnotherApplication = 18,
+        SoftLocked = 19,
     }
 }

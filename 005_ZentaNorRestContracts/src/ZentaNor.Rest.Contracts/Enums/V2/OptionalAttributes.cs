@@ -356,8 +356,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         Cabinets_DefaultCabinetSaveDisabled = 0x8000000000000000 + 40,
         MyRepositories_LegalHold = 0x8000000000000000 + 41,
         MyRepositories_Options2 = 0x8000000000000000 + 42,
-        dlpRules = 0x8000000000000000 + 43,
-        profileAttributes = 0x8000000000000000 + 44,
-        restricted = 0x8000000000000000 + 45
+        dlpRules = 0x8000000000000000 + 62,
+        profileAttributes = 0x8000000000000000 + 63,
+        restricted = 0x8000000000000000 + 64
     }
 }

@@ -44,8 +44,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
     Repository = 1 << 18,
 
     NoAccess = -1,
-
-    SubWorkspace = 1 << 19
+    SubWorkspace = 1 << 30
   }
 
   public static class StorageItemTypeHelper
