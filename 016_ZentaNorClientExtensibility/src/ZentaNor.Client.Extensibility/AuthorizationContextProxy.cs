@@ -14,7 +14,6 @@ using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Extensibility.Helpers;
-using ZentaNor.Client.Extensions;
 using ZentaNor.Client.Presentation;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
