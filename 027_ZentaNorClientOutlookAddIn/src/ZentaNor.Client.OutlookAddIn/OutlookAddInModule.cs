@@ -13,9 +13,12 @@ using ZentaNor.EmailManagement.FilingIndicator;
 using ZentaNor.EmailManagement.OutlookUtilities;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
+using IOutlookWrapper = ZentaNor.Client.OutlookAddIn.Interfaces.IOutlookWrapper;
 
 namespace ZentaNor.Client.OutlookAddIn
 {
+    using SimpleInjector = global::SimpleInjector;
+
     public class OutlookAddInModule :
         BaseSimpleInjectorModule
     {

@@ -82,7 +82,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
         {
             var path = string.Format(Resources.RecentSuggestiveLocationSuperTip,
                 string.IsNullOrEmpty(suggestiveLocation.Path) ? Resources.PathUnavailableToolTip : PathGeneratorHelper.RemovePathElements(suggestiveLocation.Path, 1, true, true));
-            if (retainProfileAttributeMode != RetainProfileAttributeMode.None && suggestiveLocation.DoProfileAttributeValuesExist)
+            if (retainProfileAttributeMode != RetainProfileAttributeMode.DoNotRetain && suggestiveLocation.DoProfileAttributeValuesExist)
             {
                 return path + Environment.NewLine + Environment.NewLine + GetRetainedProfileAttributesValue(suggestiveLocation.ProfileAttributeValues);
             }

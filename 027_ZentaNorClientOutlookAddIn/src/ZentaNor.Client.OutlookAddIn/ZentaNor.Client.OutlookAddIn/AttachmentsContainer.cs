@@ -87,8 +87,8 @@ namespace ZentaNor.Client.OutlookAddIn
 
         private void InvalidateAttachmentOperationButtons()
         {
-            Globals.ThisAddIn.InvalidateControl(RibbonIds.EditAttachments);
-            Globals.ThisAddIn.InvalidateControl(RibbonIds.ZipAttachments);
+            Globals.ThisAddIn.InvalidateControl(RibbonControlsIds.BUTTON_EDIT_ATTACHMENTS);
+            Globals.ThisAddIn.InvalidateControl(RibbonControlsIds.BUTTON_ZIP_ATTACHMENTS);
         }
 
         private void AttachmentAdded(Attachment attachment)

@@ -17,6 +17,7 @@ namespace ZentaNor.Client.OutlookAddIn
 		private readonly IDecryptedEmailsManager decryptedEmailsManager;
 		private readonly IExceptionLogger exceptionLogger;
 		private readonly IMarshalWrapper marshalWrapper;
+		private readonly IOutlookUtilities outlookUtilities;
 		private readonly IOutlookDataHelper outlookDataHelper;
 		private readonly IEchoingServiceAdapter echoingServiceAdapter;
 		private readonly IEmailHelper emailHelper;
@@ -311,7 +312,7 @@ namespace ZentaNor.Client.OutlookAddIn
 		private T ExecuteOnDecryptedCopy<T>(Func<MailItem, T> function)
 		{
 			var ol = outlookDataHelper.GetOutlookApplicationSession();
-			MailItem outlookObject = decryptedEmailsManager.GetDecryptedEmailCopy(entryId);
+			MailItem outlookObject = (MailItem)decryptedEmailsManager.GetDecryptedEmailCopy(entryId);
 
 			try
 			{
