@@ -12,6 +12,7 @@ using ZentaNor.Client.OutlookAddIn.Helpers;
 using ZentaNor.Client.OutlookAddIn.Messages;
 using ZentaNor.Rest.Contracts.Enums.V1;
 using ProfileAttribute = ZentaNor.EmailManagement.Communication.FilingNotification.ProfileAttribute;
+using EmailMetadata = ZentaNor.EmailManagement.Communication.FilingNotification.EmailMetadata;
 
 namespace ZentaNor.Client.OutlookAddIn
 {
