@@ -38,5 +38,23 @@ namespace ZentaNor.Client.COM.States
         /// document in read only mode
         /// </summary>
         Downloading = 6,
+        ReadOnly = 7,
+        Offline = 8,
+        Checkout = 9,
+        Checkedout = 10,
+        DeletedFromZentaNor = 11,
+        DeletedLocally = 12,
+        NotActual = 13,
+        ObtainedForNonEditing = 14,
+        OnHold = 15,
+        TooBigForUpload = 16,
+        UpdatedOnZentaNor = 17,
+        UploadingById = 18,
+        UploadingByIdAndForcedProfiling = 19,
+        CheckedIn = 20,
+        CheckedOut = Checkout,
+        LinkedToAnotherApplication = 21,
+        SoftLocked = 22,
+        Modified = 23
     }
 }

@@ -11,6 +11,9 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         NotLastOrOfficialVersion,
         DoesNotExist,
         DocumentLoked,
+        CreateAttachmentToVersionOfFileCopyForEdit,
+        DocumentIsReadOnly,
+        DocumentLocked,
         VersionObtainedIsNotTheMostActual,
         OriginalFileSavedHasBeenSent,
     }

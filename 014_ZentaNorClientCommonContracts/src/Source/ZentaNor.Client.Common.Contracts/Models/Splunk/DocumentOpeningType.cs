@@ -54,6 +54,7 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         OpenDocumentWarningDialog,
         [EnumMember]
         Print,
+        ZentaNorClickLocalClientFacade,
         [EnumMember]
         WordCompareDialog,
     }
@@ -62,5 +63,6 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
     {
         Document,
         Attachment,
+        Original
     }
 }
