@@ -51,7 +51,7 @@ namespace ZentaNor.Client.AddIn.IoC
 					RegistrationsFactory.TypeRegistration<INdMetadataAggregator, NdMetadataAggregator>(),
 					RegistrationsFactory.TypeRegistration<IRenviDexAddInUtilities4, RenviDexAddInUtilities6>(),
 					RegistrationsFactory.TypeRegistration<IPredefinedSaveOptionsHelper, PredefinedSaveOptionsHelper>( global::SimpleInjector.Lifestyle.Singleton ),
-					RegistrationsFactory.InstanceRegistration<CommandExecutorHelper>( new CommandExecutorHelper( container ) { CommandMapping = AfterSaveCommandsLogic.CommandMapping.Mapping }, SimpleInjector.Lifestyle.Singleton ),
+					RegistrationsFactory.InstanceRegistration<CommandExecutorHelper>( new CommandExecutorHelper( container ) { CommandMapping = AfterSaveCommandsLogic.CommandMapping.Mapping }, global::SimpleInjector.Lifestyle.Singleton ),
 					RegistrationsFactory.TypeRegistration( typeof( BaseCommandExecutor<> ), typeof( BaseCommandExecutor<> ) ),
 					RegistrationsFactory.TypeRegistration<ApiCheckinDocumentCommand>( global::SimpleInjector.Lifestyle.Transient ),
 					RegistrationsFactory.TypeRegistration<ApiPopulateSaveFailedResultCommand>( global::SimpleInjector.Lifestyle.Transient ),
@@ -79,7 +79,7 @@ namespace ZentaNor.Client.AddIn.IoC
 					RegistrationsFactory.TypeRegistration <Common.Contracts.Interfaces.IDocumentSaveProcessesManager, DocumentSaveProcessesManager>(Lifestyle.Singleton),
 					RegistrationsFactory.TypeRegistration <Common.Contracts.Interfaces.IUnsavedChangesEventsHelper, UnsavedChangesEventsHelper>(Lifestyle.Singleton),
 					RegistrationsFactory.TypeRegistration <IRenviDexAddInUtilitiesImpl6, RenviDexAddInUtilitiesImpl6>(),
-					RegistrationsFactory.TypeRegistration <IOfflineModeManager, OfflineModeManager>(Lifestyle.Singleton),
+					RegistrationsFactory.TypeRegistration <IOfflineModeManager, BusinessLogic.OfflineModeManager>(Lifestyle.Singleton),
 					RegistrationsFactory.TypeRegistration <FileNameFormatTemplateHelper>(Lifestyle.Singleton )
 			};
 		}
