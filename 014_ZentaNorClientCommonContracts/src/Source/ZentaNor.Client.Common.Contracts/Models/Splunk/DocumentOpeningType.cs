@@ -54,7 +54,9 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         OpenDocumentWarningDialog,
         [EnumMember]
         Print,
-        ZentaNorClickLocalClientFacade
+        ZentaNorClickLocalClientFacade,
+        [EnumMember]
+        WordCompareDialog,
     }
 
     public enum BackupFileType
