@@ -16,7 +16,6 @@ using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Client.Presentation.ViewModels;
-using ZentaNor.IoC.Infrastructure;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.NdClick.Contracts.Interfaces;
 
