@@ -11,7 +11,7 @@ namespace ZentaNor.Client.Extensibility
 	/// a dialog view model gets the command that closes the window with its result, and the window lets the view model go
 	/// when the wrapper is disposed.
 	/// </summary>
-	internal class DialogWrapper<T> : IDisposable where T : Window
+	public class DialogWrapper<T> : IDisposable where T : Window
 	{
 		private readonly T window;
 		private IDialogViewModel dialogViewModel;

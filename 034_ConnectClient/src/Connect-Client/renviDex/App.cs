@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Extensibility;
 using ZentaNor.Client.Presentation.Interfaces;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.Views;
@@ -41,7 +42,6 @@ namespace ZentaNor.Client
 				}
 
 				var window = Activator.CreateInstance<T>();
-				window.DataContext = viewModel;
 				if (parentWindowHandle.HasValue)
 				{
 					new WindowInteropHelper(window).Owner = parentWindowHandle.Value;
@@ -50,7 +50,10 @@ namespace ZentaNor.Client
 				activeDialogs.Add(window);
 				try
 				{
-					return window.ShowDialog();
+					using (var dialogWrapper = new DialogWrapper<T>(window, Container))
+					{
+						return dialogWrapper.ShowDialog(viewModel);
+					}
 				}
 				finally
 				{
