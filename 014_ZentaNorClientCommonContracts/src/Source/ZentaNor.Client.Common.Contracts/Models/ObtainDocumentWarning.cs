@@ -11,5 +11,10 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         NotLastOrOfficialVersion,
         DoesNotExist,
         DocumentLoked,
+        CreateAttachmentToVersionOfFileCopyForEdit,
+        DocumentIsReadOnly,
+        DocumentLocked,
+        VersionObtainedIsNotTheMostActual,
+        OriginalFileSavedHasBeenSent,
     }
 }
