@@ -156,7 +156,7 @@ public class AdvancedSearchParametersViewModel : ViewModelReactiveObject, System
         }
             
         var dataRangeCriterias = this.ProfileAttributes
-            .Where(i => i.Model.Definition.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.DATE)
+            .Where(i => i.Model.Definition.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.Date)
             .Select(i => i.DateRangeViewModel)
             .ToList();
 
@@ -250,7 +250,7 @@ public class AdvancedSearchParametersViewModel : ViewModelReactiveObject, System
         foreach (var profileAttribute in attributes.Where(x => !string.IsNullOrEmpty(x.Value)))
         {
             var profileViewModel = this.ProfileAttributes.SingleOrDefault(x => x.Model.Id == profileAttribute.Key);
-            if (profileViewModel.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.DATE)
+            if (profileViewModel.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.Date)
             {
                 profileViewModel.DateRangeViewModel.Value = profileAttribute.Value;
             }
@@ -316,7 +316,7 @@ public class AdvancedSearchParametersViewModel : ViewModelReactiveObject, System
         {
             attribute.AttributeValue = string.Empty;
             attribute.IsApplied = false;
-            if (attribute.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.DATE)
+            if (attribute.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.Date)
             {
                 attribute.DateRangeViewModel.ClearValueData();
             }

@@ -18,5 +18,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
+        ExportOutsideTheRepository = (1 << 11),
+        RightsChange = (1 << 12),
+        PMAttributeWithDlpRuleAdd = (1 << 13)
     }
 }

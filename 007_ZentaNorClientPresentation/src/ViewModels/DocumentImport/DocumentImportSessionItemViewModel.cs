@@ -121,7 +121,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 importSession.TotalNumberOfFolders, importSession.DestinationName, importSession.QueuedDateUtc.Value.ToLocalTime().ToString("g"));
             SessionState = GetDocumentImportSessionInitialStatus(importSession);
             _totalFilesCount = importSession.TotalNumberOfFiles;
-            IsSessionCancelationIncomplete = importSession.SessionState == ImportSessionState.WaitingToCancelSent;
+            IsSessionCancelationIncomplete = importSession.SessionState == ImportSessionState.Canceling;
 
             if (_sessionState == DocumentImportSessionItemState.Completed)
             {
@@ -182,11 +182,11 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
         {
             switch (importSession.SessionState)
             {
-                case ImportSessionState.Queued:
-                case ImportSessionState.WaitingForProcessing:
+                case ImportSessionState.ReadyToUpload:
+                case ImportSessionState.Uploading:
                     return DocumentImportSessionItemState.PendingUpload;
-                case ImportSessionState.WaitingToCancelSent:
-                case ImportSessionState.InProcess:
+                case ImportSessionState.Canceling:
+                case ImportSessionState.Finalizing:
                     return DocumentImportSessionItemState.UploadFinalizing;
                 case ImportSessionState.Completed:
                     return DocumentImportSessionItemState.Completed;

@@ -212,10 +212,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 exceptionLogger);
 
             var connectionRestoredNotification = connectionMonitor.ConnectionStateChangedObservable
-                .Where(state => state == ConnectionToZentaNorState.ConnectionRestored);
+                .Where(state => state == ConnectionToZentaNorState.Connected);
 
             var connectionLostNotification = connectionMonitor.ConnectionStateChangedObservable
-                .Where(state => state == ConnectionToZentaNorState.ConnectionLost);
+                .Where(state => state == ConnectionToZentaNorState.Disconnected);
 
             connectionLostNotification
                 .Sample(connectionRestoredNotification)
@@ -256,7 +256,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, showUploadSuccessfulNotifications), exceptionLogger);
 
             globalEvents.Of<DocumentStatusMessage>()
-                .Where(message => message.Model?.Status == NotificationStatus.CheckedIn)
+                .Where(message => message.Model?.Status == NotificationStatus.CheckinSuccessful)
                 .Select(message => message.Model)
                 .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, showCheckInNotifications), exceptionLogger);
 
@@ -265,7 +265,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(message => ProcessDocumentAttachmentUploadStartMessage(message), exceptionLogger);
 
             this.globalEvents.Of<UploadDocumentAttachmentMessage>()
-                .Where(message => message.SaveStatus == SaveStatus.Successful || message.SaveStatus == SaveStatus.Failed)
+                .Where(message => message.SaveStatus == SaveStatus.Uploaded || message.SaveStatus == SaveStatus.Failed)
                 .SubscribeUISafe(message => ProcessDocumentAttachmentUploadFinishedMessage(message), exceptionLogger);
 
             globalEvents.Of<PushDocumentImportFinishedNotificationMessage>()
@@ -422,7 +422,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             FindAndRemoveUploadingStatus(uploadingDocumentAttachmentStatuses, () => uploadingDocumentAttachmentStatuses.FirstOrDefault(i => message.FullFilePath.Equals(i.FullFilePath, StringComparison.OrdinalIgnoreCase)));
 
-            if (message.SaveStatus == SaveStatus.Successful && showUploadSuccessfulNotifications)
+            if (message.SaveStatus == SaveStatus.Uploaded && showUploadSuccessfulNotifications)
             {
                 this.notifyIconAdapter.ShowDocumentAttachmentStatus(message.DocumentAttachmentName, message.SaveStatus);
             }
@@ -495,7 +495,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             switch (message.State)
             {
-                case AutoUpdateState.NewVerionAvailable:
+                case AutoUpdateState.NewVersionAvailable:
                     caption = Resources.NewVersionOfRenviDexIsAvailableCaption;
                     showNotification = this.autoUpdateManager.ShowNewVersionAvaliableNotification;
                     break;

@@ -70,7 +70,7 @@ namespace ZentaNor.Client.Presentation.Helpers
 
         public static string GetParentCollabSpaceId(INdFileExplorerAdapter ndFileExplorerAdapter, StorageItemInfo storageItem)
         {
-            if (storageItem.ItemType == StorageItemType.CollabSpace)
+            if (storageItem.ItemType == StorageItemType.CollaborationSpace)
             {
                 return storageItem.Id;
             }
@@ -135,7 +135,7 @@ namespace ZentaNor.Client.Presentation.Helpers
                 return null;
             }
 
-            return containers.FirstOrDefault(i => i.Type == ContainerType.CollabSpace)?.Id;
+            return containers.FirstOrDefault(i => i.Type == ContainerType.CollaborationSpace)?.Id;
         }
 
         private static string GetContainersCollabSpaceId(INdFileExplorerAdapter ndFileExplorerAdapter, StorageItemInfo containerItem)
@@ -147,7 +147,7 @@ namespace ZentaNor.Client.Presentation.Helpers
                 return null;
             }
 
-            return path.FirstOrDefault(i => i.Type == StorageItemType.CollabSpace)?.Id;
+            return path.FirstOrDefault(i => i.Type == StorageItemType.CollaborationSpace)?.Id;
         }
 
         #endregion

@@ -30,7 +30,7 @@ namespace ZentaNor.Client.Presentation.Helpers
         /// <returns>Null if user clicks cancel so we can abort operation, false if we need to retry, true if all valid</returns>
         public bool? CheckAndPrompt(IEnumerable<ProfileAttribute> attributes)
         {
-            IEnumerable<string> emptyAttributeNames = attributes?.Where(a => a.CheckRequired() == ProfileRequiredCheckResult.Fail)
+            IEnumerable<string> emptyAttributeNames = attributes?.Where(a => a.CheckRequired() == ProfileRequiredCheckResult.Failed)
                                                                  .Select(a => a.Definition.Name);
 
             if (emptyAttributeNames?.Any() == true)
@@ -55,7 +55,7 @@ namespace ZentaNor.Client.Presentation.Helpers
             List<string> allEmptyAttributeNames = new List<string>();
             foreach (KeyValuePair<TLocation, IEnumerable<ProfileAttribute>> locationAttributes in locationsAttributes)
             {
-                IEnumerable<ProfileAttribute> invalidAttributes = locationAttributes.Value.Where(a => a.CheckRequired() == ProfileRequiredCheckResult.Fail);
+                IEnumerable<ProfileAttribute> invalidAttributes = locationAttributes.Value.Where(a => a.CheckRequired() == ProfileRequiredCheckResult.Failed);
                 if (invalidAttributes.Any())
                 {
                     invalidLocations.Add(locationAttributes.Key);

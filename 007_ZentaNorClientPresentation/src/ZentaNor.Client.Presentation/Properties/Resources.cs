@@ -15,6 +15,13 @@ namespace ZentaNor.Client.Presentation.Properties
 
         public static ResourceManager ResourceManager { get; } = new PropertyResourceManager();
 
+        public static string AccessLevelCabinetDefault => "Cabinet default";
+        public static string AccessLevelNoAccess => "No access";
+        public static string AccessLevelV => "View";
+        public static string AccessLevelVE => "View, Edit";
+        public static string AccessLevelVES => "View, Edit, Share";
+        public static string AccessLevelVESA => "View, Edit, Share, Administer";
+        public static string AccessLevelVS => "View, Share";
         public static string ActiveXLoginMessage => "Please log in to ZentaNor.";
         public static string AdaptiveColorReductionText => "Adaptive color reduction";
         public static string AddFavoriteWorkspace => "Add favorite workspace";
@@ -312,6 +319,7 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string PathsHasBeenCopied => "The paths have been copied to the clipboard.";
         public static string PendingForUploadStatus => "Pending for upload status";
         public static string PendingForUploadStatusFormat => "{0} items pending for upload";
+        public static string PermissionRightsFormat => "{0}: {1}";
         public static string PixelSizeUnitText => "pixel";
         public static string PixelsPerCmResolutionUnitText => "pixels/cm";
         public static string PixelsPerInchResolutionUnitText => "pixels/inch";

@@ -149,8 +149,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     return modifyAccessHelper.ShowModifyAccessDialog(
                         cabinetInfoOperation.Result.Id,
                         containerInfo,
-                        lowLevelSecurityTemplate,
-                        folderId: null)
+                        lowLevelSecurityTemplate)
                     .Select(result => new
                     {
                         cabinetId = cabinetInfoOperation.Result.Id,
@@ -178,10 +177,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             this.containerInfo = containerInfo;
             IsProfileDetailsMenuItemVisible = containerInfo.ItemType == StorageItemType.Folder ||
-                                              containerInfo.ItemType == StorageItemType.NamedSearch ||
+                                              containerInfo.ItemType == StorageItemType.SavedSearch ||
                                               containerInfo.ItemType == StorageItemType.ExchangeFolder;
             IsRenameMenuItemVisible = containerInfo.ItemType == StorageItemType.Folder ||
-                                      containerInfo.ItemType == StorageItemType.NamedSearch;
+                                      containerInfo.ItemType == StorageItemType.SavedSearch;
             IsModifyAccessMenuItemVisible = containerInfo.ItemType != StorageItemType.MicrosoftExchange &&
                                             containerInfo.ItemType != StorageItemType.Service &&
                                             containerInfo.ItemType != StorageItemType.Library;

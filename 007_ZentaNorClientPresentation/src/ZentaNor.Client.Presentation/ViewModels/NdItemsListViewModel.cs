@@ -84,7 +84,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var repositoryId = PopulatedDirectory.GetParentRepository()?.Id;
             var dlpResult = dlpRuleChecker.CheckRule(
                 documents.Select(item => new EnvelopeIdDescription { StringRepresentation = item.Model.Id, VersionNumber = item.Model.Version }),
-                DlpRules.Printing, repositoryId).ToResult();
+                DlpRules.PrintDocument, repositoryId).ToResult();
 
             if (!dlpResult.PassedDocuments.Any())
             {

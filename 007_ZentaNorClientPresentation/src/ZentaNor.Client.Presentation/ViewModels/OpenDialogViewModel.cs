@@ -345,7 +345,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         /// </summary>
         private void OpenLocaly()
         {
-            CloseDialog(DialogResult.OpenFileDialog);
+            CloseDialog(DialogResult.OpenLocalFileDialog);
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         /// </summary>
         private void OpenWebBrowser()
         {
-            CloseDialog(DialogResult.OpenWebBrowser);
+            CloseDialog(DialogResult.GotoWebApplication);
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private readonly DialogResult[] dialogResultsForSaveTreeState =
             {
-                DialogResult.OK,
+                DialogResult.Ok,
                 DialogResult.FilenameInMemory
             };
     }

@@ -105,7 +105,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         }
 
         /// <summary> Splits separated by the "OR" substring into separate values. It takes into account the "Description" containing  "OR" separation.</summary>
-        public static List<string> DivideToValuesForSearch(string initialAttributeValue)
+        public static List<string> DivideToValuesForSearch(this string initialAttributeValue)
         {
             return GetDividedValues(initialAttributeValue, AttributeSearchValuesSeparator, false);
         }
@@ -164,7 +164,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         }
 
         /// <summary> Removes curly brackets from the start and end of the specified value.</summary>
-        public static string TrimBrackets(string value)
+        public static string TrimBrackets(this string value)
         {
             if (value.TrimStart().StartsWith(OpeningCurlyBrace) && value.TrimEnd().EndsWith(ClosingCurlyBrace))
             {
@@ -175,7 +175,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         }
 
         /// <summary> Removes semicolon from the end of the value.</summary>
-        public static string TrimSemicolons(string value)
+        public static string TrimSemicolons(this string value)
         {
             return value.TrimEnd(AttributeValuesSeparator);
         }

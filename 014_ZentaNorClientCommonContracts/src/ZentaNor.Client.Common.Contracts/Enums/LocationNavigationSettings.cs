@@ -12,6 +12,18 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         SuggestedLocation,
         PersonalBin,
         PersonalCabinet,
-        PersonalWorkspaceCabinet
+        PersonalWorkspaceCabinet,
+        ContainerId,
+        Default,
+        NavigateToCabinetOrSearch,
+        NavigateToCabinetRoot,
+        DiscussionRooms,
+        MyRecentWorkspaces,
+        PrecedentLib,
+        OpenToWorkspaceCabinet,
+        SaveToWorkspaceCabinet,
+        FolderPath,
+        FromLastUsed,
+        SuggestedLocations
     }
 }

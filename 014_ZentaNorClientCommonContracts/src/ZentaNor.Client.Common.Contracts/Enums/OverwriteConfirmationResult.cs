@@ -5,6 +5,11 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         New,
         Replace,
         Cancel,
-        NewForceFoldering
+        NewForceFoldering,
+        SelectOtherLocation,
+        AsCopy,
+        AsNewFile,
+        AsType,
+        WorkspaceRelated
     }
 }

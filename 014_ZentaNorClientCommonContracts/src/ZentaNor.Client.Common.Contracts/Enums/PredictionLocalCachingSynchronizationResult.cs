@@ -4,6 +4,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     {
         None,
         Successful,
-        Error
+        Error,
+        Unknown
     }
 }

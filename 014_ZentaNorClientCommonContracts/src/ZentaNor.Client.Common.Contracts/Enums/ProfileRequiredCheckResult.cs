@@ -4,6 +4,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     {
         None,
         PromptIfEmpty,
-        Required
+        Required,
+        MissingRequired,
+        Failed
     }
 }

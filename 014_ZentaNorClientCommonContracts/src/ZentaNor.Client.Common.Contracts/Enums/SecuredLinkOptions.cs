@@ -9,6 +9,9 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Notify = 1,
         AllowDownload = 2,
         AlwaysOfficial = 4,
-        Send = 8
+        Send = 8,
+        CreateWatermark = 16,
+        ForceDocumentLink = 32,
+        SendCopyToMe = 64
     }
 }

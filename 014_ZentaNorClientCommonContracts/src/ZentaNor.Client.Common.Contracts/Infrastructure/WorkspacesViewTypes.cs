@@ -3,6 +3,8 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
     public enum WorkspacesViewTypes
     {
         SummaryView,
-        ListView
+        ListView,
+        Details,
+        Inbox
     }
 }

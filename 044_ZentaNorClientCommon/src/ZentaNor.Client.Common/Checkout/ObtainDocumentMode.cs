@@ -14,5 +14,6 @@ namespace ZentaNor.Client.Common.Models
         ReadOnlyAttachment,
         CreateAttachmentFromNdAttachment,
         CreatePdfAttachmentFromNdAttachment,
+        OpenReadOnly
     }
 }

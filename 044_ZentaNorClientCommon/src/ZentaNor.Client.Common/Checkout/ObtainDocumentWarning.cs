@@ -8,6 +8,8 @@ namespace ZentaNor.Client.Common.Models
         Signed,
         Downloading,
         VersionCreationFailed,
-        NotLastOrOfficialVersion
+        NotLastOrOfficialVersion,
+        AlreadyOpen,
+        OpenedReadOnly
     }
 }

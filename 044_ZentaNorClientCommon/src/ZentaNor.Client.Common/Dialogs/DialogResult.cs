@@ -8,6 +8,9 @@ namespace ZentaNor.Client.Common.Models
         AdvancedSearch = 3,
         ReadOnly = 4,
         Print = 5,
-        OpenAsNewVersion = 6
+        OpenAsNewVersion = 6,
+        Cancel = 7,
+        Home = 8,
+        Ok = 9
     }
 }

@@ -5,6 +5,9 @@ namespace ZentaNor.Client.Common.Models
         Saved,
         Canceled,
         UnauthenticatedSaveBehavior,
-        UseStandardBehavior
+        UseStandardBehavior,
+        Cancel,
+        Error,
+        Success
     }
 }

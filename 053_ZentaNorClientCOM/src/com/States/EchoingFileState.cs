@@ -38,5 +38,7 @@ namespace ZentaNor.Client.COM.States
         /// document in read only mode
         /// </summary>
         Downloading = 6,
+        Error = 7,
+        Leaking = 8
     }
 }

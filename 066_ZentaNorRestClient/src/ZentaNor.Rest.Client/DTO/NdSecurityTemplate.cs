@@ -10,6 +10,6 @@ namespace ZentaNor.Rest.Client.DTO
         public string Name { get; set; }
 
         [DataMember(Name = "permissions")]
-        public IEnumerable<NdDocumentPermission> Permissions { get; set; }
+        public IEnumerable<ZentaNor.Rest.Contracts.Models.V1.NdDocumentPermission> Permissions { get; set; }
     }
 }

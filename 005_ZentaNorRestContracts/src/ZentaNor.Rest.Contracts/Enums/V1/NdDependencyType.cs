@@ -23,6 +23,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         /// <summary>
         ///     The child (its value is determined by another attribute)
         /// </summary>
-        Child = DeterminedBy
+        Child = DeterminedBy,
+        DependentProfile = 3
     }
 }

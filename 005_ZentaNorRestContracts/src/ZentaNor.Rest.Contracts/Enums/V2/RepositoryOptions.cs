@@ -38,6 +38,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         OCRActiveMonitoring = (1 << 28),
         Reserved5 = (1 << 29),
         Reserved6 = (1 << 30),
-        DoNotUse = (1u << 31)
+        DoNotUse = (1u << 31),
+        VersionDefect = Reserved5,
+        FlexStoreIdSearch = Reserved6
     }
 }

@@ -8,6 +8,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         Unknown = 0,
         Document,
         LookupTable,
-        CabinetDefault
+        CabinetDefault,
+        Cabinet,
+        EnvelopTemplate
     }
 }

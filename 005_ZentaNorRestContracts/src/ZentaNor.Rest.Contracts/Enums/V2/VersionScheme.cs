@@ -13,6 +13,7 @@ namespace ZentaNor.Rest.Contracts.Enums
         /// <summary>
         ///     The subversion
         /// </summary>
-        Subversion = 1
+        Subversion = 1,
+        IncrementalLabels = 2
     }
 }

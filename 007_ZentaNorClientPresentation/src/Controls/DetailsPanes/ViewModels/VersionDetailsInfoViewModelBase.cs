@@ -59,7 +59,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
           && !this.DocumentInfo.IsSigned
           && !this.DocumentInfo.IsOnHold
           && !this.DocumentInfo.IsArchived
-          && this.cabinetManagementAdapter.GetCabinetSettings(this.DocumentInfo.CabinetId).Result?.VersionScheme == VersionScheme.Subversions;
+          && this.cabinetManagementAdapter.GetCabinetSettings(this.DocumentInfo.CabinetId).Result?.VersionScheme == VersionScheme.Subversion;
 
         this.PromoteDemoteCaption = this.LatestVersionIsSubversion ? Resources.PromoteCaption : Resources.DemoteCation;
 

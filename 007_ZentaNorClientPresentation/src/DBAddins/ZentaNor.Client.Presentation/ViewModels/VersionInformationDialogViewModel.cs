@@ -327,7 +327,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     DlpClassification = DlpHelper.GetDlpEntryDisplayString(DocumentInfo.DlpClassificationInfoes),
                     DlpPolicies = DlpHelper.GetDlpEntriesDisplayStrings(DocumentInfo.DlpPolicyInfoes),
                     MipPolicyName = String.IsNullOrEmpty(versionInfo.MipPolicyName) ? Resources.NoneText : versionInfo.MipPolicyName
-                }, null);
+                }, (Exception)null);
             }
             catch (Exception e)
             {
@@ -339,7 +339,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             try
             {
-                var result = NdFileExplorerAdapter.GetDocumentInfo(documentId, null, OptionalAttributesHolder.VersionInformationDialogViewModelLoadDocumentInformation, raiseExceptions: true);
+                var result = NdFileExplorerAdapter.GetDocumentInfo(documentId, null, OptionalAttributesHolder.VersionInformationDialogViewModelLoadDocumentInformation);
                 return result.HasResult ? Tuple.Create(result.Result, (Exception) null) : Tuple.Create((DocumentInfo)null, new Exception(result.StatusMessage));
             }
             catch (Exception e)

@@ -7,6 +7,7 @@ using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.Dal;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models;
@@ -156,7 +157,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                                                                           //select specific cabinet
                                                                                           Where(cabinet =>
                                                                                                     cabinet.ItemType ==
-                                                                                                    StorageItemType.CABINET)
+                                                                                                    StorageItemType.Cabinet)
                                                                                           //create view  models for selected cabinets
                                                                                           .Select(cabinet =>
                                                                                                       viewModelFactory.

@@ -34,7 +34,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 case FailureCategory.ParentFolderFailedToCreate:
                     return string.Format(Resources.ImportFinalScreenParentFolderFailedToCreateCategoryMessageFormat,
                                          failedItemsCount);
-                case FailureCategory.InvalidItemCategory:
+                case FailureCategory.InvalidItem:
                     return string.Format(Resources.ImportFinalScreenInvalidItemCategoryMessageFormat,
                                          failedItemsCount);
                 case FailureCategory.Canceled:

@@ -45,7 +45,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 case DocumentImportItemState.ValidationError:
                     switch (Model.ErrorCode)
                     {
-                        case ErrorCode.SubFoldersLimitation:
+                        case ErrorCode.TooManySubfolders:
                             Status = Resources.ImportSubFoldersLimitationError;
                             break;
                         case ErrorCode.EmptyFolder:

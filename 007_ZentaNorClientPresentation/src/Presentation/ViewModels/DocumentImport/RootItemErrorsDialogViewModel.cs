@@ -36,7 +36,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
 
         public void SetItems(IEnumerable<ImportSessionItem> invalidItems)
         {
-            Items = invalidItems?.Where(item => item.State == ImportSessionItemState.Blocked)
+            Items = invalidItems?.Where(item => item.State == ImportSessionItemState.InvalidItem)
                                  .Select(item =>
                                          {
                                              var model =
@@ -54,7 +54,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
         {
             switch (item.ErrorCode)
             {
-                case ErrorCode.SubFoldersLimitation:
+                case ErrorCode.TooManySubfolders:
                     return Resources.ImportSubFoldersLimitationError;
                 case ErrorCode.EmptyFolder:
                     return Resources.ImportEmptyFolderError;

@@ -55,7 +55,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 case DocumentImportItemState.ValidationError:
                     switch (Model.ErrorCode)
                     {
-                        case ErrorCode.SubFoldersLimitation:
+                        case ErrorCode.TooManySubfolders:
                             Status = Resources.ImportSubFoldersLimitationError;
                             break;
                         case ErrorCode.EmptyFolder:
@@ -92,7 +92,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
             bool res = false;
             foreach (var item in items.Where(item => item != null && item.IsFolder))
             {
-                if (item.State == ImportSessionItemState.Blocked)
+                if (item.State == ImportSessionItemState.InvalidItem)
                 {
                     res = true;
                     if (topItemWithError == null)
@@ -171,7 +171,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
             {
                 UpdateSubTreePropertiesOnDeletion(item, item.Parent);
                 importSessionManager.ValidateOnChildRemoval(item.Parent);
-                if (item.Parent.State == ImportSessionItemState.Blocked && item.Parent.ErrorCode == ErrorCode.EmptyFolder)
+                if (item.Parent.State == ImportSessionItemState.InvalidItem && item.Parent.ErrorCode == ErrorCode.EmptyFolder)
                 {
                     if (deleteEmptiedFolders)
                     {

@@ -51,7 +51,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             loadingCancelationSource = new CancellationTokenSource();
             ItemsCollection = new SynchronizedObservableCollection<CachedDocumentVersionListItemViewModel>(RxApp.MainThreadScheduler);
             ActivityCenterTabName = Properties.Resources.CachedTabName;
-            ActivityCenterTabType = ActivityCenterTab.Cached;
+            ActivityCenterTabType = ActivityCenterTab.Cache;
             ShowRefreshButton = true;
             IsVisible = predictedDocumentCaching.IsPredictedDocumentCachingEnabled;
             IsDocumentCollectionLoading = true;

@@ -35,7 +35,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
         private readonly IDocumentUploaderCleanupService documentUploaderCleanupService;
         private readonly SaveStatus[] progressSaveStatuses =
         {
-            SaveStatus.Uploading, SaveStatus.WaitingForConnections, SaveStatus.FinalizingUpload
+            SaveStatus.Uploading, SaveStatus.WaitingForConnections, SaveStatus.FinalizingMultipartUpload
         };
 
         private string statusLabel;
@@ -277,7 +277,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             if (message is VersionUploadProgressNotificationMessage uploadMessage)
             {
                 uploadNotificationTicks = Math.Max(uploadNotificationTicks, uploadMessage.MessageGeneratedLocalTicks);
-                if (uploadMessage.SaveStatus == SaveStatus.Uploading || uploadMessage.SaveStatus == SaveStatus.UploadFailed)
+                if (uploadMessage.SaveStatus == SaveStatus.Uploading || uploadMessage.SaveStatus == SaveStatus.Failed)
                 {
                     LocalTicks = Math.Max(LocalTicks, message.LocalTicks);
                 }
@@ -342,19 +342,19 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                         }
                         else
                         {
-                            notificationState = NotificationStatus.Fail;
+                            notificationState = NotificationStatus.Failed;
                         }
 
                         lastUploadTime = message.UploadTime ?? lastUploadTime;
                         ProgressValue = null;
                         break;
                     case SaveStatus.NotStarted:
-                        notificationState = NotificationStatus.Fail;
+                        notificationState = NotificationStatus.Failed;
                         lastUploadTime = null;
                         ProgressValue = null;
                         break;
-                    case SaveStatus.UploadFailed:
-                        notificationState           = NotificationStatus.Fail;
+                    case SaveStatus.Failed:
+                        notificationState           = NotificationStatus.Failed;
                         uploadFailureReason         = message.UploadFailureReason;
                         if (!string.IsNullOrEmpty(message.BackupFileName))
                         {
@@ -363,12 +363,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
                         ProgressValue = null;
                         break;
-                    case SaveStatus.FinalizingUpload:
+                    case SaveStatus.FinalizingMultipartUpload:
                         notificationState = NotificationStatus.Normal;
                         ProgressValue = null;
                         break;
                     default:
-                        notificationState = NotificationStatus.Fail;
+                        notificationState = NotificationStatus.Failed;
                         ProgressValue = null;
                         break;
                 }
@@ -411,7 +411,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             // If the download or upload notification state specified
             if (progressSaveStatuses.Contains(saveStatus))
             {
-                statusLabel = saveStatus == SaveStatus.FinalizingUpload
+                statusLabel = saveStatus == SaveStatus.FinalizingMultipartUpload
                     ? Resources.NotificationAreaFinalizingUploadLableCaption
                     : Resources.NotificationAreaUploadingLabelCaption;
             }
@@ -432,7 +432,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
             this.RaisePropertyChanged(x => x.StatusLabel);
 
-            IsUploadFailedShown = saveStatus == SaveStatus.UploadFailed && !isDownloading;
+            IsUploadFailedShown = saveStatus == SaveStatus.Failed && !isDownloading;
             IsProgressBarVisible = isDownloading || progressSaveStatuses.Contains(saveStatus);
         }
 

@@ -206,7 +206,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                 EnvelopeId, Identifier, Name, true, true, Resources.Open, documentTypeFilter, false);
             model.VersionDetailsDialogTitle = Resources.VersionsAndAttachmentsCaption;
 
-            if (dialogFactory.ShowDialog<VersionsDetailDialogWindow>(model) != true || model.Result != DialogResult.OK)
+            if (dialogFactory.ShowDialog<VersionsDetailDialogWindow>(model) != true || model.Result != DialogResult.Ok)
             {
                 return;
             }

@@ -96,8 +96,7 @@ public class HomeContainerListItemViewModel : EnvelopeListItemViewModel
             openDialogViewModel.IgnoreLocationIfPathPresents = true;
         }
 
-        openDialogViewModel.Initialize(metadataViewModel: null, requestedId: "", requestedName: "",
-            showFolderCreationToolbar: true, showAttachmentObtaining: true, showPrintVersionObtaining: false);
+        openDialogViewModel.Initialize(null);
         if (dialogFactory.ShowDialog<OpenDialogWindow>(openDialogViewModel) == true)
         {
             HandleOpenDialogResult(openDialogViewModel);
@@ -166,7 +165,7 @@ public class HomeContainerListItemViewModel : EnvelopeListItemViewModel
                 break;
             case DialogResult.Cancel:
                 break;
-            case DialogResult.GoToAdvancedSearch:
+            case DialogResult.AdvancedSearch:
                 WebNavigationHelper.GotoNdLocation(echoingServiceAdapter, processesHelper, exceptionLogger,
                     Presentation.Properties.Resources.AdvancedSearch);
                 break;

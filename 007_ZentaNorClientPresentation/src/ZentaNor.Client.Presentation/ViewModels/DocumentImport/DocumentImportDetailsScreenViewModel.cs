@@ -10,7 +10,6 @@ using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.ViewModels.GroupedList;
 using ZentaNor.DocumentImport.Contracts.Enumerations;
-using ZentaNor.DocumentImport.Contracts.Extensions;
 using ZentaNor.DocumentImport.Contracts.Interfaces;
 using ZentaNor.IoC.Interfaces;
 using ReactiveUI;
@@ -191,26 +190,26 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                     Client.Presentation.Properties.Resources.DocumentImportUploadFailedGroupHeader,
                     "UploadFailedGroup",
                     ItemSource,
-                    item => item.FailureCategory == FailureCategory.UploadFailed,
+                    item => item.FailureCategory == FailureCategory.GenericError,
                     importSessionManager,
                     fileExplorerAdapter,
                     injectionContainer.Resolve<ActiveItemsNumberCalculator>(),
                     collapsed: true)
                 {
-                    CanRetry = true, FailureCategory = FailureCategory.UploadFailed,
+                    CanRetry = true, FailureCategory = FailureCategory.GenericError,
                 },
 
                 new FailedItemsGroupViewModel(
                     Client.Presentation.Properties.Resources.DocumentImportParentFolderFailureGroupHeader,
                     "ParentFolderFailedGroup",
                     ItemSource,
-                    item => item.FailureCategory == FailureCategory.ParentFolderFailed,
+                    item => item.FailureCategory == FailureCategory.ParentFolderFailedToCreate,
                     importSessionManager,
                     fileExplorerAdapter,
                     injectionContainer.Resolve<ActiveItemsNumberCalculator>(),
                     collapsed: true)
                 {
-                    CanRetry = true, FailureCategory = FailureCategory.ParentFolderFailed
+                    CanRetry = true, FailureCategory = FailureCategory.ParentFolderFailedToCreate
                 },
 
                 new FailedItemsGroupViewModel(
@@ -242,25 +241,25 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 new FailedItemsGroupViewModel(
                     Client.Presentation.Properties.Resources.DocumentImportInvalidItemsGroupHeader, "invalidItemsGroup",
                     ItemSource,
-                    item => item.FailureCategory == FailureCategory.Invalid,
+                    item => item.FailureCategory == FailureCategory.InvalidItem,
                     importSessionManager,
                     fileExplorerAdapter,
                     injectionContainer.Resolve<ActiveItemsNumberCalculator>(),
                     collapsed: true)
                 {
-                    FailureCategory = FailureCategory.Invalid
+                    FailureCategory = FailureCategory.InvalidItem
                 },
 
                 new FailedItemsGroupViewModel(
                     Client.Presentation.Properties.Resources.DocumentImportCanceledGroupHeader, "CancelledItemsGroup",
                     ItemSource,
-                    item => item.FailureCategory == FailureCategory.Cancel,
+                    item => item.FailureCategory == FailureCategory.Canceled,
                     importSessionManager,
                     fileExplorerAdapter,
                     injectionContainer.Resolve<ActiveItemsNumberCalculator>(),
                     collapsed: true)
                 {
-                    CanRetry = true, FailureCategory = FailureCategory.Cancel
+                    CanRetry = true, FailureCategory = FailureCategory.Canceled
                 },
 
                 new FailedItemsGroupViewModel(
@@ -322,13 +321,13 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 InvalidateRetryAllVisibility();
             }
 
-            if (message.Status == DocumentImportProgressStatus.Successful)
+            if (message.Status == DocumentImportProgressStatus.SuccessfullyFinished)
             {
                 if (itemsDictionary.TryRemove(message.Id, out item))
                 {
                     item.RetryingChanged -= FailedItemViewModelOnRetryingChanged;
                     item.CanRetryChanged -= FailedItemViewModelOnCanRetryChanged;
-                    canRetryItemsNumberCalculator.UpdateItemsCount(canRetry: false);
+                    canRetryItemsNumberCalculator.UpdateItemsCount(false);
                 }
 
                 ModifyItemSourceCollection(() => ItemSource.Remove(item));
@@ -343,14 +342,14 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
 
         private void HandleFolderRetriesExhaustedMessage(DocumentImportStatusMessage message)
         {
-            if (message.Status != DocumentImportProgressStatus.Failure ||
+            if (message.Status != DocumentImportProgressStatus.Failed ||
                 message.IsFolder != true || message.ErrorCode != ErrorCode.RetriesExhausted)
             {
                 return;
             }
 
             var parentFolderRetriesExhaustedGroup = Groups
-                .FirstOrDefault(group => group.FailureCategory == FailureCategory.ParentFolderFailed);
+                .FirstOrDefault(group => group.FailureCategory == FailureCategory.ParentFolderFailedToCreate);
 
             if (parentFolderRetriesExhaustedGroup == null)
                 return;
@@ -362,14 +361,14 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                     continue;
                 }
 
-                var errorCode = ErrorCode.Unrecognized;
+                var errorCode = ErrorCode.Unknown;
                 var errorMessage = Client.Presentation.Properties.Resources.DocumentImportParentFolderFailureGroupHeader;
 
                 var fileMessage = new DocumentImportStatusMessage
                 {
                     Id = item.ItemId,
                     ErrorCode = errorCode,
-                    Status = DocumentImportProgressStatus.Failure,
+                    Status = DocumentImportProgressStatus.Failed,
                     ErrorMessage = errorMessage,
                 };
 

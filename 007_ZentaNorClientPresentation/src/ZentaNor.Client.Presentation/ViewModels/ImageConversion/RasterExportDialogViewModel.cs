@@ -284,7 +284,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
         private void OnSizeTypeChanged(RasterExportSize type)
         {
-            if (type == RasterExportSize.CustomSize)
+            if (type == RasterExportSize.RasterFitToCustomSize)
             {
                 IsCustomSize = true;
                 return;
@@ -301,7 +301,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
         private void OnResolutionTypeChanged(RasterExportResolution type)
         {
-            if (type == RasterExportResolution.CustomResolution)
+            if (type == RasterExportResolution.RasterUseCustomResolution)
             {
                 IsCustomResolution = true;
                 return;
@@ -318,16 +318,16 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
         private void SaveSettingsAndClose()
         {
-            var rasterExportFlip = RasterExportFlip.None;
+            var rasterExportFlip = RasterExportFlip.RasterNoFlip;
 
             if (FlipHorizontal)
             {
-                rasterExportFlip |= RasterExportFlip.Horizontal;
+                rasterExportFlip |= RasterExportFlip.RasterFlipHorizontal;
             }
 
             if (FlipVertical)
             {
-                rasterExportFlip |= RasterExportFlip.Vertical;
+                rasterExportFlip |= RasterExportFlip.RasterFlipVertical;
             }
 
             var settings = new RasterExportSettings
@@ -354,7 +354,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                 : null,
                 RasterExportColorReduction = RasterExportColorReductionViewModel.IsVisible &&
                                                   RasterExportColorReductionViewModel.SelectedItem.ItemValue !=
-                                                  RasterExportColorReduction.NoReduction
+                                                  RasterExportColorReduction.None
                 ? RasterExportColorReductionViewModel.SelectedItem?.ItemValue
                 : null,
                 RasterExportDataCompression = RasterExportDataCompressionViewModel.IsVisible
@@ -404,9 +404,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                 TransparencyColor.SelectColor(settings.RasterExportTransparencyColor.Value);
             }
 
-            FlipHorizontal = settings.RasterExportFlip.HasFlag(RasterExportFlip.Horizontal);
+            FlipHorizontal = settings.RasterExportFlip.HasFlag(RasterExportFlip.RasterFlipHorizontal);
 
-            FlipVertical = settings.RasterExportFlip.HasFlag(RasterExportFlip.Vertical);
+            FlipVertical = settings.RasterExportFlip.HasFlag(RasterExportFlip.RasterFlipVertical);
 
             Quality = settings.RasterExportQuality;
 
@@ -416,7 +416,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
         private void InitializeSizeAndResolution(RasterExportSettings settings)
         {
             SizeType = settings.RasterExportSize;
-            if (settings.RasterExportSize == RasterExportSize.CustomSize)
+            if (settings.RasterExportSize == RasterExportSize.RasterFitToCustomSize)
             {
                 SizeWidth = settings.RasterExportSizeWidth;
                 SizeHeight = settings.RasterExportSizeHeight;
@@ -427,7 +427,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
             }
 
             ResolutionType = settings.RasterExportResolution;
-            if (settings.RasterExportResolution == RasterExportResolution.CustomResolution)
+            if (settings.RasterExportResolution == RasterExportResolution.RasterUseCustomResolution)
             {
                 ResolutionWidth = settings.RasterExportResolutionWidth;
                 ResolutionHeight = settings.RasterExportResolutionHeight;
@@ -457,10 +457,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                         double conversionMultiplier;
                         switch (value)
                         {
-                            case RasterExportResolutionUnits.PixelsPerCentimeter:
+                            case RasterExportResolutionUnits.RasterPixelsPerCm:
                                 conversionMultiplier = 0.39370078740157477;
                                 break;
-                            case RasterExportResolutionUnits.PixelsPerInch:
+                            case RasterExportResolutionUnits.RasterPixelsPerInch:
                                 conversionMultiplier = 2.54;
                                 break;
                             default:
@@ -481,13 +481,13 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                         var oldValue = values[0];
                         switch (values[1])
                         {
-                            case RasterExportSizeUnits.Pixels:
+                            case RasterExportSizeUnits.RasterPixel:
                                 ConvertSizeToPixels(oldValue);
                                 break;
-                            case RasterExportSizeUnits.Centimeters:
+                            case RasterExportSizeUnits.RasterCm:
                                 ConvertSizeToCm(oldValue);
                                 break;
-                            case RasterExportSizeUnits.Inches:
+                            case RasterExportSizeUnits.RasterInch:
                                 ConvertSizeToInches(oldValue);
                                 break;
                             default:
@@ -508,7 +508,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                 case "png":
                     ConfigureColorFormatSubscriptions(new List<RasterExportColorFormat>
                     {
-                        RasterExportColorFormat.Bit24,
+                        RasterExportColorFormat.Raster24Bit,
                     });
                     break;
                 case "tif":
@@ -517,30 +517,30 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                         .SubscribeUISafe(
                             value =>
                             {
-                                if (value == RasterExportDataCompression.NoCompression ||
-                                    value == RasterExportDataCompression.LzwCompression)
+                                if (value == RasterExportDataCompression.RasterNone ||
+                                    value == RasterExportDataCompression.RasterLZW)
                                 {
                                     RasterExportColorFormatViewModel.EnableItems(_ => true);
                                 }
                                 else
                                 {
                                     RasterExportColorFormatViewModel.DisableItems(itemValue =>
-                                        !itemValue.Equals(RasterExportColorFormat.BiLevel));
+                                        !itemValue.Equals(RasterExportColorFormat.RasterBiLevel));
                                     RasterExportColorFormatViewModel.SelectItem(
-                                        RasterExportColorFormat.BiLevel);
+                                        RasterExportColorFormat.RasterBiLevel);
                                 }
                             },
                             exceptionLogger);
                     ConfigureColorFormatSubscriptions(new List<RasterExportColorFormat>
                     {
-                        RasterExportColorFormat.Bit24,
+                        RasterExportColorFormat.Raster24Bit,
                     });
                     break;
                 case "bmp":
                     ConfigureColorFormatSubscriptions(new List<RasterExportColorFormat>
                     {
-                        RasterExportColorFormat.Bit24,
-                        RasterExportColorFormat.Bit16,
+                        RasterExportColorFormat.Raster24Bit,
+                        RasterExportColorFormat.Raster16Bit,
                     });
                     break;
                 case "gif":
@@ -558,10 +558,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
             var resolutionUnit = ResolutionUnitsComboboxViewModel.SelectedItem.ItemValue;
             switch (oldUnits)
             {
-                case RasterExportSizeUnits.Inches:
+                case RasterExportSizeUnits.RasterInch:
                     conversionMultiplierWidth = ResolutionWidth;
                     conversionMultiplierHeight = ResolutionHeight;
-                    if (resolutionUnit == RasterExportResolutionUnits.PixelsPerInch)
+                    if (resolutionUnit == RasterExportResolutionUnits.RasterPixelsPerInch)
                     {
                         // dpi is already in inches
                         break;
@@ -572,10 +572,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                     conversionMultiplierHeight *= 2.54;
                     break;
 
-                case RasterExportSizeUnits.Centimeters:
+                case RasterExportSizeUnits.RasterCm:
                     conversionMultiplierWidth = ResolutionWidth;
                     conversionMultiplierHeight = ResolutionHeight;
-                    if (resolutionUnit == RasterExportResolutionUnits.PixelsPerCentimeter)
+                    if (resolutionUnit == RasterExportResolutionUnits.RasterPixelsPerCm)
                     {
                         // dpc is already in cm
                         break;
@@ -586,7 +586,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                     conversionMultiplierHeight /= 2.54;
                     break;
 
-                case RasterExportSizeUnits.Pixels:
+                case RasterExportSizeUnits.RasterPixel:
                     break;
 
                 default:
@@ -604,11 +604,11 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
             var resolutionUnit = ResolutionUnitsComboboxViewModel.SelectedItem.ItemValue;
             switch (oldUnits)
             {
-                case RasterExportSizeUnits.Pixels:
+                case RasterExportSizeUnits.RasterPixel:
                     conversionMultiplierWidth = 1 / ResolutionWidth;
                     // we need axa = number[pixels] => axa = (inches[dpm] / dpm) * [pixels]; where a = 1 / dpm is side of one pixel and number[pixels] = 1; 
                     conversionMultiplierHeight = 1 / ResolutionHeight;
-                    if (resolutionUnit == RasterExportResolutionUnits.PixelsPerCentimeter)
+                    if (resolutionUnit == RasterExportResolutionUnits.RasterPixelsPerCm)
                     {
                         // conversion from cm[dpc] to inches[dpi]
                         conversionMultiplierWidth /= 2.54;
@@ -617,14 +617,14 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
                     break;
 
-                case RasterExportSizeUnits.Centimeters:
+                case RasterExportSizeUnits.RasterCm:
                     conversionMultiplierHeight = conversionMultiplierWidth = 0.39370078740157477;
                     /*
                      * Same as for pixels, but inches[n] = cm[n] * (inches[dpm] / cm[dpc])
                      */
                     break;
 
-                case RasterExportSizeUnits.Inches:
+                case RasterExportSizeUnits.RasterInch:
                     break;
 
                 default:
@@ -642,12 +642,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
             var resolutionUnit = ResolutionUnitsComboboxViewModel.SelectedItem.ItemValue;
             switch (oldUnits)
             {
-                case RasterExportSizeUnits.Pixels:
+                case RasterExportSizeUnits.RasterPixel:
                     conversionMultiplierWidth = 1 / ResolutionWidth;
                     // we need axa = number[pixels] => axa = (cm[dpc] / dpc) * [pixels]; where a = 1 / dpc is side of one pixel and number[pixels] = 1    
                     conversionMultiplierHeight = 1 / ResolutionHeight;
                     
-                    if (resolutionUnit == RasterExportResolutionUnits.PixelsPerInch)
+                    if (resolutionUnit == RasterExportResolutionUnits.RasterPixelsPerInch)
                     {
                         // conversion from inches[dpi] to cm[dpc]
                         conversionMultiplierWidth *= 2.54;
@@ -656,14 +656,14 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
                     break;
 
-                case RasterExportSizeUnits.Inches:
+                case RasterExportSizeUnits.RasterInch:
                     conversionMultiplierHeight = conversionMultiplierWidth = 2.54;
                     /*
                      * Same as for pixels, but cm[n] = inches[n] * (cm[dpc] / inches[dpi])
                      */
                     break;
 
-                case RasterExportSizeUnits.Centimeters:
+                case RasterExportSizeUnits.RasterCm:
                     break;
 
                 default:
@@ -683,8 +683,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                         if (nonReducibleFormats.Contains(value))
                         {
                             RasterExportColorReductionViewModel.EnableItems(
-                                RasterExportColorReduction.NoReduction);
-                            RasterExportColorReductionViewModel.SelectItem(RasterExportColorReduction.NoReduction);
+                                RasterExportColorReduction.None);
+                            RasterExportColorReductionViewModel.SelectItem(RasterExportColorReduction.None);
                             RasterExportColorReductionViewModel.IsEnabled = false;
                             return;
                         }
@@ -693,9 +693,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                         {
                             RasterExportColorReductionViewModel.IsEnabled = true;
                             RasterExportColorReductionViewModel.SelectItem(
-                                RasterExportColorReduction.NeuquantReduction);
+                                RasterExportColorReduction.RasterAdaptive);
                             RasterExportColorReductionViewModel.DisableItems(
-                                RasterExportColorReduction.NoReduction);
+                                RasterExportColorReduction.None);
                         }
                     },
                     exceptionLogger)
@@ -709,41 +709,41 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                 case "gif":
                     AddDataFormatItems();
                     AddColorReductionItems();
-                    RasterExportColorReductionViewModel.DisableItems(RasterExportColorReduction.NoReduction);
+                    RasterExportColorReductionViewModel.DisableItems(RasterExportColorReduction.None);
                     break;
 
                 case "jpg":
                     RasterExportOperationViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportOperation>
                     {
-                        ItemValue = RasterExportOperation.BaselineOperation,
+                        ItemValue = RasterExportOperation.RasterBaseline,
                         Text = Resources.BaselineText,
                     });
                     RasterExportOperationViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportOperation>
                     {
-                        ItemValue = RasterExportOperation.ProgressiveOperation,
+                        ItemValue = RasterExportOperation.RasterProgressive,
                         Text = Resources.ProgressiveText,
                         IsEnabled = false,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Rgb,
+                        ItemValue = RasterExportColorFormat.RasterRGB,
                         Text = Resources.RgbColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Ycc,
+                        ItemValue = RasterExportColorFormat.RasterYCC,
                         Text = Resources.YccColorFormatText,
                         IsEnabled = false,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.GrayScale,
+                        ItemValue = RasterExportColorFormat.RasterGrayScale,
                         Text = Resources.GrayScaleColorFormatText,
                         IsEnabled = false,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Cmyk,
+                        ItemValue = RasterExportColorFormat.RasterCMYK,
                         Text = Resources.CmykColorFormatText,
                         IsEnabled = false,
                     });
@@ -753,22 +753,22 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                     AddDataFormatItems();
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.BiLevel,
+                        ItemValue = RasterExportColorFormat.RasterBiLevel,
                         Text = Resources.BiLevelColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit4,
+                        ItemValue = RasterExportColorFormat.Raster16Color,
                         Text = Resources.Color16ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit8,
+                        ItemValue = RasterExportColorFormat.Raster256Color,
                         Text = Resources.Color256ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit24,
+                        ItemValue = RasterExportColorFormat.Raster24Bit,
                         Text = Resources.Bit24ColorFormatText,
                     });
                     AddColorReductionItems();
@@ -778,67 +778,67 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.NoCompression,
+                            ItemValue = RasterExportDataCompression.RasterNone,
                             Text = Resources.NoneCaption,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.Group3Compression,
+                            ItemValue = RasterExportDataCompression.RasterGroup3,
                             Text = Resources.Group3DataCompressionText,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.PackbitsRlCompression,
+                            ItemValue = RasterExportDataCompression.RasterPackbits,
                             Text = Resources.PackbitsDataCompressionText,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.Group4Compression,
+                            ItemValue = RasterExportDataCompression.RasterGroup4,
                             Text = Resources.Group4DataCompressionText,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.LzwCompression,
+                            ItemValue = RasterExportDataCompression.RasterLZW,
                             Text = Resources.LzwDataCompressionText,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.ModifiedHuffmanCompression,
+                            ItemValue = RasterExportDataCompression.RasterModifiedHuffman,
                             Text = Resources.ModifiedHuffmanDataCompressionText,
                         });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.BiLevel,
+                        ItemValue = RasterExportColorFormat.RasterBiLevel,
                         Text = Resources.BiLevelColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit24,
+                        ItemValue = RasterExportColorFormat.Raster24Bit,
                         Text = Resources.Bit24ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit4,
+                        ItemValue = RasterExportColorFormat.Raster16Color,
                         Text = Resources.Color16ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Gray4,
+                        ItemValue = RasterExportColorFormat.Raster16ColorGrayScale,
                         Text = Resources.Color16GrayScaleColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit8,
+                        ItemValue = RasterExportColorFormat.Raster256Color,
                         Text = Resources.Color256ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Gray8,
+                        ItemValue = RasterExportColorFormat.Raster256ColorGrayScale,
                         Text = Resources.Color256GrayScaleColorFormatText,
                     });
 
@@ -849,39 +849,39 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.NoCompression,
+                            ItemValue = RasterExportDataCompression.RasterNone,
                             Text = Resources.NoneCaption,
                         });
                     RasterExportDataCompressionViewModel.Items.Add(
                         new ComboBoxItemViewModel<RasterExportDataCompression>
                         {
-                            ItemValue = RasterExportDataCompression.RleCompression,
+                            ItemValue = RasterExportDataCompression.RasterRLE,
                             Text = Resources.RleDataCompressionText,
                             IsEnabled = false,
                         });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.BiLevel,
+                        ItemValue = RasterExportColorFormat.RasterBiLevel,
                         Text = Resources.BiLevelColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit4,
+                        ItemValue = RasterExportColorFormat.Raster16Color,
                         Text = Resources.Color16ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit8,
+                        ItemValue = RasterExportColorFormat.Raster256Color,
                         Text = Resources.Color256ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit16,
+                        ItemValue = RasterExportColorFormat.Raster16Bit,
                         Text = Resources.Bit16ColorFormatText,
                     });
                     RasterExportColorFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportColorFormat>
                     {
-                        ItemValue = RasterExportColorFormat.Bit24,
+                        ItemValue = RasterExportColorFormat.Raster24Bit,
                         Text = Resources.Bit24ColorFormatText,
                     });
                     AddColorReductionItems();
@@ -893,44 +893,44 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             RotationComboBoxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportRotation>
             {
-                ItemValue = RasterExportRotation.NoRotation,
+                ItemValue = RasterExportRotation.RasterNoRotation,
                 Text = Resources.NoRotationText,
             });
             RotationComboBoxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportRotation>
             {
-                ItemValue = RasterExportRotation.RotateLeft,
+                ItemValue = RasterExportRotation.RasterRotateLeft,
                 Text = Resources.RotateLeftText,
             });
             RotationComboBoxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportRotation>
             {
-                ItemValue = RasterExportRotation.RotateRight,
+                ItemValue = RasterExportRotation.RasterRotateRight,
                 Text = Resources.RotateRightText,
             });
 
             ResolutionUnitsComboboxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportResolutionUnits>
             {
-                ItemValue = RasterExportResolutionUnits.PixelsPerInch,
+                ItemValue = RasterExportResolutionUnits.RasterPixelsPerInch,
                 Text = Resources.PixelsPerInchResolutionUnitText,
             });
             ResolutionUnitsComboboxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportResolutionUnits>
             {
-                ItemValue = RasterExportResolutionUnits.PixelsPerCentimeter,
+                ItemValue = RasterExportResolutionUnits.RasterPixelsPerCm,
                 Text = Resources.PixelsPerCmResolutionUnitText,
             });
 
             SizeUnitsComboboxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportSizeUnits>
             {
-                ItemValue = RasterExportSizeUnits.Pixels,
+                ItemValue = RasterExportSizeUnits.RasterPixel,
                 Text = Resources.PixelSizeUnitText,
             });
             SizeUnitsComboboxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportSizeUnits>
             {
-                ItemValue = RasterExportSizeUnits.Inches,
+                ItemValue = RasterExportSizeUnits.RasterInch,
                 Text = Resources.InchSizeUnitText,
             });
             SizeUnitsComboboxViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportSizeUnits>
             {
-                ItemValue = RasterExportSizeUnits.Centimeters,
+                ItemValue = RasterExportSizeUnits.RasterCm,
                 Text = Resources.CmSizeUnitText,
             });
 
@@ -969,25 +969,25 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
             RasterExportColorReductionViewModel.Items.Add(
                 new ComboBoxItemViewModel<RasterExportColorReduction>
                 {
-                    ItemValue = RasterExportColorReduction.NoReduction,
+                    ItemValue = RasterExportColorReduction.None,
                     Text = Resources.NoneCaption,
                 });
             RasterExportColorReductionViewModel.Items.Add(
                 new ComboBoxItemViewModel<RasterExportColorReduction>
                 {
-                    ItemValue = RasterExportColorReduction.NeuquantReduction,
+                    ItemValue = RasterExportColorReduction.RasterAdaptive,
                     Text = Resources.AdaptiveColorReductionText,
                 });
             RasterExportColorReductionViewModel.Items.Add(
                 new ComboBoxItemViewModel<RasterExportColorReduction>
                 {
-                    ItemValue = RasterExportColorReduction.OctreeReduction,
+                    ItemValue = RasterExportColorReduction.RasterDiffusion,
                     Text = Resources.DiffusionColorReductionText,
                 });
             RasterExportColorReductionViewModel.Items.Add(
                 new ComboBoxItemViewModel<RasterExportColorReduction>
                 {
-                    ItemValue = RasterExportColorReduction.WuReduction,
+                    ItemValue = RasterExportColorReduction.RasterHalftone,
                     Text = Resources.HalftoneColorReductionText,
                 });
         }
@@ -996,12 +996,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
         {
             RasterExportDataFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportDataFormat>
             {
-                ItemValue = RasterExportDataFormat.NonInterlacedFormat,
+                ItemValue = RasterExportDataFormat.RasterNonInterlace,
                 Text = Resources.NonInterlaceText,
             });
             RasterExportDataFormatViewModel.Items.Add(new ComboBoxItemViewModel<RasterExportDataFormat>
             {
-                ItemValue = RasterExportDataFormat.InterlacedFormat,
+                ItemValue = RasterExportDataFormat.RasterInterlace,
                 Text = Resources.InterlaceText,
             });
         }

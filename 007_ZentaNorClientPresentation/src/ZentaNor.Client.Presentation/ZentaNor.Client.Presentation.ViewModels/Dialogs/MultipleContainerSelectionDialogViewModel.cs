@@ -7,6 +7,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.Dal;
 using ZentaNor.Client.COM.Enums;
 using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Presentation.Infrastructure;

@@ -255,7 +255,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }).ToList() }
           : dlpRuleChecker.CheckRule(
               selectedDocuments,
-              DlpRules.Attach,
+              DlpRules.AttachDocument,
               repositoryId).ToResult();
 
       if (selectedDocuments.Any() && !dlpResult.PassedDocuments.Any())

@@ -43,7 +43,101 @@ namespace ZentaNor.Client.Common.Contracts.Models
 
     Repository = 1 << 18,
 
-    NoAccess = -1
+    NoAccess = -1,
+
+    FavoriteWorkspace = 1 << 19,
+
+    RecentWorkspace = 1 << 20,
+
+    AllRecentWorkspaces = 1 << 21,
+
+    Search = 1 << 22,
+
+    AllRecentItems = 1 << 23,
+
+    Favorites = 1 << 24,
+
+    Library = 1 << 25,
+
+    CollaborationSpaces = 1 << 26,
+
+    TimeBasedCabinet = 1 << 27,
+
+    SourceContent = 1 << 28,
+
+    FoldersList = 1 << 29,
+
+    MicrosoftExchange = 1 << 30,
+
+    Service = -2,
+
+    ExchangeFolder = -3,
+
+    CollaborativeWorkspace = -4,
+
+    Profile = -5,
+
+    VirtualCabinet = -6,
+
+    VirtualFolder = -7,
+
+    VirtualWorkspace = -8,
+
+    FastFolder = -9,
+
+    SmartFolder = -10,
+
+    WorkspacesFolder = -11,
+
+    RecentWorkspaces = -12,
+
+    FavoriteList = -13,
+
+    AttributesContainer = -14,
+
+    Container = -15,
+
+    SearchResults = -16,
+
+    Clipboard = -17,
+
+    CollaborationArea = -18,
+
+    WorkspacesArea = -19,
+
+    CollaborationSpacesPath = -20,
+
+    Folders = -21,
+
+    History = -22,
+
+    WorkspacesVirtualContainer = -23,
+
+    InaccessibleItem = -24,
+
+    NotLoggedInDocument = -25,
+
+    RecentLocationsGroup = -26,
+
+    RepositoryRoot = -27,
+
+    User = -28,
+
+    WorkspaceGroup = -29,
+
+    Bin = -30,
+
+    CabinetPersonal = -31,
+
+    Unknown = -32,
+
+    WorkspaceAll = -33,
+
+    WorkspaceMy = -34,
+
+    MasterFolder = -35,
+
+    FolderShortcut = -36
   }
 
   public static class StorageItemTypeHelper

@@ -4,5 +4,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
     {
         DocumentsView,
         EmailsAndDocumentsView,
+        WorkspaceView,
+        Version,
+        Emailing
     }
 }

@@ -8,6 +8,22 @@ namespace ZentaNor.Client.Common.Contracts.Models
         AdvancedSearch,
         ReadOnly,
         Print,
-        OpenAsNewVersion
+        OpenAsNewVersion,
+        Redirect,
+        Yes,
+        Import,
+        Save,
+        Ok,
+        Open,
+        OpenActionable,
+        OpenCurrentVersion,
+        Cancel,
+        CloseAndGoTo,
+        OpenThroughOnlineMode,
+        OpenThroughOnlineWithLockMode,
+        PrintOfficial,
+        PrintThroughOnlineWithLockMode,
+        BulkPrint,
+        FilenameInMemory
     }
 }

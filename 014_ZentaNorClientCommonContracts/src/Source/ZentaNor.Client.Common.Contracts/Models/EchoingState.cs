@@ -5,6 +5,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Stopped,
         Starting,
         Started,
-        Stopping
+        Stopping,
+        RequireAuthentication,
+        ConnectedWithLogin,
+        LoginAccepted
     }
 }

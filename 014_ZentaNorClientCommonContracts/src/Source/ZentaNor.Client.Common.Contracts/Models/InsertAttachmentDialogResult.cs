@@ -8,5 +8,10 @@ namespace ZentaNor.Client.Common.Contracts.Models
         GotoWebApplication,
         AdvancedSearch,
         InsertAsSecuredLink,
+        AppendAttachment,
+        AppendDocumentInfo,
+        InsertAttachment,
+        InsertDocumentInfo,
+        OpenWebApp
     }
 }

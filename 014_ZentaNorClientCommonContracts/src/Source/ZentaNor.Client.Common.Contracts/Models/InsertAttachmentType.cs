@@ -6,5 +6,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         InsertAsLink,
         InsertAsFileAndLink,
         InsertAsSecuredLink,
+        All,
+        ContainersOnly
     }
 }

@@ -10,5 +10,13 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Uploaded,
         DropUploadingState,
         CheckinFailedWithConnectionIssue,
+        CheckedOut,
+        Failed,
+        Started,
+        StartedEmail,
+        StartedImportSession,
+        UploadedSilently,
+        Complete,
+        Normal
     }
 }

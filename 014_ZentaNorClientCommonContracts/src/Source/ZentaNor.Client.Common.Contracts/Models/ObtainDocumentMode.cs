@@ -43,5 +43,21 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         ObtainNdAttachmentsAndCopyToAttachmentsFolderOnlyRest,
         [EnumMember]
         ObtainNdAttachmentsAndCopyToAttachmentsFolderRest,
+        [EnumMember]
+        LaunchOpenedDocument,
+        [EnumMember]
+        IsOpenReadOnlyAttachment,
+        [EnumMember]
+        ReplaceWithEmailBody,
+        [EnumMember]
+        ReplaceWithEmailBodyForceCurrentVersion,
+        [EnumMember]
+        Online,
+        [EnumMember]
+        OnlineWithLock,
+        [EnumMember]
+        PrintCached,
+        [EnumMember]
+        ReadOnlyEmailAttachment
     }
 }

@@ -7,6 +7,12 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Failed,
         Queued,
         Uploading,
-        FinalizingMultipartUpload
+        FinalizingMultipartUpload,
+        Started,
+        EchoComplete,
+        NotStarted,
+        WaitingForConnections,
+        NotSaved,
+        Recovered
     }
 }

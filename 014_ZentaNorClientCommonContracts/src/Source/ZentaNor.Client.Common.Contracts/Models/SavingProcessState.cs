@@ -4,6 +4,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
     {
         None,
         InProgress,
-        CloseOnComplete          
+        CloseOnComplete,
+        Success,
+        Ready,
+        StillBusy          
     }
 }

@@ -4,6 +4,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
     {
         Default,
         FileTooBig,
-        ZeroBytesFile
+        ZeroBytesFile,
+        FileToBid
     }
 }

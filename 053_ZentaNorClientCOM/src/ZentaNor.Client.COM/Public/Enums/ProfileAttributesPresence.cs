@@ -27,5 +27,7 @@ public enum ProfileAttributesPresence
     /// <remarks>
     /// The profile attributes panel is not present for this cabinet and there will be no validation at all.
     /// </remarks>
-    NotPresent
+    NotPresent,
+    NotVisible,
+    ReadOnly
 }

@@ -126,7 +126,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
 
                     var allFailedSessionItems = allSessionItems.AsParallel()
                         .WithCancellation(loadingCancellationSource.Token)
-                        .Where(item => item.State != ImportSessionItemState.Successful)
+                        .Where(item => item.State != ImportSessionItemState.Uploaded)
                         .ToList();
 
                     var failedItemsData = allFailedSessionItems.AsParallel().WithCancellation(loadingCancellationSource.Token)

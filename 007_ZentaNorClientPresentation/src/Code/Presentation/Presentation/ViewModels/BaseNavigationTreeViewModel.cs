@@ -64,7 +64,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
     private readonly ConcurrentDictionary<ItemViewModel, Task<IEnumerable<ItemViewModel>>> loadingTasks =
       new ConcurrentDictionary<ItemViewModel, Task<IEnumerable<ItemViewModel>>>();
     private readonly StorageItemType[] appropriateContainersForNewFolder =
-      { StorageItemType.STG_REP, StorageItemType.STG_CAB, StorageItemType.STG_FD, StorageItemType.STG_WS };
+      { StorageItemType.Repository, StorageItemType.Cabinet, StorageItemType.Folder, StorageItemType.Workspace };
 
     public IObservable<IObservedChange<ItemViewModel, bool>[]> cabinetWithWorkspacesExpanded;
     private bool cabinetsWithWorkspacesExpanded;
@@ -206,7 +206,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
           if (repositoryInformation?.UserType != UserType.External)
           {
-            return cabinets.Any(cab => cab.ItemType == StorageItemType.STG_CAB_WS);
+            return cabinets.Any(cab => cab.ItemType == StorageItemType.CabinetWithWorkspaces);
           }
 
           return cabinets.Any(
@@ -369,7 +369,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
           hasPermissions = HasRightsToCreateTopLevelFoldfers(locationForDirectory.Model.Id);
           tooltip = Resources.AddTopLevelFolderTooltipSecurity;
         }
-        else if (locationForDirectory.Model?.ItemType == StorageItemType.STG_WS)
+        else if (locationForDirectory.Model?.ItemType == StorageItemType.Workspace)
         {
           hasPermissions = HasRightsToCreateFolderInWorkspace(locationForDirectory.Model.Id);
         }
@@ -641,7 +641,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         new StorageItemInfo
         {
           Id = workspacesNavigationCabinetId,
-          ItemType = StorageItemType.STG_CAB
+          ItemType = StorageItemType.Cabinet
         }).ToResultOrException();
       result.Reverse();
 

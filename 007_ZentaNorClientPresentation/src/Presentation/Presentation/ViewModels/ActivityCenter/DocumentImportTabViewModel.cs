@@ -312,7 +312,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
         public IReactiveCommand<object> UploadCommand { get; }
         public string ConfirmationText { get; }
-        public ActivityCenterTab ActivityCenterTabType => ActivityCenterTab.Upload;
+        public ActivityCenterTab ActivityCenterTabType => ActivityCenterTab.DocumentImport;
         public bool ShowRefreshButton => false;
         public IReactiveCommand<object> RefreshCommand { get; }
         public bool IsVisible => documentImportSettings.DocumentImportEnabled;
@@ -562,7 +562,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             var dialog = new FolderBrowserDialog();
             dialog.ShowNewFolderButton = false;
 
-            if (dialog.ShowDialog() != DialogResult.OK)
+            if (dialog.ShowDialog() != DialogResult.Ok)
             {
                 return;
             }

@@ -376,7 +376,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 case DialogResult.OpenCurrentVersion:
                     OpenDocument(selectedDocumentsData, ObtainDocumentMode.FORCE_CURRENT_VERSION);
                     break;
-                case DialogResult.OpenReadOnly:
+                case DialogResult.ReadOnly:
                     OpenDocument(selectedDocumentsData, ObtainDocumentMode.FORCE_CURRENT_VERSION, true);
                     break;
                 case DialogResult.OpenActionable:

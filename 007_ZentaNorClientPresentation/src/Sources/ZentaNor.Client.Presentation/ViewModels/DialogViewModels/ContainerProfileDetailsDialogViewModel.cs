@@ -133,7 +133,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             ViewLoaded = ReactiveCommand.Create().OnExecuteCompleted(_ => showGroupedAttributes = ndProfileAttributesGroupAdapter.IsProfileGroupsConfigured())
                                         .DisposeWith(this);
 
-            ProfileTemplateViewModel = new ProfileTemplatesViewModel(cabinetManagementAdapter, exceptionLogger);
+            ProfileTemplateViewModel = new ProfileTemplatesViewModel(cabinetManagementAdapter, exceptionLogger, null);
             ProfileTemplateViewModel.ObservableForProperty(vm => vm.SelectedProfileTemplate)
                                     .SubscribeUISafe(template => SelectedProfileTemplate = template.Value, exceptionLogger)
                                     .DisposeWith(this);

@@ -93,12 +93,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
 
 		private void UpdatePermissions(NdDocumentPermission permission)
 		{
-			permission.None = AccessLevel == AccessLevel.None;
-			permission.Administer = AccessLevel == AccessLevel.Administer;
-			permission.Edit = AccessLevel == AccessLevel.Edit || AccessLevel == AccessLevel.EditAndShare || AccessLevel == AccessLevel.Administer;
-			permission.Share = AccessLevel == AccessLevel.ViewAndShare || AccessLevel == AccessLevel.EditAndShare || AccessLevel == AccessLevel.Administer;
-			permission.View = AccessLevel != AccessLevel.None && AccessLevel != AccessLevel.Customize;
-			permission.CabinetDefault = permission.DefaultPermissions = AccessLevel == AccessLevel.Customize;
+			permission.None = AccessLevel == AccessLevel.NoAccess;
+			permission.Administer = AccessLevel == AccessLevel.VESA;
+			permission.Edit = AccessLevel == AccessLevel.VE || AccessLevel == AccessLevel.VES || AccessLevel == AccessLevel.VESA;
+			permission.Share = AccessLevel == AccessLevel.VS || AccessLevel == AccessLevel.VES || AccessLevel == AccessLevel.VESA;
+			permission.View = AccessLevel != AccessLevel.NoAccess && AccessLevel != AccessLevel.Custom;
+			permission.CabinetDefault = permission.DefaultPermissions = AccessLevel == AccessLevel.Custom;
 		}
 
 		public LazyToolTipViewModel LazyToolTipViewModel { get; private set; }

@@ -82,7 +82,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
             loadingCancellationSource = new CancellationTokenSource();
             ActivityCenterTabName = Resources.RecentTabName;
-            ActivityCenterTabType = ActivityCenterTab.Recent;
+            ActivityCenterTabType = ActivityCenterTab.Recents;
             ShowRefreshButton = false;
             lastResetDate = dateTimeHelper.Today;
 

@@ -30,6 +30,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         /// <summary>
         /// For setting combo on TodoOptions
         /// </summary>
-        CabinetDefault = 6
+        CabinetDefault = 6,
+        Custom = 7
     }
 }

@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Home,
         Recents,
         Cache,
-        DocumentImport
+        DocumentImport,
+        GroupedByDate
     }
 }

@@ -5,5 +5,6 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         HardDisable,
         SoftDisable,
         PolicyDisable,
+        DisabledByPolicy
     }
 }

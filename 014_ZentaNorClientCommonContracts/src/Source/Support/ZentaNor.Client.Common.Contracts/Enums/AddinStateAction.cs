@@ -3,6 +3,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum AddinStateAction
     {
         UpdateInfo,
-        Activate
+        Activate,
+        Enable,
+        Disabled
     }
 }

@@ -6,6 +6,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         NewVersionAvailable,
         CheckingNewVersion,
         CheckError,
-        Downloading
+        Downloading,
+        StartIsAvailable
     }
 }

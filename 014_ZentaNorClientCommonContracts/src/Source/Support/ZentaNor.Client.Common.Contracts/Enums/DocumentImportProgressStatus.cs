@@ -6,6 +6,16 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         SuccessfullyFinished,
         Failed,
         Cancelled,
-        MultipartUploadFinalizing
+        MultipartUploadFinalizing,
+        Canceling,
+        UploadCanceled,
+        UploadCompleted,
+        UploadFailed,
+        UploadProgress,
+        UploadStarted,
+        Finalizing,
+        Uploaded,
+        UploadedWithErrors,
+        UploadingEventArgsGenerated
     }
 }

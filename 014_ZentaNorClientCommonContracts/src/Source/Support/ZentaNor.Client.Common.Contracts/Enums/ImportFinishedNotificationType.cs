@@ -3,6 +3,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum ImportFinishedNotificationType
     {
         ActivityCenterImportTabActivation,
-        BaloonNotification
+        BaloonNotification,
+        Push
     }
 }

@@ -54,6 +54,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         OpenDocumentWarningDialog,
         [EnumMember]
         Print,
+        OpenDocumentNotification,
+        OutlookExtendedClientRepositoryBrowser
     }
 
     public enum BackupFileType

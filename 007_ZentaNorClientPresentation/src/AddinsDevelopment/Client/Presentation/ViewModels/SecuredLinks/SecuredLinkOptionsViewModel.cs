@@ -209,7 +209,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                     else
                     {
                         dialogFactory.ShowMessageBox(securedLink.StatusMessage,
-                            Resources.ErrorCaption, MessageBoxButton.OK);
+                            Resources.ErrorCaption, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     SetLoadingState(false);
                 }, exceptionLogger)
@@ -423,7 +423,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                             StringRepresentation = link.Id,
                             VersionNumber = link.Version
                         },
-                        Rest.Contracts.Enums.V2.DlpRules.SecuredLink);
+                        Rest.Contracts.Enums.V2.DlpRules.DeliverSecureLink);
                 bool? dlpRuleCheckPassed = dlpRuleCheckResult?.Result?.HasPassed;
 
                 if (link.SecuredLinkInfo.IsRevoked == null)

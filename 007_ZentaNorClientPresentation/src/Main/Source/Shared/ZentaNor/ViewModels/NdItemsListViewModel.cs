@@ -140,7 +140,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 			if (dialogShow == true)
 			{
-				if (viewModel.Result == DialogResult.OK)
+				if (viewModel.Result == DialogResult.Ok)
 				{
 					SetSelectedVersionsAndAttachments(viewModel.CheckedVersions, viewModel.CheckedAttachments, true);
 				}
@@ -181,7 +181,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 			var dialogShow = dialogFactory.ShowDialog<MultipleSelectedDocumentsVersionsDialog>(viewModel);
 
-			if ((dialogShow.HasValue && dialogShow.Value) && viewModel.Result == DialogResult.OK)
+			if ((dialogShow.HasValue && dialogShow.Value) && viewModel.Result == DialogResult.Ok)
 			{
 				var checkedVersions = new List<VersionItemViewModel>();
 				

@@ -74,7 +74,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
       permissionListItems = new ReactiveList<PermissionListItemViewModel>{ChangeTrackingEnabled = true};
       accessListItems = new ReactiveList<IAccessListItem> { ChangeTrackingEnabled = true };
       cabinetUserGroups = new List<GroupAccessListItemViewModel>();
-      SelectedAccessLevel = AccessLevel.Viewer;
+      SelectedAccessLevel = AccessLevel.V;
 
       OpenHelpLink = ReactiveCommand.Create().
       OnExecuteCompleted(_ => processHelper.StartProcess(HELP_LINK));
@@ -86,7 +86,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
         {
           SelectedPermissionListItem = null;
           if (SelectedAccessLevel == AccessLevel.Custom)
-            SelectedAccessLevel = AccessLevel.Viewer;
+            SelectedAccessLevel = AccessLevel.V;
         }, exceptionLogger)
         .DisposeWith(this);
 
@@ -148,8 +148,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
           {
             case UserGroupType.External:
               {
-                SelectedAccessLevel = AccessLevel.Editor;
-                accessLevel = AccessLevel.Editor;
+                SelectedAccessLevel = AccessLevel.VE;
+                accessLevel = AccessLevel.VE;
               }
               break;
 
