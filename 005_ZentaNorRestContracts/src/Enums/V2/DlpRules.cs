@@ -18,9 +18,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
-        AllowCached = 2048,
-        NoDownload = 4096,
-        NoEcho = 8192,
+        AllowCached = (1 << 15),
+        NoDownload = (1 << 16),
+        NoEcho = (1 << 17),
         Link = DeliverSecureLink,
         Download = DownloadDocument,
         Copy = CopyDocument,
@@ -31,5 +31,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         O365 = OfficeOnline,
         Attach = AttachDocument,
         MicrosoftOfficeDocumentWriteAuthorization = (1 << 14),
+        ExportOutsideTheRepository = (1 << 11),
+        RightsChange = (1 << 12),
+        PMAttributeWithDlpRuleAdd = (1 << 13)
     }
 }

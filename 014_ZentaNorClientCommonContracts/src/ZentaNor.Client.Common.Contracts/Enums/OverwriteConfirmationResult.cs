@@ -8,6 +8,11 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         NewForceFoldering,
         DoNotOverwrite,
         SaveAsNew,
-        Undefined
+        Undefined,
+        SelectOtherLocation,
+        AsCopy,
+        AsNewFile,
+        AsType,
+        WorkspaceRelated
     }
 }

@@ -6,6 +6,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Successful,
         Error,
         SynchronizationFailed,
-        SynchronizationSucceeded
+        SynchronizationSucceeded,
+        Unknown
     }
 }

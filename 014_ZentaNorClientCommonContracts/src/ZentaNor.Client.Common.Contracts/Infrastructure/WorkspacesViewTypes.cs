@@ -5,6 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
         SummaryView,
         ListView,
         Containers,
-        Documents
+        Documents,
+        Details,
+        Inbox
     }
 }

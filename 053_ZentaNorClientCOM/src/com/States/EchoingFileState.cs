@@ -55,6 +55,8 @@ namespace ZentaNor.Client.COM.States
         CheckedOut = Checkout,
         LinkedToAnotherApplication = 21,
         SoftLocked = 22,
-        Modified = 23
+        Modified = 23,
+        Error = 24,
+        Leaking = 25
     }
 }

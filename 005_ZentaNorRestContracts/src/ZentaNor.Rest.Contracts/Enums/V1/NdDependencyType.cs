@@ -24,6 +24,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V1
         ///     The child (its value is determined by another attribute)
         /// </summary>
         Child = DeterminedBy,
-        SourceDetermined = 3
+        SourceDetermined = 3,
+        DependentProfile = 4
     }
 }

@@ -41,6 +41,8 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         DoNotUse = (1u << 31),
         FlexStores = (1ul << 32),
         IsSensitivityEnabled = (1ul << 33),
-        PreventNewPrimaryVersion = (1ul << 34)
+        PreventNewPrimaryVersion = (1ul << 34),
+        VersionDefect = Reserved5,
+        FlexStoreIdSearch = Reserved6
     }
 }

@@ -14,6 +14,7 @@ namespace ZentaNor.Rest.Contracts.Enums
         ///     The subversion
         /// </summary>
         Subversion = 1,
-        Natural = 2
+        Natural = 2,
+        IncrementalLabels = 3
     }
 }

@@ -5,6 +5,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
         DocumentsView,
         EmailsAndDocumentsView,
         Default,
-        Tree
+        Tree,
+        WorkspaceView,
+        Version,
+        Emailing
     }
 }

@@ -10,6 +10,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Initialized,
         NotInitialized,
         StartingInProgress,
-        StopingInProgress
+        StopingInProgress,
+        RequireAuthentication,
+        ConnectedWithLogin,
+        LoginAccepted
     }
 }

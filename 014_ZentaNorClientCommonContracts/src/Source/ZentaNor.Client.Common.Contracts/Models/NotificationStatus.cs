@@ -16,6 +16,14 @@ namespace ZentaNor.Client.Common.Contracts.Models
         MovedToBackup,
         Rejected,
         Success,
-        Warning
+        Warning,
+        CheckedOut,
+        Failed,
+        Started,
+        StartedEmail,
+        StartedImportSession,
+        UploadedSilently,
+        Complete,
+        Normal
     }
 }

@@ -58,5 +58,21 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         SendOriginalAsAttachment,
         [EnumMember]
         Normal,
+        [EnumMember]
+        LaunchOpenedDocument,
+        [EnumMember]
+        IsOpenReadOnlyAttachment,
+        [EnumMember]
+        ReplaceWithEmailBody,
+        [EnumMember]
+        ReplaceWithEmailBodyForceCurrentVersion,
+        [EnumMember]
+        Online,
+        [EnumMember]
+        OnlineWithLock,
+        [EnumMember]
+        PrintCached,
+        [EnumMember]
+        ReadOnlyEmailAttachment
     }
 }

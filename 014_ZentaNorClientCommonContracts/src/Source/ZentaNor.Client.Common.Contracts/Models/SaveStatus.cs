@@ -24,6 +24,12 @@ namespace ZentaNor.Client.Common.Contracts.Models
         True,
         UploadFailed,
         View,
-        WaitingForCompleteUploadNotification
+        WaitingForCompleteUploadNotification,
+        Started,
+        EchoComplete,
+        NotStarted,
+        WaitingForConnections,
+        NotSaved,
+        Recovered
     }
 }

@@ -7,6 +7,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         ZeroBytesFile,
         Other,
         TooBigFileInEmailClient,
-        UploadingIsBlockedByRepository
+        UploadingIsBlockedByRepository,
+        FileToBid
     }
 }

@@ -7,6 +7,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         PolicyDisable,
         ByPolicy,
         Hard,
-        Soft
+        Soft,
+        DisabledByPolicy
     }
 }

@@ -5,6 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         UpdateInfo,
         Activate,
         GetState,
-        SetState
+        SetState,
+        Enable,
+        Disabled
     }
 }

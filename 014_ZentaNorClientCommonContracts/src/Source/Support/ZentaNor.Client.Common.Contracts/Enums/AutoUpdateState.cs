@@ -11,6 +11,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Initial,
         NewVersionAvaiable,
         Running,
-        UpdateCheckFailed
+        UpdateCheckFailed,
+        StartIsAvailable
     }
 }

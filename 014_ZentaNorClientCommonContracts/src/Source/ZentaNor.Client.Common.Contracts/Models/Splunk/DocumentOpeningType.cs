@@ -57,6 +57,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         ZentaNorClickLocalClientFacade,
         [EnumMember]
         WordCompareDialog,
+        OpenDocumentNotification,
+        OutlookExtendedClientRepositoryBrowser
     }
 
     public enum BackupFileType
