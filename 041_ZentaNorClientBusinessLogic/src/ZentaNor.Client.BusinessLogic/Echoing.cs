@@ -1448,9 +1448,7 @@ namespace ZentaNor.Client.BusinessLogic
                     OptionalAttributesHolder.AddAttributesToCheckDeletedDocumentOrVersion(
                         attributes,
                         checkDocumentOrVersionIsDeleted),
-                    caching:
-                    true,
-                    treatDeletedItemAsUnknown: checkDocumentOrVersionIsDeleted);
+                    checkDocumentOrVersionIsDeleted: checkDocumentOrVersionIsDeleted);
             }
             catch (NdException ndException)
             {

@@ -18,8 +18,9 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
-        AllowCached = 2048,
-        NoDownload = 4096,
-        NoEcho = 8192
+        AllowCached = (1 << 11),
+        NoDownload = (1 << 12),
+        NoEcho = (1 << 13),
+        NotAllowCall = (1 << 14)
     }
 }

@@ -7,7 +7,7 @@ namespace ZentaNor.Client.Common.Contracts
 {
     public static class ProfileAttributeValueHelper
     {
-        public static string JoinMultipleValues(IEnumerable<string> values, string separator, bool alwaysWrapToBraces)
+        public static string JoinMultipleValues(IEnumerable<string> values, string separator, bool alwaysWrapToBraces = false)
         {
             var resultValue = string.Empty;
 

@@ -21,6 +21,7 @@ using ZentaNor.Rest.Contracts.Enums.V1;
 using Newtonsoft.Json;
 using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using DLPRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
 
 namespace ZentaNor.Client.Dal
 {

@@ -64,7 +64,7 @@ namespace ZentaNor.Client.BusinessLogic.FolderCleaners
 
 		protected abstract void RemoveExpiredFiles(CancellationToken token, string folderPath);
 
-		public void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart)
+		public void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart = false)
 		{
 			lock (this.removeExpiredFilesTimer)
 			{

@@ -9,6 +9,6 @@ namespace ZentaNor.Client.Common.Interfaces
 
         void Stop();
 
-        void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart);
+        void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart = false);
     }
 }

@@ -47,6 +47,10 @@ namespace ZentaNor.Client.COM.States
         TooBigForUpload = 13,
         UpdatedOnZentaNor = 14,
         UploadingById = 15,
-        UploadingByIdAndForcedProfiling = 16
+        UploadingByIdAndForcedProfiling = 16,
+        CheckedIn = 17,
+        ReadOnly = 18,
+        Offline = 19,
+        Checkout = 20
     }
 }

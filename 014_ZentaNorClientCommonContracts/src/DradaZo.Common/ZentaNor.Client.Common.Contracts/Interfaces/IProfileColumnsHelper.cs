@@ -11,7 +11,7 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         void UpdateProfileColumns(IEnumerable<CustomProfileColumnInfo> columns);
 
         OperationResult<List<CustomProfileColumnInfo>> GetSelectedProfileColumns(
-            CustomColumnsViewType customColumnsViewType, VersionCustomColumnType versionCustomColumnType = VersionCustomColumnType.OfficialVersion, bool refreshColumnsData = false, bool includePathColumn = false);
+            CustomColumnsViewType customColumnsViewType = CustomColumnsViewType.Default, VersionCustomColumnType versionCustomColumnType = VersionCustomColumnType.OfficialVersion, bool refreshColumnsData = false, bool includePathColumn = false);
 
         List<CustomProfileColumnInfo> GetDefaultColumns(
             CustomColumnsViewType customColumnsViewType, VersionCustomColumnType versionCustomColumnType = VersionCustomColumnType.OfficialVersion, bool includePathColumn = false);

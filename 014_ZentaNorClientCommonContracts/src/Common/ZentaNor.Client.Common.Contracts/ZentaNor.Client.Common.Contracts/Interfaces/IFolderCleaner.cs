@@ -8,5 +8,5 @@ public interface IFolderCleaner
     void Start(string folderPath, string userId,
         CancellationToken cancellationToken);
     void Stop();
-    void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart);
+    void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart = false);
 }
