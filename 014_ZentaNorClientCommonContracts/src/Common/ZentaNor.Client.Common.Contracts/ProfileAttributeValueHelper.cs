@@ -7,7 +7,7 @@ namespace ZentaNor.Client.Common.Contracts
 {
     public static class ProfileAttributeValueHelper
     {
-        public static string JoinMultipleValues(IEnumerable<string> values, string separator, bool alwaysWrapToBraces = false)
+        public static string JoinMultipleValues(this IEnumerable<string> values, string separator = ";", bool alwaysWrapToBraces = false)
         {
             var resultValue = string.Empty;
 
@@ -22,7 +22,7 @@ namespace ZentaNor.Client.Common.Contracts
             return resultValue;
         }
 
-        public static string JoinMultipleDescriptions(IEnumerable<string> descriptions)
+        public static string JoinMultipleDescriptions(this IEnumerable<string> descriptions)
         {
             if (descriptions == null || !descriptions.Any())
             {

@@ -5,6 +5,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces.Converters;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Rest.Contracts.Models.V2;
+using ContainerModelType = ZentaNor.Rest.Contracts.Enums.V2.ContainerType;
 
 namespace ZentaNor.Client.BusinessLogic.Converters
 {

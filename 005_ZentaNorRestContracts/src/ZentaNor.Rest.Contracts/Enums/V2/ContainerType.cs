@@ -52,6 +52,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// </summary>
         [Description("Collaboration Space")]  
         CollaborationSpace = 7,
-        MatterCenter = 8
+        MatterCenter = 8,
+        Unavailable = 9
     }
 }

@@ -17,7 +17,7 @@ namespace ZentaNor.Client.BusinessLogic.OpenDocuments
     /// This is a simple scheduler which does not handle exceptions. Failed tasks will stop the scheduler!
     /// It is designed to start the scheduled action as soon as possible without delaying the first execution at all.
     /// </summary>
-    public class OpenDocumentsScheduler : IOpenDocumentsScheduler
+    public class OpenDocumentsScheduler : IOpenDocumentsScheduler, IHierarchicalDisposable
     {
         private readonly IOpenedDocumentsSettings settings;
         private readonly IEventStream eventStream;
