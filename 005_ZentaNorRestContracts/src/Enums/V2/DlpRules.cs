@@ -33,6 +33,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         MicrosoftOfficeDocumentWriteAuthorization = (1 << 14),
         ExportOutsideTheRepository = (1 << 11),
         RightsChange = (1 << 12),
-        PMAttributeWithDlpRuleAdd = (1 << 13)
+        PMAttributeWithDlpRuleAdd = (1 << 13),
+        NotAllowCall = (1 << 18)
     }
 }
