@@ -76,7 +76,7 @@ namespace ZentaNor.Client.Extensibility
 				if (TryAuthenticate(operationResult =>
 				{
 					validateResult.InitializeResult((int)ValidationProfileResult.Error);
-				}, handleByTemporaryOfflineMode: true))
+				}))
 				{
 					ExecuteValidateProfile(documentId, validateResult);
 				}
@@ -105,7 +105,7 @@ namespace ZentaNor.Client.Extensibility
 				{
 					validateResult.InitializeResult((int)ValidationProfileResult.Error);
 					RaiseValidationProfileEvent(validateResult, raiseEvent);
-				}, handleByTemporaryOfflineMode: true))
+				}))
 				{
 					ExecuteValidateProfile(documentId, validateResult);
 					RaiseValidationProfileEvent(validateResult, raiseEvent);
