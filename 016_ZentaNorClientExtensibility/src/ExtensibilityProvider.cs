@@ -309,7 +309,7 @@ namespace ZentaNor.Client.Extensibility
                         null,
                         null,
                         raiseEvent),
-                    false);
+                    autoLogin: false);
                 if (!isAuthorized)
                 {
                     return;
@@ -355,7 +355,7 @@ namespace ZentaNor.Client.Extensibility
             taskFactoryHelper.StartNew(() =>
             {
                 const string messageFormat = "File path: {0}";
-                var isAuthorized = this.TryAuthenticate(operationResult => this.RaiseCheckInEvent(new CheckInEventArg(operationResult)), false);
+                var isAuthorized = this.TryAuthenticate(operationResult => this.RaiseCheckInEvent(new CheckInEventArg(operationResult)), autoLogin: false);
                 if (!isAuthorized)
                 {
                     return;
@@ -413,7 +413,7 @@ namespace ZentaNor.Client.Extensibility
                 var isAuthorized = this.TryAuthenticate(
                     operationResult => this.RaiseCheckOutEvent(
                         new ProcessDocumentEventArg(operationResult, null, null)),
-                    true);
+                    autoLogin: true);
                 if (!isAuthorized)
                 {
                     return;
@@ -484,7 +484,7 @@ namespace ZentaNor.Client.Extensibility
         {
             this.taskFactoryHelper.StartNew(() =>
             {
-                var isAuthorized = this.TryAuthenticate(operationResult => this.RaiseDownloadEvent(new DownloadEventArg(operationResult, null, null)), true);
+                var isAuthorized = this.TryAuthenticate(operationResult => this.RaiseDownloadEvent(new DownloadEventArg(operationResult, null, null)), autoLogin: true);
                 if (!isAuthorized)
                 {
                     return;
@@ -553,7 +553,7 @@ namespace ZentaNor.Client.Extensibility
                 var isAuthorized = this.TryAuthenticate(
                     operationResult => this.RaiseDocumentsImportFinishedEvent(
                         new DocumentsImportFinishedEventArg(operationResult)),
-                    true);
+                    autoLogin: true);
                 if (!isAuthorized)
                 {
                     return;
@@ -739,7 +739,7 @@ namespace ZentaNor.Client.Extensibility
                 var isAuthorized = this.TryAuthenticate(
                     operationResult => this.PopulateEditProfileResult(
                         operationResult),
-                    true);
+                    autoLogin: true);
                 if (!isAuthorized)
                 {
                     return;

@@ -123,7 +123,7 @@ namespace ZentaNor.Client.Extensibility
             if (this.TryAuthenticate(operationResult =>
             {
                 this.RaiseEditProfileResult(operationResult, docID, raiseEvent);
-            }, true))
+            }, autoLogin: true))
             {
                 if (String.IsNullOrEmpty(docID))
                 {

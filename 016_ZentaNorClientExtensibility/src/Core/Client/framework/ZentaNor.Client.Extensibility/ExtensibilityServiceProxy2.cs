@@ -138,7 +138,7 @@ namespace ZentaNor.Client.Extensibility
             this.taskFactoryHelper.StartNew(
                 () =>
                 {
-                    if (!this.TryAuthenticate(operationResult => this.RaiseCheckInEvent(operationResult, raiseEvent), autoLogin))
+                    if (!this.TryAuthenticate(operationResult => this.RaiseCheckInEvent(operationResult, raiseEvent), autoLogin: autoLogin))
                     {
                         return;
                     }
@@ -704,7 +704,7 @@ namespace ZentaNor.Client.Extensibility
             this.taskFactoryHelper.StartNew(
                 () =>
                 {
-                    if (!this.TryAuthenticate(operationResult => SaveOperationHelper.PopulateSaveResult(this, this.asyncEventHelper, this.Save2ResultEvent, this.saveOperationResult, operationResult, fullFilePath, raiseEvent: raiseEvent), autoLogin))
+                    if (!this.TryAuthenticate(operationResult => SaveOperationHelper.PopulateSaveResult(this, this.asyncEventHelper, this.Save2ResultEvent, this.saveOperationResult, operationResult, fullFilePath, raiseEvent: raiseEvent), autoLogin: autoLogin))
                     {
                         return;
                     }
