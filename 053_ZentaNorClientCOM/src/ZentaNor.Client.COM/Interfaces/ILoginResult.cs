@@ -66,6 +66,6 @@ namespace ZentaNor.Client.COM.Interfaces
         /// <param name="accessToken">The access token.</param>
         /// <param name="expirationDate">The expiration date.</param>
         [ComVisible(false)]
-        void InitializeResult(ExtensibilityResult result, string loginId, string userName, string refreshToken, string accessToken, DateTime expirationDate);
+        void InitializeResult(ExtensibilityResult result, string loginId = null, string userName = null, string refreshToken = null, string accessToken = null, DateTime expirationDate = default);
     }
 }

@@ -58,6 +58,6 @@ namespace ZentaNor.Client.COM.Interfaces
         /// <param name="operationResult">The operation result.</param>
         /// <param name="openDocumentOrAttachmentResults">The open results.</param>
         [ComVisible(false)]
-        void InitializeCollection(ExtensibilityResult operationResult, IList<IOpenDocumentOrAttachmentResult> openDocumentOrAttachmentResults);
+        void InitializeCollection(ExtensibilityResult operationResult, IList<IOpenDocumentOrAttachmentResult> openDocumentOrAttachmentResults = null);
     }
 }

@@ -58,6 +58,6 @@ namespace ZentaNor.Client.COM.Interfaces
         /// <param name="operationResult">The operation result.</param>
         /// <param name="openResults">The open results.</param>
         [ComVisible(false)]
-        void InitializeCollection(ExtensibilityResult operationResult, IList<IOpenResult> openResults);
+        void InitializeCollection(ExtensibilityResult operationResult, IList<IOpenResult> openResults = null);
     }
 }

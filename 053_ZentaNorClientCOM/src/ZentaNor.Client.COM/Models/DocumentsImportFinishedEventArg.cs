@@ -12,7 +12,7 @@ namespace ZentaNor.Client.COM.Models
     [ProgId("ZentaNor.DocumentsImportFinishedEventArg")]
     public class DocumentsImportFinishedEventArg : IDocumentsImportFinishedEventArg
     {
-        public DocumentsImportFinishedEventArg(ExtensibilityResult result, ImportDocumentsResultCollection importingResult)
+        public DocumentsImportFinishedEventArg(ExtensibilityResult result, ImportDocumentsResultCollection importingResult = null)
         {
             Result = (int)result;
             ImportResult = importingResult;

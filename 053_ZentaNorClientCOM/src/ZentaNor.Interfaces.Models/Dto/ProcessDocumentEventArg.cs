@@ -12,7 +12,7 @@ namespace ZentaNor.Client.COM.Models
     [ProgId("ZentaNor.ProcessDocumentEventArg")]
     public class ProcessDocumentEventArg : IProcessDocumentEventArg
     {
-        public ProcessDocumentEventArg(ExtensibilityResult result, string filePath, DocumentInfo documentInfo, bool isReadOnly = false)
+        public ProcessDocumentEventArg(ExtensibilityResult result, string filePath = null, DocumentInfo documentInfo = null, bool isReadOnly = false)
         {
             Result = (int)result;
             FilePath = filePath;

@@ -48,5 +48,5 @@ public interface ICheckOutResult
     /// <param name="documentInfo"><see cref="IDocumentInfo"/></param>
     /// <param name="isReadOnly">Whether the document is opened in read-only mode.</param>
     [ComVisible(false)]
-    void InitializeResult(ExtensibilityResult result, string filePath, IDocumentInfo documentInfo, bool isReadOnly = false);
+    void InitializeResult(ExtensibilityResult result, string filePath = null, IDocumentInfo documentInfo = null, bool isReadOnly = false);
 }

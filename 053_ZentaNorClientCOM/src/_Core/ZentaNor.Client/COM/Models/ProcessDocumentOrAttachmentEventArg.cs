@@ -13,10 +13,10 @@ namespace ZentaNor.Client.COM.Models
     public class ProcessDocumentOrAttachmentEventArg : IProcessDocumentOrAttachmentEventArg
     {
         public ProcessDocumentOrAttachmentEventArg(ExtensibilityResult result,
-            string filePath,
-            DocumentType documentType,
-            DocumentInfo documentInfo,
-            DocumentAttachmentInfo attachmentInfo,
+            string filePath = null,
+            DocumentType documentType = default,
+            DocumentInfo documentInfo = null,
+            DocumentAttachmentInfo attachmentInfo = null,
             bool isReadOnly = false)
         {
             Result = (int)result;
