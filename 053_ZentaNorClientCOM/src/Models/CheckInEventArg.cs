@@ -17,6 +17,10 @@ namespace ZentaNor.Client.COM.Models
         }
 
         public int Result { get; private set; }
+
+        public string Message { get; set; }
+
+        public string ExceptionDetails { get; set; }
         
         public override string ToString()
         {

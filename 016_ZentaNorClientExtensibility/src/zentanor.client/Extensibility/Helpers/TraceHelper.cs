@@ -10,7 +10,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
         private const string EventTraceFormat = "{0} [{1} : {2}]";
         
         
-        public static void TraceEvent(Delegate eventObject, Type argType, object arg)
+        public static void TraceEvent(this Delegate eventObject, Type argType, object arg)
         {
             if (eventObject != null)
             {
