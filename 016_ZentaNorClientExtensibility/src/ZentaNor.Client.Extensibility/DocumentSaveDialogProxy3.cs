@@ -63,7 +63,7 @@ namespace ZentaNor.Client.Extensibility
                     PreparePopulateResultCommand(saveCommand, fullFilePath, parentWindowHandle, suppressEvents: true, saveModelToUploadCopy: saveModel),
                 extensibilityResult => SaveOperationHelper.PopulateSaveErrorResult(this, AsyncEventHelper, null,
                     ShowSaveDialogResult, extensibilityResult, fullFilePath), initialNavigationPath, cabinetId,
-                attributes, documentName, makeOfficial, raiseEvent: false, versionDescription: versionDescription, showAllFiles: showAllFiles, parentWindowHandle: parentWindowHandle, showBrowseLocal: showBrowseLocal, false);
+                attributes, documentName, makeOfficial, raiseEvent: false, versionDescription: versionDescription, showAllFiles: showAllFiles, parentWindowHandle: parentWindowHandle, showBrowseLocal: showBrowseLocal, isSubVersion: false);
 
             return ShowSaveDialogResult;
         }
