@@ -1169,7 +1169,7 @@ namespace ZentaNor.Client.Extensibility
         /// <param name="isAuthenticated">if set to <c>true</c> the session is authenticated.</param>
         /// <param name="extensibilityDataAdapter">The extensibility data adapter.</param>
         public static void SaveContent(
-            AutorizationContextBase sender,
+            Common.Contracts.AutorizationContextBase sender,
             IEchoingServiceAdapter echoingServiceAdapter,
             IZentaNorAdapter documentsAdapter,
             AsyncEventHelper asyncHelper,

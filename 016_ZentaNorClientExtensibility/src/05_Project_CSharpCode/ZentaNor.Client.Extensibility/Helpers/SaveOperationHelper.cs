@@ -159,7 +159,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                                                                 PopulateApiSaveResultData populateApiSaveResultData,
                                                                 bool checkin,
                                                                 SaveTargetSelectedEventHandler saveTargetSelectedEvent = null,
-                                                                AutorizationContextBase context = null,
+                                                                Common.Contracts.AutorizationContextBase context = null,
                                                                 string navigationPath = null)
         {
             BaseAfterSaveCommand currentCommand = saveCommand;
