@@ -55,6 +55,8 @@ namespace ZentaNor.Client.COM.States
         CheckedOut = Checkout,
         LinkedToAnotherApplication = 21,
         SoftLocked = 22,
-        Modified = 23
+        Modified = 23,
+        UploadInProgress = 24,
+        Pending = 25
     }
 }

@@ -5,6 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
         Saved,
         Canceled,
         UnauthenticatedSaveBehavior,
-        UseStandardBehavior
+        UseStandardBehavior,
+        CustomDialogOpen,
+        Success = Saved
     }
 }

@@ -15,5 +15,6 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Excel = 0b010,
         PowerPoint = 0b0100,
         Visio = 0b01000,
+        MsPowerPoint = PowerPoint,
     };
 }

@@ -145,7 +145,7 @@ namespace ZentaNor.Client.WordAddIn
 				{
 					return;
 				}
-				downloadingDocumentsThatShouldBeClosed.Remove(docVersionIdentifier);
+				downloadingDocumentsThatShouldBeClosed.TryRemove(docVersionIdentifier);
 				Adapter.ProcessDocumentClosure(res.LocalFileName, false, promptIfEmpty: true);
 			}, exceptionLogger);
 
@@ -293,7 +293,7 @@ namespace ZentaNor.Client.WordAddIn
 			}
 			else
 			{
-				downloadingDocumentsThatShouldBeClosed.Remove(new DocVersionIdentifier(docInfo.VersionNumber, docInfo.StorageItem.Identifier));
+				downloadingDocumentsThatShouldBeClosed.TryRemove(new DocVersionIdentifier(docInfo.VersionNumber, docInfo.StorageItem.Identifier));
 			}
 
 			return downloadWorker
