@@ -57,6 +57,8 @@ namespace ZentaNor.Client.COM.States
         SoftLocked = 22,
         Modified = 23,
         Error = 24,
-        Leaking = 25
+        Leaking = 25,
+        UploadInProgress = 26,
+        Pending = 27
     }
 }
