@@ -18,5 +18,18 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         AttachDocument = (1 << 10),
         DocumentVersionDownload = DownloadDocument,
         EchoDocument = Echoing,
+        AllowCached = 2048,
+        NoDownload = 4096,
+        NoEcho = 8192,
+        Link = DeliverSecureLink,
+        Download = DownloadDocument,
+        Copy = CopyDocument,
+        Move = MoveDocument,
+        Print = PrintDocument,
+        AvvEdit = ModifyAccess,
+        ShoInCollab = CollaborationSpaces,
+        O365 = OfficeOnline,
+        Attach = AttachDocument,
+        MicrosoftOfficeDocumentWriteAuthorization = (1 << 14),
     }
 }

@@ -29,6 +29,9 @@ using StorageItemInfo = ZentaNor.Client.Common.Contracts.Models.StorageItemInfo;
 using ProfileAttributeDefinition = ZentaNor.Client.Common.Contracts.Models.ProfileAttributeDefinition;
 using CabinetInfo = ZentaNor.Client.Common.Contracts.Models.CabinetInfo;
 using StorageItemType = ZentaNor.Client.Common.Contracts.Models.StorageItemType;
+using NdDirectoryMetadata = ZentaNor.Client.Common.Contracts.Models.NdDirectoryMetadata;
+using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using LookupItem = ZentaNor.Client.Common.Contracts.Models.LookupItem;
 
 namespace ZentaNor.Client.BusinessLogic
 {

@@ -43,5 +43,20 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         ObtainNdAttachmentsAndCopyToAttachmentsFolderOnlyRest,
         [EnumMember]
         ObtainNdAttachmentsAndCopyToAttachmentsFolderRest,
+        CheckOut,
+        DownloadAndOpenNdAttachment,
+        DownloadNotSupportedExtension,
+        DownloadNotSupportedExtensionReadOnly,
+        Obtain,
+        Open,
+        OpenAsNewVersionOfExistingFile,
+        OpenDocument,
+        OpenForNonEditing,
+        OpenReadOnly,
+        SelectForNdAttachment_PreviewOnWebViewForm,
+        SelectForNdAttachment_WindowsExplorer,
+        SendOriginalAsAttachment,
+        [EnumMember]
+        Normal,
     }
 }

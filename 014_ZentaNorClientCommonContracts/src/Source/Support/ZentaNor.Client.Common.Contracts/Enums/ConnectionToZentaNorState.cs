@@ -5,5 +5,7 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         LoggedOut,
         Connected,
         Disconnected,
+        ConnectionNotEstablished,
+        NoInternet
     }
 }

@@ -3,6 +3,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
     public enum DocumentImportMode
     {
         SingleSession,
-        MultipleSessions
+        MultipleSessions,
+        Move,
+        Simple
     }
 }

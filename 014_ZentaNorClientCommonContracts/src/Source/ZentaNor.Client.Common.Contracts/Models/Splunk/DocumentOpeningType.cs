@@ -54,11 +54,15 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         OpenDocumentWarningDialog,
         [EnumMember]
         Print,
+        ZentaNorClickLocalClientFacade,
+        [EnumMember]
+        WordCompareDialog,
     }
 
     public enum BackupFileType
     {
         Document,
         Attachment,
+        Original
     }
 }
