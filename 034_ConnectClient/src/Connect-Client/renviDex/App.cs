@@ -12,6 +12,8 @@ using ZentaNor.Client.Presentation.Views;
 using ZentaNor.IoC.Interfaces;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
+using IWin32Window = System.Windows.Forms.IWin32Window;
+using MessageBoxOptions = System.Windows.MessageBoxOptions;
 
 namespace ZentaNor.Client
 {
