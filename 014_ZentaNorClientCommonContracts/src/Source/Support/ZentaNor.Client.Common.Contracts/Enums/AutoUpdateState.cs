@@ -6,11 +6,6 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         NewVersionAvailable,
         CheckingNewVersion,
         CheckError,
-        Downloading,
-        Checking,
-        Initial,
-        NewVersionAvaiable,
-        Running,
-        UpdateCheckFailed
+        Downloading
     }
 }
