@@ -21,9 +21,9 @@ namespace ZentaNor.Client.Common.Contracts
         /// </remarks>
         /// <returns>The joined values.</returns>
         public static string JoinMultipleValues(
-            this IEnumerable<string> values,
-            string separator = ";",
-            bool alwaysWrapToBraces = false)
+            IEnumerable<string> values,
+            string separator,
+            bool alwaysWrapToBraces)
         {
             var result = string.Empty;
 
@@ -39,7 +39,7 @@ namespace ZentaNor.Client.Common.Contracts
             return result;
         }
 
-        public static string JoinMultipleDescriptions(this IEnumerable<string> descriptions)
+        public static string JoinMultipleDescriptions(IEnumerable<string> descriptions)
         {
             if (descriptions == null || !descriptions.Any())
             {
