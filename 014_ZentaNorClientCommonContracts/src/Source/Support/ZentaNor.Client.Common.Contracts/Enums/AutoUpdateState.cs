@@ -8,10 +8,6 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         CheckError,
         Downloading,
         Checking,
-        Initial,
-        NewVersionAvaiable,
-        Running,
-        UpdateCheckFailed,
         StartIsAvailable
     }
 }
