@@ -27,7 +27,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
             retainedAttributesTooltip = this.WhenAnyValue(vm => vm.RetainedAttributeValues)
                 .Where(values => values?.Any() == true)
                 .Select(values =>
-                    string.Join(Environment.NewLine, RetainedAttributeValues.Select(attribute => attribute.GetTextRepresentation())))
+                    string.Join(Environment.NewLine, RetainedAttributeValues.Select(attribute => attribute.GetTextRepresentation(true))))
                 .ToProperty(this, vm => vm.RetainedAttributesTooltip, scheduler: RxApp.MainThreadScheduler);
         }
         #endregion

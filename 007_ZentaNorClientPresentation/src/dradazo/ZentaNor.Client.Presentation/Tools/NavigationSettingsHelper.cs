@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Presentation.Tools
             }
             catch (System.Exception ex)
             {
-                exceptionLogger.Log(ex, toShowToUser: true);
+                exceptionLogger.Handle(ex);
             }
         }
 
@@ -57,7 +57,7 @@ namespace ZentaNor.Client.Presentation.Tools
             }
             catch (System.Exception ex)
             {
-                exceptionLogger.Log(ex, toShowToUser: true);
+                exceptionLogger.Handle(ex);
             }
 
             return new NavigationSettings();

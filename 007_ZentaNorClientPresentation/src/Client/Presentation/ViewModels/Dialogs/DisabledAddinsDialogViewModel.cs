@@ -40,11 +40,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     return isListChanged;
                 }
 
-                if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.Activated)
+                if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.Enabled)
                 {
                     addin.DisablingTypesForAddin.Remove(addinStateMessage.AddinDisablingType);
                 }
-                else if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.Deactivated)
+                else if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.Disabled)
                 {
                     if (addinStateMessage.AddinDisablingType == Common.Contracts.Enums.AddinDisabledType.DisabledByPolicy)
                     {
@@ -66,7 +66,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }
             else
             {
-                if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.AddinNotPresent)
+                if (addinStateMessage.AddinState == Common.Contracts.Enums.AddinState.None)
                 {
                     addin = container.Resolve<DisabledAddinViewModel>();
                     addin.ProcessAddinStateMessage(addinStateMessage);

@@ -106,7 +106,7 @@ namespace ZentaNor.Client.Presentation.Tools
     {
       return new NdProfileTemplate
              {
-               Attributes = attributes.Where(a => a.IsActive && a.Value != null).Select(a => a.ToNdDocumentAttribute()).ToList()
+               Attributes = attributes.Where(a => a.IsActive && a.Value != null).Select(a => a.ToNdDocumentAttribute(false)).ToList()
              };
     }
 

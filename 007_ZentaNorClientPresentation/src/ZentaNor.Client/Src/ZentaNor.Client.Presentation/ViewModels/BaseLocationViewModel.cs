@@ -274,7 +274,7 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
             isDocumentAdministrator2 = isDocumentAdministrator;
         }
         promptIfEmptyHelper.UpdateTreatAsRequired(enumerable, cabinetId, isDocumentAdministrator2, isNewDocument);
-        RaisePropertyChanged((BaseLocationViewModel model) => model.ProfileAttributes);
+        RaisePropertyChanged(nameof(ProfileAttributes));
     }
 
     protected void ValidateProfileAttributes()

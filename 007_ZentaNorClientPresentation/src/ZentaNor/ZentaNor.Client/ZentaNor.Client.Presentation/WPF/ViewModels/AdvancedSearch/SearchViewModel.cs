@@ -202,7 +202,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 				.DisposeWith(this);
 			LoadDataForSearching.ThrownExceptions.Subscribe(delegate(Exception ex)
 			{
-				exceptionLogger.Log(ex, silent: true);
+				exceptionLogger.Log(ex);
 			}).DisposeWith(this);
 			ClearDataForSearching = ReactiveUI.ReactiveCommand.Create().OnExecuteCompleted(delegate
 			{
@@ -336,7 +336,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 		public SearchItemViewModel UpdateSearchParameters(SearchItemViewModel viewModel, SearchRequest searchRequest)
 		{
 			viewModel.SearchRequest = searchRequest;
-			viewModel.ResetChildItems(resetByUserRequestOrSearchingChange: false);
+			viewModel.ResetChildItems();
 			return viewModel;
 		}
 
@@ -427,7 +427,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 			}
 			catch (Exception ex)
 			{
-				exceptionLogger.Log(ex, silent: true);
+				exceptionLogger.Log(ex);
 			}
 		}
 	}
