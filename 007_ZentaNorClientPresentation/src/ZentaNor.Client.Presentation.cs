@@ -262,7 +262,7 @@ namespace ZentaNor.Client.Presentation.ViewModels {
                             Observable.Start(() =>
                                              new
                                              AddressBarLoadingResult() {
-                                                 AddressBarItems = selectedDirectory.GetParentLine().GetCurrentElementLocation((BaseNavigationTreeViewModel) navigationTreeViewModel, ndFileExplorerAdapter,
+                                                 AddressBarItems = PathGeneratorHelper.GetCurrentElementLocation(selectedDirectory.GetParentLine(), (BaseNavigationTreeViewModel) navigationTreeViewModel, ndFileExplorerAdapter,
                                                      ((navigationTreeViewModel.PopulatedDirectory as CurrentDocumentItemViewModel)?.CurrentDocumentEchoInfo.Id)),
                                                  SelectedItemViewModel =
                                                  selectedDirectory
