@@ -1,11 +1,13 @@
 // Stand-in for WiX 3 BootstrapperCore (Microsoft.Tools.WindowsInstallerXml.Bootstrapper), the managed side of the Burn
 // engine that hosts the valsaLia installer UI. Burn is not here: the engine's variables keep what is set, Log writes to the
-// trace, Detect, Plan and Apply raise the matching completion event with success, and Quit keeps the exit code.
+// trace, Detect, Plan and Apply raise the matching completion event with success, and Quit keeps the exit code. Burn starts
+// the application through OnStartup, which runs its Run on a UI thread of its own, and waits for that to end.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Security;
+using System.Threading;
 
 namespace Microsoft.Tools.WindowsInstallerXml.Bootstrapper
 {
@@ -15,7 +17,13 @@ namespace Microsoft.Tools.WindowsInstallerXml.Bootstrapper
 
     public enum LaunchAction { Unknown, Help, Layout, Uninstall, Install, Modify, Repair }
 
-    public abstract class BootstrapperApplication
+    /// <summary>What Burn calls on the bootstrapper application it loaded (its start only).</summary>
+    public interface IBootstrapperApplication
+    {
+        void OnStartup();
+    }
+
+    public abstract class BootstrapperApplication : IBootstrapperApplication
     {
         protected BootstrapperApplication()
         {
@@ -31,6 +39,14 @@ namespace Microsoft.Tools.WindowsInstallerXml.Bootstrapper
         public event EventHandler<ApplyCompleteEventArgs> ApplyComplete;
 
         protected abstract void Run();
+
+        void IBootstrapperApplication.OnStartup()
+        {
+            var uiThread = new Thread(Run) { Name = "UIThread" };
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.Start();
+            uiThread.Join();
+        }
 
         protected virtual void OnDetectComplete(DetectCompleteEventArgs args) => DetectComplete?.Invoke(this, args);
         protected virtual void OnPlanComplete(PlanCompleteEventArgs args) => PlanComplete?.Invoke(this, args);
