@@ -8,6 +8,7 @@ namespace ZentaNor.DocumentImport.Contracts.Enumerations
         Canceled,
         InvalidMetadata,
         InvalidProfileAttributes,
-        RetriesExhausted
+        RetriesExhausted,
+        InvalidMatterCode = InvalidMetadata
     }
 }

@@ -6,6 +6,9 @@ namespace ZentaNor.DocumentImport.Contracts.Enumerations
         Uploading,
         Canceling,
         Finalizing,
-        Completed 
+        Completed,
+        InProgress = Uploading,
+        InFinalization = Canceling,
+        Finalized = Finalizing
     }
 }

@@ -143,19 +143,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
             viewModel.Initialize(string.Join(",", supportedFileTypes.Concat(extendedFileTypesForShowing)),
                 string.Empty,
                 string.Empty,
-                isMultiSelect: false,
-                showImportButton: false,
-                allowDoubleClickToChoose: true,
-                showSearchBoxRegion: true,
-                showUploadInProcess: false,
-                isTreeTemporaryUnresponsive:false,
-                isDocumentAccessible: false,
-                isOpenWithoutCheckoutPossible: false,
-                showCreateInBucketButton: false,
-                isCreateDocumentEnabled: false,
-                checkedOutMessage: Properties.Resources.CheckedOutToAnotherUserDocumentConfirmationForComparison,
-                shouldShowFeedbackButton: false,
-                shouldShowSmartUploadButton: true);
+                enableMultiSelect: false,
+                checkedOutConfirmationMessage: Properties.Resources.CheckedOutToAnotherUserDocumentConfirmationForComparison);
             var dialogResult = dialogFactory.ShowDialog<OpenDialogWindow>(viewModel);
             if (platformConnectionStateProvider.IsIntegrationDisabled())
             {
@@ -281,7 +270,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             if (shouldBeClosed)
             {
-                adapter.ProcessDocumentClosure(downloadedNdDocumentFilePath, isProtected: false, isFileDeleted: true);
+                adapter.ProcessDocumentClosure(downloadedNdDocumentFilePath, doUpload: false, forceDeleteFileAfterClosing: true);
                 shouldBeClosed = false;
                 return true;
             }

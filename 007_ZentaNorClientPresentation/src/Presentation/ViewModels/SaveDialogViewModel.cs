@@ -857,7 +857,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var onSuccess = new ShowMessageOnSaveFailCommand(notifyStatus);
 
             afterSaveCommand.OnSuccess = onSuccess;
-            SetSaveOperationResult(OperationResult.Successful(afterSaveCommand));
+            SetSaveOperationResult(OperationResult.Successful<BaseAfterSaveCommand>(afterSaveCommand));
             DialogSavingProcessState = SavingProcessState.Success;
             
             CloseDialogCommand.Execute(true);
@@ -1204,7 +1204,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                             StringRepresentation = currentDocumentItemViewModel.CurrentDocumentEchoInfo.Id,
                             VersionNumber = currentDocumentItemViewModel.CurrentDocumentEchoInfo.Version
                         },
-                        DlpRules.PreventEmail
+                        DlpRules.ExportOutsideTheRepository
                     ).Result;
 
                     if (!result.HasPassed)
@@ -1278,7 +1278,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         return CheckDlpRule(
                             Model.DocumentEchoInfo.Id,
                             Model.DocumentEchoInfo.Version,
-                            DlpRules.AllowSaveToCollaborationSpace,
+                            DlpRules.CollaborationSpaces,
                             repositoryId);
                     }
                 }
@@ -1298,7 +1298,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             return !CheckAttributesWereChanged(workspaceAttributes, selectedDocumentOriginalAttributes)
                    || CheckDlpRule(Model.SelectedItemModel.Id,
                        Model.SelectedItemModel.Version,
-                       DlpRules.AllowMoveInsideWorkspace,
+                       DlpRules.MoveDocument,
                        Model.SelectedItemModel.RepositoryId);
         }
 
@@ -1332,7 +1332,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             if (currentDocumentId != null)
             {
                 if (Model.SelectedItemModel?.Id != currentDocumentId &&
-                    !CheckDlpRule(currentDocumentId, currentDocumentVersion, DlpRules.AllowSaveOverCurrentDocument,
+                    !CheckDlpRule(currentDocumentId, currentDocumentVersion, DlpRules.CopyDocument,
                         currentDocumentItemViewModel.CurrentDocumentEchoInfo.NdDocumentEchoInfo.RepositoryId))
                 {
                     return false;
@@ -1394,7 +1394,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     {
                         if (currentDocumentId != null && !CheckDlpRule(
                             currentDocumentId, currentDocumentVersion,
-                            DlpRules.AllowSaveOverCurrentDocument,
+                            DlpRules.CopyDocument,
                             currentDocumentItemViewModel.CurrentDocumentEchoInfo.NdDocumentEchoInfo.RepositoryId))
                         {
                             return false;

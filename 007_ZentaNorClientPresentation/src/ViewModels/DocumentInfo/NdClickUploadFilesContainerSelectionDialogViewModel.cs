@@ -76,8 +76,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 			this.AutomationIdPrefix = "NdClickUploadFilesContainerSelectionDialog_";
 			this.hasMultipleFilesForUploading = uploadFilesInfo.Count() > 1;
 			this.FileName = !hasMultipleFilesForUploading ? fileInfoHelper.GetFileNameWithoutExtension(uploadFilesInfo.First().Key) : String.Empty;
-			this.InitializeVisualParameters(title: Resources.SelectLocationDialogTitle, acceptCaption: Resources.SaveButtonCaption, needToDisplayNewNameInput: true,
-				needToFocusFileName: !hasMultipleFilesForUploading);
+			this.InitializeVisualParameters(Resources.SelectLocationDialogTitle, Resources.SaveButtonCaption, true, true);
 			SetFilesData(uploadFilesInfo.ToDictionary(uploadFileInfo => uploadFileInfo.Key, uploadFileInfo => fileInfoHelper.GetFileSize(uploadFileInfo.Key)));
 			InitializeProfileSubscriptions();
 		}
@@ -113,8 +112,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 										   CloseDialogSafe(true);
 										   UnregisterUserErrorHandler();
 									   },
-									   _ => UnregisterUserErrorHandler(),
-									   this.Logger)
+									   this.Logger,
+									   _ => UnregisterUserErrorHandler())
 					  .DisposeWith(this);
 		}
 

@@ -73,7 +73,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 			this.emailInfo = emailInfo;
 			AutomationIdPrefix = "UploadFileContainerSelectionDialog_";
 			FileName = fileInfoHelper.GetFileNameWithoutExtension(filePath);
-			InitializeVisualParameters(title: Resources.SelectLocationDialogTitle, acceptCaption: Resources.SaveButtonCaption, needToDisplayNewNameInput: true, needToFocusFileName: true);
+			InitializeVisualParameters(Resources.SelectLocationDialogTitle, Resources.SaveButtonCaption, true, true);
 			InitializeProfileSubscriptions();
 			SetFilesData(new Dictionary<string, long> { { filePath, fileInfoHelper.GetFileSize(filePath) } });
 		}

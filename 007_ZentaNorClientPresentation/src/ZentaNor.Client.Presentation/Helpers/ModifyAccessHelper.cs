@@ -138,7 +138,7 @@ namespace ZentaNor.Client.Presentation.Helpers
                 {
                     StringRepresentation = storageItemInfo.Id,
                     VersionNumber = storageItemInfo.Version
-                }, dlpRules: DlpRules.ModifyAccess).ToResult());
+                }, DlpRules.ModifyAccess).ToResult());
             }
 
             return Observable.Return(new DlpRuleCheckResult { PassedDlpRuleCheck = true, PassedMipCheck = true });

@@ -329,6 +329,7 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string PowerPointDocumentsMenuCaption => "Power point documents menu";
         public static string PreviewIsUnavaliable => "Preview is unavailable.";
         public static string PrintEmailsConfirmation => "Print emails confirmation.";
+        public static string PrivateAccessSecurityTemplateName => "Private";
         public static string PrintOnlyAllowedDocumentsConfirmation => "Print only allowed documents confirmation.";
         public static string ProductNameTitle => "ZentaNor";
         public static string ProfileDetailsActionName => "Profile details action";

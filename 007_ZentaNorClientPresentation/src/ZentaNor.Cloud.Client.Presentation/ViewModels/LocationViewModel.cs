@@ -94,7 +94,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             );
 
             SetProfileAttributes(profileAttributesGroup, cabinetInfo.Id, IsForNewDocument, IsForNewDocument);
-            attributes.ResolveLinkedAttributes();
+            ProfileAttributesHelper.ResolveLinkedAttributes(attributes);
             this.DisableWorkspaceBasedProfileAttributes(Location.ItemType, cabinetInfo.WorkspaceAttributeId);
             this.DisableReadOnlyAttributes(cabinetInfo?.IsUserCabinetAdmin ?? false);
             // Start eagerly pre-loading the recent profile template for drop down performance (184631136)

@@ -195,7 +195,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 		private void CheckUncheckOnItemClick(ItemViewModel currentViewModel)
 		{
-			if (currentViewModel != null && viewItemVisibilityHelper.IsCheckboxVisible(currentViewModel, NotShownContainers))
+			if (currentViewModel != null && viewItemVisibilityHelper.IsCheckboxVisible(new object[] { currentViewModel, NotShownContainers }))
 			{
 				if (CheckedItems.FirstOrDefault(x => x.Id.AreIdsEqual(currentViewModel.Id)) == null)
 				{

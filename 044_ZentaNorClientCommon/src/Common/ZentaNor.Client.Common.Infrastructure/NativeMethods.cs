@@ -1,12 +1,13 @@
 namespace ZentaNor.Client.Common.Infrastructure
 {
     using System;
+    using System.Collections.Generic;
     using System.Runtime.InteropServices;
     using System.Text;
 
     /// <summary>
-    /// The Windows functions that <see cref="ProcessesHelper"/>, ParentProcessUtilities, the window owners and the
-    /// tray window's sizing call.
+    /// The Windows functions that <see cref="ProcessesHelper"/>, ParentProcessUtilities, the window owners, the
+    /// tray window's sizing and the name editors' mouse hook call.
     /// </summary>
     internal static class NativeMethods
     {
@@ -64,5 +65,32 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         [DllImport("msi.dll", CharSet = CharSet.Unicode)]
         public static extern uint MsiEnumRelatedProducts(string lpUpgradeCode, uint dwReserved, uint iProductIndex, StringBuilder lpProductBuf);
+
+        public const int WH_MOUSE_LL = 14;
+
+        /// <summary>
+        /// WM_LBUTTONDOWN, WM_RBUTTONDOWN and WM_MBUTTONDOWN: the clicks a low-level mouse hook sees.
+        /// </summary>
+        public static readonly ICollection<IntPtr> MouseClickMessageCodes = new[] { (IntPtr) 0x0201, (IntPtr) 0x0204, (IntPtr) 0x0207 };
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SetWindowsHookEx(int idHook, MouseHookProc lpfn, IntPtr hMod, uint dwThreadId);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+
+        [DllImport("user32.dll")]
+        public static extern int CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int GetDoubleClickTime();
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+        [DllImport("uxtheme.dll", CharSet = CharSet.Unicode)]
+        public static extern int GetCurrentThemeName(StringBuilder pszThemeFileName, int dwMaxNameChars, StringBuilder pszColorBuff, int cchMaxColorChars, StringBuilder pszSizeBuff, int cchMaxSizeChars);
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 namespace ZentaNor.Rest.Contracts.Enums.V2
 {
     [Flags]
-    public enum CabinetOptions : uint
+    public enum CabinetOptions : ulong
     {
         None=0,
         /// <summary>
@@ -177,6 +177,14 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         /// an ACL to, a first-level top-level folder.
         /// </summary>
         AllTopFoldersAdminOnly = (1 << 30),
-        GenerateVersionNameOnApplication = (1u << 31)
+        GenerateVersionNameOnApplication = (1u << 31),
+        /// <summary>
+        /// When on, a document administrator is prompted for the empty prompt-if-empty attributes as if they were required.
+        /// </summary>
+        AdminsAlwaysPromptForMissingAttributes = (1ul << 32),
+        /// <summary>
+        /// When on, the prompt-if-empty attributes of a new document (one made from a template) are prompted for as if required.
+        /// </summary>
+        TemplateGeneratedDocumentsPromptForMissingAttributes = (1ul << 33)
     }
 }

@@ -377,6 +377,16 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         SystemWideMetadata = 0x8000000000000000 + 61,
         dlpRules = 0x8000000000000000 + 62,
         profileAttributes = 0x8000000000000000 + 63,
-        restricted = 0x8000000000000000 + 64
+        restricted = 0x8000000000000000 + 64,
+        ProfileVersionInfo = 0x8000000000000000 + 65,
+        ProfileAttributesShort = 0x8000000000000000 + 66,
+        SignStatus = 0x8000000000000000 + 67,
+        PolicyInstance = 0x8000000000000000 + 68,
+        AppliedPolicies = 0x8000000000000000 + 69,
+        ProfileAttributes = 0x8000000000000000 + 70,
+        ClassificationDetails = 0x8000000000000000 + 71,
+        Id = 0x8000000000000000 + 72,
+        ParentCabinetUserReadOnly = 0x8000000000000000 + 73,
+        ParentCabinet = 0x8000000000000000 + 74
     }
 }

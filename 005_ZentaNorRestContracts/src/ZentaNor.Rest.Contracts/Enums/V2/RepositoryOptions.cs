@@ -43,6 +43,7 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         IsSensitivityEnabled = (1ul << 33),
         PreventNewPrimaryVersion = (1ul << 34),
         VersionDefect = Reserved5,
-        FlexStoreIdSearch = Reserved6
+        FlexStoreIdSearch = Reserved6,
+        DocumentInteractionAccessModeEnabled = (1ul << 35)
     }
 }

@@ -467,7 +467,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             this.AcceptCommand.SubscribeSafe(
                 _ =>
                 {
-                    if (ProfileAttributes.IfNotNull(i => i.Any(attr => attr.UseLookup && !string.IsNullOrWhiteSpace(attr.AttributeValue) && !attr.IsApplied), false))
+                    if (ProfileAttributes.NullCheck(i => i.Any(attr => attr.UseLookup && !string.IsNullOrWhiteSpace(attr.AttributeValue) && !attr.IsApplied), false))
                     {
                         try
                         {
@@ -511,7 +511,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     this.searchNodeHelper.UpdateSearchNodes(selectedDirectory);
                     this.SearchViewModel.InitializeSearchContainer(selectedDirectory);
                 })
-                .Where(value => value.IfNotNull(selectedDirectory => selectedDirectory.IsContainer))
+                .Where(value => value.NullCheck(selectedDirectory => selectedDirectory.IsContainer))
                 .Do(_ =>
                 {
                     this.AddressBarState = AddressBarStates.Loading;
@@ -839,7 +839,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private bool ValidateSizeLimits(ValidationResults validationResults)
         {
-            var invalidFiles = filesData?.Where(pair => repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, pair.Value) == UploadSizeValidationResult.Size).ToList();
+            var invalidFiles = filesData?.Where(pair => repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, pair.Value) == UploadSizeValidationResult.TooBig).ToList();
 
             if (invalidFiles?.Any() == true)
             {
@@ -977,7 +977,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             this.SetMetadata(loadLocationMetadataResult);
 
             this.ShowProfileAttributes = loadLocationMetadataResult.LocationCabinetInfo != null &&
-                                         loadLocationMetadataResult.LocationProfile.IfNotNull(i => i.Any());
+                                         loadLocationMetadataResult.LocationProfile.NullCheck(i => i.Any());
         }
 
         private void SetMetadata(LoadLocationMetadataResult loadLocationMetadataResults)

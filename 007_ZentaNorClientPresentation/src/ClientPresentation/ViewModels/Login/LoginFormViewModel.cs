@@ -17,6 +17,7 @@ using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ReactiveUI;
+using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 
 namespace ZentaNor.Client.Presentation.ViewModels.Login
 {

@@ -114,7 +114,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         }
                         else
                         {
-                            Rest.Contracts.Models.V1.NdUserInfo ndUserInfo = null;
+                            Rest.Client.DTO.NdUserInfo ndUserInfo = null;
                             try
                             {
                                 ndUserInfo = this.authenticationAdapter.GetUserInfo(args.Uri, this.apiClientId, this.apiClientSecret);

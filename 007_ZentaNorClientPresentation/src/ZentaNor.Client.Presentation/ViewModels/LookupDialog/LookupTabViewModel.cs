@@ -48,8 +48,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.LookupDialog
             this.exceptionLogger = exceptionLogger;
             CrosspageSelectedItems = new ObservableCollection<LookupItem>();
 
-            SelectionChanged = this.WhenAnyValue(vm => vm.SelectedItem).Select(_ => Unit.Default)
-                .Merge(Observable.FromEventPattern(CrosspageSelectedItems, nameof(CrosspageSelectedItems.CollectionChanged)).Select(_ => Unit.Default));
+            SelectionChanged = this.WhenAnyValue(vm => vm.SelectedItem).Select(_ => (object) Unit.Default)
+                .Merge(Observable.FromEventPattern(CrosspageSelectedItems, nameof(CrosspageSelectedItems.CollectionChanged)).Select(_ => (object) Unit.Default));
 
             this.WhenAnyValue(vm => vm.IsSelected)
                 .Where(selected => selected && reloadOnSelected && IsEnabled)
@@ -132,7 +132,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.LookupDialog
         public ObservableCollection<LookupItem> CrosspageSelectedItems { get; }
 
         /// <summary>Gets a notification each time the picked values change.</summary>
-        public IObservable<Unit> SelectionChanged { get; }
+        public IObservable<object> SelectionChanged { get; }
 
         private IEnumerable<LookupItem> SelectedItems => enableMultiSelect
             ? CrosspageSelectedItems.ToList()

@@ -53,13 +53,13 @@ namespace ZentaNor.Client.Presentation.ViewModels
         public void Initialize(string documentId, bool isOriginalDocument)
         {
             IsOriginalDocument = isOriginalDocument;
-            LoadingInfoObservable = Observable.Start(() => this.fileExplorerAdapter.GetDocumentInfo(documentId, attributesToRetrieve: OptionalAttributesHolder.DocumentToSaveAttachmentViewModelAttachmentInfo),
+            LoadingInfoObservable = Observable.Start(() => this.fileExplorerAdapter.GetDocumentInfo(documentId, optionalAttributes: OptionalAttributesHolder.DocumentToSaveAttachmentViewModelAttachmentInfo),
                                asyncSchedulerInstance)
                            .Do(InitViewModelFromDocumentInfo)
                            .Select(_ => Unit.Default)
                            .Catch<Unit, Exception>(ex =>
                                {
-                                   logger.Log(ex, breakConnection: true);
+                                   logger.Log(ex);
 
                                    IsLoadedSuccessfully = false;
 

@@ -22,6 +22,7 @@ using ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using NdSecurityTemplate = ZentaNor.Rest.Client.DTO.NdSecurityTemplate;
+using RetainProfileAttributeMode = ZentaNor.Client.Common.Contracts.Infrastructure.RetainProfileAttributeMode;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

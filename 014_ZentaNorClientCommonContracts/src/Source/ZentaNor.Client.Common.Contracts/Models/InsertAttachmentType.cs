@@ -7,6 +7,10 @@ namespace ZentaNor.Client.Common.Contracts.Models
         InsertAsFileAndLink,
         InsertAsSecuredLink,
         All,
-        ContainersOnly
+        ContainersOnly,
+        InsertAttachmentOnly,
+        InsertWhicheverAllowed,
+        DocumentInfoOnly,
+        InsertDocumentInfo
     }
 }

@@ -224,7 +224,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                                      this.NavigationTreeViewModel.PopulatedDirectory.Model,
                                                      CabinetInfo,
                                                      AttributesData,
-                                                     AddressBarItems.ConvertPathItemsToSolidPath(),
+                                                     PathGeneratorHelper.ConvertPathItemsToSolidPath(AddressBarItems),
                                                      (cabinetId, parentAttributeValue, childAttributeValue) => CabinetManagementAdapter.AddWorkspaceToRecentByProfile(cabinetId, parentAttributeValue, childAttributeValue),
                                                      location =>
                                                      {

@@ -171,7 +171,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
                     {
                         Id = "Type",
                         Caption = Resources.TypeCaption,
-                        Text = $"{documentInfo.FileName.GetTypeDescription(false)} (.{documentInfo.Extension})"
+                        Text = $"{FileSystemInfoProvider.GetTypeDescription(documentInfo.FileName, false)} (.{documentInfo.Extension})"
                     });
 
                     items.Add(new ProfileDetailsDocumentAttributeItemViewModel
@@ -188,7 +188,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
                         Text = documentInfo.Identifier
                     });
 
-                    var showAttributes = documentInfo.ProfileAttributes.GetVisibleAttributes();
+                    var showAttributes = ProfileAttributesHelper.GetVisibleAttributes(documentInfo.ProfileAttributes);
 
                     foreach (var attribute in documentInfo.ProfileAttributes)
                     {
@@ -332,7 +332,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
                    {
                        if (SelectedDocument?.Model?.Id?.Equals(documentInfo.Id) == true)
                        {
-                           var visibleAttributes = documentInfo.ProfileAttributes.GetVisibleAttributes();
+                           var visibleAttributes = ProfileAttributesHelper.GetVisibleAttributes(documentInfo.ProfileAttributes);
                            foreach (var item in Items.OfType<ProfileDetailsProfileAttributeItemViewModel>())
                            {
                                var profileAttribute = documentInfo.ProfileAttributes.FirstOrDefault(attr => attr.Id.Equals(item.AttributeId));

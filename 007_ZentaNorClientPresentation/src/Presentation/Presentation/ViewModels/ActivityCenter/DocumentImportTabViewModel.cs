@@ -33,7 +33,6 @@ using ZentaNor.Client.Presentation.Interfaces;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Rest.Contracts.Models.V1;
 using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
-using DialogResult = ZentaNor.Client.Common.Contracts.Models.DialogResult;
 
 namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {
@@ -562,7 +561,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             var dialog = new FolderBrowserDialog();
             dialog.ShowNewFolderButton = false;
 
-            if (dialog.ShowDialog() != DialogResult.Ok)
+            if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return;
             }

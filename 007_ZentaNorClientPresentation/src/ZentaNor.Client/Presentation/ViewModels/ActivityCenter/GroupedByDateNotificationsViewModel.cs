@@ -163,8 +163,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                 .SubscribeUISafe(notificationAreaMessageHandler.HandleDocumentOrVersionDeletedOnServerMessage, this.exceptionLogger)
                 .DisposeWith(this);
 
-            this.eventStream.Of<VersionInfoNotificationMessage>()
-                .Merge<IVersionNotificationMessage>(
+            Observable.Merge<IVersionNotificationMessage>(
+                    this.eventStream.Of<VersionInfoNotificationMessage>(),
                     this.eventStream.Of<VersionUploadProgressNotificationMessage>()
                         .Where(message => message.SaveStatus != SaveStatus.Uploaded && message.SaveStatus != SaveStatus.Recovered && message.SaveStatus != SaveStatus.Failed),
                     this.eventStream.Of<VersionDownloadNotificationMessage>())

@@ -398,7 +398,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
         {
             try
             {
-                return zentaNorAdapter.GetHomePageLayout(userId, getItemsCount: true).Result;
+                return zentaNorAdapter.GetHomePageLayout(userId).Result;
             }
             catch (Exception e)
             {

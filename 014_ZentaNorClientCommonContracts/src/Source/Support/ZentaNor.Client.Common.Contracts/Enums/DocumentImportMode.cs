@@ -5,6 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         SingleSession,
         MultipleSessions,
         Move,
-        Simple
+        Simple,
+        AllImportAttributesInOneSession = SingleSession,
+        FailoverAllImportAttributesInOneSession = MultipleSessions
     }
 }

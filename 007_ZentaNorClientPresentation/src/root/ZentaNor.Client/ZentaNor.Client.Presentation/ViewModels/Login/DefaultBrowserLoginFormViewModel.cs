@@ -137,8 +137,8 @@ namespace ZentaNor.Client.Presentation.ViewModels.Login
                         return;
                     }
 
-                    Rest.Contracts.Models.V1.NdUserInfo extensibilityUserInfo = null;
-                    Rest.Contracts.Models.V1.NdRefreshTokenResponse tokens = null;
+                    Rest.Client.DTO.NdUserInfo extensibilityUserInfo = null;
+                    Rest.Client.DTO.NdRefreshTokenResponse tokens = null;
 
                     try
                     {

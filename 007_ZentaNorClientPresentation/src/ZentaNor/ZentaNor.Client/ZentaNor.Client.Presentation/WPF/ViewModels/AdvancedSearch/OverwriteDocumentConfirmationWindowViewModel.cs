@@ -47,7 +47,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 		private void OnButtonClick(object result)
 		{
 			MessageResult = (OverwriteConfirmationResult)result;
-			CloseDialogCommand.Execute(arg: true);
+			CloseDialogCommand.Execute(true);
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 					var cabinetId = default(string);
 					if (!string.IsNullOrEmpty(suggestiveEmailAddress))
 					{
-						var operationLastSuggestiveWorkspace = Adapter.GetLastSuggestedWorkspace(suggestiveEmailAddress);
+						var operationLastSuggestiveWorkspace = Adapter.GetLastSuggestedWorkspace(suggestiveEmailAddress, null, null);
 						if (operationLastSuggestiveWorkspace.HasResult && cabinetsList.Where(cabinet => cabinet.Id == operationLastSuggestiveWorkspace.Result.CabinetId).Any())
 						{
 							cabinetId = operationLastSuggestiveWorkspace.Result.CabinetId;
@@ -163,7 +163,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 		private RecentLocationStorageInfo RetrieveLastSuggestedWorkspace()
 		{
 			return echoingServiceAdapter.GetRetainProfileAttributesMode() != default(RetainProfileAttributeMode)
-				? Adapter.GetLastSuggestedWorkspace(suggestiveEmailAddress, cabinetId: SelectedCabinet?.Id).Result
+				? Adapter.GetLastSuggestedWorkspace(suggestiveEmailAddress, null, SelectedCabinet?.Id).Result
 				: null;
 		}
 	}
