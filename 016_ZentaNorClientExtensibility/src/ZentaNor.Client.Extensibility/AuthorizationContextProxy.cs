@@ -24,6 +24,7 @@ using System.ComponentModel;
 using System.Reactive.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
+using ClientContext = ZentaNor.Client.Common.Contracts.Infrastructure.ClientContext;
 
 namespace ZentaNor.Client.Extensibility
 {
