@@ -34,6 +34,7 @@ namespace ZentaNor.Client.BusinessLogic.Properties
         public static string ErrorMessageFor302And500HttpStatuses => "The ZentaNor server could not serve the request. Please try again later.";
         public static string ErrorMessageForErrorWhileDocumentOpening => "An error occurred while the document was opened.";
         public static string ExportDocumentVersionDescriptionFormat => "Exported on {0}";
+        public static string FailedDocumentChangesWarning => "Changes could not be saved. Please be sure the item is checked out and not modified by another user or open in another window. After you have received this warning, you may save your work as a new document. If this message appears repeatedly, please contact support.";
         public static string FailedToUpdateDocumentNamePart => "document name";
         public static string FailedToUpdateMetadataMessage => "The document was saved, but some of its metadata could not be updated:";
         public static string FailedToUpdateProfileAttributesPart => "profile attributes";
