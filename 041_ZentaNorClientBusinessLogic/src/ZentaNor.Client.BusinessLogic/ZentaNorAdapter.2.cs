@@ -18,6 +18,7 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.V1.Parameters;
 using ZentaNor.Rest.V2.Parameters;
+using SelectParameter = ZentaNor.Rest.V2.Parameters.SelectParameter;
 
 namespace ZentaNor.Client.BusinessLogic
 {
@@ -105,6 +106,17 @@ namespace ZentaNor.Client.BusinessLogic
 										})
 										.ContinueWith(docInfo => OperationResult.Successful(docInfo));
 		}
+
+		private OperationResult<DocumentInfo> BuildDocumentInfoFromDocumentModel(DocumentModel documentModel, string id, bool getDLPPolicy, bool loadLookupValues, CancellationToken token)
+		{
+			DocumentInfo documentInfo = documentConverter.Convert(documentModel);
+
+			return GetMetadataImpl(documentInfo.CabinetId, ndDocumentInformationConverter.Convert(documentModel).Attributes, loadLookupValues: loadLookupValues, token: token)
+				.ContinueWith(metadata => {
+					documentInfo.ProfileAttributes = metadata?.ProfileAttributes;
+					return documentInfo;
+				});
+		}
 		
 		private List<OptionalAttributes> GetOptionalAttributesForContainerRequest(bool foldersOnly, bool loadEmailAttributes)
 		{
@@ -170,7 +182,7 @@ namespace ZentaNor.Client.BusinessLogic
 						storageItemPathOperationResult = GetFolderPath(storageItem.Id, cabinetInfo.Id);
 						break;
 					case StorageItemType.MyProfileSection:
-						RepositoryInformation repository = GetMembership().Result.Repositories.FirstOrDefault(m => m.RepositoryId == storageItem.Id);
+						RepositoryInformation repository = GetMembership().Result.Repositories.FirstOrDefault(m => m.Guid == storageItem.Id);
 
 						if (repository != null && repository.UserType != UserType.FileRoom)
 						{
@@ -204,6 +216,28 @@ namespace ZentaNor.Client.BusinessLogic
 			itemPath.Add(new NdPathItem { Name = cabinetInfo.RepositoryName, Id = cabinetInfo.RepositoryId, Type = StorageItemType.RepositoryRoot });
 
 			return new OperationResult(storageItemPathOperationResult).WithResult(itemPath);
+		}
+
+		private List<NdPathItem> BuildPathFromAttributes(NdDirectoryMetadata metadata, string cabinetId)
+		{
+			return metadata.ProfileAttributes
+						   .Where(attribute => !string.IsNullOrEmpty(attribute.Value))
+						   .Select(attribute => new NdPathItem { Name = attribute.Value, Id = attribute.Value, Type = StorageItemType.MyProfileFolder })
+						   .Reverse()
+						   .ToList();
+		}
+
+		private List<NdPathItem> BuildMyProfilePath(NdDirectoryMetadata metadata, string cabinetId)
+		{
+			return BuildPathFromAttributes(metadata, cabinetId);
+		}
+
+		private List<NdPathItem> BuildLocationPath(string cabinetId, NdDocumentLocations locations)
+		{
+			return (locations.FolderList ?? new List<NdFolderLocation>())
+				   .Select(folder => new NdPathItem { Name = folder.Name, Id = folder.Url, Type = StorageItemType.Folder })
+				   .Concat((locations.WorkspaceList ?? new List<NdWorkspaceLocation>()).Select(workspace => new NdPathItem { Name = workspace.Name, Id = workspace.Url, Type = StorageItemType.Workspace }))
+				   .ToList();
 		}
 
 		public OperationResult<NdDirectoryMetadata> GetMetadata(string cabinetId, List<NdDocumentAttribute> attributes, bool splitAttributeValueToMultiValues = false, bool loadLookupValues = true, CancellationToken token = default(CancellationToken))

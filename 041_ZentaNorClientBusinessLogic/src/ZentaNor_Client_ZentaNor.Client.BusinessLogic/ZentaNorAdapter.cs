@@ -62,8 +62,11 @@ namespace ZentaNor.Client.BusinessLogic
 
             var token = ObtainCancellationToken(operationId);
             return restApiFacade.V2.HomePage.SectionInfo(userId, sectionName, optionalAttributes, token).ContinueWith(result => new HomePageSectionInfo {
+                Id = result.Id,
                 Name = result.Name,
-                TabInfo = result.TabInfo
+                Column = result.Column,
+                Hidden = result.Hidden,
+                Items = result.Items?.Select(item => documentConverter.Convert(item)).ToList()
             });
         }
 

@@ -16,7 +16,7 @@ using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.V2.Parameters;
 using LocalModels = ZentaNor.Client.Common.Contracts.Models;
 using RestEnums = ZentaNor.Rest.Contracts.Enums;
-using RestHelpers = ZentaNor.Rest.Infrastructure.Helpers;
+using RestHelpers = ZentaNor.Rest.Client.Helpers;
 using NdUserInfo = ZentaNor.Rest.Client.DTO.NdUserInfo;
 using SearchRequest = ZentaNor.Rest.Contracts.Models.V2.SearchRequest;
 
@@ -241,17 +241,42 @@ namespace ZentaNor.Client.BusinessLogic
             return restApiFacade.V2.Container.SetContainerInfo(itemInfo.Identifier, CreateCustomAttributeString(profile), name, SelectParameter.UpdateContainerInfoAttributes)
                 .ContinueWith(result =>
                               {
-                                  var docInfo = containerInfoConverter.Convert(result);
+                                  var docInfo = ndDocumentInformationConverter.Convert(result);
 
                                   if (itemInfo is DocumentInfo documentInfo)
                                   {
                                       var dstat = CreateNdStat(documentInfo);
 
-                                      docInfo.stat = dstat;
+                                      docInfo.DocInfo = dstat;
                                   }
 
                                   return docInfo;
                               });
+        }
+
+        private NdDocumentStat CreateNdStat(DocumentInfo documentInfo)
+        {
+            return new NdDocumentStat
+            {
+                Id = documentInfo.Identifier,
+                Envelope = documentInfo.Id,
+                Name = documentInfo.Name,
+                Extension = documentInfo.Extension,
+                CreatedBy = documentInfo.CreatedBy,
+                CreatedDate = documentInfo.CreatedDate ?? default(DateTime),
+                ModifiedBy = documentInfo.ModifiedBy,
+                ModifiedDate = documentInfo.ModifiedDate ?? default(DateTime),
+                Url = documentInfo.Url,
+                Size = documentInfo.Size,
+                Versions = documentInfo.VersionsCount,
+                OfficialVersion = documentInfo.Version,
+                VersionLabel = documentInfo.VersionLabel,
+                LatestVersionLabel = documentInfo.LatestVersionLabel,
+                LatestVersionNumber = documentInfo.LatestVersionNumber,
+                Checksum = documentInfo.Checksum,
+                ChecksumAlgorithm = documentInfo.ChecksumAlgorithm,
+                CheckedOutInfo = new NdCheckedOutInfo { By = documentInfo.CheckedOutBy, Comment = documentInfo.CheckedoutComment, When = documentInfo.CheckedoutDate ?? default(DateTime) }
+            };
         }
 
         public OperationResult<DocumentPreviewResponse> GetDocumentPreviewUrl(string id, string version, ApiVersion apiVersion, string operationId = null)

@@ -45,7 +45,7 @@ namespace ZentaNor.Client.BusinessLogic
                 ProfileAttributes = new List<ProfileAttribute>()
             };
 
-            List< ProfileAttributeDefinition > attributesInDefaultingChains = definitionsAttributes.Where(a => !string.IsNullOrWhiteSpace(a.DefaultingParentAttributeID)).ToList();
+            List< ProfileAttributeDefinition > attributesInDefaultingChains = definitionsAttributes.Where(a => a.DefaultSourceId > 0).ToList();
             while (attributesInDefaultingChains.Any())
             {
                 var nextLevelDefinedAttributes = new List<ProfileAttributeDefinition>();
@@ -62,7 +62,7 @@ namespace ZentaNor.Client.BusinessLogic
 
                     if (firstLookupValue != null && !string.IsNullOrWhiteSpace(firstLookupValue.Defaulting))
                     {
-                        List < ProfileAttributeDefinition > defaultingDefinitions = definitionsAttributes.Where(a => a.DefaultingParentAttributeID == attributeInDefaultingChains.Id).ToList
+                        List < ProfileAttributeDefinition > defaultingDefinitions = definitionsAttributes.Where(a => a.DefaultSourceId == attributeInDefaultingChains.Id).ToList
                             ();
                         attributes.AddRange(defaultingDefinitions.Select(
                             definition => new NdDocumentAttribute
@@ -78,7 +78,7 @@ namespace ZentaNor.Client.BusinessLogic
                 attributesInDefaultingChains = nextLevelDefinedAttributes;
             }
 
-            foreach (var attributesDefinition in definitionsAttributes.Where(d => string.IsNullOrWhiteSpace(d.DefaultingParentAttributeID)))
+            foreach (var attributesDefinition in definitionsAttributes.Where(d => d.DefaultSourceId <= 0))
             {
                 OperationResult<ProfileAttribute> profileAttributeResult = this.BuildProfileAttribute(attributesDefinition, attributes, cabinetInfo.RepositoryId);
                 if (!profileAttributeResult.IsSuccessful)
@@ -88,7 +88,7 @@ namespace ZentaNor.Client.BusinessLogic
                 result.ProfileAttributes.Add(profileAttributeResult.Result);
             }
 
-            result.ProfileAttributes = result.ProfileAttributes.OrderBy(d => d.Definition.Order).ToList();
+            result.ProfileAttributes = result.ProfileAttributes.OrderBy(d => definitionsAttributes.IndexOf(d.Definition)).ToList();
             return result.ToOperationResult();
         }
 

@@ -36,8 +36,9 @@ namespace ZentaNor.Client.BusinessLogic
 
             return restApiFacade.V2.Container.GetContainerSummaryContainers(
                     collaborationSpaceId,
-                    optionalAttributes: SelectParameter.DefaultDocumentListWithLongNameAttributes,
-                    cancellationToken: token)
+                    null,
+                    SelectParameter.DefaultDocumentListWithLongNameAttributes,
+                    token)
                 .ContinueWith(response => new Tuple<string, List<StorageItemInfo>>(response.SkipToken, storageItemConverter.Convert(response).ToList()));
         }
 
@@ -241,7 +242,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             var cancellationToken = ObtainCancellationToken(operationId);
             var optionalAttributes = new List<OptionalAttributes> { OptionalAttributes.ReturnContainerInfo };
-            return restApiFacade.V2.Container.Info(containerId, optionalAttributes, cancellationToken: cancellationToken)
+            return restApiFacade.V2.Container.Info(containerId, optionalAttributes, token: cancellationToken)
                 .ContinueWith(containerInfo =>
                 {
                     var result = new SubContainersSearchInfo();
@@ -297,19 +298,19 @@ namespace ZentaNor.Client.BusinessLogic
                     OperationResult<DocumentInfo> result;
 
                     // Для пустого псевдодокумента не ищем версий.
-                    if (documentInfo.LastVersion == 0)
+                    if (documentInfo.LatestVersionNumber == 0)
                     {
                         result = documentInfo.ToOperationResult();
                     }
                     else
                     {
-                        result = GetDocumentVersion(documentInfo.Cabinet, documentInfo.Guid, (int)version, clearCache,
-                            cancellationToken: token, optionalAttributes: optionalAttributes)
+                        result = GetVersionInfo(id, (int)version, clearCache)
                             .ContinueWith(documentVersion =>
                             {
-                                documentInfo.CurrentVersion = version.Value;
-                                documentVersion.ProfileAttributes = DocumentAttributesHelper.MergeVersionInfoDocumentAttributes(documentVersion.ProfileAttributes, documentInfo.ProfileAttributes);
-                                return documentVersion;
+                                documentInfo.Version = version.Value;
+                                documentInfo.VersionLabel = documentVersion.VersionLabel;
+                                documentInfo.Extension = documentVersion.Extension;
+                                return documentInfo;
                             });
                     }
                     return result;

@@ -39,7 +39,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public OperationResult ReadDocument(string id, int version, Stream documentStream, bool addToRecent, CancellationToken cancellationToken = default)
         {
-            return restApiFacade.V1.Document.ReadDocument(id: id, fileStream: documentStream, supportIfNoneMatch: false, addToRecent: addToRecent, version: version, token: cancellationToken);
+            return restApiFacade.V1.Document.ReadDocument(id: id, documentStream: documentStream, checkout: false, addToRecent: addToRecent, version: version, cancellationToken: cancellationToken);
         }
 
         public OperationResult<DocumentInfo> CreateDocument(string fileName, bool isCabinetDestination, string directoryId,
@@ -49,7 +49,7 @@ namespace ZentaNor.Client.BusinessLogic
             var token = ObtainCancellationToken(operationId);
 
             return restApiFacade.V1.Document.CreateDocument(directoryId, isCabinetDestination, fileName,
-                    CreateNdAttributes(attributes), permissions, addToRecents ?? true, true, true, token, freezeAcl, allowClosedAttributes, CopyDocumentIndexPriority)
+                    CreateNdAttributes(attributes, true, false), permissions, addToRecents ?? true, true, true, token, freezeAcl, allowClosedAttributes, CopyDocumentIndexPriority)
                 .ContinueWith(documentInformation =>
                 {
                     var documentInfo = CreateDocumentInfoFrom(documentInformation);
@@ -66,7 +66,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             var token = ObtainCancellationToken(operationId);
             var createdMessage = restApiFacade.V1.Document.CreateMessage(directoryId,
-                    isCabinetDestination, fileName, data, CreateNdAttributes(attributes), permissions,
+                    isCabinetDestination, fileName, data, CreateNdAttributes(attributes, true, false), permissions,
                     GetJsonString(messageInfo), modified.HasValue ? GetJsonDate(modified.Value) : null, addToRecent, true, token, true, freezeAcl,
                     allowClosedAttributes, CopyDocumentIndexPriority)
                 .ContinueWith(documentInformation =>
@@ -129,7 +129,7 @@ namespace ZentaNor.Client.BusinessLogic
             return restApiFacade.V1.Document.GetVersionsList(id)
                                 .ContinueWith(vl =>
                                 {
-                                    var versionInfo = vl.Versions.FirstOrDefault(x => x.Version == version);
+                                    var versionInfo = vl.Items.FirstOrDefault(x => x.Number == version);
                                     if (versionInfo == null)
                                         throw new RuntimeBinderException($"Failed to find versions with version number = {version}");
                                 })
@@ -172,7 +172,7 @@ namespace ZentaNor.Client.BusinessLogic
             });
 
             return restApiFacade.V2.Cabinet.SetContainerAcl(cabinetId, containerId, v2Permissions)
-                .ContinueWith(i => !i.UpdatedSuccesfully ? new OperationResult(i.ErrorMessage, OperationStatus.OperationError) : OperationResult.Successful());
+                .ContinueWith(i => i.Errors?.Any() == true ? new OperationResult(string.Join("; ", i.Errors.Select(e => e.Description)), OperationStatus.OperationError) : OperationResult.Successful());
         }
 
         public OperationResult FreezeUnfreezeDocumentAcl(string documentId, bool isFrozen)
@@ -189,9 +189,9 @@ namespace ZentaNor.Client.BusinessLogic
                 var checkIn = restApiFacade.V1.Document.Checkin(id);
 
                 JournalHelper.AddRecord(action: "Check in",
-                                        user: currentUser,
-                                        objectId: id,
-                                        result: checkIn);
+                                        userId: currentUser,
+                                        docId: id,
+                                        operation: checkIn);
 
 
                 return checkIn;
@@ -199,9 +199,9 @@ namespace ZentaNor.Client.BusinessLogic
             catch (Exception ex)
             {
                 JournalHelper.AddRecord(action: "Check in",
-                                        user: currentUser,
-                                        objectId: id,
-                                        result: new OperationResult($"Exception: {ex.Message}",
+                                        userId: currentUser,
+                                        docId: id,
+                                        operation: new OperationResult($"Exception: {ex.Message}",
                                                                     OperationStatus.OperationError));
 
                 throw;
@@ -219,9 +219,9 @@ namespace ZentaNor.Client.BusinessLogic
                     .ContinueWith(documentStat => CreateStorageItemInfo(documentStat));
 
                 JournalHelper.AddRecord(action: "Check out",
-                    user: currentUser,
-                    objectId: id,
-                    result: checkIn);
+                    userId: currentUser,
+                    docId: id,
+                    operation: checkIn);
 
 
                 return checkIn;
@@ -229,9 +229,9 @@ namespace ZentaNor.Client.BusinessLogic
             catch (Exception ex)
             {
                 JournalHelper.AddRecord(action: "Check out",
-                    user: currentUser,
-                    objectId: id,
-                    result: new OperationResult($"Exception: {ex.Message}",
+                    userId: currentUser,
+                    docId: id,
+                    operation: new OperationResult($"Exception: {ex.Message}",
                         OperationStatus.OperationError));
 
                 throw;

@@ -87,7 +87,7 @@ namespace ZentaNor.Client.BusinessLogic
                         ? id
                         : tuple.Item1,
                     tuple.Item2,
-                    loadDefaultings: loadDefaultings, loadCreateProfile: true));
+                    loadDefaultings: loadDefaultings));
         }
 
         public OperationResult<NdDirectoryMetadata> GetEmailProfileAttributes(string id, StorageItemType storageItemType, bool loadDefaultings = false)
@@ -103,8 +103,8 @@ namespace ZentaNor.Client.BusinessLogic
                         ? id
                         : itemInfo.Cabinet,
                     itemInfo.Attributes,
-                    isPersonalItem: storageItemType != StorageItemType.DocumentTypeEmail,
-                    loadDefaultings: loadDefaultings, loadCreateProfile: true));
+                    useDefaultEmailProfile: true,
+                    loadDefaultings: loadDefaultings));
         }
 
         public OperationResult<List<NdDocumentPermission>> GetItemPermissions(StorageItemInfo itemInfo)
@@ -156,8 +156,8 @@ namespace ZentaNor.Client.BusinessLogic
         private OperationResult<T> GetContainerInfoInternal<T>(string id, IResponseConverter<T, DocumentModel> converter, string operationId = null)
         {
             var cancellationToken = ObtainCancellationToken(operationId);
-            return restApiFacade.V2.Container.Info(id, Rest.V2.Parameters.SelectParameter.ContainerInfoWithLongNameAttributes,
-                    cancellationToken: cancellationToken)
+            return restApiFacade.V2.Container.Info(id, ZentaNor.Rest.V2.Parameters.SelectParameter.ContainerInfoWithLongNameAttributes,
+                    token: cancellationToken)
                 .ContinueWith(i => converter.Convert(i));
         }
 
@@ -165,7 +165,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             var cancellationToken = ObtainCancellationToken(operationId);
             return restApiFacade.V2.Document
-                .Info(id, optionalAttributesArguments: OptionalAttributesHolder.DocumentAttachments, cancellationToken: cancellationToken)
+                .Info(id, new List<OptionalAttributes> { OptionalAttributes.DocumentAttachments }, cancellationToken)
                 .ContinueWith(document => document.DocumentAttachments.Attachments?.ToList());
         }
 
@@ -218,7 +218,7 @@ namespace ZentaNor.Client.BusinessLogic
                     else if (typeFolder is not null)
                     {
                         NdDocumentInformation workSpaceInfo = restApiFacade.V1.Workspace
-                            .GetWorkspaceInfo(metadata.CabinetId, typeFolder, value, skipPath: true)
+                            .GetWorkspaceInfo(metadata.CabinetId, typeFolder, value)
                             .ToResult();
 
                         if (workSpaceInfo is not null)

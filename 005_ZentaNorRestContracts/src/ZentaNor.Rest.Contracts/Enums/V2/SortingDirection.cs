@@ -19,6 +19,6 @@ namespace ZentaNor.Rest.Contracts.Enums.V2
         ///     Ascending
         /// </summary>
         Asc = Ascending,
-        Desc = 2
+        Desc = Descending
     }
 }

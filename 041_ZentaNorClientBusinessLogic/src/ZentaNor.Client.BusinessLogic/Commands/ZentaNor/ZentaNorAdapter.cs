@@ -76,7 +76,7 @@ namespace ZentaNor.Client.BusinessLogic
                                 });
                         break;
                     default:
-                        operationResult = new OperationResult(string.Empty, OperationStatus.BadRequest);
+                        operationResult = new OperationResult(string.Empty, ZentaNor.Rest.Contracts.Enums.OperationStatus.BadRequest);
                         break;
                 }
             }
@@ -179,12 +179,7 @@ namespace ZentaNor.Client.BusinessLogic
         private OperationResult<List<CabinetInfo>> GetUserCabinets()
         {
             return GetMembershipImpl().ContinueWith(membership => membership.Repositories?.Where(repository => repository.Guid != membership.UserInfo.Guid)
-                                                                            .SelectMany(repository => repository.Users.Select(u => new { UserInfo = u, repository.Name, repository.Guid })
-                                                                                                                .Where(i => i.UserInfo.AccessType == CabinetAccessType.CanWsRead)
-                                                                                                                .Select(cabinet => new CabinetInfo
-                                                                                                                                   {
-                                                                                                                                       Id = cabinet.Guid, Name = cabinet.Name, WorkspaceEnabled = true
-                                                                                                                                   }))
+                                                                            .SelectMany(repository => repository.Cabinets.Select(cabinet => Extensions.CabinetInfoExtensions.ConvertToCabinetInfo(cabinet, repository.Guid, repository.Name)))
                                                                             .ToList());
         }
         #endregion
@@ -234,7 +229,7 @@ namespace ZentaNor.Client.BusinessLogic
 
             try
             {
-                return sortingInfo?.SortDescending == true ? SortingDirection.Desc : SortingDirection.Asc;
+                return sortingInfo?.SortDescending == System.ComponentModel.ListSortDirection.Descending ? SortingDirection.Desc : SortingDirection.Asc;
             }
             catch (Exception ex)
             {
@@ -265,7 +260,7 @@ namespace ZentaNor.Client.BusinessLogic
                 return new Sorting
                            {
                                Field = (QueryField)Enum.ToObject(typeof(QueryField), sortingInfo.SortField.Value),
-                               Direction = sortingInfo?.SortDescending == true
+                               Direction = sortingInfo?.SortDescending == System.ComponentModel.ListSortDirection.Descending
                                                ? SortingDirection.Desc
                                                : SortingDirection.Asc
                            };

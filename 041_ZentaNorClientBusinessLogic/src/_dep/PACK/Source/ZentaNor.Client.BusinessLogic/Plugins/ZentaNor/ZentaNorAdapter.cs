@@ -49,7 +49,7 @@ namespace ZentaNor.Client.BusinessLogic
                                                 OptionalAttributes.Locations
                                               });
 
-            return apiResult.ContinueWith(GetServiceRegionFrom);
+            return apiResult.ContinueWith(ObtainServiceRegion);
         }
 
         public OperationResult<SecuredLinkModel> GetSecuredLink(string documentId, string password = null, DateTime? expirationDate = null,
@@ -60,7 +60,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public OperationResult<List<CabinetInfo>> LoadUserCabinets(System.Threading.CancellationToken token)
         {
-            var getUserInfoResult = restApiFacade.V1.User.GetUserInfo();
+            var getUserInfoResult = restApiFacade.V1.User.GetUserInfo(null);
             if (!getUserInfoResult.IsSuccessful || token.IsCancellationRequested)
                 return new OperationResult<List<CabinetInfo>>(getUserInfoResult, null);
 
