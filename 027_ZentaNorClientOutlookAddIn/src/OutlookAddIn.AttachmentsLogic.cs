@@ -128,7 +128,7 @@ namespace ZentaNor.Client.OutlookAddIn
 				}
 				catch (System.Exception ex)
 				{
-					this.ExceptionLogger.Log(ex, isFatal: true, notifyUser: false);
+					this.ExceptionLogger.Log(ex);
 
 					// We need to delete only if convertd from pdf attachments were renamed
 					if (wasConvertedToPdfSuccessfuly & containsConvertableAttachments)
@@ -190,7 +190,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			}
 			catch (System.Exception ex)
 			{
-				this.ExceptionLogger.Log(ex, isFatal: true, notifyUser: false);
+				this.ExceptionLogger.Log(ex);
 				modifiedAttachmentInfos = null;
 			}
 
@@ -225,7 +225,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			}
 			catch (System.Exception ex)
 			{
-				this.ExceptionLogger.Log(ex, isFatal: true, notifyUser: false);
+				this.ExceptionLogger.Log(ex);
 			}
 
 			return false;

@@ -136,7 +136,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			}
 			catch (Exception ex)
 			{
-				this.ExceptionLogger.Log(ex, isFatal: true, notifyUser: false);
+				this.ExceptionLogger.Log(ex);
 			}
 
 			return SilentSaveResult.Failed;
@@ -181,7 +181,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			}
 			catch (Exception ex)
 			{
-				this.ExceptionLogger.Log(ex, isFatal: true, notifyUser: false);
+				this.ExceptionLogger.Log(ex);
 				return null;
 			}
 		}

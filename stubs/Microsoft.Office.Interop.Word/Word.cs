@@ -10,7 +10,7 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Word
 {
-	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A01")]
+	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A01"), CoClass(typeof(ApplicationClass))]
 	public interface Application
 	{
 		string Name { get; }
@@ -23,6 +23,12 @@ namespace Microsoft.Office.Interop.Word
 		void Activate();
 		object Run(string MacroName);
 		void Quit([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
+	}
+
+	// Word's application object (what `new Application()` makes through COM).
+	[ComImport, Guid("000209FF-0000-0000-C000-000000000046")]
+	public class ApplicationClass
+	{
 	}
 
 	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A02")]

@@ -212,7 +212,7 @@ namespace ZentaNor.Client.Extensibility
 				},
 				e =>
 				{
-					this.exceptionLogger.Log(e, suppressException: true, notifyUser: false);
+					this.exceptionLogger.Log(e);
 					this.PopulateSaveAttachmentResult(ExtensibilityResult.SaveOperationFail, null, raiseEvent);
 				});
 		}
@@ -295,7 +295,7 @@ namespace ZentaNor.Client.Extensibility
 					}
 					catch (Exception e)
 					{
-						this.exceptionLogger.Log(e, suppressException: true, notifyUser: false);
+						this.exceptionLogger.Log(e);
 						this.echoingServiceAdapter.DeleteDocumentAttachment(documentAttachmentEchoInfo.LocalFileName);
 						this.messageProvider.ShowError(Presentation.Properties.Resources.SaveAttachmentErrorMessage);
 						this.PopulateUploadAttachmentResult(
@@ -318,7 +318,7 @@ namespace ZentaNor.Client.Extensibility
 					}
 					catch (Exception e)
 					{
-						this.exceptionLogger.Log(e, suppressException: true, notifyUser: false);
+						this.exceptionLogger.Log(e);
 						this.PopulateUploadAttachmentResult(
 							ExtensibilityResult.SaveOperationFail,
 							null,
@@ -330,7 +330,7 @@ namespace ZentaNor.Client.Extensibility
 				},
 				e =>
 				{
-					this.exceptionLogger.Log(e, suppressException: true, notifyUser: false);
+					this.exceptionLogger.Log(e);
 					this.PopulateUploadAttachmentResult(
 						ExtensibilityResult.SaveOperationFail,
 						null,

@@ -128,7 +128,7 @@ namespace ZentaNor.Client.Extensibility
                 }
             }, ex =>
             {
-                exceptionLogger.Log(ex, postLog: true, showDialog: false);
+                exceptionLogger.Log(ex);
                 PopulateOpenResult(OpenResultEvent, openResults, ExtensibilityResult.Failed,raiseEvent);
             });
         }
@@ -180,7 +180,7 @@ namespace ZentaNor.Client.Extensibility
                 }
             }, ex =>
             {
-                exceptionLogger.Log(ex, postLog: true, showDialog: false);
+                exceptionLogger.Log(ex);
                 PopulateOpenResult(OpenResultEvent, openResults, ExtensibilityResult.Failed, raiseEvent);
             });
         }
@@ -270,7 +270,7 @@ namespace ZentaNor.Client.Extensibility
                 }
             }, ex =>
             {
-                exceptionLogger.Log(ex, postLog: true, showDialog: false);
+                exceptionLogger.Log(ex);
                 PopulateOpenResult(OpenReadOnlyPdfResultEvent, openReadOnlyPdfResults, ExtensibilityResult.Failed, raiseEvent);
             });
         }
@@ -316,7 +316,7 @@ namespace ZentaNor.Client.Extensibility
                 }
             }, ex =>
             {
-                exceptionLogger.Log(ex, postLog: true, showDialog: false);
+                exceptionLogger.Log(ex);
                 PopulateSelectResult(ExtensibilityResult.Failed, raiseEvent: raiseEvent);
             });
         }

@@ -90,7 +90,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             return ProcessOutlookDocumentCreationResult(
                 documentsAdapter
-                    .CreateMessage(documentInfo.FileName, isCabinetDestination, directoryId, documentInfo.ProfileAttributes.GetAttributesListForNewDocument(isCabinetDestination), 
+                    .CreateMessage(documentInfo.FileName, isCabinetDestination, directoryId, documentInfo.ProfileAttributes.GetAttributesListForNewDocument(isCabinetDestination, false), 
                         documentInfo.Permissions, documentInfo.IsAclFrozen, messageInfo, modified, new byte[1], ShouldAddDocumentToRecent(documentInfo.Extension),
                         allowClosedAttributes, operationId, userAdapter.GetCurrentUserId()?.Result));
         }
@@ -100,7 +100,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             return ProcessOutlookDocumentCreationResult(
                 documentsAdapter
-                    .CreateDocument(documentInfo.FileName, isCabinetDestination, directoryId, documentInfo.ProfileAttributes.GetAttributesListForNewDocument(isCabinetDestination), 
+                    .CreateDocument(documentInfo.FileName, isCabinetDestination, directoryId, documentInfo.ProfileAttributes.GetAttributesListForNewDocument(isCabinetDestination, false), 
                         documentInfo.Permissions, documentInfo.IsAclFrozen, ShouldAddDocumentToRecent(documentInfo.Extension),
                         allowClosedAttributes, operationId));
         }
@@ -219,7 +219,7 @@ namespace ZentaNor.Client.BusinessLogic
                 .ContinueWith(
                     info =>
                         {
-                            var echoInfo = fileCacheManager.CreateUniqueEchoingFile(info);
+                            var echoInfo = fileCacheManager.CreateUniqueEchoingFile(info, EchoingFileState.Checkedout);
                             dataAdapter.SaveNdDocument(info);
                             return echoInfo;
                         });
@@ -233,8 +233,8 @@ namespace ZentaNor.Client.BusinessLogic
             }
 
             return (userAdapter.GetCurrentUserId().ToResult() != null ?
-                                                    checkoutManager.Checkout(saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version, userAdapter.GetCurrentUserId().ToResultOrException()) :
-                                                    OperationResult.Successful())
+                                                    checkoutManager.Checkout(saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version, userAdapter.GetCurrentUserId().ToResultOrException(), saveModel.AddToRecent.GetValueOrDefault(true)) :
+                                                    OperationResult.Successful(true))
                 .ContinueWith(_ => UpdateDocumentMetadata(null,
                     new UpdateMetaDataOperationInfo(() => UpdateDocumentNameIfNeeded(saveModel), Resources.FailedToUpdateDocumentNamePart),
                     new UpdateMetaDataOperationInfo(() => UpdateVersionInfoIfNeeded(saveModel, saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version), Resources.FailedToUpdateVersionInfoPart),
@@ -308,7 +308,7 @@ namespace ZentaNor.Client.BusinessLogic
                                     {
                                         if (clientContext != null)
                                         {
-                                            extensibilityDataAdapter.AddTaskQueueItem(info.Id, userAdapter.GetCurrentUserId().ToResultOrException(), clientContext.ClientId, clientContext.ClientSecret);
+                                            extensibilityDataAdapter.AddTaskQueueItem(info.Id, userAdapter.GetCurrentUserId().ToResultOrException(), clientContext.ClientId, clientContext.ClientSecret, false);
                                         }
 
                                         checkoutManager.RegisterNewDocument(info.Id, info.Version, info.VersionLabel, userAdapter.GetCurrentUserId().ToResultOrException());
@@ -322,7 +322,7 @@ namespace ZentaNor.Client.BusinessLogic
                                     info.RepositoryId = saveModel.CabinetInfo?.RepositoryId;
                                 }
 
-                                var echoInfo = fileCacheManager.CreateUniqueEchoingFile(info);
+                                var echoInfo = fileCacheManager.CreateUniqueEchoingFile(info, EchoingFileState.Checkedout);
                                 dataAdapter.SaveNdDocument(info);
                                 return echoInfo;
                             })
@@ -411,7 +411,7 @@ namespace ZentaNor.Client.BusinessLogic
 
             var checkoutResult = newVersionStorageItemInfoResult
                    .ContinueWith(newVerInfo =>
-                       checkoutManager.Checkout(newVerInfo.Id, newVerInfo.Version, userAdapter.GetCurrentUserId().ToResultOrException()));
+                       checkoutManager.Checkout(newVerInfo.Id, newVerInfo.Version, userAdapter.GetCurrentUserId().ToResultOrException(), saveModel.AddToRecent.GetValueOrDefault(true)));
 
             OperationResult<BaseAfterSaveCommand> saveResult;
             try
@@ -423,7 +423,7 @@ namespace ZentaNor.Client.BusinessLogic
                                             new UpdateMetaDataOperationInfo(() => UpdateDocumentNameIfNeeded(saveModel), Resources.FailedToUpdateDocumentNamePart),
                                             new UpdateMetaDataOperationInfo(() => UpdateProfileIfNeeded(saveModel, true), Resources.FailedToUpdateProfileAttributesPart),
                                             new UpdateMetaDataOperationInfo(() => UpdatePermissionsIfNeeded(saveModel), Resources.FailedToUpdateSecurityDataPart))
-                                        .WithResult<DocumentInfo>())
+                                        .ToEmptyResult<DocumentInfo>())
                    .ContinueWith(_ => documentsAdapter
                        .GetDocumentInfo(newVersionStorageItemInfoResult.Result.Id, null, false, null, false, true, OptionalAttributesHolder.MetadataPersistenceManagerCreateNewVersion, true, false)
                        .ContinueWith(fullInfo =>
@@ -449,7 +449,7 @@ namespace ZentaNor.Client.BusinessLogic
                                        !MarkVersionAsOfficialOnUpload && saveModel.IsOfficialVersion);
                                }
 
-                               return fileCacheManager.CreateUniqueEchoingFile(info);
+                               return fileCacheManager.CreateUniqueEchoingFile(info, EchoingFileState.Checkedout);
                            })
                    .ContinueWith(documentVersion => GetNewRenviDexVersionCommands(documentVersion, saveModel, anotherUserHasUpdatedDocument));
             }
@@ -474,7 +474,7 @@ namespace ZentaNor.Client.BusinessLogic
         {
             var clientContext = TryInitializeClientContext(saveModel);
 
-            var checkoutResult = checkoutManager.Checkout(saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version, userAdapter.GetCurrentUserId().ToResultOrException());
+            var checkoutResult = checkoutManager.Checkout(saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version, userAdapter.GetCurrentUserId().ToResultOrException(), saveModel.AddToRecent.GetValueOrDefault(true));
             
             if (checkoutResult.IsSuccessful)
             {
@@ -494,7 +494,7 @@ namespace ZentaNor.Client.BusinessLogic
                 {
                     if (fileInfoHelper.Exists(echo.LocalFileName))
                     {
-                        backupManager.BackupFileIfHasNotUploadedChanges(echo);
+                        backupManager.BackupFileIfHasNotUploadedChanges(echo, false);
                         fileInfoHelper.ResetReadOnlyAttribute(echo.LocalFileName);
                     }
 
@@ -504,7 +504,7 @@ namespace ZentaNor.Client.BusinessLogic
                 {
                     if (clientContext != null)
                     {
-                        extensibilityDataAdapter.AddTaskQueueItem(saveModel.SelectedItemModel.Id, userAdapter.GetCurrentUserId().Result, clientContext.ClientId, clientContext.ClientSecret);
+                        extensibilityDataAdapter.AddTaskQueueItem(saveModel.SelectedItemModel.Id, userAdapter.GetCurrentUserId().Result, clientContext.ClientId, clientContext.ClientSecret, false);
                     }
 
                     echo = fileCacheManager.CreateUniqueEchoingFile(saveModel.SelectedItemModel, EchoingFileState.Checkedout);
@@ -523,7 +523,7 @@ namespace ZentaNor.Client.BusinessLogic
                     return updateMetaDataOperationsResult;
                 }
                
-                checkoutResult = updateMetaDataOperationsResult.ToEmptyResult();
+                checkoutResult = updateMetaDataOperationsResult.ToEmptyResult<bool>();
             }
 
             checkoutManager.Checkin(saveModel.SelectedItemModel.Id, saveModel.SelectedItemModel.Version, userAdapter.GetCurrentUserId().ToResultOrException(), true);
@@ -881,7 +881,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         private bool ShouldAddDocumentToRecent(string extension)
         {
-            return emailFilingSettings.AddEmailsToRecents || !extension.IsMessageExtension();
+            return emailFilingSettings.AddEmailsToRecents || !FileNameNormalization.IsMessageExtension(extension);
         }
     }
 }

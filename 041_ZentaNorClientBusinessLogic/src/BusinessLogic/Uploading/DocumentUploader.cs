@@ -186,13 +186,13 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
             switch (uploadOperation.Status)
             {
                 case OperationStatus.ObsoleteVersionUploadOperation:
-                    var documentInfoGetResult = documentsAdapter.GetDocumentInfo(uploadObject.Id, uploadObject.UploadedVersion, true, userId: null,
+                    var documentInfoGetResult = documentsAdapter.GetDocumentInfo(uploadObject.Id, uploadObject.UploadedVersion, true, operationId: null,
                         false, true, OptionalAttributesHolder.CheckOutManagerCheckOut, true);
                     if (documentInfoGetResult.HasResult && !documentInfoGetResult.Result.IsCheckedOut)
                     {
                         TracingHelper.WriteIfEnabled($"Document is checked in. Trying to check out: {uploadObject.Id}");
                         var result = checkoutManager.Checkout(uploadObject.Id, uploadObject.UploadedVersion, uploadObject.UserId, documentInfoGetResult.Result,
-                            saveCheckoutStatus: false, setReadOnly: false, registerListener: false);
+                            addToRecent: false, isReadOnly: false);
                         if (!result.IsSuccessful)
                         {
                             uploadOperation = new OperationResult<StorageItemInfo>
@@ -209,7 +209,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
                     }
                     else if (!documentInfoGetResult.IsSuccessful)
                     {
-                        uploadOperation = new OperationResult<StorageItemInfo>(documentInfoGetResult);
+                        uploadOperation = documentInfoGetResult.ToEmptyResult<StorageItemInfo>();
                         break;
                     }
 
@@ -308,7 +308,8 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
                         tempFileName,
                         (sender, args) => Uploader_UploadProgressChanged(uploadObject, args),
                         true,
-                        multipartUploadCleanupKey: uploadObject.MultipartUploadCleanupKey)
+                        false,
+                        uploadObject.MultipartUploadCleanupKey)
                         .ContinueWith(uploadResult => LogNewUnofficialVersionCreated(uploadResult, uploadObject, tempFileName));
                     break;
                 case UploadSizeValidationResult.OverallFileSizeAllowanceReached:
@@ -380,7 +381,8 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
                         filePath,
                         (sender, args) => Uploader_UploadProgressChanged(uploadObject, args),
                         true,
-                        multipartUploadCleanupKey: uploadObject.MultipartUploadCleanupKey);
+                        false,
+                        uploadObject.MultipartUploadCleanupKey);
 
                 case UploadSizeValidationResult.OverallFileSizeAllowanceReached:
                     return new OperationResult(Resources.FileTooBigUploadErrorMessage, OperationStatus.ClientSpecific_TooBigFileInEmailClient)

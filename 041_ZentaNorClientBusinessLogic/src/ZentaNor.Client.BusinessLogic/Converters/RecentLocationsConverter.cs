@@ -21,7 +21,7 @@ namespace ZentaNor.Client.BusinessLogic.Converters
     {
       this.locationsConverter = locationsConverter;
       itemTypePriorities = System.Enum.GetValues(typeof(StorageItemType))
-        .OfType<int>()
+        .Cast<int>()
         .ToDictionary(item => item, _ => int.MaxValue);
       // Currently these are three main supported file types (in the order of decreasing priority).
       itemTypePriorities[(int)StorageItemType.WordDocument] = 0;

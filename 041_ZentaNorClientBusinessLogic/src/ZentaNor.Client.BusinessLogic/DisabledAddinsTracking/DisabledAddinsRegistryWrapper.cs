@@ -193,7 +193,7 @@ namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
     {
       var result = false;
 
-      if (GetHardDisabledAddinsValue(version, officeApp) != null)
+      if (GetHardDisabledAddinsValue(version, (OfficeApplicationType)officeApp) != null)
         result = true;
 
       return result;
@@ -204,7 +204,7 @@ namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
       var result = false;
       try
       {
-        if (CheckSoftDisable(officeApp))
+        if (CheckSoftDisable((OfficeApplicationType)officeApp))
           result = true;
 
         return result;

@@ -17,7 +17,7 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
         private readonly IMarshalWrapper marshalWrapper;
         private readonly IExceptionLogger exceptionLogger;
 
-        public MsOfficeApplication MsOfficeApplication { get; } = MsOfficeApplication.MsVisio;
+        public MsOfficeApplication MsOfficeApplication { get; } = MsOfficeApplication.Visio;
 
         private string[] templateExtensions = new string[]
         {
@@ -85,7 +85,7 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
                     objectToDispose.Add(visioDocuments);
 
                     var visioDocument =
-                        templateExtensions.Contains(fileName.GetFileExtensionWithoutDot(), StringComparer.OrdinalIgnoreCase) ?
+                        templateExtensions.Contains(ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization.GetFileExtensionWithoutDot(fileName), StringComparer.OrdinalIgnoreCase) ?
                         (shouldOpenReadOnly ? visioDocuments.AddEx(fileName, Visio.VisMeasurementSystem.visMSDefault,
                             (short)Visio.VisOpenSaveArgs.visOpenRO, 0) : visioDocuments.Add(fileName)) :
                         (shouldOpenReadOnly ? visioDocuments.OpenEx(fileName, (short)Visio.VisOpenSaveArgs.visOpenRO) : visioDocuments.Open(fileName));

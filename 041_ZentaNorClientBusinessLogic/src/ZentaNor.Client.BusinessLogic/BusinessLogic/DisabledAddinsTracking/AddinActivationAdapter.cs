@@ -17,6 +17,7 @@ using OfficeApplications = ZentaNor.Client.Common.Contracts.Enums.OfficeApplicat
 using AddinDisabledType = ZentaNor.Client.Common.Contracts.Enums.AddinDisabledType;
 using OfficeApplicationType = ZentaNor.Client.Common.Contracts.Enums.OfficeApplicationType;
 using AddinStateAction = ZentaNor.Client.Common.Contracts.Enums.AddinStateAction;
+using AddinState = ZentaNor.Client.Common.Contracts.Enums.AddinState;
 
 namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
 {
@@ -122,12 +123,12 @@ namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
             taskFactoryHelper.StartNew(() => IsAddinForApplicationEnabled(officeApplication,
                 installedProducts[officeApplication]));
         }
-        private void PushMessageAboutDisabledAddin(bool disabled, OfficeApplicationType type, AddinDisabledType disabledType)
+        private void PushMessageAboutDisabledAddin(bool disabled, OfficeApplications type, AddinDisabledType disabledType)
         {
             var addinStateMessage = new AddinStateMessage
             {
                 Action = AddinStateAction.SetState,
-                OfficeApplicationType = type,
+                OfficeApplicationType = (OfficeApplicationType)type,
                 AddinDisablingType = disabledType,
                 AddinState = disabled ? AddinState.Disabled : AddinState.Enabled
             };
@@ -226,7 +227,7 @@ namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
             }
             catch (Exception ex)
             {
-                exceptionLogger.Log(ex, showMessageBox: false);
+                exceptionLogger.Log(ex);
                 return false;
             }
         }
@@ -240,7 +241,7 @@ namespace ZentaNor.Client.BusinessLogic.DisabledAddinsTracking
             }
             catch (Exception ex)
             {
-                exceptionLogger.Log(ex, showMessageBox: false);
+                exceptionLogger.Log(ex);
             }
         }
     }

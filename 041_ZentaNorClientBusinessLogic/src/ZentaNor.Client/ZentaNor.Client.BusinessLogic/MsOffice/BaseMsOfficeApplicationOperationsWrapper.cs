@@ -33,9 +33,9 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
             {
                 application = MarshalWrapper.GetActiveObject(applicationProgID) ?? createApplicationFunc();
                 return new MsOfficeApplicationInfo(
-                    isNewApplicationInstance: application == null,
+                    isInitializedByOpeningProcess: application == null,
                     msOfficeApplicationType: msOfficeApplicationType,
-                    msOfficeApplication: application);
+                    msOfficeApplicationComObject: application);
             }
             catch (COMException comException)
             {

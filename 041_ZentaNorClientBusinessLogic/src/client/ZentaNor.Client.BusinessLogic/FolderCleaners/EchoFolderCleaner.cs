@@ -34,7 +34,7 @@ namespace ZentaNor.Client.BusinessLogic.FolderCleaners
 
         protected override void CopyDocumentToBackupBeforeRemoving(DocumentEchoInfo echoInfo)
         {
-            backupManager.BackupFileIfHasNotUploadedChanges(echoInfo, generateUnlockEvent: false);
+            backupManager.BackupFileIfHasNotUploadedChanges(echoInfo, false);
         }
 
         protected override void RemoveExpiredFiles(CancellationToken token, string folderPath)

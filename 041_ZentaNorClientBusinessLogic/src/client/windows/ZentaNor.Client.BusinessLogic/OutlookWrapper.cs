@@ -12,7 +12,7 @@ using ZentaNor.IoC;
 
 namespace ZentaNor.Client.BusinessLogic
 {
-   public class OutlookWrapper 
+   public class OutlookWrapper : IOutlookWrapper
    {
       public Application StartOutlookApplication()
       {

@@ -157,6 +157,33 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
             return application;
         }
 
+        private void ActivateDocument(Word.Document document, List<object> objectsToRelease)
+        {
+            try
+            {
+                var documentWindows = ((Word._Document)document).Windows;
+                objectsToRelease.Add(documentWindows);
+                var documentWindow = documentWindows.Count > 0 ? documentWindows[1] : null;
+                objectsToRelease.Add(documentWindow);
+
+                if (documentWindow != null)
+                {
+                    if (documentWindow.WindowState == Word.WdWindowState.wdWindowStateMinimize)
+                    {
+                        documentWindow.WindowState = Word.WdWindowState.wdWindowStateNormal;
+                    }
+
+                    NativeMethods.SetForegroundWindow(new IntPtr(documentWindow.Hwnd));
+                }
+
+                ((Word._Document)document).Activate();
+            }
+            catch (Exception ex)
+            {
+                ExceptionLogger.Log(ex, true, false);
+            }
+        }
+
         private void RunMacro(Word.Application wordApplication, bool isWordApplicationInitializedByOpeningProcess)
         {
             try

@@ -828,7 +828,7 @@ namespace ZentaNor.Client.BusinessLogic
                     var downloadResult =
                         this.fileCacheManager.DownloadDocument(tempFolder, documentInfo.DocumentInfo);
 
-                    if (!downloadResult.IsSuccess)
+                    if (!downloadResult.IsSuccessful)
                     {
                         this.messageProvider.ShowError(
                             new NotifyStatusModel

@@ -373,7 +373,7 @@ namespace ZentaNor.Client.WordAddIn
 				}
 				catch (Exception exc)
 				{
-					ExceptionLogger.Log(exc, notifyUser: true);
+					ExceptionLogger.Handle(exc);
 				}
 			}
 			finally
@@ -386,7 +386,7 @@ namespace ZentaNor.Client.WordAddIn
 					}
 					catch (Exception exc)
 					{
-						ExceptionLogger.Log(exc, notifyUser: true);
+						ExceptionLogger.Handle(exc);
 					}
 				}
 
@@ -398,7 +398,7 @@ namespace ZentaNor.Client.WordAddIn
 					}
 					catch (Exception exc)
 					{
-						ExceptionLogger.Log(exc, notifyUser: true);
+						ExceptionLogger.Handle(exc);
 					}
 				}
 
@@ -529,7 +529,7 @@ namespace ZentaNor.Client.WordAddIn
 			}
 			catch (Exception exc)
 			{
-				ExceptionLogger.Log(exc, notifyUser: true);
+				ExceptionLogger.Handle(exc);
 
 				adapter.DeleteDocumentAttachment(documentAttachmentEchoInfo.LocalFileName);
 				MessageProvider.ShowError(Resources.SaveAttachmentErrorMessage);
