@@ -12,6 +12,8 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport, Guid("3B8E2B61-6C55-4E0F-8D0E-2A1F7C9E5B01")]
 	public interface Application
 	{
+		string Version { get; }
+		Workbook ActiveWorkbook { get; }
 		bool Visible { get; set; }
 		bool Interactive { get; set; }
 		bool DisplayAlerts { get; set; }

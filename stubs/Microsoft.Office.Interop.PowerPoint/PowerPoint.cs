@@ -11,6 +11,8 @@ namespace Microsoft.Office.Interop.PowerPoint
 	[ComImport, Guid("5A4F3C21-9D7E-4B86-A1C2-7E3D0B9F6C01")]
 	public interface Application
 	{
+		string Version { get; }
+		Presentation ActivePresentation { get; }
 		MsoTriState Visible { get; set; }
 		Presentations Presentations { get; }
 		CommandBars CommandBars { get; }

@@ -13,6 +13,8 @@ namespace Microsoft.Office.Interop.Visio
 	[ComImport, Guid("9C2E7A14-5B3D-4F68-8E1A-3D6C0F2B7A01")]
 	public interface Application
 	{
+		string Version { get; }
+		Document ActiveDocument { get; }
 		bool Visible { get; set; }
 		string ActivePrinter { get; set; }
 		Documents Documents { get; }

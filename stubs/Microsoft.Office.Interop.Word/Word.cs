@@ -14,6 +14,7 @@ namespace Microsoft.Office.Interop.Word
 	public interface Application
 	{
 		string Name { get; }
+		string Version { get; }
 		bool Visible { get; set; }
 		WdAlertLevel DisplayAlerts { get; set; }
 		Documents Documents { get; }
@@ -22,6 +23,10 @@ namespace Microsoft.Office.Interop.Word
 		CommandBars CommandBars { get; }
 		void Activate();
 		object Run(string MacroName);
+		Document CompareDocuments(Document OriginalDocument, Document RevisedDocument, WdCompareDestination Destination = WdCompareDestination.wdCompareDestinationNew,
+			WdGranularity Granularity = WdGranularity.wdGranularityWordLevel, bool CompareFormatting = true, bool CompareCaseChanges = true, bool CompareWhitespace = true,
+			bool CompareTables = true, bool CompareHeaders = true, bool CompareFootnotes = true, bool CompareTextboxes = true, bool CompareFields = true,
+			bool CompareComments = true, bool CompareMoves = true, string RevisedAuthor = "", bool IgnoreAllComparisonWarnings = false);
 		void Quit([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
 	}
 
@@ -55,7 +60,10 @@ namespace Microsoft.Office.Interop.Word
 		Fields Fields { get; }
 		Sections Sections { get; }
 		Revisions Revisions { get; }
+		dynamic ActiveWindow { get; }
+		void Activate();
 		void Save();
+		void SaveAs2([Optional] ref object FileName, [Optional] ref object FileFormat);
 		void Close([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
 		void ExportAsFixedFormat(string OutputFileName, WdExportFormat ExportFormat, [Optional] bool OpenAfterExport,
 			[Optional] WdExportOptimizeFor OptimizeFor, [Optional] WdExportRange Range,
@@ -115,4 +123,9 @@ namespace Microsoft.Office.Interop.Word
 	public enum WdFieldType { wdFieldFileName = 29 }
 	public enum WdGranularity { wdGranularityCharLevel = 0, wdGranularityWordLevel = 1 }
 	public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
+	public enum WdSaveFormat
+	{
+		wdFormatDocument = 0, wdFormatTemplate = 1, wdFormatText = 2, wdFormatRTF = 6, wdFormatXMLDocument = 12, wdFormatXMLDocumentMacroEnabled = 13,
+		wdFormatXMLTemplate = 14, wdFormatXMLTemplateMacroEnabled = 15, wdFormatPDF = 17, wdFormatOpenDocumentText = 23
+	}
 }

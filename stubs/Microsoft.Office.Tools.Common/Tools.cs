@@ -28,9 +28,9 @@ namespace Microsoft.Office.Tools
 
 	/// <summary>
 	/// The base of an application-level add-in (Excel, Visio, Word, PowerPoint): the loader (VSTO in Office) hands in the factory
-	/// and the service provider, calls Initialize, and raises Startup and Shutdown; the host item comes from that provider.
+	/// and the service provider, calls Initialize, asks for the ribbon, and raises Startup and Shutdown; the host item comes from that provider.
 	/// </summary>
-	public class AddInBase : ISupportInitialize
+	public class AddInBase : ISupportInitialize, Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint
 	{
 		private readonly IServiceProvider serviceProvider;
 
@@ -47,12 +47,32 @@ namespace Microsoft.Office.Tools
 
 		protected virtual void Initialize() { }
 
+		protected virtual void FinishInitialization() { }
+
 		protected virtual void OnStartup() => Startup?.Invoke(this, EventArgs.Empty);
 
 		protected virtual void OnShutdown() => Shutdown?.Invoke(this, EventArgs.Empty);
 
 		protected T GetHostItem<T>(Type primaryType, string primaryCookie)
 			=> (T)((IHostItemProvider)serviceProvider.GetService(typeof(IHostItemProvider))).GetHostObject(primaryType, primaryCookie);
+
+		protected virtual Microsoft.Office.Core.IRibbonExtensibility CreateRibbonExtensibilityObject() => null;
+
+		protected virtual object RequestComAddInAutomationService() => null;
+
+		/// <summary>Office asks the add-in for its ribbon through here.</summary>
+		protected virtual object RequestService(Guid serviceGuid)
+			=> serviceGuid == typeof(Microsoft.Office.Core.IRibbonExtensibility).GUID ? CreateRibbonExtensibilityObject() : null;
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.Initialize() => Initialize();
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.FinishInitialization() => FinishInitialization();
+
+		object Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.RequestService(Guid serviceGuid) => RequestService(serviceGuid);
+
+		object Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.RequestComAddInAutomationService() => RequestComAddInAutomationService();
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.OnShutdown() => OnShutdown();
 	}
 }
 
@@ -64,6 +84,24 @@ namespace Microsoft.Office.Tools.Ribbon
 
 namespace Microsoft.VisualStudio.Tools.Applications.Runtime
 {
+	/// <summary>
+	/// What the loader (VSTO in Office) calls on the add-in it has created with the factory and the service provider: Initialize,
+	/// the services Office asks for (the ribbon by its interface's GUID; the automation object that COMAddIn.Object hands to
+	/// outside callers), FinishInitialization (which raises Startup), and OnShutdown.
+	/// </summary>
+	public interface IEntryPoint
+	{
+		void Initialize();
+
+		object RequestService(Guid serviceGuid);
+
+		object RequestComAddInAutomationService();
+
+		void FinishInitialization();
+
+		void OnShutdown();
+	}
+
 	/// <summary>Marks the class that the VSTO loader starts.</summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class StartupObjectAttribute : Attribute

@@ -15,7 +15,7 @@ namespace Microsoft.Office.Tools.Outlook
 		dynamic CreateCustomTaskPaneCollection(IServiceProvider serviceProvider, IHostItemProvider hostItemProvider, string primaryCookie, string identifier, object containerComponent);
 	}
 
-	public class OutlookAddInBase : ISupportInitialize
+	public class OutlookAddInBase : ISupportInitialize, Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint
 	{
 		private readonly IServiceProvider serviceProvider;
 
@@ -55,5 +55,15 @@ namespace Microsoft.Office.Tools.Outlook
 		/// <summary>Office asks the add-in for its ribbon and its automation object through here.</summary>
 		protected virtual object RequestService(Guid serviceGuid)
 			=> serviceGuid == typeof(IRibbonExtensibility).GUID ? CreateRibbonExtensibilityObject() : null;
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.Initialize() => Initialize();
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.FinishInitialization() => FinishInitialization();
+
+		object Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.RequestService(Guid serviceGuid) => RequestService(serviceGuid);
+
+		object Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.RequestComAddInAutomationService() => RequestComAddInAutomationService();
+
+		void Microsoft.VisualStudio.Tools.Applications.Runtime.IEntryPoint.OnShutdown() => OnShutdown();
 	}
 }

@@ -12,6 +12,7 @@ using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using Properties = ZentaNor.Client.VisioAddIn.Properties;
 using ZentaNor.IoC.SimpleInjector;
+using Tracing = ZentaNor.Client.Common.Infrastructure.Tracing;
 
 namespace ZentaNor.Client.VisioAddIn
 {

@@ -1,5 +1,6 @@
 // The designer part of the add-in's ThisAddIn and its Globals, as Visual Studio generates them for a VSTO add-in: the loader
-// hands in the factory and the host's services, and Initialize takes the Office application from them.
+// hands in the factory and the host's services, Initialize takes the Office application from them, and FinishInitialization
+// raises Startup.
 namespace ZentaNor.Client.VisioAddIn
 {
     [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
@@ -18,6 +19,9 @@ namespace ZentaNor.Client.VisioAddIn
             Application = GetHostItem<Microsoft.Office.Interop.Visio.Application>(typeof(Microsoft.Office.Interop.Visio.Application), "Application");
             Globals.ThisAddIn = this;
         }
+
+        protected override void FinishInitialization()
+            => OnStartup();
     }
 
     internal sealed partial class Globals

@@ -118,6 +118,8 @@ namespace ZentaNor.Tests.OfficeAddIns
                 }
             }
 
+            public string Version => "16.0";
+            public Workbook ActiveWorkbook => null;
             public bool Visible { get; set; }
             public bool Interactive { get; set; } = true;
             public XlWindowState WindowState { get; set; }

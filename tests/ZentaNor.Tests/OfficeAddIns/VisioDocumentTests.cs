@@ -79,6 +79,8 @@ namespace ZentaNor.Tests.OfficeAddIns
         {
             public FakeApplication(List<string> calls) => ActivePage = new FakePage(calls);
 
+            public string Version => "16.0";
+            public Document ActiveDocument => null;
             public bool Visible { get; set; }
             public string ActivePrinter { get; set; }
             public Documents Documents => null;

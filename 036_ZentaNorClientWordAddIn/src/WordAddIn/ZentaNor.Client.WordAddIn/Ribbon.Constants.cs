@@ -4,6 +4,9 @@ namespace ZentaNor.Client.WordAddIn
     {
         private static readonly global::System.Lazy<global::ZentaNor.Decorators.Contract.ITraceLogCallDecorator> ITraceLogCallDecorator;
 
+        /// <summary>The Word add-in, which ThisAddIn hands to its ribbon.</summary>
+        public WordAddIn AddIn { get; set; }
+
         /// <summary>
         /// The ids of the Word ribbon's own controls (WordAddIn invalidates them by the same names).
         /// </summary>

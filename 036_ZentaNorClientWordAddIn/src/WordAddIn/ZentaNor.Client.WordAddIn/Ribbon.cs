@@ -391,7 +391,7 @@ namespace ZentaNor.Client.WordAddIn
                             result = this.Save(
                                 showDialog: true,
                                 canBeNative: false,
-                                itemPreSelectedDocumentType: this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == WdSaveFormat.wdFormatDocument));
+                                itemPreSelectedDocumentType: this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == (int)WdSaveFormat.wdFormatDocument));
                         }
                         catch (global::System.Exception ex) when (ITraceLogCallDecorator.Value.OnException(lambdaCallInformation, ex))
                         {
@@ -437,7 +437,7 @@ namespace ZentaNor.Client.WordAddIn
                                 showDialog: true,
                                 canBeNative: false,
                                 itemPreSelectedDocumentType:
-                                this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == WdSaveFormat.wdFormatXMLDocument));
+                                this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == (int)WdSaveFormat.wdFormatXMLDocument));
                         }
                         catch (global::System.Exception ex) when (ITraceLogCallDecorator.Value.OnException(lambdaCallInformation, ex))
                         {
@@ -483,7 +483,7 @@ namespace ZentaNor.Client.WordAddIn
                                 showDialog: true,
                                 canBeNative: false,
                                 itemPreSelectedDocumentType:
-                                this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == WdSaveFormat.wdFormatXMLTemplate));
+                                this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == (int)WdSaveFormat.wdFormatXMLTemplate));
                         }
                         catch (global::System.Exception ex) when (ITraceLogCallDecorator.Value.OnException(lambdaCallInformation, ex))
                         {
@@ -528,7 +528,7 @@ namespace ZentaNor.Client.WordAddIn
                             result = this.Save(
                                 showDialog: true,
                                 canBeNative: false,
-                                itemPreSelectedDocumentType: this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == WdSaveFormat.wdFormatOpenDocumentText));
+                                itemPreSelectedDocumentType: this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType == (int)WdSaveFormat.wdFormatOpenDocumentText));
                         }
                         catch (global::System.Exception ex) when (ITraceLogCallDecorator.Value.OnException(lambdaCallInformation, ex))
                         {
@@ -575,7 +575,7 @@ namespace ZentaNor.Client.WordAddIn
                                 canBeNative: false,
                                 itemPreSelectedDocumentType:
                                 this.OfficeApplication.SupportedFileTypesForSave.FirstOrDefault(i => i.SaveAsType ==
-                                    WdSaveFormat.wdFormatPDF));
+                                    (int)WdSaveFormat.wdFormatPDF));
                         }
                         catch (global::System.Exception ex) when (ITraceLogCallDecorator.Value.OnException(lambdaCallInformation, ex))
                         {
@@ -705,7 +705,7 @@ namespace ZentaNor.Client.WordAddIn
                 catch (global::System.Exception ex)
                 {
                     isCommandMatched = false;
-                    ExceptionLogger.Log(ex, withMessage: true);
+                    ExceptionLogger.Handle(ex);
                 }
 
                 if (!isCommandMatched)

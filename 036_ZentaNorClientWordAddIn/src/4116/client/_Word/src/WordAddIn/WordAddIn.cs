@@ -146,7 +146,7 @@ namespace ZentaNor.Client.WordAddIn
 					return;
 				}
 				downloadingDocumentsThatShouldBeClosed.TryRemove(docVersionIdentifier);
-				Adapter.ProcessDocumentClosure(res.LocalFileName, false, promptIfEmpty: true);
+				Adapter.ProcessDocumentClosure(res.LocalFileName, false);
 			}, exceptionLogger);
 
 			taskFactoryHelper.StartNew(() =>
