@@ -85,5 +85,9 @@ namespace ZentaNor.Client.VisioAddIn
 
             return ribbon;
         }
+
+        /// <summary>Hands outside callers the add-in's COM utilities (open and save through the add-in).</summary>
+        protected override object RequestComAddInAutomationService()
+            => InjectionContainer.Current.Resolve<ZentaNor.Client.COM.Interfaces.IRenviDexAddInUtilities4>();
     }
 }
