@@ -22,7 +22,6 @@ namespace ZentaNor.Client.VisioAddIn
     {
         private const short OpenReadOnly = 2;
 
-        private Ribbon ribbon;
         private IExceptionLogger exceptionLogger;
         private IMarshalWrapper marshalWrapper;
         private IProcessesHelper processesHelper;
@@ -67,7 +66,7 @@ namespace ZentaNor.Client.VisioAddIn
             InjectionContainer.Current = container;
             DecoratorsInjectionContainer.Current = container;
 
-            ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
+            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
             ribbon.SetCultureFromSettings();
 
             container.BuildUp(new Dictionary<Type, Action<object>>

@@ -20,7 +20,6 @@ namespace ZentaNor.Client.ExcelAddIn
     /// </summary>
     public sealed partial class ThisAddIn : IOfficeApplication
     {
-        private Ribbon ribbon;
         private IExceptionLogger exceptionLogger;
         private IMarshalWrapper marshalWrapper;
         private IProcessesHelper processesHelper;
@@ -67,7 +66,7 @@ namespace ZentaNor.Client.ExcelAddIn
             InjectionContainer.Current = container;
             DecoratorsInjectionContainer.Current = container;
 
-            ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
+            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
             ribbon.SetCultureFromSettings();
 
             container.BuildUp(new Dictionary<Type, Action<object>>

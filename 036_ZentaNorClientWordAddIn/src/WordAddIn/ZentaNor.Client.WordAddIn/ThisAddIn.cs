@@ -23,7 +23,6 @@ namespace ZentaNor.Client.WordAddIn
     {
         private readonly Dictionary<string, CompareDocumentsData> comparedDocuments = new Dictionary<string, CompareDocumentsData>(StringComparer.OrdinalIgnoreCase);
 
-        private Ribbon ribbon;
         private IExceptionLogger exceptionLogger;
         private IProcessesHelper processesHelper;
         private FileNameFormatTemplateHelper fileNameFormatTemplateHelper;
@@ -94,7 +93,7 @@ namespace ZentaNor.Client.WordAddIn
             InjectionContainer.Current = container;
             DecoratorsInjectionContainer.Current = container;
 
-            ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
+            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
             ribbon.SetCultureFromSettings();
 
             container.BuildUp(new Dictionary<Type, Action<object>>

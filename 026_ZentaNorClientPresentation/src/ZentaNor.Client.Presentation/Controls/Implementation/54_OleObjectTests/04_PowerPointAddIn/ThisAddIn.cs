@@ -20,7 +20,6 @@ namespace ZentaNor.Client.PowerPointAddIn
     /// </summary>
     public sealed partial class ThisAddIn : IOfficeApplication
     {
-        private Ribbon ribbon;
         private IExceptionLogger exceptionLogger;
         private IProcessesHelper processesHelper;
 
@@ -64,7 +63,7 @@ namespace ZentaNor.Client.PowerPointAddIn
             InjectionContainer.Current = container;
             DecoratorsInjectionContainer.Current = container;
 
-            ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
+            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
             ribbon.SetCultureFromSettings();
 
             container.BuildUp(new Dictionary<Type, Action<object>>
