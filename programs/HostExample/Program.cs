@@ -1,10 +1,14 @@
 // The hosts' part for the hosted pieces of the suite, one verb a host, and no more: Explorer for the ndSync overlay handlers
 // and context menu (job D7), called through the entry points the SharpShell stand-in gives it; Burn for the valsaLia
-// installer wizard (job E5), started through the BootstrapperCore stand-in.
+// installer wizard (job E5), started through the BootstrapperCore stand-in; Office for the add-ins (jobs B1-B10), loaded
+// through the VSTO stand-in's entry points with the application of the Office stand-in.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using Microsoft.Office.Core;
+using Microsoft.Office.Tools;
+using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using SharpShell.Interop;
 using ZentaNor.ContainerContextMenuHandler;
@@ -27,8 +31,16 @@ namespace ZentaNor.HostExample
                     return 0;
                 case "installer":
                     return Installer();
+                case "word":
+                    return Office("Word", typeof(ZentaNor.Client.WordAddIn.ThisAddIn), new Microsoft.Office.Interop.Word.ApplicationClass(), "Microsoft.Word.Document");
+                case "excel":
+                    return Office("Excel", typeof(ZentaNor.Client.ExcelAddIn.ThisAddIn), new Microsoft.Office.Interop.Excel.ApplicationClass(), "Microsoft.Excel.Workbook");
+                case "visio":
+                    return Office("Visio", typeof(ZentaNor.Client.VisioAddIn.ThisAddIn), new Microsoft.Office.Interop.Visio.ApplicationClass(), "Microsoft.Visio.Drawing");
+                case "powerpoint":
+                    return Office("PowerPoint", typeof(ZentaNor.Client.PowerPointAddIn.ThisAddIn), new Microsoft.Office.Interop.PowerPoint.ApplicationClass(), "Microsoft.PowerPoint.Presentation");
                 default:
-                    Console.Error.WriteLine("HostExample overlay PATH | contextmenu PATH | installer [--SETTING=VALUE ...]");
+                    Console.Error.WriteLine("HostExample overlay PATH | contextmenu PATH | installer [--SETTING=VALUE ...] | word | excel | visio | powerpoint");
                     return 1;
             }
         }
@@ -94,6 +106,46 @@ namespace ZentaNor.HostExample
             ((IBootstrapperApplication)application).OnStartup();
             Console.WriteLine($"Burn: the installer quit with {application.Engine.ExitCode}");
             return application.Engine.ExitCode ?? 1;
+        }
+
+        // Office (VSTO): creates the add-in's ThisAddIn with the factory and the host's services (the application), initializes
+        // it, asks for its ribbon as Office does before the start, runs its start, prints the ribbon XML and shuts it down.
+        private static int Office(string name, Type thisAddInType, object application, string ribbonId)
+        {
+            var addIn = (IEntryPoint)Activator.CreateInstance(thisAddInType, null, new OfficeServices(application));
+            addIn.Initialize();
+            Console.WriteLine($"{name}: {thisAddInType.FullName} initialized");
+            IRibbonExtensibility ribbon = null;
+            try
+            {
+                ribbon = (IRibbonExtensibility)addIn.RequestService(typeof(IRibbonExtensibility).GUID);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine($"{name}: the add-in's ribbon could not be made: {e.GetType().Name}: {e.Message}");
+            }
+
+            addIn.FinishInitialization();
+            Console.WriteLine($"{name}: started");
+            if (ribbon != null)
+            {
+                Console.WriteLine(ribbon.GetCustomUI(ribbonId));
+            }
+
+            addIn.OnShutdown();
+            Console.WriteLine($"{name}: shut down");
+            return ribbon != null ? 0 : 1;
+        }
+
+        private class OfficeServices : IServiceProvider, IHostItemProvider
+        {
+            private readonly object application;
+
+            public OfficeServices(object application) => this.application = application;
+
+            public object GetService(Type serviceType) => serviceType == typeof(IHostItemProvider) ? this : null;
+
+            public object GetHostObject(Type primaryType, string primaryCookie) => application;
         }
     }
 }

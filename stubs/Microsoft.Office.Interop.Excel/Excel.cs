@@ -84,4 +84,34 @@ namespace Microsoft.Office.Interop.Excel
 	public enum XlFixedFormatType { xlTypePDF = 0 }
 	public enum XlSaveAsAccessMode { xlNoChange = 1 }
 	public enum XlWindowState { xlMaximized = -4137, xlMinimized = -4140, xlNormal = -4143 }
+
+	// Excel's application object: an Excel that is running with no workbook open.
+	public class ApplicationClass : Application
+	{
+		public string Version => "16.0";
+		public Workbook ActiveWorkbook => null;
+		public bool Visible { get; set; }
+		public bool Interactive { get; set; } = true;
+		public bool DisplayAlerts { get; set; } = true;
+		public XlWindowState WindowState { get; set; } = XlWindowState.xlNormal;
+		public Workbooks Workbooks { get; } = new WorkbooksClass();
+		public RecentFiles RecentFiles { get; } = new RecentFilesClass();
+		public CommandBars CommandBars { get; } = new CommandBarsClass();
+		public dynamic ExecuteExcel4Macro(string String) => false;
+		public void Quit() { }
+
+		private class WorkbooksClass : Workbooks
+		{
+			public int Count => 0;
+			public IEnumerator GetEnumerator() => Array.Empty<Workbook>().GetEnumerator();
+			public Workbook Open(string Filename, object UpdateLinks, object ReadOnly, object Format, object Password, object WriteResPassword,
+				object IgnoreReadOnlyRecommended, object Origin, object Delimiter, object Editable, object Notify, object Converter, object AddToMru,
+				object Local, object CorruptLoad) => throw new COMException("The file could not be found: " + Filename);
+		}
+
+		private class RecentFilesClass : RecentFiles
+		{
+			public IEnumerator GetEnumerator() => Array.Empty<RecentFile>().GetEnumerator();
+		}
+	}
 }

@@ -70,4 +70,24 @@ namespace Microsoft.Office.Interop.PowerPoint
 	public enum PpPrintOutputType { ppPrintOutputSlides = 1 }
 	public enum PpPrintRangeType { ppPrintAll = 1 }
 	public enum PpSaveAsFileType { ppSaveAsDefault = 11 }
+
+	// PowerPoint's application object: a PowerPoint that is running with no presentation open.
+	public class ApplicationClass : Application
+	{
+		public string Version => "16.0";
+		public Presentation ActivePresentation => throw new COMException("There is no active presentation.");
+		public MsoTriState Visible { get; set; }
+		public Presentations Presentations { get; } = new PresentationsClass();
+		public CommandBars CommandBars { get; } = new CommandBarsClass();
+		public void Activate() { }
+		public void Quit() { }
+
+		private class PresentationsClass : Presentations
+		{
+			public int Count => 0;
+			public IEnumerator GetEnumerator() => Array.Empty<Presentation>().GetEnumerator();
+			public Presentation Open(string FileName, MsoTriState ReadOnly, MsoTriState Untitled, MsoTriState WithWindow)
+				=> throw new COMException("The file could not be found: " + FileName);
+		}
+	}
 }

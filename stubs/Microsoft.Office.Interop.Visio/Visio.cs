@@ -122,4 +122,31 @@ namespace Microsoft.Office.Interop.Visio
 	public enum VisRasterExportDataCompression { }
 	public enum VisRasterExportColorReduction { }
 	public enum VisRasterExportColorFormat { }
+
+	// Visio's application object: a Visio that is running with no drawing open.
+	public class ApplicationClass : Application
+	{
+		public string Version => "16.0";
+		public Document ActiveDocument => null;
+		public bool Visible { get; set; }
+		public string ActivePrinter { get; set; }
+		public Documents Documents { get; } = new DocumentsClass();
+		public Window Window => null;
+		public Window ActiveWindow => null;
+		public Windows Windows => null;
+		public Page ActivePage => null;
+		public ApplicationSettings Settings => null;
+		public CommandBars CommandBars { get; } = new CommandBarsClass();
+		public void Quit() { }
+
+		private class DocumentsClass : Documents
+		{
+			public int Count => 0;
+			public IEnumerator GetEnumerator() => Array.Empty<Document>().GetEnumerator();
+			public Document Open(string FileName) => throw new COMException("The file could not be found: " + FileName);
+			public Document OpenEx(string FileName, short Flags) => Open(FileName);
+			public Document Add(string FileName) => throw new COMException("No drawing can be created.");
+			public Document AddEx(string FileName, VisMeasurementSystem MeasurementSystem, int Flags, int LangID) => Add(FileName);
+		}
+	}
 }

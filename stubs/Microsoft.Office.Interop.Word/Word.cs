@@ -30,10 +30,38 @@ namespace Microsoft.Office.Interop.Word
 		void Quit([Optional] ref object SaveChanges, [Optional] ref object OriginalFormat, [Optional] ref object RouteDocument);
 	}
 
-	// Word's application object (what `new Application()` makes through COM).
-	[ComImport, Guid("000209FF-0000-0000-C000-000000000046")]
-	public class ApplicationClass
+	// Word's application object (what `new Application()` makes): a Word that is running with no document open.
+	public class ApplicationClass : Application
 	{
+		private readonly DocumentsClass documents = new DocumentsClass();
+
+		public string Name => "Microsoft Word";
+		public string Version => "16.0";
+		public bool Visible { get; set; }
+		public WdAlertLevel DisplayAlerts { get; set; }
+		public Documents Documents => documents;
+		public Document ActiveDocument => null;
+		public Options Options => null;
+		public CommandBars CommandBars { get; } = new CommandBarsClass();
+		public void Activate() { }
+		public object Run(string MacroName) => null;
+		public Document CompareDocuments(Document OriginalDocument, Document RevisedDocument, WdCompareDestination Destination, WdGranularity Granularity,
+			bool CompareFormatting, bool CompareCaseChanges, bool CompareWhitespace, bool CompareTables, bool CompareHeaders, bool CompareFootnotes,
+			bool CompareTextboxes, bool CompareFields, bool CompareComments, bool CompareMoves, string RevisedAuthor, bool IgnoreAllComparisonWarnings)
+			=> throw new COMException("There is no document to compare.");
+		public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { }
+
+		private class DocumentsClass : Documents
+		{
+			public int Count => 0;
+			public IEnumerator GetEnumerator() => Array.Empty<Document>().GetEnumerator();
+			public Document Open(ref object FileName, ref object ConfirmConversions, ref object ReadOnly, ref object AddToRecentFiles, ref object PasswordDocument,
+				ref object PasswordTemplate, ref object Revert, ref object WritePasswordDocument, ref object WritePasswordTemplate, ref object Format,
+				ref object Encoding, ref object Visible, ref object OpenAndRepair, ref object DocumentDirection, ref object NoEncodingDialog,
+				ref object XMLTransform) => throw new COMException("The file could not be found: " + FileName);
+			public Document Add(ref object Template, ref object NewTemplate, ref object DocumentType, ref object Visible)
+				=> throw new COMException("No document can be created.");
+		}
 	}
 
 	[ComImport, Guid("7D1C6C0E-3F7B-4E52-9A53-5C2B1E0D4A02")]

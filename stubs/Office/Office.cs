@@ -23,5 +23,13 @@ namespace Microsoft.Office.Core
 		bool GetEnabledMso(string idMso);
 	}
 
+	/// <summary>The command bars of an Office application that runs no command of its own: none is enabled, none runs.</summary>
+	public class CommandBarsClass : CommandBars
+	{
+		public void ExecuteMso(string idMso) { }
+
+		public bool GetEnabledMso(string idMso) => false;
+	}
+
 	public enum MsoTriState { msoTrue = -1, msoFalse = 0, msoTriStateMixed = -2 }
 }
