@@ -62,6 +62,7 @@ namespace ZentaNor.Client.Presentation.Properties
         public static string CheckedInLabel => "Checked in";
         public static string CheckedOutDocumentCannotBeLocked => "Checked out document cannot be locked";
         public static string CheckedOutToAnotherUserDocumentConfirmationForComparison => "Checked out to another user document confirmation for comparison";
+        public static string CheckoutAlertMessage => "'{0}' is checked out to {1} since {2}. {3}";
         public static string ClipboardIssueMessage => "The clipboard is in use by another application. Please try again.";
         public static string CmSizeUnitText => "cm";
         public static string CmykColorFormatText => "Cmyk color";

@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Interfaces;
 using ReactiveUI;
+using IExceptionLogger = ZentaNor.Client.Common.Contracts.Interfaces.IExceptionLogger;
 
 namespace ZentaNor.Client.Presentation.ViewModels
 {

@@ -371,16 +371,16 @@ namespace ZentaNor.Client.Presentation.ViewModels
             switch (selectedDocumentsData.Result)
             {
                 case DialogResult.Open:
-                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.DEFAULT);
+                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.Obtain);
                     break;
                 case DialogResult.OpenCurrentVersion:
-                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.FORCE_CURRENT_VERSION);
+                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.ReadOnly);
                     break;
                 case DialogResult.ReadOnly:
-                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.FORCE_CURRENT_VERSION, true);
+                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.ReadOnly, true);
                     break;
                 case DialogResult.OpenActionable:
-                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.FORCE_ACTIONABLE);
+                    OpenDocument(selectedDocumentsData, ObtainDocumentMode.Checkout);
                     break;
             }
         }
@@ -419,7 +419,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var isAvailableForOpening = availableDocumentExtensions.Any(i => string.Equals(i, extension, StringComparison.OrdinalIgnoreCase));
             if (!isAvailableForOpening)
             {
-                if (initialObtainMode != ObtainDocumentMode.FORCE_ACTIONABLE)
+                if (initialObtainMode != ObtainDocumentMode.Checkout)
                 {
                     return ObtainDocumentMode.ReplaceWithEmailBody;
                 }
@@ -436,7 +436,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var parentCabinet = NavigationTreeViewModel.PopulatedDirectory.GetParentCabinet();
             if (parentWorkspace != null && parentCabinet != null)
             {
-                cabinetManagementAdapter.AddWorkspaceToRecent(parentCabinet.Id, parentWorkspace.Id, container: null);
+                cabinetManagementAdapter.AddWorkspaceToRecent(parentCabinet.Id, parentWorkspace.Id);
             }
 
             var locationInfo = new RecentLocationStorageInfo(NavigationTreeViewModel.PopulatedDirectory.Model);
