@@ -62,11 +62,11 @@ namespace ZentaNor.Client.Extensibility
                           () => platformConnectionStateProvider.IsIntegrationDisabled(false),
                           parentWindowHandle: parentWindowHandle))
                     {
-                        using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: showBrowseLocal, navigationPath: navigationPath, fileTypes: fileTypes, multiSelect: allowMultiSelection))
+                        using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: showBrowseLocal, navigationPath: navigationPath, fileTypes: fileTypes, allowMultiSelection: allowMultiSelection))
                         {
                             var dialogResult = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, viewModel);
                             var obtainMode = openDialogHelper.GetObtainMode(viewModel.Model.Result);
-                            var operationResult = openDialogHelper.ProcessOpenDialogResult(dialogResult, viewModel.Model, obtainMode, ObtainDocumentMode.Record, OpenResultEvent, openResults: openResults, raiseEvent: raiseEvent);
+                            var operationResult = openDialogHelper.ProcessOpenDialogResult(dialogResult, viewModel.Model, obtainMode, ObtainDocumentMode.ReadOnlyAttachment, OpenResultEvent, openResultsCollection: openResults, raiseEvent: raiseEvent);
                             if (operationResult != ExtensibilityResult.NotSet)
                             {
                                 openDialogHelper.PopulateOpenResult(OpenResultEvent, openResults, operationResult, raiseEvent);
@@ -91,10 +91,10 @@ namespace ZentaNor.Client.Extensibility
                       () => platformConnectionStateProvider.IsIntegrationDisabled(false),
                       parentWindowHandle: parentWindowHandle))
                 {
-                    using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: showBrowseLocal, navigationPath: navigationPath, fileTypes: fileTypes, multiSelect: allowMultiSelection, dialogTitle: dialogTitle, showLockChanges: true))
+                    using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: showBrowseLocal, navigationPath: navigationPath, fileTypes: fileTypes, allowMultiSelection: allowMultiSelection, windowTitle: dialogTitle))
                     {
                         var dialogResult = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, viewModel);
-                        var operationResult = openDialogHelper.ProcessOpenDialogResult(dialogResult, viewModel.Model, ObtainDocumentMode.File, ObtainDocumentMode.Record, OpenResultEvent, openResults: openResults, raiseEvent: raiseEvent);
+                        var operationResult = openDialogHelper.ProcessOpenDialogResult(dialogResult, viewModel.Model, ObtainDocumentMode.ReadOnly, ObtainDocumentMode.ReadOnlyAttachment, OpenResultEvent, openResultsCollection: openResults, raiseEvent: raiseEvent);
                         if (operationResult != ExtensibilityResult.NotSet)
                         {
                             openDialogHelper.PopulateOpenResult(OpenResultEvent, openResults, operationResult, raiseEvent);
@@ -120,7 +120,7 @@ namespace ZentaNor.Client.Extensibility
                      () => platformConnectionStateProvider.IsIntegrationDisabled(false),
                      parentWindowHandle: parentWindowHandle))
                 {
-                    using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: false, navigationPath: "", fileTypes: fileTypes, multiSelect: allowMultiSelection, dialogTitle: dialogTitle, selectButtonCaption: selectButtonCaption, showLockChanges: true))
+                    using (var viewModel = openDialogHelper.CreateOpenDialogViewModel(showBrowseLocal: false, navigationPath: "", fileTypes: fileTypes, allowMultiSelection: allowMultiSelection, windowTitle: dialogTitle, openButtonCaption: selectButtonCaption))
                     {
                         var dialogResult = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, viewModel);
                         var selectResult = openDialogHelper.ProcessSelectDialogResult(dialogResult, viewModel.Model);

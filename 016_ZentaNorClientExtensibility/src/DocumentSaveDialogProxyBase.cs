@@ -272,7 +272,7 @@ namespace ZentaNor.Client.Extensibility
             saveViewModel.IsNew = documentEchoInfo == null;
             saveViewModel.IsOfficialVersion = documentEchoInfo != null ? makeOfficial : true;
             saveViewModel.IsSubVersion = documentEchoInfo != null ? isSubVersion : false;
-            saveViewModel.IsReadOnly = documentEchoInfo != null && documentEchoInfo.State == States.EchoingFileState.CheckedOut;
+            saveViewModel.IsReadOnly = documentEchoInfo != null && documentEchoInfo.State == COM.States.EchoingFileState.CheckedOut;
 
             return saveViewModel;
         }
@@ -285,7 +285,7 @@ namespace ZentaNor.Client.Extensibility
             if (saveModelObserver.DocumentEchoInfo.NdDocumentEchoInfo.Identifier == ((StorageItemInfo)saveModelObserver.SelectedItemModel).Identifier
                 && saveModelObserver.DocumentEchoInfo.Version == ((StorageItemInfo)saveModelObserver.SelectedItemModel).Version)
             {
-                return saveModelObserver.OverwriteConfirmationAnswer.GetValueOrDefault() == Common.Contracts.Enums.OverwriteConfirmationResult.OverwriteCurrentDocument;
+                return saveModelObserver.OverwriteConfirmationAnswer.GetValueOrDefault() == Common.Contracts.Enums.OverwriteConfirmationResult.Replace;
             }
 
             return false;

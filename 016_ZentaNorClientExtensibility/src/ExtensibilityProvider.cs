@@ -14,36 +14,35 @@ using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
-using ZentaNor.Client.Common.Contracts.Infrastructure.Extensions;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.AdminOptions;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
-using ZentaNor.Client.Common.Contracts.Models.Send;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
-using ZentaNor.Client.Common.Dialog;
 using ZentaNor.Client.Common.Extensions;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Tools;
-using ZentaNor.Client.Presentation.ViewModels.DialogModel;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.Client.Presentation;
-using ZentaNor.Client.Presentation.SaveDialogs.SaveModels;
 using ZentaNor.Client.Presentation.Properties;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
-using Constants = ZentaNor.Client.Presentation.Helpers.Constants;
 using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
 using System.Windows.Interop;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 using BaseAfterSaveCommand = ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model.BaseAfterSaveCommand;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
+using ObtainDocumentApiCallBacksData = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentApiCallBacksData;
+using DlpRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
+using OverwriteConfirmationResult = ZentaNor.Client.Common.Contracts.Enums.OverwriteConfirmationResult;
+using ValidationHelper = ZentaNor.Client.Common.Contracts.ValidationHelper;
 
 namespace ZentaNor.Client.Extensibility
 {
@@ -420,7 +419,7 @@ namespace ZentaNor.Client.Extensibility
                 }
 
                 var optionalAttributes = OptionalAttributesHolder.ExtensibilityProviderCheckOut;
-                var documentInfoResult = this.documentsAdapter.GetDocumentInfo(id, version, forceReload: true, lookInDeletedParticipantsCabinets: false, addToRecent: false, updateLastAccessTime: true, optionalAttributes: optionalAttributes);
+                var documentInfoResult = this.documentsAdapter.GetDocumentInfo(id, version, true, optionalAttributes: optionalAttributes);
                 if (!documentInfoResult.HasResult)
                 {
                     this.RaiseCheckOutEvent(new ProcessDocumentEventArg(ExtensibilityResult.Denied, null, null, false));
@@ -437,8 +436,8 @@ namespace ZentaNor.Client.Extensibility
                     Id = documentInfoResult.Result.Id,
                     Version = documentInfoResult.Result.Version,
                     Extension = documentInfoResult.Result.Extension,
-                    Mode = ObtainDocumentMode.DoCheckOut,
-                    ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.CheckoutMethod,
+                    Mode = ObtainDocumentMode.Checkout,
+                    ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility,
                     ApiCallBacksData = new ObtainDocumentApiCallBacksData
                     {
                         ProcessDocumentHandler = this.CheckOutResultEvent,
@@ -491,7 +490,7 @@ namespace ZentaNor.Client.Extensibility
                 }
 
                 var optionalAttributes = OptionalAttributesHolder.ExtensibilityProviderDownload;
-                var documentInfoResult = this.documentsAdapter.GetDocumentInfo(docID, version, forceReload: true, lookInDeletedParticipantsCabinets: false, addToRecent: false, updateLastAccessTime: true, optionalAttributes: optionalAttributes, lookIntoGeneralCabinet: true);
+                var documentInfoResult = this.documentsAdapter.GetDocumentInfo(docID, version, true, optionalAttributes: optionalAttributes);
                 if (!documentInfoResult.HasResult)
                 {
                     this.RaiseDownloadEvent(new DownloadEventArg(ExtensibilityResult.Denied, null, null));
@@ -499,7 +498,7 @@ namespace ZentaNor.Client.Extensibility
                 }
                 if (!this.echoingSettingsAdapter.EchoingFolderPath.Equals(localFolderPath))
                 {
-                    var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id, VersionNumber = version }, DlpRules.Download, envelopeId: null).Result;
+                    var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id, VersionNumber = version }, DlpRules.Download, repositoryId: null).Result;
                     if (!ruleCheckResult.HasPassed)
                     {
                         this.RaiseDownloadEvent(new DownloadEventArg(ExtensibilityResult.Forbidden.GetSupportedResult(this.SupportedFeaturesInfo), null, null));
@@ -615,14 +614,14 @@ namespace ZentaNor.Client.Extensibility
                             this.documentsAdapter,
                             cabinetId,
                             importRequest.ProfileAttributes ?? defaultProfileAttributes,
-                            isCreating: importRequest.ProfileAttributes != null);
+                            importRequest.ProfileAttributes != null);
 
                         metaData?.NullCheck(i =>
                         {
                             this.promptIfEmptyHelper.UpdateTreatAsRequired(i.ProfileAttributes, cabinetId, documentInfo?.HasAdminPermision ?? false, true);
                         });
 
-                        if (metaData?.NullCheck(i => !i.ProfileAttributes.ValidateProfileAttributes(false)) ?? false)
+                        if (metaData?.NullCheck(i => !ValidationHelper.ValidateProfileAttributes(i.ProfileAttributes, false)) ?? false)
                         {
                             ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has invalid profile attributes. Request: {importRequest}");
                             // Profile attributes are invalid
@@ -648,7 +647,7 @@ namespace ZentaNor.Client.Extensibility
                             {
                                 // Check if the selected file name corresponds to a DE
                                 // DLP can prohibit copy
-                                var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = originalDocInfo.Id }, DlpRules.Copy, envelopeId: null).Result;
+                                var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = originalDocInfo.Id }, DlpRules.Copy, repositoryId: null).Result;
                                 if (!ruleCheckResult.HasPassed)
                                 {
                                     ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has prohibited copy action by DLP. Request: {importRequest}");
@@ -675,14 +674,14 @@ namespace ZentaNor.Client.Extensibility
 
                             var wsOrgAttribute = documentInfo.ProfileAttributes.FirstOrDefault(x => x.Id == linkedAttrId);
 
-                            var documentProfileAttrs = importRequest.ProfileAttributes != null ? importRequest.ProfileAttributes.GetDocumentAttributesCollection() : new List<NdDocumentAttribute>();
+                            var documentProfileAttrs = importRequest.ProfileAttributes != null ? ProfileAttributeDataHelper.GetDocumentAttributesCollection(importRequest.ProfileAttributes) : new List<NdDocumentAttribute>();
 
                             var docAttrWsOrg = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrId);
 
                             if (documentInfo.ProfileAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => x.Id.Equals(attr.Id) && !x.Value.Equals(attr.Value))) || (wsOrgAttribute?.Value != null && !wsOrgAttribute.Value.Equals(docAttrWsOrg?.Value)))
                             {
                                 // Check if the selected file name corresponds to a DE
-                                var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Id, VersionNumber = documentInfo.Version }, DlpRules.Move, envelopeId: null).Result;
+                                var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Id, VersionNumber = documentInfo.Version }, DlpRules.Move, repositoryId: null).Result;
                                 if (!ruleCheckResult.HasPassed)
                                 {
                                     ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has prohibited move action by DLP. Request: {importRequest}");
@@ -763,7 +762,7 @@ namespace ZentaNor.Client.Extensibility
                 }
 
                 var metaDataResult =
-                    this.documentsAdapter.GetMetadata(documentInfoResult.Result.CabinetId);
+                    this.documentsAdapter.GetMetadata(documentInfoResult.Result.CabinetId, null);
 
                 if (!metaDataResult.HasResult)
                 {
@@ -794,7 +793,7 @@ namespace ZentaNor.Client.Extensibility
                     if (ProfileAttributesHelper.CheckThatWorkspaceAttributesWillBeOverriding(profileAttributesToUpdate, documentInfoResult.Result.ProfileAttributes))
                     {
                         //check DLP1
-                        var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id }, DlpRules.Move, envelopeId: null).Result;
+                        var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id }, DlpRules.Move, repositoryId: null).Result;
                         if (!ruleCheckResult.HasPassed)
                         {
                             this.PopulateEditProfileResult(ExtensibilityResult.Forbidden.GetSupportedResult(this.SupportedFeaturesInfo), docID, null);
@@ -1035,7 +1034,7 @@ namespace ZentaNor.Client.Extensibility
             saveModel.IsOfficialVersion = documentInfo != null && importRequest.CreateNewVersion ? importRequest.MakeOfficial : false;
             saveModel.ForceShowProfileAttributes = documentInfo != null && importRequest.CreateNewVersion && directoryMetadata.NullCheck(i => i.ProfileAttributes != null, false);
             saveModel.ProfileAttributes = directoryMetadata.NullCheck(i => i.ProfileAttributes,
-                fallbackValue: documentInfo != null ? documentInfo.ProfileAttributes : new List<ProfileAttribute>());
+                documentInfo != null ? documentInfo.ProfileAttributes : new List<ProfileAttribute>());
             saveModel.FileName = Path.GetFileNameWithoutExtension(documentInfo != null ? documentInfo.FileName : !string.IsNullOrWhiteSpace(importRequest.DocumentName) ? importRequest.DocumentName : importRequest.LocalDocumentPath);
             saveModel.AddToRecent = addToRecents;
 
@@ -1248,7 +1247,7 @@ namespace ZentaNor.Client.Extensibility
 
                 var userId = GetDocumentUser(isAuthenticated, echoingServiceAdapter, echoedDocument);
 
-                echoingServiceAdapter.AddTaskQueueItem(echoedDocument.Id, userId, sessionClientId, sessionClientSecret);
+                echoingServiceAdapter.AddTaskQueueItem(echoedDocument.Id, userId, sessionClientId, sessionClientSecret, false);
 
                 raiseAfterSave = commandExecutorHelper.GetExecutor(saveCommand)?.Execute() ?? false;
             }

@@ -24,6 +24,8 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Rest.Contracts.Enums.V2;
     using ZentaNor.Rest.Contracts.Enums;
     using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+    using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+    using DlpRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
 
     public class ExtensibilityServiceProxy6 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy6
     {
@@ -158,11 +160,11 @@ namespace ZentaNor.Client.Extensibility
                             {
                                 var originalDocumentInfo = this.zentaNorAdapter.GetDocumentInfo(
                                     originalDocumentId,
-                                    includeSecurityData: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult<DocumentInfo>();
+                                    optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult<DocumentInfo>();
                                 var localFileId = Path.GetFileName(uploadDto.LocalDocumentPath);
                                 if (!originalDocumentInfo.Identifier.Equals(uploadDto.DocumentId) || (!string.IsNullOrEmpty(localFileId) && !originalDocumentInfo.Name.Equals(localFileId)))
                                 {
-                                    var dlpResult = dlpRuleChecker.CheckRule(new Common.Contracts.Models.EnvelopeIdDescription { StringRepresentation = originalDocumentInfo.Id }, DlpRules.Copy_between_Matters).Result;
+                                    var dlpResult = dlpRuleChecker.CheckRule(new Common.Contracts.Models.EnvelopeIdDescription { StringRepresentation = originalDocumentInfo.Id }, DlpRules.Copy).Result;
                                     if (!dlpResult.HasPassed)
                                     {
                                         ExtensibilityTracingHelper.WriteIfEnabled(
@@ -245,21 +247,21 @@ namespace ZentaNor.Client.Extensibility
             {
                 case OperationStatus.Checkout:
                 case OperationStatus.FinalFolder:
-                return SaveFailureReason.Readonly;
+                return SaveFailureReason.DocumentLocked;
 
                 case OperationStatus.Checkin:
-                return SaveFailureReason.CheckInRequired;
+                return SaveFailureReason.DocumentCheckedOut;
 
                 case OperationStatus.Explicit_ContentTooLarge:
                 return SaveFailureReason.FileTooLarge;
 
                 case OperationStatus.CheckedOutByCurrentUser:
-                return SaveFailureReason.FileIsOpened;
+                return SaveFailureReason.DocumentCheckedOut;
 
                 case OperationStatus.Failed:
                 if (this.offlineModeManager.IsOfflineMode())
                 {
-                    return SaveFailureReason.OfflineSync;
+                    return SaveFailureReason.RenviDexIsOffline;
                 }
                 return SaveFailureReason.Unknown;
 
@@ -268,7 +270,7 @@ namespace ZentaNor.Client.Extensibility
                 {
                     return SaveFailureReason.Unknown;
                 }
-                return SaveFailureReason.InsufficientPermissionsToImport;
+                return SaveFailureReason.NoEditRights;
 
                 default:
                     return SaveFailureReason.Unknown;

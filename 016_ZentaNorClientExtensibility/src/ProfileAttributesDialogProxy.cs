@@ -19,6 +19,7 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Decorators.Contract.DecoratorFactories;
     using ZentaNor.IoC.Interfaces;
+    using ZentaNor.Rest.Contracts.Models;
     using ZentaNor.Rest.Contracts.Models.V1;
 
     public class ProfileAttributesDialogProxy : Common.Contracts.AutorizationContextBase, IProfileAttributesDialogProxy
@@ -116,7 +117,7 @@ namespace ZentaNor.Client.Extensibility
                 var viewModel = this.injectionContainer.Resolve<SelectProfileDialogViewModel>();
                 viewModel.Initialize(
                     workspaceOrganizingAttributesOnly ?
-                        cabinetInfo.GetWorkspaceAttributes(cabinetMataData.ProfileAttributes) :
+                        RecentLocationsHelper.GetWorkspaceAttributes(cabinetInfo, cabinetMataData.ProfileAttributes) :
                         cabinetMataData.ProfileAttributes,
                     cabinetMataData.CabinetId,
                     Presentation.Properties.Resources.SelectProfileWindowTitle,
@@ -124,12 +125,7 @@ namespace ZentaNor.Client.Extensibility
                     recentProfileTemplate,
                     profileTemplates,
                     !workspaceOrganizingAttributesOnly && showProfileTemplates,
-                    enableRecentLocations: true,
-                    enableFolderInfo: false,
-                    enableRecentProfileTemplates: false,
-                    enableRepresentationButton: false,
-                    enableSaveToDocument: true,
-                    isLocationChangeSupported: LocationMetadataLoadingHelper.CheckFilingToClosedAttributesAllowed(cabinetId, documentsAdapter));
+                    allowClosedAttributes: LocationMetadataLoadingHelper.CheckFilingToClosedAttributesAllowed(cabinetId, documentsAdapter));
 
                 if (this.dialogFactory.ShowDialog<SelectProfileWindow>(parentWindowHandle, viewModel).NullCheck(i => i.Value, false))
                 {

@@ -85,7 +85,7 @@ namespace ZentaNor.Client.Extensibility
                 using (var viewModel = container.Resolve<MultipleContainerSelectionDialogViewModel>())
                 {
                     viewModel.Initialize(null, cabinetToNavigateId, notSelectableContainers, filterByCabinets, getCabinetProfileAttributes, title, mainButtonCaption);
-                    viewModel.LocationsManagementViewModel.NavigationSelectableTreeViewModel.ItemTypesToIgnore = hideCollabSpaces ? new List<StorageItemType>() { StorageItemType.CollaborationCabinet, StorageItemType.Collaboration } : null;
+                    viewModel.LocationsManagementViewModel.NavigationSelectableTreeViewModel.ItemTypesToIgnore = hideCollabSpaces ? new List<StorageItemType>() { StorageItemType.CollaborationSpaces, StorageItemType.CollaborationSpace } : null;
                     if (dialogFactory.ShowDialog<MultipleContainerSelectionDialogWindow>(handle, viewModel).NullCheck(i => i.Value))
                     {
                         var result = new LocationInfoCollection();
@@ -140,14 +140,14 @@ namespace ZentaNor.Client.Extensibility
                     return;
 
                 var viewModel = container.Resolve<ContainerSelectionDialogViewModel>();
-                var cabinetMeta = Extensibility.Helpers.ProfileAttributeDataHelper.RetrieveCabinetMetaData(documentsAdapter, cabinetId, attributes: attributes);
+                var cabinetMeta = Extensibility.Helpers.ProfileAttributeDataHelper.RetrieveCabinetMetaData(documentsAdapter, cabinetId, attributes);
                 viewModel.Initialize(dialogTitle, selectButtonCaption, cabinetMeta, initialNavigationPath, showProfileAttributes, !string.IsNullOrWhiteSpace(initialNavigationPath),
                     allowCabinetSelection ? null : StorageItemTypeHelper.CabinetStorageItemTypes,
                     showFileNameEditor, showFileNameEditor ? initialFileName?.Trim() : string.Empty);
                 viewModel.TriggerDefaultButtonOnSecondEnter = !(showFileNameEditor || showProfileAttributes);
                 viewModel.AutomationIdPrefix = "Extensibility_";
                 viewModel.NavigationTreeViewModel.ItemTypesToIgnore = hideCollabSpaces ? new List<StorageItemType>()
-                { StorageItemType.CollaborationCabinet, StorageItemType.Collaboration } : null;
+                { StorageItemType.CollaborationSpaces, StorageItemType.CollaborationSpace } : null;
                 if (dialogFactory.ShowDialog<ContainerSelectionDialog>(handle, viewModel).NullCheck(i => i.Value))
                 {
                     IProfileAttributesCollection result = null;

@@ -7,7 +7,6 @@ using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Client.Common.Contracts.Messaging;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
@@ -19,12 +18,13 @@ using ZentaNor.Client.Common.AfterSaveCommands;
 using ZentaNor.Client.Common.AfterSaveCommands.Executor;
 using ZentaNor.Client.Extensibility.Helpers;
 using ZentaNor.Decorators.Contract;
-using ZentaNor.Decorators.Contract.LogProviders;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
-using RestResult = ZentaNor.Client.Common.Contracts.Models.RestResult;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+using DlpRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
+using ValidationHelper = ZentaNor.Client.Common.Contracts.ValidationHelper;
 
 namespace ZentaNor.Client.Extensibility
 {
@@ -142,7 +142,7 @@ namespace ZentaNor.Client.Extensibility
                             var cabinetMetadata = ProfileAttributeDataHelper.RetrieveCabinetMetaData(zentaNorAdapter, cabinetId,
                                                                                                      request.ProfileAttributes ?? profileAttributes,
                                                                                                      request.ProfileAttributes != null);
-                            cabinetMetadata.NullCheck(i => promptIfEmptyHelper.UpdateTreatAsRequired(i.ProfileAttributes, cabinetId, documentInfo?.HasAdminPermision ?? false));
+                            cabinetMetadata.NullCheck(i => promptIfEmptyHelper.UpdateTreatAsRequired(i.ProfileAttributes, cabinetId, documentInfo?.HasAdminPermision ?? false, true));
                             if (cabinetMetadata.NullCheck(i => !ValidationHelper.ValidateProfileAttributes(i.ProfileAttributes, false)))
                             {
                                 ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has invalid profile attributes. Request: {request}");
@@ -165,7 +165,7 @@ namespace ZentaNor.Client.Extensibility
                                 if (!currentDocumentInfo.Identifier.Equals(request.DocumentId)
                                     || (!string.IsNullOrEmpty(request.DocumentName) && !currentDocumentInfo.Name.Equals(request.DocumentName)))
                                 {
-                                    RestResult<bool> restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription() { StringRepresentation = currentDocumentInfo.Id },
+                                    var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription() { StringRepresentation = currentDocumentInfo.Id },
                                                                                            DlpRules.Copy)
                                                                                 .Result;
                                     if (!restResult.HasPassed)
@@ -192,7 +192,7 @@ namespace ZentaNor.Client.Extensibility
                                                 .Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
                                     || (documentWsAttr?.Value != null ? !documentWsAttr.Value.Equals(wsAttr?.Value) : wsAttr?.Value != null))
                                 {
-                                    RestResult<bool> restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription()
+                                    var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription()
                                     {
                                         StringRepresentation = documentInfo.Id,
                                         VersionNumber = documentInfo.Version

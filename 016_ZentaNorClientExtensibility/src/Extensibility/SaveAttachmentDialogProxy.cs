@@ -284,7 +284,8 @@ namespace ZentaNor.Client.Extensibility
 						attachmentInfo.Extension,
 						attachmentInfo.Description,
 						attachmentInfo.AttachmentType,
-						state:EchoingFileState.LinkedToAnotherApplication);
+						null,
+						EchoingFileState.LinkedToAnotherApplication);
 
 					try
 					{

@@ -22,6 +22,7 @@ using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
 using DocumentInfo = ZentaNor.Client.Common.Contracts.Models.DocumentInfo;
+using DlpRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
 
 namespace ZentaNor.Client.Extensibility
 {
@@ -94,7 +95,7 @@ namespace ZentaNor.Client.Extensibility
                     var isFilingToClosedAttributesAllowed = LocationMetadataLoadingHelper.CheckFilingToClosedAttributesAllowed(getCabinetInfo.ToResult(), documentsAdapter);
 
                     var envelopeId = new EnvelopeIdDescription { StringRepresentation = documentInfo.Id };
-                    var shouldСabinetChange = dlpRuleChecker.CheckRule(envelopeId, DlpRules.MatterChange, null).Result.HasPassed;
+                    var shouldСabinetChange = dlpRuleChecker.CheckRule(envelopeId, DlpRules.Move, null).Result.HasPassed;
 
                     var isProfileViewOnly = !(attributes?.Count > 0);
 

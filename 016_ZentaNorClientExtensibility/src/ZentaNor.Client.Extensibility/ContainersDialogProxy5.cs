@@ -88,8 +88,8 @@ namespace ZentaNor.Client.Extensibility
 
                 viewModel.NavigationTreeViewModel.ItemTypesToIgnore = hideCollabSpaces ? new List<StorageItemType>
                 {
-                    StorageItemType.ExternalTeam,
-                    StorageItemType.InternalTeam
+                    StorageItemType.CollaborationSpaces,
+                    StorageItemType.CollaborationSpace
                 } : null;
 
                 if (dialogFactory.ShowDialog<ContainerSelectionDialog>(parentHandle, viewModel).NullCheck(i => i.Value, false))
@@ -97,7 +97,7 @@ namespace ZentaNor.Client.Extensibility
                     IProfileAttributesCollection profileAttributes = null;
                     if (showProfileAttributes)
                     {
-                        profileAttributes = ProfileAttributeHelper.ToExtensibilityProfileAttributes(viewModel.AttributesData);
+                        profileAttributes = Common.Contracts.ProfileAttributeHelper.ToExtensibilityProfileAttributes(viewModel.AttributesData);
                     }
                     PopulateContainerSelectionWithFileNameResult(
                         ExtensibilityResult.Success,

@@ -91,8 +91,8 @@ namespace ZentaNor.Client.Extensibility
                 viewModel.NavigationTreeViewModel.CabinetsToShow = cabinetsToShowParsed;
                 viewModel.NavigationTreeViewModel.ItemTypesToIgnore = hideCollabSpaces ? new List<StorageItemType>
                 {
-                    StorageItemType.ExternalTeam,
-                    StorageItemType.InternalTeam
+                    StorageItemType.CollaborationSpaces,
+                    StorageItemType.CollaborationSpace
                 } : null;
 
                 if (dialogFactory.ShowDialog<ContainerSelectionDialog>(parentHandle, viewModel).NullCheck(i => i.Value, false))

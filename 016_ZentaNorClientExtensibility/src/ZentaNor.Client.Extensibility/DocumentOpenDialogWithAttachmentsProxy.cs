@@ -110,7 +110,7 @@ namespace ZentaNor.Client.Extensibility
 
                 using (var dialog = openDialogHelper.CreateOpenDialogViewModel(
                            showBrowseLocal: showBrowseLocal,
-                           initialNavigationPath: navigationPath,
+                           navigationPath: navigationPath,
                            fileTypes: fileTypes,
                            allowMultiSelection: allowMultiSelection,
                            true,
@@ -122,7 +122,7 @@ namespace ZentaNor.Client.Extensibility
                     var result = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, dialog, false);
                     var obtainMode = openDialogHelper.GetObtainMode(dialog.Model.Result);
                     var operationResult = openDialogHelper.ProcessOpenDialogResult(result, dialog.Model, obtainMode,
-                        ObtainDocumentMode.MultipleChoice, onOpenEvent: OpenResultEvent, openResults: openResults, raiseEvent: raiseEvent);
+                        ObtainDocumentMode.MultipleChoice, processDocumentOrAttachmentCallBack: OpenResultEvent, openDocumentOrAttachmentResultsCollection: openResults, raiseEvent: raiseEvent);
                     if (operationResult != ExtensibilityResult.Undefined)
                         PopulateOpenResult(OpenResultEvent, openResults, operationResult, raiseEvent);
                 }
@@ -164,7 +164,7 @@ namespace ZentaNor.Client.Extensibility
 
                 using (var dialog = openDialogHelper.CreateOpenDialogViewModel(
                            showBrowseLocal: showBrowseLocal,
-                           initialNavigationPath: navigationPath,
+                           navigationPath: navigationPath,
                            fileTypes: fileTypes,
                            allowMultiSelection: allowMultiSelection,
                            true,
@@ -175,8 +175,8 @@ namespace ZentaNor.Client.Extensibility
                 {
                     var result = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, dialog, false);
 
-                    openDialogHelper.ProcessOpenDialogResult(result, dialog.Model, ObtainDocumentMode.OpenReadonly,
-                        ObtainDocumentMode.MultipleChoice, onOpenEvent: OpenResultEvent, openResults: openResults, raiseEvent: raiseEvent);
+                    openDialogHelper.ProcessOpenDialogResult(result, dialog.Model, ObtainDocumentMode.OpenReadOnly,
+                        ObtainDocumentMode.MultipleChoice, processDocumentOrAttachmentCallBack: OpenResultEvent, openDocumentOrAttachmentResultsCollection: openResults, raiseEvent: raiseEvent);
                 }
             }, ex =>
             {
@@ -223,7 +223,7 @@ namespace ZentaNor.Client.Extensibility
 
                 using (var openDialogViewModel = openDialogHelper.CreateOpenDialogViewModel(
                            showBrowseLocal: showBrowseLocal,
-                           initialNavigationPath: navigationPath,
+                           navigationPath: navigationPath,
                            fileTypes: fileTypes,
                            allowMultiSelection: allowMultiSelection,
                            true,
@@ -257,11 +257,11 @@ namespace ZentaNor.Client.Extensibility
                             ? ObtainDocumentMode.PdfFilesOnly
                             : ObtainDocumentMode.AllFiles,
                         null,
-                        onOpenEvent: OpenReadOnlyPdfResultEvent,
+                        processDocumentOrAttachmentCallBack: OpenReadOnlyPdfResultEvent,
                         null,
-                        openResults: openReadOnlyPdfResults,
-                        allowConvertToPdfExtensionCheck: true,
-                        openAsNewVersionEnabled: openDialogViewModel.OpenAsNewVersion,
+                        openDocumentOrAttachmentResultsCollection: openReadOnlyPdfResults,
+                        addVersionNumberIfMultipleVersionsSelected: true,
+                        createVersionForAttachment: openDialogViewModel.OpenAsNewVersion,
                         true,
                         raiseEvent: raiseEvent);
                     
@@ -295,7 +295,7 @@ namespace ZentaNor.Client.Extensibility
 
                 using (var dialog = openDialogHelper.CreateOpenDialogViewModel(
                            showBrowseLocal: false,
-                           initialNavigationPath: string.Empty,
+                           navigationPath: string.Empty,
                            fileTypes: fileTypes,
                            allowMultiSelection: allowMultiSelection,
                            true,
@@ -307,7 +307,7 @@ namespace ZentaNor.Client.Extensibility
                     var result = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, dialog, false);
 
                     var assembleResult = openDialogHelper.ProcessSelectDialogResult(
-                        dialogResult: result, dataModel: dialog.Model);
+                        dialogResult: result, model: dialog.Model);
 
                     PopulateSelectResult(
                         assembleResult.Item1,

@@ -60,7 +60,7 @@ namespace ZentaNor.Client.Extensibility
 
             ShowDialog(fullFilePath, supportedExtensions, selectedExtension,
                 (saveCommand, navigationPath, saveModel) =>
-                    PreparePopulateResultCommand(saveCommand, fullFilePath, parentWindowHandle, suppressEvents: true, saveModelToUploadCopy: saveModel),
+                    PreparePopulateResultCommand(saveCommand, fullFilePath, parentWindowHandle, raiseEvent: false, saveModel: saveModel),
                 extensibilityResult => SaveOperationHelper.PopulateSaveErrorResult(this, AsyncEventHelper, null,
                     ShowSaveDialogResult, extensibilityResult, fullFilePath), initialNavigationPath, cabinetId,
                 attributes, documentName, makeOfficial, raiseEvent: false, versionDescription: versionDescription, showAllFiles: showAllFiles, parentWindowHandle: parentWindowHandle, showBrowseLocal: showBrowseLocal, isSubVersion: false);

@@ -136,13 +136,13 @@ namespace ZentaNor.Client.Extensibility
                     docID, null, false, null, false, true,
                     OptionalAttributesHolder.ValidateProfileAttributes, false, false).ToResult();
 
-                this.promptIfEmptyHelper.UpdateTreatAsRequired(documentInfoResult.ProfileAttributes, documentInfoResult.CabinetId, documentInfoResult.HasAdminPermision);
+                this.promptIfEmptyHelper.UpdateTreatAsRequired(documentInfoResult.ProfileAttributes, documentInfoResult.CabinetId, documentInfoResult.HasAdminPermision, false);
                 var allowClosedAttributes = LocationMetadataLoadingHelper.CheckFilingToClosedAttributesAllowed(documentInfoResult.CabinetId, this.zentaNorAdapter);
 
               
                 var attributes = documentInfoResult.ProfileAttributes.
                     ConvertAll(attribute => this.viewModelFactory.CreateProfileAttributeViewModel(attribute,
-                    allowReadOnlyEditing: false, ignoreContextMenu: true, showHelpIcon: true, allowClosedAttributes: allowClosedAttributes));
+                    false, true, true, allowClosedAttributes));
 
                 ProfileAttributesHelper.ResolveLinkedAttributes(attributes);
                 ProfileAttributesHelper.RecalculateDynamicAttributesStates(attributes);
@@ -183,7 +183,7 @@ namespace ZentaNor.Client.Extensibility
             base.SetAuthorizationContext(context);
         }
 
-        private static readonly Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator =
+        private readonly Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator =
             new Lazy<IExtensibilityJournalDecorator>(DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>);
     }
 }

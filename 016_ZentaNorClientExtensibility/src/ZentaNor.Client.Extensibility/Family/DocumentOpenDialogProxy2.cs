@@ -76,8 +76,8 @@ namespace ZentaNor.Client.Extensibility
                 bool proceed = TryAuthenticateAndCheckIntegrationState(
                     (operationResult) => { openDialogHelper.PopulateOpenResult(OpenReadOnlyPdfResultEvent, openReadOnlyPdfResults, operationResult, raiseEvent); },
                     () => platformConnectionStateProvider.IsIntegrationDisabled(),
-                    showDialogOnOfflineModeChange: true,
-                    handle: parentWindowHandle);
+                    checkOfflineMode: true,
+                    parentWindowHandle: parentWindowHandle);
 
                 if (!proceed)
                 {
@@ -89,17 +89,17 @@ namespace ZentaNor.Client.Extensibility
                                                                               navigationPath,
                                                                               fileTypes,
                                                                               allowMultiSelection,
-                                                                              multeSelectFileAttachments: false,
+                                                                              false,
                                                                               dialogTitle,
-                                                                              subtitle: null,
-                                                                              isAllowConvertToPdfSelectionAtDialog: true,
-                                                                              showOpenCount: true,
-                                                                              showRetentionDate: true,
-                                                                              convertPdfHidden: !convertToPdfVisible,
-                                                                              openAsNewVersionHidden: !openAsNewVersionVisible,
-                                                                              convertToPdfChecked: convertToPdfEnabledByDefault,
-                                                                              openAsNewVersionChecked: openAsNewVersionEnabledByDefault,
-                                                                              convertToPdfCheckboxEnabled: true);
+                                                                              null,
+                                                                              true,
+                                                                              true,
+                                                                              true,
+                                                                              !convertToPdfVisible,
+                                                                              !openAsNewVersionVisible,
+                                                                              convertToPdfEnabledByDefault,
+                                                                              openAsNewVersionEnabledByDefault,
+                                                                              true);
                 using (openDialogVm)
                 {
                     var results = dialogFactory.ShowDialog<ZentaNor.Client.Presentation.Views.OpenDialogWindow>(parentWindowHandle, openDialogVm);
@@ -112,9 +112,9 @@ namespace ZentaNor.Client.Extensibility
                                                                   null,
                                                                   openReadOnlyPdfResults,
                                                                   null,
-                                                                  doNotShowActivity: true,
-                                                                  openAsNewVersion: openDialogVm.OpenAsNewVersion,
-                                                                  readOnly: true,
+                                                                  true,
+                                                                  openDialogVm.OpenAsNewVersion,
+                                                                  true,
                                                                   raiseEvent
                                                                   );
                     if (openDocumentResult != ExtensibilityResult.Success)
@@ -143,7 +143,7 @@ namespace ZentaNor.Client.Extensibility
 
 
 
-        private static Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<IExtensibilityJournalDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>());
+        private Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<IExtensibilityJournalDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>());
 
 
     }

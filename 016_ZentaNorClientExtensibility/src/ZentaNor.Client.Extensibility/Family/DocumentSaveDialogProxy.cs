@@ -232,7 +232,7 @@ namespace ZentaNor.Client.Extensibility
 					};
 					return SaveOperationHelper.ConfigureSaveCommand(DocumentsAdapter, saveCommand, proxyData, checkin, useCustomSaveTargetSelectedLogic ? saveTargetSelectedEventHandler : null, this, navigationPath);
 				}, extensibilityResult => { SaveOperationHelper.PopulateSaveErrorResult(this, AsyncEventHelper, saveAsResultEventHandler, saveResult, extensibilityResult, fullFilePath, raiseEvent); },
-				initialNavigationPath, cabinetId, attributes, documentName, makeOfficial, false, descr, handle: parentWindowHandle, showBrowseLocal: showBrowseLocal, raiseEvent: raiseEvent);
+				initialNavigationPath, cabinetId, attributes, documentName, makeOfficial, false, descr, parentWindowHandle: parentWindowHandle, showBrowseLocal: showBrowseLocal, raiseEvent: raiseEvent);
 			}
 			catch (Exception ex)
             {
@@ -291,7 +291,7 @@ namespace ZentaNor.Client.Extensibility
 
 		#endregion
 
-		private static Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<IExtensibilityJournalDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>());
-		private static Lazy<IExtensibilityTraceLogCallDecorator> IExtensibilityTraceLogCallDecorator = new Lazy<IExtensibilityTraceLogCallDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityTraceLogCallDecorator>());
+		private Lazy<IExtensibilityJournalDecorator> IExtensibilityJournalDecorator = new Lazy<IExtensibilityJournalDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityJournalDecorator>());
+		private Lazy<IExtensibilityTraceLogCallDecorator> IExtensibilityTraceLogCallDecorator = new Lazy<IExtensibilityTraceLogCallDecorator>(() => DecoratorFactories.ExtensibilityFactory.GetDecorator<IExtensibilityTraceLogCallDecorator>());
 	}
 }

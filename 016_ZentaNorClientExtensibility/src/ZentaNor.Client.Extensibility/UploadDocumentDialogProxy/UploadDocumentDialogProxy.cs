@@ -79,8 +79,8 @@ namespace ZentaNor.Client.Extensibility
 
 				dialog.Initialize(filePath, emailDataReader.ReadEmailDataSafe(filePath, ex => exceptionLogger.Log(ex, true)));
 
-				var dialogResult = dialogFactory.ShowDialog<ContainerSelectionDialog>(ownerHandle: parentWindowHandle,
-						dataContext: dialog, checkOfflineMode: false)
+				var dialogResult = dialogFactory.ShowDialog<ContainerSelectionDialog>(parentWindowHandle,
+						dialog)
 					.NullCheck(i => i.Value, false);
 
 				if (dialogResult)

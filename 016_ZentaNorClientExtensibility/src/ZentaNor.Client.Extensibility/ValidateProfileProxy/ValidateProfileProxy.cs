@@ -75,7 +75,7 @@ namespace ZentaNor.Client.Extensibility
 			{
 				if (TryAuthenticate(operationResult =>
 				{
-					validateResult.InitializeResult((int)ValidationProfileResult.Error);
+					validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
 				}))
 				{
 					ExecuteValidateProfile(documentId, validateResult);
@@ -84,7 +84,7 @@ namespace ZentaNor.Client.Extensibility
 			catch (Exception ex)
 			{
 				exceptionLogger.Log(ex, true);
-				validateResult.InitializeResult((int)ValidationProfileResult.Error);
+				validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
 			}
 			return validateResult;
 		}
@@ -103,7 +103,7 @@ namespace ZentaNor.Client.Extensibility
 			{
 				if (TryAuthenticate(operationResult =>
 				{
-					validateResult.InitializeResult((int)ValidationProfileResult.Error);
+					validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
 					RaiseValidationProfileEvent(validateResult, raiseEvent);
 				}))
 				{
@@ -113,7 +113,7 @@ namespace ZentaNor.Client.Extensibility
 			}, ex =>
 			{
 				exceptionLogger.Log(ex, true);
-				validateResult.InitializeResult((int)ValidationProfileResult.Error);
+				validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
 				RaiseValidationProfileEvent(validateResult, raiseEvent);
 			});
 		}
@@ -122,7 +122,7 @@ namespace ZentaNor.Client.Extensibility
 		{
 			if (string.IsNullOrEmpty(documentId))
 			{
-				result.InitializeResult((int)ValidationProfileResult.Error);
+				result.InitializeResult((int)ValidationProfileResult.InternalError);
 				return;
 			}
 
@@ -135,7 +135,7 @@ namespace ZentaNor.Client.Extensibility
 			catch (Exception ex)
 			{
 				exceptionLogger.Log(ex, true);
-				result.InitializeResult((int)ValidationProfileResult.Error);
+				result.InitializeResult((int)ValidationProfileResult.InternalError);
 				return;
 			}
 
@@ -151,21 +151,21 @@ namespace ZentaNor.Client.Extensibility
 			ProfileAttributesHelper.ResolveLinkedAttributes(attributes);
 			ProfileAttributesHelper.RecalculateDynamicAttributesStates(attributes);
 
-			var validationProfileResult = ValidationProfileResult.Success;
+			var validationProfileResult = ValidationProfileResult.Successful;
 
 			foreach (var attribute in attributes)
 			{
 				var checkRequiredMsg = attribute.Model.CheckRequired();
 				var requiredValueChecked = attribute.Model.Value;
-				if (checkRequiredMsg.HasFlag(ProfileRequiredCheckResult.Required) && !validationProfileResult.HasFlag(ValidationProfileResult.RequiredAttributesAreEmpty) && string.IsNullOrEmpty(requiredValueChecked))
+				if (checkRequiredMsg.HasFlag(ProfileRequiredCheckResult.Required) && !validationProfileResult.HasFlag(ValidationProfileResult.Required) && string.IsNullOrEmpty(requiredValueChecked))
 				{
-					validationProfileResult |= ValidationProfileResult.RequiredAttributesAreEmpty;
+					validationProfileResult |= ValidationProfileResult.Required;
 				}
-				else if (checkRequiredMsg.HasFlag(ProfileRequiredCheckResult.TreatAsRequired) && !validationProfileResult.HasFlag(ValidationProfileResult.TreatAsRequiredAttributesAreEmpty) && string.IsNullOrEmpty(requiredValueChecked))
+				else if (checkRequiredMsg.HasFlag(ProfileRequiredCheckResult.PromptIfEmpty) && !validationProfileResult.HasFlag(ValidationProfileResult.PromptIfEmpty) && string.IsNullOrEmpty(requiredValueChecked))
 				{
-					validationProfileResult |= ValidationProfileResult.TreatAsRequiredAttributesAreEmpty;
+					validationProfileResult |= ValidationProfileResult.PromptIfEmpty;
 				}
-				if (validationProfileResult.HasFlag(ValidationProfileResult.RequiredAttributesAreEmpty) && validationProfileResult.HasFlag(ValidationProfileResult.TreatAsRequiredAttributesAreEmpty))
+				if (validationProfileResult.HasFlag(ValidationProfileResult.Required) && validationProfileResult.HasFlag(ValidationProfileResult.PromptIfEmpty))
 				{
 					break;
 				}

@@ -25,6 +25,7 @@ using ZentaNor.Rest.Contracts.Models.V1;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ContainerPermission = ZentaNor.Rest.Contracts.Models.V2.ContainerPermission;
 using ProfileAttribute = ZentaNor.Client.Common.Contracts.Models.ProfileAttribute;
+using ValidationHelper = ZentaNor.Client.Common.Contracts.ValidationHelper;
 
 namespace ZentaNor.Client.Extensibility
 {
@@ -211,7 +212,7 @@ namespace ZentaNor.Client.Extensibility
             foreach (var locationSaveData in locationsSaveData)
             {
                 profileLocationsDialogViewModel.AddLocation(locationSaveData.ItemInfo, locationSaveData.LocationProfile, locationSaveData.CabinetMetadata,
-                    locationSaveData.CabinetInfo, locationSaveData.LocationError, allowClosedAttributes: locationSaveData.AllowClosedAttributes);
+                    locationSaveData.CabinetInfo, locationSaveData.LocationError, true, allowClosedAttributes: locationSaveData.AllowClosedAttributes);
             }
 
             profileLocationsDialogViewModel.ValidateLocations();
@@ -335,7 +336,7 @@ namespace ZentaNor.Client.Extensibility
                 }
             }
 
-            promptIfEmptyHelper.UpdateTreatAsRequired(profileAttributesForLocation, locationSaveData.CabinetInfo.Id);
+            promptIfEmptyHelper.UpdateTreatAsRequired(profileAttributesForLocation, locationSaveData.CabinetInfo.Id, locationSaveData.CabinetInfo.IsUserCabinetAdmin ?? false, true);
 
             return ValidationHelper.ValidateProfileAttributes(profileAttributesForLocation);
         }

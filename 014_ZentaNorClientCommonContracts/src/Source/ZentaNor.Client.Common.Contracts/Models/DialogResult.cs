@@ -24,6 +24,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
         PrintOfficial,
         PrintThroughOnlineWithLockMode,
         BulkPrint,
-        FilenameInMemory
+        FilenameInMemory,
+        Copy,
+        After
     }
 }

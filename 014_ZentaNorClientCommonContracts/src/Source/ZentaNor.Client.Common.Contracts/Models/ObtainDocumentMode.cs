@@ -73,6 +73,19 @@ namespace ZentaNor.Client.Common.Contracts.Models.ObtainDocument
         [EnumMember]
         PrintCached,
         [EnumMember]
-        ReadOnlyEmailAttachment
+        ReadOnlyEmailAttachment,
+        OpenForReadOnly,
+        NavigateReadOnly,
+        NavigateWithActivity,
+        BrowseLocal,
+        OpenFolder,
+        MultipleChoice,
+        OpenReadonlyPdf,
+        OpenReadonlyNative,
+        PdfFilesOnly,
+        AllFiles,
+        ObtainAsPdf,
+        ObtainAs,
+        ObtainAsReadOnlyPdf
     }
 }

@@ -124,7 +124,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 else
                 {
                     ProfileAttribute appliedAttribute = documentProfile.FirstOrDefault(i => i.Id == definition.Id);
-                    mergedProfile.Add(appliedAttribute.ToNdDocumentAttribute());
+                    mergedProfile.Add(appliedAttribute.ToNdDocumentAttribute(true));
                 }
             }
 
@@ -184,7 +184,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
             List<ProfileAttributeViewModel> profileAttributeViewModels = webServiceResult.ProfileAttributes
                                                                                          .ConvertAll(a => viewModelFactory
                                                                                                          .CreateProfileAttributeViewModel(a,
-                                                                                                                                          allowClosedAttributes: allowClosedAttributes));
+                                                                                                                                          includeClosedItems: allowClosedAttributes));
            
             ProfileAttributesHelper.ResolveLinkedAttributes(profileAttributeViewModels);
 
@@ -195,7 +195,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 List<IProfileAttribute> logicalValidAttributes = GetLogicalValidAttributes(attributesWithValidValueType,
                                                                                            invalidProfiles);
 
-                populateResultAction(ExtensibilityResult.FailInvalidAttributes, documentId, logicalValidAttributes.ToExtensibilityProfileAttributes());
+                populateResultAction(ExtensibilityResult.FailInvalidAttributes, documentId, Common.Contracts.ProfileAttributeHelper.ToExtensibilityProfileAttributes(logicalValidAttributes));
 
                 return null;
             }

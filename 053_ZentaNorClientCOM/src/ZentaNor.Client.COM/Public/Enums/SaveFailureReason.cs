@@ -17,5 +17,6 @@ public enum SaveFailureReason
     DocumentCheckedOut = 4,
     RenviDexIsOffline = 5,
     ConnectionIssues = 6,
-    NotSet = 7
+    NotSet = 7,
+    FileTooLarge = 8
 }

@@ -58,7 +58,8 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
         [EnumMember]
         WordCompareDialog,
         OpenDocumentNotification,
-        OutlookExtendedClientRepositoryBrowser
+        OutlookExtendedClientRepositoryBrowser,
+        ChromeExtension
     }
 
     public enum BackupFileType

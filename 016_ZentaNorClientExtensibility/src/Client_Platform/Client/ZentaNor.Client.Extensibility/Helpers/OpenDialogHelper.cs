@@ -117,9 +117,9 @@ namespace ZentaNor.Client.Extensibility.Helpers
 
         public ObtainDocumentMode GetObtainMode(DialogResult openResult)
         {
-            return openResult == DialogResult.Open
+            return openResult == DialogResult.Ok
                 ? ObtainDocumentMode.Open
-                : openResult == DialogResult.BrowseLocal
+                : openResult == DialogResult.OpenLocalFileDialog
                     ? ObtainDocumentMode.BrowseLocal
                     : ObtainDocumentMode.OpenFolder;
         }
@@ -129,7 +129,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
             string navigationPath,
             string fileTypes,
             bool allowMultiSelection,
-            bool includeAttachmentsForVersionOptions,
+            bool includeAttachmentsForVersionOptions = false,
             string windowTitle = null,
             string openButtonCaption = null,
             bool isSelectionMode = false,
@@ -148,7 +148,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 model.IgnoreLocationIfPathPresents = true;
             }
 
-            model.Initialize(this.TrimFileTypesString(fileTypes), openButtonCaption ?? string.Empty, windowTitle ?? string.Empty, allowMultiSelection, includeAttachmentsForVersionOptions, isSelectionMode, shouldConfirmCheckedOutDocuments, convertToPdfCheckBoxVisible, openAsNewVersionCheckBoxVisible, convertToPdf, shouldOpenAsNewVersion, isConvertToPdfEnabled, isOpenAsNewVersionEnabled, shouldShowFolders: true, defaultSortingBySearchString: string.Empty, true, showBrowseLocal);
+            model.Initialize(this.TrimFileTypesString(fileTypes), openButtonCaption ?? string.Empty, windowTitle ?? string.Empty, allowMultiSelection, includeAttachmentsForVersionOptions, isSelectionMode, shouldConfirmCheckedOutDocuments, convertToPdfCheckBoxVisible, openAsNewVersionCheckBoxVisible, convertToPdf, shouldOpenAsNewVersion, isConvertToPdfEnabled, isOpenAsNewVersionEnabled, showBrowseLocal: showBrowseLocal);
             
             return model;
         }
@@ -179,13 +179,13 @@ namespace ZentaNor.Client.Extensibility.Helpers
             {
                 case DialogResult.After:
                     return ExtensibilityResult.ReopenShell;
-                case DialogResult.Home:
+                case DialogResult.GotoWebApplication:
                     WebNavigationHelper.GotoNdLocation(this.echoingServiceAdapter, this.processHelper, this.exceptionLogger, Resources.HomeUrl);
                     return ExtensibilityResult.UserCanceled;
-                case DialogResult.Open:
-                case DialogResult.OpenReadOnly:
-                case DialogResult.PrintFromNd:
-                case DialogResult.BrowseLocal:
+                case DialogResult.Ok:
+                case DialogResult.ReadOnly:
+                case DialogResult.Print:
+                case DialogResult.OpenLocalFileDialog:
                     {
                         string folderPath = null;
                         if (obtainDocumentMode.IsAttachmentMode() && createSingleFolderForAttachments)
@@ -208,7 +208,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
 
                         var attachmentsObtainRequests = this.BuildAttachmentsObtainRequests(model, obtainAttachmentMode, processDocumentCallBack, processDocumentOrAttachmentCallBack, folderPath, raiseEvent);
 
-                        var extensibilityResult = model.Result == DialogResult.PrintFromNd ? ExtensibilityResult.PrintFromNdRequest: ExtensibilityResult.Success;
+                        var extensibilityResult = model.Result == DialogResult.Print ? ExtensibilityResult.PrintFromNdRequest: ExtensibilityResult.Success;
                         openResultsCollection?.InitializeCollection(extensibilityResult, documentsObtainRequests.Select(i => i.ApiCallBacksData.OpenDocumentResult).ToList());
 
                         openDocumentOrAttachmentResultsCollection?.InitializeCollection(extensibilityResult, documentsObtainRequests.Concat(attachmentsObtainRequests).Select(i => i.ApiCallBacksData.OpenDocumentOrAttachmentResult).ToList());
@@ -232,7 +232,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
 
             switch (model.Result)
             {
-                case DialogResult.Open:
+                case DialogResult.Ok:
                     {
                         var documentsInfo = new List<IDocumentInfo>();
                         if (model.SelectedItems != null)
@@ -256,7 +256,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
 
                         return new Tuple<ExtensibilityResult, List<IDocumentInfo>, List<IDocumentAttachmentInfo>>(ExtensibilityResult.Success, documentsInfo, selectionAttachments);
                     }
-                case DialogResult.Home:
+                case DialogResult.GotoWebApplication:
                     WebNavigationHelper.GotoNdLocation(this.echoingServiceAdapter, this.processHelper, this.exceptionLogger, Resources.HomeUrl);
                     return new Tuple<ExtensibilityResult, List<IDocumentInfo>, List<IDocumentAttachmentInfo>>(ExtensibilityResult.UserCanceled, null, null);
                 default:
@@ -278,7 +278,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
 
         public void SaveOpenDialogRegistrySettings(bool? result, OpenDialogViewModel viewModel, bool previousConvertToPdfState, bool previousOpenAsNewVersionState)
         {
-            if (result == true && viewModel.Model.Result == DialogResult.Open)
+            if (result == true && viewModel.Model.Result == DialogResult.Ok)
             {
                 if (previousConvertToPdfState != viewModel.ConvertToPdf)
                 {
@@ -333,14 +333,14 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 Version = storageItem.VersionNumber,
                 Extension = storageItem.Extension,
                 Mode = mode,
-                ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Api,
+                ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility,
                 ApiCallBacksData = apiCallBacksData,
                 DocumentName = storageItem.FileName,
                 AddVersionNumberToFileName = addVersionNumberToFileName,
                 CreateVersionForAttachment = createVersionForAttachment,
                 AttachmentFolder = attachmentFolder,
                 IsObtainingFormIndependentProcess = mode.IsAttachmentMode(),
-                IsPrintRequest = dialogResult == DialogResult.PrintFromNd,
+                IsPrintRequest = dialogResult == DialogResult.Print,
             };
         }
 
@@ -361,7 +361,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 ProcessDocumentOrAttachmentHandler = processDocumentOrAttachmentCallBack,
                 RaiseEvent = raiseEvent,
             };
-            result.AddRange(model.SelectedAttachmentItems.Select(info => new ObtainDocumentWorkerRequest { Mode = mode, ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Api, AttachmentInfo = info, Extension = info?.Extension, AttachmentFolder = attachmentFolder, ApiCallBacksData = apiCallBacksData, IsObtainingFormIndependentProcess = mode.IsAttachmentMode() }));
+            result.AddRange(model.SelectedAttachmentItems.Select(info => new ObtainDocumentWorkerRequest { Mode = mode, ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility, AttachmentInfo = info, Extension = info?.Extension, AttachmentFolder = attachmentFolder, ApiCallBacksData = apiCallBacksData, IsObtainingFormIndependentProcess = mode.IsAttachmentMode() }));
 
             return result;
         }

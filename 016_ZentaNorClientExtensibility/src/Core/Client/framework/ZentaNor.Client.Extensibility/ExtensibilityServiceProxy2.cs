@@ -37,6 +37,11 @@ namespace ZentaNor.Client.Extensibility
     using ZentaNor.Rest.Contracts.Enums.V2;
     using ZentaNor.Rest.Contracts.Models;
     using ZentaNor.Rest.Contracts.Models.V1;
+    using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
+    using ObtainDocumentWorkerRequest = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentWorkerRequest;
+    using ObtainDocumentApiCallBacksData = ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument.ObtainDocumentApiCallBacksData;
+    using DlpRules = ZentaNor.Rest.Contracts.Enums.V2.DlpRules;
+    using ValidationHelper = ZentaNor.Client.Common.Contracts.ValidationHelper;
 
     [SuppressMessage("Microsoft.Maintainability", "CA1506", Justification = "Interface implementation")]
     public class ExtensibilityServiceProxy2 : Common.Contracts.AutorizationContextBase, IExtensibilityServiceProxy2
@@ -175,7 +180,7 @@ namespace ZentaNor.Client.Extensibility
                                 CheckInResult = this.checkInResult,
                                 CheckInCallBack = this.CheckIn2ResultEvent
                             };
-                            var commandResult = SaveOperationHelper.ConfigureSaveCommand(this.documentsAdapter, result, populateApiSaveResultData);
+                            var commandResult = SaveOperationHelper.ConfigureSaveCommand(this.documentsAdapter, result, populateApiSaveResultData, true);
 
                             if (commandResult == null)
                             {
@@ -188,7 +193,7 @@ namespace ZentaNor.Client.Extensibility
                             // If document is new then it is not in the queue
                             if (!saveModel.IsNew)
                             {
-                                this.echoingServiceAdapter.AddTaskQueueItem(item.Id, documentUser, this.SessionClientId, this.SessionClientSecret);
+                                this.echoingServiceAdapter.AddTaskQueueItem(item.Id, documentUser, this.SessionClientId, this.SessionClientSecret, false);
                             }
 
                             this.commandExecutorHelper.GetExecutor(commandResult).NullCheck(e => e.Execute());
@@ -196,7 +201,7 @@ namespace ZentaNor.Client.Extensibility
                     }
                     else
                     {
-                        manager.SetClosedState(id: item.Id, version: item.Version, userId: item.UserId, session: true);
+                        manager.SetClosedState(item.Id, item.Version, item.UserId, true);
                         var result = echoingProcess.Checkin(fileName);
                         RaiseCheckInEvent(result, raiseEvent);
                     }
@@ -306,8 +311,8 @@ namespace ZentaNor.Client.Extensibility
                         Id = documentInfoResult.Result.Id,
                         Version = documentInfoResult.Result.Version,
                         Extension = documentInfoResult.Result.Extension,
-                        Mode = ObtainDocumentMode.ExplicitCheckout,
-                        ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.ExtensibilityServiceCheckOut2,
+                        Mode = ObtainDocumentMode.Checkout,
+                        ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility,
                         ApiCallBacksData = new ObtainDocumentApiCallBacksData
                         {
                             ProcessDocumentHandler = (sender, eventArgs) => this.RaiseCheckOutEvent(eventArgs, raiseEvent),
@@ -381,7 +386,7 @@ namespace ZentaNor.Client.Extensibility
                         Extension = documentInfoResult.Result.Extension,
                         IsVersionSpecific = true,
                         IsTopMostWindow = true,
-                        Status = NotificationStatus.Inform,
+                        Status = NotificationStatus.Info,
                         Message = Resources.DownloadDocument
                     };
 
@@ -439,14 +444,14 @@ namespace ZentaNor.Client.Extensibility
                         return;
                     }
 
-                    var documentInfoResult = this.documentsAdapter.GetDocumentInfo(docId, optionalAttrs: OptionalAttributesHolder.ExtensibilityServiceGetDocumentInfo, bypassOffline: false);
+                    var documentInfoResult = this.documentsAdapter.GetDocumentInfo(docId, optionalAttributes: OptionalAttributesHolder.ExtensibilityServiceGetDocumentInfo);
                     if (!documentInfoResult.HasResult)
                     {
                         this.RaiseEditProfileResult(raiseEvent, ExtensibilityResult.NotFoundError, docId);
                         return;
                     }
 
-                    var cabinetMetadataResult = this.documentsAdapter.GetMetadata(documentInfoResult.Result.CabinetId);
+                    var cabinetMetadataResult = this.documentsAdapter.GetMetadata(documentInfoResult.Result.CabinetId, null);
 
                     if (!cabinetMetadataResult.HasResult)
                     {
@@ -472,9 +477,9 @@ namespace ZentaNor.Client.Extensibility
 
                     if (attributesToUpdate != null)
                     {
-                        if (attributesToUpdate.CheckThatWorkspaceAttributesWillBeOverriding(documentInfoResult.Result.ProfileAttributes))
+                        if (ProfileAttributesHelper.CheckThatWorkspaceAttributesWillBeOverriding(attributesToUpdate, documentInfoResult.Result.ProfileAttributes))
                         {
-                            var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id }, DlpRules.RecordMove);
+                            var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoResult.Result.Id }, DlpRules.Move);
                             if (!result.Result.HasPassed)
                             {
                                 this.RaiseEditProfileResult(raiseEvent, ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo), docId);
@@ -483,13 +488,13 @@ namespace ZentaNor.Client.Extensibility
                         }
 
                         var isAdmin = this.documentsAdapter.GetCabinetInfo(documentInfoResult.Result.CabinetId).ToResult()?.IsUserCabinetAdmin;
-                        if (!attributesToUpdate.CheckReadOnlyAttributesCanBeChanged(documentInfoResult.Result.ProfileAttributes, isAdmin ?? false))
+                        if (!ProfileAttributesHelper.CheckReadOnlyAttributesCanBeChanged(attributesToUpdate, documentInfoResult.Result.ProfileAttributes, isAdmin ?? false))
                         {
                             this.RaiseEditProfileResult(raiseEvent, ExtensibilityResult.APIError, docId);
                             return;
                         }
 
-                        var result1 = this.documentsAdapter.SetDocumentProfile(documentInfoResult.Result.Id, attributesToUpdate, isOfficial: filingToClosedIsAllowed);
+                        var result1 = this.documentsAdapter.SetDocumentProfile(documentInfoResult.Result.Id, attributesToUpdate, allowClosedAttributes: filingToClosedIsAllowed);
                         this.RaiseEditProfileResult(
                             raiseEvent,
                             result1.IsSuccessful ? ExtensibilityResult.Success : ExtensibilityResult.APIError,
@@ -593,7 +598,7 @@ namespace ZentaNor.Client.Extensibility
 
                             localCabinetMetaData.NullCheck(i => this.promptIfEmptyHelper.UpdateTreatAsRequired(i.ProfileAttributes, cabinetId, documentInfo?.HasAdminPermision ?? false, true));
 
-                            if (localCabinetMetaData.NullCheck(i => !i.ProfileAttributes.ValidateProfileAttributes(false), false))
+                            if (localCabinetMetaData.NullCheck(i => !ValidationHelper.ValidateProfileAttributes(i.ProfileAttributes, false), false))
                             {
                                 ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has invalid profile attributes. Request: {importRequest}");
                                 this.RaiseDocumentImportedEvent(
@@ -610,10 +615,10 @@ namespace ZentaNor.Client.Extensibility
 
                             if (!string.IsNullOrEmpty(importedDocId))
                             {
-                                var documentInfoForImported = this.documentsAdapter.GetDocumentInfo(importedDocId, optionalAttrs: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
+                                var documentInfoForImported = this.documentsAdapter.GetDocumentInfo(importedDocId, optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
                                 if (!documentInfoForImported.Identifier.Equals(importRequest.DocumentId) || (!string.IsNullOrEmpty(importRequest.DocumentName) && !documentInfoForImported.Name.Equals(importRequest.DocumentName)))
                                 {
-                                    var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoForImported.Id }, DlpRules.RecordCopy);
+                                    var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoForImported.Id }, DlpRules.Copy);
                                     if (!result.Result.HasPassed)
                                     {
                                         ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has prohibited copy action by DLP. Request: {importRequest}");
@@ -631,14 +636,14 @@ namespace ZentaNor.Client.Extensibility
                             {
                                 var linkedAttrDefinition = documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).FirstOrDefault(i => i.Definition.IsWorkspaceAttribute)?.Definition.LinkedId;
                                 var currentProfileLinkedAttr = documentInfo.ProfileAttributes.FirstOrDefault(x => x.Id == linkedAttrDefinition);
-                                var documentProfileAttrs = importRequest.ProfileAttributes != null ? importRequest.ProfileAttributes.GetDocumentAttributesCollection()
+                                var documentProfileAttrs = importRequest.ProfileAttributes != null ? ProfileAttributeDataHelper.GetDocumentAttributesCollection(importRequest.ProfileAttributes)
                                         : new List<NdDocumentAttribute>();
                                 var linkedAttrInImportedProfile = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrDefinition);
 
                                 if (documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
                                     || currentProfileLinkedAttr?.Value != linkedAttrInImportedProfile?.Value)
                                 {
-                                    var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Identifier, VersionNumber = documentInfo.Version }, DlpRules.RecordMove);
+                                    var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Identifier, VersionNumber = documentInfo.Version }, DlpRules.Move);
                                     if (!result.Result.HasPassed)
                                     {
                                         ExtensibilityTracingHelper.WriteIfEnabled($"Importing document has prohibited move action by DLP. Request: {importRequest}");

@@ -71,11 +71,11 @@ namespace ZentaNor.NdClickClient.ChromeExtension
         {
             switch (openResult)
             {
-                case DialogResult.None:
-                    return ObtainDocumentMode.Edit;
+                case DialogResult.Ok:
+                    return ObtainDocumentMode.Checkout;
 
                 case DialogResult.Copy:
-                    return ObtainDocumentMode.Copy;
+                    return ObtainDocumentMode.CreateCopy;
 
                 default:
                     return ObtainDocumentMode.Open;
@@ -110,7 +110,7 @@ namespace ZentaNor.NdClickClient.ChromeExtension
                 convertToPdf,
                 shouldOpenAsNewVersion,
                 isConvertToPdfEnabled,
-                isOpenAsNewVersionEnabled,isIcaCapture:true, lockingObjectName:"", isParentWindowHandleSpecified:true, showBrowseLocal:showBrowseLocal);
+                isOpenAsNewVersionEnabled, showBrowseLocal:showBrowseLocal);
             return dialog;
         }
 
@@ -132,15 +132,15 @@ namespace ZentaNor.NdClickClient.ChromeExtension
 
             switch (model.Result)
             {
-                case DialogResult.RedirectToLocalComputer:
+                case DialogResult.OpenLocalFileDialog:
                     return ExtensibilityResult.HttpRedirectToLocalPathRequested;
 
-                case DialogResult.RedirectToNd:
+                case DialogResult.GotoWebApplication:
                     WebNavigationHelper.GotoNdLocation(echoingServiceAdapter, processHelper, exceptionLogger, Resources.HomeUrl);
                     return ExtensibilityResult.Cancel;
 
-                case DialogResult.None:
-                case DialogResult.OpenWithoutLocking:
+                case DialogResult.Ok:
+                case DialogResult.ReadOnly:
                 case DialogResult.Print:
                 case DialogResult.Copy:
                     string createdAttachmentFolderName = null;
@@ -193,7 +193,7 @@ namespace ZentaNor.NdClickClient.ChromeExtension
         {
             //If "OpenDialogWindow" is closed by clicking on the Escape button or selected the option to redirect to ND,
             //it should not change an user settings of "ConvertToPdf" and "OpenAsNewVersion" check box values.
-            if (result.HasValue && result.Value && viewModel.Model.Result == DialogResult.None)
+            if (result.HasValue && result.Value && viewModel.Model.Result == DialogResult.Ok)
             {
                 if (previousConvertToPdfState != viewModel.ConvertToPdf)
                     SaveLastValue(ConvertToPdf, viewModel.ConvertToPdf);
