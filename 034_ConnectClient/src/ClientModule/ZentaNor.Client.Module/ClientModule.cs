@@ -22,7 +22,6 @@ using ZentaNor.Client.Common.Contracts.Models.Messages.NotificationArea;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Common.Properties;
 using ZentaNor.Client.Dal.Security;
 using ZentaNor.Client.Presentation;
@@ -100,11 +99,11 @@ namespace ZentaNor.Client.IoCModules
                 RegistrationsFactory.TypeRegistration<IObtainDocumentResultConsumer<OfflineObtainDocumentResult>, OfflineObtainDocumentResultConsumer>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingClientFacade, EchoingClientFacade>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingServiceAdapter, EchoingServiceAdapter>(Lifestyle.Singleton),
-                RegistrationsFactory.InitializerRegistration<IEchoingServiceAdapter>(instance => instance.DecoratorArea = DecoratorArea.RenviDex),
+                RegistrationsFactory.InitializerRegistration<IEchoingServiceAdapter>(instance => instance.DecoratorArea = DecoratorArea.EchoingService),
                 RegistrationsFactory.TypeRegistration<INdFileExplorerAdapter, NdFileExplorerAdapter>(Lifestyle.Singleton),
-                RegistrationsFactory.InitializerRegistration<INdFileExplorerAdapter>(instance => instance.DecoratorArea = DecoratorArea.RenviDex),
+                RegistrationsFactory.InitializerRegistration<INdFileExplorerAdapter>(instance => instance.DecoratorArea = DecoratorArea.EchoingService),
                 RegistrationsFactory.TypeRegistration<ICabinetManagementAdapter, CabinetManagementAdapter>(Lifestyle.Singleton),
-                RegistrationsFactory.InitializerRegistration<ICabinetManagementAdapter>(instance => instance.DecoratorArea = DecoratorArea.RenviDex),
+                RegistrationsFactory.InitializerRegistration<ICabinetManagementAdapter>(instance => instance.DecoratorArea = DecoratorArea.EchoingService),
                 RegistrationsFactory.TypeRegistration<IAssemblyVersionProvider, AssemblyVersionProvider>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<ObtainDocumentWorker>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<OfflineObtainDocumentWorker>(Lifestyle.Singleton),

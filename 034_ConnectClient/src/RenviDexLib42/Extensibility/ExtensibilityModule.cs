@@ -4,7 +4,6 @@ using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Interfaces;
 using ZentaNor.Client.Presentation;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.Windows.Threading;
 using ZentaNor.Client.Common.Contracts.Interfaces.DisabledAddinsTracking;
 using ZentaNor.Client.BusinessLogic;
-using ZentaNor.Client.BusinessLogic.ComImplementations;
 using ZentaNor.Client.BusinessLogic.DisabledAddinsTracking;
 using ZentaNor.Client.COM;
 using ZentaNor.Client.COM.Infrastructure;
@@ -46,17 +44,17 @@ namespace ZentaNor.Client.Extensibility
                 RegistrationsFactory.TypeRegistration<IEchoingServiceAdapter, EchoingServiceAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.InitializerRegistration<IEchoingServiceAdapter>(adapter =>
                 {
-                    adapter.DecoratorArea = DecoratorArea.ClassicAddinsWord;
+                    adapter.DecoratorArea = DecoratorArea.Extensibility;
                 }),
                 RegistrationsFactory.TypeRegistration<INdFileExplorerAdapter, NdFileExplorerAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.InitializerRegistration<INdFileExplorerAdapter>(adapter =>
                 {
-                    adapter.DecoratorArea = DecoratorArea.ClassicAddinsWord;
+                    adapter.DecoratorArea = DecoratorArea.Extensibility;
                 }),
                 RegistrationsFactory.TypeRegistration<ICabinetManagementAdapter, CabinetManagementAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.InitializerRegistration<ICabinetManagementAdapter>(adapter =>
                 {
-                    adapter.DecoratorArea = DecoratorArea.ClassicAddinsWord;
+                    adapter.DecoratorArea = DecoratorArea.Extensibility;
                 }),
                 RegistrationsFactory.TypeRegistration<IMessageBoxHelper, MessageBoxHelper>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IMessageProvider, ExtensibilityMessageProvider>(Lifestyle.Singleton),
@@ -188,7 +186,7 @@ namespace ZentaNor.Client.Extensibility
                 RegistrationsFactory.TypeRegistration<IValidateProfileImpl, ValidateProfileImpl>(),
                 RegistrationsFactory.TypeRegistration<ValidateProfile>(),
                 RegistrationsFactory.TypeRegistration<IEditProfileDialogProxy2, EditProfileDialogProxy2>(),
-                RegistrationsFactory.TypeRegistration<IEditProfileDialogImpl2, EditProfileDialogImpl2>(),
+                RegistrationsFactory.TypeRegistration<IEditProfileDialogImpl2, BusinessLogic.ComImplementations.EditProfileDialogImpl2>(),
                 RegistrationsFactory.TypeRegistration<EditProfileDialog2>(),
                 RegistrationsFactory.TypeRegistration<IDocumentDeletedShellDialogProxy, DocumentDeletedShellDialogProxy>(),
                 RegistrationsFactory.TypeRegistration<IDocumentDeletedShellDialogImpl, DocumentDeletedShellDialogImpl>(),
@@ -208,7 +206,7 @@ namespace ZentaNor.Client.Extensibility
                 RegistrationsFactory.TypeRegistration<ISplunkLoggingImpl, SplunkLoggingImpl>(),
                 RegistrationsFactory.TypeRegistration<SplunkLogging>(),
                 RegistrationsFactory.TypeRegistration<IDocumentsImportProxy, DocumentsImportProxy>(),
-                RegistrationsFactory.TypeRegistration<IDocumentsImportImpl, DocumentsImportImpl>(),
+                RegistrationsFactory.TypeRegistration<IDocumentsImportImpl, BusinessLogic.ComImplementations.DocumentsImportImpl>(),
                 RegistrationsFactory.TypeRegistration<DocumentsImport>(),
                 RegistrationsFactory.TypeRegistration<MetadataPersistenceManager>(Lifestyle.Singleton),
                 RegistrationsFactory.InitializerRegistration<MetadataPersistenceManager>(

@@ -10,7 +10,6 @@ using ZentaNor.NdClickClient.Api;
 using ZentaNor.NdClickClient.BusinessLogic.Infrastructure.ConcreteClasses;
 using ZentaNor.NdClickClient.BusinessLogic.Infrastructure.Interfaces;
 using ZentaNor.NdClickClient.ChromeExtension;
-using ZentaNor.NdClickClient.ChromeExtension.Concrete_Classes;
 using ZentaNor.NdClickClient.ChromeExtension.Interfaces;
 using ZentaNor.NdClickClient.Helpers;
 using ZentaNor.NdClickClient.Services;
