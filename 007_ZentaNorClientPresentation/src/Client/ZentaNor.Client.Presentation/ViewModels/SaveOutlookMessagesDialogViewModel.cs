@@ -84,13 +84,13 @@ namespace ZentaNor.Client.Presentation.ViewModels
 			if (rule != null)
 				switch (rule.GetValueOrDefault())
 				{
-					case EmailSelectedSaveTypes.MsgAttachments:
+					case EmailSelectedSaveTypes.Attachments:
 						return QuickSelectionRule.Attachments;
-					case EmailSelectedSaveTypes.MsgAndAttachments:
+					case EmailSelectedSaveTypes.AttachmentsAndText:
 						return QuickSelectionRule.MessagesAndAttachments;
 					case EmailSelectedSaveTypes.Msg:
 						return QuickSelectionRule.Messages;
-					case EmailSelectedSaveTypes._Default:
+					case EmailSelectedSaveTypes.None:
 						return QuickSelectionRule.Messages;
 				}
 

@@ -7,6 +7,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
         UnauthenticatedSaveBehavior,
         UseStandardBehavior,
         CustomDialogOpen,
-        Success = Saved
+        Success = Saved,
+        SaveOnly,
+        SaveAndDoProfileAttributeSynch
     }
 }

@@ -30,7 +30,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             _exceptionLogger = exceptionLogger;
             LocationsManagementViewModel = locationsManagementViewModel;
-            LocationsManagementViewModel.NavigationSelectableTreeViewModel.NotShownContainers = new List<StorageItemType>() { StorageItemType.Datasource, StorageItemType.System };
+            LocationsManagementViewModel.NavigationSelectableTreeViewModel.NotShownContainers = new List<StorageItemType>() { StorageItemType.Repository, StorageItemType.RepositoryRoot };
         }
 
         public void Initialize(SuggestedLocationsLoadingData suggestedLocationsLoadingData, RecentLocationStorageInfo initialSuggestiveLocation = null, bool shouldPreApplyPrivateAccessTemplate = false, bool isItSendAndFileDialog = false)

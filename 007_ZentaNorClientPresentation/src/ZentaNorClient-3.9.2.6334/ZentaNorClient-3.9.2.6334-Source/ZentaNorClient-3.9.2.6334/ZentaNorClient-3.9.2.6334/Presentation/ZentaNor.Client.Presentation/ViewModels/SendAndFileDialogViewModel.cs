@@ -78,7 +78,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 		public void Initialize(SuggestedLocationsLoadingData suggestedLocationsLoadingData, string nameOfItemIsGoingToBeSendAndFile, string ndItemId)
 		{
-			Initialize(suggestedLocationsLoadingData, null, useBeginWithSearch: false, includeClosedItems: true);
+			Initialize(suggestedLocationsLoadingData, null, isItSendAndFileDialog: true);
 			this.nameOfItemIsGoingToBeSendAndFile = nameOfItemIsGoingToBeSendAndFile;
 			AssignedOutlookItemId = ndItemId;
 		}
