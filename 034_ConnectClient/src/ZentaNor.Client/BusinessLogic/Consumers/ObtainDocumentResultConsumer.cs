@@ -26,6 +26,7 @@ using ZentaNor.Client.Common.Infrastructure.Tracing;
 using ZentaNor.Client.Properties;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client
 {
@@ -56,7 +57,7 @@ namespace ZentaNor.Client
         private void ShowOpenAsNewVersionConfigurationDialog(Common.Contracts.Models.DocumentInfo info, ref OpenAsNewVersionInfo openAsNewVersionInfo, ref bool isCanceled)
         {
             var viewModel = container.Resolve<OpenAsNewVersionConfigurationDialogViewModel>();
-            viewModel.Initialize(info.IsOfficialVersion, info.VersionLabel, zentaNorAdapter.GetCabinetSettings(info.CabinetId).ToResult()?.VersionScheme == VersionScheme.MajorMinor, info.LatestVersionLabel);
+            viewModel.Initialize(info.IsOfficialVersion, info.VersionLabel, zentaNorAdapter.GetCabinetSettings(info.CabinetId).ToResult()?.VersionScheme == VersionScheme.Subversion, info.LatestVersionLabel);
 
             var result = dialogFactory.ShowDialog<OpenAsNewVersionConfigurationDialog>(viewModel);
             if (result.HasValue && result.Value)
@@ -77,7 +78,7 @@ namespace ZentaNor.Client
             viewModel.IsOpenAsCopy = false;
             viewModel.IsTopMost = true;
 
-            viewModel.Initialize(info.IsLockedVersion, status, zentaNorAdapter.GetCabinetSettings(info.CabinetId).ToResult()?.VersionScheme == VersionScheme.MajorMinor, info.LatestVersionLabel);
+            viewModel.Initialize(info.IsLockedVersion, status, zentaNorAdapter.GetCabinetSettings(info.CabinetId).ToResult()?.VersionScheme == VersionScheme.Subversion, info.LatestVersionLabel);
 
             switch (status)
             {
@@ -104,7 +105,7 @@ namespace ZentaNor.Client
             {
                 if (viewModel.IsOpenAsCopy)
                 {
-                    mode = ObtainDocumentMode.CheckoutAsNewInstance;
+                    mode = ObtainDocumentMode.CreateCopy;
                     openAsNewVersionInfo = new OpenAsNewVersionInfo(viewModel.OpenNewVersionConfigurationViewModel.VersionDescription?.Trim(),
                         viewModel.OpenNewVersionConfigurationViewModel.VersionName?.Trim(), viewModel.OpenNewVersionConfigurationViewModel.OpenAsOfficialVersion, viewModel.OpenNewVersionConfigurationViewModel.OpenAsSubVersion, true);
                 }
@@ -161,11 +162,11 @@ namespace ZentaNor.Client
 
                     warningResult.IsCanceled = true;
                     break;
-                case ObtainDocumentWarning.ReadOnly:
-                case ObtainDocumentWarning.LockedVersion:
+                case ObtainDocumentWarning.DocumentIsReadOnly:
+                case ObtainDocumentWarning.DocumentLocked:
                     warningResult.ShouldOpenReadOnly = true;
                     break;
-                case ObtainDocumentWarning.NotUpToDate:
+                case ObtainDocumentWarning.VersionObtainedIsNotTheMostActual:
                     warningResult.IsCanceled = true;
                     break;
                 case ObtainDocumentWarning.NotLastOrOfficialVersion:
@@ -181,13 +182,13 @@ namespace ZentaNor.Client
                                 Extension = FileNameNormalization.GetFileExtensionWithoutDot(result.DocumentResult.Result.Document.FileName),
                                 Version = result.Request.Version,
                                 VersionLabel = result.DocumentResult.Result.VersionLabel,
-                                Status = NotificationStatus.NotLastOrOfficialVersionObtain,
+                                Status = NotificationStatus.Warning,
                                 Message = Resources.NotLastOrOfficialVersionObtainMessage,
                             }
                         });
                         break;
                     }
-                case ObtainDocumentWarning.AttachmentChangeWasNotApplied:
+                case ObtainDocumentWarning.CreateAttachmentToVersionOfFileCopyForEdit:
                 {
                     ShowVersionCreationError(Resources.FailedToObtainAttachmentAsNewVersionMessage, GetDocumentName(result));
                     warningResult.ExtensibilityResult = ExtensibilityResult.AttachmentAlreadyLoaded;
@@ -196,7 +197,7 @@ namespace ZentaNor.Client
                 }
                 default:
                     warningResult.ShouldOpenReadOnly = result.Request.Mode == ObtainDocumentMode.ReadOnly
-                                                                || result.Request.Mode == ObtainDocumentMode.ReadOnlyAsNewOrCopy
+                                                                || result.Request.Mode == ObtainDocumentMode.OpenReadOnly
                                                                 || !result.DocumentResult.Result.Document.HasEditPermision;
                     break;
             }
@@ -207,7 +208,7 @@ namespace ZentaNor.Client
         private void ShowVersionCreationError(String messageFormat, String documentName)
         {
             var message = String.Format(messageFormat, documentName);
-            MessageProvider.ShowError(message, showInTaskBar: false, topMost: true);
+            MessageProvider.ShowError(message, isTopMost: true);
         }
 
         public override void ProcessObtainResult(ObtainDocumentWorkerResult<ObtainDocumentResult> result)
@@ -225,7 +226,7 @@ namespace ZentaNor.Client
                     || result.DocumentResult.Status == OperationStatus.DocumentDeleted)
                 {
                     Int32? version = result.DocumentResult.Status == OperationStatus.DocumentVersionNotFound ? result.Request.Version : (Int32?) null;
-                    EventStream.Push(new DocumentOrVersionDeletedOnServerMessage(result.Request.Id, version, isFatal: true));
+                    EventStream.Push(new DocumentOrVersionDeletedOnServerMessage(result.Request.Id, version, showErrorMessage: true));
                 }
                 else
                 {
@@ -247,7 +248,7 @@ namespace ZentaNor.Client
                 if (isCanceled == false && CheckObtainAttachmentResult(result) == false)
                 {
                     var message = String.Format(Resources.FailedToObtainAttachmentMessage, GetDocumentName(result));
-                    MessageProvider.ShowError(message, showInTaskBar: false, topMost: true);
+                    MessageProvider.ShowError(message, isTopMost: true);
 
                     extensibilityResult = ExtensibilityResult.AttachmentAlreadyLoaded;
                     isCanceled = true;
@@ -256,7 +257,7 @@ namespace ZentaNor.Client
             else if (result.Request.Mode.IsAttachmentMode())
             {
                 var documentName = GetDocumentName(result);
-                if (result.DocumentResult.HasResult && result.DocumentResult.Result.Warning == ObtainDocumentWarning.AttachmentChangeWasNotApplied)
+                if (result.DocumentResult.HasResult && result.DocumentResult.Result.Warning == ObtainDocumentWarning.CreateAttachmentToVersionOfFileCopyForEdit)
                 {
                     ShowVersionCreationError(Resources.FailedToObtainAttachmentAsNewVersionMessage, documentName);
                     extensibilityResult = ExtensibilityResult.AttachmentAlreadyLoaded;
@@ -265,7 +266,7 @@ namespace ZentaNor.Client
                 else if (CheckObtainAttachmentResult(result) == false)
                 {
                     var message = String.Format(Resources.FailedToObtainAttachmentMessage, documentName);
-                    MessageProvider.ShowError(message, showInTaskBar: false, topMost: true);
+                    MessageProvider.ShowError(message, isTopMost: true);
                     
                     extensibilityResult = ExtensibilityResult.AttachmentAlreadyLoaded;
                     isCanceled = true;
@@ -306,12 +307,12 @@ namespace ZentaNor.Client
                     case OperationStatus.DocumentAlreadyCheckedOut:
                         if (request.Mode == ObtainDocumentMode.ReadOnly)
                         {
-                            MessageProvider.ShowError(String.Format(Presentation.Properties.Resources.DocumentOpenConflict, result.DocumentResult.StatusMessage), showInTaskBar: false, topMost: true);
+                            MessageProvider.ShowError(String.Format(Presentation.Properties.Resources.DocumentOpenConflict, result.DocumentResult.StatusMessage), isTopMost: true);
                             isCanceled = true;
                         }
                         else
                         {
-                            MessageProvider.ShowInformation(String.Format(Presentation.Properties.Resources.DocumentCheckoutConflict, result.DocumentResult.StatusMessage), showInTaskBar: true);
+                            MessageProvider.ShowInformation(String.Format(Presentation.Properties.Resources.DocumentCheckoutConflict, result.DocumentResult.StatusMessage));
                             request.Mode = ObtainDocumentMode.ReadOnly;
                         }
 
@@ -333,24 +334,24 @@ namespace ZentaNor.Client
                         request.Mode = ObtainDocumentMode.ReadOnly;
                         break;
                     case OperationStatus.DocumentArchived:
-                        MessageProvider.ShowInformation(Properties.Resources.DocumentArchived, showInTaskBar: true);
+                        MessageProvider.ShowInformation(Properties.Resources.DocumentArchived);
 
                         request.Mode = ObtainDocumentMode.ReadOnly;
                         break;
                     case OperationStatus.DocumentNotFound:
-                        MessageProvider.ShowError(Properties.Resources.DocumentNotFound, showInTaskBar: false, topMost: true);
+                        MessageProvider.ShowError(Properties.Resources.DocumentNotFound, isTopMost: true);
                         isCanceled = true;
                         break;
                     case OperationStatus.DocumentVersionNotFound:
                     case OperationStatus.DocumentDeleted:
                         EventStream.Push(new DocumentOrVersionDeletedOnServerMessage(result.Request.Id, result.DocumentResult.Status == OperationStatus.DocumentVersionNotFound ? result.Request.Version : (Int32?)null,
-                            isFatal: true));
+                            showErrorMessage: true));
                         isCanceled = true;
                         break;
                     case OperationStatus.NotLastOrOfficialVersion:
                         ShowOpenAsNewVersionConfigurationDialog(result.DocumentResult.Result.Document, ref openAsNewVersionInfo, ref isCanceled);
                         request.OpenAsNewVersionInfo = openAsNewVersionInfo;
-                        request.Mode = ObtainDocumentMode.CheckoutAsNewVersion;
+                        request.Mode = ObtainDocumentMode.OpenAsNewVersion;
                         break;
                     default:
                         request.Mode = ObtainDocumentMode.Checkout;
