@@ -24,6 +24,12 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         SaveToWorkspaceCabinet,
         FolderPath,
         FromLastUsed,
-        SuggestedLocations
+        SuggestedLocations,
+        SelectCabinet,
+        SelectAll,
+        SelectWorkspaces,
+        SelectAllCabinets,
+        SelectMyWorkspaces,
+        SelectOtherWorkspaces
     }
 }

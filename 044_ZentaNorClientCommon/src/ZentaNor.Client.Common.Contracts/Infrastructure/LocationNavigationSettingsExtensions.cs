@@ -7,6 +7,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 		public static bool IsCabinetRelated(this Contracts.Enums.LocationNavigationSettings location)
 		{
 			return location == Contracts.Enums.LocationNavigationSettings.PersonalBin ||
+				   location == Contracts.Enums.LocationNavigationSettings.SelectCabinet ||
 				   location == Contracts.Enums.LocationNavigationSettings.PersonalCabinet ||
 				   location == Contracts.Enums.LocationNavigationSettings.PersonalWorkspaceCabinet;
 		}

@@ -215,6 +215,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     case ContainerType.Workspace:
                         list.Add(StorageItemType.PersonalWorkspace);
                         list.Add(StorageItemType.GlobalWorkspace);
+                        list.Add(StorageItemType.Workspace);
                         break;
                     case ContainerType.Library:
                         list.Add(StorageItemType.Library);

@@ -173,7 +173,11 @@ namespace ZentaNor.Client.Common.Contracts.Models
     Unavailable = -69,
     WordDocument = -70,
     WorkPage = -71,
-    ZentaNorFile = -72
+    ZentaNorFile = -72,
+    MyDocuments = -73,
+    PersonalWorkspace = -74,
+    GlobalWorkspace = -75,
+    Department = -76
   }
 
   public static class StorageItemTypeHelper

@@ -22,5 +22,13 @@ public enum ContainerType
 
     SavedSearch = 6,
 
-    CollaborationSpace = 7
+    CollaborationSpace = 7,
+
+    Favorites = 8,
+
+    MyDocuments = 9,
+
+    Library = 10,
+
+    Department = 11
 }
