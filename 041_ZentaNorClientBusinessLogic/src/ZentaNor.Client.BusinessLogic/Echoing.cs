@@ -5,6 +5,7 @@ namespace ZentaNor.Client.BusinessLogic
     using System.IO;
     using System.Linq;
     using System.Net;
+    using System.Reactive.Linq;
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Threading.Tasks;
@@ -133,6 +134,88 @@ namespace ZentaNor.Client.BusinessLogic
         public bool IsAuthenticationEnabled => this.isAuthenticationEnabled;
 
         public ConnectionToZentaNorState ConnectionToZentaNorState => this.connectionMonitor.GetCurrentConnectionState();
+
+        public Echoing(
+            IFileCacheManager fileCacheManager,
+            UploadManager uploadManager,
+            IEchoingDataAdapter dataAdapter,
+            IZentaNorAdapter zentaNorAdapter,
+            IExceptionLogger exceptionLogger,
+            IUserAdapter userAdapter,
+            ICacheControl cacheControl,
+            IAuthenticationStorageAdapter authenticationStorageAdapter,
+            IEventStream globalEvents,
+            ITaskFactoryHelper taskFactoryHelper,
+            IMessageProvider messageProvider,
+            ICheckoutManager checkoutManager,
+            IDocumentStatusesAdapter documentStatusesAdapter,
+            IAddinActivationAdapter addinActivationAdapter,
+            IHostSettingsProvider hostSettingsProvider,
+            IRenviDexHandOffManager renviDexHandOffManager,
+            INdDocumentsBackupManager backupManager,
+            IConnectionMonitor connectionMonitor,
+            IProfileColumnsHelper profileColumnsHelper,
+            ICacheSettings cacheSettings,
+            IOpenDocumentsScheduler openDocumentsScheduler,
+            IClientData clientData,
+            IEnvironmentHelper environmentHelper,
+            IFileInfoHelper fileInfoHelper,
+            ISplunkEventsPublisher splunkEventsPublisher,
+            IDeletedDocumentsAdapter deletedDocumentsAdapter,
+            IPredictedDocumentCaching predictedDocumentCaching,
+            IExtensibilityDataAdapter extensibilityDataAdapter,
+            IEchoingAttachmentsDataAdapter echoingAttachmentsDataAdapter,
+            IFileNameFormatingSettings fileNameFormatingSettings,
+            IDocumentImportService documentImportService,
+            IOfflineModeManager offlineModeManager)
+        {
+            this.fileCacheManager = fileCacheManager;
+            this.uploadManager = uploadManager;
+            this.dataAdapter = dataAdapter;
+            this.zentaNorAdapter = zentaNorAdapter;
+            this.exceptionLogger = exceptionLogger;
+            this.userAdapter = userAdapter;
+            this.cacheControl = cacheControl;
+            this.authenticationStorageAdapter = authenticationStorageAdapter;
+            this.globalEvents = globalEvents;
+            this.taskFactoryHelper = taskFactoryHelper;
+            this.messageProvider = messageProvider;
+            this.checkoutManager = checkoutManager;
+            this.documentStatusesAdapter = documentStatusesAdapter;
+            this.addinActivationAdapter = addinActivationAdapter;
+            this.hostSettingsProvider = hostSettingsProvider;
+            this.renviDexHandOffManager = renviDexHandOffManager;
+            this.backupManager = backupManager;
+            this.connectionMonitor = connectionMonitor;
+            this.profileColumnsHelper = profileColumnsHelper;
+            this.cacheSettings = cacheSettings;
+            this.openDocumentsScheduler = openDocumentsScheduler;
+            this.clientData = clientData;
+            this.environmentHelper = environmentHelper;
+            this.fileInfoHelper = fileInfoHelper;
+            this.splunkEventsPublisher = splunkEventsPublisher;
+            this.deletedDocumentsAdapter = deletedDocumentsAdapter;
+            this.predictedDocumentCaching = predictedDocumentCaching;
+            this.extensibilityDataAdapter = extensibilityDataAdapter;
+            this.echoingAttachmentsDataAdapter = echoingAttachmentsDataAdapter;
+            this.fileNameFormatingSettings = fileNameFormatingSettings;
+            this.documentImportService = documentImportService;
+            this.offlineModeManager = offlineModeManager;
+
+            this.allStates = (EchoingFileState[])Enum.GetValues(typeof(EchoingFileState));
+
+            this.uploadManager.DocumentUploaded += this.OnDocumentUploaded;
+            this.uploadManager.DocumentAttachmentUploaded += this.OnDocumentAttachmentUploaded;
+            this.globalEvents.Of<Messages.LogoutMessage>().SubscribeSafe(this.OnLogoutMessage, exceptionLogger);
+            this.globalEvents.Of<Messages.UnauthenticatedMessage>().SubscribeSafe(this.OnUnauthenticated, exceptionLogger);
+            this.globalEvents.Of<Messages.OfflineModeChangedMessage>().SubscribeSafe(this.OnOfflineModeChanged, exceptionLogger);
+            this.connectionMonitor.ConnectionStateChangedObservable
+                .Where(connectionState => connectionState == ConnectionToZentaNorState.Connected)
+                .SubscribeSafe(this.OnOnline, exceptionLogger);
+            this.connectionMonitor.ConnectionStateChangedObservable
+                .Where(connectionState => connectionState == ConnectionToZentaNorState.Disconnected || connectionState == ConnectionToZentaNorState.NoInternet)
+                .SubscribeSafe(this.OnOffline, exceptionLogger);
+        }
 
         private void OnOfflineModeChanged(Messages.OfflineModeChangedMessage message)
         {

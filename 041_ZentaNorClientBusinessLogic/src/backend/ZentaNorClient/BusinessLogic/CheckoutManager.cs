@@ -24,6 +24,19 @@ namespace ZentaNor.Client.BusinessLogic
         private readonly object locker;
         private readonly OperationStatus[] operationStatusToRetry;
 
+        public CheckoutManager(IZentaNorAdapter zentaNorAdapter, IExceptionLogger exceptionLogger, ICheckoutListAdapter checkoutListAdapter,
+            IDocumentStatusesAdapter documentStatusesAdapter, IEchoingDataAdapter echoingDataAdapter)
+        {
+            this.zentaNorAdapter = zentaNorAdapter;
+            this.exceptionLogger = exceptionLogger;
+            this.checkoutListAdapter = checkoutListAdapter;
+            this.documentStatusesAdapter = documentStatusesAdapter;
+            this.echoingDataAdapter = echoingDataAdapter;
+            locker = new object();
+            // A check-in refused for these is tried again later (the record stays): the server was not reached or the sign-in lapsed.
+            operationStatusToRetry = new[] { OperationStatus.ConnectionIssue, OperationStatus.ConnectionFailure, OperationStatus.Unauthenticated };
+        }
+
         public void SetClosedState(string id, int version, string user, bool isClosed)
         {
             lock (locker)
