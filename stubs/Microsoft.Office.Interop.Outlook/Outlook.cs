@@ -11,6 +11,8 @@ namespace Microsoft.Office.Interop.Outlook
 {
 	public interface Application
 	{
+		Explorers Explorers { get; }
+		Inspectors Inspectors { get; }
 		NameSpace Session { get; }
 		string Name { get; }
 		string Version { get; }
@@ -86,6 +88,17 @@ namespace Microsoft.Office.Interop.Outlook
 		void SetProperty(string SchemaName, object Value);
 		void DeleteProperty(string SchemaName);
 		string BinaryToString(object Value);
+	}
+
+	public delegate void ItemEvents_10_AttachmentAddEventHandler(Attachment Attachment);
+
+	public delegate void ItemEvents_10_AttachmentRemoveEventHandler(Attachment Attachment);
+
+	/// <summary>The events of an Outlook item that its attachments raise.</summary>
+	public interface ItemEvents_10_Event
+	{
+		event ItemEvents_10_AttachmentAddEventHandler AttachmentAdd;
+		event ItemEvents_10_AttachmentRemoveEventHandler AttachmentRemove;
 	}
 
 	public interface Attachment
@@ -204,9 +217,54 @@ namespace Microsoft.Office.Interop.Outlook
 		void Display([Optional] object Modal);
 	}
 
+	public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
+
+	public delegate void ApplicationEvents_11_QuitEventHandler();
+
+	/// <summary>The events Outlook raises for an e-mail being sent and for quitting.</summary>
+	public interface ApplicationEvents_11_Event
+	{
+		event ApplicationEvents_11_ItemSendEventHandler ItemSend;
+		event ApplicationEvents_11_QuitEventHandler Quit;
+	}
+
+	public delegate void ExplorersEvents_NewExplorerEventHandler(Explorer Explorer);
+
+	/// <summary>Outlook's open explorers; a new one is announced.</summary>
+	public interface Explorers : IEnumerable
+	{
+		int Count { get; }
+		event ExplorersEvents_NewExplorerEventHandler NewExplorer;
+	}
+
+	public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
+
+	/// <summary>Outlook's open inspectors; a new one is announced.</summary>
+	public interface Inspectors : IEnumerable
+	{
+		int Count { get; }
+		event InspectorsEvents_NewInspectorEventHandler NewInspector;
+	}
+
+	public delegate void ExplorerEvents_10_InlineResponseEventHandler(object Item);
+
+	/// <summary>The events of an explorer that the add-in follows.</summary>
+	public interface ExplorerEvents_10_Event
+	{
+		event Action Activate;
+		event Action Close;
+		event Action SelectionChange;
+		event Action AttachmentSelectionChange;
+		event Action FolderSwitch;
+		event Action ViewSwitch;
+		event ExplorerEvents_10_InlineResponseEventHandler InlineResponse;
+		event Action InlineResponseClose;
+	}
+
 	public interface Explorer
 	{
 		dynamic ActiveInlineResponse { get; }
+		dynamic ActiveInlineResponseWordEditor { get; }
 		MAPIFolder CurrentFolder { get; set; }
 		Selection Selection { get; }
 	}

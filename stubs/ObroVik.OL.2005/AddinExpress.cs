@@ -57,6 +57,7 @@ namespace ObroVik.OL
     public class ADXOlForm : Form
     {
         public ADXRegionState RegionState { get; set; }
+        public bool Active => ContainsFocus;
         public bool IsStandardPaneActive { get; private set; }
 
         /// <summary>Gives the focus back to Outlook's own pane.</summary>

@@ -22,6 +22,7 @@ namespace ZentaNor.Client.AddIn.IoC
             Modules.Add(new InfrastructureModule(simpleInjectorRegistrationsFactory));
             Modules.Add(new LoggingModule(simpleInjectorRegistrationsFactory));
             Modules.Add(new DalModule(simpleInjectorRegistrationsFactory));
+            Modules.Add(new DocumentAddInModule(simpleInjectorRegistrationsFactory, officeApplication, injectionContainer, windowHandleProvider));
         }
     }
 }

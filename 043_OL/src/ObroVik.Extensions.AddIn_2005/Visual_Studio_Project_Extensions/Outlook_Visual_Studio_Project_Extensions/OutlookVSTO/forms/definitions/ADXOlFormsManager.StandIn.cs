@@ -10,6 +10,7 @@ namespace ObroVik.OL
 	{
 		public event EventHandler<ErrorEventArgs> OnError;
 		public event EventHandler<NavigationPaneShowEventArgs> ADXNavigationPaneShow;
+		public event Action OnInitialize;
 
 		public ADXOlFormsCollection Items { get; } = new ADXOlFormsCollection();
 
@@ -17,6 +18,12 @@ namespace ObroVik.OL
 
 		/// <summary>Gives the type of the control that hosts the panes (a subclass of ADXContainerControlOL).</summary>
 		public Func<Type> GetServiceContainerControlType { get; set; }
+
+		/// <summary>Starts the manager for the add-in: it asks the add-in for its form items.</summary>
+		public void Initialize(object addinModule)
+		{
+			OnInitialize?.Invoke();
+		}
 
 		public void RaiseError(Exception exception)
 		{
