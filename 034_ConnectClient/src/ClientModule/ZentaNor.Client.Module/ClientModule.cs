@@ -43,6 +43,10 @@ using ZentaNor.Rest.Infrastructure;
 using ReactiveUI;
 using SimpleInjector;
 using INotifyAboutOngoingUploads = ZentaNor.Client.Common.Contracts.Interfaces.INotifyAboutOngoingUploads;
+using ComparisonsFolderCleaner = ZentaNor.Client.BusinessLogic.FolderCleaners.ComparisonsFolderCleaner;
+using EmailAttachmentsFolderCleaner = ZentaNor.Client.BusinessLogic.FolderCleaners.EmailAttachmentsFolderCleaner;
+using IEmailFolderCleaner = ZentaNor.Client.Common.Interfaces.IEmailFolderCleaner;
+using PdfConverter = ZentaNor.Client.BusinessLogic.PdfConversion.PdfConverter;
 
 namespace ZentaNor.Client.IoCModules
 {
@@ -80,7 +84,7 @@ namespace ZentaNor.Client.IoCModules
                 RegistrationsFactory.ConditionalRegistration<IMsOfficeApplicationPdfConverter, VisioPdfConverter>(c => c.Consumer.Target.Name.StartsWith("visio"), Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IRandomNamesGenerator, RandomNamesGenerator>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<UploadManager>(Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentUploadObject, StorageItemInfo>, DocumentUploader>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentUploadObject, StorageItemInfo>, BusinessLogic.Uploading.DocumentUploader>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentAttachmentUploadObject, DocumentAttachment>, DocumentAttachmentUploader>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<INdWebBridge, NdWebBridge>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingProcess, Echoing>(Lifestyle.Singleton),

@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows;
+using System.Windows.Threading;
 using ReactiveUI;
 using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Interfaces;
@@ -44,7 +45,7 @@ namespace ZentaNor.Client
 				var container = BuildContainer(app, exitCommand);
 				app.Container = container;
 
-				ComServerInitializer.InitializeComServer(container);
+				ComServerInitializer.InitializeComServer(BuildExtensibilityContainer(container, app.Dispatcher));
 
 				using (OpenServiceHost<EchoingService, IEchoingService>(environmentHelper.EchoingNamedPipeUri))
 				using (OpenServiceHost<NotificationService, INotificationService>(environmentHelper.NotificationNamedPipeUri))
@@ -90,6 +91,19 @@ namespace ZentaNor.Client
 			InjectionContainer.Current = container;
 			DecoratorsInjectionContainer.Current = container;
 			return container;
+		}
+
+		/// <summary>
+		/// The COM services' container: the extensibility proxies and implementations, their dialogs on the host's dispatcher,
+		/// message boxes and exception logger, over the host's services, which stay the host container's singletons.
+		/// </summary>
+		internal static IInjectionContainer BuildExtensibilityContainer(IInjectionContainer container, Dispatcher dispatcher)
+		{
+			return new ExtensibilityContainerBuilder(
+				new SimpleInjectorWrapper(new Container()),
+				new SimpleInjectorRegistrationFactory(),
+				dispatcher,
+				new RegistrationsComparer()).InitializeContainer(container);
 		}
 
 		private static ServiceHost OpenServiceHost<TService, TContract>(Uri address)
