@@ -31,6 +31,7 @@ namespace ZentaNor.Client.BusinessLogic
             return new List<IRegistration>
             {
                 RegistrationsFactory.TypeRegistration<IZentaNorAdapter, ZentaNorAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ICacheControl, ZentaNorAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IOAuthUtilities, OAuthUtilities>(Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration(hosts, Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration(hostSettings),

@@ -5,8 +5,8 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         V1Upload = 0,
         MultipartUpload = 1,
         TooBig = 2,
-        MultipartUploadRequired = 3,
-        OverallFileSizeAllowanceReached = 4,
-        UploadAllowed = 5
+        MultipartUploadRequired = MultipartUpload,
+        OverallFileSizeAllowanceReached = TooBig,
+        UploadAllowed = V1Upload
     }
 }

@@ -495,7 +495,8 @@ namespace ZentaNor.Client.Dal
 
                 #endregion decorator initialization
 
-                if (uploadingStatus != SaveStatus.Uploading && uploadingStatus != SaveStatus.Padding && uploadingStatus != SaveStatus.WaitingForCompleteUploadNotification)
+                // The uploader names the pending, started and finishing states NeedToBeUploaded, SaveInProcess and PostProcessing.
+                if (!new[] { SaveStatus.Uploading, SaveStatus.Padding, SaveStatus.WaitingForCompleteUploadNotification, SaveStatus.NeedToBeUploaded, SaveStatus.SaveInProcess, SaveStatus.PostProcessing }.Contains(uploadingStatus))
                 {
                     throw new ArgumentException(@"Incorrect uploading status", nameof(uploadingStatus));
                 }
@@ -507,7 +508,7 @@ namespace ZentaNor.Client.Dal
                 using (IUnitOfWork unitOfWork = container.Resolve<IUnitOfWork>())
                 {
                     var documentVersionStatusInfo = GetDocumentVersionStatusEntity(unitOfWork, id, version, userId);
-                    if (documentVersionStatusInfo != null && uploadingStatus == SaveStatus.WaitingForCompleteUploadNotification)
+                    if (documentVersionStatusInfo != null && (uploadingStatus == SaveStatus.WaitingForCompleteUploadNotification || uploadingStatus == SaveStatus.PostProcessing))
                     {
                         UpdateDocumentVersionTicks(ticks, unitOfWork, documentVersionStatusInfo);
                     }

@@ -36,8 +36,8 @@ namespace ZentaNor.Client.IoCModules
             RegistrationsFactory.TypeRegistration<AsyncEventHelper>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.CustomRegistration(container =>
             {
+                // The contracts' ITaskFactoryHelper is DocumentUploaderModule's (the host builds both modules into one container).
                 var taskFactoryHelper = SimpleInjector.Lifestyle.Singleton.CreateRegistration<TaskFactoryHelper>(container);
-                container.AddRegistration<ITaskFactoryHelper>(taskFactoryHelper);
                 container.AddRegistration<Common.Interfaces.ITaskFactoryHelper>(taskFactoryHelper);
 
                 var eventStream = SimpleInjector.Lifestyle.Singleton.CreateRegistration<EventStream>(container);

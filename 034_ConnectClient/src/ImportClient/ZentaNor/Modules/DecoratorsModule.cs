@@ -3,6 +3,7 @@ using ZentaNor.Decorators;
 using ZentaNor.Decorators.Caching;
 using ZentaNor.Decorators.Caching.Decorators;
 using ZentaNor.Decorators.Contract;
+using ZentaNor.Decorators.MethodArgumentTransformation;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
@@ -36,6 +37,15 @@ namespace ZentaNor.Client.IoCModules
             RegistrationsFactory.TypeRegistration<ICacheDataFactory, CacheDataFactory>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<IContentCacheDecorator, ContentCacheDecorator>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<ISettingsCacheDecorator, SettingsCacheDecorator>(SimpleInjector.Lifestyle.Singleton),
+            CacheKeyChainLink<SimpleMethodArgumentConversionChainHandler>(),
+            CacheKeyChainLink<CollectionMethodArgumentConversionChainHandler>(),
+            CacheKeyChainLink<ComplexMethodArgumentConversionChainHandler>(),
         };
+
+        // A link of the argument conversion chain that CacheDataFactory makes the cache keys with (its parameter cache<Handler>).
+        private IRegistration CacheKeyChainLink<THandler>() where THandler : class, IMethodArgumentConversionChainHandler =>
+            RegistrationsFactory.ConditionalRegistration<IMethodArgumentConversionChainHandler, THandler>(
+                context => string.Equals(context.Consumer?.Target.Name, "cache" + typeof(THandler).Name, System.StringComparison.OrdinalIgnoreCase),
+                SimpleInjector.Lifestyle.Singleton);
     }
 }
