@@ -52,7 +52,7 @@ namespace ZentaNor.Tests.OfficeAddIns
             }
         }
 
-        private class PassingTraceDecorator : ITraceLogCallDecorator
+        internal class PassingTraceDecorator : ITraceLogCallDecorator
         {
             public void OnEntry(CallInformation callInfo)
             {

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Xunit;
+using ZentaNor.Client.COM.States;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Tests.Rest;
+using ClientSettings = ZentaNor.Client.Properties.Settings;
+using Settings = ZentaNor.Client.Common.Properties.Settings;
+
+namespace ZentaNor.Tests.ClientCore
+{
+    [Collection(LocalDatabase.Collection)]
+    public class EchoRetentionTests
+    {
+        // Job A7: the echo cleaner that the echo's start sets going (FileCacheManager.Start) removes at its next check the closed
+        // echo copies last used longer ago than the echo retention, file and record, and keeps the others.
+        [Fact]
+        public void ClosedEchoCopiesPastTheRetentionAreRemovedAndTheOthersKept()
+        {
+            using (var server = new FakeApiServer(_ => FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientHost(server))
+            {
+                var echo = host.Container.Resolve<IEchoingDataAdapter>();
+                var expired = ClosedCopy(host, echo, "4821-0001", "Old memo");
+                var recent = ClosedCopy(host, echo, "4821-0002", "New memo");
+                echo.UpdateAccessed(ClientHost.UserId, expired, DateTime.Now.AddDays(-Settings.Default.EchoRetention - 1));
+
+                host.Container.Resolve<IFileCacheManager>().Start(host.Folder, ClientHost.UserId);
+                host.Clock.AdvanceTo(DateTimeOffset.UtcNow.AddSeconds(ClientSettings.Default.ExpirationCheckInterval + 1));
+
+                Assert.False(File.Exists(expired));
+                Assert.Null(echo.Read(ClientHost.UserId, expired));
+                Assert.True(File.Exists(recent));
+                Assert.NotNull(echo.Read(ClientHost.UserId, recent));
+                Assert.Empty(host.Logged.Logged);
+            }
+        }
+
+        private static string ClosedCopy(ClientHost host, IEchoingDataAdapter echo, string id, string name)
+        {
+            var fileName = Path.Combine(host.Folder, name + ".docx");
+            File.WriteAllText(fileName, name);
+            echo.Save(ClientHost.UserId, fileName, new DocumentInfo { Id = id, Version = 1, Name = name, Extension = "docx", IsEcho = true },
+                EchoingFileState.NotActual, File.GetLastWriteTimeUtc(fileName).Ticks);
+            return fileName;
+        }
+    }
+}
