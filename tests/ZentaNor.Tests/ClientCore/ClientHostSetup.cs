@@ -48,7 +48,7 @@ namespace ZentaNor.Tests.ClientCore
     // DalModule that the echoing's adapters need (DalModule makes its refresh-token cryptographer from WindowsIdentity.User, which
     // Mono does not implement) and, until ClientModule compiles, the lines of ClientModule that the echoing needs. The REST API is
     // the fake on this machine, the echo and the local database sit in a folder of their own, the folder cleaners run on a clock
-    // the test moves, and what stands for Windows, Office and the windows (network state, clipboard, the sign-in window, add-in
+    // the test moves, and what stands for Windows, Office and the windows (network state, the sign-in window, add-in
     // tracking, open-document polling, document import, Splunk) is a mock.
     public sealed class ClientHost : IDisposable
     {
@@ -61,7 +61,7 @@ namespace ZentaNor.Tests.ClientCore
             }
         }
 
-        private class DalLines : BaseSimpleInjectorModule
+        internal class DalLines : BaseSimpleInjectorModule
         {
             public DalLines(ISimpleInjectorRegistrationFactory factory) : base(factory)
             {
@@ -104,6 +104,12 @@ namespace ZentaNor.Tests.ClientCore
                 RegistrationsFactory.TypeRegistration<IDeletedDocumentsAdapter, DeletedDocumentsAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IExtensibilityDataAdapter, ExtensibilityDataAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingAttachmentsDataAdapter, EchoingAttachmentsDataAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IStampingSettingsAdapter, StampingSettingsAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ISplunkDataAdapter, SplunkDataAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<ICabinetTreeStateAdapter, CabinetTreeStateAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IImportedWebSitesAdapter, ImportedWebSitesAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IFolderViewDataAdapter, FolderViewDataAdapter>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IMipPoliciesDataAdapter, MipPoliciesDataAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IConnectionStringBuilder, LiteDbConnectionStringBuilder>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDataBaseConnector<ILiteDatabase>, DirectLiteDbConnector>(Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration<IConnectionSettings>(
@@ -149,7 +155,6 @@ namespace ZentaNor.Tests.ClientCore
                 RegistrationsFactory.ConditionalRegistration<IEmailDedupSearchStrategy, ContainerEmailDedupSearchStrategy>(c => c.Consumer.Target.Name.StartsWith("containerEmailDedupSearchStrategy"), Lifestyle.Singleton),
                 RegistrationsFactory.ConditionalRegistration<IEmailDedupSearchStrategy, CabinetEmailDedupSearchStrategy>(c => c.Consumer.Target.Name.StartsWith("cabinetEmailDedupSearchStrategy"), Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration(Mock.Of<IInternetConnectionAdapter>(adapter => adapter.IsInternetConnected() == true)),
-                RegistrationsFactory.InstanceRegistration(Mock.Of<IClipboardWrapper>()),
                 RegistrationsFactory.OpenGenericRegistration(typeof(IContextManager<>), typeof(ContextManager<>), Lifestyle.Singleton),
                 RegistrationsFactory.InstanceRegistration(host.Connection.Object),
                 RegistrationsFactory.InstanceRegistration(Mock.Of<IRequestLoginProvider>(login => login.TryLogin() == true)),

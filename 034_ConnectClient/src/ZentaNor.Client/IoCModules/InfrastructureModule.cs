@@ -14,7 +14,7 @@ namespace ZentaNor.Client.IoCModules
     using SimpleInjector = global::SimpleInjector;
 
     /// <summary>
-    /// The client host's infrastructure: the environment, files, processes, registry, COM marshalling, tasks, the
+    /// The client host's infrastructure: the environment, files, processes, registry, COM marshalling, clipboard, tasks, the
     /// exception logger and the one event stream that the host's parts publish to and listen on.
     /// </summary>
     public class InfrastructureModule : BaseSimpleInjectorModule
@@ -32,6 +32,7 @@ namespace ZentaNor.Client.IoCModules
             RegistrationsFactory.TypeRegistration<IRegistryAdapter, RegistryAdapter>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<IRegistrySettingsReader, RegistrySettingsReader>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<IMarshalWrapper, MarshalWrapper>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<IClipboardWrapper, ClipboardWrapper>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<IExceptionLogger, ExceptionLogger>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<AsyncEventHelper>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.CustomRegistration(container =>
