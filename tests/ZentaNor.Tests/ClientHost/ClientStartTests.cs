@@ -105,8 +105,27 @@ namespace ZentaNor.Tests.ClientHost
             }
         }
 
+        // Mono remembers a WPF class that it failed to load (the add-in tests register the message box helper) and then cannot
+        // compile EchoingClientContainerBuilder's constructor, which names that class: the start is followed in a domain of its own.
         [Fact]
         public void TheContainersMainBuildsHoldWhatTheStartSetsGoing()
+        {
+            var domain = AppDomain.CreateDomain("A1", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(FollowTheStart);
+                Assert.Equal(41, domain.GetData("published COM services"));
+                Assert.True((string)domain.GetData("host") == "", (string)domain.GetData("host"));
+                Assert.True((string)domain.GetData("COM") == "", (string)domain.GetData("COM"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        // What the host's and the COM services' containers do not hold (the answer goes back to the test's domain).
+        private static void FollowTheStart()
         {
             var host = new MonoContainer();
             new HostBuilder(host).InitializeContainer();
@@ -116,10 +135,11 @@ namespace ZentaNor.Tests.ClientHost
 
             var wcfAdapters = typeof(EchoingService).GetProperties().Concat(typeof(NotificationService).GetProperties())
                 .Select(property => property.PropertyType).Where(type => type.IsInterface);
-            var hostUnregistered = Unregistered(host, new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger) }.Concat(wcfAdapters));
-            Assert.True(hostUnregistered == "", hostUnregistered);
-            var comUnregistered = Unregistered(com, PublishedComServices());
-            Assert.True(comUnregistered == "", comUnregistered);
+            AppDomain.CurrentDomain.SetData("host", Unregistered(host,
+                new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger) }.Concat(wcfAdapters)));
+            var comServices = PublishedComServices().ToList();
+            AppDomain.CurrentDomain.SetData("published COM services", comServices.Count);
+            AppDomain.CurrentDomain.SetData("COM", Unregistered(com, comServices));
         }
 
         // The classes that ComServerInitializer publishes: its calls of ExeCOMServer.RegisterServiceFactory<TService, TInterface>.
@@ -136,7 +156,6 @@ namespace ZentaNor.Tests.ClientHost
                 }
             }
 
-            Assert.Equal(41, services.Count);
             return services;
         }
 
