@@ -2644,7 +2644,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
                 try
                 {
-                    shouldOpenSendAndFile = ribbon.GetShouldOpenSendAndFileDialogForCurrentMail(item) && !OfflineModeManager.IsIntegrationDisabled();
+                    shouldOpenSendAndFile = ribbon.GetShouldOpenSendAndFileDialogForCurrentMail(item) && !OfflineModeManager.IsOfflineMode();
                 }
                 finally
                 {
@@ -2689,7 +2689,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
                         using var sendAndFileViewModel = Container.Resolve<SendAndFileDialogViewModel>();
 
-                        sendAndFileViewModel.Initialize(new SuggestedLocationsLoadingData(relatedDocNameViaFilingIndicator, ribbon.AddIn.RetainProfileAttributesMode.Value), outlookDocument.FileName);
+                        sendAndFileViewModel.Initialize(new SuggestedLocationsLoadingData(relatedDocNameViaFilingIndicator, ribbon.AddIn.RetainProfileAttributesMode.Value), outlookDocument.FileName, Guid.NewGuid().ToString("N"));
 
                         sendAndFileViewModel.LocationsManagementViewModel.SelectedLocationsViewModel.IsForNewDocument = true;
 
@@ -2697,7 +2697,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
                         if (dialogResult == true)
                         {
-                            if (sendAndFileViewModel.SendAndFileResult == SendAndFileDialogViewModel.SendAndFileUserChoice.Send)
+                            if (sendAndFileViewModel.SendAndFileResult == SendAndFileDialogViewModel.SendAndFileUserChoice.SendAndFile)
                             {
                                 userProperties = EmailHelper.GetUserPropertiesCollection(item);
 

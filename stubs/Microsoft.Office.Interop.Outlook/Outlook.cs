@@ -141,6 +141,7 @@ namespace Microsoft.Office.Interop.Outlook
 		Account SendUsingAccount { get; set; }
 		Inspector GetInspector { get; }
 		void Save();
+		void SaveAs(string Path, [Optional] object Type);
 		void Close(OlInspectorClose SaveMode);
 		void Delete();
 	}
@@ -217,6 +218,12 @@ namespace Microsoft.Office.Interop.Outlook
 		void Display([Optional] object Modal);
 	}
 
+	/// <summary>The events of an inspector that the add-in follows.</summary>
+	public interface InspectorEvents_10_Event
+	{
+		event Action Close;
+	}
+
 	public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
 
 	public delegate void ApplicationEvents_11_QuitEventHandler();
@@ -263,7 +270,7 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface Explorer
 	{
-		dynamic ActiveInlineResponse { get; }
+		object ActiveInlineResponse { get; }
 		dynamic ActiveInlineResponseWordEditor { get; }
 		MAPIFolder CurrentFolder { get; set; }
 		Selection Selection { get; }

@@ -12,7 +12,7 @@ namespace ZentaNor.Client.OutlookAddIn
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public partial class AddinUtilities : StandardOleMarshalObject, IAddinUtilities
     {
-        private readonly IOutlookUtilities outlookUtilities;
+        protected readonly IOutlookUtilities outlookUtilities;
 
         public AddinUtilities(IOutlookUtilitiesFactory outlookUtilitiesFactory)
         {

@@ -18,26 +18,19 @@ using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.DocumentLocation;
-using ZentaNor.Client.Common.Contracts.Models.SecuredLinkOptionsModels;
 using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.OutlookAddIn.AdapterAgents;
 using ZentaNor.Client.OutlookAddIn.InspectorWrappers;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Client.OutlookAddIn.Messages;
-using ZentaNor.Client.OutlookAddIn.Models;
 using ZentaNor.Client.Presentation;
 using ZentaNor.Client.Presentation.ViewModels.SecuredLinks;
 using ZentaNor.Client.Presentation.Views;
-using ZentaNor.Decorators.Shared;
-using ZentaNor.EmailManagement.OutlookAttachments.Model;
-using ZentaNor.Rest.Adapter.FileExplorer.MetaData;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
 using EmailMetadata = ZentaNor.Client.Common.Contracts.Models.EmailMetadata;
-using FileFormat = ZentaNor.Rest.Contracts.Models.V2.FileFormat;
 using IDocument = ZentaNor.Client.Common.Contracts.Interfaces.IDocument;
+using FileNameNormalization = ZentaNor.Client.Common.Contracts.Infrastructure.FileNameNormalization;
 
 namespace ZentaNor.Client.OutlookAddIn
 {
@@ -47,7 +40,7 @@ namespace ZentaNor.Client.OutlookAddIn
         {
             var messageRelatedErrors = errors.Where(i =>
                 string.Equals(messageEntryId, i.Item2.OutlookMessageId) &&
-                i.Item2.ErrorType != SaveOutlookErrorType.IsPendingDuplicationReply);
+                i.Item2.ErrorType != SaveOutlookErrorType.DuplicateConflict);
 
             var failedLocations = filingLocations
                 .Where(location => messageRelatedErrors.All(i =>
@@ -69,7 +62,7 @@ namespace ZentaNor.Client.OutlookAddIn
                 case SaveOutlookErrorType.NoExtension:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_NoExtensionMessage;
                     break;
-                case SaveOutlookErrorType.SaveCanceled:
+                case SaveOutlookErrorType.Canceled:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_SaveCanceledMessage;
                     break;
                 case SaveOutlookErrorType.InternalOutlookError:
@@ -81,19 +74,19 @@ namespace ZentaNor.Client.OutlookAddIn
                 case SaveOutlookErrorType.Unauthenticated:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_UnauthenticatedMessage;
                     break;
-                case SaveOutlookErrorType.NoInternetConnection:
+                case SaveOutlookErrorType.NoInternet:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_NoInternetMessage;
                     break;
                 case SaveOutlookErrorType.FailedToSave:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_FailedToSaveMessage;
                     break;
-                case SaveOutlookErrorType.NoRelevantData:
+                case SaveOutlookErrorType.NoRelevantDataInDatabase:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_NoRelevantData;
                     break;
-                case SaveOutlookErrorType.NoConnectionToExhangeServerError:
+                case SaveOutlookErrorType.NoConnectionToExchangeServer:
                     result.ErrorMessage = Properties.Resources.OutlookAddIn_NoConnectionToExhangeServerError;
                     break;
-                case SaveOutlookErrorType.IsPendingDuplicationReply:
+                case SaveOutlookErrorType.DuplicateConflict:
                     result.ErrorMessage = string.Format(
                         Properties.Resources.OutlookAddIn_DuplicateErrorMessageFormat,
                         duplicationSearchResult?.UserName,
@@ -118,7 +111,7 @@ namespace ZentaNor.Client.OutlookAddIn
         {
             try
             {
-                document.SaveAs(fileName, fileFormat);
+                document.SaveAs(fileName, fileFormat, null);
                 return true;
             }
             catch (Exception ex)
@@ -131,7 +124,7 @@ namespace ZentaNor.Client.OutlookAddIn
                         ExceptionLogger.Log(
                             new Exception(
                                 string.Format(Properties.Resources.EmailWarning, document.FileName,
-                                    deleteResult.StatusMessage ?? deleteResult.Status.ToString()), ex), logToWinEvents: false);
+                                    deleteResult.StatusMessage ?? deleteResult.Status.ToString()), ex));
                     }
                 }
                 catch (Exception externalCallException)
@@ -255,7 +248,7 @@ namespace ZentaNor.Client.OutlookAddIn
                     }
                     else
                     {
-                        Adapter.UpdateIndependentProcessLocker(result.LocalFileName);
+                        Adapter.UpdateIndependentProcessLocker(result.LocalFileName, true);
                     }
 
                     ndFileExplorerAdapter.RegisterDocumentEmailCopyAction(result.Identifier, result.Version,
@@ -271,13 +264,8 @@ namespace ZentaNor.Client.OutlookAddIn
         {
             if (model.SelectedVersions != null)
             {
-                foreach (var description in model.SelectedVersions.Select(versionInfo => new DownloadDocumentToAttachRequest
+                foreach (var description in model.SelectedVersions.Select(versionInfo => new DownloadDocumentToAttachRequest(versionInfo)
                 {
-                    DocumentId = versionInfo.DocumentId,
-                    CabinetId = versionInfo.CabinetId,
-                    DocumentName = versionInfo.StorageItem.Name,
-                    FileExtension = versionInfo.StorageItem.Extension,
-                    Version = versionInfo.Version,
                     Owners = { attachmentsContainer },
                     EmailNdAttachmentMetaData = GetEmailNdAttachmentMetaDataForDocument(versionInfo, model.DocumentsLocation)
                 }))
@@ -289,15 +277,10 @@ namespace ZentaNor.Client.OutlookAddIn
             if (model.SelectedAttachments != null)
             {
                 foreach (var description in model.SelectedAttachments.Select(attachInfo =>
-                    new DownloadDocumentToAttachRequest
+                    new DownloadDocumentToAttachRequest(new StorageItemVersionInfo(attachInfo.StorageItem), attachInfo)
                     {
-                        DocumentId = attachInfo.DocumentId,
-                        CabinetId = attachInfo.CabinetId,
-                        DocumentName = attachInfo.StorageItem.Name,
-                        FileExtension = attachInfo.StorageItem.Extension,
-                        Version = attachInfo.Version,
                         Owners = { attachmentsContainer },
-                        EmailNdAttachmentMetaData = GetEmailNdAttachmentMetaDataForDocument(attachInfo, model.DocumentsLocation)
+                        EmailNdAttachmentMetaData = GetEmailNdAttachmentMetaDataForDocument(new StorageItemVersionInfo(attachInfo.StorageItem), model.DocumentsLocation)
                 }))
                 {
                     EnqueueDownloadRequest(description);
@@ -339,9 +322,9 @@ namespace ZentaNor.Client.OutlookAddIn
             {
                 var documentLinks = new List<DocumentLinkInfo>();
 
-                model.SelectedVersions.NullCheck(i => i.ForEach(j => documentLinks.Add(new DocumentLinkInfo(j, model.DocumentsLocation))));
+                model.SelectedVersions.NullCheck(i => i.ForEach(j => documentLinks.Add(CreateDocumentLink(j))));
                 model.SelectedAttachments.NullCheck(i =>
-                    i.ForEach(j => documentLinks.Add(new DocumentLinkInfo(j, model.DocumentsLocation))));
+                    i.ForEach(j => documentLinks.Add(CreateDocumentLink(j))));
 
                 outlookMailEditor =
                     attachmentsContainer.MailEditor;
@@ -358,7 +341,7 @@ namespace ZentaNor.Client.OutlookAddIn
                         Adapter.GetHostName(),
                         secureLinkModel.SecuredLinkOptionsViewModel.SecuredLinks.ToList(),
                         ndFileExplorerAdapter,
-                        isDownloadAllowed: secureLinkModel.SecuredLinkOptionsViewModel.IsDownloadAllowedChecked,
+                        allowDownloadForSecuredLinks: secureLinkModel.SecuredLinkOptionsViewModel.IsDownloadAllowedChecked,
                         expirationDate: secureLinkModel.SecuredLinkOptionsViewModel.ExpirationDatePickerViewModel.Date);
                     emailLinksPlacer.InsertLinkToEmail(
                         attachmentsContainer.OutlookItem as Microsoft.Office.Interop.Outlook.MailItem,
@@ -379,10 +362,10 @@ namespace ZentaNor.Client.OutlookAddIn
             {
                 var documentLinks = new List<DocumentLinkInfo>();
 
-                model.SelectedContainers.NullCheck(i => i.ForEach(j => documentLinks.Add(new DocumentLinkInfo(j))));
-                model.SelectedVersions.NullCheck(i => i.ForEach(j => documentLinks.Add(new DocumentLinkInfo(j, model.DocumentsLocation))));
+                model.SelectedContainers.NullCheck(i => i.ForEach(j => documentLinks.Add(CreateDocumentLink(j))));
+                model.SelectedVersions.NullCheck(i => i.ForEach(j => documentLinks.Add(CreateDocumentLink(j))));
                 model.SelectedAttachments.NullCheck(i =>
-                    i.ForEach(j => documentLinks.Add(new DocumentLinkInfo(j, model.DocumentsLocation))));
+                    i.ForEach(j => documentLinks.Add(CreateDocumentLink(j))));
 
                 outlookMailEditor =
                     attachmentsContainer.MailEditor;
@@ -402,7 +385,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
         private SaveModel CreateSaveModel(IDocument document, List<DocumentTypeFilterItem> extensions)
         {
-            var result = NdDialogConfigurationHelper.CreateSaveModel(document.FileName, extensions);
+            var result = NdDialogConfigurationHelper.CreateSaveModel(document.FileName, extensions, extensions.FirstOrDefault());
             result.FileName = Path.GetFileNameWithoutExtension(document.FileName);
             result.IsNewVersion = false;
             result.IsOfficialVersion = true;

@@ -30,6 +30,8 @@ using ReactiveUI;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 using Exception = System.Exception;
 using MessageBox = System.Windows.Forms.MessageBox;
+using LoginMessage = ZentaNor.Client.Common.Contracts.Models.Messages.LoginMessage;
+using RetainProfileAttributeMode = ZentaNor.Client.Common.Contracts.Infrastructure.RetainProfileAttributeMode;
 
 namespace ZentaNor.Client.OutlookAddIn
 {
@@ -187,7 +189,7 @@ namespace ZentaNor.Client.OutlookAddIn
                         outlookRepositoryBrowserViewModel.HorizontalProgressBarViewModel.AddItems(itemsToTrack);
 
                         outlookAddIn.StartQuickFileProcess(
-                            selectedItems, recentLocation, RetainProfileAttributeMode.Default, false, null,
+                            selectedItems, recentLocation, outlookAddIn.RetainProfileAttributesMode.Value, false, null,
                             () => { outlookRepositoryBrowserViewModel.HorizontalProgressBarViewModel.Reset(itemsToTrack); },
                             (selectedDocuments1, selectedLocationsFoFiling) => {
                                 outlookRepositoryBrowserViewModel.HorizontalProgressBarViewModel.RemoveItems(selectedDocuments1, selectedLocationsFoFiling);
@@ -212,7 +214,7 @@ namespace ZentaNor.Client.OutlookAddIn
                 this.navigationTreePanel = navigationTreePanel;
                 this.navigationTreePanel.InitializeDataContext(outlookRepositoryBrowserViewModel);
                 var state = outlookAddIn?.Adapter?.GetOutlookNavigationPaneRegionState();
-                if (state.HasValue && state.Value != RegionStates.Hidden)
+                if (state.HasValue)
                 {
                     this.navigationTreePanel.RegionState = GetADXRegionState(state.Value);
                 }
@@ -363,7 +365,10 @@ namespace ZentaNor.Client.OutlookAddIn
             outlookRepositoryBrowserViewModel?.Dispose();
             AttachmentsContainer?.Dispose();
 
-            SubclassingNativeMethods.RemoveWindowSubclass(explorerWindowHandle, procPtr, uIdSubclass);
+            if (explorerWindowHandle != IntPtr.Zero)
+            {
+                SubclassingNativeMethods.RemoveWindowSubclass(explorerWindowHandle, procPtr, uIdSubclass);
+            }
         }
 
         public ISplunkEventsPublisher SplunkEventsPublisher { get => outlookAddIn.SplunkEventsPublisher; }

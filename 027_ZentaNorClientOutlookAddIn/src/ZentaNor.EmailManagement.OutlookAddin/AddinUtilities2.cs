@@ -102,7 +102,7 @@ namespace ZentaNor.Client.OutlookAddIn
         private string[] GetProfileAttributeValue(Client.Common.Contracts.Models.ProfileAttribute profileAttribute)
         {
             // DateTime..
-            if (profileAttribute.Definition.Type == NdAttributeType.Datetime)
+            if (profileAttribute.Definition.Type == NdAttributeType.DateTime)
             {
                 if (string.IsNullOrWhiteSpace(profileAttribute.Value))
                     return new string[] { profileAttribute.Value };

@@ -62,6 +62,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public IReactiveCommand<object> OpenDocumentCommand { get; set; }
 
+        /// <summary>Closes the preview (the Outlook explorer sets it to bring its standard reading pane back).</summary>
+        public IReactiveCommand<object> ClosePreviewCommand { get; set; }
+
         public void SetupDocumentTitle(string name, string extension, string identifier, string versionLabel)
         {
             DocumentTitle = string.Format(DocumentTitleFormat, name, extension, identifier, versionLabel);

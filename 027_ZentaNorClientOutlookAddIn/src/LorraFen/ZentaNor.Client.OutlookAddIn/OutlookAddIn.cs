@@ -12,53 +12,34 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using DecoratorAddin;
-using DecoratorAddin.Events;
 
 using ZentaNor.Client.AddIn;
-using ZentaNor.Client.OutlookAddIn.Contracts;
 using ZentaNor.Client.Common.Contracts;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.Models.SecurityPolicy;
 using ZentaNor.Client.Common.Infrastructure;
-using ZentaNor.Client.Common.Infrastructure.Adapters;
-using ZentaNor.Client.Common.Infrastructure.Helpers;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
-using ZentaNor.Client.Common.Infrastructure.Utils;
-using ZentaNor.Client.Common.MessageDispatching.Messages;
 using ZentaNor.Client.Common.Models;
 using ZentaNor.Client.Common.Models.Messages;
-using ZentaNor.Client.Common.Models.UserMessages;
-using ZentaNor.Client.Common.Resources.Localization;
-using ZentaNor.Client.Common.Tools;
-using ZentaNor.Client.Decorators;
-using ZentaNor.Client.OutlookAddIn.AdapterHelpers;
-using ZentaNor.Client.OutlookAddIn.AddInService;
-using ZentaNor.Client.OutlookAddIn.Adapters;
-using ZentaNor.Client.OutlookAddIn.EnumsAndConsts;
-using ZentaNor.Client.OutlookAddIn.Implementation;
-using ZentaNor.Client.OutlookAddIn.Implementation.Attachments;
-using ZentaNor.Client.OutlookAddIn.Implementation.ImportFromOutlook;
-using ZentaNor.Client.OutlookAddIn.Implementation.MessageExtensionService;
-using ZentaNor.Client.OutlookAddIn.Implementation.Sweep;
-using ZentaNor.Client.OutlookAddIn.InspectorService;
 using ZentaNor.Client.OutlookAddIn.InspectorWrappers;
-using ZentaNor.Client.OutlookAddIn.InspectorWrappers.Contracts;
 using ZentaNor.Client.OutlookAddIn.Messages;
-using ZentaNor.Client.OutlookAddIn.RegionsInfrastructure;
-using ZentaNor.Client.OutlookAddIn.Sweep;
-using ZentaNor.Client.OutlookAddIn.Sweep.Contracts;
 using ZentaNor.Client.Presentation.Infrastructure;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.ViewModels.ItemContent.DirectoryContent;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.Decorators.Contract;
-using ZentaNor.EmailManagement.AttachMatch.Contracts;
 using ZentaNor.EmailManagement.Communication;
 using ZentaNor.IoC;
 using ZentaNor.Rest.Contracts;
+
+using LocationModel = ZentaNor.Client.Common.Contracts.Models.LocationModel;
+using RecentLocationStorageInfo = ZentaNor.Client.Common.Contracts.Models.RecentLocationStorageInfo;
+using RetainProfileAttributeMode = ZentaNor.Client.Common.Contracts.Infrastructure.RetainProfileAttributeMode;
+using SaveOutlookMessagesDialogModel = ZentaNor.Client.Common.Contracts.Models.SaveOutlookMessagesDialogModel;
+using SaveDialogResult = ZentaNor.Client.Common.Contracts.Models.SaveDialogResult;
+using DocumentTypeFilterItem = ZentaNor.Client.Common.Contracts.Models.DocumentTypeFilterItem;
 
 namespace ZentaNor.Client.OutlookAddIn
 {
@@ -78,7 +59,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			saveDialogViewModel.BrowserViewModel.NavigationTreeViewModel.ShowEmailProducingMenuItems = false;
 			saveDialogViewModel.BrowserViewModel.NdItemsListViewModel.SelectedItem = null;
 			saveDialogViewModel.BrowserViewModel.NdItemsListViewModel.DocumentTypeFilter = string.Empty;
-			saveDialogViewModel.BrowserViewModel.NdItemsListViewModel.CustomColumnsViewType = CustomColumnsViewType.OutlookExtended;
+			saveDialogViewModel.BrowserViewModel.NdItemsListViewModel.CustomColumnsViewType = CustomColumnsViewType.EmailsAndDocumentsView;
 			saveDialogViewModel.BrowserViewModel.NdItemsListViewModel.ShowEmailProducingMenuItems = false;
 			saveDialogViewModel.BrowserViewModel.SearchViewModel.ShowExtendedDocumentTypesFiltersOnAdvancedSearch = true;
 			saveDialogViewModel.ShowBrowseLocal = false;
@@ -89,7 +70,7 @@ namespace ZentaNor.Client.OutlookAddIn
 				CreateDocumentTypeFilter(document.FileName)
 			};
 
-			saveDialogViewModel.Model = new SaveModelObserver(fileNameValidator, CreateSaveModel(document, supportedFileTypes))
+			saveDialogViewModel.Model = new SaveModelObserver(fileNameValidator, CreateSaveModel(document, supportedFileTypes), customNavigationPath)
 			{
 				SupportedFileTypes = supportedFileTypes,
 				CustomNavigationPath = customNavigationPath,
@@ -218,7 +199,7 @@ namespace ZentaNor.Client.OutlookAddIn
 				finally
 				{
 					SaveOutlookMessagesActiveProcessesData(attachmentsListForRegistration, true);
-					if (viewModel.SaveResult == SaveDialogResult.Cancel)
+					if (viewModel.SaveResult == SaveDialogResult.Canceled)
 					{
 						onSaveCanceled?.Invoke();
 					}
@@ -401,7 +382,7 @@ namespace ZentaNor.Client.OutlookAddIn
 			viewModel.UseBeginWithSearch = false;
 			viewModel.IncludeClosedItems = false;
 
-			if (RetainProfileAttributesMode.Value != RetainProfileAttributeMode.Disabled)
+			if (RetainProfileAttributesMode.Value != RetainProfileAttributeMode.DoNotRetain)
 			{
 				viewModel.InitializeViewModel(suggestiveLocationsEmailAddress);
 			}

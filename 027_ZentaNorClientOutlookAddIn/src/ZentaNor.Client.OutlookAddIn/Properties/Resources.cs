@@ -8,6 +8,20 @@ namespace ZentaNor.Client.OutlookAddIn.Properties
         internal static CultureInfo Culture { get; set; }
 
         internal static string EmailLimitExceeded => "The e-mail cannot be saved: it is larger than the upload limit of {0} MB.";
+        internal static string EmailWarning => "The e-mail {0} could not be saved, and its empty record could not be removed: {1}";
+        internal static string OutlookAddIn_AfterDuplicateLinkText => ".";
+        internal static string OutlookAddIn_BeforeDuplicateLinkText => "See ";
+        internal static string OutlookAddIn_DuplicateErrorMessageFormat => "This e-mail was already filed by {0} on {1}.";
+        internal static string OutlookAddIn_DuplicateLinkText => "the filed copy";
+        internal static string OutlookAddIn_FailedToSaveMessage => "The item could not be saved.";
+        internal static string OutlookAddIn_InternalOutlookErrorMessage => "Outlook could not give the item out.";
+        internal static string OutlookAddIn_NoConnectionToExhangeServerError => "There is no connection to the Exchange server.";
+        internal static string OutlookAddIn_NoExtensionMessage => "The item has no file extension.";
+        internal static string OutlookAddIn_NoInternetMessage => "There is no internet connection.";
+        internal static string OutlookAddIn_NoRelevantData => "The item holds no data to save.";
+        internal static string OutlookAddIn_SaveCanceledMessage => "The save was canceled.";
+        internal static string OutlookAddIn_ServerErrorMessage => "The server could not save the item.";
+        internal static string OutlookAddIn_UnauthenticatedMessage => "Sign in to ZentaNor to save the item.";
         internal static string FiledLocationFormat => "{0} ({1})";
         internal static string FolderViewPanelHeader => "Folder View";
         internal static string MessageFileNameFormatString => "{0}.msg";

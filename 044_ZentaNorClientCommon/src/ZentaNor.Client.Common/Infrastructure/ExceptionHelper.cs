@@ -33,6 +33,26 @@ namespace ZentaNor.Client.Common.Infrastructure
 			}
 		}
 
+		/// <summary>
+		/// Runs an Office call that reads or writes a file (an attachment added or removed), again up to
+		/// <paramref name="retryCount"/> times while it fails on the file or on the busy application.
+		/// </summary>
+		public static void IoRetry(Action action, int retryCount = DefaultRetryCount)
+		{
+			for (var attempt = 0; ; attempt++)
+			{
+				try
+				{
+					action();
+					return;
+				}
+				catch (Exception exception) when ((exception is IOException || exception is System.Runtime.InteropServices.COMException) && attempt < retryCount)
+				{
+					Thread.Sleep(RetryDelay);
+				}
+			}
+		}
+
 		/// <summary>As <see cref="RetryIfFileLocked"/>; a failure is traced and answered with false.</summary>
 		public static bool SafeRetryIfFileLocked(Action action, int retryCount = DefaultRetryCount)
 		{

@@ -604,6 +604,48 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
             return false;
         }
 
+        // The item's user properties that the add-in keeps its Send and File marks in (ThisAddIn and Ribbon read and set them).
+        public UserProperties GetUserPropertiesCollection(object item)
+        {
+            return item == null ? null : (UserProperties)((dynamic)item).UserProperties;
+        }
+
+        public UserProperty GetCustomUserPropertyFromMail(object mailItem, string propertyName)
+        {
+            UserProperties userProperties = null;
+            try
+            {
+                userProperties = GetUserPropertiesCollection(mailItem);
+                return userProperties?.Find(propertyName, true);
+            }
+            catch (System.Exception e)
+            {
+                exceptionLogger.Log(e);
+                return null;
+            }
+            finally
+            {
+                marshalWrapper.ReleaseComObject(userProperties);
+            }
+        }
+
+        public UserProperty AddBooleanCustomUserPropertyToCollection(UserProperties userProperties, string propertyName, bool value)
+        {
+            return AddCustomUserPropertyToCollection(userProperties, propertyName, OlUserPropertyType.olYesNo, value);
+        }
+
+        public UserProperty AddStringCustomUserPropertyToCollection(UserProperties userProperties, string propertyName, string value)
+        {
+            return AddCustomUserPropertyToCollection(userProperties, propertyName, OlUserPropertyType.olText, value);
+        }
+
+        private static UserProperty AddCustomUserPropertyToCollection(UserProperties userProperties, string propertyName, OlUserPropertyType type, object value)
+        {
+            UserProperty property = userProperties.Find(propertyName, true) ?? userProperties.Add(propertyName, type, false, Type.Missing);
+            property.Value = value;
+            return property;
+        }
+
         public bool IsOutlookMessageExtension(string fileName)
         {
             return messageExtensions.Any(ex => ex.Equals(Path.GetExtension(fileName), StringComparison.OrdinalIgnoreCase));

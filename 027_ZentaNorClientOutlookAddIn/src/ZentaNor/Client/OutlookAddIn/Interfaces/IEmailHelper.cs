@@ -35,5 +35,13 @@ namespace ZentaNor.Client.OutlookAddIn.Interfaces
 		List<AttachmentInfo> GetAttachments(object outlookItem, bool isEncrypted);
 
 		string TryGetAttachmentName(Microsoft.Office.Interop.Outlook.Attachment attachment);
+
+		UserProperties GetUserPropertiesCollection(object item);
+
+		UserProperty GetCustomUserPropertyFromMail(object mailItem, string propertyName);
+
+		UserProperty AddBooleanCustomUserPropertyToCollection(UserProperties userProperties, string propertyName, bool value);
+
+		UserProperty AddStringCustomUserPropertyToCollection(UserProperties userProperties, string propertyName, string value);
 	}
 }

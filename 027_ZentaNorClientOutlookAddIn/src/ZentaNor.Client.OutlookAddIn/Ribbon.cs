@@ -1,0 +1,129 @@
+using System.Reactive.Concurrency;
+using System.Runtime.InteropServices;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Win32;
+using ZentaNor.Client.AddIn;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.OutlookAddIn.Interfaces;
+using ZentaNor.Client.OutlookAddIn.Messages;
+using ZentaNor.IoC.Interfaces;
+using ZentaNor.IoC.SimpleInjector;
+
+namespace ZentaNor.Client.OutlookAddIn
+{
+    /// <summary>
+    /// The Outlook add-in's ribbon: it builds the add-in's container (OutlookAddInContainerBuilder), gives Outlook the ribbon of
+    /// its explorers and of the e-mails read or written, saves the chosen e-mails to ZentaNor and sends an e-mail to be filed.
+    /// </summary>
+    [ComVisible(true)]
+    public class Ribbon : AddInRibbonBase
+    {
+        public readonly string SHOULD_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY = "NdShouldOpenSendAndFile";
+
+        // ThisAddIn marks an e-mail it sends again itself (one left in the outbox) so that it is not asked about again.
+        private const string SHOULDNT_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY = "shouldntOpenSendAndFile";
+        private const string RibbonResourceNameFormat = "ZentaNor.Client.OutlookAddIn.Ribbon.{0}.xml";
+        private const string PreferencesRegistryPath = @"Software\Microsoft\Office\{0}.0\Common\Toolbars\Outlook";
+        private const string EnableSingleLineRibbonRegProperty = "EnableSingleLineRibbon";
+
+        private readonly ThisAddIn thisAddIn;
+        private bool isClassicRibbonView = true;
+
+        public INotifyUploadFailedAdapter notifyUploadFailedAdapter;
+
+        public Ribbon(ThisAddIn thisAddIn,
+            IInjectionContainer container,
+            IRegistrationsComparer registrationsComparer,
+            ISimpleInjectorRegistrationFactory simpleInjectorRegistrationsFactory)
+            : base(container)
+        {
+            this.thisAddIn = thisAddIn;
+            new OutlookAddInContainerBuilder(injectionContainerWrapper, registrationsComparer, simpleInjectorRegistrationsFactory, thisAddIn, this, this)
+                .InitializeContainer();
+        }
+
+        public OutlookAddIn AddIn { get; set; }
+
+        public IMarshalWrapper MarshalWrapper { get; set; }
+
+        public INdFileExplorerAdapter NdFileExplorerAdapter { get; set; }
+
+        public IEmailHelper EmailHelper { get; set; }
+
+        public ITaskFactoryHelper TaskFactoryHelper { get; set; }
+
+        public IOutlookRibbonControlsInvalidationHelper OutlookRibbonControlsInvalidationHelper { get; set; }
+
+        public IOutlookDataHelper OutlookDataHelper { get; set; }
+
+        public IEchoingServiceAdapter EchoingServiceAdapter { get; set; }
+
+        public IScheduler AsyncScheduler { get; set; }
+
+        public IEmailAddressValidationHelper EmailAddressValidationHelper { get; set; }
+
+        public IOutlookSettingsAdapter OutlookSettingsAdapter { get; set; }
+
+        public IInternetConnectionAdapter InternetConnectionAdapter { get; set; }
+
+        /// <summary>Reads whether Outlook shows its classic ribbon or the single-line one, whose save buttons differ.</summary>
+        public void InitializeOutlookRibbonSettings()
+        {
+            var singleLineRibbon = injectionContainerWrapper.Resolve<IRegistryAdapter>().GetValue<int?>(RegistryHive.CurrentUser,
+                string.Format(PreferencesRegistryPath, (int)thisAddIn.OfficeVersion), EnableSingleLineRibbonRegProperty, false);
+            isClassicRibbonView = !singleLineRibbon.HasValue || singleLineRibbon.Value == 0;
+        }
+
+        public void Initialize()
+            => AddIn.IsClassinRibbonView = isClassicRibbonView;
+
+        public void InitializeGlobalMessageSubscriptions()
+            => GlobalEvents.Of<SelectedItemChangeMessage>()
+                .SubscribeSafe(_ => OutlookRibbonControlsInvalidationHelper.InvalidateMainRibbon(), ExceptionLogger);
+
+        public void InvalidateSaveGroups()
+            => OutlookRibbonControlsInvalidationHelper.InvalidateSaveButtons();
+
+        /// <summary>An e-mail is sent and filed when the user chose "Send and File" for it, or when the client asks to file every e-mail sent.</summary>
+        public bool GetShouldOpenSendAndFileDialogForCurrentMail(object item)
+            => EmailHelper.GetCustomUserPropertyFromMail(item, SHOULDNT_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY) == null
+               && (EmailHelper.GetCustomUserPropertyFromMail(item, SHOULD_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY) != null
+                   || EchoingServiceAdapter.GetPromptFileEmails());
+
+        /// <summary>The ribbon of an explorer, of an e-mail read or of an e-mail written; Outlook's other windows get none.</summary>
+        public override string GetCustomUI(string RibbonID)
+        {
+            var resourceName = string.Format(RibbonResourceNameFormat, RibbonID);
+            return GetType().Assembly.GetManifestResourceInfo(resourceName) == null ? null : GetRibbonResourceText(resourceName);
+        }
+
+        protected override void Load(IRibbonUI ribbonUI)
+            => ThisAddIn.RibbonUI = ribbonUI;
+
+        #region Ribbon callbacks
+
+        public bool ClassicSaveGroupGetVisible(IRibbonControl control)
+            => AddIn.IsClassinRibbonView;
+
+        public bool SimplifiedSaveGroupGetVisible(IRibbonControl control)
+            => !AddIn.IsClassinRibbonView;
+
+        /// <summary>Saves the e-mails selected in the explorer, or the e-mail read, to ZentaNor.</summary>
+        public void OnSaveToNdButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.SaveItems(control.Context));
+
+        /// <summary>Sends the e-mail written; Outlook's send then asks where to file it.</summary>
+        public void OnSendAndFileButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() =>
+            {
+                var item = ((Inspector)control.Context).CurrentItem;
+                var userProperties = EmailHelper.GetUserPropertiesCollection(item);
+                EmailHelper.AddBooleanCustomUserPropertyToCollection(userProperties, SHOULD_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY, true);
+                ((_MailItem)item).Send();
+            });
+
+        #endregion Ribbon callbacks
+    }
+}
