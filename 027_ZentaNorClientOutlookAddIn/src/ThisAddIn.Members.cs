@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Core;
 using Microsoft.Win32;
 using ObroVik.OL;
 using ZentaNor.Client.AddIn;
@@ -35,6 +36,9 @@ namespace ZentaNor.Client.OutlookAddIn
         private static readonly SemaphoreSlim windowsSemaphore = new SemaphoreSlim(1, 1);
         private static readonly Dictionary<Guid, IInspectorWrapper> inspectorWrappers = new Dictionary<Guid, IInspectorWrapper>();
         private static Ribbon ribbon;
+
+        // The ribbon this add-in made (at Initialize), handed to Office when it asks for it.
+        private IRibbonExtensibility ribbonExtensibility;
 
         private readonly List<SubscriptionInfo> subscriptions = new List<SubscriptionInfo>();
         private readonly SemaphoreSlim subscriptionsSemaphore = new SemaphoreSlim(1, 1);

@@ -1908,6 +1908,14 @@ namespace ZentaNor.Client.OutlookAddIn
             Application = this.GetHostItem<Application>(typeof(Application), nameof(Application));
 
             Globals.ThisAddIn = this;
+
+            // The add-in's container is built with its ribbon (CreateRibbonExtensibilityObject), and every traced member of this
+            // class, RequestService first, takes its trace decorator from the current container: when there is none yet, the
+            // ribbon is made here, before Office asks for it.
+            if (InjectionContainer.Current == null)
+            {
+                CreateRibbonExtensibilityObject();
+            }
             System.Windows.Forms.Application.EnableVisualStyles();
             InitializeCachedData();
             InitializeControls();
@@ -2038,6 +2046,11 @@ namespace ZentaNor.Client.OutlookAddIn
         [IgnoreAttribute]
         protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
         {
+            if (ribbonExtensibility != null)
+            {
+                return ribbonExtensibility;
+            }
+
             var container = ContainerFactory.CreateContainer();
 
             InjectionContainer.ExtensibilityContainer = container;
@@ -2594,7 +2607,7 @@ namespace ZentaNor.Client.OutlookAddIn
                 ribbon.InitializeGlobalMessageSubscriptions();
             }
 
-            return ribbon;
+            return ribbonExtensibility = ribbon;
         }
 
         protected override object RequestComAddInAutomationService()

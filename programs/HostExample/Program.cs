@@ -1,10 +1,12 @@
 // The hosts' part for the hosted pieces of the suite, one verb a host, and no more: Explorer for the ndSync overlay handlers
 // and context menu (job D7), called through the entry points the SharpShell stand-in gives it; Burn for the valsaLia
 // installer wizard (job E5), started through the BootstrapperCore stand-in; Office for the add-ins (jobs B1-B10), loaded
-// through the VSTO stand-in's entry points with the application of the Office stand-in.
+// through the VSTO stand-in's entry points with the application of the Office stand-in (and, for Outlook, the VSTO factory).
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using Castle.DynamicProxy;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools;
@@ -31,16 +33,19 @@ namespace ZentaNor.HostExample
                     return 0;
                 case "installer":
                     return Installer();
+                case "outlook":
+                    return Office("Outlook", typeof(ZentaNor.Client.OutlookAddIn.ThisAddIn), new Microsoft.Office.Interop.Outlook.ApplicationClass(),
+                        CreateOutlookFactory(), "Microsoft.Outlook.Explorer", "Microsoft.Outlook.Mail.Read", "Microsoft.Outlook.Mail.Compose");
                 case "word":
-                    return Office("Word", typeof(ZentaNor.Client.WordAddIn.ThisAddIn), new Microsoft.Office.Interop.Word.ApplicationClass(), "Microsoft.Word.Document");
+                    return Office("Word", typeof(ZentaNor.Client.WordAddIn.ThisAddIn), new Microsoft.Office.Interop.Word.ApplicationClass(), null, "Microsoft.Word.Document");
                 case "excel":
-                    return Office("Excel", typeof(ZentaNor.Client.ExcelAddIn.ThisAddIn), new Microsoft.Office.Interop.Excel.ApplicationClass(), "Microsoft.Excel.Workbook");
+                    return Office("Excel", typeof(ZentaNor.Client.ExcelAddIn.ThisAddIn), new Microsoft.Office.Interop.Excel.ApplicationClass(), null, "Microsoft.Excel.Workbook");
                 case "visio":
-                    return Office("Visio", typeof(ZentaNor.Client.VisioAddIn.ThisAddIn), new Microsoft.Office.Interop.Visio.ApplicationClass(), "Microsoft.Visio.Drawing");
+                    return Office("Visio", typeof(ZentaNor.Client.VisioAddIn.ThisAddIn), new Microsoft.Office.Interop.Visio.ApplicationClass(), null, "Microsoft.Visio.Drawing");
                 case "powerpoint":
-                    return Office("PowerPoint", typeof(ZentaNor.Client.PowerPointAddIn.ThisAddIn), new Microsoft.Office.Interop.PowerPoint.ApplicationClass(), "Microsoft.PowerPoint.Presentation");
+                    return Office("PowerPoint", typeof(ZentaNor.Client.PowerPointAddIn.ThisAddIn), new Microsoft.Office.Interop.PowerPoint.ApplicationClass(), null, "Microsoft.PowerPoint.Presentation");
                 default:
-                    Console.Error.WriteLine("HostExample overlay PATH | contextmenu PATH | installer [--SETTING=VALUE ...] | word | excel | visio | powerpoint");
+                    Console.Error.WriteLine("HostExample overlay PATH | contextmenu PATH | installer [--SETTING=VALUE ...] | outlook | word | excel | visio | powerpoint");
                     return 1;
             }
         }
@@ -109,11 +114,22 @@ namespace ZentaNor.HostExample
         }
 
         // Office (VSTO): creates the add-in's ThisAddIn with the factory and the host's services (the application), initializes
-        // it, asks for its ribbon as Office does before the start, runs its start, prints the ribbon XML and shuts it down.
-        private static int Office(string name, Type thisAddInType, object application, string ribbonId)
+        // it, asks for its ribbon as Office does before the start, runs its start, prints the ribbon XML of each ribbon id and
+        // shuts it down.
+        private static int Office(string name, Type thisAddInType, object application, object factory, params string[] ribbonIds)
         {
-            var addIn = (IEntryPoint)Activator.CreateInstance(thisAddInType, null, new OfficeServices(application));
-            addIn.Initialize();
+            var addIn = (IEntryPoint)Activator.CreateInstance(thisAddInType, factory, new OfficeServices(application));
+            try
+            {
+                addIn.Initialize();
+            }
+            catch (Exception e)
+            {
+                // Outlook's ThisAddIn makes its ribbon (and the container the ribbon builds) while it initializes.
+                Console.WriteLine($"{name}: the add-in could not be initialized: {e.GetType().Name}: {e.Message}");
+                return 1;
+            }
+
             Console.WriteLine($"{name}: {thisAddInType.FullName} initialized");
             IRibbonExtensibility ribbon = null;
             try
@@ -129,12 +145,53 @@ namespace ZentaNor.HostExample
             Console.WriteLine($"{name}: started");
             if (ribbon != null)
             {
-                Console.WriteLine(ribbon.GetCustomUI(ribbonId));
+                foreach (string ribbonId in ribbonIds)
+                {
+                    Console.WriteLine(ribbon.GetCustomUI(ribbonId));
+                }
             }
 
             addIn.OnShutdown();
             Console.WriteLine($"{name}: shut down");
             return ribbon != null ? 0 : 1;
+        }
+
+        // The VSTO factory that Outlook's loader hands to the add-in: the add-in's task panes come from it. The add-in reaches it
+        // through Microsoft.Office.Tools.Factory, an interface the add-in's assembly declares itself (as an embedded interop type,
+        // which another assembly cannot name), so the factory is made at run time to implement it.
+        private static object CreateOutlookFactory()
+        {
+            Assembly addInAssembly = typeof(ZentaNor.Client.OutlookAddIn.ThisAddIn).Assembly;
+            Type toolsFactory = addInAssembly.GetType("Microsoft.Office.Tools.Factory", true);
+            Type taskPaneCollection = addInAssembly.GetType("Microsoft.Office.Tools.CustomTaskPaneCollection", true);
+            var generator = new ProxyGenerator();
+            var taskPanes = generator.CreateInterfaceProxyWithoutTarget(taskPaneCollection, new EmptyInterceptor(null));
+            return generator.CreateInterfaceProxyWithoutTarget(typeof(Microsoft.Office.Tools.Outlook.Factory), new[] { toolsFactory },
+                new EmptyInterceptor(taskPanes));
+        }
+
+        // Answers CreateCustomTaskPaneCollection with the task panes, an enumeration with none, and everything else with nothing.
+        private class EmptyInterceptor : IInterceptor
+        {
+            private readonly object taskPanes;
+
+            public EmptyInterceptor(object taskPanes) => this.taskPanes = taskPanes;
+
+            public void Intercept(IInvocation invocation)
+            {
+                if (invocation.Method.Name == "CreateCustomTaskPaneCollection")
+                {
+                    invocation.ReturnValue = taskPanes;
+                }
+                else if (invocation.Method.Name == "GetEnumerator")
+                {
+                    invocation.ReturnValue = ((System.Collections.Generic.IEnumerable<CustomTaskPane>)Array.Empty<CustomTaskPane>()).GetEnumerator();
+                }
+                else if (invocation.Method.ReturnType.IsValueType && invocation.Method.ReturnType != typeof(void))
+                {
+                    invocation.ReturnValue = Activator.CreateInstance(invocation.Method.ReturnType);
+                }
+            }
         }
 
         private class OfficeServices : IServiceProvider, IHostItemProvider

@@ -359,3 +359,63 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public enum OlAttachmentType { olByValue = 1, olEmbeddeditem = 5, olOLE = 6 }
 }
+
+namespace Microsoft.Office.Interop.Outlook
+{
+	// Outlook's application object as the loader hands it to an add-in: an Outlook that is running with no window open and no
+	// account set up; it raises none of its events.
+	public class ApplicationClass : Application, ApplicationEvents_11_Event
+	{
+		private readonly NameSpaceClass session;
+
+		public ApplicationClass() => session = new NameSpaceClass(this);
+
+		public event ApplicationEvents_11_ItemSendEventHandler ItemSend { add { } remove { } }
+		public event ApplicationEvents_11_QuitEventHandler Quit { add { } remove { } }
+
+		public Explorers Explorers { get; } = new ExplorersClass();
+		public Inspectors Inspectors { get; } = new InspectorsClass();
+		public NameSpace Session => session;
+		public string Name => "Outlook";
+		public string Version => "16.0.0.0";
+		public dynamic COMAddIns => null;
+		public NameSpace GetNamespace(string Type) => session;
+		public dynamic CreateItem(OlItemType ItemType) => throw new COMException("No item can be created.");
+		public Explorer ActiveExplorer() => null;
+
+		private class ExplorersClass : Explorers
+		{
+			public int Count => 0;
+			public event ExplorersEvents_NewExplorerEventHandler NewExplorer { add { } remove { } }
+			public IEnumerator GetEnumerator() => Array.Empty<Explorer>().GetEnumerator();
+		}
+
+		private class InspectorsClass : Inspectors
+		{
+			public int Count => 0;
+			public event InspectorsEvents_NewInspectorEventHandler NewInspector { add { } remove { } }
+			public IEnumerator GetEnumerator() => Array.Empty<Inspector>().GetEnumerator();
+		}
+
+		private class NameSpaceClass : NameSpace
+		{
+			public NameSpaceClass(Application application) => Application = application;
+
+			public Application Application { get; }
+			public Accounts Accounts { get; } = new AccountsClass();
+			public Store DefaultStore => null;
+			public Recipient CurrentUser => null;
+			public dynamic MAPIOBJECT => null;
+			public dynamic GetAddressEntryFromID(string ID) => throw new COMException("No address entry has that id.");
+			public MAPIFolder GetFolderFromID(string EntryIDFolder, object EntryIDStore) => throw new COMException("No folder has that id.");
+			public dynamic GetItemFromID(string EntryIDItem, object EntryIDStore) => throw new COMException("No item has that id.");
+			public dynamic OpenSharedItem(string Path) => throw new COMException("The item could not be opened.");
+		}
+
+		private class AccountsClass : Accounts
+		{
+			public int Count => 0;
+			public IEnumerator GetEnumerator() => Array.Empty<Account>().GetEnumerator();
+		}
+	}
+}

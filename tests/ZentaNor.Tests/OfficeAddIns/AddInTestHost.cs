@@ -25,6 +25,9 @@ namespace ZentaNor.Tests.OfficeAddIns
             var registrations = new SimpleInjectorRegistrationFactory();
             Container.AddRegistration(registrations.InstanceRegistration(Fake<IEnvironmentHelper>(new List<string>())));
             Container.AddRegistration(registrations.InstanceRegistration<ITraceLogCallDecorator>(new PassingTraceDecorator()));
+            // What the trace decorator itself needs, for the add-ins (Outlook's ThisAddIn) that take it as a class from the container.
+            Container.AddRegistration(registrations.InstanceRegistration(Fake<INdLogger>(new List<string>())));
+            Container.AddRegistration(registrations.InstanceRegistration(Fake<ZentaNor.Decorators.MethodArgumentTransformation.ITraceMethodArgumentConverter>(new List<string>())));
         }
 
         /// <summary>Puts the add-in's containers in place; the tests that do so are of the collection that runs alone.</summary>
