@@ -55,7 +55,7 @@ namespace ZentaNor.Tests.OfficeAddIns
             }
         }
 
-        private class PassingTraceDecorator : ITraceLogCallDecorator
+        internal class PassingTraceDecorator : ITraceLogCallDecorator
         {
             public void OnEntry(CallInformation callInfo)
             {
