@@ -265,7 +265,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(message => ProcessDocumentAttachmentUploadStartMessage(message), exceptionLogger);
 
             this.globalEvents.Of<UploadDocumentAttachmentMessage>()
-                .Where(message => message.SaveStatus == SaveStatus.Uploaded || message.SaveStatus == SaveStatus.Failed)
+                .Where(message => message.SaveStatus == SaveStatus.Uploaded || message.SaveStatus == SaveStatus.UploadFailed)
                 .SubscribeUISafe(message => ProcessDocumentAttachmentUploadFinishedMessage(message), exceptionLogger);
 
             globalEvents.Of<PushDocumentImportFinishedNotificationMessage>()
@@ -426,7 +426,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             {
                 this.notifyIconAdapter.ShowDocumentAttachmentStatus(message.DocumentAttachmentName, message.SaveStatus);
             }
-            else if (message.SaveStatus == SaveStatus.Failed)
+            else if (message.SaveStatus == SaveStatus.UploadFailed)
             {
                 var model = new NotifyStatusModel
                 {

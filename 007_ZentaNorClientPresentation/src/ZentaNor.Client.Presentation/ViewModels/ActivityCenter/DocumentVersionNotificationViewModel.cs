@@ -35,7 +35,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
         private readonly IDocumentUploaderCleanupService documentUploaderCleanupService;
         private readonly SaveStatus[] progressSaveStatuses =
         {
-            SaveStatus.Uploading, SaveStatus.WaitingForConnections, SaveStatus.FinalizingMultipartUpload
+            SaveStatus.Uploading, SaveStatus.SaveInProcess, SaveStatus.WaitingForConnections, SaveStatus.NeedToBeUploaded, SaveStatus.PostProcessing
         };
 
         private string statusLabel;
@@ -277,7 +277,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             if (message is VersionUploadProgressNotificationMessage uploadMessage)
             {
                 uploadNotificationTicks = Math.Max(uploadNotificationTicks, uploadMessage.MessageGeneratedLocalTicks);
-                if (uploadMessage.SaveStatus == SaveStatus.Uploading || uploadMessage.SaveStatus == SaveStatus.Failed)
+                if (uploadMessage.SaveStatus == SaveStatus.Uploading || uploadMessage.SaveStatus == SaveStatus.Error)
                 {
                     LocalTicks = Math.Max(LocalTicks, message.LocalTicks);
                 }
@@ -326,15 +326,17 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                 switch (message.SaveStatus)
                 {
                     case SaveStatus.Uploading:
+                    case SaveStatus.SaveInProcess:
                         uploadContent = Resources.UploadInProgressCaption;
                         notificationState = NotificationStatus.Normal;
                         break;
                     case SaveStatus.WaitingForConnections:
+                    case SaveStatus.NeedToBeUploaded:
                         uploadContent = Resources.UploadInProgressCaption;
                         notificationState = NotificationStatus.Normal;
                         ProgressValue = Math.Max(ProgressValue.GetValueOrDefault(), message.ProgressPercentage);
                         break;
-                    case SaveStatus.EchoComplete:
+                    case SaveStatus.Done:
                         if (message.UploadTime != null && (lastUploadTime <= message.UploadTime.Value || lastUploadTime == null))
                         {
                             uploadContent = Resources.UploadFinishedCaption;
@@ -348,12 +350,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                         lastUploadTime = message.UploadTime ?? lastUploadTime;
                         ProgressValue = null;
                         break;
-                    case SaveStatus.NotStarted:
+                    case SaveStatus.NewFile:
                         notificationState = NotificationStatus.Failed;
                         lastUploadTime = null;
                         ProgressValue = null;
                         break;
-                    case SaveStatus.Failed:
+                    case SaveStatus.Error:
                         notificationState           = NotificationStatus.Failed;
                         uploadFailureReason         = message.UploadFailureReason;
                         if (!string.IsNullOrEmpty(message.BackupFileName))
@@ -363,7 +365,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
                         ProgressValue = null;
                         break;
-                    case SaveStatus.FinalizingMultipartUpload:
+                    case SaveStatus.PostProcessing:
                         notificationState = NotificationStatus.Normal;
                         ProgressValue = null;
                         break;
@@ -411,7 +413,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             // If the download or upload notification state specified
             if (progressSaveStatuses.Contains(saveStatus))
             {
-                statusLabel = saveStatus == SaveStatus.FinalizingMultipartUpload
+                statusLabel = saveStatus == SaveStatus.PostProcessing
                     ? Resources.NotificationAreaFinalizingUploadLableCaption
                     : Resources.NotificationAreaUploadingLabelCaption;
             }
@@ -432,7 +434,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
             this.RaisePropertyChanged(x => x.StatusLabel);
 
-            IsUploadFailedShown = saveStatus == SaveStatus.Failed && !isDownloading;
+            IsUploadFailedShown = saveStatus == SaveStatus.Error && !isDownloading;
             IsProgressBarVisible = isDownloading || progressSaveStatuses.Contains(saveStatus);
         }
 

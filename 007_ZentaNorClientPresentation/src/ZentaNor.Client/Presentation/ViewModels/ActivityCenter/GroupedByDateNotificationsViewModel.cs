@@ -146,7 +146,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                 .DisposeWith(this);
 
             this.eventStream.Of<VersionUploadProgressNotificationMessage>()
-                .Where(message => message.SaveStatus == SaveStatus.Uploaded || message.SaveStatus == SaveStatus.Recovered || message.SaveStatus == SaveStatus.Failed)
+                .Where(message => message.SaveStatus == SaveStatus.Uploaded || message.SaveStatus == SaveStatus.Recovered || message.SaveStatus == SaveStatus.Error)
                 .SubscribeUISafe(notificationAreaMessageHandler.HandleUploadProgressMessage, this.exceptionLogger)
                 .DisposeWith(this);
 
@@ -166,7 +166,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
             Observable.Merge<IVersionNotificationMessage>(
                     this.eventStream.Of<VersionInfoNotificationMessage>(),
                     this.eventStream.Of<VersionUploadProgressNotificationMessage>()
-                        .Where(message => message.SaveStatus != SaveStatus.Uploaded && message.SaveStatus != SaveStatus.Recovered && message.SaveStatus != SaveStatus.Failed),
+                        .Where(message => message.SaveStatus != SaveStatus.Uploaded && message.SaveStatus != SaveStatus.Recovered && message.SaveStatus != SaveStatus.Error),
                     this.eventStream.Of<VersionDownloadNotificationMessage>())
                 .SubscribeUISafe(notificationAreaMessageHandler.HandleVersionNotificationMessage, this.exceptionLogger)
                 .DisposeWith(this);
@@ -446,7 +446,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                     VersionLabel = versionInfo.VersionLabel
                 });
 
-                if (versionInfo.SaveStatus != SaveStatus.NotSaved)
+                if (versionInfo.SaveStatus != SaveStatus.None)
                 {
                     notificationAreaMessageHandler.HandleUploadProgressMessage(new VersionUploadProgressNotificationMessage(
                         versionInfo.EnvelopeId,
