@@ -26,10 +26,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         View,
         WaitingForCompleteUploadNotification,
         Started,
-        EchoComplete,
-        NotStarted,
         WaitingForConnections,
-        NotSaved,
         Recovered
     }
 }
