@@ -29,7 +29,6 @@ using ZentaNor.Client.IoCModules;
 using ZentaNor.Client.BusinessLogic.OpenDocuments;
 using ZentaNor.Contexts;
 using ZentaNor.Contexts.Interfaces;
-using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.Interfaces;
 using InjectionContainer = ZentaNor.Client.Common.Contracts.Infrastructure.InjectionContainer;
@@ -171,7 +170,6 @@ namespace ZentaNor.Tests.ClientCore
             {
                 RegistrationsFactory.TypeRegistration<IClientData, FakeApiClientData>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IExceptionLogger, RecordingExceptionLogger>(Lifestyle.Singleton),
-                RegistrationsFactory.TypeRegistration<ITraceLogCallDecorator, OfficeAddIns.AddInTestHost.PassingTraceDecorator>(Lifestyle.Singleton),
             };
         }
 

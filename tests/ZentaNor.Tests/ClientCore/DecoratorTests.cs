@@ -2,12 +2,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using DecoratorAddin.Decorators;
+using Moq;
 using SimpleInjector;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Dal;
+using ZentaNor.Client.IoCModules;
 using ZentaNor.Contexts;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Contract;
@@ -54,12 +57,38 @@ namespace ZentaNor.Tests.ClientCore
             };
         }
 
+        // What the host's other modules give the trace decorator, with tracing switched on; the log it writes to is recorded.
+        private class TraceLines : BaseSimpleInjectorModule
+        {
+            public TraceLines(ISimpleInjectorRegistrationFactory factory) : base(factory)
+            {
+            }
+
+            public override ICollection<IRegistration> GetRegistrations() => new List<IRegistration>
+            {
+                RegistrationsFactory.InstanceRegistration(Mock.Of<IEnvironmentHelper>(helper => helper.IsTracingEnabled)),
+                RegistrationsFactory.TypeRegistration<IExceptionLogger, RecordingExceptionLogger>(Lifestyle.Singleton),
+            };
+
+            public override ICollection<IRegistration> GetOverrideRegistrations() => new List<IRegistration>
+            {
+                RegistrationsFactory.TypeRegistration<INdLogger, WrittenLog>(Lifestyle.Singleton),
+            };
+        }
+
+        private class WrittenLog : INdLogger
+        {
+            public List<string> Lines { get; } = new List<string>();
+
+            public void Write(string message, string logCategory) => Lines.Add(logCategory + ": " + message);
+        }
+
         private class Builder : InjectionContainerBuilderBase
         {
-            public Builder(IInjectionContainer container, ISimpleInjectorRegistrationFactory factory, IHostSettingsProvider hostSettingsProvider)
+            public Builder(IInjectionContainer container, params IModule[] modules)
                 : base(container, new RegistrationsComparer())
             {
-                Modules.Add(new DecoratorRegistrations(factory, hostSettingsProvider));
+                Modules.AddRange(modules);
             }
         }
 
@@ -75,8 +104,8 @@ namespace ZentaNor.Tests.ClientCore
             {
                 var settings = Settings.Default;
                 var hosts = new HostInfoCollection { new HostInfo { Name = "zentanor.test", IsInternal = "false" } };
-                DecoratorsInjectionContainer.Current = new Builder(ContainerFactory.CreateContainer(), new SimpleInjectorRegistrationFactory(),
-                    new HostSettingsProvider(settings, settings, hosts)).InitializeContainer();
+                DecoratorsInjectionContainer.Current = new Builder(ContainerFactory.CreateContainer(),
+                    new DecoratorRegistrations(new SimpleInjectorRegistrationFactory(), new HostSettingsProvider(settings, settings, hosts))).InitializeContainer();
                 var clientData = new PrefixlessClientData(server.BaseUrl);
                 var requestBuilderFactory = new RequestBuilderFactory(clientData);
                 var oAuth = new RestApi(clientData).OAuth;
@@ -89,6 +118,30 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.Equal(2, server.Requests.Count);
                 Assert.All(server.Requests, request => Assert.EndsWith("/documents/4812-0001/versions/1/preview", request.PathAndQuery));
             }
+        }
+
+        // Job F5: a woven call traced by the trace decorator as the host's DecoratorsModule registers it (its argument converter
+        // has a conversion chain of its own beside CacheDataFactory's): the call's arguments are written to the log, an object
+        // property by property.
+        [Fact]
+        public void TracedCallWritesItsArguments()
+        {
+            var factory = new SimpleInjectorRegistrationFactory();
+            var container = new Builder(ContainerFactory.CreateContainer(), new DecoratorsModule(factory), new TraceLines(factory)).InitializeContainer();
+            var call = new CallInformation
+            {
+                Method = typeof(IEchoingDataAdapter).GetMethod(nameof(IEchoingDataAdapter.Save)),
+                MethodArguments = new object[] { "user-1", "report.docx", new DocumentInfo { Id = "4812-0001", Name = "report" }, EchoingFileState.Checkout, null, false },
+            };
+
+            container.Resolve<ITraceLogCallDecorator>().OnEntry(call);
+
+            var line = Assert.Single(((WrittenLog)container.Resolve<INdLogger>()).Lines);
+            Assert.StartsWith("Trace: ", line);
+            Assert.Contains("userId: user-1, fileName: report.docx, info: [", line);
+            Assert.Contains("Id: 4812-0001", line);
+            Assert.Contains($"state: {EchoingFileState.Checkout}, writeTicks: Null, isLockedByIndependentProcess: False", line);
+            Assert.Empty(((RecordingExceptionLogger)container.Resolve<IExceptionLogger>()).Logged);
         }
 
         // The refresh token decorator asks for a retry once when the call was unauthorized, after it renewed the tokens

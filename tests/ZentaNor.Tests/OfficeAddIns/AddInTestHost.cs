@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Castle.DynamicProxy;
-using DecoratorAddin.Decorators;
 using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
+using ZentaNor.Client.AddIn.Dal;
 using ZentaNor.Client.Common.Contracts.Interfaces;
-using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.SimpleInjector;
 
@@ -13,7 +12,7 @@ namespace ZentaNor.Tests.OfficeAddIns
 {
     /// <summary>
     /// What an add-in's start puts in place before its documents are touched: the containers that the woven decorators and the
-    /// COM retry wrapper ask for their services (a trace decorator that hands every exception on, no tracing).
+    /// COM retry wrapper ask for their services (the add-ins' DalModule, with its trace decorator; tracing is off).
     /// </summary>
     internal static class AddInTestHost
     {
@@ -24,10 +23,11 @@ namespace ZentaNor.Tests.OfficeAddIns
         {
             var registrations = new SimpleInjectorRegistrationFactory();
             Container.AddRegistration(registrations.InstanceRegistration(Fake<IEnvironmentHelper>(new List<string>())));
-            Container.AddRegistration(registrations.InstanceRegistration<ITraceLogCallDecorator>(new PassingTraceDecorator()));
-            // What the trace decorator itself needs, for the add-ins (Outlook's ThisAddIn) that take it as a class from the container.
-            Container.AddRegistration(registrations.InstanceRegistration(Fake<INdLogger>(new List<string>())));
-            Container.AddRegistration(registrations.InstanceRegistration(Fake<ZentaNor.Decorators.MethodArgumentTransformation.ITraceMethodArgumentConverter>(new List<string>())));
+            Container.AddRegistration(registrations.TypeRegistration<IExceptionLogger, ClientCore.RecordingExceptionLogger>(Lifestyle.Singleton));
+            foreach (var registration in new DalModule(registrations).GetRegistrations())
+            {
+                Container.AddRegistration(registration);
+            }
         }
 
         /// <summary>Puts the add-in's containers in place; the tests that do so are of the collection that runs alone.</summary>
@@ -53,19 +53,6 @@ namespace ZentaNor.Tests.OfficeAddIns
                 var type = invocation.Method.ReturnType;
                 invocation.ReturnValue = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
             }
-        }
-
-        internal class PassingTraceDecorator : ITraceLogCallDecorator
-        {
-            public void OnEntry(CallInformation callInfo)
-            {
-            }
-
-            public void OnExit(CallInformation callInfo, object returnValue)
-            {
-            }
-
-            public bool OnException(CallInformation callInfo, Exception exception) => false;
         }
     }
 }

@@ -6,6 +6,7 @@ namespace ZentaNor.Client.AddIn.Dal
     using ZentaNor.Decorators;
     using ZentaNor.Decorators.Contract;
     using ZentaNor.Decorators.DecoratorSettings;
+    using ZentaNor.Decorators.MethodArgumentTransformation;
     using ZentaNor.IoC.Interfaces;
     using ZentaNor.IoC.SimpleInjector;
 
@@ -34,6 +35,11 @@ namespace ZentaNor.Client.AddIn.Dal
                        RegistrationsFactory.TypeRegistration<IOfflineModeAdapter, OfflineModeAdapter>(Lifestyle.Singleton),
                        RegistrationsFactory.TypeRegistration<IPlatformConnectionStateProvider, PlatformConnectionStateProvider>(Lifestyle.Singleton),
                        RegistrationsFactory.TypeRegistration<ITraceLogCallDecorator, TraceLogCallDecorator>(Lifestyle.Singleton),
+                       RegistrationsFactory.TypeRegistration<INdLogger, NdLogger>(Lifestyle.Singleton),
+                       // the trace decorator's argument converter, with its own conversion chain
+                       RegistrationsFactory.CustomRegistration(container => container.RegisterSingleton<ITraceMethodArgumentConverter>(() => new TraceMethodArgumentConverter(
+                           new SimpleMethodArgumentConversionChainHandler(), new CollectionMethodArgumentConversionChainHandler(),
+                           new DataBaseEntityMethodArgumentConversionChainHandler(), new ComplexMethodArgumentConversionChainHandler(), container.GetInstance<IExceptionLogger>()))),
                        RegistrationsFactory.TypeRegistration<IOperationConnectionIssueDecorator, OperationConnectionIssueDecorator>(Lifestyle.Singleton),
                        RegistrationsFactory.TypeRegistration<IRestartHostDecorator, RestartHostDecorator>(Lifestyle.Singleton),
                        RegistrationsFactory.TypeRegistration<IOperationUnauthenticatedDecorator, OperationUnauthenticatedDecorator>(Lifestyle.Singleton),

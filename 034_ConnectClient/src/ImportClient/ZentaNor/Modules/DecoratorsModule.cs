@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Caching;
 using ZentaNor.Decorators.Caching.Decorators;
@@ -32,6 +33,11 @@ namespace ZentaNor.Client.IoCModules
             RegistrationsFactory.TypeRegistration<IRefreshTokenDecorator, RefreshTokenDecorator>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<IRestartHostDecorator, RestartHostDecorator>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<ITraceLogCallDecorator, TraceLogCallDecorator>(SimpleInjector.Lifestyle.Singleton),
+            RegistrationsFactory.TypeRegistration<INdLogger, NdLogger>(SimpleInjector.Lifestyle.Singleton),
+            // The trace decorators' argument converter, with a conversion chain of its own (the cache key chain below is CacheDataFactory's).
+            RegistrationsFactory.CustomRegistration(container => container.RegisterSingleton<ITraceMethodArgumentConverter>(() => new TraceMethodArgumentConverter(
+                new SimpleMethodArgumentConversionChainHandler(), new CollectionMethodArgumentConversionChainHandler(),
+                new DataBaseEntityMethodArgumentConversionChainHandler(), new ComplexMethodArgumentConversionChainHandler(), container.GetInstance<IExceptionLogger>()))),
             RegistrationsFactory.TypeRegistration<ILogAnalyticsInfoDecorator, LogAnalyticsInfoDecorator>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<ICacheManager, CacheManager>(SimpleInjector.Lifestyle.Singleton),
             RegistrationsFactory.TypeRegistration<ICacheDataFactory, CacheDataFactory>(SimpleInjector.Lifestyle.Singleton),
