@@ -23,7 +23,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         StartedEmail,
         StartedImportSession,
         UploadedSilently,
-        Complete,
-        Normal
+        Complete = Uploaded,
+        Normal = Started
     }
 }
