@@ -144,6 +144,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 string.Empty,
                 string.Empty,
                 enableMultiSelect: false,
+                shouldConfirmCheckedOutDocuments: true,
+                shouldConfirmSelfCheckedOut: false,
                 checkedOutConfirmationMessage: Properties.Resources.CheckedOutToAnotherUserDocumentConfirmationForComparison);
             var dialogResult = dialogFactory.ShowDialog<OpenDialogWindow>(viewModel);
             if (platformConnectionStateProvider.IsIntegrationDisabled())
