@@ -28,8 +28,6 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
 
         public Guid ItemId => Item?.Id ?? Guid.Empty;
 
-        public string FullPath => Item?.FullPath;
-
         public List<Guid> FailedParents => Item?.FailedParents;
 
         public FailureCategory? FailureCategory => Item?.ImportFailureDetails?.FailureCategory;
