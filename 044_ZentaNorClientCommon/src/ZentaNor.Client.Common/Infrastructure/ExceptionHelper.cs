@@ -19,18 +19,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 		/// <summary>Runs the action, again up to <paramref name="retryCount"/> times while the file it works on is locked.</summary>
 		public static void RetryIfFileLocked(Action action, int retryCount = DefaultRetryCount)
 		{
-			for (var attempt = 0; ; attempt++)
-			{
-				try
-				{
-					action();
-					return;
-				}
-				catch (IOException exception) when (IsFileLockedException(exception) && attempt < retryCount)
-				{
-					Thread.Sleep(RetryDelay);
-				}
-			}
+			Retry(action, retryCount, exception => exception is IOException ioException && IsFileLockedException(ioException));
 		}
 
 		/// <summary>
@@ -39,18 +28,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 		/// </summary>
 		public static void IoRetry(Action action, int retryCount = DefaultRetryCount)
 		{
-			for (var attempt = 0; ; attempt++)
-			{
-				try
-				{
-					action();
-					return;
-				}
-				catch (Exception exception) when ((exception is IOException || exception is System.Runtime.InteropServices.COMException) && attempt < retryCount)
-				{
-					Thread.Sleep(RetryDelay);
-				}
-			}
+			Retry(action, retryCount, exception => exception is IOException || exception is System.Runtime.InteropServices.COMException);
 		}
 
 		/// <summary>As <see cref="RetryIfFileLocked"/>; a failure is traced and answered with false.</summary>
@@ -90,6 +68,22 @@ namespace ZentaNor.Client.Common.Infrastructure
 		public static void DeleteFileSafeWithRetrysIfFileLocked(string path)
 		{
 			SafeRetryIfFileLocked(() => File.Delete(path));
+		}
+
+		private static void Retry(Action action, int retryCount, Func<Exception, bool> canRetry)
+		{
+			for (var attempt = 0; ; attempt++)
+			{
+				try
+				{
+					action();
+					return;
+				}
+				catch (Exception exception) when (canRetry(exception) && attempt < retryCount)
+				{
+					Thread.Sleep(RetryDelay);
+				}
+			}
 		}
 
 		private static bool IsFileLockedException(IOException exception)
