@@ -52,6 +52,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .DisposeWith(this);
 
             NavigationSelectableTreeViewModel.RemoveLocationCommand
+                .Where(locationId => SelectedLocationsViewModel.SelectedLocations.Any(location => location.Location.Id.AreIdsEqual(locationId as string)))
                 .SubscribeUISafe(locationId => SelectedLocationsViewModel.RemoveLocationCommand.Execute(locationId), exceptionLogger)
                 .DisposeWith(this);
 
