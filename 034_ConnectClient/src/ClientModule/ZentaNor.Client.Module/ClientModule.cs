@@ -43,8 +43,6 @@ using ZentaNor.Rest.Infrastructure;
 using ReactiveUI;
 using SimpleInjector;
 using INotifyAboutOngoingUploads = ZentaNor.Client.Common.Contracts.Interfaces.INotifyAboutOngoingUploads;
-using ComparisonsFolderCleaner = ZentaNor.Client.BusinessLogic.FolderCleaners.ComparisonsFolderCleaner;
-using EmailAttachmentsFolderCleaner = ZentaNor.Client.BusinessLogic.FolderCleaners.EmailAttachmentsFolderCleaner;
 using IEmailFolderCleaner = ZentaNor.Client.Common.Interfaces.IEmailFolderCleaner;
 using PdfConverter = ZentaNor.Client.BusinessLogic.PdfConversion.PdfConverter;
 
