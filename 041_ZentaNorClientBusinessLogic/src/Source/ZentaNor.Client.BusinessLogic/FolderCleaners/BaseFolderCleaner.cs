@@ -47,7 +47,7 @@ namespace ZentaNor.Client.BusinessLogic
             }
         }
 
-        public void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart = false)
+        public void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart)
         {
             lock (timerLock)
             {
