@@ -83,15 +83,6 @@ namespace ZentaNor.Tests.ClientCore
             public void Write(string message, string logCategory) => Lines.Add(logCategory + ": " + message);
         }
 
-        private class Builder : InjectionContainerBuilderBase
-        {
-            public Builder(IInjectionContainer container, params IModule[] modules)
-                : base(container, new RegistrationsComparer())
-            {
-                Modules.AddRange(modules);
-            }
-        }
-
         // Job F5: a woven call that the server could not serve (503) is retried by the retry decorator that the call
         // takes from the decorators' container, and returns the answer of the second attempt.
         [Fact]
@@ -104,7 +95,7 @@ namespace ZentaNor.Tests.ClientCore
             {
                 var settings = Settings.Default;
                 var hosts = new HostInfoCollection { new HostInfo { Name = "zentanor.test", IsInternal = "false" } };
-                DecoratorsInjectionContainer.Current = new Builder(ContainerFactory.CreateContainer(),
+                DecoratorsInjectionContainer.Current = new ModulesBuilder(
                     new DecoratorRegistrations(new SimpleInjectorRegistrationFactory(), new HostSettingsProvider(settings, settings, hosts))).InitializeContainer();
                 var clientData = new PrefixlessClientData(server.BaseUrl);
                 var requestBuilderFactory = new RequestBuilderFactory(clientData);
@@ -127,7 +118,7 @@ namespace ZentaNor.Tests.ClientCore
         public void TracedCallWritesItsArguments()
         {
             var factory = new SimpleInjectorRegistrationFactory();
-            var container = new Builder(ContainerFactory.CreateContainer(), new DecoratorsModule(factory), new TraceLines(factory)).InitializeContainer();
+            var container = new ModulesBuilder(new DecoratorsModule(factory), new TraceLines(factory)).InitializeContainer();
             var call = new CallInformation
             {
                 Method = typeof(IEchoingDataAdapter).GetMethod(nameof(IEchoingDataAdapter.Save)),

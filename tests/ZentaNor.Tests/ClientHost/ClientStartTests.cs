@@ -101,7 +101,7 @@ namespace ZentaNor.Tests.ClientHost
                     ClientSettings.Default.UserCacheLifeTime, new RegistrationsComparer(), CommonSettings.Default, ClientSettings.Default,
                     ClientSettings.Default)
             {
-                Modules[Modules.FindIndex(module => module is DalModule)] = new ClientCore.ClientHost.DalLines(new SimpleInjectorRegistrationFactory());
+                Modules[Modules.FindIndex(module => module is DalModule)] = new ClientCore.LocalDatabase.DalLines(new SimpleInjectorRegistrationFactory());
             }
         }
 
