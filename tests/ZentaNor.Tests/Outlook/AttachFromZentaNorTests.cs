@@ -1,5 +1,3 @@
-using System;
-using System.Reactive.Linq;
 using Moq;
 using Xunit;
 using ZentaNor.Client.AddIn;
@@ -11,6 +9,7 @@ using ZentaNor.Client.OutlookAddIn;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V1;
+using ZentaNor.Tests.OfficeAddIns;
 
 namespace ZentaNor.Tests.Outlook
 {
@@ -21,13 +20,7 @@ namespace ZentaNor.Tests.Outlook
         [Fact]
         public void A_document_to_attach_comes_back_with_its_local_copy_for_the_emails_that_asked_for_it()
         {
-            var adapter = new Mock<IEchoingServiceAdapter>();
-            adapter.Setup(a => a.ObtainDocument(It.Is<StorageItemVersionInfo>(d => d.StorageItem.Id == "42"), ObtainDocumentMode.Normal, ObtainProcessInitializedPlace.OutlookAttachDialog, false))
-                   .Returns(OperationResult.Successful(new ObtainDocumentResult
-                   {
-                       LocalFileName = @"C:\Echo\Report.docx",
-                       Document = new DocumentInfo { Identifier = "42", Version = 3, Name = "Report", Extension = "docx", CabinetId = "C1" }
-                   }));
+            var adapter = DownloadWorkerTests.ObtainingReport(ObtainProcessInitializedPlace.OutlookAttachDialog);
             var explorer = new Mock<INdFileExplorerAdapter>();
             explorer.Setup(e => e.GetVersionInfo("42", 3, false)).Returns(OperationResult.Successful(new NdVersionInformation { VersionName = "Final" }));
             var logger = Mock.Of<IExceptionLogger>();
@@ -40,20 +33,13 @@ namespace ZentaNor.Tests.Outlook
                 EmailNdAttachmentMetaData = new EmailNdAttachmentMetaData("42")
             };
             request.Owners.Add(email);
-            var results = worker.Take(1).Timeout(TimeSpan.FromSeconds(10)).Replay();
-            using (results.Connect())
-            {
-                worker.Start(1);
-                worker.Enqueue(request);
-                var attached = results.Wait();
 
-                Assert.True(attached.IsDownloaded);
-                Assert.Equal(@"C:\Echo\Report.docx", attached.LocalFileName);
-                Assert.Equal("Final", attached.VersionName);
-                Assert.Same(email, Assert.Single(attached.Owners));
-                Assert.Same(request.EmailNdAttachmentMetaData, attached.EmailNdAttachmentMetaData);
-            }
-
+            var attached = DownloadWorkerTests.Download(worker, request);
+            Assert.True(attached.IsDownloaded);
+            Assert.Equal(@"C:\Echo\Report.docx", attached.LocalFileName);
+            Assert.Equal("Final", attached.VersionName);
+            Assert.Same(email, Assert.Single(attached.Owners));
+            Assert.Same(request.EmailNdAttachmentMetaData, attached.EmailNdAttachmentMetaData);
             adapter.Verify(a => a.UpdateAccessedTimeTicks(@"C:\Echo\Report.docx", It.IsAny<long>()));
         }
     }
