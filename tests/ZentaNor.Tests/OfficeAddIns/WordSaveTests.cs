@@ -52,9 +52,7 @@ namespace ZentaNor.Tests.OfficeAddIns
             ((IEntryPoint)thisAddIn).Initialize();
 
             var container = new SimpleInjectorWrapper(new Container());
-            var logger = new Mock<IExceptionLogger>();
-            logger.Setup(l => l.Process(It.IsAny<Action>())).Callback<Action>(action => action());
-            var exceptionLogger = logger.Object;
+            IExceptionLogger exceptionLogger = new ClientCore.RecordingExceptionLogger();
             var saveProcesses = new DocumentSaveProcessesManager(adapter.Object, dlpRuleChecker.Object, exceptionLogger, null);
             var executors = new CommandExecutorHelper(container)
             {
