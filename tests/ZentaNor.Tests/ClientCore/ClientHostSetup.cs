@@ -35,7 +35,8 @@ namespace ZentaNor.Tests.ClientCore
 {
     // The client host's container as EchoingClientContainerBuilder builds it: the modules that are in the library (DradaZoModule,
     // RestModule, SettingsModule, InfrastructureModule, DecoratorsModule, LoggingModule, DocumentUploaderModule), the local
-    // database as DalModule registers it (LocalDatabase) and, until ClientModule compiles, the lines of ClientModule that the echoing needs. The REST API is
+    // database as DalModule registers it (LocalDatabase) and the lines of ClientModule that the echoing needs (ClientModule also
+    // registers the windows' view models, which Mono cannot load: see ClientStartTests). The REST API is
     // the fake on this machine, the echo and the local database sit in a folder of their own, the folder cleaners run on a clock
     // the test moves, and what stands for Windows, Office and the windows (network state, the sign-in window, add-in
     // tracking, open-document polling, document import, Splunk) is a mock.
