@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Visio;
 using ZentaNor.Client.AddIn;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Client.VisioAddIn
@@ -18,13 +15,14 @@ namespace ZentaNor.Client.VisioAddIn
     /// The Visio add-in as Office loads it: Visio asks for its ribbon, which builds the add-in's container; Visio's start and end
     /// start and stop the add-in (VisioAddIn). It is the add-in's Office application: Visio's drawings and save formats.
     /// </summary>
-    public sealed partial class ThisAddIn : IOfficeApplication
+    [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
+    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Application>, IOfficeApplication
     {
         private const short OpenReadOnly = 2;
 
-        private IExceptionLogger exceptionLogger;
-        private IMarshalWrapper marshalWrapper;
-        private IProcessesHelper processesHelper;
+        public ThisAddIn(Microsoft.Office.Tools.Factory factory, IServiceProvider serviceProvider)
+            : base(factory, serviceProvider)
+            => Globals.ThisAddIn = this;
 
         public OfficeVersions OfficeVersion => AddInHelper.GetOfficeVersion(Application.Version);
 
@@ -56,37 +54,20 @@ namespace ZentaNor.Client.VisioAddIn
             => Application.ActiveDocument == null ? null : GetOfficeDocument(Application.ActiveDocument);
 
         private IOfficeDocument GetOfficeDocument(Document document)
-            => new VisioDocument(document, exceptionLogger, marshalWrapper, processesHelper, false);
+            => new VisioDocument(document, ExceptionLogger, MarshalWrapper, ProcessesHelper, false);
 
-        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        protected override DocumentApplicationRibbonBase CreateRibbon(IInjectionContainer container, IRegistrationsComparer registrationsComparer,
+            ISimpleInjectorRegistrationFactory registrationFactory, IDictionary<Type, Action<object>> initializationActions)
         {
-            var container = ContainerFactory.CreateContainer();
-
-            InjectionContainer.ExtensibilityContainer = container;
-            InjectionContainer.Current = container;
-            DecoratorsInjectionContainer.Current = container;
-
-            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
-            ribbon.SetCultureFromSettings();
-
-            container.BuildUp(new Dictionary<Type, Action<object>>
-            {
-                { typeof(IExceptionLogger), instance => ribbon.ExceptionLogger = exceptionLogger = (IExceptionLogger)instance },
-                { typeof(IMarshalWrapper), instance => marshalWrapper = (IMarshalWrapper)instance },
-                { typeof(IProcessesHelper), instance => processesHelper = (IProcessesHelper)instance },
-                { typeof(ITaskFactoryHelper), instance => ribbon.TaskFactoryHelper = (ITaskFactoryHelper)instance },
-                { typeof(IOfflineModeManager), instance => ribbon.OfflineModeManager = (IOfflineModeManager)instance },
-                { typeof(IEventStream), instance => ribbon.GlobalEvents = (IEventStream)instance },
-                { typeof(VisioAddIn), instance => ribbon.AddIn = (VisioAddIn)instance }
-            });
-
-            ribbon.Initialize();
-
+            var ribbon = new Ribbon(this, container, registrationsComparer, registrationFactory);
+            initializationActions.Add(typeof(ITaskFactoryHelper), instance => ribbon.TaskFactoryHelper = (ITaskFactoryHelper)instance);
+            initializationActions.Add(typeof(VisioAddIn), instance => ribbon.AddIn = (VisioAddIn)instance);
             return ribbon;
         }
+    }
 
-        /// <summary>Hands outside callers the add-in's COM utilities (open and save through the add-in).</summary>
-        protected override object RequestComAddInAutomationService()
-            => InjectionContainer.Current.Resolve<ZentaNor.Client.COM.Interfaces.IRenviDexAddInUtilities4>();
+    internal static class Globals
+    {
+        internal static ThisAddIn ThisAddIn { get; set; }
     }
 }

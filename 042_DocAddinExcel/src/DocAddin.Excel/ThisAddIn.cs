@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using ZentaNor.Client.AddIn;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Client.ExcelAddIn
@@ -18,12 +15,12 @@ namespace ZentaNor.Client.ExcelAddIn
     /// The Excel add-in as Office loads it: Excel asks for its ribbon, which builds the add-in's container; Excel's start and end
     /// start and stop the add-in (ExcelAddIn). It is the add-in's Office application: Excel's workbooks and save formats.
     /// </summary>
-    public sealed partial class ThisAddIn : IOfficeApplication
+    [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
+    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Application>, IOfficeApplication
     {
-        private IExceptionLogger exceptionLogger;
-        private IMarshalWrapper marshalWrapper;
-        private IProcessesHelper processesHelper;
-        private ZentaNor.Client.Common.Helpers.FileNameFormatTemplateHelper fileNameFormatTemplateHelper;
+        public ThisAddIn(Microsoft.Office.Tools.Factory factory, IServiceProvider serviceProvider)
+            : base(factory, serviceProvider)
+            => Globals.ThisAddIn = this;
 
         public OfficeVersions OfficeVersion => AddInHelper.GetOfficeVersion(Application.Version);
 
@@ -56,37 +53,19 @@ namespace ZentaNor.Client.ExcelAddIn
             => Application.ActiveWorkbook == null ? null : GetOfficeDocument(Application.ActiveWorkbook);
 
         private IOfficeDocument GetOfficeDocument(Workbook workbook)
-            => new ExcelDocument(workbook, exceptionLogger, processesHelper, marshalWrapper, false, fileNameFormatTemplateHelper);
+            => new ExcelDocument(workbook, ExceptionLogger, ProcessesHelper, MarshalWrapper, false, FileNameFormatTemplateHelper);
 
-        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        protected override DocumentApplicationRibbonBase CreateRibbon(IInjectionContainer container, IRegistrationsComparer registrationsComparer,
+            ISimpleInjectorRegistrationFactory registrationFactory, IDictionary<Type, Action<object>> initializationActions)
         {
-            var container = ContainerFactory.CreateContainer();
-
-            InjectionContainer.ExtensibilityContainer = container;
-            InjectionContainer.Current = container;
-            DecoratorsInjectionContainer.Current = container;
-
-            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
-            ribbon.SetCultureFromSettings();
-
-            container.BuildUp(new Dictionary<Type, Action<object>>
-            {
-                { typeof(IExceptionLogger), instance => ribbon.ExceptionLogger = exceptionLogger = (IExceptionLogger)instance },
-                { typeof(IMarshalWrapper), instance => marshalWrapper = (IMarshalWrapper)instance },
-                { typeof(IProcessesHelper), instance => processesHelper = (IProcessesHelper)instance },
-                { typeof(ZentaNor.Client.Common.Helpers.FileNameFormatTemplateHelper), instance => fileNameFormatTemplateHelper = (ZentaNor.Client.Common.Helpers.FileNameFormatTemplateHelper)instance },
-                { typeof(IOfflineModeManager), instance => ribbon.OfflineModeManager = (IOfflineModeManager)instance },
-                { typeof(IEventStream), instance => ribbon.GlobalEvents = (IEventStream)instance },
-                { typeof(ExcelAddIn), instance => ribbon.AddIn = (ExcelAddIn)instance }
-            });
-
-            ribbon.Initialize();
-
+            var ribbon = new Ribbon(this, container, registrationsComparer, registrationFactory);
+            initializationActions.Add(typeof(ExcelAddIn), instance => ribbon.AddIn = (ExcelAddIn)instance);
             return ribbon;
         }
+    }
 
-        /// <summary>Hands outside callers the add-in's COM utilities (open and save through the add-in).</summary>
-        protected override object RequestComAddInAutomationService()
-            => InjectionContainer.Current.Resolve<ZentaNor.Client.COM.Interfaces.IRenviDexAddInUtilities4>();
+    internal static class Globals
+    {
+        internal static ThisAddIn ThisAddIn { get; set; }
     }
 }

@@ -5,12 +5,9 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using ZentaNor.Client.AddIn;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Client.Common.Helpers;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Client.WordAddIn
@@ -19,20 +16,19 @@ namespace ZentaNor.Client.WordAddIn
     /// The Word add-in as Office loads it: Word asks for its ribbon, which builds the add-in's container; Word's start and end
     /// start and stop the add-in (WordAddIn). It is the add-in's Office application: Word's documents and save formats.
     /// </summary>
-    public sealed partial class ThisAddIn : IOfficeApplication
+    [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
+    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Application>, IOfficeApplication
     {
         private readonly Dictionary<string, CompareDocumentsData> comparedDocuments = new Dictionary<string, CompareDocumentsData>(StringComparer.OrdinalIgnoreCase);
 
-        private IExceptionLogger exceptionLogger;
-        private IProcessesHelper processesHelper;
-        private FileNameFormatTemplateHelper fileNameFormatTemplateHelper;
+        public ThisAddIn(Microsoft.Office.Tools.Factory factory, IServiceProvider serviceProvider)
+            : base(factory, serviceProvider)
+            => Globals.ThisAddIn = this;
 
         public static IRibbonUI RibbonUI { get; set; }
 
         /// <summary>A document can be saved as an attachment when Word made it by comparing documents of ZentaNor.</summary>
         public static bool IsSaveDocumentAsAttachmentButtonEnabled => Globals.ThisAddIn.GetCompareDataForActiveDocument() != null;
-
-        public IMarshalWrapper MarshalWrapper { get; private set; }
 
         /// <summary>The documents Word opens for the add-in's own work (the two documents of a comparison).</summary>
         public List<Document> NotTrackingDocuments { get; } = new List<Document>();
@@ -73,7 +69,7 @@ namespace ZentaNor.Client.WordAddIn
             => Application.Documents.Count == 0 ? null : GetOfficeDocument(Application.ActiveDocument);
 
         public IOfficeDocument GetOfficeDocument(Document document)
-            => new WordDocument(document, exceptionLogger, processesHelper, fileNameFormatTemplateHelper,
+            => new WordDocument(document, ExceptionLogger, ProcessesHelper, FileNameFormatTemplateHelper,
                 comparedDocuments.TryGetValue(document.FullName, out var compareDocumentsData) ? compareDocumentsData : null);
 
         public CompareDocumentsData GetCompareDataForActiveDocument()
@@ -85,36 +81,24 @@ namespace ZentaNor.Client.WordAddIn
         public void InvalidateControl(string controlId)
             => RibbonUI?.InvalidateControl(controlId);
 
-        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        protected override DocumentApplicationRibbonBase CreateRibbon(IInjectionContainer container, IRegistrationsComparer registrationsComparer,
+            ISimpleInjectorRegistrationFactory registrationFactory, IDictionary<Type, Action<object>> initializationActions)
         {
-            var container = ContainerFactory.CreateContainer();
-
-            InjectionContainer.ExtensibilityContainer = container;
-            InjectionContainer.Current = container;
-            DecoratorsInjectionContainer.Current = container;
-
-            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
-            ribbon.SetCultureFromSettings();
-
-            container.BuildUp(new Dictionary<Type, Action<object>>
-            {
-                { typeof(IExceptionLogger), instance => ribbon.ExceptionLogger = exceptionLogger = (IExceptionLogger)instance },
-                { typeof(IProcessesHelper), instance => processesHelper = (IProcessesHelper)instance },
-                { typeof(FileNameFormatTemplateHelper), instance => fileNameFormatTemplateHelper = (FileNameFormatTemplateHelper)instance },
-                { typeof(IMarshalWrapper), instance => MarshalWrapper = (IMarshalWrapper)instance },
-                { typeof(IOfflineModeManager), instance => ribbon.OfflineModeManager = (IOfflineModeManager)instance },
-                { typeof(IEventStream), instance => ribbon.GlobalEvents = (IEventStream)instance },
-                { typeof(WordAddIn), instance => ribbon.AddIn = (WordAddIn)instance }
-            });
-
-            ribbon.Initialize();
-            ribbon.SubscribeEvents();
-
+            var ribbon = new Ribbon(this, container, registrationsComparer, registrationFactory);
+            initializationActions.Add(typeof(WordAddIn), instance => ribbon.AddIn = (WordAddIn)instance);
             return ribbon;
         }
 
-        /// <summary>Hands outside callers the add-in's COM utilities (open and save through the add-in).</summary>
-        protected override object RequestComAddInAutomationService()
-            => InjectionContainer.Current.Resolve<ZentaNor.Client.COM.Interfaces.IRenviDexAddInUtilities4>();
+        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        {
+            var ribbon = base.CreateRibbonExtensibilityObject();
+            ((Ribbon)ribbon).SubscribeEvents();
+            return ribbon;
+        }
+    }
+
+    internal static class Globals
+    {
+        internal static ThisAddIn ThisAddIn { get; set; }
     }
 }

@@ -5,11 +5,9 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using ZentaNor.Client.AddIn;
 using ZentaNor.Client.Common.Contracts.Enums;
-using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
-using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
+using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 
 namespace ZentaNor.Client.PowerPointAddIn
@@ -18,10 +16,12 @@ namespace ZentaNor.Client.PowerPointAddIn
     /// The PowerPoint add-in as Office loads it: PowerPoint asks for its ribbon, which builds the add-in's container; PowerPoint's
     /// start and end start and stop the add-in (PowerPointAddIn). It is the add-in's Office application: its presentations and save formats.
     /// </summary>
-    public sealed partial class ThisAddIn : IOfficeApplication
+    [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
+    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Microsoft.Office.Interop.PowerPoint.Application>, IOfficeApplication
     {
-        private IExceptionLogger exceptionLogger;
-        private IProcessesHelper processesHelper;
+        public ThisAddIn(Microsoft.Office.Tools.Factory factory, IServiceProvider serviceProvider)
+            : base(factory, serviceProvider)
+            => Globals.ThisAddIn = this;
 
         public OfficeVersions OfficeVersion => AddInHelper.GetOfficeVersion(Application.Version);
 
@@ -53,35 +53,19 @@ namespace ZentaNor.Client.PowerPointAddIn
             => Application.Presentations.Count == 0 ? null : GetOfficeDocument(Application.ActivePresentation);
 
         private IOfficeDocument GetOfficeDocument(Microsoft.Office.Interop.PowerPoint.Presentation presentation)
-            => new PowerPointDocument(presentation, exceptionLogger, processesHelper, false);
+            => new PowerPointDocument(presentation, ExceptionLogger, ProcessesHelper, false);
 
-        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        protected override DocumentApplicationRibbonBase CreateRibbon(IInjectionContainer container, IRegistrationsComparer registrationsComparer,
+            ISimpleInjectorRegistrationFactory registrationFactory, IDictionary<Type, Action<object>> initializationActions)
         {
-            var container = ContainerFactory.CreateContainer();
-
-            InjectionContainer.ExtensibilityContainer = container;
-            InjectionContainer.Current = container;
-            DecoratorsInjectionContainer.Current = container;
-
-            var ribbon = new Ribbon(this, container, new RegistrationsComparer(), new SimpleInjectorRegistrationFactory());
-            ribbon.SetCultureFromSettings();
-
-            container.BuildUp(new Dictionary<Type, Action<object>>
-            {
-                { typeof(IExceptionLogger), instance => ribbon.ExceptionLogger = exceptionLogger = (IExceptionLogger)instance },
-                { typeof(IProcessesHelper), instance => processesHelper = (IProcessesHelper)instance },
-                { typeof(IOfflineModeManager), instance => ribbon.OfflineModeManager = (IOfflineModeManager)instance },
-                { typeof(IEventStream), instance => ribbon.GlobalEvents = (IEventStream)instance },
-                { typeof(PowerPointAddIn), instance => ribbon.AddIn = (PowerPointAddIn)instance }
-            });
-
-            ribbon.Initialize();
-
+            var ribbon = new Ribbon(this, container, registrationsComparer, registrationFactory);
+            initializationActions.Add(typeof(PowerPointAddIn), instance => ribbon.AddIn = (PowerPointAddIn)instance);
             return ribbon;
         }
+    }
 
-        /// <summary>Hands outside callers the add-in's COM utilities (open and save through the add-in).</summary>
-        protected override object RequestComAddInAutomationService()
-            => InjectionContainer.Current.Resolve<ZentaNor.Client.COM.Interfaces.IRenviDexAddInUtilities4>();
+    internal static class Globals
+    {
+        internal static ThisAddIn ThisAddIn { get; set; }
     }
 }
