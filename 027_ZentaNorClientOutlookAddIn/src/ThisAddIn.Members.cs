@@ -29,8 +29,8 @@ namespace ZentaNor.Client.OutlookAddIn
         private const string TREAT_AS_OUTGOING_PROPRTY_NAME = "NdTreatAsOutgoing";
         private const string ND_SHOULD_BE_SAVED_EMAILS_FILTER =
             "@SQL=\"http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/" + SHOULD_BE_SAVED_TO_ND_PROPERTY_NAME + "\" = 1";
-        private const string PreferencesRegistryPath = @"Software\Microsoft\Office\{0}.0\Common\Toolbars\Outlook";
-        private const string EnableSingleLineRibbonRegProperty = "EnableSingleLineRibbon";
+        internal const string PreferencesRegistryPath = @"Software\Microsoft\Office\{0}.0\Common\Toolbars\Outlook";
+        internal const string EnableSingleLineRibbonRegProperty = "EnableSingleLineRibbon";
 
         private static readonly List<OutlookExplorer> windows = new List<OutlookExplorer>();
         private static readonly SemaphoreSlim windowsSemaphore = new SemaphoreSlim(1, 1);

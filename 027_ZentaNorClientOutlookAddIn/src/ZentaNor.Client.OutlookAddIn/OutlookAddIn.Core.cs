@@ -11,7 +11,6 @@ using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
 using RetainProfileAttributeMode = ZentaNor.Client.Common.Contracts.Infrastructure.RetainProfileAttributeMode;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
-using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.IoC.Interfaces;
 
 namespace ZentaNor.Client.OutlookAddIn
@@ -23,12 +22,10 @@ namespace ZentaNor.Client.OutlookAddIn
     public partial class OutlookAddIn : OfficeAddInBase
     {
         private const string DOCUMENT_TYPE_FILTER_TITLE_FORMAT = "{0} (*.{1})";
-        private const int MaxConcurrentDownloads = 2;
 
         private readonly IInjectionContainer container;
         private readonly IEchoingServiceAdapter adapter;
         private readonly INdFileExplorerAdapter ndFileExplorerAdapter;
-        private readonly ICabinetManagementAdapter cabinetManagementAdapter;
         private readonly IEventStream globalEvents;
         private readonly IMarshalWrapper marshalWrapper;
         private readonly IEmailHelper emailHelper;
@@ -41,7 +38,6 @@ namespace ZentaNor.Client.OutlookAddIn
         private readonly IFilingPropertiesSetter filingPropertiesSetter;
         private readonly IDocumentLinkingHelper documentLinkingHelper;
         private readonly IFileNameValidator fileNameValidator;
-        private readonly ViewModelFactory viewModelFactory;
         private readonly IScheduler asyncScheduler;
         private readonly DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult> downloadAttachWorker;
 
@@ -62,7 +58,6 @@ namespace ZentaNor.Client.OutlookAddIn
             IPlatformConnectionStateProvider platformConnectionStateProvider,
             IInjectionContainer container,
             INdFileExplorerAdapter ndFileExplorerAdapter,
-            ICabinetManagementAdapter cabinetManagementAdapter,
             IMarshalWrapper marshalWrapper,
             IEmailHelper emailHelper,
             IOutlookDataHelper outlookDataHelper,
@@ -74,7 +69,6 @@ namespace ZentaNor.Client.OutlookAddIn
             IFilingPropertiesSetter filingPropertiesSetter,
             IDocumentLinkingHelper documentLinkingHelper,
             IFileNameValidator fileNameValidator,
-            ViewModelFactory viewModelFactory,
             IScheduler asyncScheduler,
             DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult> downloadAttachWorker)
             : base(officeApplication, adapter, exceptionLogger, messageProvider, dialogFactory, notificationAdapter, offlineModeManager, globalEvents,
@@ -83,7 +77,6 @@ namespace ZentaNor.Client.OutlookAddIn
             this.container = container;
             this.adapter = adapter;
             this.ndFileExplorerAdapter = ndFileExplorerAdapter;
-            this.cabinetManagementAdapter = cabinetManagementAdapter;
             this.globalEvents = globalEvents;
             this.marshalWrapper = marshalWrapper;
             this.emailHelper = emailHelper;
@@ -96,7 +89,6 @@ namespace ZentaNor.Client.OutlookAddIn
             this.filingPropertiesSetter = filingPropertiesSetter;
             this.documentLinkingHelper = documentLinkingHelper;
             this.fileNameValidator = fileNameValidator;
-            this.viewModelFactory = viewModelFactory;
             this.asyncScheduler = asyncScheduler;
             this.downloadAttachWorker = downloadAttachWorker;
             RetainProfileAttributesMode = new Lazy<RetainProfileAttributeMode>(adapter.GetRetainProfileAttributesMode);

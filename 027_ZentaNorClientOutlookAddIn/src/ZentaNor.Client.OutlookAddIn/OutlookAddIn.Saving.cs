@@ -42,12 +42,6 @@ namespace ZentaNor.Client.OutlookAddIn
         private ConcurrentDictionary<string, Task> saveProcesses = new ConcurrentDictionary<string, Task>();
         private List<int> attachedElementsStartingFromPdf = new List<int>();
 
-        /// <summary>Whether the client's settings show the extended Outlook features (read at startup).</summary>
-        public bool ShowExtOutlookFeatures => showExtOutlookFeatures;
-
-        /// <summary>Whether the client's settings let the add-in update Outlook's folder views (read at startup).</summary>
-        public bool AllowFolderViewUpdate => allowFolderViewUpdate;
-
         /// <summary>Saves the items selected in an explorer, or the item of an inspector (the ribbon's context), through the save dialog.</summary>
         public void SaveItems(object context)
         {
@@ -202,9 +196,6 @@ namespace ZentaNor.Client.OutlookAddIn
                 }
             }
         }
-
-        /// <summary>Whether the Outlook item is being saved now.</summary>
-        public bool IsItemInSaveProcess(string entryId) => !string.IsNullOrEmpty(entryId) && itemsInSaveProcess.ContainsKey(entryId);
 
         private void DisposeOutlookDocumentsWithAttachments(IDictionary<IDocument, IList<IDocument>> outlookItemsWithAttachments)
         {

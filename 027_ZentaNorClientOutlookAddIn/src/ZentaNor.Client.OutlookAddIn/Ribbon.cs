@@ -25,8 +25,6 @@ namespace ZentaNor.Client.OutlookAddIn
         // ThisAddIn marks an e-mail it sends again itself (one left in the outbox) so that it is not asked about again.
         private const string SHOULDNT_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY = "shouldntOpenSendAndFile";
         private const string RibbonResourceNameFormat = "ZentaNor.Client.OutlookAddIn.Ribbon.{0}.xml";
-        private const string PreferencesRegistryPath = @"Software\Microsoft\Office\{0}.0\Common\Toolbars\Outlook";
-        private const string EnableSingleLineRibbonRegProperty = "EnableSingleLineRibbon";
 
         private readonly ThisAddIn thisAddIn;
         private bool isClassicRibbonView = true;
@@ -72,7 +70,7 @@ namespace ZentaNor.Client.OutlookAddIn
         public void InitializeOutlookRibbonSettings()
         {
             var singleLineRibbon = injectionContainerWrapper.Resolve<IRegistryAdapter>().GetValue<int?>(RegistryHive.CurrentUser,
-                string.Format(PreferencesRegistryPath, (int)thisAddIn.OfficeVersion), EnableSingleLineRibbonRegProperty, false);
+                string.Format(ThisAddIn.PreferencesRegistryPath, (int)thisAddIn.OfficeVersion), ThisAddIn.EnableSingleLineRibbonRegProperty, false);
             isClassicRibbonView = !singleLineRibbon.HasValue || singleLineRibbon.Value == 0;
         }
 

@@ -127,10 +127,10 @@ namespace ZentaNor.Tests.Outlook
             addIn = new OutlookAddIn(thisAddIn, adapter.Object, exceptionLogger, null, null, notificationAdapter.Object, Mock.Of<IOfflineModeManager>(),
                 globalEvents, Mock.Of<IProcessesHelper>(), Mock.Of<IInternetConnectionAdapter>(), taskFactoryHelper, Mock.Of<IEnvironmentHelper>(),
                 Mock.Of<ISplunkEventsPublisher>(), Mock.Of<IPlatformConnectionStateProvider>(), container.Object, ndFileExplorerAdapter.Object,
-                Mock.Of<ICabinetManagementAdapter>(), Mock.Of<IMarshalWrapper>(), emailHelper.Object, Mock.Of<IOutlookDataHelper>(),
+                Mock.Of<IMarshalWrapper>(), emailHelper.Object, Mock.Of<IOutlookDataHelper>(),
                 Mock.Of<IEmailAddressValidationHelper>(), ribbonControls.Object, Mock.Of<IEmailAttachmentsRegistrationHelper>(),
                 Mock.Of<IEmailAttachmentHelper>(), Mock.Of<IEmailLinksPlacer>(), filingPropertiesSetter.Object, documentLinkingHelper.Object,
-                Mock.Of<IFileNameValidator>(), null, Scheduler.Immediate,
+                Mock.Of<IFileNameValidator>(), Scheduler.Immediate,
                 new DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>(
                     Mock.Of<IObtainDocumentAdapter<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>>(), exceptionLogger));
         }
@@ -146,7 +146,7 @@ namespace ZentaNor.Tests.Outlook
 
             Assert.Empty(loggedErrors);
             Assert.True(thisAddIn.IsAddInInitialized());
-            Assert.True(addIn.ShowExtOutlookFeatures);
+            adapter.Verify(a => a.GetShowExtOutlookFeatures());
             notificationAdapter.Verify(n => n.Subscribe());
             ribbonControls.Verify(r => r.InvalidateMainRibbon());
             ribbonControls.Verify(r => r.InvalidateSendAndFileGroup());
