@@ -240,7 +240,6 @@ namespace Microsoft.Office.Interop.Outlook
 	/// <summary>Outlook's open explorers; a new one is announced.</summary>
 	public interface Explorers : IEnumerable
 	{
-		int Count { get; }
 		event ExplorersEvents_NewExplorerEventHandler NewExplorer;
 	}
 
@@ -249,7 +248,6 @@ namespace Microsoft.Office.Interop.Outlook
 	/// <summary>Outlook's open inspectors; a new one is announced.</summary>
 	public interface Inspectors : IEnumerable
 	{
-		int Count { get; }
 		event InspectorsEvents_NewInspectorEventHandler NewInspector;
 	}
 
@@ -385,14 +383,12 @@ namespace Microsoft.Office.Interop.Outlook
 
 		private class ExplorersClass : Explorers
 		{
-			public int Count => 0;
 			public event ExplorersEvents_NewExplorerEventHandler NewExplorer { add { } remove { } }
 			public IEnumerator GetEnumerator() => Array.Empty<Explorer>().GetEnumerator();
 		}
 
 		private class InspectorsClass : Inspectors
 		{
-			public int Count => 0;
 			public event InspectorsEvents_NewInspectorEventHandler NewInspector { add { } remove { } }
 			public IEnumerator GetEnumerator() => Array.Empty<Inspector>().GetEnumerator();
 		}
