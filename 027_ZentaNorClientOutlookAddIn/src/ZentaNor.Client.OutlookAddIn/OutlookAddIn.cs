@@ -277,7 +277,7 @@ namespace ZentaNor.Client.OutlookAddIn
             if (model.SelectedAttachments != null)
             {
                 foreach (var description in model.SelectedAttachments.Select(attachInfo =>
-                    new DownloadDocumentToAttachRequest(new StorageItemVersionInfo(attachInfo.StorageItem), attachInfo)
+                    new DownloadDocumentToAttachRequest(null, attachInfo)
                     {
                         Owners = { attachmentsContainer },
                         EmailNdAttachmentMetaData = GetEmailNdAttachmentMetaDataForDocument(new StorageItemVersionInfo(attachInfo.StorageItem), model.DocumentsLocation)
