@@ -153,7 +153,7 @@ namespace Microsoft.Office.Interop.Word
 	public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
 	public enum WdSaveFormat
 	{
-		wdFormatDocument = 0, wdFormatTemplate = 1, wdFormatText = 2, wdFormatRTF = 6, wdFormatXMLDocument = 12, wdFormatXMLDocumentMacroEnabled = 13,
+		wdFormatDocument = 0, wdFormatTemplate = 1, wdFormatRTF = 6, wdFormatXMLDocument = 12, wdFormatXMLDocumentMacroEnabled = 13,
 		wdFormatXMLTemplate = 14, wdFormatXMLTemplateMacroEnabled = 15, wdFormatPDF = 17, wdFormatOpenDocumentText = 23
 	}
 }
