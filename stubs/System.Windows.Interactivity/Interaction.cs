@@ -1,9 +1,13 @@
 // Stand-in for Blend's System.Windows.Interactivity: behaviors and triggers attached to elements through Interaction.
 // A behavior added to an element's collection is attached to it (OnAttached) and detached when removed (OnDetaching); a
-// trigger passes its invocation on to its actions.
+// trigger passes its invocation on to its actions. The collections are freezables held by their element, so that the
+// bindings of their items (an InvokeCommandAction's Command) see the element's DataContext.
 using System;
-using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Reflection;
 using System.Windows;
+using System.Windows.Input;
+using System.Windows.Markup;
 
 namespace System.Windows.Interactivity
 {
@@ -65,9 +69,17 @@ namespace System.Windows.Interactivity
         protected new T AssociatedObject => (T)base.AssociatedObject;
     }
 
+    public sealed class TriggerActionCollection : AttachedCollection<TriggerAction> { }
+
+    [ContentProperty("Actions")]
     public abstract class TriggerBase : AttachedObject
     {
-        public AttachedCollection<TriggerAction> Actions { get; } = new AttachedCollection<TriggerAction>();
+        private static readonly DependencyProperty ActionsProperty =
+            DependencyProperty.Register("ShadowActions", typeof(TriggerActionCollection), typeof(TriggerBase));
+
+        protected TriggerBase() => SetValue(ActionsProperty, new TriggerActionCollection());
+
+        public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
 
         protected override void OnAttached() => Actions.AttachTo(((IAttachedObject)this).AssociatedObject);
 
@@ -80,9 +92,11 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>Objects attached to one element: each item is attached to it while it is in the collection.</summary>
-    public class AttachedCollection<T> : Collection<T> where T : AttachedObject
+    public class AttachedCollection<T> : FreezableCollection<T> where T : AttachedObject
     {
         private DependencyObject owner;
+
+        public AttachedCollection() => ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
 
         internal void AttachTo(DependencyObject newOwner)
         {
@@ -91,16 +105,72 @@ namespace System.Windows.Interactivity
             foreach (var item in this) if (owner != null) item.Attach(owner);
         }
 
-        protected override void InsertItem(int index, T item)
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            base.InsertItem(index, item);
-            if (owner != null) item.Attach(owner);
+            if (owner == null) return;
+            if (e.OldItems != null) foreach (T item in e.OldItems) item.Detach();
+            if (e.NewItems != null) foreach (T item in e.NewItems) item.Attach(owner);
         }
 
-        protected override void RemoveItem(int index)
+        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+    }
+
+    /// <summary>Invokes its actions, with the event's arguments, each time its element raises the event named.</summary>
+    public class EventTrigger : TriggerBase
+    {
+        private Delegate handler;
+
+        public EventTrigger() { }
+
+        public EventTrigger(string eventName) => EventName = eventName;
+
+        public string EventName { get; set; } = "Loaded";
+
+        protected override void OnAttached()
         {
-            if (owner != null) this[index].Detach();
-            base.RemoveItem(index);
+            base.OnAttached();
+            var element = ((IAttachedObject)this).AssociatedObject;
+            var eventInfo = element.GetType().GetEvent(EventName)
+                ?? throw new ArgumentException($"{element.GetType().Name} has no event {EventName}.");
+            handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this,
+                typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance));
+            eventInfo.AddEventHandler(element, handler);
+        }
+
+        protected override void OnDetaching()
+        {
+            var element = ((IAttachedObject)this).AssociatedObject;
+            element.GetType().GetEvent(EventName).RemoveEventHandler(element, handler);
+            base.OnDetaching();
+        }
+
+        private void OnEvent(object sender, EventArgs eventArgs) => InvokeActions(eventArgs);
+    }
+
+    /// <summary>Executes its command with its parameter, where the command can execute.</summary>
+    public sealed class InvokeCommandAction : TriggerAction<DependencyObject>
+    {
+        public static readonly DependencyProperty CommandProperty =
+            DependencyProperty.Register("Command", typeof(ICommand), typeof(InvokeCommandAction));
+
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(InvokeCommandAction));
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        protected override void Invoke(object parameter)
+        {
+            if (Command != null && Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
         }
     }
 
