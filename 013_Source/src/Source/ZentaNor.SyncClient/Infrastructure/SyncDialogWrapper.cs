@@ -7,11 +7,13 @@ namespace ZentaNor.SyncClient.Infrastructure
 {
     /// <summary>
     /// Shows one of ndSync's windows for a view model: the view model becomes the window's data context, and a dialog
-    /// view model gets the command that closes the window.
+    /// view model gets the command that closes the window; a modal window closed with <c>true</c> or <c>false</c> gives
+    /// that as its dialog result.
     /// </summary>
     public class SyncDialogWrapper<T> where T : Window
     {
         private readonly T window;
+        private bool isShownAsDialog;
 
         public SyncDialogWrapper(T window)
         {
@@ -21,6 +23,7 @@ namespace ZentaNor.SyncClient.Infrastructure
         public bool? ShowDialog(object viewModel)
         {
             Prepare(viewModel);
+            isShownAsDialog = true;
             return window.ShowDialog();
         }
 
@@ -38,9 +41,23 @@ namespace ZentaNor.SyncClient.Infrastructure
             if (viewModel is IDialogViewModel dialogViewModel)
             {
                 var closeDialogCommand = ReactiveCommand.Create();
-                closeDialogCommand.Subscribe(_ => window.Close());
+                closeDialogCommand.Subscribe(result =>
+                {
+                    if (isShownAsDialog && result is bool dialogResult)
+                    {
+                        window.DialogResult = dialogResult;
+                    }
+                    else
+                    {
+                        window.Close();
+                    }
+                });
                 dialogViewModel.CloseDialogCommand = closeDialogCommand;
-                window.Closed += (sender, args) => dialogViewModel.IsForceClosed = true;
+                window.Closed += (sender, args) =>
+                {
+                    isShownAsDialog = false;
+                    dialogViewModel.IsForceClosed = true;
+                };
             }
         }
     }
