@@ -7,12 +7,15 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using ZentaNor.LDService.Common.Helpers;
 using ZentaNor.LDService.InstallerUI.Helpers;
 using ZentaNor.LDService.InstallerUI.ViewModels;
+using ZentaNor.LDService.Persistence;
 
 namespace ZentaNor.LDService.InstallerUI
 {
     /// <summary>
-    /// The wizard's flow: its pages in order, each validated before the next one; after the last one the bundle is
-    /// planned and applied, then the service's settings are stored and the installer closes with the bundle's result.
+    /// The wizard's flow: its pages in order, each validated before the next one; once the database is chosen, the
+    /// service's settings stored in it are handed to the pages (a new database leaves the pages' defaults); after the
+    /// last page the bundle is planned and applied, then the service's settings are stored and the installer closes
+    /// with the bundle's result.
     /// </summary>
     public class InstallerWindowViewModel : PropertyNotifyBase
     {
@@ -108,6 +111,19 @@ namespace ZentaNor.LDService.InstallerUI
                 return;
             }
 
+            if (CurrentPage == DatabaseConnection)
+            {
+                try
+                {
+                    await Task.Run(LoadConfiguration);
+                }
+                catch (Exception e)
+                {
+                    CurrentPage.ShowAndLogError(e, "The service settings could not be read.");
+                    return;
+                }
+            }
+
             if (PageIndex < Pages.Count - 1)
             {
                 PageIndex++;
@@ -116,6 +132,24 @@ namespace ZentaNor.LDService.InstallerUI
 
             IsBusy = true;
             model.Engine.Plan(model.Command.Action == LaunchAction.Unknown ? LaunchAction.Install : model.Command.Action);
+        }
+
+        private void LoadConfiguration()
+        {
+            var settingsManager = new ServiceSettingsManager();
+            var dashboardUri = settingsManager.GetDashboardUri();
+            var smtp = MigrationHelper.UpdateSmtpModelTo17(settingsManager.GetSmtp());
+
+            StorageLocation.SetStorageLocation(settingsManager.GetStorageLocation());
+            DashboardPort.Port = dashboardUri != null ? DashboardUriHelper.GetDashboarPort(dashboardUri) : Model.DefaultDashboardPort;
+            Smtp.EmailNotificationsEnabled = settingsManager.GetIsEmailNotificationsEnabled();
+            if (smtp != null)
+            {
+                Smtp.SetSmtpModel(smtp);
+            }
+
+            GlobalFiltering.SetFilterModel(settingsManager.GetGlobalFilter());
+            ProxySettings.SetProxyModel(settingsManager.GetProxySettings());
         }
 
         private void OnPlanComplete(int status)
