@@ -166,6 +166,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
             BackToInitialScreenCommand = ReactiveCommand.Create();
             BackToInitialScreenCommand.SubscribeSafe(_ => SwitchDocumentImportModeUI(), exceptionLogger).DisposeWith(this);
+
+            BackToSessionsQueueCommand = ReactiveCommand.Create();
+            BackToSessionsQueueCommand.SubscribeSafe(_ => ViewState = DocumentImportViewState.QueuedSessionsReport, exceptionLogger).DisposeWith(this);
             
             DocumentImportQueuedSessionsScreenViewModel.CreateNewSessionCommand.SubscribeSafe(OnCreateNewSession, exceptionLogger).DisposeWith(this);
             DocumentImportQueuedSessionsScreenViewModel.ViewSessionResultCommand.SubscribeSafe(OnViewSessionResult, exceptionLogger).DisposeWith(this);
