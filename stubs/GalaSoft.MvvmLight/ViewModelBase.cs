@@ -1,10 +1,14 @@
-// Stand-in for MVVM Light (GalaSoft.MvvmLight): the view-model base with its property-change helpers. The views also import
-// GalaSoft.MvvmLight.Command and GalaSoft.MvvmLight.Messaging, of which they use no type.
+// Stand-in for MVVM Light (GalaSoft.MvvmLight): the view-model base with its property-change helpers, and EventToCommand,
+// which runs a view model's command from an element's event with the event's arguments (the login form's web view events).
+// The views also import GalaSoft.MvvmLight.Messaging, of which they use no type.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interactivity;
 
 namespace GalaSoft.MvvmLight
 {
@@ -35,7 +39,36 @@ namespace GalaSoft.MvvmLight
 
 namespace GalaSoft.MvvmLight.Command
 {
-    internal static class NamespaceOfTheCommands { }
+    /// <summary>Executes its command when its trigger fires: with its parameter, or with the event's arguments where
+    /// PassEventArgsToCommand is set and no parameter is given.</summary>
+    public class EventToCommand : TriggerAction<DependencyObject>
+    {
+        public static readonly DependencyProperty CommandProperty =
+            DependencyProperty.Register("Command", typeof(ICommand), typeof(EventToCommand));
+
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(EventToCommand));
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public bool PassEventArgsToCommand { get; set; }
+
+        protected override void Invoke(object parameter)
+        {
+            var commandParameter = CommandParameter ?? (PassEventArgsToCommand ? parameter : null);
+            if (Command != null && Command.CanExecute(commandParameter)) Command.Execute(commandParameter);
+        }
+    }
 }
 
 namespace GalaSoft.MvvmLight.Messaging
