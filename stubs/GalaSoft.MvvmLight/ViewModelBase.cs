@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using System.Windows;
-using System.Windows.Input;
 using System.Windows.Interactivity;
 
 namespace GalaSoft.MvvmLight
@@ -41,26 +39,8 @@ namespace GalaSoft.MvvmLight.Command
 {
     /// <summary>Executes its command when its trigger fires: with its parameter, or with the event's arguments where
     /// PassEventArgsToCommand is set and no parameter is given.</summary>
-    public class EventToCommand : TriggerAction<DependencyObject>
+    public class EventToCommand : InvokeCommandAction
     {
-        public static readonly DependencyProperty CommandProperty =
-            DependencyProperty.Register("Command", typeof(ICommand), typeof(EventToCommand));
-
-        public static readonly DependencyProperty CommandParameterProperty =
-            DependencyProperty.Register("CommandParameter", typeof(object), typeof(EventToCommand));
-
-        public ICommand Command
-        {
-            get => (ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
-        }
-
         public bool PassEventArgsToCommand { get; set; }
 
         protected override void Invoke(object parameter)
