@@ -26,7 +26,7 @@ using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEve
 
 namespace ZentaNor.Client.Presentation.ViewModels {
     public abstract class BaseRepositoryBrowserViewModel : ViewModelReactiveObject {
-        private const string ADVANCED_SEARCH_ICON_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/AdvancedSearchIcon.png";
+        private const string ADVANCED_SEARCH_ICON_URI = "pack://application:,,,/ZentaNor;component/Images/AdvancedSearchIcon.png";
         private readonly IExceptionLogger exceptionLogger;
         private readonly IMessageProvider messageProvider;
         private readonly ViewModelFactory viewModelFactory;

@@ -340,7 +340,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var viewModel = container.Resolve<DirectoryContentIsNotAvailableDialogViewModel>(null);
             viewModel.BuildPanelContent(
                 Resources.NoWorkspaceMessage,
-                "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png",
+                "pack://application:,,,/ZentaNor;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png",
                 grantAccessRequestInfo);
             dialogFactory.ShowDialog<DirectoryContentIsNotAvailableDialog>(viewModel, false);
         }

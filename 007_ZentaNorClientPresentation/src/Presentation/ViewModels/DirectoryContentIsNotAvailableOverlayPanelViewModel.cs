@@ -13,7 +13,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
     public class DirectoryContentIsNotAvailableOverlayPanelViewModel : ViewModelReactiveObject
     {
-        private const string SAERCH_IMAGE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/DirectoryContentIsNotAvailableImages/NoPaperDocumentPreview.png";
+        private const string SAERCH_IMAGE = "pack://application:,,,/ZentaNor;component/Images/DirectoryContentIsNotAvailableImages/NoPaperDocumentPreview.png";
         private BitmapSource messageImage;
         private string messageText;
         private string grantAccessRequestLink;

@@ -12,7 +12,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 	/// </summary>
 	public class InvalidActiveXVersionMessageWindowViewModel
 	{
-		private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Warning48.png";
+		private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor;component/Images/Warning48.png";
 		private const string DOWNLOAD_URI_FORMAT = "https://{0}/neWeb2/apps/newebcl.msi";
 
 		private readonly string downloadUrl;

@@ -29,13 +29,13 @@ namespace ZentaNor.Client.Presentation.ViewModels
         private const string PropertyName = nameof(Name);
 
         private const string MsgIconUri =
-            "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/msg.gif";
+            "pack://application:,,,/ZentaNor;component/Images/16x16/msg.gif";
 
         private const string MessageTextIconUri =
-            "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/eml.gif";
+            "pack://application:,,,/ZentaNor;component/Images/16x16/eml.gif";
 
         private const string AttachmentIconUri =
-            "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/attachment.gif";
+            "pack://application:,,,/ZentaNor;component/Images/16x16/attachment.gif";
 
         #endregion Constants
 

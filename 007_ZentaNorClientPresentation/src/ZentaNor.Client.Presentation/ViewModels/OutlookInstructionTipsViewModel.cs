@@ -11,9 +11,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
     {
         private readonly static List<string> instractionTipsSources = new List<string>()
         {
-            "/ZentaNor.Client.Presentation;component/Images/InstructionTips/OutlookStep1.jpg",
-            "/ZentaNor.Client.Presentation;component/Images/InstructionTips/OutlookStep2.png",
-            "/ZentaNor.Client.Presentation;component/Images/InstructionTips/OutlookStep3.jpg"
+            "/ZentaNor;component/Images/InstructionTips/OutlookStep1.jpg",
+            "/ZentaNor;component/Images/InstructionTips/OutlookStep2.png",
+            "/ZentaNor;component/Images/InstructionTips/OutlookStep3.jpg"
         };
         private int currentIndex;
         private bool isCheckedDoNotShowTips;

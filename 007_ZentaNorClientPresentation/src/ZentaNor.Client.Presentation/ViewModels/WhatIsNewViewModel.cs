@@ -14,10 +14,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
     {
         private static readonly List<string> imagesSources = new List<string>
             {
-                "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/WhatIsNew/1.png",
-                "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/WhatIsNew/2.png",
-                "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/WhatIsNew/3.png",
-                "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/WhatIsNew/4.png"
+                "pack://application:,,,/ZentaNor;component/Images/WhatIsNew/1.png",
+                "pack://application:,,,/ZentaNor;component/Images/WhatIsNew/2.png",
+                "pack://application:,,,/ZentaNor;component/Images/WhatIsNew/3.png",
+                "pack://application:,,,/ZentaNor;component/Images/WhatIsNew/4.png"
             };
 
         public WhatIsNewViewModel()

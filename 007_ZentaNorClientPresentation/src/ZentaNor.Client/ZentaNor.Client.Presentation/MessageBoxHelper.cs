@@ -12,7 +12,7 @@ namespace ZentaNor.Client.Presentation
     public class MessageBoxHelper : IMessageBoxHelper
     {
         private static Style defaultStyle;
-        private const string MESSAGE_BOX_GENERIC_STYLE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Themes/Generic.xaml";
+        private const string MESSAGE_BOX_GENERIC_STYLE = "pack://application:,,,/ZentaNor;component/Themes/Generic.xaml";
         private const string MESSAGE_BOX_GENERIC_STYLE_KEY = "XceedWpfToolkitMessageBoxWithNdLogo";
         private const string URI_SCHEME_PACK = "pack";
 

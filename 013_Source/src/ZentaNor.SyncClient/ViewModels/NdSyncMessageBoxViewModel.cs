@@ -66,10 +66,10 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private static readonly Dictionary<MessageBoxImage, string> ImageUris = new Dictionary<MessageBoxImage, string>
         {
-            [MessageBoxImage.Hand] = "pack://application:,,,/ZentaNor.SyncClient;component/Images/MessageBoxImages/Error48.png",
-            [MessageBoxImage.Asterisk] = "pack://application:,,,/ZentaNor.SyncClient;component/Images/MessageBoxImages/Information48.png",
-            [MessageBoxImage.Question] = "pack://application:,,,/ZentaNor.SyncClient;component/Images/MessageBoxImages/Question48.png",
-            [MessageBoxImage.Exclamation] = "pack://application:,,,/ZentaNor.SyncClient;component/Images/MessageBoxImages/Warning48.png"
+            [MessageBoxImage.Hand] = "pack://application:,,,/ZentaNor;component/Images/MessageBoxImages/Error48.png",
+            [MessageBoxImage.Asterisk] = "pack://application:,,,/ZentaNor;component/Images/MessageBoxImages/Information48.png",
+            [MessageBoxImage.Question] = "pack://application:,,,/ZentaNor;component/Images/MessageBoxImages/Question48.png",
+            [MessageBoxImage.Exclamation] = "pack://application:,,,/ZentaNor;component/Images/MessageBoxImages/Warning48.png"
         };
 
         public string MessageCaption { get; set; }

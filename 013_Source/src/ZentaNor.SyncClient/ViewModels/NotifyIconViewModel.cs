@@ -144,27 +144,27 @@ namespace ZentaNor.SyncClient.ViewModels
         }
 
         private static void InitializeIconsUris() => iconsUris = new Dictionary<string, string> {
-            { SyncPausedIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/Pause.ico" },
-            { SyncSuspendedIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/Sync suspended.ico" },
-            { SyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/NDSync.ico" },
-            { NoInternetConnectionIconKet, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/NDSyncTransparent.ico" },
-            { NoLoggedInUserIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/NDSyncTransparent.ico" },
-            { TrackingLocalChangesIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/Tracking local changes.ico" },
-            { Animation1stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_22.ico" },
-            { Animation2stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_45.ico" },
-            { Animation3stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_67.ico" },
-            { Animation4stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_90.ico" },
-            { Animation5stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_112.ico" },
-            { Animation6stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_135.ico" },
-            { Animation7stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_157.ico" },
-            { Animation8stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_180.ico" },
-            { Animation9stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_202.ico" },
-            { Animation10stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_225.ico" },
-            { Animation11stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_247.ico" },
-            { Animation12stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_270.ico" },
-            { Animation13stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_292.ico" },
-            { Animation14stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_315.ico" },
-            { Animation15stSyncIconKey, "pack://application:,,,/ZentaNor.SyncClient;component/Icons/ndsync_337.ico" }
+            { SyncPausedIconKey, "pack://application:,,,/ZentaNor;component/Icons/Pause.ico" },
+            { SyncSuspendedIconKey, "pack://application:,,,/ZentaNor;component/Icons/Sync suspended.ico" },
+            { SyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/NDSync.ico" },
+            { NoInternetConnectionIconKet, "pack://application:,,,/ZentaNor;component/Icons/NDSyncTransparent.ico" },
+            { NoLoggedInUserIconKey, "pack://application:,,,/ZentaNor;component/Icons/NDSyncTransparent.ico" },
+            { TrackingLocalChangesIconKey, "pack://application:,,,/ZentaNor;component/Icons/Tracking local changes.ico" },
+            { Animation1stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_22.ico" },
+            { Animation2stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_45.ico" },
+            { Animation3stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_67.ico" },
+            { Animation4stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_90.ico" },
+            { Animation5stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_112.ico" },
+            { Animation6stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_135.ico" },
+            { Animation7stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_157.ico" },
+            { Animation8stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_180.ico" },
+            { Animation9stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_202.ico" },
+            { Animation10stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_225.ico" },
+            { Animation11stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_247.ico" },
+            { Animation12stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_270.ico" },
+            { Animation13stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_292.ico" },
+            { Animation14stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_315.ico" },
+            { Animation15stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_337.ico" }
         };
 
         private static void InitializeSyncIconAnimationKeys() => syncIconAnimationKeys = new List<string> {

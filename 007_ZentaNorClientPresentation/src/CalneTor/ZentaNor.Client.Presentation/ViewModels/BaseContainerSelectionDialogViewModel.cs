@@ -1122,7 +1122,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 {
                     var viewModel = this.container.Resolve<DirectoryContentIsNotAvailableDialogViewModel>();
                     viewModel.BuildPanelContent(Resources.SearchNoLocationMessage,
-                        "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png",
+                        "pack://application:,,,/ZentaNor;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png",
                         this.SearchViewModel.GetSearchId(searchItemViewModel));
                     DialogFactory.ShowDialog<DirectoryContentIsNotAvailableDialog>(viewModel, false);
                 });

@@ -18,7 +18,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
     public class DocumentErrorMessageViewModel : DialogReactiveObject
     {
-        private const string NOTIFICATION_STATUS_ERROR_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Error48.png";
+        private const string NOTIFICATION_STATUS_ERROR_URI = "pack://application:,,,/ZentaNor;component/Images/Error48.png";
         private const string SELECT_FILE_CMD_FORMAT = "/e, /select, \"{0}\"";
         private const string IE_PROCESS_NAME = "iexplore.exe";
         private const int PERMISSIBLE_FILE_NAME_LENGTH = 465;

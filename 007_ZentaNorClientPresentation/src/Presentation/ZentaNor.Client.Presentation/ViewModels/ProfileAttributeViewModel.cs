@@ -37,7 +37,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
     {
         #region Private constants
 
-        private const string DELETE_BUTTON_IMAGE = @"pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/close_folder.png";
+        private const string DELETE_BUTTON_IMAGE = @"pack://application:,,,/ZentaNor;component/Images/16x16/close_folder.png";
 
         private const string PROFILE_ATTRIBUTE_AUTOMATION_ID_FORMAT = "ProfileAttribute Id:{0}; Name:{1}";
 

@@ -12,13 +12,13 @@ namespace ZentaNor.Client.Presentation.ViewModels
     {
         private static readonly Lazy<BitmapImage> messageIcon = new Lazy<BitmapImage>(() =>
         {
-            var messageIcon = new BitmapImage(new Uri("pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Warning48.png"));
+            var messageIcon = new BitmapImage(new Uri("pack://application:,,,/ZentaNor;component/Images/Warning48.png"));
             messageIcon.Freeze();
 
             return messageIcon;
         });
         
-        private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor.Client.Presentation;" +
+        private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor;" +
                                                                    "component/Images/Warning48.png";
         
         public SuspendLoginMessageViewModel()

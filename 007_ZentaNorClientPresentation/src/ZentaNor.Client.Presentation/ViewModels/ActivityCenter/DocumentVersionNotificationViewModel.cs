@@ -23,7 +23,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 {
     public class DocumentVersionNotificationViewModel : DocumentVersionListItemViewModel
     {
-        private const string UPLOAD_FAIL_IMAGE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/error_sign.jpg";
+        private const string UPLOAD_FAIL_IMAGE = "pack://application:,,,/ZentaNor;component/Images/error_sign.jpg";
 
         private readonly IDialogFactory dialogFactory;
         private readonly IExceptionLogger exceptionLogger;

@@ -7,9 +7,9 @@ namespace ZentaNor.Client.Presentation.Tools
 {
     public class DocumentStateImageProvider : IDocumentStateImageProvider
     {
-        private const string SELF_CHECKED_OUT_URI = @"pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/selfcheckedout.png";
-        private const string CHECKED_OUT_URI = @"pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/checkedout.png";
-        private const string DOCUMENT_LOCKED_URI  = @"pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/lockDocument.png";
+        private const string SELF_CHECKED_OUT_URI = @"pack://application:,,,/ZentaNor;component/Images/16x16/selfcheckedout.png";
+        private const string CHECKED_OUT_URI = @"pack://application:,,,/ZentaNor;component/Images/16x16/checkedout.png";
+        private const string DOCUMENT_LOCKED_URI  = @"pack://application:,,,/ZentaNor;component/Images/16x16/lockDocument.png";
 
         private readonly ConcurrentDictionary<string, BitmapSource> cache = new ConcurrentDictionary<string, BitmapSource>();
 

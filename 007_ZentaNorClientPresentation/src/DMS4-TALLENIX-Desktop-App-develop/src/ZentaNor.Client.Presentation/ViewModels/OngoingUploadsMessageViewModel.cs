@@ -5,7 +5,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
     public class OngoingUploadsMessageViewModel : DialogReactiveObject
     {
-        private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Warning48.png";
+        private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor;component/Images/Warning48.png";
         
         public OngoingUploadsMessageViewModel(bool isTopMostWindow, string customMessage = null)
         {

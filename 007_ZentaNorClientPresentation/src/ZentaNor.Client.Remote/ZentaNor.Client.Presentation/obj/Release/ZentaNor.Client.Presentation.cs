@@ -376,7 +376,7 @@ namespace ZentaNor.Client.Presentation {
         
         private const string EmptyLineWithSpace = " ";
         
-        private const string IconSourcePath = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/favicon.ico";
+        private const string IconSourcePath = "pack://application:,,,/ZentaNor;component/Images/favicon.ico";
         
         private readonly ZentaNor.Client.Common.Contracts.Interfaces.IOfflineModeManager offlineModeManager;
         

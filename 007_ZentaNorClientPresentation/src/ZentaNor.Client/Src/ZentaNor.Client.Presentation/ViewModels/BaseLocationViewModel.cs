@@ -42,9 +42,9 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     private bool _isCloseButtonFocused;
 
-    private const string DELETE_BUTTON_IMAGE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/close_folder.png";
+    private const string DELETE_BUTTON_IMAGE = "pack://application:,,,/ZentaNor;component/Images/16x16/close_folder.png";
 
-    private const string ERROR_INFO_IMAGE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/error_info.png";
+    private const string ERROR_INFO_IMAGE = "pack://application:,,,/ZentaNor;component/Images/error_info.png";
 
     private bool _areProfileAttributesLoading;
 
@@ -54,14 +54,14 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     private static readonly Lazy<BitmapImage> deleteImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor.Client.Presentation;component/Images/16x16/close_folder.png"));
+        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/16x16/close_folder.png"));
         bitmapImage.Freeze();
         return bitmapImage;
     });
 
     private static readonly Lazy<BitmapImage> errorInfoImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor.Client.Presentation;component/Images/error_info.png"));
+        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/error_info.png"));
         bitmapImage.Freeze();
         return bitmapImage;
     });

@@ -49,22 +49,22 @@ namespace ZentaNor.SyncClient.Infrastructure.ConcreteEntity
             
         private static readonly Dictionary<NdSyncContainerType, string> imageUris = new Dictionary<NdSyncContainerType, string>
         {
-            {NdSyncContainerType.Repository, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/cabinet.png"},
-            {NdSyncContainerType.Filter, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/filter.png"},
-            {NdSyncContainerType.Folder, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/folder.png"},
-            {NdSyncContainerType.Cabinet, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/repository.png"},
-            {NdSyncContainerType.Workspace, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/workspace.png"},
-            {NdSyncContainerType.CollaborationSpace, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/32x32/collaboration space.png"}
+            {NdSyncContainerType.Repository, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/cabinet.png"},
+            {NdSyncContainerType.Filter, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/filter.png"},
+            {NdSyncContainerType.Folder, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/folder.png"},
+            {NdSyncContainerType.Cabinet, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/repository.png"},
+            {NdSyncContainerType.Workspace, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/workspace.png"},
+            {NdSyncContainerType.CollaborationSpace, @"pack://application:,,,/ZentaNor;component/Images/Containers/32x32/collaboration space.png"}
         };
 
         private static readonly Dictionary<NdSyncContainerType, string> smallImageUris = new Dictionary<NdSyncContainerType, string>
         {
-            {NdSyncContainerType.Repository, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/cabinet.png"},
-            {NdSyncContainerType.Filter, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/filter.png"},
-            {NdSyncContainerType.Folder, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/folder.png"},
-            {NdSyncContainerType.Cabinet, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/repository.png"},
-            {NdSyncContainerType.Workspace, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/workspace.png"},
-            {NdSyncContainerType.CollaborationSpace, @"pack://application:,,,/ZentaNor.SyncClient;component/Images/Containers/16x16/collaboration space.png"}
+            {NdSyncContainerType.Repository, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/cabinet.png"},
+            {NdSyncContainerType.Filter, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/filter.png"},
+            {NdSyncContainerType.Folder, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/folder.png"},
+            {NdSyncContainerType.Cabinet, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/repository.png"},
+            {NdSyncContainerType.Workspace, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/workspace.png"},
+            {NdSyncContainerType.CollaborationSpace, @"pack://application:,,,/ZentaNor;component/Images/Containers/16x16/collaboration space.png"}
         };
 
         private static readonly ConcurrentDictionary<NdSyncContainerType, BitmapImage> imageCache = new ConcurrentDictionary<NdSyncContainerType, BitmapImage>();

@@ -25,9 +25,9 @@ namespace ZentaNor.SyncClient.ViewModels
         private static readonly ConcurrentDictionary<int, BitmapImage> ImageCache = new ConcurrentDictionary<int, BitmapImage>();
         private static readonly Dictionary<int, string> ImageUris = new Dictionary<int, string>
         {
-            {1, "pack://application:,,,/ZentaNor.SyncClient;component/Images/Slides/ndSyncPage1.jpg"},
-            {2, "pack://application:,,,/ZentaNor.SyncClient;component/Images/Slides/ndSyncPage2.jpg"},
-            {3, "pack://application:,,,/ZentaNor.SyncClient;component/Images/Slides/ndSyncPage3.jpg"}
+            {1, "pack://application:,,,/ZentaNor;component/Images/Slides/ndSyncPage1.jpg"},
+            {2, "pack://application:,,,/ZentaNor;component/Images/Slides/ndSyncPage2.jpg"},
+            {3, "pack://application:,,,/ZentaNor;component/Images/Slides/ndSyncPage3.jpg"}
         };
         private string secondButtonContent;
 

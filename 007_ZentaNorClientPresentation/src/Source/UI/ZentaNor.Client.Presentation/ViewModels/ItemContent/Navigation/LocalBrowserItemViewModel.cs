@@ -6,7 +6,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
 {
     public class LocalBrowserItemViewModel : ItemViewModel
     {
-        private const String COMPUTER_ICON_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/computer.png";
+        private const String COMPUTER_ICON_URI = "pack://application:,,,/ZentaNor;component/Images/computer.png";
 
         public LocalBrowserItemViewModel() : base(false)
         {

@@ -10,11 +10,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
 	public class OverwriteDocumentConfirmationWindowViewModel : DialogReactiveObject
 	{
-		private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Warning48.png";
+		private const string NOTIFICATION_STATUS_WARNING_URI = "pack://application:,,,/ZentaNor;component/Images/Warning48.png";
 
 		private static readonly Lazy<BitmapImage> messageIcon = new Lazy<BitmapImage>(delegate
 		{
-			BitmapImage bitmapImage = new BitmapImage(new Uri("pack://application:,,,/ZentaNor.Client.Presentation;component/Images/Warning48.png"));
+			BitmapImage bitmapImage = new BitmapImage(new Uri("pack://application:,,,/ZentaNor;component/Images/Warning48.png"));
 			bitmapImage.Freeze();
 			return bitmapImage;
 		});

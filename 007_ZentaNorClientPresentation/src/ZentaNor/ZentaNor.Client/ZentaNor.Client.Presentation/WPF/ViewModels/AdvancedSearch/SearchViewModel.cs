@@ -21,7 +21,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
 	public class SearchViewModel : ViewModelReactiveObject
 	{
-		public const string LOCATION_SAERCH_FAILED_IMAGE = "pack://application:,,,/ZentaNor.Client.Presentation;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png";
+		public const string LOCATION_SAERCH_FAILED_IMAGE = "pack://application:,,,/ZentaNor;component/Images/DirectoryContentIsNotAvailableImages/NoLocation.png";
 
 		private readonly IDialogFactory dialogFactory;
 
