@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using ZentaNor.LDService.InstallerUI.ViewModels;
 
 namespace ZentaNor.LDService.InstallerUI.WizardPages
 {
@@ -10,6 +12,11 @@ namespace ZentaNor.LDService.InstallerUI.WizardPages
         public ServiceLogonUserWizardPage()
         {
             InitializeComponent();
+        }
+
+        private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ServiceLogonUserPageViewModel)?.SetPassword.Execute(((PasswordBox)sender).SecurePassword);
         }
     }
 }

@@ -12,5 +12,9 @@ namespace ZentaNor.LDService.InstallerUI.WizardPages {
         private void SmtpConfigurationWizardPageOnEnter(object sender, RoutedEventArgs e) {
             SmtpLogonPasswordBox.Password = (DataContext as SmtpPageViewModel)?.SmtpPassword;
         }
+
+        private void SmtpLogonPasswordBoxPasswordChanged(object sender, RoutedEventArgs e) {
+            (DataContext as SmtpPageViewModel)?.SetPassword.Execute(SmtpLogonPasswordBox.Password);
+        }
     }
 }
