@@ -1,12 +1,10 @@
-// Stand-in for MVVM Light (GalaSoft.MvvmLight): the view-model base with its property-change helpers, and EventToCommand,
-// which runs a view model's command from an element's event with the event's arguments (the login form's web view events).
-// The views also import GalaSoft.MvvmLight.Messaging, of which they use no type.
+// Stand-in for MVVM Light (GalaSoft.MvvmLight): the view-model base with its property-change helpers. The views also import
+// GalaSoft.MvvmLight.Command and GalaSoft.MvvmLight.Messaging, of which they use no type.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using System.Windows.Interactivity;
 
 namespace GalaSoft.MvvmLight
 {
@@ -37,18 +35,7 @@ namespace GalaSoft.MvvmLight
 
 namespace GalaSoft.MvvmLight.Command
 {
-    /// <summary>Executes its command when its trigger fires: with its parameter, or with the event's arguments where
-    /// PassEventArgsToCommand is set and no parameter is given.</summary>
-    public class EventToCommand : InvokeCommandAction
-    {
-        public bool PassEventArgsToCommand { get; set; }
-
-        protected override void Invoke(object parameter)
-        {
-            var commandParameter = CommandParameter ?? (PassEventArgsToCommand ? parameter : null);
-            if (Command != null && Command.CanExecute(commandParameter)) Command.Execute(commandParameter);
-        }
-    }
+    internal static class NamespaceOfTheCommands { }
 }
 
 namespace GalaSoft.MvvmLight.Messaging

@@ -148,7 +148,7 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>Executes its command with its parameter, where the command can execute.</summary>
-    public class InvokeCommandAction : TriggerAction<DependencyObject>
+    public sealed class InvokeCommandAction : TriggerAction<DependencyObject>
     {
         public static readonly DependencyProperty CommandProperty =
             DependencyProperty.Register("Command", typeof(ICommand), typeof(InvokeCommandAction));
