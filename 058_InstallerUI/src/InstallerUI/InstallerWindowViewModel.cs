@@ -47,7 +47,7 @@ namespace ZentaNor.LDService.InstallerUI
                 GlobalFiltering, ProxySettings, Smtp
             };
 
-            Next = new RelayCommand(async _ => await OnNext(), _ => !IsBusy);
+            Next = new RelayCommand(async _ => await OnNext(), _ => !IsBusy && (CurrentPage != TermsOfUse || TermsOfUse.IsTermOfUseAccepted));
             Back = new RelayCommand(_ => PageIndex--, _ => !IsBusy && PageIndex > 0);
             Cancel = new RelayCommand(_ => Close(ErrorCodes.UserCancelled), _ => !IsBusy);
 
