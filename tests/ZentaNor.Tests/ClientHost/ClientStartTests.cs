@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
+using System.Reflection.PortableExecutable;
 using System.Windows.Threading;
 using ReactiveUI;
 using SimpleInjector;
 using Xunit;
+using ZentaNor.Client;
 using ZentaNor.Client.BusinessLogic.DocumentImport;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.ContainerBuilders;
@@ -23,11 +28,13 @@ namespace ZentaNor.Tests.ClientHost
 {
     // Job A1: the containers that Main builds (the host's, through EchoingClientContainerBuilder, and the COM services', through
     // ExtensibilityContainerBuilder over it) hold, down to the last constructor parameter, what the start sets going: the echoing
-    // (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for and the COM
-    // services that ComServerInitializer publishes. Mono can neither make the WPF objects nor build these containers as Windows
-    // does, so nothing is created: the registrations are followed. Where Mono stops: DalModule reads the user's SID, which Mono
-    // does not implement (its lines for the echoing stand in), the WPF types and the interfaces that name them cannot be
-    // registered (they count as registered), and the library's types are read one by one where a module scans them.
+    // (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for, the tray's
+    // presenter with the view models that it and they ask the container for, and the COM services that ComServerInitializer
+    // publishes. Mono can neither make the WPF objects nor build these containers as Windows does, so nothing is created: the
+    // registrations are followed. Where Mono stops: DalModule reads the user's SID, which Mono does not implement (its lines for
+    // the echoing stand in), the WPF types and the interfaces that name them cannot be registered (they count as registered,
+    // and a class that Mono cannot load is followed through the assembly's metadata), and the library's types are read one by
+    // one where a module scans them.
     public class ClientStartTests
     {
         private class MonoContainer : SimpleInjectorWrapper
@@ -36,8 +43,9 @@ namespace ZentaNor.Tests.ClientHost
             {
             }
 
-            // The services registered here that only Windows can register (WPF), and those whose class the consumer chooses (loggers).
-            public HashSet<Type> RegisteredUnseen { get; } = new HashSet<Type>();
+            // The services registered here that only Windows can register (WPF), with their class where the registration names it,
+            // and those whose class the consumer chooses (loggers).
+            public Dictionary<Type, Type> RegisteredUnseen { get; } = new Dictionary<Type, Type>();
 
             public override IInjectionContainer AddRegistration(IRegistration registration)
             {
@@ -45,7 +53,7 @@ namespace ZentaNor.Tests.ClientHost
                 {
                     if (registration is FactoryConditionalRegistration)
                     {
-                        RegisteredUnseen.Add((Type)typeof(FactoryConditionalRegistration).GetField("serviceType", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(registration));
+                        RegisteredUnseen[(Type)typeof(FactoryConditionalRegistration).GetField("serviceType", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(registration)] = null;
                     }
 
                     return base.AddRegistration(registration);
@@ -54,7 +62,23 @@ namespace ZentaNor.Tests.ClientHost
                     || e is InvalidOperationException && e.Message.StartsWith("Unable to load types"))
                 {
                     var typeRegistration = registration as TypeRegistration;
-                    RegisteredUnseen.Add(typeRegistration?.From ?? typeRegistration?.To ?? (registration as InstanceRegistration)?.InstanceType ?? typeof(void));
+                    RegisteredUnseen[typeRegistration?.From ?? typeRegistration?.To ?? (registration as InstanceRegistration)?.InstanceType ?? typeof(void)] = typeRegistration?.To;
+
+                    // A custom registration (ClientModule's of the document import tab): the services its Register*<T> calls name.
+                    if (registration is CustomRegistration)
+                    {
+                        var action = ((Delegate)typeof(CustomRegistration).GetField("registrationAction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(registration)).Method;
+                        var code = action.GetMethodBody().GetILAsByteArray();
+                        for (var offset = 0; offset + 4 < code.Length; offset++)
+                        {
+                            if (code[offset] == 0x6F /* callvirt */ && TryResolve(action.Module, BitConverter.ToInt32(code, offset + 1)) is MethodInfo call
+                                && call.IsGenericMethod && (call.Name == "RegisterConditional" || call.Name == "AddRegistration"))
+                            {
+                                RegisteredUnseen[call.GetGenericArguments()[0]] = null;
+                            }
+                        }
+                    }
+
                     return this;
                 }
             }
@@ -136,7 +160,7 @@ namespace ZentaNor.Tests.ClientHost
             var wcfAdapters = typeof(EchoingService).GetProperties().Concat(typeof(NotificationService).GetProperties())
                 .Select(property => property.PropertyType).Where(type => type.IsInterface);
             AppDomain.CurrentDomain.SetData("host", Unregistered(host,
-                new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger) }.Concat(wcfAdapters)));
+                new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger), typeof(NotificationAreaPresenter) }.Concat(wcfAdapters)));
             var comServices = PublishedComServices().ToList();
             AppDomain.CurrentDomain.SetData("published COM services", comServices.Count);
             AppDomain.CurrentDomain.SetData("COM", Unregistered(com, comServices));
@@ -165,13 +189,14 @@ namespace ZentaNor.Tests.ClientHost
             {
                 return module.ResolveMethod(token);
             }
-            catch (ArgumentException)
+            catch (Exception e) when (e is ArgumentException || e is TypeLoadException)
             {
                 return null;
             }
         }
 
-        // What the services need, constructor by constructor, and no registration gives (a WPF class's constructor is not read).
+        // What the services need, constructor by constructor, and no registration gives; a view model also needs what it asks the
+        // container for.
         private static string Unregistered(MonoContainer container, IEnumerable<Type> services)
         {
             var unregistered = new List<string>();
@@ -180,14 +205,17 @@ namespace ZentaNor.Tests.ClientHost
             while (pending.Count > 0)
             {
                 var service = pending.Dequeue();
-                if (!seen.Add(service) || container.RegisteredUnseen.Contains(service) || service.IsArray
-                    || service.IsGenericType && service.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+                if (service == null || !seen.Add(service) || service.IsArray
+                    || service.IsGenericType && service.GetGenericTypeDefinition() == typeof(IEnumerable<>)
+                    || container.RegisteredUnseen.TryGetValue(service, out var unseen) && unseen == null)
                 {
                     continue;
                 }
 
                 // The container makes a class nobody registered (the COM services that ExtensibilityModule does not name).
-                var implementations = Producers(container.Container, service).Select(producer => producer.Registration.ImplementationType).ToList();
+                var implementations = unseen != null
+                    ? new List<Type> { unseen }
+                    : Producers(container.Container, service).Select(producer => producer.Registration.ImplementationType).ToList();
                 if (implementations.Count == 0 && !service.IsAbstract)
                 {
                     implementations.Add(service);
@@ -200,20 +228,121 @@ namespace ZentaNor.Tests.ClientHost
 
                 foreach (var implementation in implementations.Where(type => !type.IsAbstract))
                 {
-                    try
+                    foreach (var parameter in ConstructorParameters(implementation).Concat(implementation.Name.EndsWith("ViewModel") ? ResolvedFromContainer(implementation) : new Type[0]))
                     {
-                        foreach (var parameter in implementation.GetConstructors().Single().GetParameters())
-                        {
-                            pending.Enqueue(parameter.ParameterType);
-                        }
-                    }
-                    catch (TypeLoadException)
-                    {
+                        pending.Enqueue(parameter);
                     }
                 }
             }
 
             return string.Join(", ", unregistered);
+        }
+
+        // The parameter types of a class's public constructor (an instance's class may have none); where Mono cannot load the
+        // class (it names WPF types), they are read from the assembly's metadata (a WPF type stands as null).
+        private static IEnumerable<Type> ConstructorParameters(Type type)
+        {
+            try
+            {
+                return type.GetConstructors().Take(1).SelectMany(constructor => constructor.GetParameters()).Select(parameter => parameter.ParameterType).ToList();
+            }
+            catch (TypeLoadException)
+            {
+            }
+
+            var metadata = Metadata(type.Module).GetMetadataReader();
+            return Methods(metadata, type).Where(method => metadata.GetString(method.Name) == ".ctor"
+                    && (method.Attributes & System.Reflection.MethodAttributes.MemberAccessMask) == System.Reflection.MethodAttributes.Public)
+                .Take(1).SelectMany(constructor => constructor.DecodeSignature(new SignatureTypes(type.Module), null).ParameterTypes).ToList();
+        }
+
+        // The types that a class's methods ask the container for: their calls of IInjectionContainer.Resolve<T>, read from the
+        // assembly's metadata as Mono may not load the class.
+        private static IEnumerable<Type> ResolvedFromContainer(Type type)
+        {
+            var assembly = Metadata(type.Module);
+            var metadata = assembly.GetMetadataReader();
+            var resolved = new List<Type>();
+            foreach (var method in Methods(metadata, type).Where(method => method.RelativeVirtualAddress != 0))
+            {
+                var code = assembly.GetMethodBody(method.RelativeVirtualAddress).GetILBytes();
+                for (var offset = 0; offset + 4 < code.Length; offset++)
+                {
+                    var row = BitConverter.ToInt32(code, offset + 1) & 0xFFFFFF;
+                    if ((code[offset] == 0x6F /* callvirt */ || code[offset] == 0x28 /* call */) && code[offset + 4] == 0x2B /* MethodSpec */
+                        && row > 0 && row <= metadata.GetTableRowCount(TableIndex.MethodSpec))
+                    {
+                        var call = metadata.GetMethodSpecification(MetadataTokens.MethodSpecificationHandle(row));
+                        if (call.Method.Kind == HandleKind.MethodDefinition && metadata.GetMethodDefinition((MethodDefinitionHandle)call.Method) is var callee
+                            && metadata.GetString(callee.Name) == "Resolve" && SignatureTypes.Resolve(type.Module, callee.GetDeclaringType()) == typeof(IInjectionContainer))
+                        {
+                            resolved.AddRange(call.DecodeSignature(new SignatureTypes(type.Module), null));
+                        }
+                    }
+                }
+            }
+
+            return resolved;
+        }
+
+        // A class's methods in the metadata, found by name: Mono gives no metadata token for a class that it cannot load.
+        private static IEnumerable<MethodDefinition> Methods(MetadataReader metadata, Type type) =>
+            metadata.TypeDefinitions.Select(metadata.GetTypeDefinition)
+                .First(definition => metadata.GetString(definition.Name) == type.Name && metadata.GetString(definition.Namespace) == (type.IsNested ? "" : type.Namespace))
+                .GetMethods().Select(metadata.GetMethodDefinition);
+
+        private static readonly Dictionary<Module, PEReader> Assemblies = new Dictionary<Module, PEReader>();
+
+        private static PEReader Metadata(Module module) =>
+            Assemblies.TryGetValue(module, out var assembly) ? assembly : Assemblies[module] = new PEReader(File.OpenRead(module.FullyQualifiedName));
+
+        // The types that a signature names, as the module that holds it resolves them; null where Mono cannot load one.
+        private class SignatureTypes : ISignatureTypeProvider<Type, object>
+        {
+            private readonly Module module;
+
+            public SignatureTypes(Module module) => this.module = module;
+
+            public Type GetTypeFromDefinition(MetadataReader reader, TypeDefinitionHandle handle, byte rawTypeKind) => Resolve(module, handle);
+
+            public Type GetTypeFromReference(MetadataReader reader, TypeReferenceHandle handle, byte rawTypeKind) => Resolve(module, handle);
+
+            public Type GetTypeFromSpecification(MetadataReader reader, object genericContext, TypeSpecificationHandle handle, byte rawTypeKind) => Resolve(module, handle);
+
+            public Type GetGenericInstantiation(Type genericType, ImmutableArray<Type> typeArguments) =>
+                genericType == null || typeArguments.Contains(null) ? null : genericType.MakeGenericType(typeArguments.ToArray());
+
+            public Type GetPrimitiveType(PrimitiveTypeCode typeCode) => typeof(object).Assembly.GetType("System." + typeCode);
+
+            public Type GetSZArrayType(Type elementType) => elementType?.MakeArrayType();
+
+            public Type GetArrayType(Type elementType, ArrayShape shape) => elementType?.MakeArrayType(shape.Rank);
+
+            public Type GetByReferenceType(Type elementType) => elementType?.MakeByRefType();
+
+            public Type GetPointerType(Type elementType) => elementType?.MakePointerType();
+
+            public Type GetModifiedType(Type modifier, Type unmodifiedType, bool isRequired) => unmodifiedType;
+
+            public Type GetPinnedType(Type elementType) => elementType;
+
+            public Type GetFunctionPointerType(MethodSignature<Type> signature) => typeof(IntPtr);
+
+            public Type GetGenericTypeParameter(object genericContext, int index) => null;
+
+            public Type GetGenericMethodParameter(object genericContext, int index) => null;
+
+            public static Type Resolve(Module module, EntityHandle handle)
+            {
+                try
+                {
+                    return module.ResolveType(MetadataTokens.GetToken(handle));
+                }
+                catch (Exception e) when (e is TypeLoadException || e is FileNotFoundException)
+                {
+                    return null;
+                }
+            }
         }
 
         // A conditional registration is chosen by its consumer, so it is looked up among all registrations.

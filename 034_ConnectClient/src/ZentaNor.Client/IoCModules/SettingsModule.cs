@@ -45,7 +45,9 @@ namespace ZentaNor.Client.IoCModules
                 RegistrationsFactory.InstanceRegistration<IOutlookViewSettings>(Settings.Default),
                 RegistrationsFactory.InstanceRegistration<IFileNameFormatingSettings>(Settings.Default),
                 RegistrationsFactory.InstanceRegistration<IWordCompareSettings>(Settings.Default),
-                RegistrationsFactory.InstanceRegistration<IChromeExtensionSettings>(Settings.Default)
+                RegistrationsFactory.InstanceRegistration<IChromeExtensionSettings>(Settings.Default),
+                RegistrationsFactory.InstanceRegistration<ILocalFoldersAccessSettings>(Settings.Default),
+                RegistrationsFactory.InstanceRegistration<Common.Contracts.Interfaces.Infrastructure.ILocalizationSettingsAdapter>(Settings.Default)
             };
         }
     }
