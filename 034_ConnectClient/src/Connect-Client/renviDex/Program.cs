@@ -8,7 +8,6 @@ using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.ContainerBuilders;
-using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Service;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.Interfaces;
@@ -57,9 +56,11 @@ namespace ZentaNor.Client
 					var echoing = container.Resolve<IEchoingProcess>();
 					echoing.Start();
 
-					container.Resolve<NotifyViewModel>().InitializeNotificationAreaWindow();
+					var notificationAreaPresenter = container.Resolve<NotificationAreaPresenter>();
+					notificationAreaPresenter.StartNotificationAreaPresenter();
 					app.Run();
 
+					notificationAreaPresenter.UnsubscribeTrayIconEvents();
 					echoing.Stop(false);
 					ndClickServerController.StopServer();
 					ndClickServerController.DisposeServer();
