@@ -46,6 +46,30 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private bool isWordExcelPowerPointAdobeComboboxItemSelected;
         private bool isOutlookComboboxItemSelected;
+
+        public NavigationSettingsViewModel(NavigationSettingsAdapter navigationSettingsAdapter,
+            IZentaNorAdapter zentaNorAdapter,
+            IUserSettingsAdapter userSettingsAdapter,
+            ViewModelFactory viewModelFactory,
+            IExceptionLogger exceptionLogger)
+        {
+            this.navigationSettingsAdapter = navigationSettingsAdapter;
+            this.zentaNorAdapter = zentaNorAdapter;
+            this.userSettingsAdapter = userSettingsAdapter;
+            this.viewModelFactory = viewModelFactory;
+            this.exceptionLogger = exceptionLogger;
+
+            WEPPOpenNavigation = navigationSettingsAdapter.WeppOpenNavigation;
+            WEPPSaveNavigation = navigationSettingsAdapter.WeppSaveNavigation;
+            OutlookAttachNavigation = navigationSettingsAdapter.OutlookAttachNavigation;
+            OutlookSaveNavigation = navigationSettingsAdapter.OutlookSaveNavigation;
+            OutlookSendAndFileNavigation = navigationSettingsAdapter.OutlookSendAndFileNavigation;
+            Cabinets = FillUserCabinets();
+            IsCabinetsListExists = Cabinets.Any();
+            SelectedCabinet = Cabinets.FirstOrDefault(cabinet => cabinet.Id == navigationSettingsAdapter.WorkspacesNavigationCabinet);
+
+            InitializeSubscriptions();
+        }
         public LocationNavigationSettings WEPPOpenNavigation { get { return wEPPOpenNavigation; } set { this.RaiseAndSetIfChanged(ref wEPPOpenNavigation, value); } }
         public LocationNavigationSettings WEPPSaveNavigation { get { return wEPPSaveNavigation; } set { this.RaiseAndSetIfChanged(ref wEPPSaveNavigation, value); } }
         public LocationNavigationSettings OutlookAttachNavigation { get { return outlookAttachNavigation; } set { this.RaiseAndSetIfChanged(ref outlookAttachNavigation, value); } }
