@@ -14,6 +14,7 @@ using Xunit;
 using ZentaNor.Client;
 using ZentaNor.Client.BusinessLogic.DocumentImport;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
 using ZentaNor.Client.ContainerBuilders;
 using ZentaNor.Client.Dal;
 using ZentaNor.Client.Service;
@@ -28,8 +29,8 @@ namespace ZentaNor.Tests.ClientHost
 {
     // Job A1: the containers that Main builds (the host's, through EchoingClientContainerBuilder, and the COM services', through
     // ExtensibilityContainerBuilder over it) hold, down to the last constructor parameter, what the start sets going: the echoing
-    // (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for, the tray's
-    // presenter with the view models that it and they ask the container for, and the COM services that ComServerInitializer
+    // (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for, the resources'
+    // culture manager, the tray's presenter with the view models that it and they ask the container for, and the COM services that ComServerInitializer
     // publishes. Mono can neither make the WPF objects nor build these containers as Windows does, so nothing is created: the
     // registrations are followed. Where Mono stops: DalModule reads the user's SID, which Mono does not implement (its lines for
     // the echoing stand in), the WPF types and the interfaces that name them cannot be registered (they count as registered,
@@ -160,7 +161,8 @@ namespace ZentaNor.Tests.ClientHost
             var wcfAdapters = typeof(EchoingService).GetProperties().Concat(typeof(NotificationService).GetProperties())
                 .Select(property => property.PropertyType).Where(type => type.IsInterface);
             AppDomain.CurrentDomain.SetData("host", Unregistered(host,
-                new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger), typeof(NotificationAreaPresenter) }.Concat(wcfAdapters)));
+                new[] { typeof(IEchoingProcess), typeof(IDocumentImportService), typeof(IContextInitializer), typeof(INdClickLogger), typeof(NotificationAreaPresenter),
+                    typeof(IResourceCultureManager) }.Concat(wcfAdapters)));
             var comServices = PublishedComServices().ToList();
             AppDomain.CurrentDomain.SetData("published COM services", comServices.Count);
             AppDomain.CurrentDomain.SetData("COM", Unregistered(com, comServices));

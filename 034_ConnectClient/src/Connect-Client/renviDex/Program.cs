@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using ReactiveUI;
 using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.ContainerBuilders;
 using ZentaNor.Client.Service;
@@ -43,6 +44,7 @@ namespace ZentaNor.Client
 
 				var container = BuildContainer(app, exitCommand);
 				app.Container = container;
+				container.Resolve<IResourceCultureManager>().SetCultureFromSettings();
 
 				ComServerInitializer.InitializeComServer(BuildExtensibilityContainer(container, app.Dispatcher));
 
