@@ -294,7 +294,7 @@ namespace ZentaNor.SyncClient
                 .RegisterType<INdSynchronizationService, NdSynchronizationService>()
 
                 .RegisterInstance<IScheduler>(Scheduler.Default)
-                .RegisterType<NotificationWindowViewModel>()
+                .RegisterType<NotificationWindowViewModel>(new ContainerControlledLifetimeManager())
                 .RegisterType<TourViewModel>()
                 .RegisterType<HostWindowViewModel>()
                 .RegisterType<SettingsViewModel>()
