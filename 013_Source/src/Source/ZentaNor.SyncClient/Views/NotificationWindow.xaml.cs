@@ -49,6 +49,8 @@ namespace ZentaNor.SyncClient.Views
 
         private void WindowDeactivated(object sender, EventArgs e) => Hide();
 
+        private void WindowIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e) => ((NotificationWindowViewModel)DataContext).IsWindowDisplayed = IsVisible;
+
         private void WindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             e.Cancel = true;
