@@ -12,6 +12,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Extensions;
+using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.Tools;
 using ZentaNor.Client.Presentation.Views;
@@ -200,6 +201,58 @@ namespace ZentaNor.Client.Presentation.ViewModels
         /// The global cache for dialog visual parameters.
         /// </summary>
         public static DialogVisualParameters DialogVisualParameters { get; set; }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="OpenDialogViewModel" /> class.
+        /// </summary>
+        public OpenDialogViewModel(
+            ICabinetManagementAdapter cabinetManagementAdapter,
+            RepositoryBrowserViewModel browserViewModel,
+            IExceptionLogger exceptionLogger,
+            IEchoingServiceAdapter adapter,
+            INdFileExplorerAdapter ndFileExplorerAdapter,
+            IEnvironmentHelper environmentHelper,
+            ISplunkEventsPublisher splunkEventsPublisher)
+        {
+            this.cabinetManagementAdapter = cabinetManagementAdapter;
+            this.browserViewModel = browserViewModel;
+            this.exceptionLogger = exceptionLogger;
+            this.adapter = adapter;
+            this.ndFileExplorerAdapter = ndFileExplorerAdapter;
+            this.environmentHelper = environmentHelper;
+            this.splunkEventsPublisher = splunkEventsPublisher;
+            Model = new SelectedDocumentsDataModel();
+
+            ViewLoaded = ReactiveCommand.Create();
+            ViewLoaded.SubscribeSafe(_ => OnViewLoaded(), exceptionLogger);
+            ViewUnloaded = ReactiveCommand.Create();
+            ViewUnloaded.SubscribeSafe(_ => browserViewModel.SaveDialogVisualParameters(DialogVisualParameters, GetType()), exceptionLogger);
+
+            OpenSelected = this.WhenAnyValue(
+                    x => x.BrowserViewModel.NdItemsListViewModel.IsLoadingDirectoryContent,
+                    x => x.BrowserViewModel.NdItemsListViewModel.SelectedItem,
+                    x => x.BrowserViewModel.NdItemsListViewModel.HasSelectedItemWithActiveRenamingProcess,
+                    (isLoading, item, isRenaming) => !isLoading && item != null && !isRenaming)
+                .ToCommand()
+                .OnExecuteCompleted(_ => browserViewModel.NdItemsListViewModel.Open.Execute(null));
+            OpenWebApp = ReactiveCommand.Create().OnExecuteCompleted(_ => OpenWebBrowser());
+            OpenLocalFileDialog = ReactiveCommand.Create().OnExecuteCompleted(_ => OpenLocaly());
+
+            browserViewModel.NavigationTreeViewModel.ObservableForProperty(viewModel => viewModel.PopulatedDirectory)
+                .SubscribeUISafe(change => OnSelectedDirectoryChanged(change.Value), exceptionLogger);
+            browserViewModel.NdItemsListViewModel.OnDirectorySelected = ReactiveCommandHelper.CreateSyncCommand(item =>
+            {
+                if (item is DirectoryContentItemViewModel directory) browserViewModel.NavigationTreeViewModel.SelectPopulatedDirectoryChildItem(directory.Model.Id);
+            });
+            browserViewModel.NdItemsListViewModel.ProcessDocuments = ReactiveCommandHelper.CreateSyncCommand(selection =>
+            {
+                var selectionData = (SelectedDocumentsDataModel)selection;
+                if (dialogResultsForSaveTreeState.Contains(selectionData.Result)) exceptionLogger.Process(SaveNavigationTreeState);
+                CloseDialog(selectionData);
+            });
+
+            InitializeVisualparameters();
+        }
 
         public override void Dispose()
         {
