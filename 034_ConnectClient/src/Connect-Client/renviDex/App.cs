@@ -43,7 +43,7 @@ namespace ZentaNor.Client
 					return (bool?)null;
 				}
 
-				var window = Activator.CreateInstance<T>();
+				var window = Container.Resolve<T>();
 				if (parentWindowHandle.HasValue)
 				{
 					new WindowInteropHelper(window).Owner = parentWindowHandle.Value;
