@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows.Input;
 using ReactiveUI;
 
 namespace ZentaNor.Client.Presentation.ViewModels
@@ -13,6 +15,17 @@ namespace ZentaNor.Client.Presentation.ViewModels
         public OpenAsNewVersionConfigurationDialogViewModel(OpenNewVersionConfigurationViewModel openNewVersionConfigurationViewModel)
         {
             OpenNewVersionConfigurationViewModel = openNewVersionConfigurationViewModel;
+            OpenDocumentCommand = ReactiveCommand.Create().OnExecuteCompleted<object>(_ =>
+            {
+                if (OpenNewVersionConfigurationViewModel.ValidateVersionName().Any())
+                {
+                    OpenNewVersionConfigurationViewModel.ForceSetFocusToVersionNameTxtBox();
+                }
+                else
+                {
+                    CloseDialogCommand.Execute(true);
+                }
+            });
         }
 
         /// <summary>Gets the label of the version opened.</summary>
@@ -23,6 +36,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
         }
 
         public OpenNewVersionConfigurationViewModel OpenNewVersionConfigurationViewModel { get; }
+
+        /// <summary>Gets the command that closes the dialog with true once the version name is valid.</summary>
+        public ICommand OpenDocumentCommand { get; }
 
         /// <summary>The new version is official when the version opened is, and a full version unless the user asks for a sub-version.</summary>
         public void Initialize(bool isOfficialVersion, string versionLabel, bool isSubversioningEnabled, int[] latestVersionLabel)
