@@ -255,6 +255,12 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .Select(message => message.Model)
                 .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, showUploadSuccessfulNotifications), exceptionLogger);
 
+            // A failed upload ends too: the version's notification pushes it without a text, its error shows in the Activity Center.
+            globalEvents.Of<DocumentStatusMessage>()
+                .Where(message => message.Model?.Status == NotificationStatus.Failed)
+                .Select(message => message.Model)
+                .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, false), exceptionLogger);
+
             globalEvents.Of<DocumentStatusMessage>()
                 .Where(message => message.Model?.Status == NotificationStatus.CheckinSuccessful)
                 .Select(message => message.Model)
