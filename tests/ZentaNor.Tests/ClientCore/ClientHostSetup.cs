@@ -69,6 +69,7 @@ namespace ZentaNor.Tests.ClientCore
                 RegistrationsFactory.TypeRegistration<IRandomNamesGenerator, RandomNamesGenerator>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<UploadManager>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentUploadObject, StorageItemInfo>, Client.BusinessLogic.Uploading.DocumentUploader>(Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentAttachmentUploadObject, ZentaNor.Rest.Contracts.Models.V2.DocumentAttachment>, DocumentAttachmentUploader>(Lifestyle.Singleton),
                 RegistrationsFactory.InstanceCreatorRegistration<IEchoingProcess>(() => host.CreateEchoing(), Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<MetadataPersistenceManager>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingClientFacade, EchoingClientFacade>(Lifestyle.Singleton),
@@ -98,7 +99,6 @@ namespace ZentaNor.Tests.ClientCore
                 RegistrationsFactory.InstanceRegistration(Mock.Of<IPdfConverter>()),
                 RegistrationsFactory.InstanceRegistration(Mock.Of<IDocumentImportService>()),
                 RegistrationsFactory.InstanceRegistration(Mock.Of<ISplunkEventsPublisher>()),
-                RegistrationsFactory.InstanceRegistration(Mock.Of<IDocumentUploader<DocumentAttachmentUploadObject, ZentaNor.Rest.Contracts.Models.V2.DocumentAttachment>>()),
             };
 
             public override ICollection<IRegistration> GetOverrideRegistrations() => new List<IRegistration>

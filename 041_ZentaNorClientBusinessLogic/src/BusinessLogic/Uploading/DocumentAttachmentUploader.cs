@@ -2,6 +2,8 @@ using System;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.Common.Contracts.Models.Messages;
+using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V2;
@@ -19,15 +21,18 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
         private readonly IEchoingAttachmentsDataAdapter echoingAttachmentsDataAdapter;
         private readonly IFileInfoHelper fileHelper;
         private readonly IZentaNorAdapter documentsAdapter;
+        private readonly IEventStream eventStream;
 
         public DocumentAttachmentUploader(
             IEchoingAttachmentsDataAdapter echoingAttachmentsDataAdapter,
             IFileInfoHelper fileHelper,
-            IZentaNorAdapter documentsAdapter)
+            IZentaNorAdapter documentsAdapter,
+            IEventStream eventStream)
         {
             this.echoingAttachmentsDataAdapter = echoingAttachmentsDataAdapter;
             this.fileHelper = fileHelper;
             this.documentsAdapter = documentsAdapter;
+            this.eventStream = eventStream;
         }
 
         public EventHandler<DocumentSaveArgs<DocumentAttachmentUploadObject, DocumentAttachment>> UploadFinished { get; set; }
@@ -36,6 +41,9 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
         public void ProcessUploadingState(DocumentAttachmentUploadObject uploadObject, int progressPercentage, SaveStatus uploadingStatus = SaveStatus.Uploading)
         {
             echoingAttachmentsDataAdapter.UpdateAttachmentSaveState(uploadObject.FullFileName, uploadingStatus);
+
+            // The tray counts the attachment as uploading from here until the echoing pushes the upload's end (Uploaded or UploadFailed).
+            eventStream.Push(new UploadDocumentAttachmentMessage(uploadObject.AttachmentNameWithExtension, uploadObject.FullFileName, SaveStatus.Started));
         }
 
         public void ProcessWaitingForConnectionState(DocumentAttachmentUploadObject uploadObject)

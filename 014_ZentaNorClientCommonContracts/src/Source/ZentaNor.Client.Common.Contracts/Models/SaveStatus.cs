@@ -25,8 +25,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
         UploadFailed,
         View,
         WaitingForCompleteUploadNotification,
-        Started,
         WaitingForConnections,
-        Recovered
+        Recovered,
+        Started = Uploading
     }
 }
