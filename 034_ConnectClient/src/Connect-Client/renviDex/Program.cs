@@ -7,6 +7,8 @@ using ReactiveUI;
 using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
+using ZentaNor.Client.Common.Contracts.Models.Messages;
+using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.ContainerBuilders;
 using ZentaNor.Client.Service;
@@ -44,6 +46,7 @@ namespace ZentaNor.Client
 
 				var container = BuildContainer(app, exitCommand);
 				app.Container = container;
+				HandOnExceptionsToSplunk(container);
 				container.Resolve<IResourceCultureManager>().SetCultureFromSettings();
 
 				ComServerInitializer.InitializeComServer(BuildExtensibilityContainer(container, app.Dispatcher));
@@ -94,6 +97,17 @@ namespace ZentaNor.Client
 			InjectionContainer.Current = container;
 			DecoratorsInjectionContainer.Current = container;
 			return container;
+		}
+
+		/// <summary>
+		/// The host's own exceptions, which its exception loggers push on the event stream, go to Splunk through the host's
+		/// publisher, as the add-ins hand theirs on (OfficeAddInBase) and the host's EchoingService takes them from the add-ins.
+		/// </summary>
+		internal static void HandOnExceptionsToSplunk(IInjectionContainer container)
+		{
+			var splunkEventsPublisher = container.Resolve<ISplunkEventsPublisher>();
+			container.Resolve<IEventStream>().Of<LogExceptionToSplunkMessage>()
+				.Subscribe(message => splunkEventsPublisher.LogException(message.TargetProcessInfo, message.ExceptionInfo));
 		}
 
 		/// <summary>
