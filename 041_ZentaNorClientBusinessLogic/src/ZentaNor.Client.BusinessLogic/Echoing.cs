@@ -203,6 +203,7 @@ namespace ZentaNor.Client.BusinessLogic
             this.offlineModeManager = offlineModeManager;
 
             this.allStates = (EchoingFileState[])Enum.GetValues(typeof(EchoingFileState));
+            this.renviDexHandOffManager.InitializeHandOffExtensions();
 
             this.uploadManager.DocumentUploaded += this.OnDocumentUploaded;
             this.uploadManager.DocumentAttachmentUploaded += this.OnDocumentAttachmentUploaded;

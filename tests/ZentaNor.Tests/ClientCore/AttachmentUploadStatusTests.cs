@@ -20,7 +20,8 @@ namespace ZentaNor.Tests.ClientCore
 
         // Job A9: the tray (NotifyViewModel) counts an echoed attachment as uploading from the message whose state is Started, which
         // its balloon shows as uploading, until the echoing's message of the upload's end for the same file. The attachment
-        // goes up through the echoing (Echoing.UploadDocumentAttachment), the upload queue and the attachment uploader.
+        // goes up through the echoing (Echoing.UploadDocumentAttachment), the upload queue and the attachment uploader; a pdf that
+        // is not handed off is then released from the echo (RenviDexHandOffManager.ShouldBeClosedOnCheckIn).
         [Fact]
         public void TheTraySeesAnAttachmentUploadStartAndEnd()
         {
@@ -41,7 +42,7 @@ namespace ZentaNor.Tests.ClientCore
                 echoing.UploadDocumentAttachment(attachment);
 
                 var deadline = DateTime.Now.AddSeconds(30);
-                while (!messages.ToList().Any(message => message.SaveStatus != SaveStatus.Started) && DateTime.Now < deadline)
+                while ((!messages.ToList().Any(message => message.SaveStatus != SaveStatus.Started) || File.Exists(path)) && DateTime.Now < deadline)
                 {
                     Thread.Sleep(100);
                 }
@@ -53,6 +54,7 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.Equal(SaveStatus.Uploaded, seen.Last().SaveStatus);
                 Assert.All(seen, message => Assert.Equal(path, message.FullFilePath));
                 Assert.Equal("Lease comparison.pdf", seen.First().DocumentAttachmentName);
+                Assert.False(File.Exists(path), string.Join(", ", host.Logged.Logged.Select(e => e.Message)));
             }
         }
     }
