@@ -244,7 +244,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(model => ProcessDocumentUploadStartMessage(model), exceptionLogger);
 
             globalEvents.Of<DocumentStatusMessage>()
-                .Where(message => message.Model?.Status == NotificationStatus.CheckedOut
+                .Where(message => message.Model?.Status == NotificationStatus.Loading
                                   && (message.Model.ForceShowNotification || documentNotificationsSettingsAdapter.CheckOutNotification))
                 .Select(message => message.Model)
                 .SubscribeUISafe(model => notifyIconAdapter.ShowDocumentStatus(model), exceptionLogger);
@@ -262,7 +262,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, false), exceptionLogger);
 
             globalEvents.Of<DocumentStatusMessage>()
-                .Where(message => message.Model?.Status == NotificationStatus.CheckinSuccessful)
+                .Where(message => message.Model?.Status == NotificationStatus.Success)
                 .Select(message => message.Model)
                 .SubscribeUISafe(model => ProcessDocumentUploadFinishedMessage(model, showCheckInNotifications), exceptionLogger);
 
