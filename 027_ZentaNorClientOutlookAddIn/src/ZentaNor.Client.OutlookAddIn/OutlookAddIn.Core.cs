@@ -92,6 +92,7 @@ namespace ZentaNor.Client.OutlookAddIn
             this.asyncScheduler = asyncScheduler;
             this.downloadAttachWorker = downloadAttachWorker;
             RetainProfileAttributesMode = new Lazy<RetainProfileAttributeMode>(adapter.GetRetainProfileAttributesMode);
+            preserveAttachmentMarkup = new Lazy<bool>(adapter.GetPreserveAttachmentMarkup);
 
             downloadAttachWorker.SubscribeSafe(result => AttachDocument(result), exceptionLogger);
         }

@@ -35,7 +35,7 @@ namespace ZentaNor.Client.OutlookAddIn
     public partial class OutlookAddIn
     {
         private readonly ConcurrentDictionary<string, bool> itemsInSaveProcess = new ConcurrentDictionary<string, bool>();
-        private readonly Lazy<bool> preserveAttachmentMarkup = new Lazy<bool>(() => true);
+        private readonly Lazy<bool> preserveAttachmentMarkup;
         private bool showExtOutlookFeatures;
         private bool allowFolderViewUpdate;
         private CancellationTokenSource closeOutlookCancelationToken = new CancellationTokenSource();
