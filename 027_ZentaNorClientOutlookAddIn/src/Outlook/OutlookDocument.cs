@@ -140,17 +140,10 @@ namespace ZentaNor.Client.OutlookAddIn
             emailHelper.SaveMessageItem(outlookItem);
         }
 
-        /// <summary>Writes the item to <paramref name="fileName"/> in the format asked (a .msg, or the body as .eml).</summary>
+        /// <summary>Writes the item to <paramref name="fileName"/> in the format asked (its DocumentFormat, a .msg).</summary>
         public override void SaveAs(string fileName, DocumentTypeFilterItem fileFormat, BookmarksType? bookmarksType)
         {
-            int saveAsType = fileFormat?.SaveAsType ?? (int)OlSaveAsType.olMSGUnicode;
-            if (saveAsType == (int)OlSaveAsType.olTXT && fileName.EndsWith(".eml", StringComparison.OrdinalIgnoreCase)
-                && emailHelper.SaveMessageBodyAsEml(outlookItem, fileName))
-            {
-                return;
-            }
-
-            ((dynamic)outlookItem).SaveAs(fileName, (OlSaveAsType)saveAsType);
+            ((dynamic)outlookItem).SaveAs(fileName, (OlSaveAsType)fileFormat.SaveAsType);
         }
 
         public override void Activate()
