@@ -10,7 +10,7 @@ namespace ZentaNor.Client.OutlookAddIn
 {
     /// <summary>
     /// Reads the files of a drop from Outlook (an attachment dragged out of an e-mail): their names from the
-    /// "FileGroupDescriptorW" format (or the plain file drop), their contents from "FileContents" (written for
+    /// "FileGroupDescriptorW" format, their contents from "FileContents" (written for
     /// OutlookAttachmentDocument, which reads the first dropped file).
     /// </summary>
     public static class FilesDropDataReader
@@ -46,13 +46,6 @@ namespace ZentaNor.Client.OutlookAddIn
                     result.Add(end >= 0 ? name.Substring(0, end) : name);
                 }
             }
-            else if (dataObject.GetDataPresent(DataFormats.FileDrop) && dataObject.GetData(DataFormats.FileDrop) is string[] files)
-            {
-                foreach (string file in files)
-                {
-                    result.Add(Path.GetFileName(file));
-                }
-            }
 
             return result;
         }
@@ -77,11 +70,6 @@ namespace ZentaNor.Client.OutlookAddIn
             if (index == 0 && dataObject.GetDataPresent(FileContentsFormat) && dataObject.GetData(FileContentsFormat) is MemoryStream stream)
             {
                 return stream;
-            }
-
-            if (dataObject.GetDataPresent(DataFormats.FileDrop) && dataObject.GetData(DataFormats.FileDrop) is string[] files && index < files.Length)
-            {
-                return new MemoryStream(File.ReadAllBytes(files[index]));
             }
 
             return null;
