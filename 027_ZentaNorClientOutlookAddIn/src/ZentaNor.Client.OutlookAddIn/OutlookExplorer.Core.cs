@@ -100,22 +100,11 @@ namespace ZentaNor.Client.OutlookAddIn
         // The explorer's window is subclassed so that SubClassProc can shut the web browser down when Outlook goes offline.
         private void SubclassExplorerWindow(Explorer explorer)
         {
-            try
-            {
-                explorerWindowHandle = new OutlookWin32Window(explorer).Handle;
-                if (explorerWindowHandle != IntPtr.Zero)
-                {
-                    proc = SubClassProc;
-                    procPtr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(proc);
-                    uIdSubclass = new IntPtr(GetHashCode());
-                    SubclassingNativeMethods.SetWindowSubclass(explorerWindowHandle, proc, uIdSubclass, IntPtr.Zero);
-                }
-            }
-            catch (System.Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException || ex is MissingMethodException || ex is System.Reflection.TargetInvocationException || ex is NullReferenceException)
-            {
-                // No Win32 window to subclass (not under Windows Outlook).
-                explorerWindowHandle = IntPtr.Zero;
-            }
+            explorerWindowHandle = new OutlookWin32Window(explorer).Handle;
+            proc = SubClassProc;
+            procPtr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(proc);
+            uIdSubclass = new IntPtr(GetHashCode());
+            SubclassingNativeMethods.SetWindowSubclass(explorerWindowHandle, proc, uIdSubclass, IntPtr.Zero);
         }
     }
 }

@@ -365,10 +365,7 @@ namespace ZentaNor.Client.OutlookAddIn
             outlookRepositoryBrowserViewModel?.Dispose();
             AttachmentsContainer?.Dispose();
 
-            if (explorerWindowHandle != IntPtr.Zero)
-            {
-                SubclassingNativeMethods.RemoveWindowSubclass(explorerWindowHandle, procPtr, uIdSubclass);
-            }
+            SubclassingNativeMethods.RemoveWindowSubclass(explorerWindowHandle, procPtr, uIdSubclass);
         }
 
         public ISplunkEventsPublisher SplunkEventsPublisher { get => outlookAddIn.SplunkEventsPublisher; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
@@ -45,7 +44,7 @@ namespace ZentaNor.Client.OutlookAddIn.InspectorWrappers
             this.outlookAddIn = outlookAddIn;
 
             attachmentsContainer = new AttachmentsContainer(exceptionLogger, marshalWrapper,
-                outlookAddIn.Container.Resolve<IEmailAttachmentsRegistrationHelper>(), CreateOwnerWindow(inspector), item,
+                outlookAddIn.Container.Resolve<IEmailAttachmentsRegistrationHelper>(), new OutlookWin32Window(inspector), item,
                 () => inspector.WordEditor);
 
             inspectorEvents = inspector as InspectorEvents_10_Event;
@@ -90,19 +89,6 @@ namespace ZentaNor.Client.OutlookAddIn.InspectorWrappers
             }
 
             InspectorClosed?.Invoke(this, new WrapperEventArgs());
-        }
-
-        // The inspector's Win32 window, which the attachment messages are shown over (none outside Windows Outlook).
-        private static IWin32Window CreateOwnerWindow(Inspector inspector)
-        {
-            try
-            {
-                return new OutlookWin32Window(inspector);
-            }
-            catch (System.Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException || ex is MissingMethodException || ex is System.Reflection.TargetInvocationException || ex is NullReferenceException)
-            {
-                return null;
-            }
         }
     }
 }
