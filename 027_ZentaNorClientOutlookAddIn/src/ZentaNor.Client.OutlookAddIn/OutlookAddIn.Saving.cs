@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -9,14 +10,17 @@ using Microsoft.Office.Interop.Outlook;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure.Tracing;
 using ZentaNor.Client.OutlookAddIn.DTO;
 using ZentaNor.Client.OutlookAddIn.Helpers;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Client.OutlookAddIn.Messages;
 using ZentaNor.Client.Presentation.ViewModels;
+using ZentaNor.Client.Presentation.Views;
 using ZentaNor.EmailManagement.OutlookUtilities;
 using ZentaNor.Rest.Contracts.Models;
+using ReactiveUI;
 using Exception = System.Exception;
 using LocationModel = ZentaNor.Client.Common.Contracts.Models.LocationModel;
 using RecentLocationStorageInfo = ZentaNor.Client.Common.Contracts.Models.RecentLocationStorageInfo;
@@ -339,7 +343,81 @@ namespace ZentaNor.Client.OutlookAddIn
                 emailAddressValidationHelper, container.Resolve<IOutlookUtilitiesFactory>()?.OutlookUtilitiesInstance);
         }
 
-        #region Attachments (renaming, converting to PDF and zipping the attachments of an e-mail written)
+        #region Attachments (attaching documents of ZentaNor to an e-mail written, renaming, converting to PDF and zipping its attachments)
+
+        /// <summary>
+        /// Attaches documents of ZentaNor to the e-mail of the container, or puts links to them in it, as chosen in the insert
+        /// attachment dialog (the compose ribbon's attach button).
+        /// </summary>
+        public void ShowInsertAttachmentDialog(IAttachmentsContainer attachmentsContainer)
+        {
+            var viewModel = container.Resolve<InsertAttachmentViewModel>();
+            viewModel.Model = new InsertAttachmentModel();
+            if (DialogFactory.ShowDialog<InsertAttachmentWindow>(viewModel) == true)
+            {
+                InsertAttachments(viewModel.Model, attachmentsContainer);
+            }
+        }
+
+        /// <summary>Renames, reorders or converts to PDF the attachments of the e-mail of the container, in the edit attachments dialog.</summary>
+        public void ShowEditAttachmentsDialog(IAttachmentsContainer attachmentsContainer)
+        {
+            var viewModel = container.Resolve<EditAttachmentsViewModel>();
+            viewModel.Initialize(GetAttachmentModels(GetAttachments(attachmentsContainer)),
+                attachments => RenameAndConvertAttachments(attachments, attachmentsContainer));
+            DialogFactory.ShowDialog<EditAttachmentsWindow>(viewModel);
+        }
+
+        /// <summary>Puts the attachments chosen in the zip attachments dialog into one archive, attached to the e-mail in their place.</summary>
+        public void ShowZipAttachmentsDialog(IAttachmentsContainer attachmentsContainer)
+        {
+            var viewModel = container.Resolve<ZipAttachmentsViewModel>();
+            viewModel.Initialize(GetAttachmentModels(GetAttachments(attachmentsContainer)));
+            viewModel.CopyAttachmentsToFolder = ReactiveCommand.CreateAsyncTask(parameter => CreateAttachmentArchive(parameter, attachmentsContainer));
+            DialogFactory.ShowDialog<ZipAttachmentsWindow>(viewModel);
+        }
+
+        // What the insert attachment dialog chose: the documents attached (and links to the containers, which cannot be), links to them,
+        // secured links, or the web application.
+        private void InsertAttachments(InsertAttachmentModel model, IAttachmentsContainer attachmentsContainer)
+        {
+            switch (model.Result)
+            {
+                case InsertAttachmentDialogResult.AppendAttachment:
+                case InsertAttachmentDialogResult.InsertAttachment:
+                    InsertFile(model, attachmentsContainer);
+                    if (model.SelectedContainers?.Any() == true)
+                    {
+                        InsertLink(new InsertAttachmentModel { SelectedContainers = model.SelectedContainers }, attachmentsContainer);
+                    }
+
+                    break;
+                case InsertAttachmentDialogResult.AppendDocumentInfo:
+                case InsertAttachmentDialogResult.InsertDocumentInfo:
+                    InsertLink(model, attachmentsContainer);
+                    break;
+                case InsertAttachmentDialogResult.InsertAsSecuredLink:
+                    InsertSecuredLink(model, attachmentsContainer);
+                    break;
+                case InsertAttachmentDialogResult.OpenWebApp:
+                    WebNavigationHelper.GotoNdLocation(Adapter, ProcessesHelper, ExceptionLogger, Presentation.Properties.Resources.HomeUrl);
+                    break;
+            }
+        }
+
+        // The zip attachments dialog's command: the attachments it chose zipped under the name it was given, away from Outlook's thread.
+        private Task<bool> CreateAttachmentArchive(object parameter, IAttachmentsContainer attachmentsContainer)
+        {
+            var parameters = (Tuple<List<AttachmentModel>, string>)parameter;
+            return TaskFactoryHelper.StartNew(() => CreateAttachmentArchive(parameters.Item1, parameters.Item2, attachmentsContainer));
+        }
+
+        // The attachments of the e-mail of the container, in their order.
+        private static IEnumerable<Attachment> GetAttachments(IAttachmentsContainer attachmentsContainer)
+        {
+            IEnumerable attachments = ((dynamic)attachmentsContainer.OutlookItem).Attachments;
+            return attachments.Cast<Attachment>().ToList();
+        }
 
         // An attachment to take off the e-mail: it is renamed, converted, moved, or after one that is (attachments go back at the end).
         private List<AttachmentViewModel> GetAttachmentThatShouldBeDetached(List<AttachmentViewModel> attachments)

@@ -15,7 +15,8 @@ namespace ZentaNor.Client.OutlookAddIn
 {
     /// <summary>
     /// The Outlook add-in's ribbon: it builds the add-in's container (OutlookAddInContainerBuilder), gives Outlook the ribbon of
-    /// its explorers and of the e-mails read or written, saves the chosen e-mails to ZentaNor and sends an e-mail to be filed.
+    /// its explorers and of the e-mails read or written, saves the chosen e-mails to ZentaNor, sends an e-mail to be filed and
+    /// attaches documents of ZentaNor to an e-mail written or edits and zips its attachments.
     /// </summary>
     [ComVisible(true)]
     public class Ribbon : AddInRibbonBase
@@ -122,6 +123,31 @@ namespace ZentaNor.Client.OutlookAddIn
                 ((_MailItem)item).Send();
             });
 
+        /// <summary>Attaches documents of ZentaNor to the e-mail written, or puts links to them in it, as chosen in the insert attachment dialog.</summary>
+        public void OnAttachFileFromNdButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.ShowInsertAttachmentDialog(GetAttachmentsContainer(control)));
+
+        /// <summary>Stops attaching the documents still being obtained for the e-mail written.</summary>
+        public void OnCancelAttachFileFromNdButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.CancelAttachingFiles(GetAttachmentsContainer(control)));
+
+        /// <summary>Renames, reorders or converts to PDF the attachments of the e-mail written.</summary>
+        public void OnEditAttachmentsButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.ShowEditAttachmentsDialog(GetAttachmentsContainer(control)));
+
+        /// <summary>Puts attachments of the e-mail written into one archive attached in their place.</summary>
+        public void OnZipAttachmentsButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.ShowZipAttachmentsDialog(GetAttachmentsContainer(control)));
+
+        /// <summary>The attachments of the e-mail written can be edited or zipped once it has any (AttachmentsContainer invalidates the buttons as they change).</summary>
+        public bool AttachmentOperationsGetEnabled(IRibbonControl control)
+            => ((_MailItem)((Inspector)control.Context).CurrentItem).Attachments.Count > 0;
+
         #endregion Ribbon callbacks
+
+        // The e-mail written in the control's inspector, which documents are attached to (ThisAddIn keeps a wrapper for each inspector).
+        private IAttachmentsContainer GetAttachmentsContainer(IRibbonControl control)
+            => ThisAddIn.FindWrappedInspectorForInspector((Inspector)control.Context, MarshalWrapper, EmailHelper, OutlookDataHelper, GlobalEvents,
+                ExceptionLogger, EmailAddressValidationHelper).AttachmentsContainer;
     }
 }
