@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reactive;
 using System.Reactive.Concurrency;
@@ -39,7 +40,8 @@ namespace ZentaNor.Tests.Outlook
     // joined with the Outlook add-in and its helpers (what the ribbon's container hands them; the ribbon itself is WPF, which Mono
     // does not have). Job B1: Outlook's start starts the add-in, which reads the client's Outlook settings and refreshes its
     // ribbon; its shutdown stops it. Job B2: an e-mail sent with "Send and File" is saved through the add-in's save path to the
-    // location chosen for it. Job B5: an outside caller takes the add-in's automation object as Office hands it out and hears of
+    // location chosen for it. Job B3: the attachments chosen in the zip dialog of an e-mail written are replaced on it by their
+    // archive. Job B5: an outside caller takes the add-in's automation object as Office hands it out and hears of
     // an e-mail being filed.
     [Collection(RunAlone.Name)]
     public class OutlookAddInTests
@@ -87,6 +89,7 @@ namespace ZentaNor.Tests.Outlook
                 action();
                 return Task.CompletedTask;
             });
+            tasks.Setup(t => t.StartNew(It.IsAny<Func<bool>>())).Returns<Func<bool>>(function => Task.FromResult(function()));
             taskFactoryHelper = tasks.Object;
 
             var utilitiesFactory = new Mock<IOutlookUtilitiesFactory>();
@@ -197,6 +200,31 @@ namespace ZentaNor.Tests.Outlook
         }
 
         [Fact]
+        public void The_attachments_chosen_in_the_zip_dialog_are_replaced_on_the_email_written_by_their_archive()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ZipAttachments");
+            adapter.Setup(a => a.CreateUniqueFolderInAttachmentsFolder()).Returns(folder);
+            adapter.Setup(a => a.CreateZipArchive(It.IsAny<List<string>>(), "Attachments")).Returns(Path.Combine(folder, "Attachments.zip"));
+            var attachments = new Mock<Attachments>();
+            attachments.Setup(a => a.Count).Returns(2);
+            var mail = new Mock<MailItem>();
+            mail.Setup(m => m.Attachments).Returns(attachments.Object);
+            var chosen = new List<AttachmentModel> { ChosenAttachment("Report", "docx", 1), ChosenAttachment("Budget", "xlsx", 2) };
+            var email = new AttachmentsContainer(exceptionLogger, Mock.Of<IMarshalWrapper>(), Mock.Of<IEmailAttachmentsRegistrationHelper>(), null, mail.Object, () => null);
+
+            // The zip dialog's command as ShowZipAttachmentsDialog hands it to the dialog, run with the attachments chosen and the archive's name.
+            var zipped = (Task<bool>)typeof(OutlookAddIn).GetMethod("CreateAttachmentArchive", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new[] { typeof(object), typeof(IAttachmentsContainer) }, null).Invoke(addIn, new object[] { Tuple.Create(chosen, "Attachments"), email });
+
+            Assert.True(zipped.Result);
+            Assert.Empty(loggedErrors);
+            adapter.Verify(a => a.CreateZipArchive(It.Is<List<string>>(files => files.SequenceEqual(new[] { Path.Combine(folder, "Report.docx"), Path.Combine(folder, "Budget.xlsx") })), "Attachments"));
+            attachments.Verify(a => a.Remove(2));
+            attachments.Verify(a => a.Remove(1));
+            attachments.Verify(a => a.Add(Path.Combine(folder, "Attachments.zip"), OlAttachmentType.olByValue, Type.Missing, "Attachments"));
+        }
+
+        [Fact]
         public void An_outside_caller_with_the_add_in_s_automation_object_hears_of_an_email_being_filed()
         {
             var mail = new Mock<MailItem>();
@@ -229,6 +257,15 @@ namespace ZentaNor.Tests.Outlook
             Assert.Equal("Matter", Assert.Single(heardProfile).Name);
             Assert.Equal(new[] { "7731" }, heardProfile[0].Value);
         }
+
+        // An attachment of the e-mail as the zip dialog has it: its name, extension and Outlook's attachment at its place.
+        private static AttachmentModel ChosenAttachment(string name, string extension, int index)
+            => new AttachmentModel
+            {
+                AttachmentNameWithoutExtension = name,
+                AttachmentExtension = extension,
+                OriginalMailAttachmentObject = Mock.Of<Attachment>(a => a.Index == index && a.DisplayName == name + "." + extension)
+            };
 
         // An Outlook user property (an interface the add-in's assembly declares as an embedded interop type).
         private static object Property(object value)
