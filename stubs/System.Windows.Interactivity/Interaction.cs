@@ -120,10 +120,6 @@ namespace System.Windows.Interactivity
     {
         private Delegate handler;
 
-        public EventTrigger() { }
-
-        public EventTrigger(string eventName) => EventName = eventName;
-
         public string EventName { get; set; } = "Loaded";
 
         protected override void OnAttached()
