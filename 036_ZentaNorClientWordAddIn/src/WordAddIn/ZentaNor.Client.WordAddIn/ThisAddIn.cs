@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using ZentaNor.Client.AddIn;
@@ -17,8 +19,11 @@ namespace ZentaNor.Client.WordAddIn
     /// start and stop the add-in (WordAddIn). It is the add-in's Office application: Word's documents and save formats.
     /// </summary>
     [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObject(0)]
-    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Application>, IOfficeApplication
+    public sealed class ThisAddIn : DocumentApplicationThisAddInBase<Application>, IOfficeApplication, IVbaMacro
     {
+        private const int UnknownName = unchecked((int)0x80020006);
+        private const int BadParameterCount = unchecked((int)0x8002000E);
+
         private readonly Dictionary<string, CompareDocumentsData> comparedDocuments = new Dictionary<string, CompareDocumentsData>(StringComparer.OrdinalIgnoreCase);
 
         public ThisAddIn(Microsoft.Office.Tools.Factory factory, IServiceProvider serviceProvider)
@@ -77,6 +82,28 @@ namespace ZentaNor.Client.WordAddIn
 
         public void RegisterNewComparedDocument(string fileName, CompareDocumentsData compareDocumentsData)
             => comparedDocuments[fileName] = compareDocumentsData;
+
+        /// <summary>
+        /// Runs the public macro <paramref name="name"/> of the active document's project with the given arguments; answers false where
+        /// the document has no such macro. A macro that takes fewer parameters is reported with TooManyParametersOnRunMacro.
+        /// </summary>
+        public bool RunMacro(string name, params object[] args)
+        {
+            var document = Application.ActiveDocument;
+            try
+            {
+                document.GetType().InvokeMember(name, BindingFlags.InvokeMethod, null, document, args);
+                return true;
+            }
+            catch (COMException ex) when (ex.ErrorCode == UnknownName)
+            {
+                return false;
+            }
+            catch (COMException ex) when (ex.ErrorCode == BadParameterCount)
+            {
+                throw new InvalidOperationException(AddIn.Properties.Resources.TooManyParametersOnRunMacro, ex);
+            }
+        }
 
         public void InvalidateControl(string controlId)
             => RibbonUI?.InvalidateControl(controlId);
