@@ -291,6 +291,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
           return InsertAttachmentDialogResult.AppendDocumentInfo;
         case InsertAttachmentType.InsertAttachmentOnly:
           return InsertAttachmentDialogResult.AppendAttachment;
+        case InsertAttachmentType.InsertAsSecuredLink:
+          return InsertAttachmentDialogResult.InsertAsSecuredLink;
         default:
           return InsertAttachmentDialogResult.InsertAttachment;
       }
