@@ -107,8 +107,29 @@ namespace ZentaNor.Client
 		{
 			var splunkEventsPublisher = container.Resolve<ISplunkEventsPublisher>();
 			container.Resolve<IEventStream>().Of<LogExceptionToSplunkMessage>()
-				.Subscribe(message => splunkEventsPublisher.LogException(message.TargetProcessInfo, message.ExceptionInfo));
+				.Subscribe(message =>
+				{
+					// An exception raised while one is handed on (the uploader logs its failed write) is not handed on again:
+					// the uploader would wait on this thread for the queue it holds.
+					if (handingOnToSplunk)
+					{
+						return;
+					}
+
+					handingOnToSplunk = true;
+					try
+					{
+						splunkEventsPublisher.LogException(message.TargetProcessInfo, message.ExceptionInfo);
+					}
+					finally
+					{
+						handingOnToSplunk = false;
+					}
+				});
 		}
+
+		[ThreadStatic]
+		private static bool handingOnToSplunk;
 
 		/// <summary>
 		/// The COM services' container: the extensibility proxies and implementations, their dialogs on the host's dispatcher,
