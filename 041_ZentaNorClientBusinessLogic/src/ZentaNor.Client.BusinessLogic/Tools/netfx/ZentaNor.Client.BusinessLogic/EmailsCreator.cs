@@ -998,7 +998,7 @@ namespace ZentaNor.Client.BusinessLogic
                                         IsVersionSpecific = true,
                                         IsTopMostWindow = true,
                                         Message = Properties.Resources.DownloadToEmail,
-                                        Status = NotificationStatus.InProgress,
+                                        Status = NotificationStatus.StartedEmail,
                                         Version = info.Version,
                                         VersionLabel = info.VersionLabel
                                     }
