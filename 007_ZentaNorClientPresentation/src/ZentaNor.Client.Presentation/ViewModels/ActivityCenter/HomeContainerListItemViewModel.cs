@@ -157,6 +157,9 @@ public class HomeContainerListItemViewModel : EnvelopeListItemViewModel
                 WebNavigationHelper.GotoNdLocation(echoingServiceAdapter, processesHelper, exceptionLogger,
                     Resources.HomeUrl);
                 break;
+            case DialogResult.Ok:
+                OpenDocument(model, ObtainDocumentMode.Checkout);
+                break;
             case DialogResult.OpenThroughOnlineMode:
                 OpenDocument(model, ObtainDocumentMode.Online);
                 break;
