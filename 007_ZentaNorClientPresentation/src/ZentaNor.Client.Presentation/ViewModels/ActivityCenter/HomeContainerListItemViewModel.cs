@@ -153,6 +153,7 @@ public class HomeContainerListItemViewModel : EnvelopeListItemViewModel
 
         switch (model.Result)
         {
+            case DialogResult.GotoWebApplication:
             case DialogResult.CloseAndGoTo:
                 WebNavigationHelper.GotoNdLocation(echoingServiceAdapter, processesHelper, exceptionLogger,
                     Resources.HomeUrl);
