@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Threading.Tasks;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Presentation.ViewModels.FlatTree;
+using ZentaNor.Client.Presentation.Views.DocumentImport;
 using ZentaNor.DocumentImport.Contracts.Interfaces;
 using ZentaNor.DocumentImport.Contracts.Models;
 using ZentaNor.IoC.Interfaces;
@@ -21,15 +23,20 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
     {
         private readonly IImportSessionManager importSessionManager;
         private readonly IInjectionContainer container;
+        private readonly ViewModelFactory viewModelFactory;
+        private readonly IDialogFactory dialogFactory;
         private readonly ManualResetEventSlim treeLoaded = new ManualResetEventSlim(true);
         private DocumentImportMode documentImportMode;
         private bool isLoading;
 
-        public DocumentImportTreeViewModel(IExceptionLogger exceptionLogger, IImportSessionManager importSessionManager, IInjectionContainer container)
+        public DocumentImportTreeViewModel(IExceptionLogger exceptionLogger, IImportSessionManager importSessionManager, IInjectionContainer container,
+            ViewModelFactory viewModelFactory, IDialogFactory dialogFactory)
             : base(exceptionLogger)
         {
             this.importSessionManager = importSessionManager;
             this.container = container;
+            this.viewModelFactory = viewModelFactory;
+            this.dialogFactory = dialogFactory;
         }
 
         public bool IsLoading
@@ -40,15 +47,38 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
 
         public IList<DocumentImportItemViewModel> RootItems => Items.OfType<DocumentImportItemViewModel>().Where(item => item.Parent == null).ToList();
 
-        /// <summary>Adds the files and folders at the paths given (a folder with all it holds) to the session's items.</summary>
+        /// <summary>
+        /// Adds the files and folders at the paths given (a folder with all it holds) to the session's items; the paths that
+        /// cannot be read (gone, access denied) are left out and listed in the Failed to Add dialog.
+        /// </summary>
         public void AddItemsFromFileSystem(IEnumerable<string> paths, CancellationToken cancellationToken)
         {
-            Load(() =>
+            using (var failedToAddDialogViewModel = viewModelFactory.CreateFailedToAddDialogViewModel())
             {
-                var known = new HashSet<string>(RootItems.Select(item => item.FullPath));
-                var treeItems = paths.Where(path => !known.Contains(path)).Select(CreateTreeItem).ToList();
-                AddRootItems(importSessionManager.CreateNewItems(treeItems, cancellationToken), cancellationToken);
-            });
+                Load(() =>
+                {
+                    var known = new HashSet<string>(RootItems.Select(item => item.FullPath));
+                    var rootItems = new List<ImportSessionItem>();
+                    foreach (var path in paths.Where(path => !known.Contains(path)))
+                    {
+                        try
+                        {
+                            rootItems.AddRange(importSessionManager.CreateNewItems(new List<TreeItem> { CreateTreeItem(path) }, cancellationToken));
+                        }
+                        catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+                        {
+                            failedToAddDialogViewModel.FailedPaths.Add(path);
+                        }
+                    }
+
+                    AddRootItems(rootItems, cancellationToken);
+                });
+
+                if (failedToAddDialogViewModel.FailedPaths.Any())
+                {
+                    dialogFactory.ShowDialog<FailedToAddDialog>(failedToAddDialogViewModel);
+                }
+            }
         }
 
         /// <summary>Shows the root items of a session restored; while it uploads, its folders' items are there for the upload's progress.</summary>
