@@ -153,9 +153,13 @@ public class HomeContainerListItemViewModel : EnvelopeListItemViewModel
 
         switch (model.Result)
         {
+            case DialogResult.GotoWebApplication:
             case DialogResult.CloseAndGoTo:
                 WebNavigationHelper.GotoNdLocation(echoingServiceAdapter, processesHelper, exceptionLogger,
                     Resources.HomeUrl);
+                break;
+            case DialogResult.Ok:
+                OpenDocument(model, ObtainDocumentMode.Checkout);
                 break;
             case DialogResult.OpenThroughOnlineMode:
                 OpenDocument(model, ObtainDocumentMode.Online);
