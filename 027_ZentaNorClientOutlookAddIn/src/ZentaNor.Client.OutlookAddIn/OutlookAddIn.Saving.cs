@@ -16,9 +16,11 @@ using ZentaNor.Client.OutlookAddIn.DTO;
 using ZentaNor.Client.OutlookAddIn.Helpers;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Client.OutlookAddIn.Messages;
+using ZentaNor.Client.Presentation.Helpers;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Client.Presentation.Views;
 using ZentaNor.EmailManagement.OutlookUtilities;
+using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ReactiveUI;
 using Exception = System.Exception;
@@ -357,6 +359,30 @@ namespace ZentaNor.Client.OutlookAddIn
             {
                 InsertAttachments(viewModel.Model, attachmentsContainer);
             }
+        }
+
+        /// <summary>
+        /// Attaches a document version of the compose ribbon's recent documents menu to the e-mail of the container, as a version chosen
+        /// in the insert attachment dialog is, once the DLP rules allow attaching it.
+        /// </summary>
+        public void AttachRecentDocument(DocumentVersionShortInfo document, IAttachmentsContainer attachmentsContainer)
+        {
+            var checkResult = container.Resolve<IDlpRuleChecker>().CheckRule(
+                new EnvelopeIdDescription { StringRepresentation = document.DocumentId, VersionNumber = document.VersionNumber }, DlpRules.AttachDocument);
+            if (!checkResult.IsSuccessful || !checkResult.Result.HasPassed)
+            {
+                DlpHelper.ShowViolationMessage(checkResult.Result, DialogFactory);
+                return;
+            }
+
+            InsertFile(new InsertAttachmentModel
+            {
+                SelectedVersions = new List<StorageItemVersionInfo>
+                {
+                    new StorageItemVersionInfo(new StorageItemInfo { Id = document.DocumentId, Identifier = document.DocumentIdentifier,
+                        Name = document.DocumentName, Extension = document.Extension, Version = document.VersionNumber, VersionLabel = document.VersionLabel })
+                }
+            }, attachmentsContainer);
         }
 
         /// <summary>Renames, reorders or converts to PDF the attachments of the e-mail of the container, in the edit attachments dialog.</summary>
