@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Concurrency;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
@@ -5,7 +7,9 @@ using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using ZentaNor.Client.AddIn;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
+using ZentaNor.Client.OutlookAddIn.Helpers;
 using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Client.OutlookAddIn.Messages;
 using ZentaNor.IoC.Interfaces;
@@ -27,8 +31,12 @@ namespace ZentaNor.Client.OutlookAddIn
         private const string SHOULDNT_OPEN_SEND_AND_FILE_MAIL_USER_PROPERTY = "shouldntOpenSendAndFile";
         private const string RibbonResourceNameFormat = "ZentaNor.Client.OutlookAddIn.Ribbon.{0}.xml";
 
+        // The buttons of the compose ribbon's recent documents menu, AttachRecentDocument1..10.
+        private const int RecentDocumentsCount = 10;
+
         private readonly ThisAddIn thisAddIn;
         private bool isClassicRibbonView = true;
+        private List<DocumentVersionShortInfo> recentDocuments;
 
         public INotifyUploadFailedAdapter notifyUploadFailedAdapter;
 
@@ -79,8 +87,20 @@ namespace ZentaNor.Client.OutlookAddIn
             => AddIn.IsClassinRibbonView = isClassicRibbonView;
 
         public void InitializeGlobalMessageSubscriptions()
-            => GlobalEvents.Of<SelectedItemChangeMessage>()
+        {
+            GlobalEvents.Of<SelectedItemChangeMessage>()
                 .SubscribeSafe(_ => OutlookRibbonControlsInvalidationHelper.InvalidateMainRibbon(), ExceptionLogger);
+            GlobalEvents.Of<ReloadRecentDocumentsMessage>()
+                .SubscribeSafe(_ => ReloadRecentDocuments(), ExceptionLogger);
+        }
+
+        // Reads the document versions last worked on again (an e-mail is written or documents were attached); Outlook asks the
+        // recent documents menu's buttons again.
+        private void ReloadRecentDocuments()
+        {
+            recentDocuments = NdFileExplorerAdapter.GetTopProcessedVersionsInfo(RecentDocumentsCount);
+            OutlookRibbonControlsInvalidationHelper.InvalidateRecentDocumentsRibbon(RecentDocumentsCount);
+        }
 
         public void InvalidateSaveGroups()
             => OutlookRibbonControlsInvalidationHelper.InvalidateSaveButtons();
@@ -139,11 +159,32 @@ namespace ZentaNor.Client.OutlookAddIn
         public void OnZipAttachmentsButtonAction(IRibbonControl control)
             => ExceptionLogger.Process(() => AddIn.ShowZipAttachmentsDialog(GetAttachmentsContainer(control)));
 
+        /// <summary>A button of the recent documents menu shows while there is a recent document for it.</summary>
+        public bool RecentDocumentGetVisible(IRibbonControl control)
+            => GetRecentDocument(control) != null;
+
+        public string RecentDocumentGetLabel(IRibbonControl control)
+            => GetRecentDocument(control).GetTrimmedLabel();
+
+        public string RecentDocumentGetScreentip(IRibbonControl control)
+            => GetRecentDocument(control).GetFullLabel();
+
+        public string RecentDocumentGetSupertip(IRibbonControl control)
+            => GetRecentDocument(control).GetDescription();
+
+        /// <summary>Attaches the recent document version of the button to the e-mail written.</summary>
+        public void OnAttachRecentDocumentButtonAction(IRibbonControl control)
+            => ExceptionLogger.Process(() => AddIn.AttachRecentDocument(GetRecentDocument(control), GetAttachmentsContainer(control)));
+
         /// <summary>The attachments of the e-mail written can be edited or zipped once it has any (AttachmentsContainer invalidates the buttons as they change).</summary>
         public bool AttachmentOperationsGetEnabled(IRibbonControl control)
             => ((_MailItem)((Inspector)control.Context).CurrentItem).Attachments.Count > 0;
 
         #endregion Ribbon callbacks
+
+        // The recent document version of a button of the recent documents menu (AttachRecentDocument1 the first), none past the documents read.
+        private DocumentVersionShortInfo GetRecentDocument(IRibbonControl control)
+            => recentDocuments?.Where((document, index) => control.Id == string.Format(RibbonControlsIds.BUTTON_RECENT_DOCUMENT_FORMAT, index + 1)).FirstOrDefault();
 
         // The e-mail written in the control's inspector, which documents are attached to (ThisAddIn keeps a wrapper for each inspector).
         private IAttachmentsContainer GetAttachmentsContainer(IRibbonControl control)
