@@ -26,6 +26,7 @@ using ZentaNor.Client.OutlookAddIn.Interfaces;
 using ZentaNor.Client.OutlookAddIn.Messages;
 using ZentaNor.EmailManagement.OutlookUtilities;
 using ZentaNor.IoC.Interfaces;
+using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Tests.Import;
 using ZentaNor.Tests.OfficeAddIns;
@@ -41,8 +42,8 @@ namespace ZentaNor.Tests.Outlook
     // does not have). Job B1: Outlook's start starts the add-in, which reads the client's Outlook settings and refreshes its
     // ribbon; its shutdown stops it. Job B2: an e-mail sent with "Send and File" is saved through the add-in's save path to the
     // location chosen for it. Job B3: the attachments chosen in the zip dialog of an e-mail written are replaced on it by their
-    // archive. Job B5: an outside caller takes the add-in's automation object as Office hands it out and hears of
-    // an e-mail being filed.
+    // archive, and a recent document chosen in its ribbon is obtained for it. Job B5: an outside caller takes the add-in's
+    // automation object as Office hands it out and hears of an e-mail being filed.
     [Collection(RunAlone.Name)]
     public class OutlookAddInTests
     {
@@ -63,6 +64,7 @@ namespace ZentaNor.Tests.Outlook
         private readonly ITaskFactoryHelper taskFactoryHelper;
         private readonly ThisAddIn thisAddIn;
         private readonly OutlookAddIn addIn;
+        private readonly DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult> attachWorker;
 
         public OutlookAddInTests()
         {
@@ -127,15 +129,15 @@ namespace ZentaNor.Tests.Outlook
                 { nameof(ThisAddIn.RegistryAdapter), Mock.Of<IRegistryAdapter>() },
             });
 
+            attachWorker = new DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>(
+                Mock.Of<IObtainDocumentAdapter<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>>(), exceptionLogger);
             addIn = new OutlookAddIn(thisAddIn, adapter.Object, exceptionLogger, null, null, notificationAdapter.Object, Mock.Of<IOfflineModeManager>(),
                 globalEvents, Mock.Of<IProcessesHelper>(), Mock.Of<IInternetConnectionAdapter>(), taskFactoryHelper, Mock.Of<IEnvironmentHelper>(),
                 Mock.Of<ISplunkEventsPublisher>(), Mock.Of<IPlatformConnectionStateProvider>(), container.Object, ndFileExplorerAdapter.Object,
                 Mock.Of<IMarshalWrapper>(), emailHelper.Object, Mock.Of<IOutlookDataHelper>(),
                 Mock.Of<IEmailAddressValidationHelper>(), ribbonControls.Object, Mock.Of<IEmailAttachmentsRegistrationHelper>(),
                 Mock.Of<IEmailAttachmentHelper>(), Mock.Of<IEmailLinksPlacer>(), filingPropertiesSetter.Object, documentLinkingHelper.Object,
-                Mock.Of<IFileNameValidator>(), Scheduler.Immediate,
-                new DownloadWorker<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>(
-                    Mock.Of<IObtainDocumentAdapter<DownloadDocumentToAttachRequest, DownloadDocumentToAttachResult>>(), exceptionLogger));
+                Mock.Of<IFileNameValidator>(), Scheduler.Immediate, attachWorker);
         }
 
         [Fact]
@@ -222,6 +224,24 @@ namespace ZentaNor.Tests.Outlook
             attachments.Verify(a => a.Remove(2));
             attachments.Verify(a => a.Remove(1));
             attachments.Verify(a => a.Add(Path.Combine(folder, "Attachments.zip"), OlAttachmentType.olByValue, Type.Missing, "Attachments"));
+        }
+
+        [Fact]
+        public void A_recent_document_chosen_in_the_compose_ribbon_is_obtained_for_the_email_written_once_the_DLP_rules_allow_attaching_it()
+        {
+            var dlp = new Mock<IDlpRuleChecker>();
+            dlp.Setup(d => d.CheckRule(It.Is<EnvelopeIdDescription>(e => e.StringRepresentation == "42" && e.VersionNumber == 3), DlpRules.AttachDocument, null))
+                .Returns(OperationResult.Successful(new DlpRuleCheckResult { PassedDlpRuleCheck = true, PassedMipCheck = true }));
+            container.Setup(c => c.Resolve<IDlpRuleChecker>()).Returns(dlp.Object);
+            var email = Mock.Of<IAttachmentsContainer>();
+
+            // What the recent documents menu's button hands the add-in: the version the client read for it, and the e-mail written.
+            addIn.AttachRecentDocument(new DocumentVersionShortInfo { DocumentId = "42", DocumentIdentifier = "4821-7733-0042", DocumentName = "Report",
+                Extension = "docx", VersionNumber = 3, VersionLabel = "3" }, email);
+
+            Assert.Empty(loggedErrors);
+            Assert.True(attachWorker.Any(request => request.Document.StorageItem.Id == "42" && request.Document.VersionNumber == 3
+                && request.Owners.SequenceEqual(new[] { email })));
         }
 
         [Fact]
