@@ -7,6 +7,7 @@ using ReactiveUI;
 using SimpleInjector;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
+using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
 using ZentaNor.Client.Common.Infrastructure;
@@ -60,12 +61,15 @@ namespace ZentaNor.Client
 
 					var echoing = container.Resolve<IEchoingProcess>();
 					echoing.Start();
+					var connectionMonitor = container.Resolve<IConnectionMonitor>();
+					connectionMonitor.StartTrackConnectionState(echoing.State == EchoingState.Started);
 
 					var notificationAreaPresenter = container.Resolve<NotificationAreaPresenter>();
 					notificationAreaPresenter.StartNotificationAreaPresenter();
 					app.Run();
 
 					notificationAreaPresenter.UnsubscribeTrayIconEvents();
+					connectionMonitor.StopTrackConnectionState();
 					echoing.Stop(false);
 					ndClickServerController.StopServer();
 					ndClickServerController.DisposeServer();
