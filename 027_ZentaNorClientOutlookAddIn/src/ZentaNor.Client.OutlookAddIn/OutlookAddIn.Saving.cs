@@ -239,6 +239,13 @@ namespace ZentaNor.Client.OutlookAddIn
                     {
                         locationErrors.Add(error);
                     }
+
+                    // The quick file progress bar (HorizontalProgressBarViewModel) counts the e-mail done for this location.
+                    globalEvents.Push(new Common.Contracts.Models.Messages.MailItemProcessedMessage
+                    {
+                        Id = document.DocumentIdentifier,
+                        Locaitons = new List<string> { location.SelectedDirectoryModel?.Id }
+                    });
                 }
 
                 if (locationErrors.Any())
