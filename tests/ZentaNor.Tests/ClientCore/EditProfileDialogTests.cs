@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Reactive.Concurrency;
+using Moq;
+using ReactiveUI;
+using Xunit;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.Presentation.ViewModels;
+using ZentaNor.Rest.Contracts.Models;
+
+namespace ZentaNor.Tests.ClientCore
+{
+    public class EditProfileDialogTests
+    {
+        // Job A10: the list's Profile action shows the extended version information dialog, edits the document's name and
+        // profile there, and reads back the dialog's DocumentInfo and WereProfileAttributeChanged. Save renames the document
+        // and stores the changed profile through the echoing adapter before it closes the dialog. The document is handed in
+        // as the dialog's loading sets it, and its attribute changed as its editor (ProfileAttributeViewModel, which Mono
+        // cannot load) changes it.
+        [Fact]
+        public void SaveRenamesTheDocumentAndStoresItsChangedProfile()
+        {
+            var attribute = new ProfileAttribute { Id = 1001, Value = "Acme", Definition = new ProfileAttributeDefinition { Id = 1001, Name = "Client" } };
+            var document = new DocumentInfo { Id = "4821-1180-2238", Name = "Lease", ProfileAttributes = new List<ProfileAttribute> { attribute } };
+            var echoing = new Mock<IEchoingServiceAdapter>();
+            echoing.Setup(adapter => adapter.RenameDocument(document.Id, "Lease", "Lease renewal")).Returns(OperationResult.Successful(true));
+            echoing.Setup(adapter => adapter.SetDocumentProfile(document.Id, It.IsAny<List<ProfileAttribute>>())).Returns(OperationResult.Successful());
+            var dialog = new VersionInformationDialogViewModelExtended(new RecordingExceptionLogger(), null, new Mock<INdFileExplorerAdapter>().Object,
+                ImmediateScheduler.Instance, null, null, echoing.Object, null, null);
+            object closedWith = null;
+            var closeDialogCommand = ReactiveCommand.Create();
+            closeDialogCommand.Subscribe(result => closedWith = result);
+            dialog.CloseDialogCommand = closeDialogCommand;
+            dialog.DocumentInfo = document;
+
+            dialog.Name = "Lease renewal";
+            attribute.Value = "Acme Holdings";
+            attribute.IsInitialValueChangedByUser = true;
+            dialog.SaveNameAndProfile.Execute(null);
+
+            echoing.Verify(adapter => adapter.SetDocumentProfile(document.Id, It.Is<List<ProfileAttribute>>(attributes => attributes[0].Value == "Acme Holdings")));
+            Assert.Equal("Lease renewal", dialog.DocumentInfo.Name);
+            Assert.True(dialog.WereProfileAttributeChanged);
+            Assert.Equal(true, closedWith);
+        }
+    }
+}
