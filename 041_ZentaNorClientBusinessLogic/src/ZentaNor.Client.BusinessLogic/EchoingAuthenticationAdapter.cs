@@ -20,12 +20,12 @@ public class EchoingAuthenticationAdapter : AuthenticationAdapter
 
     public override string GetAuthenticatedUserName()
     {
-        while (Echoing.State != EchoingState.Initialized && Echoing.State != EchoingState.NotInitialized)
+        while (Echoing.State == EchoingState.StartingInProgress || Echoing.State == EchoingState.StopingInProgress)
         {
             Thread.Sleep(100);
         }
 
-        if (Echoing.State == EchoingState.NotInitialized)
+        if (Echoing.State == EchoingState.Stopped)
         {
             return null;
         }

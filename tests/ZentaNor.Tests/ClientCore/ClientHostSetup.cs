@@ -44,11 +44,14 @@ namespace ZentaNor.Tests.ClientCore
     {
         public const string UserId = "user-1";
 
-        public class FakeApiClientData : TestClientData
+        public class FakeApiClientData : TestClientData, IClientData
         {
             public FakeApiClientData(FakeApiServer server) : base(server.BaseUrl)
             {
             }
+
+            // The client of the host's settings, as the host's ClientData answers.
+            string IClientData.GetClientId() => "client-1";
         }
 
         private class HostLines : BaseSimpleInjectorModule
@@ -71,6 +74,7 @@ namespace ZentaNor.Tests.ClientCore
                 RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentUploadObject, StorageItemInfo>, Client.BusinessLogic.Uploading.DocumentUploader>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IDocumentUploader<DocumentAttachmentUploadObject, ZentaNor.Rest.Contracts.Models.V2.DocumentAttachment>, DocumentAttachmentUploader>(Lifestyle.Singleton),
                 RegistrationsFactory.InstanceCreatorRegistration<IEchoingProcess>(() => host.CreateEchoing(), Lifestyle.Singleton),
+                RegistrationsFactory.TypeRegistration<IAuthenticationAdapter, EchoingAuthenticationAdapter>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<MetadataPersistenceManager>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<IEchoingClientFacade, EchoingClientFacade>(Lifestyle.Singleton),
                 RegistrationsFactory.TypeRegistration<ObtainDocumentWorker>(Lifestyle.Singleton),

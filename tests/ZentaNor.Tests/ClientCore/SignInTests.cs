@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
 using System.Reactive;
+using System.Threading.Tasks;
 using System.Web;
 using Xunit;
 using ZentaNor.Client.BusinessLogic;
+using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Dal;
@@ -63,6 +65,37 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.Equal("access-2", actual.AccessToken);
                 Assert.Equal("refresh-2", actual.RefreshToken);
                 Assert.True(actual.ExpirationDate > DateTime.Now.AddMinutes(30));
+            }
+        }
+
+        // Job A2: the sign-in through the host's IAuthenticationAdapter (EchoingAuthenticationAdapter, as ClientModule registers it),
+        // as the browser sign-in's ProcessLoginResult goes: with the echoing stopped nobody is signed in, so the browser's code is
+        // exchanged for tokens and the echoing starts for the user, who is then named as signed in. The adapter waits only while
+        // the echoing starts or stops, and answers within the time limit.
+        [Fact]
+        public void WithTheEchoingStoppedTheBrowsersCodeSignsInAndWithItStartedTheUserIsNamed()
+        {
+            using (var server = new FakeApiServer(request => request.PathAndQuery == "/v1/OAuth"
+                ? FakeApiServer.Response.Json("{\"access_token\":\"access-1\",\"refresh_token\":\"refresh-1\",\"expires_in\":3600}")
+                : request.PathAndQuery.StartsWith("/v1/User")
+                    ? FakeApiServer.Response.Json("{\"id\":\"user-1\",\"displayName\":\"Ann\"}")
+                    : FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientCore.ClientHost(server))
+            {
+                var authentication = host.Container.Resolve<IAuthenticationAdapter>();
+
+                var userName = Task.Run(authentication.GetAuthenticatedUserName);
+                Assert.True(userName.Wait(TimeSpan.FromSeconds(10)), "the sign-in waits for the stopped echoing");
+                Assert.Null(userName.Result);
+                Assert.True(authentication.Authenticate(new PkceAuthorizationData { AuthorizationCode = "code-1", CodeVerifier = "verifier-1" }));
+
+                userName = Task.Run(authentication.GetAuthenticatedUserName);
+                Assert.True(userName.Wait(TimeSpan.FromSeconds(10)), "the sign-in waits for the started echoing");
+                Assert.Equal("Ann", userName.Result);
+                var exchange = HttpUtility.ParseQueryString(server.Requests.First().Body);
+                Assert.Equal("code-1", exchange["code"]);
+                Assert.Equal("verifier-1", exchange["code_verifier"]);
+                Assert.Equal("access-1", host.Container.Resolve<IAuthenticationStorageAdapter>().GetAccessToken("client-1"));
             }
         }
     }
