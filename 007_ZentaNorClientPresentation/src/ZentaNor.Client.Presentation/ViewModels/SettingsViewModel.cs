@@ -7,16 +7,21 @@ namespace ZentaNor.Client.Presentation.ViewModels
 {
     /// <summary>
     /// The settings window of the tray: host and proxy, language, document notifications and the locations the dialogs
-    /// open to. Saving stores every section and closes the window; cancelling reloads what was stored.
+    /// open to. Saving stores every section, hands the document notifications on to the tray (NotifyViewModel) and closes
+    /// the window; cancelling reloads what was stored.
     /// </summary>
     public class SettingsViewModel : DialogReactiveObject
     {
+        private readonly NotifyViewModel notifyViewModel;
+
         public SettingsViewModel(HostAndProxySettingsViewModel hostAndProxySettings,
             LanguageSettingsViewModel languageSettings,
             DocumentNotificationsSettingsViewModel documentNotificationsSettings,
             NavigationSettingsViewModel navigationSettings,
+            NotifyViewModel notifyViewModel,
             IExceptionLogger exceptionLogger)
         {
+            this.notifyViewModel = notifyViewModel;
             HostAndProxySettings = hostAndProxySettings;
             LanguageSettings = languageSettings;
             DocumentNotificationsSettings = documentNotificationsSettings;
@@ -45,6 +50,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             HostAndProxySettings.SaveAdvancedSettings();
             LanguageSettings.SaveSettings();
             DocumentNotificationsSettings.Save();
+            notifyViewModel.LoadDocumentNotificationsSettings();
             CloseDialogCommand?.Execute(true);
         }
 
