@@ -48,17 +48,21 @@ namespace ZentaNor.Client.Extensibility
 			window.DataContext = null;
 		}
 
+		// The command may run on any thread; the window is closed on its own.
 		private void CloseWindow(object result)
 		{
-			closedByCommand = true;
-			if (result is bool dialogResult)
+			window.Dispatcher.Invoke(() =>
 			{
-				window.DialogResult = dialogResult;
-			}
-			else
-			{
-				window.Close();
-			}
+				closedByCommand = true;
+				if (result is bool dialogResult)
+				{
+					window.DialogResult = dialogResult;
+				}
+				else
+				{
+					window.Close();
+				}
+			});
 		}
 
 		private void OnWindowClosed(object sender, EventArgs e)
