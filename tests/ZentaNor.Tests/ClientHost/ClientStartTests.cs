@@ -18,6 +18,7 @@ using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
 using ZentaNor.Client.ContainerBuilders;
 using ZentaNor.Client.Dal;
 using ZentaNor.Client.Service;
+using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 using ZentaNor.NdClick.Contracts.Interfaces;
@@ -28,8 +29,8 @@ using CommonSettings = ZentaNor.Client.Common.Properties.Settings;
 namespace ZentaNor.Tests.ClientHost
 {
     // Job A1: the containers that Main builds (the host's, through EchoingClientContainerBuilder, and the COM services', through
-    // ExtensibilityContainerBuilder over it) hold, down to the last constructor parameter, what the start sets going: the echoing
-    // (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for, the resources'
+    // Program.BuildExtensibilityContainer over it, where the COM services' decorators then find it) hold, down to the last
+    // constructor parameter, what the start sets going: the echoing (which starts the document import), the WCF services' adapters, what the NdClick server controller asks for, the resources'
     // culture manager, the tray's presenter with the view models that it and they ask the container for, and the COM services that ComServerInitializer
     // publishes. Mono can neither make the WPF objects nor build these containers as Windows does, so nothing is created: the
     // registrations are followed. Where Mono stops: DalModule reads the user's SID, which Mono does not implement (its lines for
@@ -38,7 +39,7 @@ namespace ZentaNor.Tests.ClientHost
     // one where a module scans them.
     public class ClientStartTests
     {
-        private class MonoContainer : SimpleInjectorWrapper
+        internal class MonoContainer : SimpleInjectorWrapper
         {
             public MonoContainer() : base(new Container())
             {
@@ -140,6 +141,7 @@ namespace ZentaNor.Tests.ClientHost
             {
                 domain.DoCallBack(FollowTheStart);
                 Assert.Equal(41, domain.GetData("published COM services"));
+                Assert.True((bool)domain.GetData("COM container set"), "the COM services' decorators find no container");
                 Assert.True((string)domain.GetData("host") == "", (string)domain.GetData("host"));
                 Assert.True((string)domain.GetData("COM") == "", (string)domain.GetData("COM"));
             }
@@ -154,9 +156,9 @@ namespace ZentaNor.Tests.ClientHost
         {
             var host = new MonoContainer();
             new HostBuilder(host).InitializeContainer();
-            var com = new MonoContainer();
-            new ExtensibilityContainerBuilder(com, new SimpleInjectorRegistrationFactory(), Dispatcher.CurrentDispatcher, new RegistrationsComparer())
-                .InitializeContainer(host);
+            var com = (MonoContainer)BuildExtensibilityContainer(host);
+            AppDomain.CurrentDomain.SetData("COM container set", DecoratorsInjectionContainer.ExtensibilityContainer == com
+                && Client.Common.Contracts.Infrastructure.InjectionContainer.ExtensibilityContainer == com);
 
             var wcfAdapters = typeof(EchoingService).GetProperties().Concat(typeof(NotificationService).GetProperties())
                 .Select(property => property.PropertyType).Where(type => type.IsInterface);
@@ -167,6 +169,12 @@ namespace ZentaNor.Tests.ClientHost
             AppDomain.CurrentDomain.SetData("published COM services", comServices.Count);
             AppDomain.CurrentDomain.SetData("COM", Unregistered(com, comServices));
         }
+
+        // The COM services' container as Main builds it over the host's (Program.BuildExtensibilityContainer), in a container that
+        // counts the WPF classes as registered.
+        internal static IInjectionContainer BuildExtensibilityContainer(IInjectionContainer host) =>
+            (IInjectionContainer)Assembly.Load("renviDex").GetType("ZentaNor.Client.Program").GetMethod("BuildExtensibilityContainer", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { new MonoContainer(), host, Dispatcher.CurrentDispatcher });
 
         // The classes that ComServerInitializer publishes: its calls of ExeCOMServer.RegisterServiceFactory<TService, TInterface>.
         private static IEnumerable<Type> PublishedComServices()

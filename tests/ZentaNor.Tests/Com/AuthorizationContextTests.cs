@@ -15,12 +15,11 @@ using ZentaNor.Client.Common.Helpers;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Dal;
 using ZentaNor.Client.Extensibility;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
-using ZentaNor.IoC.Interfaces;
 using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Infrastructure;
 using ZentaNor.Tests.ClientCore;
+using ZentaNor.Tests.ClientHost;
 using ZentaNor.Tests.Rest;
 using AuthenticationAdapter = ZentaNor.Client.BusinessLogic.AuthenticationAdapter;
 using OAuthUtilities = ZentaNor.Client.BusinessLogic.OAuthUtilities;
@@ -32,21 +31,22 @@ namespace ZentaNor.Tests.Com
     public class AuthorizationContextTests
     {
         // Job A11 (auth context): an outside application signs in synchronously through the COM class AuthorizationContext2,
-        // its 041 implementation and the 016 proxy. Its access token has run out, so the client renews it on the server with
-        // the stored refresh token, keeps it once the server names the signed-in user as the token's owner, and answers
-        // without a login dialog; the context then counts the application as authenticated.
+        // its 041 implementation and the 016 proxy (their decorators from the COM services' container that the start builds).
+        // Its access token has run out, so the client renews it on the server with the stored refresh token, keeps it once the
+        // server names the signed-in user as the token's owner, and answers without a login dialog; the context then counts
+        // the application as authenticated.
         [Fact]
         public void SynchronousLoginRenewsTheApplicationsTokenOnTheServerWithoutTheLoginDialog()
         {
-            using (var database = new LocalDatabase())
             using (var server = new FakeApiServer(request => request.PathAndQuery == "/v1/OAuth"
                 ? FakeApiServer.Response.Json("{\"access_token\":\"access-2\",\"refresh_token\":\"refresh-2\",\"expires_in\":3600}")
                 : FakeApiServer.Response.Json("{\"id\":\"user-1\",\"displayName\":\"Ann\"}")))
+            using (var host = new ClientCore.ClientHost(server))
             {
-                DecoratorsInjectionContainer.ExtensibilityContainer = new Mock<IInjectionContainer> { DefaultValue = DefaultValue.Mock }.Object;
+                ClientStartTests.BuildExtensibilityContainer(host.Container);
                 var settings = Settings.Default;
                 settings.StoreRefreshToken = true;
-                var storage = new AuthenticationStorageAdapter(database.Container, LocalDatabase.CreateCryptographer(), settings);
+                var storage = new AuthenticationStorageAdapter(host.Container, LocalDatabase.CreateCryptographer(), settings);
                 storage.SaveTokens(new NdRefreshTokenResponse { AccessToken = "access-1", RefreshToken = "refresh-1", ExpiresIn = 0 }, "app-1");
                 var logger = new RecordingExceptionLogger();
                 var locker = new OAuthLocker();

@@ -6,37 +6,40 @@ using ZentaNor.Client.COM.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Extensibility;
-using ZentaNor.Decorators.Contract;
-using ZentaNor.Decorators.Contract.DecoratorFactories;
-using ZentaNor.IoC.Interfaces;
+using ZentaNor.Tests.ClientCore;
+using ZentaNor.Tests.ClientHost;
+using ZentaNor.Tests.Rest;
 using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 
 namespace ZentaNor.Tests.Com
 {
+    [Collection(LocalDatabase.Collection)]
     public class DataLossPreventionTests
     {
         // Job A11 (DLP): an outside application asks the COM class DataLossPrevention for a document's rules; the 016 proxy
-        // reads the document with its DLP rules from the server and turns each rule into the matching COM flag.
+        // (its journal decorator from the COM services' container that the start builds over the host's) reads the document
+        // with its DLP rules from the server and turns each rule into the matching COM flag.
         [Fact]
         public void ComRulesAreTheDocumentsDlpRulesFromTheServer()
         {
-            var extensibilityContainer = new Mock<IInjectionContainer>();
-            extensibilityContainer.Setup(container => container.Resolve(It.IsAny<System.Action<IExtensibilityJournalDecorator>>()))
-                .Returns(Mock.Of<IExtensibilityJournalDecorator>());
-            DecoratorsInjectionContainer.ExtensibilityContainer = extensibilityContainer.Object;
-            var explorer = new Mock<INdFileExplorerAdapter>();
-            List<OptionalAttributes> requested = null;
-            explorer.Setup(adapter => adapter.GetDocumentInfo("4812", null, It.IsAny<List<OptionalAttributes>>(), true, false, null))
-                .Callback((string id, int? version, List<OptionalAttributes> attributes, bool specific, bool deleted, string operation) => requested = attributes)
-                .Returns(OperationResult.Successful(new DocumentInfo { DLPRules = new List<DlpRules> { DlpRules.Link, DlpRules.Print, DlpRules.NdSync } }));
-            var dataLossPrevention = new DataLossPrevention(new DataLossPreventionImpl(new DataLossPreventionProxy(explorer.Object)));
+            using (var server = new FakeApiServer(request => FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientCore.ClientHost(server))
+            {
+                ClientStartTests.BuildExtensibilityContainer(host.Container);
+                var explorer = new Mock<INdFileExplorerAdapter>();
+                List<OptionalAttributes> requested = null;
+                explorer.Setup(adapter => adapter.GetDocumentInfo("4812", null, It.IsAny<List<OptionalAttributes>>(), true, false, null))
+                    .Callback((string id, int? version, List<OptionalAttributes> attributes, bool specific, bool deleted, string operation) => requested = attributes)
+                    .Returns(OperationResult.Successful(new DocumentInfo { DLPRules = new List<DlpRules> { DlpRules.Link, DlpRules.Print, DlpRules.NdSync } }));
+                var dataLossPrevention = new DataLossPrevention(new DataLossPreventionImpl(new DataLossPreventionProxy(explorer.Object)));
 
-            var rules = dataLossPrevention.GetRules("4812");
+                var rules = dataLossPrevention.GetRules("4812");
 
-            Assert.Contains(OptionalAttributes.dlpRules, requested);
-            Assert.True(rules.DeliverSecureLink && rules.PrintDocument && rules.NdSync);
-            Assert.False(rules.DownloadDocument || rules.CopyDocument || rules.MoveDocument || rules.AttachDocument);
+                Assert.Contains(OptionalAttributes.dlpRules, requested);
+                Assert.True(rules.DeliverSecureLink && rules.PrintDocument && rules.NdSync);
+                Assert.False(rules.DownloadDocument || rules.CopyDocument || rules.MoveDocument || rules.AttachDocument);
+            }
         }
     }
 }

@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Threading;
 using ReactiveUI;
 using SimpleInjector;
+using ZentaNor.Authorization.PKCE;
+using ZentaNor.Authorization.PKCE.Helpers;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
@@ -31,8 +33,15 @@ namespace ZentaNor.Client
 	internal static class Program
 	{
 		[STAThread]
-		private static void Main()
+		private static void Main(string[] args)
 		{
+			// The browser's sign-in answer (renvidex://OAuthCallback) starts the host again: it goes to the sign-in waiting for it.
+			if (AuthorizationHelper.ContainsAuthorizationResponse(args))
+			{
+				AuthorizationProvider.ProcessSignInResponseAsync(args[0], 10).Wait();
+				return;
+			}
+
 			IEnvironmentHelper environmentHelper = new EnvironmentHelper();
 			using (new Mutex(true, environmentHelper.EchoingClientMutexName, out var isFirstInstance))
 			{
@@ -47,10 +56,12 @@ namespace ZentaNor.Client
 
 				var container = BuildContainer(app, exitCommand);
 				app.Container = container;
+				// The view models' UI work (RxApp.MainThreadScheduler) goes to this thread's dispatcher from here on.
+				container.Resolve<Presentation.RxExceptionHandler>().Initialize();
 				HandOnExceptionsToSplunk(container);
 				container.Resolve<IResourceCultureManager>().SetCultureFromSettings();
 
-				ComServerInitializer.InitializeComServer(BuildExtensibilityContainer(container, app.Dispatcher));
+				ComServerInitializer.InitializeComServer(BuildExtensibilityContainer(new SimpleInjectorWrapper(new Container()), container, app.Dispatcher));
 
 				using (OpenServiceHost<EchoingService, IEchoingService>(environmentHelper.EchoingNamedPipeUri))
 				using (OpenServiceHost<NotificationService, INotificationService>(environmentHelper.NotificationNamedPipeUri))
@@ -59,13 +70,14 @@ namespace ZentaNor.Client
 					ndClickServerController.InitServer();
 					ndClickServerController.InitializeContext();
 
+					// The tray first: the echoing's start pushes the online state that the tray shows.
+					var notificationAreaPresenter = container.Resolve<NotificationAreaPresenter>();
+					notificationAreaPresenter.StartNotificationAreaPresenter();
+
 					var echoing = container.Resolve<IEchoingProcess>();
 					echoing.Start();
 					var connectionMonitor = container.Resolve<IConnectionMonitor>();
 					connectionMonitor.StartTrackConnectionState(echoing.State == EchoingState.Started);
-
-					var notificationAreaPresenter = container.Resolve<NotificationAreaPresenter>();
-					notificationAreaPresenter.StartNotificationAreaPresenter();
 					app.Run();
 
 					notificationAreaPresenter.UnsubscribeTrayIconEvents();
@@ -136,16 +148,21 @@ namespace ZentaNor.Client
 		private static bool handingOnToSplunk;
 
 		/// <summary>
-		/// The COM services' container: the extensibility proxies and implementations, their dialogs on the host's dispatcher,
+		/// The COM services' container (filled in the one given): the extensibility proxies and implementations, their dialogs on the host's dispatcher,
 		/// message boxes and exception logger, over the host's services, which stay the host container's singletons.
 		/// </summary>
-		internal static IInjectionContainer BuildExtensibilityContainer(IInjectionContainer container, Dispatcher dispatcher)
+		internal static IInjectionContainer BuildExtensibilityContainer(IInjectionContainer extensibilityContainer, IInjectionContainer container, Dispatcher dispatcher)
 		{
-			return new ExtensibilityContainerBuilder(
-				new SimpleInjectorWrapper(new Container()),
+			new ExtensibilityContainerBuilder(
+				extensibilityContainer,
 				new SimpleInjectorRegistrationFactory(),
 				dispatcher,
 				new RegistrationsComparer()).InitializeContainer(container);
+
+			// The COM services' decorators (ExtensibilityFactory) and the services the COM runtime creates find it here.
+			InjectionContainer.ExtensibilityContainer = extensibilityContainer;
+			DecoratorsInjectionContainer.ExtensibilityContainer = extensibilityContainer;
+			return extensibilityContainer;
 		}
 
 		private static ServiceHost OpenServiceHost<TService, TContract>(Uri address)
