@@ -282,7 +282,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     message =>
                     {
                         ShowNotificationArea(true);
-                        notificationWindowViewModel.ActiveDocumentsTabType = ActivityCenterTab.DocumentImport;
+                        notificationWindowViewModel.ShowTab(ActivityCenterTab.DocumentImport, false);
                     },
                     exceptionLogger);
         }
@@ -304,7 +304,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             {
                 if (!notificationAreaWindow.IsActive && notificationAreaWindow.OwnedWindows.Count == 0)
                 {
-                    notificationWindowViewModel.ActiveDocumentsTabType = ActivityCenterTab.DocumentImport;
+                    notificationWindowViewModel.ShowTab(ActivityCenterTab.DocumentImport, false);
                     ShowNotificationArea(true);
                 }
             }

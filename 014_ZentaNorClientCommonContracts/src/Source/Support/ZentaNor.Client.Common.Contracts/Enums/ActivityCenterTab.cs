@@ -6,6 +6,6 @@ namespace ZentaNor.Client.Common.Contracts.Enums
         Recents,
         Cache,
         DocumentImport,
-        GroupedByDate
+        GroupedByDate = Recents
     }
 }
