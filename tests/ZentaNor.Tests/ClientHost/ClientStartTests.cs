@@ -38,7 +38,7 @@ namespace ZentaNor.Tests.ClientHost
     // one where a module scans them.
     public class ClientStartTests
     {
-        private class MonoContainer : SimpleInjectorWrapper
+        internal class MonoContainer : SimpleInjectorWrapper
         {
             public MonoContainer() : base(new Container())
             {
@@ -199,7 +199,7 @@ namespace ZentaNor.Tests.ClientHost
 
         // What the services need, constructor by constructor, and no registration gives; a view model also needs what it asks the
         // container for.
-        private static string Unregistered(MonoContainer container, IEnumerable<Type> services)
+        internal static string Unregistered(MonoContainer container, IEnumerable<Type> services)
         {
             var unregistered = new List<string>();
             var seen = new HashSet<Type>();

@@ -83,6 +83,7 @@ namespace ZentaNor.Client.AddIn.IoC
 					RegistrationsFactory.TypeRegistration <Common.Contracts.Interfaces.IUnsavedChangesEventsHelper, UnsavedChangesEventsHelper>(Lifestyle.Singleton),
 					RegistrationsFactory.TypeRegistration <IRenviDexAddInUtilitiesImpl6, RenviDexAddInUtilitiesImpl6>(),
 					RegistrationsFactory.TypeRegistration <IOfflineModeManager, BusinessLogic.OfflineModeManager>(Lifestyle.Singleton),
+					RegistrationsFactory.TypeRegistration <ITaskFactoryHelper, TaskFactoryHelper>(Lifestyle.Singleton),
 					RegistrationsFactory.TypeRegistration <FileNameFormatTemplateHelper>(Lifestyle.Singleton )
 			};
 		}
