@@ -2601,6 +2601,9 @@ namespace ZentaNor.Client.OutlookAddIn
 
             officeContainer.BuildUp(initializationActions);
 
+            // As the client's start: the view models' UI work goes to Outlook's UI thread (the ribbon's), their errors to the log.
+            new Presentation.RxExceptionHandler(ExceptionLogger).Initialize();
+
             if (!isCustomScalingEnabled.Value)
             {
                 ribbon.Initialize();

@@ -69,6 +69,8 @@ namespace ZentaNor.Client.AddIn
             ribbon.SetCultureFromSettings();
 
             container.BuildUp(initializationActions);
+            // As the client's start: the view models' UI work goes to Office's UI thread (the ribbon's), their errors to the log.
+            new Presentation.RxExceptionHandler(ExceptionLogger).Initialize();
 
             ribbon.Initialize();
 
