@@ -36,7 +36,16 @@ namespace ZentaNor.Client.VisioAddIn
             new DocumentTypeFilterItem { Title = Properties.Resources.VsdExtension, Extension = "vsd", SaveAsType = -1 },
             new DocumentTypeFilterItem { Title = Properties.Resources.VsdmExtesion, Extension = "vsdm", SaveAsType = -1 },
             new DocumentTypeFilterItem { Title = Properties.Resources.VstxExtension, Extension = "vstx", SaveAsType = -1 },
-            new DocumentTypeFilterItem { Title = "PDF (*.pdf)", Extension = "pdf", SaveAsType = (int)VisFixedFormatTypes.visFixedFormatPDF, IsExport = true }
+            new DocumentTypeFilterItem { Title = "PDF (*.pdf)", Extension = "pdf", SaveAsType = (int)VisFixedFormatTypes.visFixedFormatPDF, IsExport = true },
+            // The images exported from the active page (VisioDocument); the raster ones take the raster export settings first.
+            new DocumentTypeFilterItem { Title = "PNG Portable Network Graphics (*.png)", Extension = "png", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "JPEG File Interchange Format (*.jpg)", Extension = "jpg", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Graphics Interchange Format (*.gif)", Extension = "gif", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Windows Bitmap (*.bmp)", Extension = "bmp", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Tag Image File Format (*.tif)", Extension = "tif", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Scalable Vector Graphics (*.svg)", Extension = "svg", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Enhanced Metafile (*.emf)", Extension = "emf", SaveAsType = -1 },
+            new DocumentTypeFilterItem { Title = "Windows Metafile (*.wmf)", Extension = "wmf", SaveAsType = -1 }
         };
 
         public DocumentTypeFilterItem DefaultSaveFormat => SupportedFileTypesForSave[0];

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Visio;
 using Xunit;
@@ -9,8 +10,8 @@ using ZentaNor.Client.VisioAddIn;
 
 namespace ZentaNor.Tests.OfficeAddIns
 {
-    // Job B8: the Visio add-in saves a drawing through VisioDocument: an image format (raster or vector) is exported from the
-    // active page and opened, a fixed format (PDF) is exported and opened once the drawing is closed, any other format is saved.
+    // Job B8: the Visio add-in saves a drawing through VisioDocument: an image format that it offers (raster or vector) is exported
+    // from the active page and opened, a fixed format (PDF) is exported and opened once the drawing is closed, any other format is saved.
     [Collection(RunAlone.Name)]
     public class VisioDocumentTests
     {
@@ -24,7 +25,10 @@ namespace ZentaNor.Tests.OfficeAddIns
             var document = new VisioDocument(drawing, AddInTestHost.Fake<IExceptionLogger>(new List<string>()),
                 AddInTestHost.Fake<IMarshalWrapper>(new List<string>()), AddInTestHost.Fake<IProcessesHelper>(started), false);
 
-            document.SaveAs("/docs/Plan.png", new DocumentTypeFilterItem { Extension = "png" }, null);
+            // The image formats as the add-in offers them in the save dialog.
+            var formats = ((ThisAddIn)System.Activator.CreateInstance(typeof(ThisAddIn), null, new WordSaveTests.HostServices(null))).SupportedFileTypesForSave;
+            document.SaveAs("/docs/Plan.png", formats.Single(format => format.Extension == "png"), null);
+            document.SaveAs("/docs/Plan.svg", formats.Single(format => format.Extension == "svg"), null);
             var pdf = new DocumentTypeFilterItem { Extension = "pdf", IsExport = true, SaveAsType = 1 };
             document.SaveAs("/docs/Plan.pdf", pdf, null);
             document.ReopenDocumentIfExported("/docs/Plan.pdf", pdf);
@@ -32,10 +36,10 @@ namespace ZentaNor.Tests.OfficeAddIns
 
             Assert.Equal(new[]
             {
-                "Page.Export(/docs/Plan.png)", "ExportAsFixedFormat(visFixedFormatPDF, /docs/Plan.pdf)", "Saved=True", "Close()",
+                "Page.Export(/docs/Plan.png)", "Page.Export(/docs/Plan.svg)", "ExportAsFixedFormat(visFixedFormatPDF, /docs/Plan.pdf)", "Saved=True", "Close()",
                 "SaveAs(/docs/Plan.vsdx)"
             }, calls);
-            Assert.Equal(new[] { "StartProcess(/docs/Plan.png)", "StartProcess(/docs/Plan.pdf)" }, started);
+            Assert.Equal(new[] { "StartProcess(/docs/Plan.png)", "StartProcess(/docs/Plan.svg)", "StartProcess(/docs/Plan.pdf)" }, started);
         }
 
         public class FakeDocument : Document
