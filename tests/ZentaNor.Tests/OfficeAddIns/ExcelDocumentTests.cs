@@ -119,7 +119,7 @@ namespace ZentaNor.Tests.OfficeAddIns
             }
 
             public string Version => "16.0";
-            public Workbook ActiveWorkbook => null;
+            public Workbook ActiveWorkbook { get; set; }
             public bool Visible { get; set; }
             public bool Interactive { get; set; } = true;
             public XlWindowState WindowState { get; set; }

@@ -179,9 +179,23 @@ namespace ZentaNor.Client.AddIn
             return ExecuteAfterSaveCommands(Adapter.SaveContent(saveModel).ToResultOrException());
         }
 
-        /// <summary>Sends the active document as an e-mail attachment; answers whether the add-in did.</summary>
+        /// <summary>
+        /// Sends the active document as an e-mail attachment: the client attaches a copy of its file to a new e-mail, named as
+        /// the ZentaNor document. Answers whether the add-in did (not for a document that is not ZentaNor's).
+        /// </summary>
         public virtual bool SendCurrentDocumentAsAttachment()
-            => false;
+        {
+            var document = officeApplication.GetActiveDocument();
+            var documentEchoInfo = document == null ? null : Adapter.GetDocumentEchoInfo(document.FileName);
+            var copyPath = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), Path.GetExtension(document?.FileName));
+            if (documentEchoInfo == null || !document.Copy(copyPath))
+            {
+                return false;
+            }
+
+            Adapter.CreateEmailWithDownloadedDocument(copyPath, documentEchoInfo);
+            return true;
+        }
 
         protected virtual SaveDialogViewModel PrepareSaveViewModel(DocumentEchoInfo documentEchoInfo, IOfficeDocument document, SaveModelObserver saveModelObserver = null, DocumentTypeFilterItem saveFormat = null)
         {
