@@ -207,7 +207,7 @@ namespace ZentaNor.Tests.ClientHost
 
         // What the services need, constructor by constructor, and no registration gives; a view model also needs what it asks the
         // container for.
-        private static string Unregistered(MonoContainer container, IEnumerable<Type> services)
+        internal static string Unregistered(MonoContainer container, IEnumerable<Type> services)
         {
             var unregistered = new List<string>();
             var seen = new HashSet<Type>();
