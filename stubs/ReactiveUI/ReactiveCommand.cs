@@ -4,6 +4,7 @@
 using System;
 using System.Reactive;
 using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
@@ -58,8 +59,11 @@ namespace ReactiveUI
         private readonly Subject<T> results = new Subject<T>();
         private readonly BehaviorSubject<bool> isExecuting = new BehaviorSubject<bool>(false);
         private readonly Subject<Exception> thrownExceptions = new Subject<Exception>();
-        private readonly IDisposable canExecuteSubscription;
+        private readonly IObservable<bool> canExecute;
+        private readonly SingleAssignmentDisposable canExecuteSubscription = new SingleAssignmentDisposable();
+        private int canExecuteConnected;
         private volatile bool canExecuteLatest;
+        private EventHandler canExecuteChanged;
         private int runningCount;
 
         public ReactiveCommand(IObservable<bool> canExecute, Func<object, IObservable<T>> executeAsync, IScheduler scheduler = null)
@@ -67,25 +71,31 @@ namespace ReactiveUI
             this.executeAsync = executeAsync ?? throw new ArgumentNullException(nameof(executeAsync));
             this.scheduler = scheduler ?? RxApp.MainThreadScheduler;
 
-            canExecuteSubscription = (canExecute ?? Observable.Return(true))
+            this.canExecute = (canExecute ?? Observable.Return(true))
                 .CombineLatest(isExecuting, (can, running) => can && !running)
-                .DistinctUntilChanged()
-                .Subscribe(
-                    value =>
-                    {
-                        canExecuteLatest = value;
-                        this.scheduler.Schedule(() => CanExecuteChanged?.Invoke(this, EventArgs.Empty));
-                    },
-                    ReportException);
+                .DistinctUntilChanged();
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>As in ReactiveUI 6, the can-execute observable is connected on the first CanExecute call or handler.</summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                ConnectCanExecute();
+                canExecuteChanged += value;
+            }
+            remove => canExecuteChanged -= value;
+        }
 
         public IObservable<bool> IsExecuting => isExecuting.DistinctUntilChanged().ObserveOn(scheduler);
 
         public IObservable<Exception> ThrownExceptions => thrownExceptions.ObserveOn(scheduler);
 
-        public bool CanExecute(object parameter) => canExecuteLatest;
+        public bool CanExecute(object parameter)
+        {
+            ConnectCanExecute();
+            return canExecuteLatest;
+        }
 
         /// <summary>
         /// Runs the command when it can execute (nothing when it cannot) and tells the result to the subscribers;
@@ -136,6 +146,20 @@ namespace ReactiveUI
             results.OnCompleted();
             isExecuting.OnCompleted();
             thrownExceptions.OnCompleted();
+        }
+
+        private void ConnectCanExecute()
+        {
+            if (System.Threading.Interlocked.Exchange(ref canExecuteConnected, 1) == 0)
+            {
+                canExecuteSubscription.Disposable = canExecute.Subscribe(
+                    value =>
+                    {
+                        canExecuteLatest = value;
+                        scheduler.Schedule(() => canExecuteChanged?.Invoke(this, EventArgs.Empty));
+                    },
+                    ReportException);
+            }
         }
 
         private void ReportException(Exception exception)
