@@ -89,6 +89,7 @@ namespace ZentaNor.SyncClient
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            RxApp.MainThreadScheduler = new DispatcherScheduler(Dispatcher);
             base.OnStartup(e);
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
@@ -131,7 +132,7 @@ namespace ZentaNor.SyncClient
         {
             new OptionSet
             {
-                { "r:| restartexplorer:", "Restarts explorer.exe", RestartExplorerAction }
+                { "r:|restartexplorer:", "Restarts explorer.exe", RestartExplorerAction }
             }.Parse(e.Args);
 
             Thread.Sleep(3000);

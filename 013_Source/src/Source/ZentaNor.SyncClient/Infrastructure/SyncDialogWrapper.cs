@@ -8,7 +8,7 @@ namespace ZentaNor.SyncClient.Infrastructure
     /// <summary>
     /// Shows one of ndSync's windows for a view model: the view model becomes the window's data context, and a dialog
     /// view model gets the command that closes the window; a modal window closed with <c>true</c> or <c>false</c> gives
-    /// that as its dialog result.
+    /// that as its dialog result. The window is closed on its own thread, whichever thread the view model closes it from.
     /// </summary>
     public class SyncDialogWrapper<T> where T : Window
     {
@@ -41,7 +41,7 @@ namespace ZentaNor.SyncClient.Infrastructure
             if (viewModel is IDialogViewModel dialogViewModel)
             {
                 var closeDialogCommand = ReactiveCommand.Create();
-                closeDialogCommand.Subscribe(result =>
+                closeDialogCommand.Subscribe(result => window.Dispatcher.Invoke(() =>
                 {
                     if (isShownAsDialog && result is bool dialogResult)
                     {
@@ -51,7 +51,7 @@ namespace ZentaNor.SyncClient.Infrastructure
                     {
                         window.Close();
                     }
-                });
+                }));
                 dialogViewModel.CloseDialogCommand = closeDialogCommand;
                 window.Closed += (sender, args) =>
                 {
