@@ -9,7 +9,9 @@ namespace ZentaNor.Client.Common.Infrastructure
 			return location == Contracts.Enums.LocationNavigationSettings.PersonalBin ||
 				   location == Contracts.Enums.LocationNavigationSettings.SelectCabinet ||
 				   location == Contracts.Enums.LocationNavigationSettings.PersonalCabinet ||
-				   location == Contracts.Enums.LocationNavigationSettings.PersonalWorkspaceCabinet;
+				   location == Contracts.Enums.LocationNavigationSettings.PersonalWorkspaceCabinet ||
+				   location == Contracts.Enums.LocationNavigationSettings.OpenToWorkspaceCabinet ||
+				   location == Contracts.Enums.LocationNavigationSettings.SaveToWorkspaceCabinet;
 		}
 	}
 }
