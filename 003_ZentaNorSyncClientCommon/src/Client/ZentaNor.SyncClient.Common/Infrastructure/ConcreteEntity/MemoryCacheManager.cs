@@ -24,7 +24,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                  ? new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddSeconds(lifetime.Value) }
                  : new CacheItemPolicy();
 
-            cache.Add(new CacheItem(key, data), policy);
+            cache.Set(new CacheItem(key, data), policy);
         }
 
         public void Remove(string key)
