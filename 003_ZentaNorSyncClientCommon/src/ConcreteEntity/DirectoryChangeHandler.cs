@@ -182,7 +182,6 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                     string folderRelativePath = GetFolderToDetectContentChanges();
                     if (string.IsNullOrWhiteSpace(folderRelativePath))
                     {
-                        folderToDetectContentChangesAvailable.Reset();
                         folderToDetectContentChangesAvailable.Wait(cancellationToken);
                     }
                     else
@@ -210,6 +209,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 if (folderToDetectContentChanges != null)
                 {
                     foldersToDetectContentChanges.Remove(folderToDetectContentChanges);
+                }
+                else
+                {
+                    folderToDetectContentChangesAvailable.Reset();
                 }
                 return folderToDetectContentChanges;
             }
