@@ -128,7 +128,7 @@ namespace ZentaNor.SyncClient.Common.DAL.DbSetExtensions
         {
             var fileName = Path.GetFileName(path);
             var directoryPath = Path.GetDirectoryName(path);
-            return syncItemsDbSet.Where(i => i.UserId == userId && i.LocalPath.Equals(directoryPath, StringComparison.OrdinalIgnoreCase) && i.LocalName.Equals(fileName, StringComparison.OrdinalIgnoreCase));
+            return syncItemsDbSet.Where(i => i.UserId == userId && i.LocalPath.ToLower() == directoryPath.ToLower() && i.LocalName.ToLower() == fileName.ToLower());
         }
 
         public static SyncItem GetNdContainerSyncItem(this DbSet<SyncItem> syncItemsDbSet, NdContainer ndContainer)
