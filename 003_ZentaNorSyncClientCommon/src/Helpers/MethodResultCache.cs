@@ -133,7 +133,8 @@ namespace ZentaNor.SyncClient.Common.Helpers
 
                 foreach (var item in items)
                 {
-                    sb.Append(item ?? NullValue);
+                    var itemString = (item ?? NullValue).ToString();
+                    sb.Append(itemString.Length).Append('#').Append(itemString);
                 }
 
                 parameterString = sb.ToString();
