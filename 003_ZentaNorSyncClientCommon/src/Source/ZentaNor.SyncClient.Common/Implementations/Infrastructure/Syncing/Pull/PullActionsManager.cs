@@ -96,12 +96,14 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
                 while (!sortedManagedPullActions.Any() && !isAddingCompleted)
                 {
                     noPullActionsAvailableEvent.Set();
+                    pullActionAvailableEvent.Reset();
+                    if (isAddingCompleted)
+                        pullActionAvailableEvent.Set();
                     manageLock.Release();
                     isManageLockReleased = true;
                     try
                     {
                         pullActionAvailableEvent.Wait(token);
-                        pullActionAvailableEvent.Reset();
 
                         manageLock.Wait(token);
                     }
