@@ -16,6 +16,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.NDSyncStorageSynchronizer
       var objects = objectContext
         .ObjectStateManager.GetObjectStateEntries(EntityState.Unchanged | EntityState.Added | EntityState.Deleted | EntityState.Modified)
         .Where(entry => entry.EntityKey != null
+                        && entry.State != EntityState.Added
                         && entry.Entity.GetType().BaseType != null
                         && entry.Entity.GetType().BaseType.Name == typeOfStorageItem.Name)
         .Select(entry => entry.Entity)
