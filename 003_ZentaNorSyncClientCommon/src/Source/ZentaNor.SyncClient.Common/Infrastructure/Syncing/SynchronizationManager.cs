@@ -443,6 +443,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
             catch (OperationCanceledException)
             {
                 this.actionLogger.Log(ActionTextHelper.TrackingChangesCanceledMessage);
+
+                return;
             }
             catch (Exception e)
             {
