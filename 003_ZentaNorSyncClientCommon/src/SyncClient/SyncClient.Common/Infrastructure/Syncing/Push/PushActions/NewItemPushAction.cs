@@ -187,6 +187,12 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
                     .Initialize(ItemRelativePath, ParentContainerSyncItem, ndSyncStorage);
             }
 
+            if (_parentNdContainer == null)
+            {
+                ActionLogger.Log(ActionTextHelper.CauseForPushActionResolvedStrategyMessage, "Parent container is not found in DB");
+                return new EmptyPushActionStrategy(PushActionSkipReason.ParentContainerNotFoundInDatabase);
+            }
+
             if (!_environmentHelper.DoesFileSizeFitInNdWebSizeLimit(ItemFullPath, _parentNdContainer.GetCabinetId()))
             {
                 ActionLogger.Log(ActionTextHelper.CauseForPushActionResolvedStrategyMessage, "File Size Does not Fit In Nd Web Size Limit");
