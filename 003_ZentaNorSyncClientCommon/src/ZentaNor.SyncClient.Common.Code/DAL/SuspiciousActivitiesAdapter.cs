@@ -124,10 +124,9 @@ namespace ZentaNor.SyncClient.Common.DAL
             var itemName = Path.GetFileName(activityRelativePath);
 
             return userSuspiciousActivities.Where(activity =>
-                activity.Path.Equals(
-                    parentFolderRelativePath,
-                    StringComparison.OrdinalIgnoreCase) &&
-                activity.Name.Equals(itemName, StringComparison.OrdinalIgnoreCase));
+                activity.Path.ToLower() ==
+                    parentFolderRelativePath.ToLower() &&
+                activity.Name.ToLower() == itemName.ToLower());
         }
 
         public void RemoveSuspiciousActivities(
