@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Moq;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
+using ZentaNor.SyncClient.Common.Infrastructure.Syncing.FileSystemListener.Factories;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Providers;
@@ -94,6 +96,25 @@ namespace ZentaNor.Tests.NdSync
                     Assert.Equal(PushActionType.Delete, change.ActionType);
                     Assert.Equal("D3", change.ItemEnvelopeId);
                 });
+        }
+
+        [Fact]
+        public void AWatcherWhoseWatchFailedCanBeStopped()
+        {
+            Directory.CreateDirectory(root);
+            var rootLocation = Mock.Of<INdSyncRootFolderLocationProvider>(provider => provider.NdSyncRootFolderPath == root);
+            var pathHelper = new PathHelper(Mock.Of<IPathNormalizer>(), rootLocation, Mock.Of<IEnvironmentHelper>());
+            var watcher = new DirectoryChangeWatcher(Mock.Of<IDirectoryAccessManager>(), pathHelper, Mock.Of<IFileSystemChangeFactory>(),
+                Mock.Of<IExceptionLogger>(), Mock.Of<IActionLogger>());
+
+            // The watch reads the folder through Windows' ReadDirectoryChangesW, which is not there under Mono: the watch fails.
+            watcher.StartWatching();
+            var failed = new ManualResetEventSlim();
+            watcher.FileSystemChanges.Subscribe(_ => { }, _ => failed.Set());
+            failed.Wait(TimeSpan.FromSeconds(10));
+
+            Assert.True(Task.Run(() => watcher.StopWatching()).Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(watcher.IsWatcherTurnedOn);
         }
     }
 }

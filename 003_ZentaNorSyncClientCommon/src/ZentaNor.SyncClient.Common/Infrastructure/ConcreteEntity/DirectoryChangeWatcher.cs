@@ -114,6 +114,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
                 actionLogger.Log(ActionTextHelper.DirectoryChangeWatcherEnabledMessage);
 
+                watcherStoppedResetEvent.Reset();
                 Task.Factory.StartNew(Watch, cancellationToken, taskCreationOptions, taskScheduler);
             }
         }
@@ -236,12 +237,22 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                         }
 
                         Marshal.FreeHGlobal(buffer);
+                        buffer = IntPtr.Zero;
                     }
                 }
             }
             catch (Exception error)
             {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    cancellationTokenSource.Dispose();
+                    cancellationTokenSource = new CancellationTokenSource();
+                    cancellationToken = cancellationTokenSource.Token;
+                }
+
+                IsWatcherTurnedOn = false;
                 fileSystemChanges.OnError(error);
+                watcherStoppedResetEvent.Set();
             }
             finally
             {
@@ -254,6 +265,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             if (buffer != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(buffer);
+                buffer = IntPtr.Zero;
             }
         }
 
