@@ -60,7 +60,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             }
 
             var replicaToUpdate = CreateNdSyncReplica(ndSyncReplica.ReplicaID, machineName);
-            restApiFacade.V1.Sync.UpdateReplica(replicaToUpdate.ReplicaID, replicaToUpdate.DeviceName, replicaToUpdate.DeviceName, DeviceType)
+            restApiFacade.V1.Sync.UpdateReplica(replicaToUpdate.ReplicaID, replicaToUpdate.DeviceName, replicaToUpdate.VersionNumber, DeviceType)
                 .WithResult(replicaToUpdate)
                 .ContinueWith(updatedReplica => SaveReplica(updatedReplica));
         }
