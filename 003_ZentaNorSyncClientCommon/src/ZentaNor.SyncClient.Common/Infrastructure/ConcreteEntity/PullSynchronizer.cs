@@ -125,11 +125,14 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 return;
             }
 
+            var previousTokenSource = this.cancellationTokenSource;
+            this.cancellationTokenSource = new CancellationTokenSource();
+            var token = this.cancellationTokenSource.Token;
+
             this.processQueueTask.ContinueWith(_ =>
             {
-                this.cancellationTokenSource.Dispose();
-                this.cancellationTokenSource = new CancellationTokenSource();
-                this.processQueueTask = Task.Factory.StartNew(this.ProcessSynchronizationQueue, this.cancellationTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                previousTokenSource.Dispose();
+                this.processQueueTask = Task.Factory.StartNew(this.ProcessSynchronizationQueue, token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             });
         }
 
@@ -163,6 +166,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 {
                     this.pullSyncInProgressSubject.OnNext(true);
                     this.onGoingPullSynchronization?.Resume();
+                    this.onGoingPullSynchronization = null;
                     this.pullSyncInProgressSubject.OnNext(false);
                 }
 
