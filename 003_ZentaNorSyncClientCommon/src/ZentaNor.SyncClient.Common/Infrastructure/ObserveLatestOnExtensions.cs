@@ -28,33 +28,42 @@ namespace ZentaNor.SyncClient.Common.Infrastructure
 
                 void Drain()
                 {
-                    T value;
-                    bool deliver;
-                    Exception e;
-                    bool done;
-                    lock (gate)
+                    while (true)
                     {
-                        deliver = hasValue;
-                        value = latest;
-                        hasValue = false;
-                        latest = default(T);
-                        e = error;
-                        done = completed;
-                        pending = false;
-                    }
+                        T value;
+                        bool deliver;
+                        Exception e;
+                        bool done;
+                        lock (gate)
+                        {
+                            deliver = hasValue;
+                            value = latest;
+                            hasValue = false;
+                            latest = default(T);
+                            e = error;
+                            done = completed;
+                            if (!deliver && e == null && !done)
+                            {
+                                pending = false;
+                                return;
+                            }
+                        }
 
-                    if (deliver)
-                    {
-                        observer.OnNext(value);
-                    }
+                        if (deliver)
+                        {
+                            observer.OnNext(value);
+                        }
 
-                    if (e != null)
-                    {
-                        observer.OnError(e);
-                    }
-                    else if (done)
-                    {
-                        observer.OnCompleted();
+                        if (e != null)
+                        {
+                            observer.OnError(e);
+                            return;
+                        }
+                        else if (done)
+                        {
+                            observer.OnCompleted();
+                            return;
+                        }
                     }
                 }
 
