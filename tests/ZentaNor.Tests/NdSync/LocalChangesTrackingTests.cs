@@ -116,5 +116,35 @@ namespace ZentaNor.Tests.NdSync
             Assert.True(Task.Run(() => watcher.StopWatching()).Wait(TimeSpan.FromSeconds(10)));
             Assert.False(watcher.IsWatcherTurnedOn);
         }
+
+        [Fact]
+        public void AFileStillWithoutEnvelopeThatIsOnDiskIsNotReportedAsDeleted()
+        {
+            Directory.CreateDirectory(root);
+            Create("Matter", "F1", isFolder: true);
+            var draft = Create(Path.Combine("Matter", "draft.docx"), null);
+
+            var rootLocation = Mock.Of<INdSyncRootFolderLocationProvider>(provider => provider.NdSyncRootFolderPath == root);
+            var pathHelper = new PathHelper(Mock.Of<IPathNormalizer>(), rootLocation,
+                Mock.Of<IEnvironmentHelper>(helper => helper.CheckIfLongPathsAreSupported() == false));
+            var environmentHelper = new EnvironmentHelperWrapper(rootLocation, new FileInfoHelper(), Mock.Of<IRepositoryOptionsHelper>());
+            var streams = new Mock<IAlternateDataStreamManager>();
+            streams.Setup(manager => manager.ReadAltStream(It.IsAny<string>(), "EnvId"))
+                .Returns((string path, string stream) => envelopeIds.TryGetValue(path, out var id) ? id : null);
+
+            var fileSystemSnapshot = new FileSystemSnapshotProvider(pathHelper, environmentHelper, new FileInfoHelper(), streams.Object)
+                .GetFileSystemSnapshot(UserId, CancellationToken.None);
+
+            var storageSnapshot = new StorageSnapshot(new List<ItemSnapshot>
+            {
+                Stored("Matter", "F1", string.Empty, DateTime.MinValue, isFolder: true),
+                Stored(Path.Combine("Matter", "draft.docx"), null, "F1", File.GetLastWriteTimeUtc(draft))
+            });
+
+            var changes = new SnapshotChangesDetector(new SnapshotsMatcher(), Mock.Of<IActionLogger>())
+                .DetectChanges(fileSystemSnapshot, storageSnapshot, CancellationToken.None);
+
+            Assert.Empty(changes);
+        }
     }
 }

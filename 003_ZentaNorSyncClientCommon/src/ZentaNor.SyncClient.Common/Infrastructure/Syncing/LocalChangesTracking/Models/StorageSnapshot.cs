@@ -21,7 +21,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking
 				.SelectMany(snapshot => snapshot)
 				.Where(snapshot => !snapshot.IsChecked);
 
-			var notCheckedSnapshotsForItemsWithoutEnvelope = snapshotsWithoutEnvelopeId;
+			var notCheckedSnapshotsForItemsWithoutEnvelope = snapshotsWithoutEnvelopeId
+				.Where(snapshot => !snapshot.IsChecked);
 
 			var notCheckedSnapshots = notCheckedSnapshotsForFilesWithEnvelopes.Union(notCheckedSnapshotsForItemsWithoutEnvelope);
 			return notCheckedSnapshots;
