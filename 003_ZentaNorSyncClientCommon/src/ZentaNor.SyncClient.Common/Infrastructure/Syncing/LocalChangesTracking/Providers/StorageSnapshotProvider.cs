@@ -163,7 +163,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking
             var ndContainerSnapshotsDictionary = ndContainersSnapshots.ToDictionary(snapshot => snapshot.EnvelopeId);
             var allItemsSnapshots = new List<ItemSnapshot>(ndContainerSnapshotsDictionary.Values);
             var trackedNotContainerItemsSnapshots = trackedItemsSnapshots
-                .Where(snapshot => !ndContainerSnapshotsDictionary.ContainsKey(snapshot.EnvelopeId));
+                .Where(snapshot => snapshot.EnvelopeId == null || !ndContainerSnapshotsDictionary.ContainsKey(snapshot.EnvelopeId));
 
             allItemsSnapshots.AddRange(trackedNotContainerItemsSnapshots);
             allItemsSnapshots.AddRange(creationCircuitBreakerActivitiesSnapshots);
