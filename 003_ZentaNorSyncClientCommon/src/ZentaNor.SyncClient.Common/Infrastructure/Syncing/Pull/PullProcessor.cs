@@ -55,7 +55,16 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
             processingPullActionCompletedEvent = new ManualResetEventSlim(true);
         }
 
-        public IEnumerable<PullActionResult> Result => processedPullActionsResults;
+        public IEnumerable<PullActionResult> Result
+        {
+            get
+            {
+                lock (processedPullActionsResults)
+                {
+                    return processedPullActionsResults.ToArray();
+                }
+            }
+        }
 
         private bool IsCompleted => isAddingCompleted && !pullActionsManager.CheckIfHasAnyPullAction();
 
@@ -155,7 +164,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
             }
             finally
             {
-                ongoingPullActions.Clear();
+                lock (ongoingPullActions)
+                {
+                    ongoingPullActions.Clear();
+                }
             }
         }
 
@@ -173,7 +185,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
             else
             {
                 WaitForOngoingPullActionsCompletion();
-                ongoingPullActions.Clear();
+                lock (ongoingPullActions)
+                {
+                    ongoingPullActions.Clear();
+                }
             }
         }
 
@@ -206,7 +221,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
 
         private void EnqueuePullActionTask(PullActionBase pullAction, Task pullActionTask)
         {
-            ongoingPullActions[GetPullActionKey(pullAction)] = pullActionTask;
+            lock (ongoingPullActions)
+            {
+                ongoingPullActions[GetPullActionKey(pullAction)] = pullActionTask;
+            }
         }
 
         private string GetPullActionKey(PullActionBase pullAction)
@@ -217,7 +235,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
         private void ExecutePullAction(PullActionBase pullAction)
         {
             var pullActionResult = pullActionProcessor.ProcessPullAction(pullAction, cancellationTokenSource.Token);
-            processedPullActionsResults.Add(pullActionResult);
+            lock (processedPullActionsResults)
+            {
+                processedPullActionsResults.Add(pullActionResult);
+            }
         }
 
         private bool CheckIfDocumentDeletionPullAction(PullActionBase pullAction)
@@ -227,7 +248,13 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull
 
         private void WaitForOngoingPullActionsCompletion()
         {
-            Task.WaitAll(ongoingPullActions.Values.ToArray(), cancellationTokenSource.Token);
+            Task[] tasks;
+            lock (ongoingPullActions)
+            {
+                tasks = ongoingPullActions.Values.ToArray();
+            }
+
+            Task.WaitAll(tasks, cancellationTokenSource.Token);
         }
 
         private void WaitForPullActionProcessingCompletion(CancellationToken token)
