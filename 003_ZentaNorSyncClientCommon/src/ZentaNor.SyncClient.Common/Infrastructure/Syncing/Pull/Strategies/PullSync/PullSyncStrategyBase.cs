@@ -123,6 +123,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Strategies.Pull
                     throw;
 
                 exceptionLogger.Log(ex, true);
+                areAllStepsSuccessfull = false;
             }
         }
 
