@@ -103,13 +103,18 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
             foreach (var delayedPushActionsFromList in storedPushActionsInfo.OrderByDescending(k => k.PushActionInfo.ActionType))
             {
+                if (excludedFromTheListEvents.Contains(delayedPushActionsFromList))
+                {
+                    continue;
+                }
+
                 var pushActionInfo = delayedPushActionsFromList.PushActionInfo;
 
                 // Search for the  PushActionType.Delete event item with the same Path
                 if (pushActionInfo.ActionType == PushActionType.Delete)
                 {
-                    // Search for the list of events for the deleted files with the same Path
-                    List<PushActionInfoDelayWrapper> deletedEventsRelatedWithSpecificEvent = this.GetDeletedEventsRelatedWithSpecificEvent(storedPushActionsInfo, pushActionInfo);
+                    // Another Delete event is not a creation, so it cannot form a Move with this event
+                    List<PushActionInfoDelayWrapper> deletedEventsRelatedWithSpecificEvent = this.GetDeletedEventsRelatedWithSpecificEvent(storedPushActionsInfo, pushActionInfo).Where(k => k.PushActionInfo.ActionType != PushActionType.Delete).ToList();
 
                     if (deletedEventsRelatedWithSpecificEvent.Any())
                     {
@@ -134,7 +139,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
                     List<PushActionInfoDelayWrapper> selfDeletedEventsRelatedWithSpecificEvent = this.GetSelfDeletedEventsRelatedWithUpdateEvent(storedPushActionsInfo, pushActionInfo);
 
                     // Search for the list of events for the deleted files with the same Path
-                    List<PushActionInfoDelayWrapper> deletedEventsRelatedWithSpecificEvent = this.GetDeletedEventsRelatedWithSpecificEvent(storedPushActionsInfo, pushActionInfo);
+                    List<PushActionInfoDelayWrapper> deletedEventsRelatedWithSpecificEvent = this.GetDeletedEventsRelatedWithSpecificEvent(storedPushActionsInfo, pushActionInfo).Except(excludedFromTheListEvents).ToList();
 
                     if (deletedEventsRelatedWithSpecificEvent.Any())
                     {
