@@ -46,7 +46,7 @@ namespace ZentaNor.SyncClient.Common.Migrations {
                 .Select(ndContainer => new {
                     ndContainer.UserId,
                     ndContainer.EnvelopeId,
-                    ParentContainerEnvelopeId = allNdContainers.FirstOrDefault(c => c.NdPath == ndContainer.ParentContainerNdPath)?.EnvelopeId
+                    ParentContainerEnvelopeId = allNdContainers.FirstOrDefault(c => c.UserId == ndContainer.UserId && c.NdPath == ndContainer.ParentContainerNdPath)?.EnvelopeId
                 });
             
             foreach(var ndContainerInfo in ndContainersInfo.Where(ndContainerInfo => !String.IsNullOrWhiteSpace(ndContainerInfo.ParentContainerEnvelopeId))) {
