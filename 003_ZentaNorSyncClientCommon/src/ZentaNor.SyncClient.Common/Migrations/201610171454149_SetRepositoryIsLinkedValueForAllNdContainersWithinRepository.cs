@@ -18,7 +18,7 @@ namespace ZentaNor.SyncClient.Common.Migrations {
 
         private static readonly String repositoryItemTypeValueInDb = ((int)ZentaNor.Client.Common.Contracts.Models.StorageItemType.Repository).ToString().SqlEscape();
         private static readonly String selectRepositoriesQuery = $"SELECT * FROM [NdContainers] WHERE [ItemType] = '{repositoryItemTypeValueInDb}'";
-        private static readonly String selectRepositoryNdContainers = "SELECT * FROM [NdContainers] WHERE [ContainerNdPath] LIKE '{0}%'";
+        private static readonly String selectRepositoryNdContainers = "SELECT * FROM [NdContainers] WHERE [ContainerNdPath] LIKE '{0}%' AND [UserId] = '{1}'";
         private const String updateNdContainerIsLinkedValueQueryFormat = "UPDATE NdContainers SET [IsLinked] = '{0}' WHERE [UserId] = '{1}' AND [EnvelopeId] = '{2}'";
 
         public override void Up() {
@@ -29,7 +29,7 @@ namespace ZentaNor.SyncClient.Common.Migrations {
                     ContainerNdPath = reader.GetString(reader.GetOrdinal("ContainerNdPath")) + Path.DirectorySeparatorChar,
                     IsLinked = reader.GetBoolean(reader.GetOrdinal("IsLinked"))
                 })
-                .SelectMany(repository => NdSyncStorage.ExecuteReader(String.Format(selectRepositoryNdContainers, repository.ContainerNdPath.SqlEscape()))
+                .SelectMany(repository => NdSyncStorage.ExecuteReader(String.Format(selectRepositoryNdContainers, repository.ContainerNdPath.SqlEscape(), repository.UserId.SqlEscape()))
                         .Select(reader => new {
                             UserId = reader.GetString(reader.GetOrdinal("UserId")),
                             EnvelopeId = reader.GetString(reader.GetOrdinal("EnvelopeId")),
