@@ -13,7 +13,7 @@ namespace ZentaNor.SyncClient.Common.Migrations {
         
         public override void Up() {
             Sql("UPDATE SyncItems SET [IsSynchronized] = 'false' WHERE [IsContainer] = 'false'");
-            Sql(String.Format("UPDATE SyncInfoes SET [NextPullSynchronization] = '{0}'", DateTime.UtcNow));
+            Sql(String.Format(System.Globalization.CultureInfo.InvariantCulture, "UPDATE SyncInfoes SET [NextPullSynchronization] = '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.UtcNow));
         }
         
         public override void Down() {
