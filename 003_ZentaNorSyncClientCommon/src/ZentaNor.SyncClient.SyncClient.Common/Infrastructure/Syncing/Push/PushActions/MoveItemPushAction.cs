@@ -224,7 +224,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
 
 		private void ClearOldInfoFromStorageWithChild(INdSyncStorage ndSyncStorage)
 		{
-			if (!ItemSyncInfo.IsContainer)
+			if (ItemSyncInfo == null ? IsItemFile : !ItemSyncInfo.IsContainer)
 			{
 				if (ItemOldRelativePath != null)
 					syncItemRemover.DeleteSynchronizedDocumentByRelativePath(ItemOldRelativePath, ndSyncStorage, UserId, true);
@@ -237,7 +237,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
 				foreach (string relativePath in environmentHelper.EnumerateFileSystemEntries(ItemFullPath,
 					SearchOption.AllDirectories))
 				{
-					string itemOldPath = ItemOldRelativePath + "\\" + Path.GetFileName(relativePath);
+					string itemOldPath = ItemOldRelativePath + "\\" + relativePath.Substring(ItemFullPath.Length).TrimStart('\\', '/');
 					syncItemRemover.DeleteSynchronizedDocumentByRelativePath(itemOldPath, ndSyncStorage, UserId, true);
 				}
 			}
@@ -276,6 +276,15 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions
 
 				return unityContainer.Resolve<NewDocumentFileIsEmptyPushActionStrategy>()
 					.Initialize(ItemRelativePath, parentContainerSyncItem, ndSyncStorage);
+			}
+
+			parentNdContainer = parentNdContainer ?? GetParentNdContainer(ndSyncStorage);
+
+			if (parentNdContainer == null)
+			{
+				actionLogger.Log(ActionTextHelper.CauseForPushActionResolvedStrategyMessage, "Parent container is not found in DB");
+
+				return new EmptyPushActionStrategy(PushActionSkipReason.ParentContainerNotFoundInDatabase);
 			}
 
 			if (!environmentHelper.DoesFileSizeFitInNdWebSizeLimit(ItemFullPath, parentNdContainer.GetCabinetId()))
