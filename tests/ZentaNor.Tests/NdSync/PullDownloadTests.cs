@@ -72,5 +72,25 @@ namespace ZentaNor.Tests.NdSync
                 tempFile.Verify(file => file.Dispose());
             }
         }
+
+        [Fact]
+        public void TheSyncedDocumentIdsOfAContainerComeBackWhole()
+        {
+            Directory.CreateDirectory(root);
+            using (var server = new FakeApiServer(request => FakeApiServer.Response.Json("{\"docModNum\":7,\"docs\":[\"4811-1\"]}")))
+            {
+                var ndSyncClient = new NdSyncClient(new RestApi(new TestClientData(server.BaseUrl)).Facade,
+                    Mock.Of<INdSyncReplicaManager>(manager => manager.GetReplica() == new NdSyncReplicaInfo("replica", "pc", "1.0")),
+                    Mock.Of<IExceptionLogger>(), new System.Reactive.EventStream(), Mock.Of<IPathNormalizer>(),
+                    Mock.Of<IEnvelopeIdToNdSyncContainerTypeConverter>(), Mock.Of<INdLinkProvider>(), Mock.Of<IEnvironmentHelper>(),
+                    Mock.Of<ITempFileProvider>(), Mock.Of<INDSyncClientLocker>(locker => locker.GetLockObject(It.IsAny<string>()) == new object()),
+                    Mock.Of<IRepositoryOptionsHelper>(), Mock.Of<IMultipartDocumentUploadHelper>(), Mock.Of<IFileInfoHelper>(),
+                    Mock.Of<IMethodResultCache>());
+
+                var documentIds = ndSyncClient.GetContainerSynchronizedDocuments("F1");
+
+                Assert.Equal(new[] { "4811-1" }, documentIds.Result);
+            }
+        }
     }
 }

@@ -738,7 +738,7 @@ public class NdSyncClient : INdSyncClient
 
 	private string NormalizeEnvelopeId(string envelopeId)
 	{
-		if (string.IsNullOrWhiteSpace(envelopeId) || envelopeId.EndsWith(".nev"))
+		if (string.IsNullOrWhiteSpace(envelopeId) || envelopeId.EndsWith(".nev") || !envelopeId.Contains(".nev"))
 		{
 			return envelopeId;
 		}
