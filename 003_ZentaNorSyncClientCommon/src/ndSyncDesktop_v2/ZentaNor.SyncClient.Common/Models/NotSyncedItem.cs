@@ -24,6 +24,11 @@ namespace ZentaNor.SyncClient.Common.DAL.Models
         {
             return other.Id == this.Id;
         }
+
+        public override int GetHashCode()
+        {
+            return this.Id == null ? 0 : this.Id.GetHashCode();
+        }
         #endregion
     }
 }
