@@ -25,7 +25,7 @@ namespace ZentaNor.Rest.Contracts.Models.V1
         {
             var result = new StringBuilder("Name: ");
             result.Append(Name ?? NullFormat);
-            foreach (var attribute in Attributes)
+            foreach (var attribute in Attributes ?? Enumerable.Empty<NdDocumentAttribute>())
             {
                 result.Append(", {Id=")
                     .Append(attribute.Id)
