@@ -51,7 +51,8 @@ namespace ZentaNor.Rest.Contracts.Helpers
         /// </returns>
         private bool IsFlagsValid(dynamic value)
         {
-            return this.enumValues.HasFlag(value);
+            var flags = this.enumValues ?? Enum.GetValues((Type)value.GetType()).Cast<object>().Aggregate((e1, e2) => (dynamic)e1 | (dynamic)e2);
+            return flags.HasFlag(value);
         }
 
 
