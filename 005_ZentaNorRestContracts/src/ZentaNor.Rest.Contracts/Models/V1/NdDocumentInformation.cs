@@ -50,10 +50,10 @@ namespace ZentaNor.Rest.Contracts.Models.V1
             }
             return OwnerInfo.Equals(other.OwnerInfo) &&
                    DocInfo.Equals(other.DocInfo) &&
-                   CheckedOut.Equals(other.CheckedOut) &&
+                   (CheckedOut == null ? other.CheckedOut == null : CheckedOut.Equals(other.CheckedOut)) &&
                    Permissions.SequenceEqual(other.Permissions) &&
                    Misc.Equals(other.Misc) &&
-                   Attributes.SequenceEqual(other.Attributes) &&
+                   (Equals(Attributes, other.Attributes) || (Attributes != null && other.Attributes != null && Attributes.SequenceEqual(other.Attributes))) &&
                    (Equals(Versions, other.Versions) || (Versions != null && other.Versions != null && Versions.SequenceEqual(other.Versions)));
         }
     }
