@@ -16,7 +16,8 @@ namespace ZentaNor.Rest.Contracts.Models.V1
 
         public bool Equals(NdDocumentSyncItemWithProfileAttributes other)
         {
-            return StandardAttributes.Equals(other.StandardAttributes)
+            return other != null
+                   && (StandardAttributes == null ? other.StandardAttributes == null : StandardAttributes.Equals(other.StandardAttributes))
                    && CustomAttributesAreEqual(other.CustomAttributes);
         }
 

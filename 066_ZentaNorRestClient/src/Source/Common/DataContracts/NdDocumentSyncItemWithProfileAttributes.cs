@@ -16,7 +16,7 @@ namespace ZentaNor.Rest.Client.DTO
 
         public bool Equals(NdDocumentSyncItemWithProfileAttributes other)
         {
-            return StandardAttributes.Equals(other.StandardAttributes) && CustomAttributesAreEqual(other.CustomAttributes);
+            return other != null && (StandardAttributes == null ? other.StandardAttributes == null : StandardAttributes.Equals(other.StandardAttributes)) && CustomAttributesAreEqual(other.CustomAttributes);
             }
 
         private bool CustomAttributesAreEqual(IEnumerable<NdDocumentAttribute> other)
