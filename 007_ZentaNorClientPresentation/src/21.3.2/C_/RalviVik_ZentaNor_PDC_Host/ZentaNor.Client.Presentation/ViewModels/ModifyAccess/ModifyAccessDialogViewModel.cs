@@ -230,7 +230,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
       
       IsLoading = true;
       
-      var whenDataLoaded = string.IsNullOrEmpty(cabinetId) ? Observable.Empty<DataLoadingResult>() :
+      var whenDataLoaded = string.IsNullOrEmpty(cabinetId) ? Observable.Return((DataLoadingResult) null) :
         Observable.Start(() =>
         {
           var cabinetInfo = echoingServiceAdapter.GetCabinetInfo(cabinetId).ToResultOrException();
