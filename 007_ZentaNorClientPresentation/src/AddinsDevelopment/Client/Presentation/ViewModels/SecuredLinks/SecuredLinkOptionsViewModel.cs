@@ -202,6 +202,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                             }
                             else
                             {
+                                SetLoadingState(false);
                                 throw;
                             }
                         }
@@ -219,10 +220,28 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                 viewModel => viewModel.AttachEnabled));
             CopyLinksCommand
                 .Do(a => SetLoadingState(true))
-                .Select(a => Observable.StartAsync(() => Task.Run(() => GetSecuredLinks())))
+                .Select(a => Observable.StartAsync(() => Task.Run(() =>
+                {
+                    try
+                    {
+                        GetSecuredLinks();
+                        return null;
+                    }
+                    catch (Exception ex)
+                    {
+                        exceptionLogger.Log(ex);
+                        return ex.Message;
+                    }
+                })))
                 .Switch()
                 .SubscribeUISafe(a =>
                  {
+                     if (a != null)
+                     {
+                         SetLoadingState(false);
+                         dialogFactory.ShowMessageBox(a, Resources.ErrorCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+                         return;
+                     }
                      try
                      {
                          clipboardWrapper.SetText(string.Join(" ", SecuredLinks.Select(x =>
@@ -237,6 +256,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                          }
                          else
                          {
+                             SetLoadingState(false);
                              throw;
                          }
                      }
@@ -402,7 +422,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                     continue;
                 }
 
-                if (!link.DocumentCabinetId.Equals(previousCabinetId))
+                if (cabinetSecureLinkSettings == null || !link.DocumentCabinetId.Equals(previousCabinetId))
                 {
                     cabinetSecureLinkSettings = echoingServiceAdapter.GetCabinetSettings(link.DocumentCabinetId)
                         .Result;
@@ -582,6 +602,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.SecuredLinks
                         link.Link = securedLink.Result.View;
                         link.DownloadLink = securedLink.Result.Download;
                         link.ForceDocumentLink = SelectedSecuredLinkOptions.HasFlag(SecuredLinkOptions.ForceDocumentLink);
+                    }
+                    else
+                    {
+                        throw new InvalidOperationException(securedLink.StatusMessage);
                     }
                 }
             }
