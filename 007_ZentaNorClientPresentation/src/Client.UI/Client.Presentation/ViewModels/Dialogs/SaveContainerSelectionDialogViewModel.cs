@@ -150,8 +150,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
                            {
                                if (!i.NullCheck(j => j.Status == OperationStatus.CheckedOut || j.Status == OperationStatus.Locked, false))
                                {
-                                   errorMessage = string.Format(Resources.FailedCopyCreationMessageFormat, _documentInfo.Name,
-                                                                _documentInfo.Extension);
+                                   errorMessage = string.Format(Resources.FailedCopyCreationMessageFormat, _documentInfo?.Name,
+                                                                _documentInfo?.Extension);
                                }
                                else
                                {
