@@ -80,8 +80,6 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             ViewClosing = ReactiveCommand.Create(null, ImmediateScheduler.Instance)
                                          .OnExecuteCompleted(cancelEventArgs => OnViewClosing((CancelEventArgs)cancelEventArgs));
-
-            LoadViewModeData();
         }
 
         private void LoadViewModeData()
@@ -172,6 +170,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             else
             {
                 Observable.Start(() => renameFunction(Attachments), asyncSchedulerInstance)
+                      .Do(_ => { }, _ => IsLoading = false)
                       .SubscribeUISafe(results =>
                                        {
                                            IsLoading = false;
@@ -263,6 +262,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
             HeaderCaption = AreThereAnythingToConvert
                             ? Resources.ConvertToPDFCaptionAddition
                             : Resources.EditAttachmentsCaption;
+
+            LoadViewModeData();
         }
 
         public ReactiveList<AttachmentViewModel> Attachments                { get; private set; }
