@@ -109,8 +109,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 			var mailItemWasChanged = this.WhenAnyValue(vm => vm.OutlookDocumentsListViewModel.OutlookItemsList)
 				.Where(l => l != null)
-				.Select(list => list.ItemChanged)
-				.Select(_ => true);
+				.Select(list => list.ItemChanged.Select(_ => true).StartWith(true))
+				.Switch();
 
 			var mailItemsAttachmentWasChanged = this.WhenAnyValue(vm => vm.OutlookDocumentsListViewModel.OutlookItemsList)
 				.Where(list => list != null)
