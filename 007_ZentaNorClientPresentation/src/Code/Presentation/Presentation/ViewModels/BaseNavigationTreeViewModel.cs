@@ -630,7 +630,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
       var model = viewModel.Children.FirstOrDefault(x => x is T);
       model.NullCheck(x => x.IsExpanded = true);
-      await LoadItemContent(model, cancellationToken);
+      if (model != null)
+      {
+        await LoadItemContent(model, cancellationToken);
+      }
 
       return model;
     }
@@ -913,6 +916,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
           CabinetsWithWorkspacesExpanded = true;
 
+          cabinetWithWorkspacesExpanded = null;
+          cabinetWithWorkspacesExpandedTask = null;
+        },
+        _ =>
+        {
           cabinetWithWorkspacesExpanded = null;
           cabinetWithWorkspacesExpandedTask = null;
         });
