@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -44,6 +45,13 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 				finally
 				{
 					visibilityInitializedResetEvent.Set();
+					RxApp.MainThreadScheduler.Schedule(() =>
+					{
+						if (IsExpanded)
+						{
+							LoadClassificationData();
+						}
+					});
 				}
 			});
 			SetSelectedItems.SubscribeSafe(selectedItems =>
@@ -72,7 +80,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 
 		private void LoadClassificationData()
 		{
-			visibilityInitializedResetEvent.Wait();
+			if (!visibilityInitializedResetEvent.IsSet)
+			{
+				return;
+			}
 			if (areItemsLoaded || !IsVisible)
 			{
 				return;
