@@ -46,7 +46,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 							: Properties.Resources.DetailsPanelCollapsedButtonTooltip
 						: Properties.Resources.DetailsPaneIsNotAvailableTooltip, this.exceptionLogger).DisposeWith(disposable: this);
 
-			this.WhenAnyValue(viewModel => viewModel.IsDetailsPanelOpened)
+			this.WhenAnyValue(viewModel => viewModel.IsDetailsPanelVisible)
 				.SubscribeUISafe(_ =>
 				{
 					foreach (var section in Sections)
@@ -113,6 +113,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
 					else
 					{
 						ShowWatermark = true;
+						itemsToLoad = null;
 					}
 				}, exceptionLogger).DisposeWith(disposable: this);
 		}
