@@ -250,6 +250,11 @@ public class AdvancedSearchParametersViewModel : ViewModelReactiveObject, System
         foreach (var profileAttribute in attributes.Where(x => !string.IsNullOrEmpty(x.Value)))
         {
             var profileViewModel = this.ProfileAttributes.SingleOrDefault(x => x.Model.Id == profileAttribute.Key);
+            if (profileViewModel == null)
+            {
+                continue;
+            }
+
             if (profileViewModel.Type == ZentaNor.Rest.Contracts.Enums.V1.NdAttributeType.Date)
             {
                 profileViewModel.DateRangeViewModel.Value = profileAttribute.Value;
