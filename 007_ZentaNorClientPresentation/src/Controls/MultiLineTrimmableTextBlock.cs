@@ -83,14 +83,14 @@ namespace ZentaNor.Client.Presentation.Controls
         void RecalculateText(DependencyObject dependencyObject)
         {
             var textBlock = dependencyObject as MultiLineTrimmableTextBlock;
-            if (textBlock.ChangedMainText != null && textBlock.ChangedEndText != null && textBlock.ChangedSplitterString != null)
+            if (textBlock.ChangedMainText != null || textBlock.ChangedEndText != null || textBlock.ChangedSplitterString != null)
             {
                 textBlock.ChangedMainText = null;
                 textBlock.ChangedEndText = null;
                 textBlock.ChangedSplitterString = null;
 
                 bool isTextTrimmed = false;
-                string mainTextBlock = textBlock.Text;
+                string mainTextBlock = textBlock.MainText;
                 string shownText = string.Empty;
 
                 //цикл пересчета видимого текста 
