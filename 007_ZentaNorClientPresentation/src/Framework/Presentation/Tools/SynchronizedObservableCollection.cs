@@ -123,8 +123,8 @@ namespace ZentaNor.Client.Presentation.Tools
                 var remove = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldItems);
 
                 postponeNotifications = false;
-                OnCollectionChanged(add);
-                OnCollectionChanged(remove);
+                foreach (var postponedEvent in PostponedEvents)
+                    OnCollectionChanged(postponedEvent);
 
                 PostponedEvents.Clear();
             }
