@@ -32,7 +32,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.OpenedDocuments
                     return string.Empty;
                 }
 
-                return Path.GetFileName(DocumentPath);
+                return DocumentPath.GetFileExtensionWithoutDot();
             }
         }
         public string DocumentName

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using Moq;
 using Xunit;
 using ZentaNor.Client.BusinessLogic;
 using ZentaNor.Client.COM;
@@ -9,7 +10,9 @@ using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Common.Contracts.Infrastructure.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
+using ZentaNor.Client.Presentation.ViewModels.OpenedDocuments;
 using ZentaNor.Tests.Rest;
+using IEventStream = ZentaNor.Client.Common.Contracts.netfx.System.Reactive.IEventStream;
 
 namespace ZentaNor.Tests.ClientCore
 {
@@ -59,6 +62,22 @@ namespace ZentaNor.Tests.ClientCore
                     facade.Stop();
                 }
             }
+        }
+
+        // The already-opened document warning: its Open launches the document again with the document's extension (no dot, as
+        // the Office application wrappers list them), not the file name.
+        [Fact]
+        public void TheOpenedDocumentWarningOpensTheDocumentWithItsExtension()
+        {
+            var adapter = new Mock<IEchoingServiceAdapter>();
+            var viewModel = new OpenDocumentWarningViewModel(new Mock<IEventStream>().Object, adapter.Object)
+            {
+                EnvelopId = DocumentId, Version = 1, DocumentPath = Path.Combine(Path.GetTempPath(), "Lease.docx")
+            };
+
+            viewModel.Open.Execute(null);
+
+            adapter.Verify(a => a.OpenDocument(It.Is<ObtainDocumentWorkerRequest>(r => r.Id == DocumentId && r.Extension == "docx")));
         }
     }
 }
