@@ -1372,7 +1372,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                         if (importSessionManager.CancelSessionUpload(
                             fileExplorerAdapter.GetCurrentUserId().Result).GetAwaiter().GetResult())
                         {
-                            MoveToNextImportSession(sessionItem, cancellationToken).ConfigureAwait(false);
+                            MoveToNextImportSession(sessionItem, cancellationToken).GetAwaiter().GetResult();
                         }
                     }
                     finally
