@@ -87,6 +87,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 if (uploadedFilesCount + FailedFilesCount == FilesCount)
                 {
                     Progress = 100;
+                    newProgressInternal = Progress;
                 }
             }
             if (newProgressInternal == 100)
