@@ -92,20 +92,21 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
             bool res = false;
             foreach (var item in items.Where(item => item != null && item.IsFolder))
             {
+                var itemTopWithError = topItemWithError;
                 if (item.State == ImportSessionItemState.InvalidItem)
                 {
                     res = true;
-                    if (topItemWithError == null)
+                    if (itemTopWithError == null)
                     {
-                        topItemWithError = item;
+                        itemTopWithError = item;
                         itemsWithError.Add(item, new List<ImportSessionItem>());
                     }
                     else
                     {
-                        itemsWithError[topItemWithError].Add(item);
+                        itemsWithError[itemTopWithError].Add(item);
                     }
                 }
-                res |= TraverseChildFoldersForError(item.ChildItems, topItemWithError);
+                res |= TraverseChildFoldersForError(item.ChildItems, itemTopWithError);
             }
             return res;
         }
@@ -186,7 +187,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                         {
                             return true;
                         }
-                        DeleteItem(parentFolder, true);
+                        return DeleteItem(parentFolder, true);
                     }
                     else
                     {
