@@ -200,11 +200,12 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private void SelectLocalDocument()
         {
-            localFilePath = OpenLocalDialog();
-            if (string.IsNullOrEmpty(localFilePath))
+            var selectedPath = OpenLocalDialog();
+            if (string.IsNullOrEmpty(selectedPath))
             {
                 return;
             }
+            localFilePath = selectedPath;
             SetUpDocumentInfoByLocalPath();
         }
 
