@@ -59,6 +59,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         private bool attachmentsNoneState;
         private bool includeAttachments;
         private bool versionDetailsLoadedWithError;
+        private int versionDetailRequestId;
       
 
         public VersionsDetailDialogViewModel(
@@ -437,7 +438,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             foreach (var item in listView.Items)
             {
-                if (((ListViewItem)listView.ItemContainerGenerator.ContainerFromItem(item)).IsFocused)
+                if ((listView.ItemContainerGenerator.ContainerFromItem(item) as ListViewItem)?.IsFocused == true)
                 {
                     var version = (VersionItemViewModel)item;
 
@@ -574,6 +575,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
             if(selectedItem == null)
                 return;
 
+            var requestId = ++versionDetailRequestId;
+
             using (UserError.RegisterHandler(_ => Observable.Return(RecoveryOptionResult.CancelOperation)))
             {
                 try
@@ -585,6 +588,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     var selectedNumber = selectedItem.VersionItem.Number;
 
                     var versionInfoResult = await Task.Factory.StartNew(() => GetVersionInfo(DocumentId, selectedNumber));
+
+                    if (requestId != versionDetailRequestId)
+                        return;
 
                     if (versionInfoResult != null && versionInfoResult.IsSuccessful && selectedItem.NullCheck(i => i.VersionItem.Number == selectedNumber))
                     {
@@ -599,11 +605,13 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 catch (Exception ex)
                 {
                     exceptionLogger.Log(ex);
-                    VersionDetailsLoadedWithError = true;
+                    if (requestId == versionDetailRequestId)
+                        VersionDetailsLoadedWithError = true;
                 }
                 finally
                 {
-                    VersionDetailsViewModel.IsVersionDetailInfoLoaded = true;
+                    if (requestId == versionDetailRequestId)
+                        VersionDetailsViewModel.IsVersionDetailInfoLoaded = true;
                 }
             }
         }
