@@ -87,7 +87,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             set => this.RaiseAndSetIfChanged(ref rangeValue, value, VALUE_PROPERTY);
         }
 
-        public bool IsValid => !currentValidationResults.Any();
+        public bool IsValid => currentValidationResults == null || !currentValidationResults.Any();
 
         public bool ValidaDateRange()
         {
@@ -194,7 +194,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
             if (dateToCheck < minDate || dateToCheck > maxDate)
             {
-                return today.ToString();
+                return today.ToString(CultureInfo.InvariantCulture);
             }
 
             return date;
