@@ -832,7 +832,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 var result = ndFileExplorerAdapter.GetLookupItem(repositoryId, attributeId, parentToSearch, part);
 
                 if (result.HasResult
-                    && (result.Result.Key != null && !result.Result.IsClosed || IncludeClosedItems))
+                    && result.Result.Key != null && (!result.Result.IsClosed || IncludeClosedItems))
                 {
                     lookupItems.Add(result.Result);
                 }
