@@ -86,7 +86,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.LoadingStrategies
                         ItemType = StorageItemType.Folders
                     };
 
-                    return new List<StorageItemInfo> { recentWorkspaces, favoriteWorkspaces, folderItems };
+                    var items = new List<StorageItemInfo> { recentWorkspaces, favoriteWorkspaces };
+                    if (!hideFolders)
+                    {
+                        items.Add(folderItems);
+                    }
+                    return items;
                 }
             });
     }
