@@ -37,7 +37,7 @@ namespace ZentaNor.Client.Presentation.Tools
                     RoutedEvent = UIElement.MouseWheelEvent
                 };
 
-                var parent = ((Control)sender).Parent as UIElement;
+                var parent = (sender as FrameworkElement)?.Parent as UIElement;
                 parent ?.RaiseEvent(eArg);
             }
         }
