@@ -173,7 +173,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ItemContent.Navigation
             {
                 if (CheckIfLocationIsRecentLocation())
                 {
-                    PathGeneratorHelper.GetRecentLocationPath(ServerPath, ShowRepositoryInPath, Name, false);
+                    return PathGeneratorHelper.GetRecentLocationPath(ServerPath, ShowRepositoryInPath, Name, false);
                 }
                 return String.Empty;
             }
