@@ -30,6 +30,7 @@ namespace ZentaNor.Client.Presentation.Views
 				{
 					element.MouseLeftButtonDown -= ElementOnMouseLeftButtonDown;
 					element.Unloaded -= ElementOnUnloaded;
+					element.Loaded -= ElementOnLoaded;
 				}
 			}
 		}
@@ -40,6 +41,20 @@ namespace ZentaNor.Client.Presentation.Views
 			{
 				element.MouseLeftButtonDown -= ElementOnMouseLeftButtonDown;
 				element.Unloaded -= ElementOnUnloaded;
+				element.Loaded -= ElementOnLoaded;
+				element.Loaded += ElementOnLoaded;
+			}
+		}
+
+		private static void ElementOnLoaded(object sender, RoutedEventArgs e)
+		{
+			if (sender is FrameworkElement element)
+			{
+				element.Loaded -= ElementOnLoaded;
+				element.MouseLeftButtonDown -= ElementOnMouseLeftButtonDown;
+				element.MouseLeftButtonDown += ElementOnMouseLeftButtonDown;
+				element.Unloaded -= ElementOnUnloaded;
+				element.Unloaded += ElementOnUnloaded;
 			}
 		}
 
