@@ -678,7 +678,7 @@ namespace ZentaNor.Client.Extensibility
 
                             var docAttrWsOrg = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrId);
 
-                            if (documentInfo.ProfileAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => x.Id.Equals(attr.Id) && !x.Value.Equals(attr.Value))) || (wsOrgAttribute?.Value != null && !wsOrgAttribute.Value.Equals(docAttrWsOrg?.Value)))
+                            if (documentInfo.ProfileAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => x.Id.Equals(attr.Id) && !string.Equals(x.Value, attr.Value))) || (wsOrgAttribute?.Value != null && !wsOrgAttribute.Value.Equals(docAttrWsOrg?.Value)))
                             {
                                 // Check if the selected file name corresponds to a DE
                                 var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Id, VersionNumber = documentInfo.Version }, DlpRules.Move, repositoryId: null).Result;

@@ -189,7 +189,7 @@ namespace ZentaNor.Client.Extensibility
                                 var documentProfileAttrs = request.ProfileAttributes != null ? ProfileAttributeDataHelper.GetDocumentAttributesCollection(request.ProfileAttributes) : new List<NdDocumentAttribute>();
                                 var wsAttr = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrId);
                                 if (documentInfo.ProfileAttributes.Where(attr => attr.Definition.IsWorkspaceAttribute || attr.Definition.IsWorkspaceOrganizedAttribute)
-                                                .Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
+                                                .Any(attr => documentProfileAttrs.Any(x => !string.Equals(x.Value, attr.Value) && x.Id.Equals(attr.Id)))
                                     || (documentWsAttr?.Value != null ? !documentWsAttr.Value.Equals(wsAttr?.Value) : wsAttr?.Value != null))
                                 {
                                     var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription()

@@ -277,7 +277,7 @@ namespace ZentaNor.Client.Presentation.Tools
       var initialLinkedAttr = originalAttributes.FirstOrDefault(x => x.Id == workspaceLinkedAttr);
 
       return originalAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute)
-        .Any(attr => workspaceAttribute.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)) || linkedAttrValue?.Equals(initialLinkedAttr?.Value) == false);
+        .Any(attr => workspaceAttribute.Any(x => !string.Equals(x.Value, attr.Value) && x.Id.Equals(attr.Id)) || linkedAttrValue?.Equals(initialLinkedAttr?.Value) == false);
     }
 
     public static bool CheckReadOnlyAttributesCanBeChanged(IEnumerable<ProfileAttribute> attributesToSet, IEnumerable<ProfileAttribute> originalAttributes, bool isCabinetAdmin)

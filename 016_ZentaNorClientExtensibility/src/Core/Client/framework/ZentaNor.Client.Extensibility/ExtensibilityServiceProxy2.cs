@@ -640,7 +640,7 @@ namespace ZentaNor.Client.Extensibility
                                         : new List<NdDocumentAttribute>();
                                 var linkedAttrInImportedProfile = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrDefinition);
 
-                                if (documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
+                                if (documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => !string.Equals(x.Value, attr.Value) && x.Id.Equals(attr.Id)))
                                     || currentProfileLinkedAttr?.Value != linkedAttrInImportedProfile?.Value)
                                 {
                                     var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Identifier, VersionNumber = documentInfo.Version }, DlpRules.Move);
