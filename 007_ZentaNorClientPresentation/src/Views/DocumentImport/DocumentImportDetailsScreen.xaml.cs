@@ -50,7 +50,7 @@ namespace ZentaNor.Client.Presentation.Views.DocumentImport
     private void SubscribeToScrollToView(IReactiveCommand<object> newCommand)
     {
       scrollToViewSubscription?.Dispose();
-      scrollToViewSubscription = newCommand.ObserveOnUI().Subscribe(OnScrollToView);
+      scrollToViewSubscription = newCommand?.ObserveOnUI().Subscribe(OnScrollToView);
     }
 
     private void OnScrollToView(object item)
