@@ -178,6 +178,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             var originalDocObs = DownloadDocument(OriginalDocument);
             var revisedDocObs = DownloadDocument(RevisedDocument);
 
+            errorHandlerObservable?.Dispose();
             errorHandlerObservable = UserError.RegisterHandler(error =>
             {
                 return Observable.Return(RecoveryOptionResult.CancelOperation);
