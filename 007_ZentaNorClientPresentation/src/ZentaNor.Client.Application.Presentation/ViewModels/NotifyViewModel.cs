@@ -667,6 +667,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private void ShowNotificationAreaFromBaloon()
         {
+            InitializeNotificationAreaIfNeeded();
+
             Task.Run(() =>
             {
                 if (loginProvider.IsAuthenticated)
