@@ -216,7 +216,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.FlatTree
 								lock (Items.ItemsLock)
 								{
 									var index = collection.IndexOf(item);
-									InsertItem(parentItem, item, index);
+									InsertItem(parentItem, item, GetChildOffset(parentItem, item, index));
 								}
 							});
 						}
@@ -232,6 +232,23 @@ namespace ZentaNor.Client.Presentation.ViewModels.FlatTree
 								{
 									Items.Remove(item);
 								}
+							}
+						});
+					}
+
+					if (e.Action == NotifyCollectionChangedAction.Reset)
+					{
+						ModifyItemsCollection(() =>
+						{
+							FlatTreeItemViewModel<TItem> shownParent;
+							lock (Items.ItemsLock)
+							{
+								shownParent = Items.FirstOrDefault(i => i.Parent != null && ReferenceEquals(i.Parent.Children, sender))?.Parent;
+							}
+
+							if (shownParent != null)
+							{
+								HideChildItems(shownParent);
 							}
 						});
 					}
@@ -262,6 +279,42 @@ namespace ZentaNor.Client.Presentation.ViewModels.FlatTree
 					}
 				}
 			});
+		}
+
+		private int GetChildOffset(FlatTreeItemViewModel<TItem> parent, FlatTreeItemViewModel<TItem> item, int childIndex)
+		{
+			int offset = 0;
+			int passed = 0;
+			for (int i = Items.IndexOf(parent) + 1; i < Items.Count; i++)
+			{
+				var row = Items[i];
+				if (row == item)
+				{
+					continue;
+				}
+				if (row.Parent == parent)
+				{
+					if (passed == childIndex)
+					{
+						break;
+					}
+					passed++;
+				}
+				else
+				{
+					var ancestor = row.Parent;
+					while (ancestor != null && ancestor != parent)
+					{
+						ancestor = ancestor.Parent;
+					}
+					if (ancestor == null)
+					{
+						break;
+					}
+				}
+				offset++;
+			}
+			return offset;
 		}
 
 		private void ShowChildItems(FlatTreeItemViewModel<TItem> parent)
