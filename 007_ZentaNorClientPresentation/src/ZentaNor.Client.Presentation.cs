@@ -67,7 +67,15 @@ namespace ZentaNor.Client.Presentation.ViewModels {
             selectedAddressBarItem = new AddressBarItemViewModel();
             addressBarState = AddressBarStates.StandartMode;
             cancelOperationsObserverSubscription = eventStream.Of<ForceCloseDialogsMessage>().SubscribeSafe(_ => {
+                if (SearchViewModel == null) {
+                    return;
+                }
+
+                Search?.Dispose();
+                AdvancedSearch?.Dispose();
                 CreateSearchCommandsSubscriptions();
+                this.RaisePropertyChanged(nameof(Search));
+                this.RaisePropertyChanged(nameof(AdvancedSearch));
             }, exceptionLogger);
             ViewUnloaded = ReactiveCommand.Create().OnExecuteCompleted(_ => OnViewUnloaded()).DisposeWith(this);
         }
