@@ -61,6 +61,7 @@ namespace ZentaNor.Client.Presentation.Controls.FlatTree
       DataContextChanged += FlatTree_DataContextChanged;
       SelectionChanged += FlatTree_SelectionChanged;
       Unloaded += FlatTree_Unloaded;
+      Loaded += FlatTree_Loaded;
     }
 
     public bool FocusOnInitialNavigation
@@ -102,6 +103,12 @@ namespace ZentaNor.Client.Presentation.Controls.FlatTree
         view?.selectItemCommandSubscription?.Dispose();
         view.selectItemCommandSubscription = selectCmd.ObserveOnUI().Subscribe(view.SelectItem);
       }
+    }
+
+    private void FlatTree_Loaded(object sender, RoutedEventArgs e)
+    {
+      if (selectItemCommandSubscription == null && SelectItemCommand != null)
+        selectItemCommandSubscription = SelectItemCommand.ObserveOnUI().Subscribe(SelectItem);
     }
 
     private void FlatTree_Unloaded(object sender, RoutedEventArgs e)
