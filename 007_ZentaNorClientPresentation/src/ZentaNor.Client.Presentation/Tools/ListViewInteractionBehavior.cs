@@ -64,7 +64,9 @@ namespace ZentaNor.Client.Presentation.Tools
             }
 
             e.Handled = true;
-            ((ListViewItem)listView.ItemContainerGenerator.ContainerFromItem(listView.SelectedItem)).Focus();
+            var listViewItem = listView.ItemContainerGenerator.ContainerFromItem(listView.SelectedItem) as ListViewItem;
+            if(listViewItem != null)
+                listViewItem.Focus();
         }
 
         private void ListViewItemMouseDoubleClick(object sender, MouseButtonEventArgs e)
