@@ -42,6 +42,7 @@ namespace ZentaNor.Client.Presentation.Tools
         {
             base.OnAttached();
             textBox = AssociatedObject;
+            OnAttributeCaptionPropertyChanged(this, default(DependencyPropertyChangedEventArgs));
         }
 
         private static void OnAttributeCaptionPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
