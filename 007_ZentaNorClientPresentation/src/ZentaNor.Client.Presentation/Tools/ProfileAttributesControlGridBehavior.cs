@@ -19,7 +19,7 @@ namespace ZentaNor.Client.Presentation.Tools
         private void GridSizeChanged(object sender, SizeChangedEventArgs e)
         {
             var parentWidth = ((FrameworkElement)Grid.Parent).ActualWidth;
-            Grid.ColumnDefinitions[0].MaxWidth = new GridLength(parentWidth - Grid.ColumnDefinitions[1].MinWidth - MarginCorrection).Value;
+            Grid.ColumnDefinitions[0].MaxWidth = new GridLength(System.Math.Max(0.0, parentWidth - Grid.ColumnDefinitions[1].MinWidth - MarginCorrection)).Value;
         }
 
         protected override void OnDetaching()
