@@ -329,6 +329,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                     case SaveStatus.SaveInProcess:
                         uploadContent = Resources.UploadInProgressCaption;
                         notificationState = NotificationStatus.Normal;
+                        ProgressValue = Math.Max(ProgressValue.GetValueOrDefault(), message.ProgressPercentage);
                         break;
                     case SaveStatus.WaitingForConnections:
                     case SaveStatus.NeedToBeUploaded:
