@@ -81,6 +81,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         public void AssignAttributeValues(IEnumerable<int> attributeIds)
         {
             ProfileAttributeShorts.Clear();
+            profileAttributeIndexToProvide = 0;
             foreach (int expectedId in attributeIds)
             {
                 ProfileAttributeShort attributeShortModel =
