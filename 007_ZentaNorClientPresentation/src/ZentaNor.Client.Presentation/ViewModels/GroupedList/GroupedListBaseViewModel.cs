@@ -218,7 +218,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.GroupedList
                         lock (ItemsCollection.ItemsLock)
                         {
                             var group = GetGroup(sender);
-                            InsertItems(group, (sender as IReactiveDerivedList<TItem>)?.ToList(), GetGroupIndex(group));
+                            var groupIndex = GetGroupIndex(group);
+                            while (groupIndex < ItemsCollection.Count && ItemsCollection[groupIndex] is TItem)
+                                ItemsCollection.RemoveAt(groupIndex);
+                            InsertItems(group, (sender as IReactiveDerivedList<TItem>)?.ToList(), groupIndex);
                         }
                     });
                     return;
