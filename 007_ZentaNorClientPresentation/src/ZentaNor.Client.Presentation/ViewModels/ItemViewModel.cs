@@ -237,6 +237,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
                             operationAborted = true;
                         }
                     } while (operationAborted && operationId != lastOperationId && operationId!=null);
+                    if (operationAborted && operationId == null)
+                    {
+                        return null;
+                    }
                     if (infos == null)
                     {
                         infos = new List<ItemViewModel>();
