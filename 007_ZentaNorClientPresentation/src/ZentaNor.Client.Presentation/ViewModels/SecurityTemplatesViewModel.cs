@@ -230,7 +230,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
                             modifyAccessDialogViewModel.PermissionListItems.Select(i => i.NdDocumentPermission)
                     };
 
-                    SecurityTemplates.Insert(1, customSecurityTemplate);
+                    if (SecurityTemplates == null)
+                        SecurityTemplates = new ObservableCollection<NdSecurityTemplate>();
+                    SecurityTemplates.Insert(Math.Min(1, SecurityTemplates.Count), customSecurityTemplate);
                     SelectedSecurityTemplate = customSecurityTemplate;
                 }
 
@@ -282,6 +284,10 @@ namespace ZentaNor.Client.Presentation.ViewModels
                                     SecurityTemplates = new ObservableCollection<NdSecurityTemplate>();
                                 SecurityTemplates.Add(privateAccessSecurityTemplate);
                             }
+                        }
+                        else if (templates.HasResult)
+                        {
+                            SecurityTemplates = new ObservableCollection<NdSecurityTemplate>(templates.Result);
                         }
 
                         if (templates.IsSuccessful && InvalidateEnabledState())
