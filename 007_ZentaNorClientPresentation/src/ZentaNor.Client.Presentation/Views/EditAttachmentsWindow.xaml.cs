@@ -69,7 +69,7 @@ public partial class EditAttachmentsWindow
 
     private void SetFocusToWholeListElement(int elementIndex)
     {
-        (this.AttachmentsListView.ItemContainerGenerator.ContainerFromIndex(elementIndex) as System.Windows.Controls.ListViewItem).Focus();
+        (this.AttachmentsListView.ItemContainerGenerator.ContainerFromIndex(elementIndex) as System.Windows.Controls.ListViewItem)?.Focus();
     }
 
     private void DragableElement_MouseDown(object sender, MouseButtonEventArgs e)
