@@ -287,7 +287,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                     {
                         lock (ItemsCollection.ItemsLock)
                         {
-                            RemoveItemsByIndex(GetParentItemIndex(GetFilterItem(sender)) + e.OldStartingIndex);
+                            var filterItem = GetFilterItem(sender);
+                            if (filterItem.IsExpanded)
+                                RemoveItemsByIndex(GetParentItemIndex(filterItem) + e.OldStartingIndex);
                         }
                     });
 
@@ -335,6 +337,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
 
         private void MoveItems(NotificationsFilterViewModel parentFilterItem, int oldIndex, int newIndex)
         {
+            if (!parentFilterItem.IsExpanded)
+                return;
+
             if (ItemsCollection[oldIndex] is DocumentVersionNotificationViewModel)
             {
                 if (parentFilterItem.IsExpanded)
