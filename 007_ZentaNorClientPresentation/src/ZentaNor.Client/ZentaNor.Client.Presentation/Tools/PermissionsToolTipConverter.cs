@@ -37,6 +37,11 @@ namespace ZentaNor.Client.Presentation.Tools
 					resultParagraph.Inlines.Add(new Run(stringValue.Substring(match.Groups[1].Index, match.Groups[1].Length)) { FontWeight = FontWeights.Bold });
 					nextIndex = match.Index + match.Length;
 				}
+
+				if (nextIndex < stringValue.Length)
+				{
+					resultParagraph.Inlines.Add(new Run(stringValue.Substring(nextIndex)));
+				}
 			}
 
 			return resultParagraph.Inlines;
