@@ -346,6 +346,7 @@ namespace ZentaNor.Client.Presentation.Views
             WebView.NewWindow += WebViewOnNewWindow;
             WebView.LoadFailed += WebViewOnLoadFailed;
             WebView.BeforeRequestLoad += WebView_BeforeRequestLoad;
+            WebView.AfterReceiveHeaders += WebView_AfterReceiveHeaders;
             WebView.IsReadyChanged += WebView_IsReadyChanged;
             WebView.NeedClientCertificate += WebView_NeedClientCertificate;
         }
