@@ -191,7 +191,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentDetailsPanel
             cancellationSemaphore.Wait();
             try
             {
-                if (!result.IsCanceled && string.Equals(result.Id, SelectedDocument.Model.Id))
+                if (!result.IsCanceled && string.Equals(result.Id, SelectedDocument?.Model?.Id))
                 {
                     IsLoading = false;
 
