@@ -9,11 +9,12 @@ namespace ZentaNor.Client.Presentation.Tools
    {
       public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
       {
-         DateTime.TryParse((value as string),
+         if (DateTime.TryParse((value as string),
              CultureInfo.InvariantCulture.DateTimeFormat,
              DateTimeStyles.AssumeLocal,
-             out var result);
-         return result;
+             out var result))
+            return result;
+         return null;
       }
 
       public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
