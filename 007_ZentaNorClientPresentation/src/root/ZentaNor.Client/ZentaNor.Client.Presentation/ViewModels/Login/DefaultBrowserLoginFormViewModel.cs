@@ -176,7 +176,10 @@ namespace ZentaNor.Client.Presentation.ViewModels.Login
                 {
                     if (!authenticationAdapter.Authenticate(ToNdAuthorizationDataModel(result.AuthorizationResponse.AuthorizationDataModel)))
                     {
+                        ShowAuthenticationError = true;
+                        IsLoginInProcess = false;
                         ExtensibilityLoginResult = ExtensibilityResult.ERROR;
+                        return;
                     }
 
                     CloseDialogCommand.Execute(true);
