@@ -135,7 +135,7 @@ namespace ZentaNor.SyncClient
             }
 
             var processes = NativeMethods.FindProcessesWithName(ExplorerProcessName);
-            status = NativeMethods.RmRegisterResources(sessionHandle, 0, null, 1, processes, 0, null);
+            status = NativeMethods.RmRegisterResources(sessionHandle, 0, null, (uint)processes.Length, processes, 0, null);
 
             try
             {
