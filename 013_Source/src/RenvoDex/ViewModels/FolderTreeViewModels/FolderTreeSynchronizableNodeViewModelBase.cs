@@ -57,6 +57,10 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             {
                 isSyncedByParent = value;
                 this.RaisePropertyChanged(nameof(IsSynced));
+                foreach (FolderTreeSynchronizableNodeViewModelBase childNode in Children.OfType<FolderTreeSynchronizableNodeViewModelBase>().Where(node => !node.IsSyncedByUser))
+                {
+                    childNode.IsSyncedByParent = IsSynced;
+                }
             }
         }
 
