@@ -176,6 +176,8 @@ namespace ZentaNor.SyncClient.ViewModels
           if (!authenticationAdapter.Authenticate(ToNdTokens(result.AuthorizationResponse.TokensModel)))
           {
             ShowAuthenticationError = true;
+            IsLoginInProcess = false;
+            return;
           }
 
           CloseDialogCommand.Execute(true);
