@@ -51,7 +51,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
       if (docsWithSameEnvelopeId.Any(docSyncItem => docSyncItem.ParentContainerEnvelopeId == longPathItem.ParentContainerEnvelopeId))
       {
-        return docsWithSameEnvelopeId.First().LocalPath;
+        return docsWithSameEnvelopeId.First(docSyncItem => docSyncItem.ParentContainerEnvelopeId == longPathItem.ParentContainerEnvelopeId).LocalPath;
       }
       
       return ndSyncStorage.SyncItems.GetSynchronizedContainers(longPathItem.UserId)
