@@ -34,7 +34,8 @@ namespace ZentaNor.SyncClient.ViewModels
       get
       {
         var region = Name;
-        hostsWithRegions.TryGetValue(Name, out region);
+        if (hostsWithRegions.TryGetValue(Name, out var mappedRegion))
+          region = mappedRegion;
         return region.ToUpper();
       }
     }
