@@ -559,10 +559,9 @@ namespace ZentaNor.SyncClient.ViewModels
         private async void CheckUpdate()
         {
             actionLogger.Log(ActionTextHelper.UserActionCheckUpdateMessage);
-            if (IsAutoUpdateDisabledControlEnabled && AutoUpdateDisabled && autoUpdateManager.State != AutoUpdateState.NewVersionAvailable)
+            if (IsAutoUpdateDisabledControlEnabled && !AutoUpdateDisabled && autoUpdateManager.State != AutoUpdateState.NewVersionAvailable)
             {
                 IsAutoUpdateInfoLoading = true;
-                IsCircuitBreakerEnabled = false;
                 var checkResult = await Task.Run(() => autoUpdateManager.HasNewVersion());
                 dialogFactory.ShowDialog<AutoUpdateView>(new AutoUpdateViewModel(autoUpdateManager));
                 if (checkResult)
@@ -581,7 +580,6 @@ namespace ZentaNor.SyncClient.ViewModels
                 }
 
                 IsAutoUpdateInfoLoading = false;
-                IsCircuitBreakerEnabled = circuitBreakerSettingsAdapter.GetCircuitBreakerEnabledState();
                 RefreshUpdateState();
             }
         }
