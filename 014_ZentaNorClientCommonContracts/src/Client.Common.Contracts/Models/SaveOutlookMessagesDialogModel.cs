@@ -23,8 +23,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
         {
             return new SaveOutlookMessagesDialogModel(this.OutlookItemsWithAttachments.ToDictionary(x => x.Key, x=>x.Value))
                 {
-                    SelectedDocuments = new List<IDocument>(this.SelectedDocuments),
-                    SelectedLocations = new List<LocationModel>(this.SelectedLocations)
+                    SelectedDocuments = this.SelectedDocuments == null ? null : new List<IDocument>(this.SelectedDocuments),
+                    SelectedLocations = this.SelectedLocations == null ? null : new List<LocationModel>(this.SelectedLocations)
                 };
         }
     }

@@ -21,8 +21,8 @@ namespace ZentaNor.Client.Common.Models
         {
             return new SaveOutlookMessagesDialogModel(OutlookItemsWithAttachments.ToDictionary(x => x.Key, x => x.Value))
             {
-                SelectedDocuments = new List<IDocument>(this.SelectedDocuments),
-                SelectedLocations = new List<LocationModel>(this.SelectedLocations),
+                SelectedDocuments = this.SelectedDocuments == null ? null : new List<IDocument>(this.SelectedDocuments),
+                SelectedLocations = this.SelectedLocations == null ? null : new List<LocationModel>(this.SelectedLocations),
             };
         }
     }
