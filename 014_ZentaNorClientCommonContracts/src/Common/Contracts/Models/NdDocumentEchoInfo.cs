@@ -64,6 +64,9 @@ namespace ZentaNor.Client.Common.Contracts.Models
                 CreatedBy = CreatedBy,
                 ProfileAttributes = clonedAttributes,
                 VersionsCount = VersionsCount,
+                RepositoryId = RepositoryId,
+                DLPRules = DLPRules,
+                ContentServerSupported = ContentServerSupported,
                 LatestVersionLabel = LatestVersionLabel,
             };
 
