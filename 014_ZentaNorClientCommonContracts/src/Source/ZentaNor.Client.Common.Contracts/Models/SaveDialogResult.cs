@@ -8,7 +8,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
         UseStandardBehavior,
         CustomDialogOpen,
         Success = Saved,
-        SaveOnly,
+        SaveOnly = CustomDialogOpen + 1,
         SaveAndDoProfileAttributeSynch
     }
 }
