@@ -33,6 +33,10 @@ public class DocumentEchoInfo : ICloneable
             BackupFileName = BackupFileName,
             IsOfficialVersion = IsOfficialVersion,
             IsEcho = IsEcho,
+            ContentTag = ContentTag,
+            MatchChecksum = MatchChecksum,
+            IsLockedByIndependentProcess = IsLockedByIndependentProcess,
+            IsFileDeletedByDLP = IsFileDeletedByDLP,
         };
         if (NdDocumentEchoInfo != null)
         {
