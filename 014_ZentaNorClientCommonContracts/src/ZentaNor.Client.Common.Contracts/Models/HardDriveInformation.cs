@@ -26,7 +26,8 @@ namespace ZentaNor.Client.Common.Contracts.Models
             foreach (ManagementObject instance in Search.Get().OfType<ManagementObject>())
             {
                 var info = new HDD();
-                info.Capacity = ((long.Parse(instance["Size"].ToString()))/1073741824).ToString();
+                if (instance["Size"] != null)
+                    info.Capacity = ((long.Parse(instance["Size"].ToString()))/1073741824).ToString();
                 info.Name = instance["Model"].ToString();
                 result.Add(info);
             }
