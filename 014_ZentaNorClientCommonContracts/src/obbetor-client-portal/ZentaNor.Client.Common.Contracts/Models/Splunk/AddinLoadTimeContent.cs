@@ -5,8 +5,10 @@ namespace ZentaNor.Client.Common.Contracts.Models.Splunk
     [DataContract(Name="AddinLoadTime")]
     public class AddinLoadTimeContent
     {
+        [DataMember]
         public string EventLog { get; set; }
 
+        [DataMember]
         public string Application { get; set; }
     }
 }
