@@ -176,7 +176,7 @@ namespace ZentaNor.Client.Dal
                     return suggestionLocations.Where(workspace => workspace.CabinetId == cabinetId &&
                                                                   workspaceAttributes.Intersect(workspace.ProfileAttributeValues, ProfileAttributeValue.CustomEqualityComparer).Count() ==
                                                                   workspaceAttributes.Count)
-                                              .SingleOrDefault()
+                                              .FirstOrDefault()
                                               .ToOperationResult();
                 }
 
