@@ -37,6 +37,28 @@ namespace ZentaNor.Tests.ClientCore
             }
         }
 
+        // Job A7: backing up an echoed attachment that is open for editing records the backup and keeps the attachment's state, so
+        // the cleaner does not take it for a closed one.
+        [Fact]
+        public void AnAttachmentBackupKeepsTheAttachmentsState()
+        {
+            using (var server = new FakeApiServer(_ => FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientHost(server))
+            {
+                host.SignInAndStartEchoing();
+                var attachments = host.Container.Resolve<IEchoingAttachmentsDataAdapter>();
+                var path = Path.Combine(host.Folder, "Lease comparison.pdf");
+                File.WriteAllText(path, "What changed in the lease");
+                var attachment = attachments.RegisterDocumentAttachment(ClientHost.UserId, "4821-0003", path,
+                    "Lease comparison", "pdf", "Comparison", "ndComparison", DateTime.UtcNow, EchoingFileState.Update, true);
+
+                var backup = host.Container.Resolve<INdDocumentsBackupManager>().BackupDocumentAttachment(attachment);
+
+                Assert.Equal(backup, attachments.ReadDocumentAttachment(path).BackupFileName);
+                Assert.Equal(EchoingFileState.Update, attachments.ReadDocumentAttachment(path).AttachmentState);
+            }
+        }
+
         private static string ClosedCopy(ClientHost host, IEchoingDataAdapter echo, string id, string name)
         {
             var fileName = Path.Combine(host.Folder, name + ".docx");

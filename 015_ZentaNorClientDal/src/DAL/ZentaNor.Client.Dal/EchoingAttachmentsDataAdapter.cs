@@ -464,7 +464,7 @@ public class EchoingAttachmentsDataAdapter : IEchoingAttachmentsDataAdapter
                 {
                     info.SaveStatus = saveStatus ?? info.SaveStatus;
                     info.BackupFileName = backupFilePath ?? info.BackupFileName;
-                    if (info.StateValue != FileState.None)
+                    if (saveStatus.HasValue && info.StateValue != FileState.None)
                     {
                         info.StateValue = saveStatus switch
                         {
