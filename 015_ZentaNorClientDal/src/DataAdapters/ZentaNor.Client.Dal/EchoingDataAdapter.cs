@@ -83,7 +83,7 @@ namespace ZentaNor.Client.Dal
                                                                          i => i.NdDocumentEchoInfoEntity.ProfileAttributes
                                                                      });
 
-            return GetDocumentEchoInfoDto(updatedEchoInfoEntity);
+            return updatedEchoInfoEntity == null ? null : GetDocumentEchoInfoDto(updatedEchoInfoEntity);
         }
 
         [TraceLogCall]
@@ -128,7 +128,7 @@ namespace ZentaNor.Client.Dal
                                                               });
                 }
 
-                return GetDocumentEchoInfoDto(echoInfoEntity);
+                return echoInfoEntity == null ? null : GetDocumentEchoInfoDto(echoInfoEntity);
             }
         }
 
