@@ -41,7 +41,6 @@ namespace ZentaNor.Client.Dal.Migrations
                         UserId = c.String(maxLength: 4000),
                     })
                 .PrimaryKey(t => t.Id)
-                .ForeignKey("dbo.RecentLocations", t => t.RecentLocationId)
                 .Index(t => t.RecentLocationId);
             
             CreateTable(
@@ -55,7 +54,6 @@ namespace ZentaNor.Client.Dal.Migrations
                         UserId = c.String(maxLength: 4000),
                     })
                 .PrimaryKey(t => t.Id)
-                .ForeignKey("dbo.RecentLocations", t => t.RecentLocationId)
                 .Index(t => t.RecentLocationId);
 
             var recentLocations = EchoingStorage.ExecuteReader("SELECT id, userId, locationId, locationName, locationType, updatedUtcTicks, locationPath FROM RecentLocations").Select(reader => new
@@ -83,6 +81,8 @@ namespace ZentaNor.Client.Dal.Migrations
             AlterColumn("dbo.RecentLocations", "LocationId", c => c.String(nullable: false, maxLength: 4000));
             DropPrimaryKey("dbo.RecentLocations");
             AddPrimaryKey("dbo.RecentLocations", "LocationId");
+            AddForeignKey("dbo.CommonRecentLocations", "RecentLocationId", "dbo.RecentLocations", "LocationId");
+            AddForeignKey("dbo.SuggestiveRecentLocations", "RecentLocationId", "dbo.RecentLocations", "LocationId");
             DropColumn("dbo.RecentLocations", "Id");
             DropIndex("dbo.RecentLocations", new[] { "UserId" });
             DropColumn("dbo.RecentLocations", "UserId");
