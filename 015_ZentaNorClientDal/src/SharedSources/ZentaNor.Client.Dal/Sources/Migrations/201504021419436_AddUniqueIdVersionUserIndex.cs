@@ -18,7 +18,7 @@ namespace ZentaNor.Client.Dal.Migrations
 
 		public override void Down()
 		{
-			DropIndex("dbo.DocumentEchoInfoes", UNIQUE_INDEX_COLUMNS);
+			DropIndex("dbo.DocumentEchoInfoes", "UX_DocumentEchoInfoes_IdVersionUserId");
 		}
 	}
 }
