@@ -111,7 +111,7 @@ namespace ZentaNor.Client.Dal
                 {
                     using (IUnitOfWork unitOfWork = container.Resolve<IUnitOfWork>())
                     {
-                        if (UpdateDocumentStatuses(unitOfWork, updateUtcTicks, info, userId) || UpdateChachedDocumentNames(unitOfWork, info, userId))
+                        if (UpdateDocumentStatuses(unitOfWork, updateUtcTicks, info, userId) | UpdateChachedDocumentNames(unitOfWork, info, userId))
                         {
                             eventStream.Push(new DocumentInfoNotificationMessage
                             {
@@ -977,7 +977,7 @@ namespace ZentaNor.Client.Dal
                 {
                     using (IUnitOfWork unitOfWork = container.Resolve<IUnitOfWork>())
                     {
-                        if (UpdateUpdateDocumentNames(unitOfWork, info) || UpdateChachedDocumentNames(unitOfWork, info))
+                        if (UpdateUpdateDocumentNames(unitOfWork, info) | UpdateChachedDocumentNames(unitOfWork, info))
                         {
                             eventStream.Push(new DocumentInfoNotificationMessage
                             {
