@@ -114,6 +114,7 @@ namespace ZentaNor.Client.Dal
                 {
                     var oldSetting = (StampLocation)Enum.Parse(typeof(StampLocation), settingValue);
                     stampingSettings.StampingLocationSetting = oldSetting;
+                    stampingSettings.Save();
                     RemoveStampLocation();
                 }
             }
