@@ -181,6 +181,14 @@ namespace ZentaNor.Client.Extensibility.Helpers
                                                                         cabinetAttributeDefinition);
             NdDirectoryMetadata webServiceResult = documentsAdapter.GetMetadata(cabinetId, newProfile)
                                                                    .ToResult();
+
+            if (null == webServiceResult)
+            {
+                populateResultAction(ExtensibilityResult.FailInvalidAttributes, documentId, null);
+
+                return null;
+            }
+
             List<ProfileAttributeViewModel> profileAttributeViewModels = webServiceResult.ProfileAttributes
                                                                                          .ConvertAll(a => viewModelFactory
                                                                                                          .CreateProfileAttributeViewModel(a,
@@ -346,7 +354,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
             }
             else
             {
-                documentAttribute.Value = attribute.Value.ToString();
+                documentAttribute.Value = attribute.Value?.ToString();
             }
 
             return documentAttribute;
