@@ -353,7 +353,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 return result;
             }
 
-            var apiCallBacksData = new ObtainDocumentApiCallBacksData
+            Func<ObtainDocumentApiCallBacksData> apiCallBacksData = () => new ObtainDocumentApiCallBacksData
             {
                 OpenDocumentResult = new OpenResult(),
                 OpenDocumentOrAttachmentResult = new OpenDocumentOrAttachmentResult(),
@@ -361,7 +361,7 @@ namespace ZentaNor.Client.Extensibility.Helpers
                 ProcessDocumentOrAttachmentHandler = processDocumentOrAttachmentCallBack,
                 RaiseEvent = raiseEvent,
             };
-            result.AddRange(model.SelectedAttachmentItems.Select(info => new ObtainDocumentWorkerRequest { Mode = mode, ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility, AttachmentInfo = info, Extension = info?.Extension, AttachmentFolder = attachmentFolder, ApiCallBacksData = apiCallBacksData, IsObtainingFormIndependentProcess = mode.IsAttachmentMode() }));
+            result.AddRange(model.SelectedAttachmentItems.Select(info => new ObtainDocumentWorkerRequest { Mode = mode, ObtainProcessInitializedPlace = ObtainProcessInitializedPlace.Extensibility, AttachmentInfo = info, Extension = info?.Extension, AttachmentFolder = attachmentFolder, ApiCallBacksData = apiCallBacksData(), IsObtainingFormIndependentProcess = mode.IsAttachmentMode() }));
 
             return result;
         }
