@@ -665,6 +665,8 @@ namespace ZentaNor.Client.Extensibility
                                     new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                     resultsCollection,
                                     raiseEvent);
+                                operationResult1 = ExtensibilityResult.APIError;
+                                continue;
                             }
 
                             ExtensibilityProvider.ConfigureImportCommand(this.documentsAdapter, DocumentImportCallBack, importRequest, apiSaveResult, resultsCollection, this);
@@ -817,9 +819,9 @@ namespace ZentaNor.Client.Extensibility
 
         private void RaiseDocumentImportedEvent(DocumentImportedEventArg eventArg, IImportDocumentsResultCollection resultsCollection, bool raiseEvent)
         {
+            resultsCollection.Add(eventArg.ImportResult);
             if (raiseEvent)
             {
-                resultsCollection.Add(eventArg.ImportResult);
                 this.DocumentImported2Event.TraceEvent(typeof(DocumentImportedEventArg), eventArg);
                 this.asyncEventHelper.RaiseAsyncEvent(
                     () => this.DocumentImported2Event != null,
