@@ -217,6 +217,8 @@ namespace ZentaNor.Client.Extensibility
                             {
                                 RaiseDocumentImportedEvent(new DocumentImportedEventArg3(new ImportDocumentResult2(ExtensibilityResult.InvalidRequest, null, request)), resultCollection,
                                                            raiseEvent);
+                                result = ExtensibilityResult.InvalidRequest;
+                                continue;
                             }
 
                             ExtensibilityProvider.ConfigureImportCommand(zentaNorAdapter, (obj, arg) =>
@@ -232,7 +234,7 @@ namespace ZentaNor.Client.Extensibility
                         catch (Exception ex)
                         {
                             exceptionLogger.Log(ex);
-                            RaiseDocumentsImportFinishedResult(ExtensibilityResult.InvalidRequest, resultCollection, raiseEvent);
+                            RaiseDocumentImportedEvent(new DocumentImportedEventArg3(new ImportDocumentResult2(ExtensibilityResult.InvalidRequest, null, request)), resultCollection, raiseEvent);
                             result = ExtensibilityResult.InvalidRequest;
                         }
                     }
@@ -260,12 +262,12 @@ namespace ZentaNor.Client.Extensibility
 
         private void RaiseDocumentImportedEvent(DocumentImportedEventArg3 eventArg, IImportDocumentsResultCollection2 resultsCollection, bool raiseEvent)
         {
+            resultsCollection.Add(eventArg.ImportResult);
+
             if (!raiseEvent)
             {
                 return;
             }
-
-            resultsCollection.Add(eventArg.ImportResult);
 
             TraceHelper.TraceEvent(DocumentImported3Event, typeof(DocumentImportedEventArg3), eventArg);
             asyncEventHelper.RaiseAsyncEvent(() => DocumentImported3Event != null, () => DocumentImported3Event.Invoke(this, eventArg));
