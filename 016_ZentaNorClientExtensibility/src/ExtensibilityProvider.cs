@@ -642,8 +642,8 @@ namespace ZentaNor.Client.Extensibility
                         {
                             var originalDocInfo = this.documentsAdapter.GetDocumentInfo(documentIdFromFileName, optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
 
-                            if(!originalDocInfo.Identifier.Equals(importRequest.DocumentId) ||
-                            (!string.IsNullOrEmpty(importRequest.DocumentName) && !originalDocInfo.Name.Equals(importRequest.DocumentName)))
+                            if(originalDocInfo != null && (!originalDocInfo.Identifier.Equals(importRequest.DocumentId) ||
+                            (!string.IsNullOrEmpty(importRequest.DocumentName) && !originalDocInfo.Name.Equals(importRequest.DocumentName))))
                             {
                                 // Check if the selected file name corresponds to a DE
                                 // DLP can prohibit copy

@@ -162,7 +162,7 @@ namespace ZentaNor.Client.Extensibility
                                     originalDocumentId,
                                     optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult<DocumentInfo>();
                                 var localFileId = Path.GetFileName(uploadDto.LocalDocumentPath);
-                                if (!originalDocumentInfo.Identifier.Equals(uploadDto.DocumentId) || (!string.IsNullOrEmpty(localFileId) && !originalDocumentInfo.Name.Equals(localFileId)))
+                                if (originalDocumentInfo != null && (!originalDocumentInfo.Identifier.Equals(uploadDto.DocumentId) || (!string.IsNullOrEmpty(localFileId) && !originalDocumentInfo.Name.Equals(localFileId))))
                                 {
                                     var dlpResult = dlpRuleChecker.CheckRule(new Common.Contracts.Models.EnvelopeIdDescription { StringRepresentation = originalDocumentInfo.Id }, DlpRules.Copy).Result;
                                     if (!dlpResult.HasPassed)

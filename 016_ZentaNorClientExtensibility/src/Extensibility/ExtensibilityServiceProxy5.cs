@@ -162,8 +162,8 @@ namespace ZentaNor.Client.Extensibility
                                 var currentDocumentInfo = zentaNorAdapter.GetDocumentInfo(identifier, null, false, null, false, true,
                                                                                               OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport)
                                                                              .ToResult();
-                                if (!currentDocumentInfo.Identifier.Equals(request.DocumentId)
-                                    || (!string.IsNullOrEmpty(request.DocumentName) && !currentDocumentInfo.Name.Equals(request.DocumentName)))
+                                if (currentDocumentInfo != null && (!currentDocumentInfo.Identifier.Equals(request.DocumentId)
+                                    || (!string.IsNullOrEmpty(request.DocumentName) && !currentDocumentInfo.Name.Equals(request.DocumentName))))
                                 {
                                     var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription() { StringRepresentation = currentDocumentInfo.Id },
                                                                                            DlpRules.Copy)

@@ -616,7 +616,7 @@ namespace ZentaNor.Client.Extensibility
                             if (!string.IsNullOrEmpty(importedDocId))
                             {
                                 var documentInfoForImported = this.documentsAdapter.GetDocumentInfo(importedDocId, optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
-                                if (!documentInfoForImported.Identifier.Equals(importRequest.DocumentId) || (!string.IsNullOrEmpty(importRequest.DocumentName) && !documentInfoForImported.Name.Equals(importRequest.DocumentName)))
+                                if (documentInfoForImported != null && (!documentInfoForImported.Identifier.Equals(importRequest.DocumentId) || (!string.IsNullOrEmpty(importRequest.DocumentName) && !documentInfoForImported.Name.Equals(importRequest.DocumentName))))
                                 {
                                     var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoForImported.Id }, DlpRules.Copy);
                                     if (!result.Result.HasPassed)
