@@ -199,6 +199,7 @@ namespace ZentaNor.Client.Extensibility
                                             uploadDto)),
                                     documentsNewVersionUploadResultCollection,
                                     raiseEvent);
+                                lastResult = ExtensibilityResult.Failure;
                                 continue;
                             }
 
@@ -221,8 +222,13 @@ namespace ZentaNor.Client.Extensibility
                         catch (Exception ex)
                         {
                             this.exceptionLogger.Log(ex);
-                            RaiseDocumentsNewVersionUploadFinishedEvent(
-                                ExtensibilityResult.Failure,
+                            RaiseDocumentNewVersionUploadFinishedEvent(
+                                new DocumentNewVersionUploadFinishedEventArg(
+                                    new DocumentNewVersionUploadResult(
+                                        ExtensibilityResult.Failure,
+                                        SaveFailureReason.Unknown,
+                                        null,
+                                        uploadDto)),
                                 documentsNewVersionUploadResultCollection,
                                 raiseEvent);
 
