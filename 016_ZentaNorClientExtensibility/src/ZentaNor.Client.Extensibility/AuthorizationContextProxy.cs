@@ -230,7 +230,7 @@ namespace ZentaNor.Client.Extensibility
 
             Action<Exception> onExceptionCallback = ex =>
             {
-                message.SetAuthenticationResult(!IsOffline);
+                message.SetAuthenticationResult(false);
 
                 exceptionLogger.Log(ex, true, false);
                 RaiseLoginEvent(ExtensibilityResult.AccountError);
