@@ -175,8 +175,10 @@ namespace ZentaNor.Client.Extensibility
                 {
                     var result = dialogFactory.ShowDialog<OpenDialogWindow>(parentWindowHandle, dialog, false);
 
-                    openDialogHelper.ProcessOpenDialogResult(result, dialog.Model, ObtainDocumentMode.OpenReadOnly,
+                    var operationResult = openDialogHelper.ProcessOpenDialogResult(result, dialog.Model, ObtainDocumentMode.OpenReadOnly,
                         ObtainDocumentMode.MultipleChoice, processDocumentOrAttachmentCallBack: OpenResultEvent, openDocumentOrAttachmentResultsCollection: openResults, raiseEvent: raiseEvent);
+                    if (operationResult != ExtensibilityResult.Undefined)
+                        PopulateOpenResult(OpenResultEvent, openResults, operationResult, raiseEvent);
                 }
             }, ex =>
             {
