@@ -98,23 +98,23 @@ namespace ZentaNor.Client.Extensibility
 			callInformation.MethodArguments = new object[] { documentId, raiseEvent };
 			IExtensibilityJournalDecorator.Value.OnEntry(callInformation);
 
-			validateResult = new ValidateProfileResult();
+			IValidateProfileResult result = validateResult = new ValidateProfileResult();
 			taskFactoryHelper.StartNew(() =>
 			{
 				if (TryAuthenticate(operationResult =>
 				{
-					validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
-					RaiseValidationProfileEvent(validateResult, raiseEvent);
+					result.InitializeResult((int)ValidationProfileResult.InternalError);
+					RaiseValidationProfileEvent(result, raiseEvent);
 				}))
 				{
-					ExecuteValidateProfile(documentId, validateResult);
-					RaiseValidationProfileEvent(validateResult, raiseEvent);
+					ExecuteValidateProfile(documentId, result);
+					RaiseValidationProfileEvent(result, raiseEvent);
 				}
 			}, ex =>
 			{
 				exceptionLogger.Log(ex, true);
-				validateResult.InitializeResult((int)ValidationProfileResult.InternalError);
-				RaiseValidationProfileEvent(validateResult, raiseEvent);
+				result.InitializeResult((int)ValidationProfileResult.InternalError);
+				RaiseValidationProfileEvent(result, raiseEvent);
 			});
 		}
 
