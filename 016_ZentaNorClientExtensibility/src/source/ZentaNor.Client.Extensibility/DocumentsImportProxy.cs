@@ -89,7 +89,19 @@ namespace ZentaNor.Client.Extensibility
                     return;
                 }
 
-                if (await CheckUserHasActiveSession().ConfigureAwait(false))
+                bool hasActiveSession;
+                try
+                {
+                    hasActiveSession = await CheckUserHasActiveSession().ConfigureAwait(false);
+                }
+                catch (Exception exception)
+                {
+                    exceptionLogger.Log(exception, true, false);
+                    PopulateImportSessionInitializationResult(ExtensibilityResult.ErrorGeneralException, raiseEvent);
+                    return;
+                }
+
+                if (hasActiveSession)
                 {
                     ExtensibilityTracingHelper.WriteIfEnabled("InitializeImportSession: User has active import session.");
                     PopulateImportSessionInitializationResult(ExtensibilityResult.ErrorActiveImportSessionExists, raiseEvent);
