@@ -25,8 +25,11 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             }
 
             ExtendOptionalAttributesWithOmittedParentAttributes(optionalAttributesArgument);
-            return GetDataDataBlocksFromAttributes(optionalAttributesArgument).All(dataBlock =>
-                CheckDataBlockHasActualData(dataBlock, optionalAttributesArgument, DateTime.Now));
+            lock (updateCacheDataLocker)
+            {
+                return GetDataDataBlocksFromAttributes(optionalAttributesArgument).All(dataBlock =>
+                    CheckDataBlockHasActualData(dataBlock, optionalAttributesArgument, DateTime.Now));
+            }
         }
 
         public override void UpdateCallInfo(CallInformation callInfo)
@@ -34,7 +37,10 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             var optionalAttributesForLoading = GetOptionalAttributesArgument(callInfo);
 
             ExtendOptionalAttributesWithOmittedParentAttributes(optionalAttributesForLoading);
-            RemoveActualDataBlockArguments(optionalAttributesForLoading);
+            lock (updateCacheDataLocker)
+            {
+                RemoveActualDataBlockArguments(optionalAttributesForLoading);
+            }
             RemoveUnusedExtendDataAttributes(optionalAttributesForLoading);
         }
 
@@ -56,8 +62,11 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
                 return true;
             }
 
-            InvalidateOptionalAttributes(optionalAttributes);
-            return !optionalAttributesCacheExpirationDateInfoes.Any();
+            lock (updateCacheDataLocker)
+            {
+                InvalidateOptionalAttributes(optionalAttributes);
+                return !optionalAttributesCacheExpirationDateInfoes.Any();
+            }
         }
 
         private void UpdateDocumentModel(OperationResult<DocumentModel> requestOperationResult,
@@ -151,8 +160,9 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
         private void UpdateCheckOutInformation(DocumentModel cachedModel, DocumentModel requestModel,
             List<OptionalAttributes> optionalAttributesArgument)
         {
-            if (optionalAttributesArgument.Contains(OptionalAttributes.CheckOutInfo) ||
-                optionalAttributesArgument.Contains(OptionalAttributes.Login))
+            if (cachedModel != null && requestModel != null &&
+                (optionalAttributesArgument.Contains(OptionalAttributes.CheckOutInfo) ||
+                optionalAttributesArgument.Contains(OptionalAttributes.Login)))
             {
                 if (requestModel.CheckedOut == null)
                 {
