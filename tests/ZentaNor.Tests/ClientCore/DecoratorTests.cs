@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Web;
 using DecoratorAddin.Decorators;
 using Moq;
@@ -13,12 +14,15 @@ using ZentaNor.Client.Dal;
 using ZentaNor.Client.IoCModules;
 using ZentaNor.Contexts;
 using ZentaNor.Decorators;
+using ZentaNor.Decorators.Caching;
+using ZentaNor.Decorators.Caching.Decorators;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 using ZentaNor.Rest.Contracts.Enums;
 using ZentaNor.Rest.Contracts.Models;
+using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.Infrastructure;
 using ZentaNor.Rest.Infrastructure.Helpers;
 using ZentaNor.Rest.Infrastructure.Interfaces;
@@ -133,6 +137,23 @@ namespace ZentaNor.Tests.ClientCore
             Assert.Contains("Id: 4812-0001", line);
             Assert.Contains($"state: {EchoingFileState.Checkout}, writeTicks: Null, isLockedByIndependentProcess: False", line);
             Assert.Empty(((RecordingExceptionLogger)container.Resolve<IExceptionLogger>()).Logged);
+        }
+
+        // Job F5: the first membership query that names no attribute lists finds the settings cache empty, so the call is
+        // made and not skipped with nothing in its place.
+        [Fact]
+        public void FirstMembershipCallWithoutAttributeListsIsNotSkipped()
+        {
+            var factory = new SimpleInjectorRegistrationFactory();
+            var container = new ModulesBuilder(new DecoratorsModule(factory), new TraceLines(factory)).InitializeContainer();
+            var decorator = new SettingsCacheDecorator(container.Resolve<ICacheManager>(), Settings.Default);
+            var call = new CallInformation
+            {
+                Method = typeof(ZentaNor.Rest.Contracts.Controllers.V2.IUser).GetMethod(nameof(ZentaNor.Rest.Contracts.Controllers.V2.IUser.GetMembership)),
+                MethodArguments = new object[] { null, null, CancellationToken.None },
+            };
+
+            Assert.False(decorator.ShouldSkip(call, out OperationResult<MembershipModel> cached));
         }
 
         // The refresh token decorator asks for a retry once when the call was unauthorized, after it renewed the tokens

@@ -29,7 +29,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
 
             var optionalAttributesResultCount = actualOptionallAttributesCache.Intersect(callOptionalAttributesArgument).Count();
             var membershipAttributesResultCount = actualMembershipAttributesCache.Intersect(callMembershipAttributesArgument).Count();
-            return optionalAttributesResultCount == callOptionalAttributesArgument.Count() && membershipAttributesResultCount == callMembershipAttributesArgument.Count();
+            return CachedMethodResult != null && optionalAttributesResultCount == callOptionalAttributesArgument.Count() && membershipAttributesResultCount == callMembershipAttributesArgument.Count();
         }
 
         /// <inheritdoc />
@@ -56,7 +56,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             var callOptionalAttributesArgument = GetPartialCachingControlArgument<List<OptionalAttributes>>(callInfo);
             var callMembershipAttributesArgument = GetPartialCachingControlArgument<List<Membership>>(callInfo);
 
-            if (callOptionalAttributesArgument == null && callMembershipAttributesArgument == null)
+            if (!callOptionalAttributesArgument.Any() && !callMembershipAttributesArgument.Any())
             {
                 return true;
             }
@@ -69,7 +69,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
         private void UpdateMembershipModel(OperationResult<MembershipModel> requestOperationResult, List<Membership> membershipAttributesArgument, List<OptionalAttributes> optionalAttributesArgument)
         {
             // If the cache is empty we simply assign the represented instance to the cache
-            if (CachedMethodResult == null)
+            if ((CachedMethodResult as OperationResult<MembershipModel>)?.Result == null)
             {
                 CachedMethodResult = requestOperationResult;
                 return;
