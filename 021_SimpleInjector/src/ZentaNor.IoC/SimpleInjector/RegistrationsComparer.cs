@@ -1,3 +1,4 @@
+using System.Linq;
 using ZentaNor.IoC.Interfaces;
 
 namespace ZentaNor.IoC.SimpleInjector
@@ -14,6 +15,11 @@ namespace ZentaNor.IoC.SimpleInjector
             if (existing is TypeRegistration && newRegistration is TypeRegistration)
             {
                 return CompareTypeRegistration((TypeRegistration) existing, (TypeRegistration) newRegistration);
+            }
+
+            if (existing is TypeRegistration && newRegistration is InstanceRegistration)
+            {
+                return CompareInstanceRegistration((InstanceRegistration) newRegistration, existing);
             }
 
             if (existing is InstanceRegistration &&
@@ -109,7 +115,7 @@ namespace ZentaNor.IoC.SimpleInjector
 
         private bool CompareArrayRegistration(ArrayRegistration existingRegistration, ArrayRegistration newRegistration)
         {
-            if (existingRegistration.Registrations.Equals(newRegistration.Registrations))
+            if (existingRegistration.Registrations.SequenceEqual(newRegistration.Registrations))
             {
                 return true;
             }
