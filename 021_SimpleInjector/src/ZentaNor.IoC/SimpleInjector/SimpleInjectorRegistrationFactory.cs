@@ -67,7 +67,7 @@ namespace ZentaNor.IoC.SimpleInjector
         {
             var registration = GetTypeRegistration(from, to);
 
-            registration.Lifestyle = lifestyle;
+            registration.Lifestyle = lifestyle ?? Lifestyle.Transient;
 
             return registration;
         }
