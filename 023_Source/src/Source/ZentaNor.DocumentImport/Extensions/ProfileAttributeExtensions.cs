@@ -90,7 +90,7 @@ namespace ZentaNor.DocumentImport.Extensions
 
             if (attribute.ForceUppercase)
             {
-                result = result.Select(i => i.ToUpper()).ToList();
+                result = result.Select(i => i?.ToUpper()).ToList();
             }
 
             return result;
