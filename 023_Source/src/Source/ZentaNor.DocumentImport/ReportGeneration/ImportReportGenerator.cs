@@ -74,7 +74,7 @@ namespace ZentaNor.DocumentImport.ReportGeneration
             var recordsToSave = reportRecord.GroupBy(i => new { i.Error, IsSuccessful = i.IsSuccessfullyImported }).Select(i => new DocumentImportSessionReportRecord
             {
                 IsSuccessful = i.Key.IsSuccessful,
-                FailureCategory = (int)Enum.Parse(typeof(FailureCategory), i.Key.Error, true),
+                FailureCategory = i.Key.Error == null ? (int)default(FailureCategory) : (int)Enum.Parse(typeof(FailureCategory), i.Key.Error, true),
                 NumberOfFiles = i.Count()
             }).ToList();
 
