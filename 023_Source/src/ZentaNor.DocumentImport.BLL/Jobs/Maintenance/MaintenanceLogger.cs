@@ -42,7 +42,7 @@ namespace ZentaNor.DocumentImport.Jobs.Maintenance
 			var config = LogManager.Configuration;
 
 			var path = System.IO.Path.Combine(reportsFolderPath, MaintenanceReportName);
-			var target = CreateCsvReportTarget(MaintenanceReportTargetName, path);
+			var target = CreateCsvReportTarget(MaintenanceReportTargetName + "|" + loggerGuid, path);
 
 			var loggerName = MaintenanceLoggerBaseName + "|" + loggerGuid;
 			var loggingRule = new LoggingRule(loggerName, LogLevel.Info, target) { RuleName = loggerName};
@@ -89,7 +89,7 @@ namespace ZentaNor.DocumentImport.Jobs.Maintenance
 		public void Dispose()
 		{
 			var config = LogManager.Configuration;
-			config.RemoveTarget(MaintenanceReportTargetName);
+			config.RemoveTarget(MaintenanceReportTargetName + logger.Name.Substring(MaintenanceLoggerBaseName.Length));
 			config.RemoveRuleByName(logger.Name);
 			LogManager.Configuration = config;
 			LogManager.ReconfigExistingLoggers();
