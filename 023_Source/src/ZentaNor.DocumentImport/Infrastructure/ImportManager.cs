@@ -319,8 +319,17 @@ namespace ZentaNor.DocumentImport.Infrastructure
                 if (task.IsCompleted && !task.IsCanceled && !task.IsFaulted &&
                     this.IsSessionUploadFinished(task.Result.ToList(), jobModel.UserId))
                 {
-                    this.storageService
-                        .SetSessionStateAsync(jobModel.UserId, jobModel.SessionId, SessionState.UploadFinished);
+                    try
+                    {
+                        this.storageService
+                            .SetSessionStateAsync(jobModel.UserId, jobModel.SessionId, SessionState.UploadFinished)
+                            .GetAwaiter().GetResult();
+                    }
+                    catch (Exception ex)
+                    {
+                        this.logger.Error(ex, $"Failed to set state of session {jobModel.SessionId}.");
+                        return;
+                    }
                     this.eventManager.RaiseSessionUploadFinished(new SessionUploadFinishedEventArgs
                     {
                         SessionId = jobModel.SessionId,
@@ -331,9 +340,10 @@ namespace ZentaNor.DocumentImport.Infrastructure
 
         private bool IsSessionUploadFinished(List<FileSystemEntryEntity> incompleteEntities, string userId)
         {
-            for (int i = 0; i < incompleteEntities.Count; i++)
+            List<FileSystemEntryEntity> entitiesToCheck = incompleteEntities.ToList();
+            for (int i = 0; i < entitiesToCheck.Count; i++)
             {
-                List<Guid> failedParentIds = this.GetFailedParentIds(incompleteEntities[i], userId);
+                List<Guid> failedParentIds = this.GetFailedParentIds(entitiesToCheck[i], userId);
                 if (failedParentIds.Any())
                 {
                     incompleteEntities.RemoveAll(entity => entity.ParentId.HasValue && failedParentIds.Contains(entity.ParentId.Value));
