@@ -63,7 +63,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
                 this.counter = this.storageService.GetQueuedSplunkEventsCountAsync(this.startedForUserId, cancellationToken).GetAwaiter().GetResult();
 
                 int firstTimerCallbackIntervalMs = this.counter >= this.configuration.QueueThreshold ? 0 : (int)this.configuration.TimerInterval.TotalMilliseconds;
-                this.timer = new Timer(_ => this.Upload(cancellationToken).GetAwaiter().GetResult(), null, firstTimerCallbackIntervalMs, (int)this.configuration.TimerInterval.TotalMilliseconds);
+                this.timer = new Timer(_ => this.UploadOnTimer(cancellationToken), null, firstTimerCallbackIntervalMs, (int)this.configuration.TimerInterval.TotalMilliseconds);
                 this.isStarted = true;
 
                 this.UploadFailedEventsAsync(cancellationToken);
@@ -234,11 +234,27 @@ namespace ZentaNor.DocumentImport.Infrastructure
             }
         }
 
+        private void UploadOnTimer(CancellationToken cancellationToken)
+        {
+            try
+            {
+                this.Upload(cancellationToken).GetAwaiter().GetResult();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         private Task Upload(CancellationToken cancellationToken)
         {
             Task task;
             lock (this.syncObject)
             {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    return Task.CompletedTask;
+                }
+
                 var events = this.storageService.PopQueuedSplunkEventsAsync(this.startedForUserId, cancellationToken).GetAwaiter().GetResult().ToList();
                 task = this.UploadAsync(events, true, cancellationToken);
                 Interlocked.Add(ref this.counter, -events.Count);
