@@ -136,8 +136,16 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
         private bool IsSentItem(dynamic outlookItem)
         {
             bool result = false;
-            if (string.IsNullOrEmpty((string)outlookItem.PropertyAccessor.GetProperty(PrMailHeaderTag)))
+            try
             {
+                if (string.IsNullOrEmpty((string)outlookItem.PropertyAccessor.GetProperty(PrMailHeaderTag)))
+                {
+                    result = true;
+                }
+            }
+            catch (COMException)
+            {
+                // The transport header property is absent on locally composed items
                 result = true;
             }
 
