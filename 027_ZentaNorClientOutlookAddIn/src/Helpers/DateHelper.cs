@@ -9,16 +9,18 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 
 		public static string GetCurrentRfc822TimeZone()
 		{
-			var timeZoneInHours = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
+			var timeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			var timeZoneInHours = timeZoneOffset.Hours;
+			var timeZoneMinutes = Math.Abs(timeZoneOffset.Minutes).ToString().PadLeft(2, ZERO);
 
 			var timeZoneString = "+" + timeZoneInHours.ToString().PadLeft(2, ZERO);
-			if (timeZoneInHours < 0)
+			if (timeZoneOffset < TimeSpan.Zero)
 			{
 				var absTimeZoneInHours = timeZoneInHours * -1;
 				timeZoneString = "-" + absTimeZoneInHours.ToString().PadLeft(2, ZERO);
 			}
 
-			return timeZoneString.PadRight(5, ZERO);
+			return (timeZoneString + timeZoneMinutes).PadRight(5, ZERO);
 		}
 
 		public static string ToRfc822(this DateTime date)
