@@ -357,7 +357,6 @@ namespace ZentaNor.Client.OutlookAddIn
                         for (var curItemId = itemsToCount; curItemId >= 1; curItemId--)
                         {
                             newMailCount = curItemId;
-                            iterCount++;
                             var mailItem = itemsToCheck[curItemId];
                             objectToDispose.Add(mailItem);
                             if (CheckItem(mailItem, filterDate, idsFromDb, out bool stopCycle, out string ndItemId))
