@@ -13,7 +13,7 @@ namespace ZentaNor.Client.OutlookAddIn.Extension
             "0x5D02001E";
 
         private const string PR_SENT_REPRESENTING_NAME_TAG =
-            "0x0C1A001E";
+            "0x0042001E";
 
         private const string PR_RCVD_REPRESENTING_ADDRTYPE_TAG =
             "0x0077001E";
