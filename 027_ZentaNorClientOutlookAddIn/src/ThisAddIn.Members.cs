@@ -43,6 +43,10 @@ namespace ZentaNor.Client.OutlookAddIn
         private readonly List<SubscriptionInfo> subscriptions = new List<SubscriptionInfo>();
         private readonly SemaphoreSlim subscriptionsSemaphore = new SemaphoreSlim(1, 1);
 
+        // Held for the add-in's lifetime so the events hooked on them keep firing.
+        private Microsoft.Office.Interop.Outlook.Explorers explorersCollection;
+        private Microsoft.Office.Interop.Outlook.Inspectors inspectorsCollection;
+
         private bool initializeUpdateViewHandlersOnNewWindow;
         private bool isAddInInitialized;
         private int majorOfficeVersion;
@@ -111,8 +115,10 @@ namespace ZentaNor.Client.OutlookAddIn
             var applicationEvents = (ApplicationEvents_11_Event)Application;
             applicationEvents.ItemSend += Outlook_ItemSend;
             applicationEvents.Quit += AppEvents_OnQuit;
-            Application.Explorers.NewExplorer += OnExplorersNewExplorer;
-            Application.Inspectors.NewInspector += OnInspectorCreated;
+            explorersCollection = Application.Explorers;
+            explorersCollection.NewExplorer += OnExplorersNewExplorer;
+            inspectorsCollection = Application.Inspectors;
+            inspectorsCollection.NewInspector += OnInspectorCreated;
             foreach (Explorer explorer in Application.Explorers)
             {
                 OnExplorersNewExplorer(explorer);
