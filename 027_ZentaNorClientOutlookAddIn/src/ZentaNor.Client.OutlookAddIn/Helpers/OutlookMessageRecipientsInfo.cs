@@ -194,13 +194,13 @@ namespace ZentaNor.Client.OutlookAddIn
         private Dictionary<string, string> ObtainRecipientsInfos(Recipients recipients, List<object> objectToDispose)
         {
             var recipientsData =
-                from recipient in recipients.OfType<Recipient>()
+                (from recipient in recipients.OfType<Recipient>()
                 let recipientPropertyAccessor = recipient.PropertyAccessor
                 select new
                 {
                     Recipient = recipient,
                     PropertyAccessor = recipientPropertyAccessor
-                };
+                }).ToList();
 
             var recipientsEmailsData = recipientsData
                 .Select(recipient =>
