@@ -71,7 +71,7 @@ namespace ZentaNor.Client.OutlookAddIn
         {
             if (Msg.ToInt32() == 0x320)
             {
-                if (wParam.ToInt64() == 0xE3006FC7 || wParam.ToInt64() == 0xE3006FC4)
+                if (unchecked((uint)wParam.ToInt64()) == 0xE3006FC7 || unchecked((uint)wParam.ToInt64()) == 0xE3006FC4)
                 {
                     if (lParam.ToInt32() == 1)
                     {
@@ -121,13 +121,13 @@ namespace ZentaNor.Client.OutlookAddIn
 
         public void InitializeDocumentListPanel(DocumentListPanel documentListPanel)
         {
-            globalEvents.Of<LoginMessage>().SubscribeUISafe(_ => ShowStandardPane(documentPreviewPanel), exceptionLogger);
-            globalEvents.Of<AlreadyLoggedInMessage>().SubscribeUISafe(_ => ShowStandardPane(documentPreviewPanel), exceptionLogger);
+            globalEvents.Of<LoginMessage>().SubscribeUISafe(_ => ShowStandardPane(documentPreviewPanel), exceptionLogger).DisposeWith(this);
+            globalEvents.Of<AlreadyLoggedInMessage>().SubscribeUISafe(_ => ShowStandardPane(documentPreviewPanel), exceptionLogger).DisposeWith(this);
 
             globalEvents.Of<QuickFileProcessStartedMessage>()
-                .SubscribeUISafe(_ => outlookRepositoryBrowserViewModel.IsNavigationTreePanelBusy = true, exceptionLogger);
+                .SubscribeUISafe(_ => outlookRepositoryBrowserViewModel.IsNavigationTreePanelBusy = true, exceptionLogger).DisposeWith(this);
             globalEvents.Of<QuickFileProcessFinishedMessage>()
-                .SubscribeUISafe(_ => outlookRepositoryBrowserViewModel.IsNavigationTreePanelBusy = false, exceptionLogger);
+                .SubscribeUISafe(_ => outlookRepositoryBrowserViewModel.IsNavigationTreePanelBusy = false, exceptionLogger).DisposeWith(this);
 
             this.documentListPanel = documentListPanel;
             documentListPanel.InitializeDataContext(outlookRepositoryBrowserViewModel);
