@@ -821,7 +821,6 @@ namespace ZentaNor.Client.OutlookAddIn
                         for (var i = itemCount; i >= 1; i--, itemsAdded++)
                         {
                             itemsProcessed = i;
-                            itemsAdded++;
                             var itemToCheck = itemsToCheck[i];
 
                             objectToDispose.Add(itemToCheck);

@@ -794,7 +794,6 @@ namespace ZentaNor.Client.OutlookAddIn
                     for (var index = itemsCount; index >= 1; index--, processedCount++)
                     {
                         lastCheckedIndex = index;
-                        processedCount++;
                         object item = itemsToCheck[index];
                         objectToDispose.Add(item);
                         bool stopCycle;
