@@ -88,6 +88,9 @@ namespace ZentaNor.Client.OutlookAddIn
 
             var profileAttributesFromSaveModel = savingProcessInitializedMessage.SavingLocations?.FirstOrDefault()?.ProfileAttributes;
 
+            if (profileAttributesFromSaveModel == null)
+                return new ProfileAttribute[0];
+
             return profileAttributesFromSaveModel
                     .Select(i => new ProfileAttribute() 
                                 {
