@@ -210,8 +210,8 @@ namespace ZentaNor.Client.VisioAddIn
                 {
                     case RasterExportSize.ActivePrinterPaperSize:
                         GetRasterExportResolutionDefaults(RasterExportResolution.PrinterResolution, out double printerResolutionX, out double printerResolutionY, out RasterExportResolutionUnits _);
-                        widthFactor = drawingResolutionX / printerResolutionX;
-                        heightFactor = drawingResolutionY / printerResolutionY;
+                        widthFactor = printerResolutionX > 0 ? drawingResolutionX / printerResolutionX : 1.0;
+                        heightFactor = printerResolutionY > 0 ? drawingResolutionY / printerResolutionY : 1.0;
                         goto case RasterExportSize.DrawingSize;
                     case RasterExportSize.EmbeddedPagePrintSetupPageSz:
                         GetRasterExportResolutionDefaults(RasterExportResolution.ScreenResolution, out double screenResolutionX, out double screenResolutionY, out RasterExportResolutionUnits _);
