@@ -112,7 +112,7 @@ namespace ZentaNor.EmailData.Parsers
         {
             return string.Join( "; ", recipients.Where( x => x.Type != null && recipientTypes.Contains( x.Type.Value ) ).Select( x =>
                                                                                                                                  {
-                                                                                                                                     return !string.IsNullOrEmpty( x.DisplayName ) ? x.DisplayName.Contains( x.Email ) ? x.DisplayName : x.DisplayName + " (" + x.Email + ")" : x.Email;
+                                                                                                                                     return !string.IsNullOrEmpty( x.DisplayName ) ? x.Email == null || x.DisplayName.Contains( x.Email ) ? x.DisplayName : x.DisplayName + " (" + x.Email + ")" : x.Email;
                                                                                                                                  } ) );
         }
 
