@@ -230,7 +230,8 @@ namespace ZentaNor.Client
                 }
                 else
                 {
-                    ShowVersionCreationError(Resources.FailedToCreateNewVersionOfDocumentMessageFormat, result.DocumentResult.Result.Document.FileName);
+                    ShowVersionCreationError(Resources.FailedToCreateNewVersionOfDocumentMessageFormat,
+                        result.DocumentResult.HasResult ? result.DocumentResult.Result.Document.FileName : result.Request.DocumentName);
                 }
 
                 isCanceled = true;
