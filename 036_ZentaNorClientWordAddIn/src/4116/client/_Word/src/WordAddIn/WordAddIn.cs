@@ -352,7 +352,7 @@ namespace ZentaNor.Client.WordAddIn
 						!settings.CompareIgnoreWhiteSpace,
 						!settings.CompareIgnoreTables,
 						!settings.CompareIgnoreHeaders,
-						!settings.CompareIgnoreMoves,
+						!settings.CompareIgnoreNotes,
 						!settings.CompareIgnoreTextboxes,
 						!settings.CompareIgnoreFields,
 						!settings.CompareIgnoreComments,
