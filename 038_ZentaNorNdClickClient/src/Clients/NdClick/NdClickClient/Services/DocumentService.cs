@@ -139,7 +139,7 @@ namespace ZentaNor.NdClickClient.Services
             LocalDocumentList localDocList = documentManager.GetCurrentDocumentList();
 
 
-            if (ndDocs != null)
+            if (ndDocs != null && ndDocs.Any())
             {
                 var doc1 = ndDocs.First();
                 var localDoc = localDocList.GetDocument(doc1.EnvelopeId, doc1.DocumentNum, doc1.Version, doc1.AttachmentId);
@@ -719,7 +719,7 @@ namespace ZentaNor.NdClickClient.Services
             File.SetLastWriteTimeUtc(docInList.Location, ndClickFunctionality.GetCreatedTime(docInList.Location));
             ndClickFunctionality.WriteExtendedAttributes(docInList.Location, docInList.Info.DocId, docInList.Version.ToString());
 
-            bool success = documentManager.GetDocumentsFromCurrentDocumentList().TryAdd(documentManager.CreateDocumentKey(doc, num, ver), docInList);
+            documentManager.GetDocumentsFromCurrentDocumentList()[documentManager.CreateDocumentKey(doc, num, ver)] = docInList;
 
             documentManager.Save();
 
@@ -1024,9 +1024,13 @@ namespace ZentaNor.NdClickClient.Services
             Regex rxGuid = new Regex(@"^(?<fileName>[\s\S]+) (\d{4}-\d{4}-\d{4})", RegexOptions.IgnoreCase);
             var fileName = Path.GetFileNameWithoutExtension(path);
             var match = rxGuid.Match(fileName);
-            if (match.Groups.Count > 0)
+            if (match.Success)
             {
                 cleanDocumentName = match.Groups["fileName"].Value;
+            }
+            else
+            {
+                cleanDocumentName = fileName;
             }
             if (string.IsNullOrEmpty(pattern))
             {
