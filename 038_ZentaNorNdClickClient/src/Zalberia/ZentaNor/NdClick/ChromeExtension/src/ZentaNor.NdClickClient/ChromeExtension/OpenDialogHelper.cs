@@ -272,7 +272,7 @@ namespace ZentaNor.NdClickClient.ChromeExtension
             var processRequests = new List<ObtainDocumentWorkerRequest>();
             if (model.SelectedAttachmentItems == null)
                 return processRequests;
-            var apiCallBacksData =
+            Func<ObtainDocumentApiCallBacksData> apiCallBacksData = () =>
                 new ObtainDocumentApiCallBacksData
                 {
                     OpenDocumentResult = new OpenResult(),
@@ -288,7 +288,7 @@ namespace ZentaNor.NdClickClient.ChromeExtension
                 AttachmentInfo = info,
                 Extension = info?.Extension,
                 AttachmentFolder = attachmentFolder,
-                ApiCallBacksData = apiCallBacksData,
+                ApiCallBacksData = apiCallBacksData(),
                 IsObtainingFormIndependentProcess = ObtainDocumentModeHelper.IsAttachmentMode(mode)
             }));
 
