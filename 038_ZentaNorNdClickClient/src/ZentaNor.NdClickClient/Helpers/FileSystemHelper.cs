@@ -14,13 +14,13 @@ namespace ZentaNor.NdClickClient.Helpers
         private const string PART_OF_DATA = "PART_OF_DATA_PLACEHOLDER";
 
         [DllImport("shell32.dll", EntryPoint = "FindExecutable")]
-        private static extern long FindExecutableA(String lpFile, String lpDirectory, [Out] StringBuilder lpResult);
+        private static extern IntPtr FindExecutableA(String lpFile, String lpDirectory, [Out] StringBuilder lpResult);
 
         public static string GetExecutableAppPath(string filePath)
         {
             StringBuilder executablePath = new StringBuilder(1024);
 
-            if (FindExecutableA(filePath, string.Empty, executablePath) >= 32)
+            if (FindExecutableA(filePath, string.Empty, executablePath).ToInt64() >= 32)
                 return executablePath.ToString();
             return string.Empty;
         }

@@ -39,7 +39,7 @@ namespace ZentaNor.NdClickClient.Helpers
         /// <param name="lpDirectory">Path to the directory to search, if the file name is relative.  Can be passed Nothing to exclude, or "" to use current directory.</param>
         /// <param name="lpResult">String to return the executable name in.  Must be allocated.</param>
         [System.Runtime.InteropServices.DllImport("shell32.dll", EntryPoint = "FindExecutable")]
-        private static extern long FindExecutableA(string lpFile, string lpDirectory,
+        private static extern IntPtr FindExecutableA(string lpFile, string lpDirectory,
             [System.Runtime.InteropServices.Out] System.Text.StringBuilder lpResult);
 
         public static AssociatedFileApp GetAssociatedFileApp(string filePath)
@@ -88,7 +88,7 @@ namespace ZentaNor.NdClickClient.Helpers
         private static string GetExecutableAppPath(string filePath)
         {
             StringBuilder result = new StringBuilder(1024);
-            if (FindExecutableA(filePath, string.Empty, result) < 32)
+            if (FindExecutableA(filePath, string.Empty, result).ToInt64() < 32)
             {
                 return string.Empty;
             }
