@@ -211,8 +211,14 @@ namespace ZentaNor.NdClickClient
             EnsureWithinFolder(storageLocation, path);
             EnsureWithinFolder(path, path + fileName + extension);
             Directory.CreateDirectory(path);
-            File.Create(path + fileName + extension).Dispose();
-            return path + fileName + extension;
+            var filePath = path + fileName + extension;
+            for (var fileVersion = 0; File.Exists(filePath); fileVersion++)
+            {
+                filePath = path + FileNameNormalization.BuildFileName(fileName, extension, fileVersion);
+                EnsureWithinFolder(path, filePath);
+            }
+            File.Create(filePath).Dispose();
+            return filePath;
         }
 
         private static void EnsureWithinFolder(string folder, string path)
@@ -289,6 +295,12 @@ namespace ZentaNor.NdClickClient
             var filePath = path + @"\" + fileName + extension;
             EnsureWithinFolder(path, filePath);
             Directory.CreateDirectory(path);
+
+            for (var fileVersion = 0; File.Exists(filePath); fileVersion++)
+            {
+                filePath = path + @"\" + FileNameNormalization.BuildFileName(fileName, extension, fileVersion);
+                EnsureWithinFolder(path, filePath);
+            }
 
             using (StreamWriter tw = new StreamWriter(filePath, true))
             {

@@ -117,6 +117,26 @@ namespace ZentaNor.Tests.ClientHost
             Assert.Equal("OfflineModeException", download.ReasonPhrase);
         }
 
+        [Fact]
+        public void NewFileKeepsTheUserFileOfTheSameName()
+        {
+            var storage = Path.Combine(echoFolder, "storage");
+            var functionality = new Fake<INdClickFunctionality>(call =>
+                call.Method.Name == nameof(INdClickFunctionality.GetFileStorageLocation) ? storage : null);
+            var registry = new Fake<IRegistryAdapter>(call =>
+                call.Method.Name == nameof(IRegistryAdapter.GetSubKeyNames) ? new[] { "ShellNew" }
+                : call.Method.Name == nameof(IRegistryAdapter.GetValueNames) ? new[] { "Data" }
+                : (object)"new note");
+            var fileManager = new ZentaNor.NdClickClient.FileManager(functionality.Object, registry.Object, null, Logger, null);
+            var first = fileManager.CreateFile(".txt", "notes", UserId, "api.example.test");
+            File.WriteAllText(first, "draft");
+
+            var second = fileManager.CreateFile(".txt", "notes", UserId, "api.example.test");
+
+            Assert.NotEqual(first, second);
+            Assert.Equal("draft", File.ReadAllText(first));
+        }
+
         private HttpResponseMessage Send(HttpMethod method, string path, string user = UserId, bool headers = true, Dictionary<string, string> form = null)
         {
             var request = new HttpRequestMessage(method, path) { Content = form == null ? null : new FormUrlEncodedContent(form) };
