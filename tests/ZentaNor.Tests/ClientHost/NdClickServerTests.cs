@@ -137,6 +137,24 @@ namespace ZentaNor.Tests.ClientHost
             Assert.Equal("draft", File.ReadAllText(first));
         }
 
+        [Fact]
+        public void AnEchoCopyEditedTwelveHoursAfterItsDownloadNeedsUpload()
+        {
+            var location = Path.Combine(echoFolder, "memo.docx");
+            File.WriteAllText(location, "edited in the afternoon");
+            var downloaded = new DateTime(2024, 5, 2, 9, 15, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(location, downloaded.AddHours(12));
+            var functionality = new Fake<INdClickFunctionality>(call =>
+                call.Method.Name == nameof(INdClickFunctionality.GetCreatedTime) ? (object)downloaded : null);
+            var functions = new DocumentFunctions(functionality.Object, null, null, Logger, null);
+
+            Assert.True(functions.NeedsUpload(new LocalDocument
+            {
+                Location = location,
+                Info = new DocumentModel { Attributes = new StandardAttributes { Modified = downloaded } }
+            }));
+        }
+
         private HttpResponseMessage Send(HttpMethod method, string path, string user = UserId, bool headers = true, Dictionary<string, string> form = null)
         {
             var request = new HttpRequestMessage(method, path) { Content = form == null ? null : new FormUrlEncodedContent(form) };

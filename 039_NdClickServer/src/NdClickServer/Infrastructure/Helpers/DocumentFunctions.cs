@@ -159,8 +159,8 @@ namespace ZentaNor.NdClickServer.Infrastructure.Helpers
 
             bool needsUpload = false;
 
-            var stringModifiedRounded = modifiedRounded.ToString("yyyy-MM-dd hh:mm:ss");
-            if (!localFileCreated.ToString("yyyy-MM-dd hh:mm:ss").Equals(stringModifiedRounded))
+            var stringModifiedRounded = modifiedRounded.ToString("yyyy-MM-dd HH:mm:ss");
+            if (!localFileCreated.ToString("yyyy-MM-dd HH:mm:ss").Equals(stringModifiedRounded))
             {
                if (modifiedRounded > ndModified)
                {
