@@ -24,6 +24,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
         private System.Timers.Timer timer;
         private bool isTimerRunning = false;
         private ConcurrentDictionary<string, LocalDocument> trackingList;
+        private readonly ConcurrentDictionary<string, LocalDocument> handlingList = new ConcurrentDictionary<string, LocalDocument>();
 
 
         public DLPManager(
@@ -182,7 +183,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
             foreach (var trackedDocument in trackingListCopy)
             {
                 var doc = trackedDocument.Value;
-                if (documentFunctions.FileIsOpen(doc.Location) == false)
+                if (documentFunctions.FileIsOpen(doc.Location) == false && handlingList.TryAdd(trackedDocument.Key, doc))
                 {
                     HandleClosedDocument(doc);
                 }
@@ -195,6 +196,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
             if (File.Exists(document.Location) == false || document.DLPProhibited == false)
             {
                 logger.Debug("DLPManager started delete wrong file, timer will be disposed");
+                handlingList.TryRemove(documentManager.GetCurrentDocumentList().CreateDocumentKey(document.EnvId, document.DocNum, document.Version), out _);
                 return;
             }
 
@@ -219,6 +221,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
 
                 // Remove this from our list so our listener will not double-pick it up while iterating
                 trackingList.TryRemove(documentKey, out _);
+                handlingList.TryRemove(documentKey, out _);
                 return;
             }
             else if (document.ReadOnly == false)
@@ -239,6 +242,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
             RemoveDLPDocument(document);
             string key = documentManager.GetCurrentDocumentList().CreateDocumentKey(document.EnvId, document.DocNum, document.Version);
             trackingList.TryRemove(key, out _);
+            handlingList.TryRemove(key, out _);
         }
     }
 }
