@@ -66,7 +66,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
 
         public LocalDocument GetDocumentFromCurrentDocumentList(string doc, int docNum, int verNum, string attachmentId = null)
         {
-            return GetLocalDocumentList(hostSettings.GetHost(), hostSettings.GetUser()).GetDocument(doc, docNum, verNum, null);
+            return GetLocalDocumentList(hostSettings.GetHost(), hostSettings.GetUser()).GetDocument(doc, docNum, verNum, attachmentId);
         }
 
         public string CreateDocumentKey(string doc, int docNum, int verNum)
