@@ -155,6 +155,12 @@ namespace ZentaNor.Tests.ClientHost
             }));
         }
 
+        [Fact]
+        public void AnExecutableNamedInCapitalsHasAProhibitedExtension()
+        {
+            Assert.True(new HelperFunctions(Settings, Functionality.Object, Logger).EndsInProhibitedExtension(Path.Combine(echoFolder, "SETUP.EXE")));
+        }
+
         private HttpResponseMessage Send(HttpMethod method, string path, string user = UserId, bool headers = true, Dictionary<string, string> form = null)
         {
             var request = new HttpRequestMessage(method, path) { Content = form == null ? null : new FormUrlEncodedContent(form) };

@@ -51,7 +51,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Implementations
 
         public bool EndsInProhibitedExtension(string filePath)
         {
-            return extensionsList.Any(suffix => filePath.EndsWith(suffix));
+            return extensionsList.Any(suffix => filePath.EndsWith(suffix, StringComparison.OrdinalIgnoreCase));
         }
 
         public string GetUserName()
