@@ -130,7 +130,7 @@ namespace ZentaNor.NdClickServer.Modules
                         this.Context.Items["browser-Agent"] as string).FirstOrDefault();
 
                 return new StreamResponse(
-                    () => new FileStream(filePath, FileMode.Open),
+                    () => new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite),
                     this.GetGetMimeTypeForFile(filePath)).AsAttachment(
                         this.GetNormalizedFileNameForHeader(filePath),
                         null);
@@ -198,13 +198,15 @@ namespace ZentaNor.NdClickServer.Modules
             this.logger.Debug("Retrieve file content was called");
 
             this.PerformOfflineCheck();
+            this.PerformRenviDexAvailabilityCheck();
+            this.PerformRenviDexUserCheck();
 
             try
             {
                 var filePath = (string)this.Request.Form.fileName;
 
                 return new StreamResponse(
-                    () => new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read),
+                    () => new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite),
                     this.GetGetMimeTypeForFile(filePath)).AsAttachment(
                         this.GetNormalizedFileNameForHeader(filePath),
                         null);
