@@ -4,6 +4,7 @@ using Nancy.Responses;
 using ZentaNor.NdClick.Contracts.Infrastructure.Exceptions;
 using ZentaNor.NdClick.Contracts.Interfaces;
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 
@@ -19,6 +20,7 @@ namespace ZentaNor.NdClickServer.Modules
         private readonly INdClickLogger logger;
         private readonly IOfflineModeManager offlineModeManager;
         private readonly string[] mimeTypesForConversionToStream = { "application/json", "application/xml" };
+        private static readonly ConcurrentDictionary<string, bool> chosenFileNames = new ConcurrentDictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
         public renviDexExtensionsModule(INdClickFunctionality ndClickFunctionality, IFileManager fileManager, INdClickLogger logger, IOfflineModeManager offlineModeManager)
             : base("/renvidexext")
@@ -97,7 +99,7 @@ namespace ZentaNor.NdClickServer.Modules
             try
             {
                 string normalizedFileName = fileManager.CourtFile(Context.Items["browser-Agent"] as string, false).FirstOrDefault();
-                var fileContent = new FileStream(normalizedFileName, FileMode.Open);
+                var fileContent = new FileStream(normalizedFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 return new StreamResponse(() => fileContent,
                                           this.GetGetMimeTypeForFile(normalizedFileName))
@@ -149,6 +151,10 @@ namespace ZentaNor.NdClickServer.Modules
             try
             {
                 string[] normalizedFileNames = fileManager.CourtFile(Context.Items["browser-Agent"] as string, Convert.ToBoolean((string)Request.Form.allowMultiSelection));
+                foreach (var chosenFileName in normalizedFileNames)
+                {
+                    chosenFileNames[chosenFileName] = true;
+                }
 
                 return Response.AsText(string.Join("|", normalizedFileNames));
             }
@@ -170,7 +176,11 @@ namespace ZentaNor.NdClickServer.Modules
             try
             {
                 string fileName = (string)Request.Form.fileName;
-                var fileContentStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+                if (!chosenFileNames.ContainsKey(fileName))
+                {
+                    throw new UnauthorizedAccessException("File was not chosen by the user.");
+                }
+                var fileContentStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 return new StreamResponse(() => fileContentStream,
                             GetGetMimeTypeForFile(fileName))
                                                 .AsAttachment(GetNormalizedFileNameForHeader(fileName));
