@@ -150,7 +150,7 @@ namespace ZentaNor.NdClickServer
                                                               if (!string.IsNullOrEmpty(eId))
                                                               {
                                                                   var apiHost = ctx.Request.Headers["Api-Host"].FirstOrDefault();
-                                                                  var url = new Url(apiHost);
+                                                                  var url = string.IsNullOrWhiteSpace(apiHost) ? null : new Url(apiHost);
                                                                   var sessionValue = enhancedSecurity.GetSessionValueByEid(eId);
                                                                   ctx.Response.Headers["Access-Control-Expose-Headers"] = "ndClickSession, User-Agent";
                                                                   ctx.Response.Headers["ndClickSession"] = sessionValue?.SessionValue ?? "";
