@@ -218,11 +218,11 @@ namespace ZentaNor.Client.BusinessLogic
             try
             {
                 // lock for specific clientId only
-                var refreshToken = authenticationStorageAdapter.GetRefreshToken(clientId);
                 var clientIdForFunciton = clientId;
 
                 return oAuthLocker.ExecuteLocked(clientId, () =>
                 {
+                    var refreshToken = authenticationStorageAdapter.GetRefreshToken(clientIdForFunciton);
                     var result = oAuth.ObtainTokensByRefreshToken(refreshToken, clientIdForFunciton, clientSecret);
                     if (result.IsSuccessful)
                     {
