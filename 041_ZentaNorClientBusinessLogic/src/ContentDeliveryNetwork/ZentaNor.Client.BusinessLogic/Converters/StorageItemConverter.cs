@@ -24,7 +24,7 @@ namespace ZentaNor.Client.BusinessLogic.Converters
         {
             var versionNumber = response.Version ?? response.Versions?.Official ?? 0;
             var versionModel = response.Versions?.Versions?.FirstOrDefault(version => version.Number == versionNumber)
-                               ?? response.Versions?.Versions?.FirstOrDefault(version => versionNumber == response.Versions?.Official)
+                               ?? response.Versions?.Versions?.FirstOrDefault(version => version.Number == response.Versions?.Official)
                                ?? null;
             var versionLabel = versionModel?.Label ?? response.Versions?.OfficialVersionLabel ?? "0";
             var documentInfo = new StorageItemInfo
