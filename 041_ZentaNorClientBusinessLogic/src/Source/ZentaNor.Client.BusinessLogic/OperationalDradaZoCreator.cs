@@ -133,20 +133,17 @@ namespace ZentaNor.Client.BusinessLogic
             var accessHashCode = (accessToken == null ? 0 : accessToken.GetHashCode()) ^ 
                                  hostSettings.Name.GetHashCode() ^ 
                                  proxySettings.GetHashCode();
-            if ((accessHashCode != connectionSettingsHash) || (dradaZo == null))
+            lock (syncLock)
             {
-                lock (syncLock)
+                if ((accessHashCode != connectionSettingsHash) || (dradaZo == null))
                 {
-                    if ((accessHashCode != connectionSettingsHash) || (dradaZo == null))
-                    {
-                        dradaZo.NullCheck(client => client.UploadProgressChanged -= DradaZoUploadProgressChanged);
-                        dradaZo = CreateOperationalDradaZo(accessToken, hostSettings, proxySettings);
-                        connectionSettingsHash = accessHashCode;
-                        dradaZo.UploadProgressChanged += DradaZoUploadProgressChanged;
-                    }
+                    dradaZo.NullCheck(client => client.UploadProgressChanged -= DradaZoUploadProgressChanged);
+                    dradaZo = CreateOperationalDradaZo(accessToken, hostSettings, proxySettings);
+                    connectionSettingsHash = accessHashCode;
+                    dradaZo.UploadProgressChanged += DradaZoUploadProgressChanged;
                 }
+                return dradaZo;
             }
-            return dradaZo;
         }
 
         void DradaZoUploadProgressChanged(object sender, UploadProgressChangedEventArgs e)
