@@ -45,7 +45,7 @@ namespace ZentaNor.Client.BusinessLogic
                 ProfileAttributes = new List<ProfileAttribute>()
             };
 
-            List< ProfileAttributeDefinition > attributesInDefaultingChains = definitionsAttributes.Where(a => a.DefaultSourceId > 0).ToList();
+            List< ProfileAttributeDefinition > attributesInDefaultingChains = definitionsAttributes.Where(a => a.DefaultSourceId <= 0).ToList();
             while (attributesInDefaultingChains.Any())
             {
                 var nextLevelDefinedAttributes = new List<ProfileAttributeDefinition>();
@@ -78,7 +78,7 @@ namespace ZentaNor.Client.BusinessLogic
                 attributesInDefaultingChains = nextLevelDefinedAttributes;
             }
 
-            foreach (var attributesDefinition in definitionsAttributes.Where(d => d.DefaultSourceId <= 0))
+            foreach (var attributesDefinition in definitionsAttributes.Where(d => !result.ProfileAttributes.Any(p => p.Definition == d)).ToList())
             {
                 OperationResult<ProfileAttribute> profileAttributeResult = this.BuildProfileAttribute(attributesDefinition, attributes, cabinetInfo.RepositoryId);
                 if (!profileAttributeResult.IsSuccessful)
@@ -232,7 +232,8 @@ namespace ZentaNor.Client.BusinessLogic
 
         private bool CheckIfWorkspaceIsRecent(string cabinetId, string workspaceId, CancellationToken token = default)
         {
-            return this.GetRecentWorkspacesImpl(cabinetId, token).Result.FirstOrDefault().NullCheck(i => i.Id == workspaceId, false);
+            var recentResult = this.GetRecentWorkspacesImpl(cabinetId, token);
+            return recentResult.HasResult && recentResult.Result.FirstOrDefault().NullCheck(i => i.Id == workspaceId, false);
         }
 
         private StorageItemInfo CreateStorageItemInfoWithAttributes(NdContentItemWithAttributes attribute)
