@@ -167,7 +167,7 @@ namespace ZentaNor.Client.BusinessLogic
                 }
                 if (pptApp != null)
                 {
-                    pptApp.Quit();
+                    if (pptApp.Presentations.Count == 0) pptApp.Quit();
                     marshalWrapper.FinalReleaseComObject(pptApp);
                 }
             }
