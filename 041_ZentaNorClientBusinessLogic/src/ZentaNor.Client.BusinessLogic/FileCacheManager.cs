@@ -249,6 +249,10 @@ namespace ZentaNor.Client.BusinessLogic
             if (convertToPdf)
             {
                 pdfConverter.TryConvertToPdf(localFileName, sourceFileName, isPdfA, preserveMarkup);
+                if (!fileInfoHelper.Exists(localFileName))
+                {
+                    throw new InvalidOperationException("The source file could not be converted to PDF.");
+                }
             }
             else
             {
