@@ -17,6 +17,7 @@ namespace ZentaNor.Client.BusinessLogic.FolderCleaners
 		private readonly IScheduler asyncSchedulerInstance;
 		private readonly IFolderCleaningSettings folderCleaningSettings;
 
+		private readonly object removeExpiredFilesSync = new object();
 		private SerialDisposable removeExpiredFilesTimer;
 		private DateTimeOffset removeExpiredFilesDueTime = DateTimeOffset.MaxValue;
 		private CancellationToken cancellationToken;
@@ -66,7 +67,7 @@ namespace ZentaNor.Client.BusinessLogic.FolderCleaners
 
 		public void StartRemoveFilesByTimer(DateTime dueTimeLocal, bool restart = false)
 		{
-			lock (this.removeExpiredFilesTimer)
+			lock (this.removeExpiredFilesSync)
 			{
 				if (cancellationToken.IsCancellationRequested || dueTimeLocal == DateTime.MaxValue)
 				{
