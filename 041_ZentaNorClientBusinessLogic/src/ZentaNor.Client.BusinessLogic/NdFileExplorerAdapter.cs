@@ -192,7 +192,11 @@ namespace ZentaNor.Client.BusinessLogic
 
                 SetCheckedOutInfo(processedResult);
 
-                return Tuple.Create(string.Empty, processedResult);
+                var nextSkipToken = processedResult.Count >= RecentDocumentsPageSize
+                    ? ((skip ?? 0) + processedResult.Count).ToString()
+                    : string.Empty;
+
+                return Tuple.Create(nextSkipToken, processedResult);
             });
         }
 
