@@ -240,7 +240,7 @@ namespace ZentaNor.Client.BusinessLogic
                 ModifiedDate = actualVersion?.Modified.Ticks.ToString(),
                 DlpFlag = documentInfo.DLPFlag,
                 CreatedBy = documentInfo.CreatedBy,
-                IsOfficialVersion = actualVersion.Official,
+                IsOfficialVersion = actualVersion?.Official ?? default,
                 RepositoryId = documentInfo.RepositoryId,
                 CabinetId = documentInfo.CabinetId,
                 VersionsCount = documentInfo.VersionsCount,
