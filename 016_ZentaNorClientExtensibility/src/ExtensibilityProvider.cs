@@ -642,8 +642,8 @@ namespace ZentaNor.Client.Extensibility
                         {
                             var originalDocInfo = this.documentsAdapter.GetDocumentInfo(documentIdFromFileName, optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
 
-                            if(!originalDocInfo.Identifier.Equals(importRequest.DocumentId) ||
-                            (!string.IsNullOrEmpty(importRequest.DocumentName) && !originalDocInfo.Name.Equals(importRequest.DocumentName)))
+                            if(originalDocInfo != null && (!originalDocInfo.Identifier.Equals(importRequest.DocumentId) ||
+                            (!string.IsNullOrEmpty(importRequest.DocumentName) && !originalDocInfo.Name.Equals(importRequest.DocumentName))))
                             {
                                 // Check if the selected file name corresponds to a DE
                                 // DLP can prohibit copy
@@ -678,7 +678,7 @@ namespace ZentaNor.Client.Extensibility
 
                             var docAttrWsOrg = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrId);
 
-                            if (documentInfo.ProfileAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => x.Id.Equals(attr.Id) && !x.Value.Equals(attr.Value))) || (wsOrgAttribute?.Value != null && !wsOrgAttribute.Value.Equals(docAttrWsOrg?.Value)))
+                            if (documentInfo.ProfileAttributes.Where(x => x.Definition.IsWorkspaceAttribute || x.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => x.Id.Equals(attr.Id) && !string.Equals(x.Value, attr.Value))) || (wsOrgAttribute?.Value != null && !wsOrgAttribute.Value.Equals(docAttrWsOrg?.Value)))
                             {
                                 // Check if the selected file name corresponds to a DE
                                 var ruleCheckResult = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Id, VersionNumber = documentInfo.Version }, DlpRules.Move, repositoryId: null).Result;

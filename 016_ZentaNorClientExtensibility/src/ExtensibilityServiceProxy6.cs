@@ -162,7 +162,7 @@ namespace ZentaNor.Client.Extensibility
                                     originalDocumentId,
                                     optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult<DocumentInfo>();
                                 var localFileId = Path.GetFileName(uploadDto.LocalDocumentPath);
-                                if (!originalDocumentInfo.Identifier.Equals(uploadDto.DocumentId) || (!string.IsNullOrEmpty(localFileId) && !originalDocumentInfo.Name.Equals(localFileId)))
+                                if (originalDocumentInfo != null && (!originalDocumentInfo.Identifier.Equals(uploadDto.DocumentId) || (!string.IsNullOrEmpty(localFileId) && !originalDocumentInfo.Name.Equals(localFileId))))
                                 {
                                     var dlpResult = dlpRuleChecker.CheckRule(new Common.Contracts.Models.EnvelopeIdDescription { StringRepresentation = originalDocumentInfo.Id }, DlpRules.Copy).Result;
                                     if (!dlpResult.HasPassed)
@@ -199,6 +199,7 @@ namespace ZentaNor.Client.Extensibility
                                             uploadDto)),
                                     documentsNewVersionUploadResultCollection,
                                     raiseEvent);
+                                lastResult = ExtensibilityResult.Failure;
                                 continue;
                             }
 
@@ -221,8 +222,13 @@ namespace ZentaNor.Client.Extensibility
                         catch (Exception ex)
                         {
                             this.exceptionLogger.Log(ex);
-                            RaiseDocumentsNewVersionUploadFinishedEvent(
-                                ExtensibilityResult.Failure,
+                            RaiseDocumentNewVersionUploadFinishedEvent(
+                                new DocumentNewVersionUploadFinishedEventArg(
+                                    new DocumentNewVersionUploadResult(
+                                        ExtensibilityResult.Failure,
+                                        SaveFailureReason.Unknown,
+                                        null,
+                                        uploadDto)),
                                 documentsNewVersionUploadResultCollection,
                                 raiseEvent);
 

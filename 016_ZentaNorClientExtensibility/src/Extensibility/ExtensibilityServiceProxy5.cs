@@ -162,8 +162,8 @@ namespace ZentaNor.Client.Extensibility
                                 var currentDocumentInfo = zentaNorAdapter.GetDocumentInfo(identifier, null, false, null, false, true,
                                                                                               OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport)
                                                                              .ToResult();
-                                if (!currentDocumentInfo.Identifier.Equals(request.DocumentId)
-                                    || (!string.IsNullOrEmpty(request.DocumentName) && !currentDocumentInfo.Name.Equals(request.DocumentName)))
+                                if (currentDocumentInfo != null && (!currentDocumentInfo.Identifier.Equals(request.DocumentId)
+                                    || (!string.IsNullOrEmpty(request.DocumentName) && !currentDocumentInfo.Name.Equals(request.DocumentName))))
                                 {
                                     var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription() { StringRepresentation = currentDocumentInfo.Id },
                                                                                            DlpRules.Copy)
@@ -189,7 +189,7 @@ namespace ZentaNor.Client.Extensibility
                                 var documentProfileAttrs = request.ProfileAttributes != null ? ProfileAttributeDataHelper.GetDocumentAttributesCollection(request.ProfileAttributes) : new List<NdDocumentAttribute>();
                                 var wsAttr = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrId);
                                 if (documentInfo.ProfileAttributes.Where(attr => attr.Definition.IsWorkspaceAttribute || attr.Definition.IsWorkspaceOrganizedAttribute)
-                                                .Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
+                                                .Any(attr => documentProfileAttrs.Any(x => !string.Equals(x.Value, attr.Value) && x.Id.Equals(attr.Id)))
                                     || (documentWsAttr?.Value != null ? !documentWsAttr.Value.Equals(wsAttr?.Value) : wsAttr?.Value != null))
                                 {
                                     var restResult = dlpRuleChecker.CheckRule(new EnvelopeIdDescription()
@@ -217,6 +217,8 @@ namespace ZentaNor.Client.Extensibility
                             {
                                 RaiseDocumentImportedEvent(new DocumentImportedEventArg3(new ImportDocumentResult2(ExtensibilityResult.InvalidRequest, null, request)), resultCollection,
                                                            raiseEvent);
+                                result = ExtensibilityResult.InvalidRequest;
+                                continue;
                             }
 
                             ExtensibilityProvider.ConfigureImportCommand(zentaNorAdapter, (obj, arg) =>
@@ -232,7 +234,7 @@ namespace ZentaNor.Client.Extensibility
                         catch (Exception ex)
                         {
                             exceptionLogger.Log(ex);
-                            RaiseDocumentsImportFinishedResult(ExtensibilityResult.InvalidRequest, resultCollection, raiseEvent);
+                            RaiseDocumentImportedEvent(new DocumentImportedEventArg3(new ImportDocumentResult2(ExtensibilityResult.InvalidRequest, null, request)), resultCollection, raiseEvent);
                             result = ExtensibilityResult.InvalidRequest;
                         }
                     }
@@ -260,12 +262,12 @@ namespace ZentaNor.Client.Extensibility
 
         private void RaiseDocumentImportedEvent(DocumentImportedEventArg3 eventArg, IImportDocumentsResultCollection2 resultsCollection, bool raiseEvent)
         {
+            resultsCollection.Add(eventArg.ImportResult);
+
             if (!raiseEvent)
             {
                 return;
             }
-
-            resultsCollection.Add(eventArg.ImportResult);
 
             TraceHelper.TraceEvent(DocumentImported3Event, typeof(DocumentImportedEventArg3), eventArg);
             asyncEventHelper.RaiseAsyncEvent(() => DocumentImported3Event != null, () => DocumentImported3Event.Invoke(this, eventArg));

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Moq;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
+using ZentaNor.SyncClient.Common.Infrastructure.Syncing.FileSystemListener.Factories;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.LocalChangesTracking.Providers;
@@ -94,6 +96,55 @@ namespace ZentaNor.Tests.NdSync
                     Assert.Equal(PushActionType.Delete, change.ActionType);
                     Assert.Equal("D3", change.ItemEnvelopeId);
                 });
+        }
+
+        [Fact]
+        public void AWatcherWhoseWatchFailedCanBeStopped()
+        {
+            Directory.CreateDirectory(root);
+            var rootLocation = Mock.Of<INdSyncRootFolderLocationProvider>(provider => provider.NdSyncRootFolderPath == root);
+            var pathHelper = new PathHelper(Mock.Of<IPathNormalizer>(), rootLocation, Mock.Of<IEnvironmentHelper>());
+            var watcher = new DirectoryChangeWatcher(Mock.Of<IDirectoryAccessManager>(), pathHelper, Mock.Of<IFileSystemChangeFactory>(),
+                Mock.Of<IExceptionLogger>(), Mock.Of<IActionLogger>());
+
+            // The watch reads the folder through Windows' ReadDirectoryChangesW, which is not there under Mono: the watch fails.
+            watcher.StartWatching();
+            var failed = new ManualResetEventSlim();
+            watcher.FileSystemChanges.Subscribe(_ => { }, _ => failed.Set());
+            failed.Wait(TimeSpan.FromSeconds(10));
+
+            Assert.True(Task.Run(() => watcher.StopWatching()).Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(watcher.IsWatcherTurnedOn);
+        }
+
+        [Fact]
+        public void AFileStillWithoutEnvelopeThatIsOnDiskIsNotReportedAsDeleted()
+        {
+            Directory.CreateDirectory(root);
+            Create("Matter", "F1", isFolder: true);
+            var draft = Create(Path.Combine("Matter", "draft.docx"), null);
+
+            var rootLocation = Mock.Of<INdSyncRootFolderLocationProvider>(provider => provider.NdSyncRootFolderPath == root);
+            var pathHelper = new PathHelper(Mock.Of<IPathNormalizer>(), rootLocation,
+                Mock.Of<IEnvironmentHelper>(helper => helper.CheckIfLongPathsAreSupported() == false));
+            var environmentHelper = new EnvironmentHelperWrapper(rootLocation, new FileInfoHelper(), Mock.Of<IRepositoryOptionsHelper>());
+            var streams = new Mock<IAlternateDataStreamManager>();
+            streams.Setup(manager => manager.ReadAltStream(It.IsAny<string>(), "EnvId"))
+                .Returns((string path, string stream) => envelopeIds.TryGetValue(path, out var id) ? id : null);
+
+            var fileSystemSnapshot = new FileSystemSnapshotProvider(pathHelper, environmentHelper, new FileInfoHelper(), streams.Object)
+                .GetFileSystemSnapshot(UserId, CancellationToken.None);
+
+            var storageSnapshot = new StorageSnapshot(new List<ItemSnapshot>
+            {
+                Stored("Matter", "F1", string.Empty, DateTime.MinValue, isFolder: true),
+                Stored(Path.Combine("Matter", "draft.docx"), null, "F1", File.GetLastWriteTimeUtc(draft))
+            });
+
+            var changes = new SnapshotChangesDetector(new SnapshotsMatcher(), Mock.Of<IActionLogger>())
+                .DetectChanges(fileSystemSnapshot, storageSnapshot, CancellationToken.None);
+
+            Assert.Empty(changes);
         }
     }
 }

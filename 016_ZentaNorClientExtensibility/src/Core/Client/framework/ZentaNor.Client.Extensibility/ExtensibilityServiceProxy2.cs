@@ -616,7 +616,7 @@ namespace ZentaNor.Client.Extensibility
                             if (!string.IsNullOrEmpty(importedDocId))
                             {
                                 var documentInfoForImported = this.documentsAdapter.GetDocumentInfo(importedDocId, optionalAttributes: OptionalAttributesHolder.ExtensibilityProviderGetDocumentInfoByImport).ToResult();
-                                if (!documentInfoForImported.Identifier.Equals(importRequest.DocumentId) || (!string.IsNullOrEmpty(importRequest.DocumentName) && !documentInfoForImported.Name.Equals(importRequest.DocumentName)))
+                                if (documentInfoForImported != null && (!documentInfoForImported.Identifier.Equals(importRequest.DocumentId) || (!string.IsNullOrEmpty(importRequest.DocumentName) && !documentInfoForImported.Name.Equals(importRequest.DocumentName))))
                                 {
                                     var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfoForImported.Id }, DlpRules.Copy);
                                     if (!result.Result.HasPassed)
@@ -640,7 +640,7 @@ namespace ZentaNor.Client.Extensibility
                                         : new List<NdDocumentAttribute>();
                                 var linkedAttrInImportedProfile = documentProfileAttrs.FirstOrDefault(x => x.Id == linkedAttrDefinition);
 
-                                if (documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => !x.Value.Equals(attr.Value) && x.Id.Equals(attr.Id)))
+                                if (documentInfo.ProfileAttributes.Where(i => i.Definition.IsWorkspaceAttribute || i.Definition.IsWorkspaceOrganizedAttribute).Any(attr => documentProfileAttrs.Any(x => !string.Equals(x.Value, attr.Value) && x.Id.Equals(attr.Id)))
                                     || currentProfileLinkedAttr?.Value != linkedAttrInImportedProfile?.Value)
                                 {
                                     var result = this.dlpRuleChecker.CheckRule(new EnvelopeIdDescription { StringRepresentation = documentInfo.Identifier, VersionNumber = documentInfo.Version }, DlpRules.Move);
@@ -665,6 +665,8 @@ namespace ZentaNor.Client.Extensibility
                                     new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                     resultsCollection,
                                     raiseEvent);
+                                operationResult1 = ExtensibilityResult.APIError;
+                                continue;
                             }
 
                             ExtensibilityProvider.ConfigureImportCommand(this.documentsAdapter, DocumentImportCallBack, importRequest, apiSaveResult, resultsCollection, this);
@@ -817,9 +819,9 @@ namespace ZentaNor.Client.Extensibility
 
         private void RaiseDocumentImportedEvent(DocumentImportedEventArg eventArg, IImportDocumentsResultCollection resultsCollection, bool raiseEvent)
         {
+            resultsCollection.Add(eventArg.ImportResult);
             if (raiseEvent)
             {
-                resultsCollection.Add(eventArg.ImportResult);
                 this.DocumentImported2Event.TraceEvent(typeof(DocumentImportedEventArg), eventArg);
                 this.asyncEventHelper.RaiseAsyncEvent(
                     () => this.DocumentImported2Event != null,
