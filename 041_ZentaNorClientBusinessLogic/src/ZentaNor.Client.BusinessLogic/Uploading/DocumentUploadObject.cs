@@ -13,6 +13,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
             Id = id;
             Version = version;
             UploadedVersion = version;
+            VersionLabel = versionLabel;
             AddToRecent = recent;
             PersistLastModified = persistLastModified;
             PersistEmailMetaData = persistEmailMetaData;
