@@ -15,7 +15,7 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [DefaultMember("Caption"), Guid("00020962-0000-0000-C000-000000000046"), TypeIdentifier]
-    [ComImport]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Window
     {
         [DispId(0)]
@@ -48,7 +48,7 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [Guid("00020961-0000-0000-C000-000000000046"), TypeIdentifier]
-    [ComImport]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Windows : IEnumerable
     {
         [DispId(2)]

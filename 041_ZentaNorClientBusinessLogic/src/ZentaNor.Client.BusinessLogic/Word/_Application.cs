@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.Word
 {
     [DefaultMember("Name"), Guid("00020970-0000-0000-C000-000000000046"), TypeIdentifier]
-    [ComImport]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _Application
     {
         [DispId(0)]
