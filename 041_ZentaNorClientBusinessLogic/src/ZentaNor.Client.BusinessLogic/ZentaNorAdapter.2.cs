@@ -182,7 +182,14 @@ namespace ZentaNor.Client.BusinessLogic
 						storageItemPathOperationResult = GetFolderPath(storageItem.Id, cabinetInfo.Id);
 						break;
 					case StorageItemType.MyProfileSection:
-						RepositoryInformation repository = GetMembership().Result.Repositories.FirstOrDefault(m => m.Guid == storageItem.Id);
+						OperationResult<MembershipModel> membershipOperationResult = GetMembership();
+
+						if (!membershipOperationResult.HasResult)
+						{
+							return membershipOperationResult.WithResult(itemPath);
+						}
+
+						RepositoryInformation repository = membershipOperationResult.Result.Repositories.FirstOrDefault(m => m.Guid == storageItem.Id);
 
 						if (repository != null && repository.UserType != UserType.FileRoom)
 						{

@@ -104,7 +104,7 @@ namespace ZentaNor.Client.BusinessLogic
             var serviceRegion = result.Versions.Versions.FirstOrDefault(i => i.Official).FlexStoreId;
             if (string.IsNullOrWhiteSpace(serviceRegion))
             {
-                var repository = GetMembership().Result.Repositories.FirstOrDefault(repo =>
+                var repository = GetMembership().Result?.Repositories.FirstOrDefault(repo =>
                     repo.Guid.Equals(result.Locations.Repositories.FirstOrDefault().Guid));
                 if (repository?.Options.HasFlag(RepositoryOptions.FlexStores) == true)
                 {
