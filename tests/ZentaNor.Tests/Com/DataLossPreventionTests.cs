@@ -41,5 +41,28 @@ namespace ZentaNor.Tests.Com
                 Assert.False(rules.DownloadDocument || rules.CopyDocument || rules.MoveDocument || rules.AttachDocument);
             }
         }
+
+        // Job A12 (DLP): the add-ins check several documents at once (attach from ZentaNor); the server's check fails for one of
+        // them, which then counts as not permitted, and the others keep their own result.
+        [Fact]
+        public void BulkCheckListsADocumentWhoseCheckFailedAsNotPermitted()
+        {
+            using (var server = new FakeApiServer(request =>
+                request.PathAndQuery.Contains("/dp/")
+                    ? request.Body.Contains("4821-0002")
+                        ? FakeApiServer.Response.Json("{}", 500)
+                        : FakeApiServer.Response.Json("{\"RulePermitted\":true,\"MIPRulePermitted\":true}")
+                    : FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientCore.ClientHost(server))
+            {
+                var ids = new[] { new EnvelopeIdDescription { StringRepresentation = "4821-0001" }, new EnvelopeIdDescription { StringRepresentation = "4821-0002" } };
+
+                var result = host.Container.Resolve<Client.BusinessLogic.DlpRuleChecker>().CheckRule(ids, DlpRules.AttachDocument, "CA-R1");
+
+                Assert.True(result.IsSuccessful, result.ToString());
+                Assert.Equal("4821-0001", Assert.Single(result.Result.PassedDocuments).DocumentId);
+                Assert.Equal("4821-0002", Assert.Single(result.Result.FailedDocuments).DocumentId);
+            }
+        }
     }
 }

@@ -107,7 +107,13 @@ namespace ZentaNor.Client.BusinessLogic
             {
                 var ruleResults = envelopeIds
                     .AsParallel()
-                    .Select(id => CheckRule(id, rule, repositoryId).ToResult(null))
+                    .Select(id => CheckRule(id, rule, repositoryId).ToResult(null) ?? new DlpRuleCheckResult
+                    {
+                        DocumentId = id.StringRepresentation,
+                        VersionNumber = id.VersionNumber,
+                        PassedDlpRuleCheck = false,
+                        PassedMipCheck = false
+                    })
                     .ToList();
 
                 var passedResults = ruleResults.Where(checkResult => checkResult.HasPassed);
