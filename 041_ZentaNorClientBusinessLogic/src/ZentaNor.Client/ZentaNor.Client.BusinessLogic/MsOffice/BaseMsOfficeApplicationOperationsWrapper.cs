@@ -31,9 +31,10 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
             object application = null;
             try
             {
-                application = MarshalWrapper.GetActiveObject(applicationProgID) ?? createApplicationFunc();
+                object activeApplication = MarshalWrapper.GetActiveObject(applicationProgID);
+                application = activeApplication ?? createApplicationFunc();
                 return new MsOfficeApplicationInfo(
-                    isInitializedByOpeningProcess: application == null,
+                    isInitializedByOpeningProcess: activeApplication == null,
                     msOfficeApplicationType: msOfficeApplicationType,
                     msOfficeApplicationComObject: application);
             }
