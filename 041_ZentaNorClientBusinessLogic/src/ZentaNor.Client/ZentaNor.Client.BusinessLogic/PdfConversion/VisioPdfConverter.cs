@@ -45,7 +45,7 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
                     true,
                     true,
                     true,
-                    false,
+                    isPdfA,
                     System.Type.Missing);
             }
             finally
