@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 using ZentaNor.Client.BusinessLogic;
+using ZentaNor.Client.BusinessLogic.Uploading;
 using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Enums;
@@ -69,6 +70,32 @@ namespace ZentaNor.Tests.ClientCore
                 var sent = server.Requests.ToList().FirstOrDefault(request => request.Body.Contains("The lease, signed"));
                 Assert.True(sent != null, "no upload reached the server: " + string.Join(", ", host.Logged.Logged.Select(e => e.Message)));
                 Assert.StartsWith($"/v1/Document/{DocumentId}/1", sent.PathAndQuery);
+            }
+        }
+
+        // Job A4: an upload queued for a user who is no longer signed in is dropped from the queue, and the same file can be
+        // queued again afterwards.
+        [Fact]
+        public void AFileDroppedFromTheQueueForAnotherUserCanBeQueuedAgain()
+        {
+            using (var server = new FakeApiServer(_ => FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientHost(server))
+            {
+                host.SignInAndStartEchoing();
+                var uploads = host.Container.Resolve<UploadManager>();
+                uploads.Start();
+                var fileName = Path.Combine(host.Folder, "Lease.docx");
+                File.WriteAllText(fileName, "The lease");
+                Assert.True(uploads.Enqueue(new DocumentUploadObject("user-2", DocumentId, 1, "1", false, fileName, false, false, false, null)));
+
+                var deadline = DateTime.Now.AddSeconds(10);
+                while (uploads.IsQueuedOrProtected(fileName) && DateTime.Now < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+
+                uploads.Stop();
+                Assert.True(uploads.Enqueue(new DocumentUploadObject(ClientHost.UserId, DocumentId, 1, "1", false, fileName, false, false, false, null)));
             }
         }
 

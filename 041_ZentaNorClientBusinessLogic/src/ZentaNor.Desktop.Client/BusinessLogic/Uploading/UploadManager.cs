@@ -131,6 +131,7 @@ namespace ZentaNor.Client.BusinessLogic.Uploading
 				if (!currentUserId.HasResult || uploadUpload.UserId != currentUserId.Result || uploadUpload.UploadCancellation.Token.IsCancellationRequested)
 				{
 					//This file should not be uploaded or its upload is canceled
+					queuedFiles.TryRemove(uploadUpload.FullFileName);
 				}
 				else if (uploadUpload is DocumentUploadObject)
 				{
