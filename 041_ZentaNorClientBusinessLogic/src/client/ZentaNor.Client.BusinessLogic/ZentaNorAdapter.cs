@@ -46,7 +46,7 @@ namespace ZentaNor.Client.BusinessLogic
 
             var listCount = lookupCount == 0 ? 1000 : lookupCount;
             return restApiFacade.V1.CustomAttributeValues
-                .GetLookup(repositoryId, attributeId, parentAttributeValue, filter, (page - 1) * 1000, listCount, orderBy,
+                .GetLookup(repositoryId, attributeId, parentAttributeValue, filter, (page - 1) * listCount, listCount, orderBy,
                     includeClosedItems, cancellationToken, false)
                 .ContinueWith(lookUpList => lookUpList.Items.Select(lookupItemConverter.Convert).ToList());
         }
