@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Moq;
 using Xunit;
+using ZentaNor.Client.BusinessLogic;
 using ZentaNor.Client.COM.States;
+using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Tests.Rest;
 using ClientSettings = ZentaNor.Client.Properties.Settings;
 using Settings = ZentaNor.Client.Common.Properties.Settings;
@@ -57,6 +64,30 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.Equal(backup, attachments.ReadDocumentAttachment(path).BackupFileName);
                 Assert.Equal(EchoingFileState.Update, attachments.ReadDocumentAttachment(path).AttachmentState);
             }
+        }
+
+        // Job A7: a predicted-documents synchronization whose download throws in the background does not hold back the next one.
+        [Fact]
+        public void ASynchronizationAfterAFailedDownloadIsNotHeldBack()
+        {
+            Task background = null;
+            var tasks = new Mock<ITaskFactoryHelper>();
+            tasks.Setup(helper => helper.StartNew(It.IsAny<Action>())).Returns<Action>(action => background = Task.Run(action));
+            var documents = new Mock<IPredictedDocumentsHelper>();
+            documents.Setup(helper => helper.BuildCacheDocumentActivitiesCollection(It.IsAny<List<LocalCachedDocumentInfo>>(), It.IsAny<List<DocumentInfo>>()))
+                .Returns(() => new List<CacheDocumentActivityInfo> { new CacheDocumentActivityInfo(new LocalCachedDocumentInfo(), CacheDocumentActivityType.Downloading) });
+            documents.Setup(helper => helper.DownloadDocument(It.IsAny<LocalCachedDocumentInfo>(), It.IsAny<CancellationToken>())).Throws(new IOException("The disk is full"));
+            var caching = new PredictedDocumentsCaching(Mock.Of<IThreadingTimer>(), Mock.Of<IPredictionLocalCachingSynchronizationAdapter>(),
+                Mock.Of<IZentaNorAdapter>(adapter => adapter.GetPredictedLocalCachingDocuments(It.IsAny<string>()) ==
+                    OperationResult.Successful(Tuple.Create(new List<DocumentInfo>(), "1"))),
+                tasks.Object, Mock.Of<ILocalCachedDocumentsAdapter>(), Mock.Of<IEchoingSettingsAdapter>(), documents.Object,
+                Mock.Of<IRandomNamesGenerator>(), Mock.Of<Client.Common.Contracts.netfx.System.Reactive.IEventStream>(), Mock.Of<IExceptionLogger>(),
+                Mock.Of<IUserAdapter>(users => users.GetCurrentUserId() == OperationResult.Successful(ClientHost.UserId)));
+
+            caching.StartSynchronization(false);
+            Assert.Throws<AggregateException>(() => background.Wait());
+
+            Assert.True(Task.Run(() => caching.StartSynchronization(false)).Wait(TimeSpan.FromSeconds(10)), "the next synchronization waits forever");
         }
 
         private static string ClosedCopy(ClientHost host, IEchoingDataAdapter echo, string id, string name)

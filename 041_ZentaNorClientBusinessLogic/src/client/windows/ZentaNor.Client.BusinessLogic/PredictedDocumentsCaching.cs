@@ -167,6 +167,8 @@ namespace ZentaNor.Client.BusinessLogic
 
             taskFactoryHelper.StartNew( () =>
             {
+               try
+               {
                var result = true;
                foreach( var downloadingItem in itemsForSynchronization.Where( i => i.CacheDocumentActivityType == CacheDocumentActivityType.Downloading ).ToList() )
                {
@@ -182,14 +184,18 @@ namespace ZentaNor.Client.BusinessLogic
                   SaveSynchronizationResult( userId, null, PredictionLocalCachingSynchronizationResult.SynchronizationFailed, isAutoSynchronization );
                }
 
-               synchronizationLocker.Set();
+               }
+               finally
+               {
+                  synchronizationLocker.Set();
+               }
             } );
          }
          catch( Exception ex )
          {
             exceptionLogger.Log( ex, true );
-            SaveSynchronizationResult( userId, null, PredictionLocalCachingSynchronizationResult.SynchronizationFailed, isAutoSynchronization );
             synchronizationLocker.Set();
+            SaveSynchronizationResult( userId, null, PredictionLocalCachingSynchronizationResult.SynchronizationFailed, isAutoSynchronization );
          }
       }
 
