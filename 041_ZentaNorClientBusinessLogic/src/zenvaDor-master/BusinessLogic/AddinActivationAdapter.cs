@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive;
@@ -71,7 +72,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         private void AddAddinToDoNotDisableAddinListForOutlook(int officeVersion)
         {
-            var officeAppPath = string.Format(DO_NOT_DISABLE_ADDIN_LIST_REG_PATH, officeVersion.ToString("F1"));
+            var officeAppPath = string.Format(DO_NOT_DISABLE_ADDIN_LIST_REG_PATH, officeVersion.ToString("F1", CultureInfo.InvariantCulture));
 
             if (!registryAdapter.KeyExists(RegistryHive.CurrentUser, officeAppPath))
             {
