@@ -1,10 +1,14 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Moq;
 using SimpleInjector;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Client.COM.States;
 using ZentaNor.Client.Service;
 using ZentaNor.IoC.SimpleInjector;
 using ZentaNor.Tests.Import;
@@ -37,6 +41,38 @@ namespace ZentaNor.Tests.ClientHost
                 Assert.Equal(@"C:\backup\a (1).docx", service.CreateUniqueBackupFileForCurrentUser("a.docx"));
                 service.SetDontShowStampConflictDialog(true);
                 adapter.Verify(a => a.SetDontShowStampConflictDialog(true));
+            }
+            finally
+            {
+                InjectionContainer.Current = previousContainer;
+            }
+        }
+
+        // The echo info of an official version that the service hands to an add-in, written and read as WCF's data contract
+        // serializer does over the pipe, still says it is the official version.
+        [Fact]
+        public void EchoInfoReachesTheAddInWithItsOfficialVersionFlag()
+        {
+            var container = new Container();
+            foreach (var property in typeof(EchoingService).GetProperties().Where(p => p.PropertyType.IsInterface))
+            {
+                container.RegisterInstance(property.PropertyType, ((Mock)Activator.CreateInstance(typeof(Mock<>).MakeGenericType(property.PropertyType))).Object);
+            }
+
+            Mock.Get(container.GetInstance<IEchoingServiceAdapter>()).Setup(a => a.GetDocumentEchoInfo("a.docx"))
+                .Returns(new DocumentEchoInfo { Id = "4812-0001", Version = 2, State = EchoingFileState.View, IsOfficialVersion = true });
+            var previousContainer = InjectionContainer.Current;
+            InjectionContainer.Current = new SimpleInjectorWrapper(container);
+            try
+            {
+                var serializer = new DataContractSerializer(typeof(DocumentEchoInfo));
+                using (var pipe = new MemoryStream())
+                {
+                    serializer.WriteObject(pipe, new EchoingService().GetDocumentEchoInfo("a.docx"));
+                    pipe.Position = 0;
+
+                    Assert.True(((DocumentEchoInfo)serializer.ReadObject(pipe)).IsOfficialVersion);
+                }
             }
             finally
             {

@@ -110,6 +110,7 @@ public class DocumentEchoInfo : ICloneable
     ///    obtained from attributeName = "defaultSpeedneFlag"
     /// default field value is true
     /// </summary>
+    [DataMember]
     public bool? IsOfficialVersion { get; set; }
 
     /// <summary>

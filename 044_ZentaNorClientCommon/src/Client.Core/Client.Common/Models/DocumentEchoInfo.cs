@@ -145,6 +145,7 @@ namespace ZentaNor.Client.Common.Models
         [DataMember]
         public string BackupFileName { get; set; }
 
+        [DataMember]
         public bool? IsOfficialVersion { get; set; }
 
         [DataMember]
