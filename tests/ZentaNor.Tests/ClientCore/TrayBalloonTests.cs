@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Moq;
 using Xunit;
 using ZentaNor.Client.BusinessLogic.Properties;
+using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Contracts.Models.Messages;
 using ZentaNor.Client.Common.Contracts.Models.ObtainDocument;
 using ZentaNor.Client.Common.Contracts.Models.Splunk;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
+using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Tests.Rest;
 
 namespace ZentaNor.Tests.ClientCore
@@ -47,6 +51,23 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.Equal(Resources.DownloadReadonly, balloon.Message);
                 Assert.Equal("Lease", balloon.Name);
             }
+        }
+
+        // Job A9: the settings window's document notifications, not locked by the administrator, are stored when the user
+        // turns one off and saves.
+        [Fact]
+        public void ChangedNotificationSettingsAreStoredOnSave()
+        {
+            var settings = new Mock<IDocumentNotificationsSettings>();
+            settings.SetupAllProperties();
+            settings.Object.UploadStartNotification = true;
+            var notifications = new DocumentNotificationsSettingsViewModel(new DocumentNotificationsSettingsAdapter(settings.Object, Mock.Of<IRegistryAdapter>()));
+
+            notifications.UploadStartNotification = false;
+            notifications.Save();
+
+            Assert.False(settings.Object.UploadStartNotification);
+            settings.Verify(s => s.Save());
         }
     }
 }

@@ -110,7 +110,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         public void SaveSettings()
         {
-            if (this.lockedUploadingNotificationModeMapping != null)
+            if (this.lockedUploadingNotificationModeMapping == null)
             {
                 this.documentNotificationsSettings.Save();
             }
