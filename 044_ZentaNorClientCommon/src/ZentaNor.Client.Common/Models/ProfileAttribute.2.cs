@@ -165,8 +165,8 @@ namespace ZentaNor.Client.Common.Models
                     return null;
                 }
 
-                var date = DateTime.Parse(Value, System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat, System.Globalization.DateTimeStyles.AssumeLocal);
-                if (date == DateTime.MinValue)
+                DateTime date;
+                if (!DateTime.TryParse(Value, System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat, System.Globalization.DateTimeStyles.AssumeLocal, out date) || date == DateTime.MinValue)
                 {
                     return null;
                 }

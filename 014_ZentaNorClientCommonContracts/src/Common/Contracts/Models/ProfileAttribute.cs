@@ -150,7 +150,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
             get
             {
                 if (Definition.Type != NdAttributeType.Date || string.IsNullOrEmpty(Value)) return null;
-                var date = DateTime.Parse(Value, CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeLocal);
+                if (!DateTime.TryParse(Value, CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeLocal, out var date)) return null;
                 return date == DateTime.MinValue ? (long?)null : date.ToUniversalTime().Ticks;
             }
         }
