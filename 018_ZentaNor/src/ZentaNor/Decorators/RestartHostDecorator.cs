@@ -47,9 +47,10 @@ namespace ZentaNor.Decorators
                 return false;
             }
 
+            var resetByThisCall = false;
             try
             {
-                if (locker.ResetIfSet())
+                if (resetByThisCall = locker.ResetIfSet())
                 {
                     var filePath = GetClientFullFilePath();
                     if (environmentHelper.IsEchoingClientAlreadyLaunched())
@@ -66,7 +67,10 @@ namespace ZentaNor.Decorators
             }
             finally
             {
-                locker.Set();
+                if (resetByThisCall)
+                {
+                    locker.Set();
+                }
             }
         }
 

@@ -44,9 +44,10 @@ namespace ZentaNor.Client.Common.Infrastructure
                     return message;
                 }
 
+                bool resetByThisCall = false;
                 try
                 {
-                    if (locker.ResetIfSet())
+                    if (resetByThisCall = locker.ResetIfSet())
                     {
                         string clientFullFilePath = GetClientFullFilePath();
                         if (IsEchoingClientAlreadyLaunched())
@@ -67,7 +68,10 @@ namespace ZentaNor.Client.Common.Infrastructure
                 }
                 finally
                 {
-                    locker.Set();
+                    if (resetByThisCall)
+                    {
+                        locker.Set();
+                    }
                 }
             }
         }
