@@ -16,6 +16,7 @@ namespace ZentaNor.SyncServiceClient
             var serviceProvider = new NdSynchronizationServiceProvider();
             serviceChannelFactory = serviceProvider.GetSynchronizationServiceChannelFactory();
 
+            CheckServiceConnection();
             serviceConnectionCheckTimer = new Timer(_ => { CheckServiceConnection(); });
             serviceConnectionCheckTimer.Change(ServiceConnectionCheckInterval, ServiceConnectionCheckInterval);
         }
