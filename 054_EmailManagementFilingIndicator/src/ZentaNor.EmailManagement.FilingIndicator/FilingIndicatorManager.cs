@@ -114,7 +114,7 @@ namespace ZentaNor.EmailManagement.FilingIndicator
                         List<string> cabinetsList = PrepareCabinetsListValue(outlookItem, cabinetIds, filingIndicatorValue);
                         if (cabinetsList.Any())
                         {
-                            result = SetCabinetsCustomProperty(outlookItem, cabinetsList, saveItem);
+                            result = SetCabinetsCustomProperty(outlookItem, cabinetsList, saveItem, entryId);
                         }
                         else
                         {

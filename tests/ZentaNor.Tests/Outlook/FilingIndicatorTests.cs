@@ -44,5 +44,32 @@ namespace ZentaNor.Tests.Outlook
 
             Assert.False(manager.UpdateFilingIndicator(new object(), true, new List<string> { "NG-CAB1" }, true).Result);
         }
+
+        [Fact]
+        public void UnfilingAReportItemFromOneOfItsCabinetsWritesTheRemainingCabinetsWithTheMailsEntryId()
+        {
+            const string entryId = "00000000C0FFEE01";
+            var properties = new Dictionary<string, object>();
+            var entryIds = new List<string>();
+            var utilities = new Mock<IOutlookUtilities>();
+            utilities.Setup(u => u.SetCustomProperty(It.IsAny<object>(), It.IsAny<string>(), It.IsAny<object>(), It.IsAny<OlUserPropertyType>(), It.IsAny<bool>(), It.IsAny<bool>(), It.IsAny<string>()))
+                .Callback<object, string, object, OlUserPropertyType, bool, bool, string>((item, name, value, type, save, overrideValue, id) =>
+                {
+                    properties[name] = value;
+                    entryIds.Add(id);
+                })
+                .Returns(true);
+            utilities.Setup(u => u.GetStringCustomProperty(It.IsAny<object>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Returns<object, string, string>((item, name, id) => properties.TryGetValue(name, out var value) ? value.ToString() : string.Empty);
+            var manager = new FilingIndicatorManager();
+            manager.Initialize(utilities.Object);
+            var report = Mock.Of<ReportItem>();
+
+            Assert.True(manager.UpdateFilingIndicator(report, true, new List<string> { "NG-CAB1", "NG-CAB2" }, true, entryId).Result);
+            Assert.True(manager.UpdateFilingIndicator(report, false, new List<string> { "NG-CAB1" }, true, entryId).Result);
+
+            Assert.Single(((string)properties["GFICollection"]).Split('|'));
+            Assert.All(entryIds, id => Assert.Equal(entryId, id));
+        }
     }
 }
