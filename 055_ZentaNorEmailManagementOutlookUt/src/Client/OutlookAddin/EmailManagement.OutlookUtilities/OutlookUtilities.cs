@@ -77,7 +77,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
                     //So we first try to get value on the same line, but if there's no appropriate value
                     //process the next line
                     if (line != null && !string.IsNullOrEmpty(line) 
-                                     && line.StartsWith(headerName))
+                                     && line.StartsWith(headerName, StringComparison.OrdinalIgnoreCase))
                     {
                         messageId = GetSpecificHeaderValue(line);
                         if (!string.IsNullOrEmpty(messageId))

@@ -823,7 +823,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
                 while (readLine != null) {
                     readLine = reader.ReadLine();
 
-                    if (!string.IsNullOrEmpty(readLine) && readLine.StartsWith(headerName)) {
+                    if (!string.IsNullOrEmpty(readLine) && readLine.StartsWith(headerName, StringComparison.OrdinalIgnoreCase)) {
                         headerValue = GetSpecificHeaderValue(readLine);
 
                         if (!string.IsNullOrEmpty(headerValue)) {
@@ -864,7 +864,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
                 while (readLine != null) {
                     readLine = reader.ReadLine();
 
-                    if (!string.IsNullOrEmpty(readLine) && readLine.StartsWith(headerName)) {
+                    if (!string.IsNullOrEmpty(readLine) && readLine.StartsWith(headerName, StringComparison.OrdinalIgnoreCase)) {
                         messageId = GetSpecificHeaderValue(readLine);
 
                         if (!string.IsNullOrEmpty(messageId)) {
