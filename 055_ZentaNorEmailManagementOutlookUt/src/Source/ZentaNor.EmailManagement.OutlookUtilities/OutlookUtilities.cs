@@ -56,7 +56,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
         public string GetSpecificHeaderValue(string line)
         {
             string newSplit = null;
-            string[] splits = line.Split(new[] { ':' });
+            string[] splits = line.Split(new[] { ':' }, 2);
 
             if (splits.Length == 2)
             {

@@ -944,7 +944,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
 
         private string GetSpecificHeaderValue(string line) {
             string headerValue = null;
-            var splittedHeader = line.Split(':');
+            var splittedHeader = line.Split(new[] { ':' }, 2);
             if (splittedHeader.Length == 2) {
                 headerValue = splittedHeader[1].Trim();
             }
