@@ -195,7 +195,7 @@ namespace ZentaNor.EmailManagement.OutlookUtilities
         public string CreateDecryptedItemCopy(string entryId, string decryptedItemsFolderName, string primaryOutlookAccount)
         {
             var decryptedItem = GetDecryptedItem(entryId);
-            var store = GetCurrentOutlookRdoSession().Stores.FirstOrDefault(s => string.Equals(s.Name, primaryOutlookAccount, StringComparison.OrdinalIgnoreCase))
+            var store = GetCurrentOutlookRdoSession().Stores.Cast<RDOStore>().FirstOrDefault(s => string.Equals(s.Name, primaryOutlookAccount, StringComparison.OrdinalIgnoreCase))
                         ?? decryptedItem.Store;
 
             var folder = store.IPMRootFolder.Folders.Cast<RDOFolder>().FirstOrDefault(f => f.Name == decryptedItemsFolderName);
