@@ -10,6 +10,7 @@ using ZentaNor.LDService.Dashboard.Properties;
 using ZentaNor.LDService.Dashboard.Services;
 using ZentaNor.LDService.Dashboard.Services.Adapters;
 using System;
+using System.Net;
 
 namespace ZentaNor.LDService.Dashboard.Modules
 {
@@ -86,7 +87,7 @@ private object AddCabinet(int credentialId)
 
     Session["CredentialsPageModel"] = new ResultMessage(success, type, message);
 
-    return message;
+    return WebUtility.HtmlEncode((string)message);
 }
 
 private object ResponseCsrfTokenNotValid()
