@@ -1,15 +1,23 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Principal;
+using System.Text;
 using Castle.DynamicProxy;
 using Microsoft.Owin.Hosting;
+using Moq;
 using Nancy.Bootstrapper;
+using Nancy.Owin;
 using SimpleInjector;
 using SimpleInjector.Lifestyles;
 using Xunit;
 using ZentaNor.LDService.Common.Logger;
+using ZentaNor.LDService.Common.Models;
+using ZentaNor.LDService.Dashboard.Services;
+using ZentaNor.LDService.Dashboard.Services.Adapters;
 using ZentaNor.LDService.SyncService;
 
 namespace ZentaNor.Tests.LDService
@@ -22,23 +30,7 @@ namespace ZentaNor.Tests.LDService
         [Fact]
         public void HomeRouteAsksAnUnknownCallerToSignInWithTheErrorPage()
         {
-            var container = new Container();
-            container.Options.DefaultScopedLifestyle = new AsyncScopedLifestyle();
-            container.RegisterInstance(LoggerProvider.Default);
-            // As SynchronizationManager registers them.
-            var modules = ((IEnumerable<ModuleRegistration>)typeof(DashboardBootstrapper)
-                .GetMethod("GetModules", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).ToList();
-            foreach (var module in modules)
-            {
-                container.Register(module.ModuleType);
-            }
-
-            // The services behind the modules read the database, which does not run here: they answer nothing.
-            foreach (var service in modules.SelectMany(m => m.ModuleType.GetConstructors()).SelectMany(c => c.GetParameters())
-                         .Select(p => p.ParameterType).Where(t => t.IsInterface && t != typeof(ILoggerProvider)).Distinct())
-            {
-                container.RegisterInstance(service, proxies.CreateInterfaceProxyWithoutTarget(service));
-            }
+            var container = DashboardContainer();
 
             var url = $"http://127.0.0.1:{FreePort()}/";
             using (WebApp.Start(url, new OwinStartup(container).Configuration))
@@ -52,6 +44,59 @@ namespace ZentaNor.Tests.LDService
                     Assert.Contains("Sign in with a Windows account.", reader.ReadToEnd());
                 }
             }
+        }
+
+        [Fact]
+        public void CabinetSettingsPostedWithoutThePageTokenAreNotSaved()
+        {
+            var identities = new Mock<IUserIdentityService>();
+            identities.Setup(i => i.GetPrincipalClaims(It.IsAny<IPrincipal>())).Returns(new[] { "ViewClaim", "AdminClaim" });
+            var storage = new Mock<IStorageServiceAdapter>();
+            var app = NancyMiddleware.UseNancy(new NancyOptions { Bootstrapper = new DashboardBootstrapper(DashboardContainer(identities.Object, storage.Object)) })(null);
+
+            // The cabinets page's form as a browser posts it, but without the page's NCSRF token.
+            var environment = new Dictionary<string, object>
+            {
+                ["owin.RequestMethod"] = "POST",
+                ["owin.RequestScheme"] = "http",
+                ["owin.RequestPathBase"] = string.Empty,
+                ["owin.RequestPath"] = "/settings/cabinets/NG-CAB1",
+                ["owin.RequestQueryString"] = string.Empty,
+                ["owin.RequestHeaders"] = new Dictionary<string, string[]> { ["Content-Type"] = new[] { "application/x-www-form-urlencoded" } },
+                ["owin.RequestBody"] = new MemoryStream(Encoding.UTF8.GetBytes("UseGlobalStorageLocation=true&UseGlobalFilter=true")),
+                ["owin.ResponseHeaders"] = new Dictionary<string, string[]>(),
+                ["owin.ResponseBody"] = new MemoryStream(),
+                ["server.User"] = new GenericPrincipal(new GenericIdentity("admin"), null),
+            };
+            app(environment).Wait();
+
+            Assert.Equal(403, environment["owin.ResponseStatusCode"]);
+            storage.Verify(s => s.UpdateCabinet(It.IsAny<string>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<bool>(),
+                It.IsAny<FilterModel>(), It.IsAny<string>()), Times.Never());
+        }
+
+        // The modules as SynchronizationManager registers them; the services behind them read the database, which does not
+        // run here: those not given answer nothing.
+        private static Container DashboardContainer(params object[] services)
+        {
+            var container = new Container();
+            container.Options.DefaultScopedLifestyle = new AsyncScopedLifestyle();
+            container.RegisterInstance(LoggerProvider.Default);
+            var modules = ((IEnumerable<ModuleRegistration>)typeof(DashboardBootstrapper)
+                .GetMethod("GetModules", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).ToList();
+            foreach (var module in modules)
+            {
+                container.Register(module.ModuleType);
+            }
+
+            foreach (var service in modules.SelectMany(m => m.ModuleType.GetConstructors()).SelectMany(c => c.GetParameters())
+                         .Select(p => p.ParameterType).Append(typeof(IUserIdentityService))
+                         .Where(t => t.IsInterface && t != typeof(ILoggerProvider)).Distinct())
+            {
+                container.RegisterInstance(service, services.FirstOrDefault(service.IsInstanceOfType) ?? proxies.CreateInterfaceProxyWithoutTarget(service));
+            }
+
+            return container;
         }
 
         private static int FreePort()

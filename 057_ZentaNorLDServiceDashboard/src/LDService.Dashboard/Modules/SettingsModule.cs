@@ -9,6 +9,7 @@ using ZentaNor.LDService.Dashboard.Services;
 using ZentaNor.LDService.Dashboard.Services.Adapters;
 using Nancy;
 using Nancy.Responses;
+using Nancy.Security;
 using NLog;
 
 namespace ZentaNor.LDService.Dashboard.Modules
@@ -34,6 +35,16 @@ namespace ZentaNor.LDService.Dashboard.Modules
       
         object SetSyncFrequency()
         {
+            try
+            {
+                // Check that csrf is valid
+                this.ValidateCsrfToken();
+            }
+            catch (CsrfValidationException)
+            {
+                return ResponseCsrfTokenNotValid();
+            }
+
             var isSuccess = false;
             var showWarnings = false;
             var warningMessage = string.Empty;

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using Nancy;
 using Nancy.Responses.Negotiation;
+using Nancy.Security;
 using ZentaNor.LDService.Common.Models;
 using ZentaNor.LDService.Dashboard.Models;
 using ZentaNor.LDService.Dashboard.Properties;
@@ -64,6 +65,16 @@ namespace ZentaNor.LDService.Dashboard.Modules
 
         private object SetLogRetention()
         {
+            try
+            {
+                // Check that csrf is valid
+                this.ValidateCsrfToken();
+            }
+            catch (CsrfValidationException)
+            {
+                return ResponseCsrfTokenNotValid();
+            }
+
             var isSuccess = false;
 
             if (ModelValidationResult.IsValid)

@@ -3,6 +3,7 @@ namespace ZentaNor.LDService.Dashboard.Modules
     using System.Linq;
     using Nancy;
     using Nancy.ModelBinding;
+    using Nancy.Security;
     using ZentaNor.LDService.Common;
 
     public partial class SettingsModule : Nancy.NancyModule
@@ -15,6 +16,8 @@ namespace ZentaNor.LDService.Dashboard.Modules
 
             try
             {
+                this.ValidateCsrfToken();
+
                 if (this.ModelValidationResult.IsValid)
                 {
                     var updateCabinetModel = this.Bind<ZentaNor.LDService.Common.Models.FilterModel>();
@@ -29,6 +32,10 @@ namespace ZentaNor.LDService.Dashboard.Modules
 
                     result = true;
                 }
+            }
+            catch (CsrfValidationException)
+            {
+                return this.ResponseCsrfTokenNotValid();
             }
             catch (System.Exception e)
             {

@@ -69,10 +69,14 @@ namespace ZentaNor.LDService.Dashboard.Modules {
 			var result = false;
 			string storageLocation = Request.Form.StorageLocation;
 			try {
+				this.ValidateCsrfToken();
+
 				if (ModelValidationResult.IsValid) {
 					settingsService.SetStorageLocation(storageLocation, UserName);
 					result = true;
 				}
+			} catch (CsrfValidationException) {
+				return ResponseCsrfTokenNotValid();
 			} catch (Exception ex) {
 				logger.Debug(ex, Resources.SettingsModule_StorageLocation_DidNotSet, storageLocation);
 			}

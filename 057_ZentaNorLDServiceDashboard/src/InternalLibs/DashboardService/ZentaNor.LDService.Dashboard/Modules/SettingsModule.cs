@@ -1,6 +1,7 @@
 using System;
 using Nancy;
 using Nancy.ModelBinding;
+using Nancy.Security;
 using ZentaNor.LDService.Dashboard.Helpers;
 using ZentaNor.LDService.Dashboard.Models;
 using ZentaNor.LDService.Dashboard.Properties;
@@ -53,6 +54,12 @@ namespace ZentaNor.LDService.Dashboard.Modules {
 		}
 
 		private object SetSmtpSettings() {
+			try {
+				this.ValidateCsrfToken();
+			} catch (CsrfValidationException) {
+				return ResponseCsrfTokenNotValid();
+			}
+
 			bool success = false;
 			if (ModelValidationResult.IsValid) {
 				var emailNotificationEnabled = GetCheckBoxState(Request.Form.EnableEmailNotification);
