@@ -25,6 +25,7 @@ namespace ZentaNor.LDService.InstallerUI
         private bool isBusy;
         private string busyContent;
         private bool isUserInteraction;
+        private bool isNavigating;
 
         public InstallerWindowViewModel(Model model, IUiInteractionService uiInteractionService)
         {
@@ -47,7 +48,23 @@ namespace ZentaNor.LDService.InstallerUI
                 GlobalFiltering, ProxySettings, Smtp
             };
 
-            Next = new RelayCommand(async _ => await OnNext(), _ => !IsBusy && (CurrentPage != TermsOfUse || TermsOfUse.IsTermOfUseAccepted));
+            Next = new RelayCommand(async _ =>
+            {
+                if (isNavigating)
+                {
+                    return;
+                }
+
+                isNavigating = true;
+                try
+                {
+                    await OnNext();
+                }
+                finally
+                {
+                    isNavigating = false;
+                }
+            }, _ => !IsBusy && (CurrentPage != TermsOfUse || TermsOfUse.IsTermOfUseAccepted));
             Back = new RelayCommand(_ => PageIndex--, _ => !IsBusy && PageIndex > 0);
             Cancel = new RelayCommand(_ => Close(ErrorCodes.UserCancelled), _ => !IsBusy);
 
