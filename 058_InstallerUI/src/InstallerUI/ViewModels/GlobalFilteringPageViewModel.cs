@@ -175,7 +175,7 @@ namespace ZentaNor.LDService.InstallerUI.ViewModels
         }
 
         private static string[] GetFlexStoreLocationsArrayFromString(string locations) =>
-            locations.Split(FlexStoreLocationsSeparator).Select(s => s.Trim()).ToArray();
+            locations?.Split(FlexStoreLocationsSeparator).Select(s => s.Trim()).ToArray();
 
         public FilterModel GetFilterModel()
         {
@@ -340,7 +340,7 @@ namespace ZentaNor.LDService.InstallerUI.ViewModels
                     ? Resources.GlobalFilteringPageExcludeAllNdFlexStoreLocations
                     : string.Format(Resources.GlobalFilteringPageExcludeTheFollowingNdFlexStoreLocations,
                         ExcludeCustomFlexStoresString);
-                stringBuilder.AppendFormat(output).AppendLine();
+                stringBuilder.Append(output).AppendLine();
             }
 
             if (FlexStoreLocation == FlexStoreLocationOptions.Include)
@@ -349,7 +349,7 @@ namespace ZentaNor.LDService.InstallerUI.ViewModels
                     ? Resources.GlobalFilteringPageIncludeAllNdFlexStoreLocations
                     : string.Format(Resources.GlobalFilteringPageIncludeTheFollowingNdFlexStoreLocations,
                         IncludeCustomFlexStoresString);
-                stringBuilder.AppendFormat(output).AppendLine();
+                stringBuilder.Append(output).AppendLine();
             }
 
             stringBuilder.Length -= Environment.NewLine.Length;
