@@ -22,7 +22,7 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
                         Timestamp = c.DateTime(nullable: false),
                         Version = c.Long(nullable: false),
                     })
-                .PrimaryKey(t => t.Id);
+                .PrimaryKey(t => new { t.UserId, t.OrgId, t.FileId });
             
             CreateTable(
                 "dbo.FileSavedState",
@@ -31,7 +31,7 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
                         Id = c.Int(nullable: false, identity: true),
                         UserId = c.Int(nullable: false),
                         OrgId = c.Int(nullable: false),
-                        FileId = c.String(nullable: false, maxLength: 512),
+                        FileId = c.String(nullable: false, maxLength: 256),
                         DmsFileId = c.String(nullable: false, maxLength: 512),
                         IsProtected = c.Boolean(nullable: false),
                         IsSaved = c.Boolean(nullable: false),
@@ -40,7 +40,7 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
                         Timestamp = c.DateTime(nullable: false),
                     })
                 .PrimaryKey(t => t.Id)
-                .ForeignKey("dbo.File", t => new { t.UserId, t.OrgId, t.FileId, t.DmsFileId }, cascadeDelete: true)
+                .ForeignKey("dbo.File", t => new { t.UserId, t.OrgId, t.FileId }, cascadeDelete: true)
                 .Index(t => new { t.UserId, t.OrgId, t.FileId, t.DmsFileId });
             
             CreateTable(
@@ -99,7 +99,7 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
         
         public override void Down()
         {
-            DropForeignKey("dbo.FileSavedState", new[] { "UserId", "OrgId", "FileId", "DmsFileId" }, "dbo.File");
+            DropForeignKey("dbo.FileSavedState", new[] { "UserId", "OrgId", "FileId" }, "dbo.File");
             DropForeignKey("dbo.Link", new[] { "UserId", "OrgId", "FileId" }, "dbo.File");
             DropIndex("dbo.RenviDex", new[] { "Id" });
             DropIndex("dbo.Link", new[] { "UserId", "OrgId", "FileId" });
