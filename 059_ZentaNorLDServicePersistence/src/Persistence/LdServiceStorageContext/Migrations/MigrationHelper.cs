@@ -76,7 +76,8 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
         {
             try
             {
-                return JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonString);
+                return JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonString)
+                    ?? (newSettings ? NewCabinetSettings : OldCabinetSettings);
             }
             catch(Exception exception)
             {
@@ -101,8 +102,9 @@ namespace ZentaNor.LDService.Persistence.LdServiceStorageContext.Migrations
         {
             try
             {
-                isDefault = false;
-                return JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonString);
+                var filter = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonString);
+                isDefault = filter == null;
+                return filter ?? GetDefaultFilter();
             }
             catch(Exception exception)
             {
