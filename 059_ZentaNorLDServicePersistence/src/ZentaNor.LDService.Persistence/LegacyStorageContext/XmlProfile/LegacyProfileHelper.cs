@@ -33,7 +33,7 @@ namespace ZentaNor.LDService.Persistence.LegacyStorageContext.XmlProfile
             {
                 EchoDoc legacyProfile;
 
-                using (var stream = new FileStream(document.profile, FileMode.Open))
+                using (var stream = new FileStream(document.profile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     var legacyProfiles = (EchoDocs)serializer.Deserialize(stream);
                     legacyProfile = legacyProfiles.Profiles.FirstOrDefault();
