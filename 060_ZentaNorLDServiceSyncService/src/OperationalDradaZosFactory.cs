@@ -73,7 +73,8 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
 
         public void ClearCachedClients(int credentialsId)
         {
-            var keyPrefix = string.Format(CredentialsKeyPart, credentialsId);
+            var keyPrefix = string.Format(CredentialsKeyPart, credentialsId) + ":";
+            Monitor.Enter(locker);
             locker.Wait();
 
             try
@@ -102,11 +103,13 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
             finally
             {
                 locker.Set();
+                Monitor.Exit(locker);
             }
         }
 
         public void ClearCache()
         {
+            Monitor.Enter(locker);
             locker.Wait();
             try
             {
@@ -124,6 +127,7 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
             finally
             {
                 locker.Set();
+                Monitor.Exit(locker);
             }
         }
 
@@ -178,8 +182,12 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
 
         private IOperationalDradaZoAdapter Get(string key)
         {
-            locker.Wait();
-            var operationalClient = clientsCache.Get(key);
+            object operationalClient;
+            lock (locker)
+            {
+                locker.Wait();
+                operationalClient = clientsCache.Get(key);
+            }
 
             return operationalClient == null
                 ? null
@@ -194,8 +202,12 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
                 SlidingExpiration = TimeSpan.FromSeconds(slidingExpirationSeconds),
             };
 
-            locker.Wait();
-            var newValue = clientsCache.AddOrGetExisting(key, value, policy);
+            object newValue;
+            lock (locker)
+            {
+                locker.Wait();
+                newValue = clientsCache.AddOrGetExisting(key, value, policy);
+            }
 
             if (newValue != null)
             {
@@ -208,7 +220,10 @@ namespace ZentaNor.LDService.SyncService.Infrastructure
             }
             catch (Exception ex)
             {
-                clientsCache.Remove(key);
+                lock (locker)
+                {
+                    clientsCache.Remove(key);
+                }
                 logger.Debug(ex, Resource.OperationalDradaZosFactoryFailedToInitializeClientMessage, key);
                 throw;
             }
