@@ -522,7 +522,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
 
             // Remove extra
             document.CustomProfileAttributes
-                .Where(dbAttr => documentAttributesToSync.All(attr => dbAttr.Definition.AttributeId != attr.Id))
+                .Where(dbAttr => documentAttributesToSync.All(attr => dbAttr.Definition.AttributeId != (attr.Id > 1000 ? attr.Id - 1000 : attr.Id)))
                 .ToList()
                 .ForEach(dbContext.SetDeletedState);
 
@@ -654,6 +654,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
                         {
                             location = GetDocumentLocation(ancestor, document.CabinetId);
                             dbContext.DocumentLocations.Add(location);
+                            locations.Add(location);
                         }
                         else if (location.Type != GetDocumentLocationType(ancestor.Type))
                         {
