@@ -130,7 +130,8 @@ namespace ZentaNor.LDService.SyncService.Jobs
                     documetsToRemove = documetsToRemove.Where(x => x.Id <= lastIdToDelete);
                 }
 
-                return documetsToRemove.Delete(x => x.BatchSize = batchSize);
+                var deletedCount = documetsToRemove.Delete(x => x.BatchSize = batchSize);
+                return lastIdToDelete != null && deletedCount < batchSize ? batchSize : deletedCount;
             }
         }
 
