@@ -170,7 +170,11 @@ namespace ZentaNor.LDService.SyncService.Jobs.Maintenance
                     items.Add(DeleteFailed(jobsToRequeue, cancellationToken));
                 }
 
-                items.Add(DeleteFailed(sameFailedJobs.Except(jobsToRequeue).ToList(), cancellationToken));
+                List<KeyValuePair<string, FailedJobDto>> otherJobs = sameFailedJobs.Except(jobsToRequeue).ToList();
+                if (otherJobs.Any())
+                {
+                    items.Add(DeleteFailed(otherJobs, cancellationToken));
+                }
             }
 
             KeyValuePair<string, FailedJobDto> DeleteFailed(IList<KeyValuePair<string, FailedJobDto>> jobs, IJobCancellationToken cancellation)
