@@ -100,6 +100,7 @@ SELECT TOP(1) [Logged] FROM record WHERE ");
 
 
             builder.Length -= SqlOrOperator.Length;
+            builder.Append(" ORDER BY [Logged] DESC");
 
             return storageContext.Database.SqlQuery<DateTime?>(builder.ToString(), parameters.ToArray()).FirstOrDefault();
         }
