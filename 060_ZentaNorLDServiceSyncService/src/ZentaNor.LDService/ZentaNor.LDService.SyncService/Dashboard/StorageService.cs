@@ -143,6 +143,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
 
                 // update/set general cabinet information
                 ndCabinet.UpdateFromRest(cabinetInfo);
+                ndCabinet.CredentialsId = credentialId;
 
                 // update/set repository information
                 ndCabinet.Repository.Name = cabinetInfo.RepositoryName;
