@@ -69,7 +69,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
 
                 if (this.synchronizationFilter.ShouldSynchronizeAttachments(filterModel))
                 {
-                    query.Include(d => d.CustomProfileAttributes.Select(attr => attr.Definition));
+                    query = query.Include(d => d.CustomProfileAttributes.Select(attr => attr.Definition));
                 }
 
                 document = query.SingleOrDefault(documentId, cabinetId);
@@ -240,6 +240,11 @@ namespace ZentaNor.LDService.SyncService.Jobs
 
             using (var context = StorageContextFactory.GetStorageContext())
             {
+                foreach (var attachmentToRemove in documentAttachments)
+                {
+                    context.DocumentAttachments.Attach(attachmentToRemove);
+                }
+
                 context.DocumentAttachments.RemoveRange(documentAttachments);
                 context.SaveChanges();
             }
