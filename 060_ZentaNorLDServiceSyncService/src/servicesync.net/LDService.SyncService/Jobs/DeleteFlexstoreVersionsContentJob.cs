@@ -203,13 +203,15 @@ namespace ZentaNor.LDService.SyncService.Jobs
             cancellationToken.ThrowIfCancellationRequested();
 
             List<long> documentIds;
+            Expression<Func<DocumentVersion, bool>> includedByContent = VersionsIncludedByContentFilter(filter);
+            Expression<Func<DocumentVersion, bool>> excludedByLocation = VersionsExcludedByLocationFilter(filter);
             using (LdServiceStorageDbContext dbContext = StorageContextFactory.GetStorageContext())
             {
                 IQueryable<Document> selectQuery = dbContext.Documents
                     .Where(d => d.CabinetId == cabinetId)
                     .Where(d => d.Name != null)
-                    .Where(d => d.Versions.AsQueryable().Where(VersionsIncludedByContentFilter(filter))
-                                .All(VersionsExcludedByLocationFilter(filter)));
+                    .Where(d => d.Versions.AsQueryable().Where(includedByContent)
+                                .All(excludedByLocation));
                 documentIds = selectQuery
                     .Take(batchSize)
                     .Select(document => document.Id)
