@@ -18,11 +18,23 @@ namespace ZentaNor.LorsaZa.OutlookAddIn
         private readonly IExceptionLogger _exceptionLogger;
         private readonly List<IOutlookItem> _items = new List<IOutlookItem>();
         private readonly Timer _timer;
+        private readonly SynchronizationContext _syncContext;
 
         public AutoRefreshService(IExceptionLogger exceptionLogger)
         {
             _exceptionLogger = exceptionLogger;
-            _timer = new Timer(_ => Refresh(), null, RefreshInterval, RefreshInterval);
+            _syncContext = SynchronizationContext.Current;
+            _timer = new Timer(_ =>
+            {
+                if (_syncContext != null)
+                {
+                    _syncContext.Post(s => Refresh(), null);
+                }
+                else
+                {
+                    Refresh();
+                }
+            }, null, RefreshInterval, RefreshInterval);
         }
 
         public void Initialize(IOutlookItem item)
