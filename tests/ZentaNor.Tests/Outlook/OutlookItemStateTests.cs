@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Outlook;
 using Moq;
@@ -43,6 +44,25 @@ namespace ZentaNor.Tests.Outlook
             states.Verify(s => s.AddOrUpdateOutlookItemStateAsync(It.Is<OutlookItemState>(state =>
                 state.Id == item.GetOutlookItemDataId(false, false) && !state.IsInspectorItem &&
                 state.State == "[\"Budget 2027\",\"\",\"Figures attached.\",[\"ann@example.com\"],[\"bob@example.com\"],[]]")));
+        }
+
+        [Fact]
+        public void ASentMailWithoutReferencesOrHeadersGetsItsConversationIdAndIsRecentlySent()
+        {
+            var accessor = new Mock<PropertyAccessor>();
+            accessor.Setup(a => a.GetProperty(It.IsAny<string>())).Throws(new COMException("The property cannot be found."));
+            var mail = new Mock<MailItem>();
+            mail.Setup(m => m.MessageClass).Returns("IPM.Note");
+            mail.Setup(m => m.Sent).Returns(true);
+            mail.Setup(m => m.SentOn).Returns(DateTime.UtcNow);
+            mail.Setup(m => m.PropertyAccessor).Returns(accessor.Object);
+            var creation = new OutlookItemCreationService(Mock.Of<IExceptionLogger>(), Mock.Of<ISecurityProvider>(), Mock.Of<IOutlookApplicationService>(),
+                Mock.Of<IAutoRefreshService>(), Mock.Of<IOutlookItemCheckingStateService>(), Mock.Of<IOutlookItemHelper>(), Mock.Of<IOutlookItemsStateService>());
+
+            var item = (OutlookItem)creation.CreateInstance(mail.Object);
+
+            Assert.Equal("<4811@example.com>", item.GetConversationId("<4811@example.com>"));
+            Assert.True(item.IsRecentlySentItem());
         }
 
         private static Recipient Recipient(string address, OlMailRecipientType type)

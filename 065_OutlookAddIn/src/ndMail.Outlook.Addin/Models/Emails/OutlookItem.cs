@@ -404,7 +404,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
         public bool IsFiledToAccessibleCabinet(string cabinetId, List<string> userCabinetList) {
             CheckAndUpdateCabinetAccessList(userCabinetList);
             var fileCabinets = GetFiledCabinets();
-            return fileCabinets.Any(x => x != _securityProvider.GetSha512Hash(cabinetId));
+            return fileCabinets.Any(x => x == _securityProvider.GetSha512Hash(cabinetId));
         }
 
         public void ResetUserProperties(bool saveItem = false) {
@@ -1327,7 +1327,13 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
         }
 
         private string GetConversationIdByMapiProperty() {
-            var emlReference = PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x1039001F").ToString();
+            string emlReference;
+            try {
+                emlReference = PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x1039001F")?.ToString();
+            } catch (COMException) {
+                //Property may be missing, other ways to get the conversation id are tried
+                emlReference = string.Empty;
+            }
             return GetConversationIdAsEmlReferenceValue(emlReference);
         }
 
@@ -1366,7 +1372,12 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
 
         private bool IsSentItem() {
             var isSent = false;
-            if (string.IsNullOrEmpty((string)PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E"))) {
+            try {
+                if (string.IsNullOrEmpty((string)PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E"))) {
+                    isSent = true;
+                }
+            } catch (COMException) {
+                //Missing transport headers property means there are no headers
                 isSent = true;
             }
 
