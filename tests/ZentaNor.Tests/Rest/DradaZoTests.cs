@@ -1,7 +1,10 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 using ZentaNor.Rest.Client;
+using ZentaNor.Rest.Client.DTO;
 using ZentaNor.Rest.Client.Exceptions;
+using ZentaNor.Rest.Client.Helpers;
 
 namespace ZentaNor.Tests.Rest
 {
@@ -29,6 +32,17 @@ namespace ZentaNor.Tests.Rest
                 Assert.Equal(System.Net.HttpStatusCode.NotFound, error.StatusCode);
                 Assert.Equal("Document not found", error.Message);
             }
+        }
+
+        // Job F2: a change to an item at the root (empty relative path) resolves to a path under the root folder.
+        [Fact]
+        public void AChangeAtTheRootResolvesUnderTheRootFolder()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "ndroot");
+
+            var fullPath = PathHelper.GetFullPath(root, new NdChangeCommand { Path = string.Empty, Name = "Memo.docx" });
+
+            Assert.Equal(Path.Combine(root, "Memo.docx"), fullPath);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ZentaNor.Rest.Client.Helpers
         {
             var fullPath = Path.Combine(
                 rootFolderPath,
-                path[0] == Path.DirectorySeparatorChar || path[0] == Path.AltDirectorySeparatorChar
+                path.Length > 0 && (path[0] == Path.DirectorySeparatorChar || path[0] == Path.AltDirectorySeparatorChar)
                     ? path.Substring(1)
                     : path,
                 name ?? string.Empty);
