@@ -36,7 +36,7 @@ namespace ZentaNor.Rest.Client.Helpers {
             string url;
             if (string.IsNullOrWhiteSpace(baseRelativeUrl)) {
 
-                url = segment;
+                url = segmentCopy;
             } else if (baseRelativeUrl.EndsWith(delimiter)) {
 
                 url = string.Join(string.Empty, baseRelativeUrl, segmentCopy);
