@@ -231,16 +231,18 @@ namespace ZentaNor.Rest.Client
         /// <param name="addToRecent">Add document to recent list.</param>
         public void ReadDocument(string id, DateTime lastModifiedDate, string localFileName, bool checkout, bool addToRecent)
         {
+            OperationResult result;
             using (FileStream stream = File.Create(localFileName))
             {
-                this.client.ReadDocument(id, stream, checkout, addToRecent)
-                    .ContinueWith(() =>
-                    {
-                        File.SetLastWriteTime(localFileName, lastModifiedDate);
-                        return OperationResult.Successful();
-                    })
-                    .ThrowException();
+                result = this.client.ReadDocument(id, stream, checkout, addToRecent);
             }
+
+            result.ContinueWith(() =>
+                {
+                    File.SetLastWriteTime(localFileName, lastModifiedDate);
+                    return OperationResult.Successful();
+                })
+                .ThrowException();
         }
         /// <summary>
         /// Create new document in specified folder or cabinet with specified data.

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -43,6 +44,28 @@ namespace ZentaNor.Tests.Rest
             var fullPath = PathHelper.GetFullPath(root, new NdChangeCommand { Path = string.Empty, Name = "Memo.docx" });
 
             Assert.Equal(Path.Combine(root, "Memo.docx"), fullPath);
+        }
+
+        // Job F2: a document read to a local file keeps the last change date it was read with.
+        [Fact]
+        public void ADocumentReadToALocalFileKeepsItsLastChangeDate()
+        {
+            var localFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            var lastModifiedDate = new DateTime(2024, 3, 5, 14, 30, 0);
+            try
+            {
+                using (var server = new FakeApiServer(request => FakeApiServer.Response.Json("Quarterly figures")))
+                {
+                    new DradaZo("token-9", server.BaseUrl).ReadDocument("4811-1", lastModifiedDate, localFileName, false, false);
+                }
+
+                Assert.Equal("Quarterly figures", File.ReadAllText(localFileName));
+                Assert.Equal(lastModifiedDate, File.GetLastWriteTime(localFileName));
+            }
+            finally
+            {
+                File.Delete(localFileName);
+            }
         }
     }
 }
