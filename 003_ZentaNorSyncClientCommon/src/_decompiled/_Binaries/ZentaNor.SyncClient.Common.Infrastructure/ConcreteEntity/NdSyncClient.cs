@@ -415,21 +415,20 @@ public class NdSyncClient : INdSyncClient
 		return UploadDocumentContentFromDocumentCopy(fileFullPath, delegate(ITempFile documentTempCopy)
 		{
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
-			DocumentUploadResult<NdDocumentInformation> result = uploadSizeValidationResult switch
+			return uploadSizeValidationResult switch
 			{
 				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentInformation>(restApiFacade.V1.Document.UploadDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy.FullPath, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
 				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentInformation>(multipartDocumentUploadHelper.CreateAndUploadNewDocument(parentDirectoryId, replica.ReplicaID, documentTempCopy, fileInfoHelper.GetFileName(fileFullPath), addToRecent, fileCreatedDateUtc, fileModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
 				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentInformation>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
-			return result;
 		});
 	}
 
 	public OperationResult<NdDocumentInformation> CreateDocument(string parentDirectoryId, bool isCabinetDestination, string fileName, string data, ICollection<NdDocumentPermission>? permissions = null, bool addToRecent = true, bool checkOut = false)
 	{
-		using MemoryStream data2 = new MemoryStream(Encoding.UTF8.GetBytes(data));
-		return restApiFacade.V1.Document.UploadDocument(parentDirectoryId, isCabinetDestination, fileName, data2, Enumerable.Empty<NdDocumentAttribute>(), permissions, addToRecent, checkOut);
+		using MemoryStream dataStream = new MemoryStream(Encoding.UTF8.GetBytes(data));
+		return restApiFacade.V1.Document.UploadDocument(parentDirectoryId, isCabinetDestination, fileName, dataStream, Enumerable.Empty<NdDocumentAttribute>(), permissions, addToRecent, checkOut);
 	}
 
 	public OperationResult<NdDocumentStat> CreateNewVersionOfDocument(string id, string fileFullPath, bool isOfficial, string cabinetId, CancellationToken cancellationToken = default(CancellationToken))
@@ -494,14 +493,13 @@ public class NdSyncClient : INdSyncClient
 		return UploadDocumentContentFromDocumentCopy(fileFullPath, delegate(ITempFile documentTempCopy)
 		{
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
-			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
+			return uploadSizeValidationResult switch
 			{
 				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocument(id, replica.ReplicaID, documentTempCopy.FullPath, checkOutRequired, documentModifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
 				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadOfficialVersion(id, replica.ReplicaID, documentTempCopy, documentModifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
 				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
-			return result;
 		});
 	}
 
@@ -519,14 +517,13 @@ public class NdSyncClient : INdSyncClient
 		return UploadDocumentContentFromDocumentCopy(fileFullPath, delegate(ITempFile documentTempCopy)
 		{
 			UploadSizeValidationResult uploadSizeValidationResult = repositoryOptionsHelper.CheckUploadAllowedByCabinet(cabinetId, fileSize);
-			DocumentUploadResult<NdDocumentStat> result = uploadSizeValidationResult switch
+			return uploadSizeValidationResult switch
 			{
 				UploadSizeValidationResult.V1Upload => new DocumentUploadResult<NdDocumentStat>(restApiFacade.V1.Document.UpdateDocumentVersion(id, versionNumber, replica.ReplicaID, documentTempCopy.FullPath, modifiedDateUtc), DocumentUploadMethod.SinglePartUpload), 
 				UploadSizeValidationResult.MultipartUpload => new DocumentUploadResult<NdDocumentStat>(multipartDocumentUploadHelper.UploadVersion(id, versionNumber, replica.ReplicaID, documentTempCopy, modifiedDateUtc, cancellationToken), DocumentUploadMethod.MultipartUpload), 
 				UploadSizeValidationResult.TooBig => CreateFileTooBigResult<NdDocumentStat>(), 
 				_ => throw new ArgumentOutOfRangeException(), 
 			};
-			return result;
 		});
 	}
 
@@ -636,10 +633,10 @@ public class NdSyncClient : INdSyncClient
 	{
 		ConcurrentQueue<NdContainerTreeItem> containersWithMissingSubcontainersToProcess = new ConcurrentQueue<NdContainerTreeItem>(containersWithMissingSubContainers);
 		OperationResult populateMissingSubContainersOperationResult = OperationResult.Successful();
-		int num = environmentHelper.GetProcessorsCount() * 2;
-		using SemaphoreSlim populateMissingSubContainersSemaphore = new SemaphoreSlim(num, num);
+		int maxParallelRequests = environmentHelper.GetProcessorsCount() * 2;
+		using SemaphoreSlim populateMissingSubContainersSemaphore = new SemaphoreSlim(maxParallelRequests, maxParallelRequests);
 		using CancellationTokenSource populateMissingSubContainersCancellation = new CancellationTokenSource();
-		List<Task> list = new List<Task>();
+		List<Task> populateTasks = new List<Task>();
 		while (!containersWithMissingSubcontainersToProcess.IsEmpty && !populateMissingSubContainersCancellation.IsCancellationRequested)
 		{
 			while (!containersWithMissingSubcontainersToProcess.IsEmpty && !populateMissingSubContainersCancellation.IsCancellationRequested)
@@ -654,7 +651,7 @@ public class NdSyncClient : INdSyncClient
 					{
 						break;
 					}
-					Task<int> item = Task.Run(() => PopulateMissingSubContainers(replicaId, containerWithMissingSubContainers), populateMissingSubContainersCancellation.Token).ContinueWith(delegate(Task<OperationResult<NdContainerTreeItem>> task)
+					Task<int> populateTask = Task.Run(() => PopulateMissingSubContainers(replicaId, containerWithMissingSubContainers), populateMissingSubContainersCancellation.Token).ContinueWith(delegate(Task<OperationResult<NdContainerTreeItem>> task)
 					{
 						OperationResult<NdContainerTreeItem> result = task.Result;
 						if (!result.IsSuccessful)
@@ -666,9 +663,9 @@ public class NdSyncClient : INdSyncClient
 						{
 							result.ContinueWith((NdContainerTreeItem containerTree) => GetContainersWithMissingSubContainers(containerTree, populateMissingSubContainersCancellation.Token)).ContinueWith(delegate(ICollection<NdContainerTreeItem> itemsWithMissingSubContainers)
 							{
-								foreach (NdContainerTreeItem item2 in itemsWithMissingSubContainers.TakeWhile((NdContainerTreeItem a) => !populateMissingSubContainersCancellation.IsCancellationRequested))
+								foreach (NdContainerTreeItem itemWithMissingSubContainers in itemsWithMissingSubContainers.TakeWhile((NdContainerTreeItem a) => !populateMissingSubContainersCancellation.IsCancellationRequested))
 								{
-									containersWithMissingSubcontainersToProcess.Enqueue(item2);
+									containersWithMissingSubcontainersToProcess.Enqueue(itemWithMissingSubContainers);
 								}
 							});
 						}
@@ -686,21 +683,21 @@ public class NdSyncClient : INdSyncClient
 						}
 					})
 						.ContinueWith((Task _) => populateMissingSubContainersSemaphore.Release());
-					list.Add(item);
+					populateTasks.Add(populateTask);
 				}
 			}
 			try
 			{
-				Task.WaitAll(list.ToArray());
+				Task.WaitAll(populateTasks.ToArray());
 			}
 			catch (AggregateException ex) when (ex.InnerExceptions.Any((Exception e) => e is TaskCanceledException))
 			{
 			}
-			catch (Exception ex2)
+			catch (Exception exception)
 			{
-				exceptionLogger.Log(ex2);
+				exceptionLogger.Log(exception);
 			}
-			list.Clear();
+			populateTasks.Clear();
 		}
 		return populateMissingSubContainersOperationResult;
 	}
@@ -716,11 +713,11 @@ public class NdSyncClient : INdSyncClient
 
 	private ICollection<NdContainerTreeItem> GetContainersWithMissingSubContainers(NdContainerTreeItem containerTreeItem, CancellationToken? token = default(CancellationToken?))
 	{
-		CancellationToken valueOrDefault = token.GetValueOrDefault();
+		CancellationToken cancellationToken = token.GetValueOrDefault();
 		List<NdContainerTreeItem> list = new List<NdContainerTreeItem>();
 		Stack<NdContainerTreeItem> stack = new Stack<NdContainerTreeItem>();
 		stack.Push(containerTreeItem);
-		while (stack.Any() && !valueOrDefault.IsCancellationRequested)
+		while (stack.Any() && !cancellationToken.IsCancellationRequested)
 		{
 			NdContainerTreeItem ndContainerTreeItem = stack.Pop();
 			if (ndContainerTreeItem.SubContainers == null)
@@ -728,7 +725,7 @@ public class NdSyncClient : INdSyncClient
 				list.Add(ndContainerTreeItem);
 				continue;
 			}
-			foreach (NdContainerTreeItem subContainer in ndContainerTreeItem.SubContainers.WithCancellation(valueOrDefault))
+			foreach (NdContainerTreeItem subContainer in ndContainerTreeItem.SubContainers.WithCancellation(cancellationToken))
 			{
 				stack.Push(subContainer);
 			}
@@ -738,11 +735,11 @@ public class NdSyncClient : INdSyncClient
 
 	private string NormalizeEnvelopeId(string envelopeId)
 	{
-		if (string.IsNullOrWhiteSpace(envelopeId) || envelopeId.EndsWith(".nev") || !envelopeId.Contains(".nev"))
+		if (string.IsNullOrWhiteSpace(envelopeId) || envelopeId.EndsWith(EnvelopeIdExtension) || !envelopeId.Contains(EnvelopeIdExtension))
 		{
 			return envelopeId;
 		}
-		return envelopeId.Substring(0, envelopeId.LastIndexOf(".nev") + ".nev".Length);
+		return envelopeId.Substring(0, envelopeId.LastIndexOf(EnvelopeIdExtension) + EnvelopeIdExtension.Length);
 	}
 
 	private void FillStorageItemInfoFrom(NdDocumentStat documentStat, StorageItemInfo info)
@@ -827,12 +824,12 @@ public class NdSyncClient : INdSyncClient
 
 	private NdChangeCommand[] NormalizeChangeCommandsNdPaths(NdChangeCommand[]? ndChangeCommands)
 	{
-		IEnumerable<NdChangeCommand> obj = ndChangeCommands?.Where((NdChangeCommand c) => !string.IsNullOrWhiteSpace(c.Path));
-		if (obj == null)
+		IEnumerable<NdChangeCommand> changeCommandsWithPath = ndChangeCommands?.Where((NdChangeCommand c) => !string.IsNullOrWhiteSpace(c.Path));
+		if (changeCommandsWithPath == null)
 		{
-			obj = Array.Empty<NdChangeCommand>();
+			changeCommandsWithPath = Array.Empty<NdChangeCommand>();
 		}
-		foreach (NdChangeCommand item in obj)
+		foreach (NdChangeCommand item in changeCommandsWithPath)
 		{
 			item.Path = pathNormalizer.NormalizeNdPath(item.Path);
 		}
