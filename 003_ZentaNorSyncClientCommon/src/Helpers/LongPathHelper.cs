@@ -61,15 +61,15 @@ namespace ZentaNor.SyncClient.Common.Helpers
         {
             if (isItemFile)
             {
-                return isShortcut.HasValue && isShortcut.Value ? 250 : 260;
+                return isShortcut.HasValue && isShortcut.Value ? ConstantValues.ShortcutMaxLength : ConstantValues.MaxPathLength;
             }
 
-            return 248;
+            return ConstantValues.DirectoryMaxLength;
         }
 
         public static int GetPathMaxLengthWithLongPath(bool isItemFile)
         {
-            return isItemFile ? 256 : 248;
+            return isItemFile ? ConstantValues.FileMaxLengthWithLongPath : ConstantValues.DirectoryMaxLength;
         }
 
         public static string GetValidItemName(string itemName, bool isItemFile)

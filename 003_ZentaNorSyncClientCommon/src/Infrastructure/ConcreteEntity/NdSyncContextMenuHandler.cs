@@ -137,7 +137,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                     : syncItemsWithIds.First().LocalName;
                 string link = BuildUrlLink(syncItemsWithIds);
                 RunAsStaThread(() => Clipboard.SetText(link), exceptionLogger);
-                if (link.Length >= 2048)
+                if (link.Length >= ConstantValues.MaxUrlLength)
                 {
                     notificationProvider.ShowWarningBalloonMessage(title, Resources.TooLongLinkMessage);
                    return;

@@ -238,11 +238,11 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (isItemFile)
             {
-                truncatedName = $"{itemName.Substring(0, 239 - Path.GetExtension(itemName).Length)}-{id}{Path.GetExtension(itemName)}";
+                truncatedName = $"{itemName.Substring(0, ConstantValues.FileTruncatedMaxLength - Path.GetExtension(itemName).Length)}-{id}{Path.GetExtension(itemName)}";
             }
             else
             {
-                truncatedName = $"{itemName.Substring(0, 230)}-{id}";
+                truncatedName = $"{itemName.Substring(0, ConstantValues.DirectoryTruncatedMaxLength)}-{id}";
             }
 
             return truncatedName;
@@ -251,18 +251,18 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         /// <inheritdoc/>
         public string GetTruncatedNameForUnofficialVersion(string itemName)
         {
-            return $"{itemName.Substring(0, 239 - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
+            return $"{itemName.Substring(0, ConstantValues.FileTruncatedMaxLength - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
         }
 
         /// <inheritdoc/>
         public string GetTruncatedNameForDocumentCopy(string itemName)
         {
-            return $"{itemName.Substring(0, 248 - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
+            return $"{itemName.Substring(0, ConstantValues.FileDocumentCopyTruncatedMaxLength - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
         }
 
         public string GetTruncatedNameForUnsavedDocument(string itemName)
         {
-            return $"{itemName.Substring(0, 244 - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
+            return $"{itemName.Substring(0, ConstantValues.FileUnsavedCopyTruncatedMaxLength - Path.GetExtension(itemName).Length)}{Path.GetExtension(itemName)}";
         }
 
         /// <inheritdoc/>

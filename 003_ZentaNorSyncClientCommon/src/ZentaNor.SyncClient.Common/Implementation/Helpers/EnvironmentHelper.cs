@@ -97,7 +97,7 @@ namespace ZentaNor.SyncClient.Common.Helpers
 		public static IEnumerable<string> EnumerateChildDirectories(string folderFullPath)
 		{
 			return Directory.EnumerateDirectories(folderFullPath, "*", SearchOption.AllDirectories)
-				.Where(childFolderFullPath => childFolderFullPath.Length < 248); // 248 MAX_PATH for local folders, https://msdn.microsoft.com/en-us/library/windows/desktop/aa365247(v=vs.85).aspx
+				.Where(childFolderFullPath => childFolderFullPath.Length < ConstantValues.DirectoryMaxLength); // 248 MAX_PATH for local folders, https://msdn.microsoft.com/en-us/library/windows/desktop/aa365247(v=vs.85).aspx
 		}
 
 		/// <summary>
