@@ -110,7 +110,7 @@ namespace ZentaNor.SyncClient.Common.DAL
                                     activity.Type != CircuitBreakerActivityType.Delete);
             }
 
-            // [ND-114869] Should use item's SyncItem for search
+            // Should use item's SyncItem for search
             return GetSuspiciousActivityForSyncItem(userSuspiciousActivities, pushAction.ItemSyncInfo);
         }
 
