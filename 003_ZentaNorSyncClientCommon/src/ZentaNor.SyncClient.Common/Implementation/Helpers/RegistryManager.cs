@@ -24,8 +24,7 @@ namespace ZentaNor.SyncClient.Common.Helpers
 		public static object GetRegistryKeyValue(string root, string subkey, string valueName)
 		{
 			var keyPath = Path.Combine(root, subkey);
-			var result = Registry.GetValue(keyPath, valueName, null);
-			return result;
+			return Registry.GetValue(keyPath, valueName, null);
 		}
 
 		// subkey name in case of Environment registry entry: "Environment\\ZentaNor"
