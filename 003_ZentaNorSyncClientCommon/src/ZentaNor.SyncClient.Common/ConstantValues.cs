@@ -28,7 +28,7 @@ namespace ZentaNor.SyncClient.Common
 
         public const string EnvelopeId = "EnvId";
         public const int MaxUrlLength = 2048;
-        public const int MamFileAmountInContainer = 5000;
+        public const int MaxFileAmountInContainer = 5000;
 
         public const int MaxNumberOfRecentlySyncedDocumentsStoredInDatabase = 50;
 

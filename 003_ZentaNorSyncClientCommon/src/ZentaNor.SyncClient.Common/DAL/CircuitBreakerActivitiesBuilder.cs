@@ -50,7 +50,7 @@ namespace ZentaNor.SyncClient.Common.DAL
         }
 
         private static T Create<T>(string activityRelativePath,
-            string userId, string envelopId, string parentContainerEnvelopeId,
+            string userId, string envelopeId, string parentContainerEnvelopeId,
             string identifier, DateTime activityDateTimeUtc,
             CircuitBreakerActivityType activityType, bool isFile) where T : CircuitBreakerActivityBase, new()
         {
@@ -58,7 +58,7 @@ namespace ZentaNor.SyncClient.Common.DAL
 
             if (circuitBreakerActivity != null)
             {
-                circuitBreakerActivity.EnvelopeId = envelopId;
+                circuitBreakerActivity.EnvelopeId = envelopeId;
                 circuitBreakerActivity.ParentContainerId = parentContainerEnvelopeId;
                 circuitBreakerActivity.SyncItemIdentifier = identifier;
             }

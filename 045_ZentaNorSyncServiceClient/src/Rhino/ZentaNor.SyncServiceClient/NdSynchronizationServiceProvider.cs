@@ -13,9 +13,9 @@ namespace ZentaNor.SyncServiceClient
 
         public ChannelFactory<INdSynchronizationService> GetSynchronizationServiceChannelFactory()
         {
-            var nbSynchronizationServiceBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
+            var synchronizationServiceBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
             var synchronizationServiceEndpointAddress = new EndpointAddress(SynchronizationNamedPipeUri());
-            return new ChannelFactory<INdSynchronizationService>(nbSynchronizationServiceBinding, synchronizationServiceEndpointAddress);
+            return new ChannelFactory<INdSynchronizationService>(synchronizationServiceBinding, synchronizationServiceEndpointAddress);
         }
 
         private string GetFullUserName()

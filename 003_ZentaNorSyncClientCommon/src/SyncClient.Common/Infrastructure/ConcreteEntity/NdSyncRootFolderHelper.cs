@@ -222,12 +222,12 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 this.ndSyncRootFolderName,
                 userNameAbbreviation);
 
-            var uniquestRootFolderName = this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
+            var uniqueRootFolderName = this.ndSyncFileSystemOperationHelper.GetUniqueLocalName(
                 this.parentFolderOfNdSyncRootFolder,
                 defaultUserRootFolderName,
                 false);
 
-            return this.GetNewNdSyncRootFolderPath(uniquestRootFolderName);
+            return this.GetNewNdSyncRootFolderPath(uniqueRootFolderName);
         }
 
         private string GetNewNdSyncRootFolderPath(string newNdSyncRootFolderName)

@@ -54,10 +54,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 })
                 .ToDictionary(
                     indexedValueProperties => string.Format(valueKeyFormat, indexedValueProperties.Index),
-                    indexedValueProperties => (object) GetPropertiesRepresantation(indexedValueProperties.Properties));
+                    indexedValueProperties => (object) GetPropertiesRepresentation(indexedValueProperties.Properties));
         }
 
-        private static string GetPropertiesRepresantation(IDictionary<string, object> objectProperties)
+        private static string GetPropertiesRepresentation(IDictionary<string, object> objectProperties)
         {
             return objectProperties
                 .Select(objectProperty => string.Format("[{0}: {1}]", objectProperty.Key, objectProperty.Value))

@@ -128,11 +128,11 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             if (registeredFileSystemOperation.Type == FileSystemChangeType.FILE_ACTION_REMOVED)
             {
-                RemoveChildRegistereredFileSystemOperations(registeredFileSystemOperation);
+                RemoveChildRegisteredFileSystemOperations(registeredFileSystemOperation);
             }
         }
 
-        private void RemoveChildRegistereredFileSystemOperations(FileSystemOperation parentRegisteredFileSystemOperation)
+        private void RemoveChildRegisteredFileSystemOperations(FileSystemOperation parentRegisteredFileSystemOperation)
         {
             var parentFilesSystemOperationPath = parentRegisteredFileSystemOperation.RelativePath + Path.DirectorySeparatorChar;
             var childFilesSystemOperations = registeredFileSystemOperations.Where(o =>

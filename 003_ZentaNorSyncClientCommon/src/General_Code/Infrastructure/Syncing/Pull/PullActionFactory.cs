@@ -106,10 +106,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
 
         private bool IgnoreUserAction(INdSyncStorage ndSyncStorage, ChangeCommand getDocumentChangeCommand)
         {
-            var synItemAlreadyExists = ndSyncStorage.SyncItems.GetChangeCommandTargetSyncItems(getDocumentChangeCommand).Any();
+            var syncItemAlreadyExists = ndSyncStorage.SyncItems.GetChangeCommandTargetSyncItems(getDocumentChangeCommand).Any();
             var ignoreActionForMovedItem = this.recentlySyncedDocumentsAdapter.IgnoreActionForMovedItem(getDocumentChangeCommand.ItemId);
-            var ignoreUserAction = (synItemAlreadyExists && ignoreActionForMovedItem);
-            return ignoreUserAction;
+            return syncItemAlreadyExists && ignoreActionForMovedItem;
         }
 
         private PullActionBase GetRenameItemPullAction(ChangeCommand renameItemChangeCommand)
@@ -128,9 +127,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Pull.Actions
         {
             using (var ndSyncStorage = this.unityContainer.Resolve<INdSyncStorage>())
             {
-                var synItemToDelete = ndSyncStorage.SyncItems.GetChangeCommandTargetSyncItems(deleteItemChangeCommand).FirstOrDefault();
+                var syncItemToDelete = ndSyncStorage.SyncItems.GetChangeCommandTargetSyncItems(deleteItemChangeCommand).FirstOrDefault();
 
-                return synItemToDelete?.IsContainer == false
+                return syncItemToDelete?.IsContainer == false
                     ? this.unityContainer.Resolve<DeleteDocumentPullAction>()
                     : (PullActionBase)this.unityContainer.Resolve<DeleteContainerPullAction>();
             }

@@ -252,7 +252,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 {
                     if (syncItem.IsContainer)
                     {
-                        if (ShoulShowContainerMultiselectionContextMenu(new List<SyncItem> { syncItem }))
+                        if (ShouldShowContainerMultiselectionContextMenu(new List<SyncItem> { syncItem }))
                         {
                              itemsForDeleting.Add(syncItem);
                         }
@@ -273,7 +273,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             return menuItems.ToArray();            
         }
 
-        private bool ShoulShowContainerMultiselectionContextMenu(IEnumerable<SyncItem> containerSyncItems)
+        private bool ShouldShowContainerMultiselectionContextMenu(IEnumerable<SyncItem> containerSyncItems)
         {
             return containerSyncItems.Select(GetSyncedNdContainer)
                                      .Where(syncedNdContainer => syncedNdContainer != null)

@@ -29,7 +29,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
 
     public class SynchronizationManager : ISynchronizationManager
     {
-        private const int InternetConnectionChackInterval = 5000;
+        private const int InternetConnectionCheckInterval = 5000;
 
         private const int NextPullSynchronizationInterval = 30;
 
@@ -607,7 +607,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
                this.synchronizationNotificationManager.ShowNoInternetConnectionNotification();
                this.actionLogger.Log(ActionTextHelper.NoInternetConnectionMessage);
 
-               this.internetConnectionCheckTimer.Change(InternetConnectionChackInterval, -1);
+               this.internetConnectionCheckTimer.Change(InternetConnectionCheckInterval, -1);
            }
        }
 
@@ -615,7 +615,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing
        {
            if (this.IsUserLoggedIn && !this.internetConnectionAdapter.IsInternetConnected())
            {
-               this.internetConnectionCheckTimer.Change(InternetConnectionChackInterval, -1);
+               this.internetConnectionCheckTimer.Change(InternetConnectionCheckInterval, -1);
                return;
            }
 

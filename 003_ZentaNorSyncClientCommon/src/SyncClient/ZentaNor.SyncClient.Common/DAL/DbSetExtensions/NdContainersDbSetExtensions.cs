@@ -215,7 +215,7 @@ namespace ZentaNor.SyncClient.Common.DAL.DbSetExtensions
     {
       string containerOldContainerPath      = renamedNdContainer.ContainerLocalPath;
       string ndContainerOldNdPath           = renamedNdContainer.ContainerNdPath;
-      string ndContainerOldNdPahtWithSeparatorChar = ndContainerOldNdPath + Path.DirectorySeparatorChar;
+      string ndContainerOldNdPathWithSeparatorChar = ndContainerOldNdPath + Path.DirectorySeparatorChar;
 
       renamedNdContainer.NdName = newNdName;
       renamedNdContainer.ContainerNdPath =
@@ -232,7 +232,7 @@ namespace ZentaNor.SyncClient.Common.DAL.DbSetExtensions
       IQueryable<NdContainer> childNdContainers = ndContainersDbSet
                                                  .Where(container => container.UserId == renamedNdContainer.UserId
                                                                      && container.ContainerNdPath.StartsWith(
-                                                                          ndContainerOldNdPahtWithSeparatorChar));
+                                                                          ndContainerOldNdPathWithSeparatorChar));
 
       foreach (NdContainer childNdContainer in childNdContainers)
       {

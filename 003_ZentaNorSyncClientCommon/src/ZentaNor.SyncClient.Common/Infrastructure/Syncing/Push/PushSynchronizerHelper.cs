@@ -53,11 +53,11 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
             this.DeleteItemsFromActionList(storedPushActionsInfo, excludedFromTheListEvents);
 
-            var pushActionsWithExpiratedTimeForWaiting = this.GetItemsWithExpiredWaitingTime(storedPushActionsInfo);
+            var pushActionsWithExpiredTimeForWaiting = this.GetItemsWithExpiredWaitingTime(storedPushActionsInfo);
 
             List<PushActionInfoDelayWrapper> result = new List<PushActionInfoDelayWrapper>();
             result.AddRange(pushActionsWithMoveEvents);
-            result.AddRange(pushActionsWithExpiratedTimeForWaiting);
+            result.AddRange(pushActionsWithExpiredTimeForWaiting);
 
             return result;
         }

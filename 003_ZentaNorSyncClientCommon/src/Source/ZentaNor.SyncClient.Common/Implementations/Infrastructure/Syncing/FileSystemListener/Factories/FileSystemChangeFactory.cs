@@ -79,8 +79,8 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.FileSystemListener.F
         }
         private string GetFixedFileSystemChangeRelativePath(NativeMethods.FILE_NOTIFY_INFORMATION fileSystemChange)
         {
-            var fixedFileSystemChangeRelativePath = (int)fileSystemChange.FileNameLength / 2;
-            return fileSystemChange.FileName.Substring(0, fixedFileSystemChangeRelativePath);
+            var fileNameCharCount = (int)fileSystemChange.FileNameLength / 2;
+            return fileSystemChange.FileName.Substring(0, fileNameCharCount);
         }
 
         private string GetLongFileSystemRelativePath(string shortFileSystemRelativePath)
