@@ -30,6 +30,6 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity
 
         void ReloadSettings();
 
-        void SaveSetings();
+        void SaveSettings();
     }
 }

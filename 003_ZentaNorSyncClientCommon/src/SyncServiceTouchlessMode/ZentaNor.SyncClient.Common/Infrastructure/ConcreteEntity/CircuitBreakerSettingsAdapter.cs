@@ -89,6 +89,6 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
         public void ReloadSettings() => circuitBreakerSettings.Reload();
         
-        public void SaveSetings() => circuitBreakerSettings.Save();
+        public void SaveSettings() => circuitBreakerSettings.Save();
     }
 }

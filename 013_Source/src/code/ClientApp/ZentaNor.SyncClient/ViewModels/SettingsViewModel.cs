@@ -496,7 +496,7 @@ namespace ZentaNor.SyncClient.ViewModels
                 }
             }
 
-            circuitBreakerSettingsAdapter.SaveSetings();
+            circuitBreakerSettingsAdapter.SaveSettings();
 
             if (reloadCircuitBreakerCriteria)
             {
