@@ -287,7 +287,7 @@ namespace ZentaNor.SyncClient.Common.Helpers
 
         public static string UserActionCircuitBreakerWriteToCsvMessage => "User action: circuit breaker write to csv";
 
-        public static string UserActionCircuitBreakeApproveSelectedChangesMessage => "User action: circuit breaker approve selected changes";
+        public static string UserActionCircuitBreakerApproveSelectedChangesMessage => "User action: circuit breaker approve selected changes";
 
         public static string UserActionSaveSettingsMessage => "User action: save settings";
 

@@ -315,7 +315,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         private void ApproveSelectedChanges()
         {
-            actionLogger.Log(ActionTextHelper.UserActionCircuitBreakeApproveSelectedChangesMessage);
+            actionLogger.Log(ActionTextHelper.UserActionCircuitBreakerApproveSelectedChangesMessage);
             IEnumerable<Guid> approvedChangesIds = GetApprovedChangesIds();
             circuitBreakerResolver.ApproveCircuitBreakerActivities(approvedChangesIds);
         }
