@@ -51,7 +51,7 @@ namespace ZentaNor.Tests.NdSync
             Assert.Equal(offered, manager.HasNewVersion());
             Assert.Equal(offered ? AutoUpdateState.NewVersionAvailable : AutoUpdateState.NoNewVersion, manager.State);
             Assert.Equal(manager.State, Assert.Single(announced));
-            Assert.True(manager.ShowNewVersionAvaliableNotification);
+            Assert.True(manager.ShowNewVersionAvailableNotification);
         }
     }
 }

@@ -503,7 +503,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             {
                 case AutoUpdateState.NewVersionAvailable:
                     caption = Resources.NewVersionOfRenviDexIsAvailableCaption;
-                    showNotification = this.autoUpdateManager.ShowNewVersionAvaliableNotification;
+                    showNotification = this.autoUpdateManager.ShowNewVersionAvailableNotification;
                     break;
                 case AutoUpdateState.Downloading:
                     caption = Resources.AutoUpdateDownloadingTitle;

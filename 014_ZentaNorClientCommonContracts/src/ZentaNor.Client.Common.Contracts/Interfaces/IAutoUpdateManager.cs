@@ -12,6 +12,6 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         void StartDownloadAndInstall();
         AutoUpdateState State { get; }
         Version InstalledVersion { get; }
-        bool ShowNewVersionAvaliableNotification { get; }
+        bool ShowNewVersionAvailableNotification { get; }
     }
 }

@@ -376,7 +376,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public int CheckInterval { get; set; }
 
-        public bool ShowNewVersionAvaliableNotification => autoUpdateSettings.AutoUpdateEnabled &&
+        public bool ShowNewVersionAvailableNotification => autoUpdateSettings.AutoUpdateEnabled &&
                                                            autoUpdateSettings.PromptForAutomaticUpdates;
         #endregion
     }

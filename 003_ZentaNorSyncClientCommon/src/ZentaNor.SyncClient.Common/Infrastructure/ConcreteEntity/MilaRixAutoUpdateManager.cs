@@ -69,7 +69,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         /// gets a value where new version available notification can be disabled completely.
         /// This can be used in tests to avoid unexpected message boxes.
         /// </summary>
-        public override bool ShowNewVersionAvaliableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
+        public override bool ShowNewVersionAvailableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
 
         protected override InstallerPackageInfo GetInstallerPackageInfo()
         {

@@ -143,7 +143,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .SubscribeUISafe(UpdateDocumentStatus, exceptionLogger);
 
             eventStream.Of<AutoUpdateStatusMessage>()
-                .Select(i => i.State == AutoUpdateState.IsDownloaded && this.autoUpdateManager.ShowNewVersionAvaliableNotification)
+                .Select(i => i.State == AutoUpdateState.IsDownloaded && this.autoUpdateManager.ShowNewVersionAvailableNotification)
                 .SubscribeSafe(i => IsNewVesionAvaliable = i, exceptionLogger);
 
             showLogoutPropertyHelper = this

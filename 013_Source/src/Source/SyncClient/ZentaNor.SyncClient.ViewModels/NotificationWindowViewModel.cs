@@ -179,7 +179,7 @@ namespace ZentaNor.SyncClient.ViewModels
             .SubscribeUISafe(message =>
             {
                IsNewVersionAvailable = message.State == AutoUpdateState.NewVersionAvailable &&
-                                       autoUpdateManager.ShowNewVersionAvaliableNotification;
+                                       autoUpdateManager.ShowNewVersionAvailableNotification;
 
                if (message.ShowNotification)
                {
@@ -771,7 +771,7 @@ namespace ZentaNor.SyncClient.ViewModels
          {
             case AutoUpdateState.NewVersionAvailable:
                notificationText = Resources.NewVersionOfNdSyncIsAvailableCaption;
-               showNotification = autoUpdateManager.ShowNewVersionAvaliableNotification && IsUserLoggedIn();
+               showNotification = autoUpdateManager.ShowNewVersionAvailableNotification && IsUserLoggedIn();
                break;
 
             case AutoUpdateState.Downloading:

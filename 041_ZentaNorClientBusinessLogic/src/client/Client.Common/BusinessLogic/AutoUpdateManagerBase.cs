@@ -142,7 +142,7 @@ namespace ZentaNor.Client.BusinessLogic
             taksFactoryHelper.StartNew(DownloadAndInstall, TaskCreationOptions.LongRunning);
         }
 
-        public abstract bool ShowNewVersionAvaliableNotification { get; }
+        public abstract bool ShowNewVersionAvailableNotification { get; }
 
         #endregion
 

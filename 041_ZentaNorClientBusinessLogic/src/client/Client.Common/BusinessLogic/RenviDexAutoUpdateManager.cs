@@ -30,7 +30,7 @@ namespace ZentaNor.Client.BusinessLogic
             IsAllUsersInstallation = renviDexInstalationPresenceChecker.IsRenviDexInstalledForAllUsers();
         }
 
-        public override bool ShowNewVersionAvaliableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
+        public override bool ShowNewVersionAvailableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
 
         protected override bool IsAlternativeUpdateUrlEnabled => environmentHelper.IsAlternativeUpdateUrlEnabled;
         protected override string AlternativeUpdateUrl => environmentHelper.AlternativeUpdateUrl;

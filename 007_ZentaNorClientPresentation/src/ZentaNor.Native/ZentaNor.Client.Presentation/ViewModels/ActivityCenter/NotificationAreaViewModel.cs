@@ -228,7 +228,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ActivityCenter
                 OnlineStateChanged(onlineStateMessage);
             }, exceptionLogger).DisposeWith(this);
 
-            this.eventStream.Of<AutoUpdateStatusMessage>().Select(i => i.State == AutoUpdateState.StartIsAvailable && autoUpdateManager.ShowNewVersionAvaliableNotification)
+            this.eventStream.Of<AutoUpdateStatusMessage>().Select(i => i.State == AutoUpdateState.StartIsAvailable && autoUpdateManager.ShowNewVersionAvailableNotification)
                 .SubscribeSafe(i => IsNewVersionAvailable = i, exceptionLogger).DisposeWith(this);
 
             this.eventStream.Of<OpenDocumentsWarningStatusMessage>().SubscribeUISafe

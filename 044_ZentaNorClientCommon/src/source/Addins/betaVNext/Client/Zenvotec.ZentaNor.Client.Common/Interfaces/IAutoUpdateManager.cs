@@ -29,7 +29,7 @@ namespace ZentaNor.Client.Common.Interfaces
         /// </summary>
         Version InstalledVersion { get; }
 
-        bool ShowNewVersionAvaliableNotification { get; }
+        bool ShowNewVersionAvailableNotification { get; }
 
         void StartDownloadAndInstall();
     }
