@@ -61,7 +61,7 @@ namespace ZentaNor.Client.BusinessLogic
         private readonly IProcessesHelper processesHelper;
         private readonly IMessageProvider messageProvider;
         private readonly IAutoUpdateSettings autoUpdateSettings;
-        private readonly ITaskFactoryHelper taksFactoryHelper;
+        private readonly ITaskFactoryHelper taskFactoryHelper;
         private readonly ILoggingSettings loggingSettings;
         private AutoUpdateState state;
 
@@ -80,7 +80,7 @@ namespace ZentaNor.Client.BusinessLogic
             IMessageProvider messageProvider,
             IAutoUpdateSettings autoUpdateSettings,
             IThreadingTimer checkTimer,
-            ITaskFactoryHelper taksFactoryHelper,
+            ITaskFactoryHelper taskFactoryHelper,
             ILoggingSettings loggingSettings)
         {
             this.processesHelper = processesHelper;
@@ -94,7 +94,7 @@ namespace ZentaNor.Client.BusinessLogic
             this.installedVersion = Version.Parse(assemblyVersionHelper.GetAssemblyVersion());
             this.checkTimer = checkTimer;
             this.checkTimer.CallBack += TimerTick;
-            this.taksFactoryHelper = taksFactoryHelper;
+            this.taskFactoryHelper = taskFactoryHelper;
             this.loggingSettings = loggingSettings;
 
             var renviDexInstallationPresenceChecker = new RenviDexInstallationPresenceChecker(s => { });
@@ -331,7 +331,7 @@ namespace ZentaNor.Client.BusinessLogic
                 state = AutoUpdateState.Updating;
                 globalEvents.Push(new AutoUpdateStatusMessage { ShowNotification = true, State = state });
 
-                taksFactoryHelper.StartNew(DownloadAndInstall, TaskCreationOptions.LongRunning);
+                taskFactoryHelper.StartNew(DownloadAndInstall, TaskCreationOptions.LongRunning);
             }
         }
 

@@ -28,7 +28,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             IAssemblyVersionProvider assemblyVersionHelper,
             IProxySettings proxySettings,
             IThreadingTimer checkTimer,
-            ITaskFactoryHelper taksFactoryHelper,
+            ITaskFactoryHelper taskFactoryHelper,
             IInstallerAdapter installerAdapter,
             IAutoUpdateSettings autoUpdateSettings, 
             AbstractEntity.IEnvironmentHelper environmentHelper, 
@@ -37,7 +37,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 assemblyVersionHelper,
                 proxySettings, 
                 checkTimer,
-                taksFactoryHelper, 
+                taskFactoryHelper, 
                 installerAdapter)
         {
             this.autoUpdateSettings = autoUpdateSettings;

@@ -25,7 +25,7 @@ namespace ZentaNor.Client.BusinessLogic
         private readonly IEventStream globalEvents;
         private readonly IProxySettings proxySettings;
         private readonly IThreadingTimer checkTimer;
-        private readonly ITaskFactoryHelper taksFactoryHelper;
+        private readonly ITaskFactoryHelper taskFactoryHelper;
         private readonly IInstallerAdapter installerAdapter;
 
         private string installerVersionUrl;
@@ -35,14 +35,14 @@ namespace ZentaNor.Client.BusinessLogic
         private string installerVersionHost;
 
         protected AutoUpdateManagerBase(IExceptionLogger exceptionLogger, IEventStream globalEvents, IAssemblyVersionProvider assemblyVersionHelper,
-            IProxySettings proxySettings, IThreadingTimer checkTimer, ITaskFactoryHelper taksFactoryHelper, IInstallerAdapter installerAdapter)
+            IProxySettings proxySettings, IThreadingTimer checkTimer, ITaskFactoryHelper taskFactoryHelper, IInstallerAdapter installerAdapter)
         {
             this.exceptionLogger = exceptionLogger;
             this.globalEvents = globalEvents;
             this.proxySettings = proxySettings;
             this.checkTimer = checkTimer;
             this.checkTimer.CallBack += TimerTick;
-            this.taksFactoryHelper = taksFactoryHelper;
+            this.taskFactoryHelper = taskFactoryHelper;
             this.installerAdapter = installerAdapter;
 
             InstalledVersion = Version.Parse(assemblyVersionHelper.GetAssemblyVersion());
@@ -139,7 +139,7 @@ namespace ZentaNor.Client.BusinessLogic
                 State = State,
             });
 
-            taksFactoryHelper.StartNew(DownloadAndInstall, TaskCreationOptions.LongRunning);
+            taskFactoryHelper.StartNew(DownloadAndInstall, TaskCreationOptions.LongRunning);
         }
 
         public abstract bool ShowNewVersionAvailableNotification { get; }

@@ -18,9 +18,9 @@ namespace ZentaNor.Client.BusinessLogic
         private readonly IEnvironmentHelper environmentHelper;
 
         public RenviDexAutoUpdateManager(IExceptionLogger exceptionLogger, IEventStream globalEvents, IAssemblyVersionProvider assemblyVersionHelper, IProxySettings proxySettings,
-            IThreadingTimer checkTimer, ITaskFactoryHelper taksFactoryHelper, IInstallerAdapter installerAdapter, IAutoUpdateSettings autoUpdateSettings,
+            IThreadingTimer checkTimer, ITaskFactoryHelper taskFactoryHelper, IInstallerAdapter installerAdapter, IAutoUpdateSettings autoUpdateSettings,
             IMessageProvider messageProvider, IEnvironmentHelper environmentHelper)
-            :base(exceptionLogger, globalEvents, assemblyVersionHelper, proxySettings, checkTimer, taksFactoryHelper, installerAdapter)
+            :base(exceptionLogger, globalEvents, assemblyVersionHelper, proxySettings, checkTimer, taskFactoryHelper, installerAdapter)
         {
             this.autoUpdateSettings = autoUpdateSettings;
             this.messageProvider = messageProvider;
