@@ -203,9 +203,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
         private PushActionInfoDelayWrapper GetDeletedEventForFolder(IList<PushActionInfoDelayWrapper> storedPushActionsInfo, string path)
         {
-            var result = storedPushActionsInfo.FirstOrDefault(k => k.PushActionInfo.ActionType == PushActionType.Delete && Path.GetFileName(k.PushActionInfo.ItemRelativePath) == Path.GetFileName(path));
-
-            return result;
+            return storedPushActionsInfo.FirstOrDefault(k => k.PushActionInfo.ActionType == PushActionType.Delete && Path.GetFileName(k.PushActionInfo.ItemRelativePath) == Path.GetFileName(path));
         }
     }
 }

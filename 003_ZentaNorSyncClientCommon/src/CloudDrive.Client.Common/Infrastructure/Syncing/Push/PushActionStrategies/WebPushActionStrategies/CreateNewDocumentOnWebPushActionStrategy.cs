@@ -115,11 +115,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActionStrat
                 var cabinetId = ndContainer?.GetCabinetId();
                 
                 ActionLogger.Log(ActionTextHelper.FileUploadStartedFormat, FileFullPath);
-                var res = ndSyncClient.CallRestSafely(client =>
+                return ndSyncClient.CallRestSafely(client =>
                     client.CreateDocument(ParentContainerSyncItem.EnvelopeId, FileFullPath,
                         fileCreatedDateUtc, fileModifiedDateUtc, true, cabinetId, token));
-
-                return res;
             }
             catch (IOException)
             {
