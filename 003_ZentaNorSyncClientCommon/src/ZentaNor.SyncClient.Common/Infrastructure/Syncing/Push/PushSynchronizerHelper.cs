@@ -53,11 +53,11 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
             this.DeleteItemsFromActionList(storedPushActionsInfo, excludedFromTheListEvents);
 
-            var pushActionsWithExpiratedTimeForWaiting = this.GetItemsWithExpiredWaitingTime(storedPushActionsInfo);
+            var pushActionsWithExpiredTimeForWaiting = this.GetItemsWithExpiredWaitingTime(storedPushActionsInfo);
 
             List<PushActionInfoDelayWrapper> result = new List<PushActionInfoDelayWrapper>();
             result.AddRange(pushActionsWithMoveEvents);
-            result.AddRange(pushActionsWithExpiratedTimeForWaiting);
+            result.AddRange(pushActionsWithExpiredTimeForWaiting);
 
             return result;
         }
@@ -203,9 +203,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
         private PushActionInfoDelayWrapper GetDeletedEventForFolder(IList<PushActionInfoDelayWrapper> storedPushActionsInfo, string path)
         {
-            var result = storedPushActionsInfo.FirstOrDefault(k => k.PushActionInfo.ActionType == PushActionType.Delete && Path.GetFileName(k.PushActionInfo.ItemRelativePath) == Path.GetFileName(path));
-
-            return result;
+            return storedPushActionsInfo.FirstOrDefault(k => k.PushActionInfo.ActionType == PushActionType.Delete && Path.GetFileName(k.PushActionInfo.ItemRelativePath) == Path.GetFileName(path));
         }
     }
 }

@@ -28,7 +28,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
             IAssemblyVersionProvider assemblyVersionHelper,
             IProxySettings proxySettings,
             IThreadingTimer checkTimer,
-            ITaskFactoryHelper taksFactoryHelper,
+            ITaskFactoryHelper taskFactoryHelper,
             IInstallerAdapter installerAdapter,
             IAutoUpdateSettings autoUpdateSettings, 
             AbstractEntity.IEnvironmentHelper environmentHelper, 
@@ -37,7 +37,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
                 assemblyVersionHelper,
                 proxySettings, 
                 checkTimer,
-                taksFactoryHelper, 
+                taskFactoryHelper, 
                 installerAdapter)
         {
             this.autoUpdateSettings = autoUpdateSettings;
@@ -69,7 +69,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
         /// gets a value where new version available notification can be disabled completely.
         /// This can be used in tests to avoid unexpected message boxes.
         /// </summary>
-        public override bool ShowNewVersionAvaliableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
+        public override bool ShowNewVersionAvailableNotification => autoUpdateSettings.AutoUpdateEnabled && autoUpdateSettings.PromptForAutomaticUpdates;
 
         protected override InstallerPackageInfo GetInstallerPackageInfo()
         {
