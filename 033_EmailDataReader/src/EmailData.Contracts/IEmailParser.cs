@@ -4,7 +4,7 @@ namespace ZentaNor.EmailData.Contracts
 {
     public interface IEmailParser
     {
-        bool CanParsEmail(string filePath);
+        bool CanParseEmail(string filePath);
 
         EmailInfo ParseEmail(string filePath);
     }

@@ -17,12 +17,12 @@ namespace ZentaNor.EmailData
 
         public EmailInfo ReadEmailData(string filePath)
         {
-            return parsers.FirstOrDefault(i => i.CanParsEmail(filePath))?.ParseEmail(filePath);
+            return parsers.FirstOrDefault(i => i.CanParseEmail(filePath))?.ParseEmail(filePath);
         }
 
         public bool IsEmail(string filePath)
         {
-            return parsers.Any( i => i.CanParsEmail( filePath ) );
+            return parsers.Any( i => i.CanParseEmail( filePath ) );
         }
 
         public EmailInfo ReadEmailDataSafe(string filePath, Action<Exception> onError)

@@ -31,7 +31,7 @@ namespace ZentaNor.EmailData.Parsers
                 
                 };
 
-        public bool CanParsEmail(string filePath)
+        public bool CanParseEmail(string filePath)
         {
             string extension = Path.GetExtension(filePath);
             return !String.IsNullOrEmpty(extension) && String.Equals(EmlEmailExtension, extension, StringComparison.OrdinalIgnoreCase);

@@ -23,7 +23,7 @@ namespace ZentaNor.EmailData.Parsers
 
         private static readonly char[] referenceDelimiters = new char[] { ',', ' ', '\n', '\r' };
 
-        public bool CanParsEmail(string filePath)
+        public bool CanParseEmail(string filePath)
         {
             string extension = Path.GetExtension(filePath);
             return !String.IsNullOrEmpty(extension) && String.Equals(MsgEmailExtension, extension, StringComparison.OrdinalIgnoreCase);
