@@ -77,9 +77,9 @@ namespace ZentaNor.IoC.SimpleInjector
             }
             else if (newRegistration is TypeRegistration)
             {
-                var newInstanceRegistration = newRegistration as TypeRegistration;
+                var newTypeRegistration = newRegistration as TypeRegistration;
 
-                var newType = newInstanceRegistration.From ?? newInstanceRegistration.To;
+                var newType = newTypeRegistration.From ?? newTypeRegistration.To;
 
                 if (existingType == newType)
                 {
