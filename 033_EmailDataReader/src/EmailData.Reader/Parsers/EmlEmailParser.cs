@@ -172,16 +172,16 @@ namespace ZentaNor.EmailData.Parsers
             Ensure.That(recipient, nameof(recipient)).IsNotNull();
             
             string displayName = recipient.DisplayName;
-            string to = recipient.Address;
+            string address = recipient.Address;
 
             if (String.IsNullOrEmpty(displayName))
             {
-                return to;
+                return address;
             }
             //email address can be a display name in some cases, while This occurs, we ignore the actual email address.
             if (recipient.DisplayName.IndexOf('@') <= 0)
             {
-                return displayName + " (" + to + ")";
+                return displayName + " (" + address + ")";
             }
 
             return displayName;
