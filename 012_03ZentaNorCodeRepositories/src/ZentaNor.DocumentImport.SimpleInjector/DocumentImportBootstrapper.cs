@@ -85,9 +85,7 @@ namespace ZentaNor.DocumentImport.SimpleInjector
                     container.RegisterInstance(currentInterface, configuration);
             }
 
-            var jobs = JobTypes;
-
-            foreach (var currentJob in jobs)
+            foreach (var currentJob in JobTypes)
                 container.Register(currentJob);
 
         }

@@ -264,8 +264,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
         {
             var stringToRemove = DateTime.Now.ToString(DatetimeFormat);
             stringToRemove = Normalize(stringToRemove, UnderscoreCharacter.ToString());
-            var documentNameWithExtension = string.Format(UnsavedFileNameFormat, originalName, stringToRemove, (string.IsNullOrEmpty(extension) ? string.Empty: extension));
-            return documentNameWithExtension;
+            return string.Format(UnsavedFileNameFormat, originalName, stringToRemove, (string.IsNullOrEmpty(extension) ? string.Empty: extension));
         }
 
         public static string BuildFileName(string fileName, string extension, int index)
