@@ -55,7 +55,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
                 clonedAttributes.AddRange(ProfileAttributes);
             }
 
-            var result = new NdDocumentEchoInfo
+            return new NdDocumentEchoInfo
             {
                 FileName = FileName,
                 Id = Id,
@@ -69,8 +69,6 @@ namespace ZentaNor.Client.Common.Contracts.Models
                 ContentServerSupported = ContentServerSupported,
                 LatestVersionLabel = LatestVersionLabel,
             };
-
-            return result;
         }
 
         object ICloneable.Clone()

@@ -96,7 +96,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
 
     public static SearchRequest FromAdvancedSearchParameters(AdvancedSearchParameters advancedSearchParameters)
     {
-      var searchInput = new SearchRequest
+      return new SearchRequest
       {
         Name = advancedSearchParameters.DocumentName,
         Ids = string.IsNullOrWhiteSpace(advancedSearchParameters.DocumentId) ? null : new List<string> { advancedSearchParameters.DocumentId },
@@ -112,8 +112,6 @@ namespace ZentaNor.Client.Common.Contracts.Models
         SearchVersionNames = advancedSearchParameters.SearchVersionNames,
         SearchVersionsText = advancedSearchParameters.SearchVersionsText
       };
-
-      return searchInput;
     }
 
     /// <returns>
