@@ -11,7 +11,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
     {
         public const string JOURNAL_DATE_FORMAT = "M/dd/yyyy HH:mm:ss,fff (UTC zzz)";
         private const string TRACESOURCE_NAME = "renviDexJournal";
-        private static readonly Lazy<TraceSource> traceSource = new Lazy<TraceSource>(() => new TraceSource("renviDexJournal"));
+        private static readonly Lazy<TraceSource> traceSource = new Lazy<TraceSource>(() => new TraceSource(TRACESOURCE_NAME));
 
         public static void AddRecord(string action, string userId = null, string docId = null, int? docVersion = null, string docPath = null, OperationResult operation = null)
         {
