@@ -50,9 +50,9 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
         {
             try
             {
-                var journalRecords = getJournalRecord();
+                var journalRecord = getJournalRecord();
 
-                traceSource.Value.TraceInformation(JsonConvert.SerializeObject(journalRecords));
+                traceSource.Value.TraceInformation(JsonConvert.SerializeObject(journalRecord));
             }
             catch (Exception ex)
             {
