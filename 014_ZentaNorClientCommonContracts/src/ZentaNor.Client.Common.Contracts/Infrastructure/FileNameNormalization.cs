@@ -47,7 +47,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
             RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         private static readonly string[] TemplateExtensions = { "dot", "dotx", "dotm", "pot", "potx", "potm", "xltx", "xlt", "xltm" };
-        public static readonly string[] MessageExtensions = { ".eml", ".msg" };
+        public static readonly string[] MessageExtensions = { EmlExtension, MsgExtension };
 
         private const string VersionPart = " v.{0}";
         private const char UnderscoreCharacter = '_';
@@ -247,7 +247,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
             var extWithDot = Path.GetExtension(fileName);
 
             if (!string.IsNullOrWhiteSpace(extWithDot)
-                && extWithDot.StartsWith("."))
+                && extWithDot.StartsWith(ExtensionSeparator))
             {
                 extWithDot = extWithDot.Substring(1);
             }
