@@ -47,7 +47,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
             RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         private static readonly string[] TemplateExtensions = { "dot", "dotx", "dotm", "pot", "potx", "potm", "xltx", "xlt", "xltm" };
-        public static readonly string[] MessageExtensions = { ".eml", ".msg" };
+        public static readonly string[] MessageExtensions = { EmlExtension, MsgExtension };
 
         private const string VersionPart = " v.{0}";
         private const char UnderscoreCharacter = '_';
@@ -247,7 +247,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
             var extWithDot = Path.GetExtension(fileName);
 
             if (!string.IsNullOrWhiteSpace(extWithDot)
-                && extWithDot.StartsWith("."))
+                && extWithDot.StartsWith(ExtensionSeparator))
             {
                 extWithDot = extWithDot.Substring(1);
             }
@@ -264,8 +264,7 @@ namespace ZentaNor.Client.Common.Contracts.Infrastructure
         {
             var stringToRemove = DateTime.Now.ToString(DatetimeFormat);
             stringToRemove = Normalize(stringToRemove, UnderscoreCharacter.ToString());
-            var documentNameWithExtension = string.Format(UnsavedFileNameFormat, originalName, stringToRemove, (string.IsNullOrEmpty(extension) ? string.Empty: extension));
-            return documentNameWithExtension;
+            return string.Format(UnsavedFileNameFormat, originalName, stringToRemove, (string.IsNullOrEmpty(extension) ? string.Empty: extension));
         }
 
         public static string BuildFileName(string fileName, string extension, int index)
