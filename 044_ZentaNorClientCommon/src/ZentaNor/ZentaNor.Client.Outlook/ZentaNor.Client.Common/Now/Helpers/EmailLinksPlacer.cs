@@ -1,8 +1,0 @@
-using ZentaNor.Client.Common.Contracts.Interfaces;
-
-namespace ZentaNor.Client.Common.Helpers
-{
-    public partial class EmailLinksPlacer : IEmailLinksPlacer
-    {
-    }
-}
