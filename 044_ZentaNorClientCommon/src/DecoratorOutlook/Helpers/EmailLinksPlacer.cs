@@ -11,13 +11,13 @@ namespace ZentaNor.Client.Common.Helpers
     {
         private void InserLinkToHtmlBody(MailItem mailItem, dynamic selection, dynamic document, string link, List<object> objectsToDispose)
         {
-            var parapgraphEndTagPattern = "<p\\s?([^>]*)>";
+            var paragraphStartTagPattern = "<p\\s?([^>]*)>";
             var spanTagPattern = "<span\\s?([^>]*)>";
             var pEndTagPattern = "<\\/p>";
             var spanEndTagPattern = "<\\/span>";
             var bookmarkPattern = "<o:p><\\/o:p>";
             var bookmarkPlaceholder = "{0}";
-            var htmlBookmarkPlaceholderPattern = parapgraphEndTagPattern + "(" + spanTagPattern + "){{0,2}}" + bookmarkPlaceholder + "(" + spanEndTagPattern + ")?(" + spanTagPattern + ")?" + bookmarkPattern + "(" + spanEndTagPattern + "){{0,3}}" + pEndTagPattern;
+            var htmlBookmarkPlaceholderPattern = paragraphStartTagPattern + "(" + spanTagPattern + "){{0,2}}" + bookmarkPlaceholder + "(" + spanEndTagPattern + ")?(" + spanTagPattern + ")?" + bookmarkPattern + "(" + spanEndTagPattern + "){{0,3}}" + pEndTagPattern;
             var bookmarkPlaceholderGuid = Guid.NewGuid().ToString("B");
             var linkPlaceholderGuid = Guid.NewGuid().ToString("B");
             var regex = new Regex(string.Format(htmlBookmarkPlaceholderPattern, Regex.Escape(bookmarkPlaceholderGuid)));
@@ -93,11 +93,11 @@ namespace ZentaNor.Client.Common.Helpers
             }
 
             int maxRetries = 4, retries = 0;
-            bool retervaisUsedUp = false;
+            bool shouldRetry = false;
 
             do
             {
-                retervaisUsedUp = false;
+                shouldRetry = false;
                 try
                 {
                     selection.ClearFormatting();
@@ -107,13 +107,13 @@ namespace ZentaNor.Client.Common.Helpers
                 }
                 catch
                 {
-                    retervaisUsedUp = retries++ < maxRetries;
-                    if (retervaisUsedUp)
+                    shouldRetry = retries++ < maxRetries;
+                    if (shouldRetry)
                     {
                         Thread.Sleep(100);
                     }
                 }
-            } while (retervaisUsedUp);
+            } while (shouldRetry);
 
             mailItem.HTMLBody = regex.Replace(mailItem.HTMLBody, match => link);
 

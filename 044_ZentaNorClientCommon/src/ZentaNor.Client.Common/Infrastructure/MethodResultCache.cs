@@ -63,17 +63,17 @@ namespace ZentaNor.Client.Common.Infrastructure
 				? CreateKeyIgnoreCancellationTokenFor(getResultExpression)
 				: CreateKeyFor(getResultExpression);
 
-			var rv = cache.Get(key);
-			if (rv != null) return rv as T;
+			var cachedValue = cache.Get(key);
+			if (cachedValue != null) return cachedValue as T;
 
 			lock (string.Intern(cache.Name + "." + key))
 			{
 				if (cache.Contains(key)) return cache.Get(key) as T;
-				var del = getResultExpression.Compile();
+				var getResult = getResultExpression.Compile();
 				T returnValue = initialValue;
 				if (initialValue is null)
 				{
-					returnValue = del();
+					returnValue = getResult();
 				}
 
 				var operationResult = returnValue as OperationResult;
