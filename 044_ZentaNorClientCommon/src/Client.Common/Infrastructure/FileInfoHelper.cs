@@ -83,8 +83,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public long GetLastWriteTimeTicksUtc(string fileName)
         {
-            var lastWriteTimeUtc = File.GetLastWriteTimeUtc(fileName).Ticks;
-            return lastWriteTimeUtc;
+            return File.GetLastWriteTimeUtc(fileName).Ticks;
         }
 
         /// <summary> Removes read-only attribute of the file </summary>
@@ -206,13 +205,13 @@ namespace ZentaNor.Client.Common.Infrastructure
         /// <returns>Path to temp file</returns>
         public string GetTempFileName(bool createFile = true)
         {
-            var tfn = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var tempFilePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             if (createFile)
             {
-                File.Create(tfn).Dispose();
+                File.Create(tempFilePath).Dispose();
             }
 
-            return tfn;
+            return tempFilePath;
         }
 
         /// <inheritdoc/>
@@ -229,15 +228,15 @@ namespace ZentaNor.Client.Common.Infrastructure
         /// <returns>Path to temp file</returns>
         public string GetTempFileName(string fileExtension, bool createFile = true)
         {
-            var tfn = this.GetTempFileName(false);
-            tfn = Path.ChangeExtension(tfn, fileExtension);
+            var tempFilePath = this.GetTempFileName(false);
+            tempFilePath = Path.ChangeExtension(tempFilePath, fileExtension);
 
             if (createFile)
             {
-                File.Create(tfn).Dispose();
+                File.Create(tempFilePath).Dispose();
             }
 
-            return tfn;
+            return tempFilePath;
         }
 
         /// <summary> 
@@ -308,8 +307,7 @@ namespace ZentaNor.Client.Common.Infrastructure
         public string GetParentFolder(string filePath)
         {
             var index = filePath.LastIndexOf(Path.DirectorySeparatorChar);
-            var folderName = filePath.Substring(0, index);
-            return folderName;
+            return filePath.Substring(0, index);
         }
         
         /// <summary>

@@ -176,8 +176,7 @@ namespace ZentaNor.Client.Common.Infrastructure
                 return Disposable.Empty;
             }
 
-            var unsubscriber = new Unsubscriber(observers, observer);
-            return unsubscriber;
+            return new Unsubscriber(observers, observer);
         }
 
         #region Helper classes

@@ -58,7 +58,7 @@ namespace ZentaNor.Client.Common.Helpers
 
             newLink = UrlHelper.BuildUrl(existingLink, UrlHelper.AddEncodedQueryParameter(DownloadLinkParameter, link));
 
-            if ((newLink).Length > 2048)
+            if (newLink.Length > 2048)
             {
                 newLink = CreateNewDownloadAllLink(host, link);
                 return false;

@@ -150,8 +150,7 @@ namespace ZentaNor.Client.Common.Helpers
             {
                 rows.Add(string.Format(this.downloadAllRowFormat, curLink));
             }
-            string securedLinksHtml = string.Join(emptyLineHtml, rows);
-            return securedLinksHtml;
+            return string.Join(emptyLineHtml, rows);
         }
 
         private string GenerateContainerNameString(DocumentLinkInfo documentLinkInfo)
