@@ -19,7 +19,7 @@ namespace ZentaNor.Client.Common.Infrastructure
       private const string RegistryAttributesGroupsPath = @"SOFTWARE\VelveDex\ZentaNor\ProfileAttributesGroups";
       private const string RegistryPathFormat = @"{0}\{1}";
       private const string NamePostfix = "Name";
-      private const string ExpandedstateKey = "ExpandedState";
+      private const string ExpandedStateKey = "ExpandedState";
       private readonly IRegistryAdapter registryAdapter;
       private readonly IExceptionLogger exceptionLogger;
 
@@ -92,7 +92,7 @@ namespace ZentaNor.Client.Common.Infrastructure
                   continue;
                }
 
-               if (key.Equals(ExpandedstateKey, StringComparison.OrdinalIgnoreCase))
+               if (key.Equals(ExpandedStateKey, StringComparison.OrdinalIgnoreCase))
                {
                   if (bool.TryParse(registryAdapter.GetValue(registryHive, path, key, false), out var expanded))
                   {

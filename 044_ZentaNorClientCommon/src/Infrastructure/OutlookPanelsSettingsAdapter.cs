@@ -7,7 +7,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 {
    public class OutlookPanelsSettingsAdapter : IOutlookPanelsSettingsAdapter
    {
-      private const string BaseRegistyPath = @"Software\ZentaNor\ndMail";
+      private const string BaseRegistryPath = @"Software\ZentaNor\ndMail";
       private const string ShowOutlookPanelsName = "ShowOutlookPanels";
       private readonly IRegistryAdapter registryAdapter;
       private readonly IExceptionLogger exceptionLogger;
@@ -34,12 +34,12 @@ namespace ZentaNor.Client.Common.Infrastructure
          var result = new ReadRegistrySettingResult<bool?> { Value = null };
          try
          {
-            if (registryAdapter.GetValueNames(registryHive, BaseRegistyPath, false)
+            if (registryAdapter.GetValueNames(registryHive, BaseRegistryPath, false)
                .Any(name => name.Equals(ShowOutlookPanelsName, StringComparison.OrdinalIgnoreCase)))
             {
                result.KeyExists = true;
-               var sttribute = registryAdapter.GetValue(registryHive, BaseRegistyPath, ShowOutlookPanelsName, false);
-               if (bool.TryParse(sttribute, out var panelsChecker))
+               var showOutlookPanelsValue = registryAdapter.GetValue(registryHive, BaseRegistryPath, ShowOutlookPanelsName, false);
+               if (bool.TryParse(showOutlookPanelsValue, out var panelsChecker))
                {
                   result.ValueIsValid = true;
                   result.Value = panelsChecker;

@@ -34,12 +34,12 @@ namespace ZentaNor.Client.Common.Infrastructure
 
       public void RemoveResource(IDisposable resource)
       {
-         var findedResource = ResourcesToRelease
+         var foundResource = ResourcesToRelease
             .FirstOrDefault(resourceReference => resourceReference.TryGetTarget(out var target) && target.Equals(resource));
 
-         if (findedResource != null)
+         if (foundResource != null)
          {
-            ResourcesToRelease.Remove(findedResource);
+            ResourcesToRelease.Remove(foundResource);
          }
       }
    }

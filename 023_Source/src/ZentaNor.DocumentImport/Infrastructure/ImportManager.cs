@@ -383,25 +383,25 @@ namespace ZentaNor.DocumentImport.Infrastructure
 
         private bool TryLockJobEntities(EnqueuedImportJobModel jobModel)
         {
-            bool lockSucceded = true;
+            bool lockSucceeded = true;
             lock (this.processingEntitiesSyncObject)
             {
                 if (!this.TryLockEntity(jobModel.EntityId))
                 {
                     this.logger.Debug($"The entity {jobModel.EntityId} is being processed. Re-queue the job {jobModel.JobType}.");
-                    lockSucceded = false;
+                    lockSucceeded = false;
                 }
 
-                if (lockSucceded && jobModel.ContinuationJob != null &&
+                if (lockSucceeded && jobModel.ContinuationJob != null &&
                     !this.TryLockEntity(jobModel.ContinuationJob.EntityId))
                 {
                     this.TryReleaseEntity(jobModel.EntityId);
                     this.logger.Debug(
                         $"The entity {jobModel.ContinuationJob.EntityId} is being processed. Re-queue the job {jobModel.JobType}.");
-                    lockSucceded = false;
+                    lockSucceeded = false;
                 }
 
-                return lockSucceded;
+                return lockSucceeded;
             }
         }
 

@@ -28,7 +28,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         private int uploadThreshold = 30;
         private int timerInterval = 1000 * 60 * 30;
-        private bool isFailedLogsSended;
+        private bool areFailedLogsSent;
 
         public SplunkEventsUploader(
             IRestApiFacade restApiFacade,
@@ -45,7 +45,7 @@ namespace ZentaNor.Client.Common.Infrastructure
             this.exceptionLogger = exceptionLogger;
 
             eventStream.Of<LoginMessage>()
-                .Where(x => x.IsRenviDexMessage() && !isFailedLogsSended)
+                .Where(x => x.IsRenviDexMessage() && !areFailedLogsSent)
                 .Subscribe(_ => UploadFailedLogs());
 
             timer = new Timer(_ => Upload(), null, timerInterval, timerInterval);
@@ -124,7 +124,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         public void UploadFailedLogs() => taskFactoryHelper.StartNew(() =>
         {
-            if (isFailedLogsSended)
+            if (areFailedLogsSent)
             {
                 return;
             }
@@ -138,7 +138,7 @@ namespace ZentaNor.Client.Common.Infrastructure
                     return;
                 }
 
-                isFailedLogsSended = true;
+                areFailedLogsSent = true;
 
                 var logsForSending = splunkDataAdapter.ReadAllFailedSplunkLogsAndDeleteFromDatabase(userId);
                 var splunkEvents = logsForSending.Select(i => i.SerializedLog).ToList();

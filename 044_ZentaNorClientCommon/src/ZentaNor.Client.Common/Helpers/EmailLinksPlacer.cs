@@ -9,7 +9,7 @@ namespace ZentaNor.Client.Common.Helpers
     /// </summary>
     public partial class EmailLinksPlacer : IEmailLinksPlacer
     {
-        private const int MaxUrlLenght = 2048;
+        private const int MaxUrlLength = 2048;
         private const string EmptyHtmlLine = "<br>";
         private const string EmptyHtmlLineWithParagraph = "<p style='margin:0in;'>" +
             "<span style='font-family:{0};font-size:{1}pt'><o:p>&nbsp;</o:p></span>" +
@@ -43,7 +43,7 @@ namespace ZentaNor.Client.Common.Helpers
 
         private string singleDocumentRowFormat;
         private string singleContainerRowFormat;
-        private string goToLinkPartFromat;
+        private string goToLinkPartFormat;
         private string securedLinkRowFormat;
         private string downloadCellFormat;
         private string linkExpirationDateRowFormat;
@@ -52,7 +52,7 @@ namespace ZentaNor.Client.Common.Helpers
         private string singleDocumentRowFormatPlain;
         private string singleContainerRowFormatPlain;
         private string singleDocumentSecuredLinkRowFormatPlain;
-        private string singleDocumentSecuredLinkDownloadLinkPartFromatPlain;
+        private string singleDocumentSecuredLinkDownloadLinkPartFormatPlain;
         private string goToLinkPartFormatPlain;
         private string goToListPartFormatPlain;
         private string downloadAllFormatPlain;

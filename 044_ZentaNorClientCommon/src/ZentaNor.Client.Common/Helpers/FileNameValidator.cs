@@ -108,14 +108,14 @@ namespace ZentaNor.Client.Common.Helpers
             }
         }
 
-        protected virtual void ValidateReservedFileName(string name, string errorMessagem, object objectToValidate,
+        protected virtual void ValidateReservedFileName(string name, string errorMessage, object objectToValidate,
             string propertyKey, List<ValidationResult> validationResults)
         {
             if (!validationResults.Any() && FileNameNormalization.ValidateIfFileNameReserved(name))
             {
                 validationResults.Add(
                     new ValidationResult(
-                        errorMessagem,
+                        errorMessage,
                         objectToValidate,
                         propertyKey,
                         null,

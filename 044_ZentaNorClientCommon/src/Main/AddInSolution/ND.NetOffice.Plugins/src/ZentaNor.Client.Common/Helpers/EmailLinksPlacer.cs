@@ -56,7 +56,7 @@ namespace ZentaNor.Client.Common.Helpers
             int symbolsPerSeparator = "%20".Length;
             int symbolsPerAnotherIdsTemplate = "https://{0}/neWeb2/searchRes.aspx?newSearch=E&filter=%3D999%28{1}%29".Length - symbolsPerDistinction;
             allDocumentsWereIncluded = true;
-            int anotherIDsMaxCount = (MaxUrlLenght - symbolsPerAnotherIdsTemplate) / (symbolsPerId + symbolsPerSeparator);
+            int anotherIDsMaxCount = (MaxUrlLength - symbolsPerAnotherIdsTemplate) / (symbolsPerId + symbolsPerSeparator);
             if (documentIDs.Count() < anotherIDsMaxCount)
             {
                 return documentIDs;
@@ -115,7 +115,7 @@ namespace ZentaNor.Client.Common.Helpers
                     GenerateFileNameString(documentLinkInfo, true),
                     documentLinkInfo.Link,
                     documentLinkInfo.Version.HasValue ? string.Format(VersionParameter, documentLinkInfo.Version.Value) : string.Empty,
-                    documentLinkInfo.Version.HasValue ? string.Empty : string.Format(this.goToLinkPartFromat, documentLinkInfo.Link));
+                    documentLinkInfo.Version.HasValue ? string.Empty : string.Format(this.goToLinkPartFormat, documentLinkInfo.Link));
             }
             else
             {
@@ -339,7 +339,7 @@ namespace ZentaNor.Client.Common.Helpers
             return string.Format(
                 this.singleDocumentSecuredLinkRowFormatPlain,
                 GenerateFileNameString(documentLinkInfo, false),
-                allowDownloadForSecuredLinks ? string.Format(this.singleDocumentSecuredLinkDownloadLinkPartFromatPlain, documentLinkInfo.DownloadLink) : string.Empty,
+                allowDownloadForSecuredLinks ? string.Format(this.singleDocumentSecuredLinkDownloadLinkPartFormatPlain, documentLinkInfo.DownloadLink) : string.Empty,
                 allowDownloadForSecuredLinks ? documentLinkInfo.DownloadLink : documentLinkInfo.Link);
         }
 
@@ -386,7 +386,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.goToLinkPartFormatPlain = " " + Environment.NewLine + " " + Resources.GoToLinkText + " - {0}&NB=N";
 
-                this.singleDocumentSecuredLinkDownloadLinkPartFromatPlain = " " + Environment.NewLine + " " + Resources.DownloadLinkText + " - {0}&download=Y";
+                this.singleDocumentSecuredLinkDownloadLinkPartFormatPlain = " " + Environment.NewLine + " " + Resources.DownloadLinkText + " - {0}&download=Y";
 
                 this.singleDocumentSecuredLinkRowFormatPlain = "{0}:{1} " + Environment.NewLine + " " + Resources.ViewLinkText + " - {2}";
 
@@ -402,7 +402,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.securedLinkRowFormat = "<table style=\"border: solid 1px #DCDDDE; background-color: #F6F8F6;width:150mm;table-layout: fixed;\"><tr><td style=\"font-family: Arial, sans-serif; font-size: 14px; padding: 5px; word-wrap: break-word;\">{0}</td><td style=\"width: 10%\"></td>{1}<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: 40px;\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{2}\">" + Resources.ViewLinkText + "</a></td></tr></table>";
 
-                this.goToLinkPartFromat = "<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: " + Resources.GotoSectionWidth + ";\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{0}&NB=N\">" + Resources.GoToLinkText + "</a></td>";
+                this.goToLinkPartFormat = "<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: " + Resources.GotoSectionWidth + ";\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{0}&NB=N\">" + Resources.GoToLinkText + "</a></td>";
 
                 this.singleContainerRowFormat = "<table class=MsoNormalTable border=0 cellpadding=0 style='width:150mm'>{0}<tr><td width=\"5%\" style='width:5.0%;padding:.75pt .75pt .75pt .75pt'></td><td style='padding:.75pt .75pt .75pt .75pt'><table style=\"border: solid 1px #DCDDDE; background-color: #F6F8F6;width:150mm;table-layout: fixed;\"><tr><td style=\"font-family: Arial, sans-serif; font-size: 14px; padding: 5px; word-wrap: break-word;\">{1}</td><td style=\"width: 10%\"></td><td style=\"font-size: 14px; text-align: right; padding: 5px; width: 40px;\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif;color: #185A8F;\" href=\"{2}\">" + Resources.OpenLinkText + "</a></td></tr></table></td></tr></table>";
 
