@@ -36,7 +36,7 @@ namespace ZentaNor.Client.Common.Helpers
                 "ndcs"
             };
 
-        private bool areLinkTemplatesInitialize;
+        private bool areLinkTemplatesInitialized;
         private string textParagraphFormat;
         private string goToListFormat;
         private string securedByZentaNorHtmlFormat;

@@ -378,7 +378,7 @@ namespace ZentaNor.Client.Common.Helpers
 
         private void InitializeLinkTemplates()
         {
-            if (this.areLinkTemplatesInitialize == false)
+            if (this.areLinkTemplatesInitialized == false)
             {
                 this.downloadAllFormatPlain = Resources.DownloadAllLinkPlainText + " - {0}";
 
@@ -414,7 +414,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.textParagraphFormat = "<p style='margin:0in;'><span style='font-family:{0};font-size:{1}pt'><o:p><pre style='font-family:{0};font-size:{1}pt'>{2}</pre></o:p></span></p>";
 
-                this.areLinkTemplatesInitialize = true;
+                this.areLinkTemplatesInitialized = true;
             }
         }
     }
