@@ -22,7 +22,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             this.localizationSettingsAdapter = localizationSettingsAdapter;
             this.messageProvider = messageProvider;
-            enabled = localizationSettingsAdapter.Chanchable;
+            enabled = localizationSettingsAdapter.Changeable;
             Initialize();
         }
 

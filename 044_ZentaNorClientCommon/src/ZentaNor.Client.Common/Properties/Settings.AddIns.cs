@@ -37,7 +37,7 @@ namespace ZentaNor.Client.Common.Properties
             set { this[nameof(InterceptExcelShareAction)] = value; }
         }
 
-        public bool Chanchable => !IsReadOnlySettings(nameof(LanguageCode));
+        public bool Changeable => !IsReadOnlySettings(nameof(LanguageCode));
 
         public AddInApplicationType GetForceOpenSaveToZentaNor() => ForceOpenSaveToZentaNor;
 

@@ -3,6 +3,6 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces.Infrastructure
     public interface ILocalizationSettingsAdapter
     {
         string LanguageCode { get; set; }
-        bool Chanchable { get; }
+        bool Changeable { get; }
     }
 }
