@@ -113,11 +113,11 @@ namespace ZentaNor.Client.Common.Infrastructure
             }
         }
 
-        public void RemoveSubKeyTree(RegistryHive registryHive, string registryPath, string keytoDelete, bool wow6432 = false)
+        public void RemoveSubKeyTree(RegistryHive registryHive, string registryPath, string keyToDelete, bool wow6432 = false)
         {
             using (var key = OpenKey(registryHive, registryPath, true, wow6432))
             {
-                key?.DeleteSubKeyTree(keytoDelete, false);
+                key?.DeleteSubKeyTree(keyToDelete, false);
             }
         }
 

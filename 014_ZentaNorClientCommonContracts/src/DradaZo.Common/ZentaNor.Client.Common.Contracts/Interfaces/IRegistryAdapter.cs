@@ -19,6 +19,6 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         string[] GetValueNames(RegistryHive registryHive, string baseRegistryPath, bool wow6432 = false);
         bool KeyExists(RegistryHive registryHive, string baseRegistryPath, bool wow6432 = false);
         void SetKeyValue<T>(RegistryHive registryHive, string baseRegistryPath, string subKeyName, T keyValue, bool wow6432 = false, bool createValueIfNotExists = false, bool createKeyIfNotExists = false);
-        void RemoveSubKeyTree(RegistryHive registryHive, string registryPath, string keytoDelete, bool wow6432 = false);
+        void RemoveSubKeyTree(RegistryHive registryHive, string registryPath, string keyToDelete, bool wow6432 = false);
     }
 }
