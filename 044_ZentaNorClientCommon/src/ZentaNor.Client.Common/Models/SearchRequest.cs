@@ -17,7 +17,7 @@ namespace ZentaNor.Client.Common.Models
 
         private const string DOCUMENT_ID_PATTERN = @"^\s*(?<id>\d{4}-\d{4}-\d{4}|\d{12})(?:\s*(?:\s|,\s*|\sor\s+)(?<id>\d{4}-\d{4}-\d{4}|\d{12}))*\s*$";
 
-        private const string ID_BLOKS_SEPARATOR = "-";
+        private const string ID_BLOCKS_SEPARATOR = "-";
         private const int DOCUMENT_ID_FOR_TRANSFORMATION_LENGTH = 12;
 
         private const string SPACE_SEPARATOR = " ";
@@ -98,7 +98,7 @@ namespace ZentaNor.Client.Common.Models
             {
                 if (i != 0)
                 {
-                    result.Append(ID_BLOKS_SEPARATOR);
+                    result.Append(ID_BLOCKS_SEPARATOR);
                 }
                 result.Append(id.Substring(i * 4, 4));
             }

@@ -76,7 +76,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
 
     private const string ID_GROUP = "id";
     private const string DOCUMENT_ID_PATTERN = @"^\s*(?<id>\d{4}-\d{4}-\d{4}|\d{12})(?:\s*(?:\s|,\s*|\sor\s+)(?<id>\d{4}-\d{4}-\d{4}|\d{12}))*\s*$";
-    private const string ID_BLOKS_SEPARATOR = "-";
+    private const string ID_BLOCKS_SEPARATOR = "-";
     private const int DOCUMENT_ID_FOR_TRANSFORMATION_LENGTH = 12;
 
     private static readonly Regex idPattern = new (DOCUMENT_ID_PATTERN,
@@ -157,7 +157,7 @@ namespace ZentaNor.Client.Common.Contracts.Models
       {
         if (i != 0)
         {
-          transformedId.Append(ID_BLOKS_SEPARATOR);
+          transformedId.Append(ID_BLOCKS_SEPARATOR);
         }
 
         transformedId.Append(id.Substring(i*4, 4));

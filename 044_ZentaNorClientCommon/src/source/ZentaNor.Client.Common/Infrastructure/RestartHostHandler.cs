@@ -17,7 +17,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
     public class RestartHostHandler : ICallHandler, IDisposable
     {
-        private const int MILISECONDS_IN_SECOND = 1000;
+        private const int MILLISECONDS_IN_SECOND = 1000;
         private readonly ManualResetEventSlim locker;
         private readonly IHostProcessSettings hostProcessSettings;
 
@@ -52,13 +52,13 @@ namespace ZentaNor.Client.Common.Infrastructure
                         string clientFullFilePath = GetClientFullFilePath();
                         if (IsEchoingClientAlreadyLaunched())
                         {
-                            Thread.Sleep(WaitForServiceRunDelay * MILISECONDS_IN_SECOND);
+                            Thread.Sleep(WaitForServiceRunDelay * MILLISECONDS_IN_SECOND);
                         }
                         else
                         {
                             System.Diagnostics.Process.Start(
                                 new System.Diagnostics.ProcessStartInfo(clientFullFilePath) {UseShellExecute = false})
-                                     .WaitForInputIdle(WaitForServiceRunDelay * MILISECONDS_IN_SECOND);
+                                     .WaitForInputIdle(WaitForServiceRunDelay * MILLISECONDS_IN_SECOND);
                         }
                     }
                 }

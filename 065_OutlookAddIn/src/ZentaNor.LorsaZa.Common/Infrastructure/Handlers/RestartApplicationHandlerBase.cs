@@ -15,7 +15,7 @@ namespace ZentaNor.LorsaZa.Common.Infrastructure.Handlers
     /// </summary>
     public abstract class RestartApplicationHandlerBase : ICallHandler
     {
-        private const int MILISECONDS_IN_SECOND = 1000;
+        private const int MILLISECONDS_IN_SECOND = 1000;
         private static readonly MethodInfo callOnAsyncMethod = typeof(RestartApplicationHandlerBase).GetMethod(nameof(CallOnAsync), BindingFlags.NonPublic | BindingFlags.Instance);
         private readonly object restartLocker = new object();
 
@@ -101,7 +101,7 @@ namespace ZentaNor.LorsaZa.Common.Infrastructure.Handlers
             {
                 if (IsApplicationLaunched())
                 {
-                    Thread.Sleep(WaitForServiceRunDelay * MILISECONDS_IN_SECOND);
+                    Thread.Sleep(WaitForServiceRunDelay * MILLISECONDS_IN_SECOND);
                 }
                 else
                 {
@@ -112,7 +112,7 @@ namespace ZentaNor.LorsaZa.Common.Infrastructure.Handlers
                     }
 
                     Process.Start(new ProcessStartInfo(applicationPath) { UseShellExecute = false })
-                           .WaitForInputIdle(WaitForServiceRunDelay * MILISECONDS_IN_SECOND);
+                           .WaitForInputIdle(WaitForServiceRunDelay * MILLISECONDS_IN_SECOND);
                 }
             }
         }
