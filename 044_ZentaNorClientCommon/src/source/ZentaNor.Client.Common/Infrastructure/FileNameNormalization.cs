@@ -281,22 +281,19 @@ namespace ZentaNor.Client.Common.Infrastructure
             var creationTime = DateTime.Now.ToString(DATETIME_FORMAT);
             creationTime = Normalize(creationTime, INVALID_SYMBOL_SUBSTITUTE);
 
-            var result = string.Format(UNSAVED_FILE_NAME_FORMAT,
+            return string.Format(UNSAVED_FILE_NAME_FORMAT,
                                        originalName,
                                        creationTime,
                                        string.IsNullOrEmpty(extension)
                                         ? string.Empty
                                        : extension);
-
-            return result;
         }
 
         public static string BuildFileName(string fileName, string extension, int index)
         {
-            var result = fileName +
+            return fileName +
                    (index > ZERO_VALUE ? string.Format(INDEX_PART, index) : string.Empty) +
                     extension;
-            return result;
         }
 
         public static string GetFullPath(string filePath)
