@@ -85,7 +85,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         #region Protected methods
 
-        protected virtual void OnCompete(TRequest request, TResult result)
+        protected virtual void OnComplete(TRequest request, TResult result)
         {
             foreach (var observer in observers)
             {
@@ -112,7 +112,7 @@ namespace ZentaNor.Client.Common.Infrastructure
                 try
                 {
                     var result = DoWork(request);
-                    OnCompete(request, result);
+                    OnComplete(request, result);
                 }
                 catch (Exception e)
                 {

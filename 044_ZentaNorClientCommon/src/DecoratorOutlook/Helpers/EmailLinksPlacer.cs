@@ -9,7 +9,7 @@ namespace ZentaNor.Client.Common.Helpers
 {
     public partial class EmailLinksPlacer : IEmailLinksPlacer
     {
-        private void InserLinkToHtmlBody(MailItem mailItem, dynamic selection, dynamic document, string link, List<object> objectsToDispose)
+        private void InsertLinkToHtmlBody(MailItem mailItem, dynamic selection, dynamic document, string link, List<object> objectsToDispose)
         {
             var paragraphStartTagPattern = "<p\\s?([^>]*)>";
             var spanTagPattern = "<span\\s?([^>]*)>";

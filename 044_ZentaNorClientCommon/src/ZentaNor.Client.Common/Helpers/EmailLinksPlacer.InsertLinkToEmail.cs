@@ -22,7 +22,7 @@ namespace ZentaNor.Client.Common.Helpers
                     var document = selection.Document();
                     comObjects.Add(document);
 
-                    InserLinkToHtmlBody(mailItem, selection, document, link, comObjects);
+                    InsertLinkToHtmlBody(mailItem, selection, document, link, comObjects);
                     return;
                 }
 

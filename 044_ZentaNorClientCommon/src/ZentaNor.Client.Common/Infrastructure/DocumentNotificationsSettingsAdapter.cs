@@ -133,11 +133,11 @@ namespace ZentaNor.Client.Common.Infrastructure
                     var notificationsRegistryKey = registryAdapter.GetValueNames(registryHive, AppRegistryPath, false);
                     var uploadingNotificationModeRegistryKeys = this.uploadNotificationModesMapping[(int)existingUploadingNotificationModeSetting];
 
-                    foreach (var notificatioRegistryKey in this.uploadNotificationModesMapping.SelectMany(i => i.Value).Distinct())
+                    foreach (var notificationRegistryKey in this.uploadNotificationModesMapping.SelectMany(i => i.Value).Distinct())
                     {
-                        if (!notificationsRegistryKey.Any(i => string.Equals(i, notificatioRegistryKey, System.StringComparison.OrdinalIgnoreCase)))
+                        if (!notificationsRegistryKey.Any(i => string.Equals(i, notificationRegistryKey, System.StringComparison.OrdinalIgnoreCase)))
                         {
-                            SetNotificationRegistryValue(registryHive, uploadingNotificationModeRegistryKeys, notificatioRegistryKey);
+                            SetNotificationRegistryValue(registryHive, uploadingNotificationModeRegistryKeys, notificationRegistryKey);
                         }
                     }
                 }

@@ -27,7 +27,7 @@ namespace ZentaNor.Client.Common.Infrastructure
 
         public void SaveRefreshToken(string key, string refreshToken)
         {
-            string protectedData = string.IsNullOrEmpty(refreshToken) ? string.Empty : EncryptData(refreshToken, GetAditionalEntropy());
+            string protectedData = string.IsNullOrEmpty(refreshToken) ? string.Empty : EncryptData(refreshToken, GetAdditionalEntropy());
             lock (sync)
             {
                 var data = LoadData();
@@ -44,7 +44,7 @@ namespace ZentaNor.Client.Common.Infrastructure
                 var data = LoadData();
                 protectedData = data.GetItemValue(key);
             }
-            return protectedData.NullCheck(x => DecryptData(x, GetAditionalEntropy()), null);
+            return protectedData.NullCheck(x => DecryptData(x, GetAdditionalEntropy()), null);
         }
 
         private void SaveData(ProtectedStorageData data)
@@ -103,7 +103,7 @@ namespace ZentaNor.Client.Common.Infrastructure
             return Convert.ToBase64String(protectedBytes);
         }
 
-        private byte[] GetAditionalEntropy()
+        private byte[] GetAdditionalEntropy()
         {
             var entropy = GetBytesFromString(GetSessionKey()).Concat(GetSha1HashData(FILE_NAME));
             return entropy.ToArray();

@@ -16,7 +16,7 @@ namespace ZentaNor.Client.Common.Helpers
 {
     public partial class EmailLinksPlacer : IEmailLinksPlacer
     {
-        private string GenerateLinkBlock(string hostName, List<DocumentLinkInfo> documentLinksInfo, OlBodyFormat formatToGernerateLink, string fontFamily, int fontSize, bool addNdBranding, string text, bool allowDownloadForSecuredLinks, DateTime? expirationDate, out bool allDocumentsWereIncluded)
+        private string GenerateLinkBlock(string hostName, List<DocumentLinkInfo> documentLinksInfo, OlBodyFormat formatToGenerateLink, string fontFamily, int fontSize, bool addNdBranding, string text, bool allowDownloadForSecuredLinks, DateTime? expirationDate, out bool allDocumentsWereIncluded)
         {
             allDocumentsWereIncluded = true;
             if (documentLinksInfo.Any() == false)
@@ -39,7 +39,7 @@ namespace ZentaNor.Client.Common.Helpers
             documentLinksInfo.Where(x => x.IsSecuredLink == false).ToList().ForEach(documentLink => { documentLink.Link = this.IsContainerExtension(documentLink.Extension) ? (string.Equals(documentLink.Extension, "ndcab") ? DocumentLinkHelper.GetCabinetLink(documentLink.Id, hostName) :
                                                                                                                                                                                             DocumentLinkHelper.GetContainerLink(documentLink.Id, hostName)) : DocumentLinkHelper.GetFilterLink(documentLink.Identifier, hostName); });
 
-            if (formatToGernerateLink == OlBodyFormat.olFormatHTML)
+            if (formatToGenerateLink == OlBodyFormat.olFormatHTML)
             {
                 return GenerateHtmlLinks(hostName, groupLink, documentLinksInfo, fontFamily, fontSize, addNdBranding, text, allowDownloadForSecuredLinks, expirationDate);
             }
