@@ -18,7 +18,7 @@ namespace ZentaNor.DocumentImport.Validators
         {
             var validationErrors = new List<ValidationError>();
 
-            if (!this.EqualsToMiliseconds(documentModel.Attributes.Created, entity.FileProperties.CreationTimeUtc))
+            if (!this.EqualsToMilliseconds(documentModel.Attributes.Created, entity.FileProperties.CreationTimeUtc))
             {
                 validationErrors.Add(
                     new ValidationError("Created", entity.FileProperties.CreationTimeUtc, documentModel.Attributes.Created,
@@ -27,7 +27,7 @@ namespace ZentaNor.DocumentImport.Validators
 
             var entityTime = entity.EmailProperties?.SentDate ?? entity.FileProperties.LastWriteTimeUtc;
 
-            if (!this.EqualsToMiliseconds(documentModel.Attributes.Modified, entityTime))
+            if (!this.EqualsToMilliseconds(documentModel.Attributes.Modified, entityTime))
             {
                 validationErrors.Add(
                     new ValidationError("Modified", entityTime, documentModel.Attributes.Modified, ValidationErrorType.InvalidDates));
@@ -42,7 +42,7 @@ namespace ZentaNor.DocumentImport.Validators
         /// <param name="first">First date</param>
         /// <param name="second">Second date</param>
         /// <returns>Flag which indicates whether dates are equal by milliseconds</returns>
-        private bool EqualsToMiliseconds(DateTime first, DateTime second)
+        private bool EqualsToMilliseconds(DateTime first, DateTime second)
         {
             if (!first.Kind.Equals(second.Kind))
             {
