@@ -55,7 +55,7 @@ namespace ZentaNor.DocumentImport.Contracts.Interfaces
 
         void CancelRetries(string userId, IEnumerable<Guid> ids);
         
-        void CancelAllReties();
+        void CancelAllRetries();
 
         string GenerateImportSessionReports(string userId, bool markReportAsFinal);
 

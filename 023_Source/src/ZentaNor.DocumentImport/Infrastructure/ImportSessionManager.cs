@@ -375,7 +375,7 @@ namespace ZentaNor.DocumentImport.Infrastructure
             }
         }
 
-        public void CancelAllReties()
+        public void CancelAllRetries()
         {
             this.retriesCancellationSource.Cancel();
             this.retriesCancellationSource = new CancellationTokenSource();

@@ -301,7 +301,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
                 group.SetRetryingState(false);
             }
 
-            importSessionManager.CancelAllReties();
+            importSessionManager.CancelAllRetries();
         }
 
         private void OnDocumentImportStatusMessage(DocumentImportStatusMessage message)
