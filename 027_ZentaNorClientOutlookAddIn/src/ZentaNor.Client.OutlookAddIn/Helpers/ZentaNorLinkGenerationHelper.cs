@@ -68,7 +68,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
                                                             "</tr>" +
                                                        "</table>";
 
-        public static string GenerateLinkBlock(string hostName, IEnumerable<Tuple<string, string>> documentIDs, OlBodyFormat formatToGernerateLink, out bool allDocumentsWereIncluded, string fontFamily, int fontSize)
+        public static string GenerateLinkBlock(string hostName, IEnumerable<Tuple<string, string>> documentIDs, OlBodyFormat formatToGenerateLink, out bool allDocumentsWereIncluded, string fontFamily, int fontSize)
         {
             allDocumentsWereIncluded = true; 
             if (!documentIDs.Any())
@@ -88,7 +88,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
                                                                                                                           Link = GetDocumentLink(hostName, idWithName.Item1)
                                                                                                                       });
 
-            return formatToGernerateLink == OlBodyFormat.olFormatHTML ? 
+            return formatToGenerateLink == OlBodyFormat.olFormatHTML ? 
                 GenerateHTMLLinks(groupLink, documentLinks, fontFamily, fontSize) 
                 : GeneratePlainTextLinks(groupLink, documentLinks);
         }

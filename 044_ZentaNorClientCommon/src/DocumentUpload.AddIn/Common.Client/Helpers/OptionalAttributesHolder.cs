@@ -135,7 +135,7 @@ namespace ZentaNor.Client.Common.Helpers
             OptionalAttributes.Email_Attachments
         };
 
-        public static List<OptionalAttributes> ZentaNorAdapterLockDocumentInformaiton => new List<OptionalAttributes>
+        public static List<OptionalAttributes> ZentaNorAdapterLockDocumentInformation => new List<OptionalAttributes>
         {
             OptionalAttributes.Email_Counterparty_Addresses
         };
@@ -245,7 +245,7 @@ namespace ZentaNor.Client.Common.Helpers
             OptionalAttributes.Email_Attachments
         };
 
-        public static List<OptionalAttributes> DocumentVersionNotificationViewModelResponceEmail => new List<OptionalAttributes>
+        public static List<OptionalAttributes> DocumentVersionNotificationViewModelResponseEmail => new List<OptionalAttributes>
         {
             OptionalAttributes.Profile,
             OptionalAttributes.Is_Folder,

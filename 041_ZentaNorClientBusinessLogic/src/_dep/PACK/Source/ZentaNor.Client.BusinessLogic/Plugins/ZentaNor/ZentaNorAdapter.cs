@@ -242,10 +242,10 @@ namespace ZentaNor.Client.BusinessLogic
         public OperationResult<LockInfoModel> GetDocumentLockStatus(string documentId)
         {
             cacheManager.InvalidateCacheDataForMethod<OperationResult<DocumentModel>>(
-                () => restApiFacade.V2.Document.Info(documentId, OptionalAttributesHolder.ZentaNorAdapterLockDocumentInformaiton,
+                () => restApiFacade.V2.Document.Info(documentId, OptionalAttributesHolder.ZentaNorAdapterLockDocumentInformation,
                                                      default(System.Threading.CancellationToken)));
 
-            var apiResult = restApiFacade.V2.Document.Info(documentId, OptionalAttributesHolder.ZentaNorAdapterLockDocumentInformaiton);
+            var apiResult = restApiFacade.V2.Document.Info(documentId, OptionalAttributesHolder.ZentaNorAdapterLockDocumentInformation);
             return new OperationResult<LockInfoModel>(apiResult, apiResult.Result?.LockDocument);
         }
 
