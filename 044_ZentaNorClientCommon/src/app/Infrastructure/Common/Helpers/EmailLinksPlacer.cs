@@ -24,7 +24,7 @@ namespace ZentaNor.Client.Common.Helpers
                 {
                     int index = mailItem.HTMLBody.IndexOf(HtmlBodyStartCharacters) + HtmlBodyStartCharacters.Length;
                     mailItem.HTMLBody = mailItem.HTMLBody.Insert(index, link);
-                    selection.Move(6, 1);
+                    selection.Move(WdStory, 1);
                 }
                 else if (selection != null)
                 {

@@ -213,9 +213,9 @@ namespace ZentaNor.Client.Common.Helpers
             if (linkItemName.Length <= MaxWordLetters)
                 return System.Net.WebUtility.HtmlEncode(linkItemName);
 
-            string[] words = linkItemName.Split(' ');
+            string[] words = linkItemName.Split(SpaceSymbol);
             return String.Join(
-                ' '.ToString(),
+                SpaceSymbol.ToString(),
                 words.Select(word => String.Join(EmptyHtmlLine, SplitLongWord(word).Select(System.Net.WebUtility.HtmlEncode))));
         }
 
