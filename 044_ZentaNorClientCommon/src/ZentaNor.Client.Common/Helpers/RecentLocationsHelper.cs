@@ -31,7 +31,7 @@ namespace ZentaNor.Client.Common.Helpers
                             var workspaceInfo = createWorkspaceAction(cabinetInfo.Id, attr1Value, attr2Value).ToResult();
                             if (workspaceInfo != null)
                             {
-                                var path = locationPath + PathSeparator + ((FileNameInfo)workspaceInfo).Name;
+                                var path = locationPath + PathSeparator + workspaceInfo.Name;
                                 recentLocationStorageInfo = new RecentLocationStorageInfo(workspaceInfo) { Path = path };
                             }
                         }
