@@ -16,7 +16,7 @@ namespace ZentaNor.Client.Common.Helpers
 {
     public partial class EmailLinksPlacer : IEmailLinksPlacer
     {
-        private string GenerateLinkBlock(string hostName, List<DocumentLinkInfo> documentLinksInfo, OlBodyFormat formatToGernerateLink, string fontFamily, int fontSize, bool addNdBranding, string text, bool allowDownloadForSecuredLinks, DateTime? expirationDate, out bool allDocumentsWereIncluded)
+        private string GenerateLinkBlock(string hostName, List<DocumentLinkInfo> documentLinksInfo, OlBodyFormat formatToGenerateLink, string fontFamily, int fontSize, bool addNdBranding, string text, bool allowDownloadForSecuredLinks, DateTime? expirationDate, out bool allDocumentsWereIncluded)
         {
             allDocumentsWereIncluded = true;
             if (documentLinksInfo.Any() == false)
@@ -39,7 +39,7 @@ namespace ZentaNor.Client.Common.Helpers
             documentLinksInfo.Where(x => x.IsSecuredLink == false).ToList().ForEach(documentLink => { documentLink.Link = this.IsContainerExtension(documentLink.Extension) ? (string.Equals(documentLink.Extension, "ndcab") ? DocumentLinkHelper.GetCabinetLink(documentLink.Id, hostName) :
                                                                                                                                                                                             DocumentLinkHelper.GetContainerLink(documentLink.Id, hostName)) : DocumentLinkHelper.GetFilterLink(documentLink.Identifier, hostName); });
 
-            if (formatToGernerateLink == OlBodyFormat.olFormatHTML)
+            if (formatToGenerateLink == OlBodyFormat.olFormatHTML)
             {
                 return GenerateHtmlLinks(hostName, groupLink, documentLinksInfo, fontFamily, fontSize, addNdBranding, text, allowDownloadForSecuredLinks, expirationDate);
             }
@@ -56,7 +56,7 @@ namespace ZentaNor.Client.Common.Helpers
             int symbolsPerSeparator = "%20".Length;
             int symbolsPerAnotherIdsTemplate = "https://{0}/neWeb2/searchRes.aspx?newSearch=E&filter=%3D999%28{1}%29".Length - symbolsPerDistinction;
             allDocumentsWereIncluded = true;
-            int anotherIDsMaxCount = (MaxUrlLenght - symbolsPerAnotherIdsTemplate) / (symbolsPerId + symbolsPerSeparator);
+            int anotherIDsMaxCount = (MaxUrlLength - symbolsPerAnotherIdsTemplate) / (symbolsPerId + symbolsPerSeparator);
             if (documentIDs.Count() < anotherIDsMaxCount)
             {
                 return documentIDs;
@@ -115,7 +115,7 @@ namespace ZentaNor.Client.Common.Helpers
                     GenerateFileNameString(documentLinkInfo, true),
                     documentLinkInfo.Link,
                     documentLinkInfo.Version.HasValue ? string.Format(VersionParameter, documentLinkInfo.Version.Value) : string.Empty,
-                    documentLinkInfo.Version.HasValue ? string.Empty : string.Format(this.goToLinkPartFromat, documentLinkInfo.Link));
+                    documentLinkInfo.Version.HasValue ? string.Empty : string.Format(this.goToLinkPartFormat, documentLinkInfo.Link));
             }
             else
             {
@@ -150,8 +150,7 @@ namespace ZentaNor.Client.Common.Helpers
             {
                 rows.Add(string.Format(this.downloadAllRowFormat, curLink));
             }
-            string securedLinksHtml = string.Join(emptyLineHtml, rows);
-            return securedLinksHtml;
+            return string.Join(emptyLineHtml, rows);
         }
 
         private string GenerateContainerNameString(DocumentLinkInfo documentLinkInfo)
@@ -214,9 +213,9 @@ namespace ZentaNor.Client.Common.Helpers
             if (linkItemName.Length <= MaxWordLetters)
                 return System.Net.WebUtility.HtmlEncode(linkItemName);
 
-            string[] words = linkItemName.Split(' ');
+            string[] words = linkItemName.Split(SpaceSymbol);
             return String.Join(
-                ' '.ToString(),
+                SpaceSymbol.ToString(),
                 words.Select(word => String.Join(EmptyHtmlLine, SplitLongWord(word).Select(System.Net.WebUtility.HtmlEncode))));
         }
 
@@ -340,7 +339,7 @@ namespace ZentaNor.Client.Common.Helpers
             return string.Format(
                 this.singleDocumentSecuredLinkRowFormatPlain,
                 GenerateFileNameString(documentLinkInfo, false),
-                allowDownloadForSecuredLinks ? string.Format(this.singleDocumentSecuredLinkDownloadLinkPartFromatPlain, documentLinkInfo.DownloadLink) : string.Empty,
+                allowDownloadForSecuredLinks ? string.Format(this.singleDocumentSecuredLinkDownloadLinkPartFormatPlain, documentLinkInfo.DownloadLink) : string.Empty,
                 allowDownloadForSecuredLinks ? documentLinkInfo.DownloadLink : documentLinkInfo.Link);
         }
 
@@ -379,7 +378,7 @@ namespace ZentaNor.Client.Common.Helpers
 
         private void InitializeLinkTemplates()
         {
-            if (this.areLinkTemplatesInitialize == false)
+            if (this.areLinkTemplatesInitialized == false)
             {
                 this.downloadAllFormatPlain = Resources.DownloadAllLinkPlainText + " - {0}";
 
@@ -387,7 +386,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.goToLinkPartFormatPlain = " " + Environment.NewLine + " " + Resources.GoToLinkText + " - {0}&NB=N";
 
-                this.singleDocumentSecuredLinkDownloadLinkPartFromatPlain = " " + Environment.NewLine + " " + Resources.DownloadLinkText + " - {0}&download=Y";
+                this.singleDocumentSecuredLinkDownloadLinkPartFormatPlain = " " + Environment.NewLine + " " + Resources.DownloadLinkText + " - {0}&download=Y";
 
                 this.singleDocumentSecuredLinkRowFormatPlain = "{0}:{1} " + Environment.NewLine + " " + Resources.ViewLinkText + " - {2}";
 
@@ -403,7 +402,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.securedLinkRowFormat = "<table style=\"border: solid 1px #DCDDDE; background-color: #F6F8F6;width:150mm;table-layout: fixed;\"><tr><td style=\"font-family: Arial, sans-serif; font-size: 14px; padding: 5px; word-wrap: break-word;\">{0}</td><td style=\"width: 10%\"></td>{1}<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: 40px;\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{2}\">" + Resources.ViewLinkText + "</a></td></tr></table>";
 
-                this.goToLinkPartFromat = "<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: " + Resources.GotoSectionWidth + ";\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{0}&NB=N\">" + Resources.GoToLinkText + "</a></td>";
+                this.goToLinkPartFormat = "<td style=\"width: 5%\"/><td style=\"font-size: 14px; text-align: right; padding: 5px; width: " + Resources.GotoSectionWidth + ";\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif; color: #185A8F;\" href=\"{0}&NB=N\">" + Resources.GoToLinkText + "</a></td>";
 
                 this.singleContainerRowFormat = "<table class=MsoNormalTable border=0 cellpadding=0 style='width:150mm'>{0}<tr><td width=\"5%\" style='width:5.0%;padding:.75pt .75pt .75pt .75pt'></td><td style='padding:.75pt .75pt .75pt .75pt'><table style=\"border: solid 1px #DCDDDE; background-color: #F6F8F6;width:150mm;table-layout: fixed;\"><tr><td style=\"font-family: Arial, sans-serif; font-size: 14px; padding: 5px; word-wrap: break-word;\">{1}</td><td style=\"width: 10%\"></td><td style=\"font-size: 14px; text-align: right; padding: 5px; width: 40px;\"><a style=\"text-decoration: none; font-family: Verdana, Arial, sans-serif;color: #185A8F;\" href=\"{2}\">" + Resources.OpenLinkText + "</a></td></tr></table></td></tr></table>";
 
@@ -415,7 +414,7 @@ namespace ZentaNor.Client.Common.Helpers
 
                 this.textParagraphFormat = "<p style='margin:0in;'><span style='font-family:{0};font-size:{1}pt'><o:p><pre style='font-family:{0};font-size:{1}pt'>{2}</pre></o:p></span></p>";
 
-                this.areLinkTemplatesInitialize = true;
+                this.areLinkTemplatesInitialized = true;
             }
         }
     }
