@@ -260,9 +260,7 @@ namespace ZentaNor.Client.Extensibility
         public bool RemoveValue(string key)
         {
             object value;
-            bool success = localStorage.TryRemove(key, out value);
-
-            return success;
+            return localStorage.TryRemove(key, out value);
         }
         #endregion
 

@@ -216,14 +216,12 @@ namespace ZentaNor.NdClickClient.Api
 
 		public async Task<object> CheckInDocument(string documentId)
 		{
-			var apiResult = await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.Checkin(documentId, ndClickFunctionality.GetStoredNdClickUserId()));
-			return apiResult;
+			return await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.Checkin(documentId, ndClickFunctionality.GetStoredNdClickUserId()));
 		}
 
 		public async Task<OperationResult<NdDocumentStat>> Checkout(string id, bool addToRecent, int? version = null, string comment = null)
 		{
-			var apiResult = await restApiWrapper.MakeRequestSafe(() => restApiFacade.V1.Document.Checkout(id, addToRecent, version, ndClickFunctionality.GetStoredNdClickUserId()));
-			return apiResult;
+			return await restApiWrapper.MakeRequestSafe(() => restApiFacade.V1.Document.Checkout(id, addToRecent, version, ndClickFunctionality.GetStoredNdClickUserId()));
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace ZentaNor.NdClickServer.Modules
             // Needed for .MSG
             "application/json",
 
-            // ND-13741 In this case Nancy has some conver issue.
+            // In this case Nancy has some conver issue.
             "application/xml"
         };
 

@@ -19,8 +19,7 @@ namespace ZentaNor.NdClickServer.Modules
         private string List(dynamic args)
         {
             Logger.Debug("Document List call was received");
-            string ret = documentService.List();
-            return ret;
+            return documentService.List();
         }
 
         private async Task<dynamic> PrintFile(dynamic args)
@@ -35,8 +34,7 @@ namespace ZentaNor.NdClickServer.Modules
             int ver = int.Parse(Request.Form.ver);
             int copies = int.Parse(Request.Form.copies);
             string batch = (string) Request.Form.batch;
-            dynamic ret = documentService.Print(doc, num, ver, copies, batch);
-            return ret;
+            return documentService.Print(doc, num, ver, copies, batch);
         }
 
         private async Task<dynamic> Download(dynamic args)
