@@ -84,9 +84,9 @@ namespace ZentaNor.NdClickServer
                                                                                 };
                                                                      }
 
-                                                                     var url1 = new Url(apiHost);
-                                                                     ctx.Items["Api-Host"] = url1.HostName;
-                                                                     ctx.Items["Api-Host-Schema"] = url1.IsSecure ? Schema.https : Schema.http;
+                                                                     var apiHostUrl = new Url(apiHost);
+                                                                     ctx.Items["Api-Host"] = apiHostUrl.HostName;
+                                                                     ctx.Items["Api-Host-Schema"] = apiHostUrl.IsSecure ? Schema.https : Schema.http;
                                                                      ctx.Items["Access-Token"] = token;
                                                                  }
                                                                  else

@@ -119,12 +119,12 @@ namespace ZentaNor.NdClickServer.Modules
                 throw new OfflineModeException();
 
             string envelopeId = (string)Request.Form["doc"];
-            int num = (int)(int.Parse((string)Request.Form["num"]));
-            string text = (string)Request.Form["ver"];
-            int num2 = (int.Parse(Request.Form["openMode"]) == 1) ? 1 : 0;
-            if (num != 1)
+            int documentNumber = int.Parse((string)Request.Form["num"]);
+            string version = (string)Request.Form["ver"];
+            int actionMode = (int.Parse(Request.Form["openMode"]) == 1) ? 1 : 0;
+            if (documentNumber != 1)
             {
-                envelopeId += "|" + num.ToString();
+                envelopeId += "|" + documentNumber.ToString();
             }
             try
             {
@@ -144,15 +144,15 @@ namespace ZentaNor.NdClickServer.Modules
             }
             try
             {
-                this.Logger.Debug(string.Format("renviDex Open: envelopeId - {0}, action - {1}, version - {2},", envelopeId, num2, text));
+                this.Logger.Debug(string.Format("renviDex Open: envelopeId - {0}, action - {1}, version - {2},", envelopeId, actionMode, version));
 
-                if (text != "0")
+                if (version != "0")
                 {
-                    this.fileManager.OpenWithRenviDex(envelopeId, num2, text);
+                    this.fileManager.OpenWithRenviDex(envelopeId, actionMode, version);
                 }
                 else
                 {
-                    this.fileManager.OpenWithRenviDex(envelopeId, num2, null);
+                    this.fileManager.OpenWithRenviDex(envelopeId, actionMode, null);
                 }
                 return new OperationResult2<bool>(true);
             }

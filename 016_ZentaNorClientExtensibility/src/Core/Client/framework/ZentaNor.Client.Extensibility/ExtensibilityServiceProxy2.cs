@@ -494,12 +494,12 @@ namespace ZentaNor.Client.Extensibility
                             return;
                         }
 
-                        var result1 = this.documentsAdapter.SetDocumentProfile(documentInfoResult.Result.Id, attributesToUpdate, allowClosedAttributes: filingToClosedIsAllowed);
+                        var setProfileResult = this.documentsAdapter.SetDocumentProfile(documentInfoResult.Result.Id, attributesToUpdate, allowClosedAttributes: filingToClosedIsAllowed);
                         this.RaiseEditProfileResult(
                             raiseEvent,
-                            result1.IsSuccessful ? ExtensibilityResult.Success : ExtensibilityResult.APIError,
+                            setProfileResult.IsSuccessful ? ExtensibilityResult.Success : ExtensibilityResult.APIError,
                             docId,
-                            result1.IsSuccessful ? ProfileAttributeDataHelper.GetUpdatedDocumentProfile(this.documentsAdapter, docId, attributesToUpdate) : null);
+                            setProfileResult.IsSuccessful ? ProfileAttributeDataHelper.GetUpdatedDocumentProfile(this.documentsAdapter, docId, attributesToUpdate) : null);
                     }
                 },
                 ex =>
@@ -534,7 +534,7 @@ namespace ZentaNor.Client.Extensibility
                     }
 
                     var resultsCollection = new ImportDocumentsResultCollection();
-                    var operationResult1 = ExtensibilityResult.Success;
+                    var importResult = ExtensibilityResult.Success;
 
                     void DocumentImportCallBack(object sender, IDocumentImportedEventArg arg)
                     {
@@ -556,7 +556,7 @@ namespace ZentaNor.Client.Extensibility
                                 new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                 resultsCollection,
                                 raiseEvent);
-                            operationResult1 = ExtensibilityResult.APIError;
+                            importResult = ExtensibilityResult.APIError;
                             continue;
                         }
 
@@ -574,7 +574,7 @@ namespace ZentaNor.Client.Extensibility
                                         new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.NotFoundError, null, importRequest)),
                                         resultsCollection,
                                         raiseEvent);
-                                    operationResult1 = ExtensibilityResult.APIError;
+                                    importResult = ExtensibilityResult.APIError;
                                     continue;
                                 }
 
@@ -588,7 +588,7 @@ namespace ZentaNor.Client.Extensibility
                                     new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                     resultsCollection,
                                     raiseEvent);
-                                operationResult1 = ExtensibilityResult.APIError;
+                                importResult = ExtensibilityResult.APIError;
                                 continue;
                             }
 
@@ -605,7 +605,7 @@ namespace ZentaNor.Client.Extensibility
                                     new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                     resultsCollection,
                                     raiseEvent);
-                                operationResult1 = ExtensibilityResult.APIError;
+                                importResult = ExtensibilityResult.APIError;
                                 continue;
                             }
 
@@ -626,7 +626,7 @@ namespace ZentaNor.Client.Extensibility
                                             new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo), null, importRequest)),
                                             resultsCollection,
                                             raiseEvent);
-                                        operationResult1 = ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo);
+                                        importResult = ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo);
                                         continue;
                                     }
                                 }
@@ -651,7 +651,7 @@ namespace ZentaNor.Client.Extensibility
                                             new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo), null, importRequest)),
                                             resultsCollection,
                                             raiseEvent);
-                                        operationResult1 = ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo);
+                                        importResult = ExtensibilityResult.DlpError.GetSupportedResult(this.SupportedFeaturesInfo);
                                         continue;
                                     }
                                 }
@@ -665,7 +665,7 @@ namespace ZentaNor.Client.Extensibility
                                     new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                     resultsCollection,
                                     raiseEvent);
-                                operationResult1 = ExtensibilityResult.APIError;
+                                importResult = ExtensibilityResult.APIError;
                                 continue;
                             }
 
@@ -680,11 +680,11 @@ namespace ZentaNor.Client.Extensibility
                                 new DocumentImportedEventArg(new ImportDocumentResult(ExtensibilityResult.APIError, null, importRequest)),
                                 resultsCollection,
                                 raiseEvent);
-                            operationResult1 = ExtensibilityResult.APIError;
+                            importResult = ExtensibilityResult.APIError;
                         }
                     }
 
-                    this.RaiseDocumentsImportFinishedEvent(new DocumentsImportFinishedEventArg(operationResult1, resultsCollection), raiseEvent);
+                    this.RaiseDocumentsImportFinishedEvent(new DocumentsImportFinishedEventArg(importResult, resultsCollection), raiseEvent);
                 },
                 e =>
                 {

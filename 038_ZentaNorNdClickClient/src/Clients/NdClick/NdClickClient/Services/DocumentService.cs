@@ -141,8 +141,8 @@ namespace ZentaNor.NdClickClient.Services
 
             if (ndDocs != null && ndDocs.Any())
             {
-                var doc1 = ndDocs.First();
-                var localDoc = localDocList.GetDocument(doc1.EnvelopeId, doc1.DocumentNum, doc1.Version, doc1.AttachmentId);
+                var firstNdDoc = ndDocs.First();
+                var localDoc = localDocList.GetDocument(firstNdDoc.EnvelopeId, firstNdDoc.DocumentNum, firstNdDoc.Version, firstNdDoc.AttachmentId);
                 if (localDoc != null)
                 {
                     cabinetSettings = apiClient.Cabinet.Settings(localDoc.CabinetId).Result;
