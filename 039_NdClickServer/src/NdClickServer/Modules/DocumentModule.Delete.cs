@@ -29,7 +29,7 @@ namespace ZentaNor.NdClickServer.Modules
 			return documentService.Delete(id, args.num, args.ver, args.attachmentId, args);
 		}
 
-		private string ReadRequestBudyAsString(Stream stream, System.Text.Encoding encoding = null)
+		private string ReadRequestBodyAsString(Stream stream, System.Text.Encoding encoding = null)
 		{
 			if (stream.CanSeek)
 			{

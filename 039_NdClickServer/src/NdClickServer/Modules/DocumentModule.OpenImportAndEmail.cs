@@ -40,7 +40,7 @@ namespace ZentaNor.NdClickServer.Modules {
                 throw new OfflineModeException();
             }
 
-            var body = ReadRequestBudyAsString(RequestStream.FromStream(Request.Body));
+            var body = ReadRequestBodyAsString(RequestStream.FromStream(Request.Body));
             return documentService.Email(body);
         }
 

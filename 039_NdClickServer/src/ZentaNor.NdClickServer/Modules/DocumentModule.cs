@@ -33,7 +33,7 @@ namespace ZentaNor.NdClickServer.Modules
         private dynamic ForgetPaths(dynamic args)
         {
             Logger.Debug("ForgetPaths call was received");
-            string requestBody = ReadRequestBudyAsString(Nancy2::Nancy.IO.RequestStream.FromStream(Request.Body), null);
+            string requestBody = ReadRequestBodyAsString(Nancy2::Nancy.IO.RequestStream.FromStream(Request.Body), null);
             return this.documentService.ForgetPaths(requestBody);
         }
     }
