@@ -61,8 +61,8 @@ namespace ZentaNor.Client.Extensibility
 					do
 					{
 						comparand = handler;
-						SaveResultEventHandler value2 = (SaveResultEventHandler)Delegate.Combine(comparand, value);
-						handler = System.Threading.Interlocked.CompareExchange(ref saveAsResultEventHandler, value2, comparand);
+						SaveResultEventHandler combinedHandler = (SaveResultEventHandler)Delegate.Combine(comparand, value);
+						handler = System.Threading.Interlocked.CompareExchange(ref saveAsResultEventHandler, combinedHandler, comparand);
 					}
 					while ((object)handler != comparand);
 				}
@@ -92,8 +92,8 @@ namespace ZentaNor.Client.Extensibility
 					do
 					{
 						saveResultEventHandler = handler;
-						SaveResultEventHandler value2 = (SaveResultEventHandler)Delegate.Remove(saveResultEventHandler, value);
-						handler = System.Threading.Interlocked.CompareExchange(ref saveAsResultEventHandler, value2, saveResultEventHandler);
+						SaveResultEventHandler remainingHandler = (SaveResultEventHandler)Delegate.Remove(saveResultEventHandler, value);
+						handler = System.Threading.Interlocked.CompareExchange(ref saveAsResultEventHandler, remainingHandler, saveResultEventHandler);
 					}
 					while ((object)handler != saveResultEventHandler);
 				}
@@ -127,8 +127,8 @@ namespace ZentaNor.Client.Extensibility
 					do
 					{
 						comparand = handler;
-						SaveTargetSelectedEventHandler value2 = (SaveTargetSelectedEventHandler)Delegate.Combine(comparand, value);
-						handler = System.Threading.Interlocked.CompareExchange(ref saveTargetSelectedEventHandler, value2, comparand);
+						SaveTargetSelectedEventHandler combinedHandler = (SaveTargetSelectedEventHandler)Delegate.Combine(comparand, value);
+						handler = System.Threading.Interlocked.CompareExchange(ref saveTargetSelectedEventHandler, combinedHandler, comparand);
 					}
 					while ((object)handler != comparand);
 				}
@@ -158,8 +158,8 @@ namespace ZentaNor.Client.Extensibility
 					do
 					{
 						previousHandler = handler;
-						SaveTargetSelectedEventHandler value2 = (SaveTargetSelectedEventHandler)Delegate.Remove(previousHandler, value);
-						handler = System.Threading.Interlocked.CompareExchange(ref saveTargetSelectedEventHandler, value2, previousHandler);
+						SaveTargetSelectedEventHandler remainingHandler = (SaveTargetSelectedEventHandler)Delegate.Remove(previousHandler, value);
+						handler = System.Threading.Interlocked.CompareExchange(ref saveTargetSelectedEventHandler, remainingHandler, previousHandler);
 					}
 					while ((object)handler != previousHandler);
 				}
