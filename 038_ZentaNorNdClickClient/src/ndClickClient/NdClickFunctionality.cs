@@ -190,13 +190,13 @@ namespace ZentaNor.NdClickClient
                 loginResult = false;
                 try
                 {
-                    var t = new Task<bool>(() => loginProvider.TryLogin());
-                    t.Start();
+                    var loginTask = new Task<bool>(() => loginProvider.TryLogin());
+                    loginTask.Start();
 
-                    Waiter.For(() => t.IsCompleted, 60000, "Timeout exceeded.", 250);
-                    if (t.IsCompleted)
+                    Waiter.For(() => loginTask.IsCompleted, 60000, "Timeout exceeded.", 250);
+                    if (loginTask.IsCompleted)
                     {
-                        loginResult = t.Result;
+                        loginResult = loginTask.Result;
                     }
                     else
                     {

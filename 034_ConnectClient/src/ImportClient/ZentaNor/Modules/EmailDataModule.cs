@@ -33,13 +33,13 @@ namespace ZentaNor.Client.IoCModules
                 RegistrationsFactory.InstanceCreatorRegistration<IEmailParser[]>(
                     () =>
                     {
-                        var r = new List<IEmailParser>();
+                        var parsers = new List<IEmailParser>();
                         foreach (var type in parserTypes)
                         {
-                            r.Add((IEmailParser)container.Resolve(type));
+                            parsers.Add((IEmailParser)container.Resolve(type));
                         }
 
-                        return r.ToArray();
+                        return parsers.ToArray();
                     },
                     Lifestyle.Singleton));
 

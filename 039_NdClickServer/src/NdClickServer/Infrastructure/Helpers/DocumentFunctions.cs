@@ -57,7 +57,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Helpers
 
       public LocalDocument CreateNewLocalDocument(LocalDocumentList localDocList, string documentId, int version, DocumentModel info, bool isAttachment)
       {
-         var ld = new LocalDocument
+         var localDocument = new LocalDocument
          {
                Version = version,
                Info = info,
@@ -66,10 +66,10 @@ namespace ZentaNor.NdClickServer.Infrastructure.Helpers
                Echoed = false,
                IsAttachment = isAttachment
          };
-         var myLocation = localDocList.GetFileLocation(ld);
+         var myLocation = localDocList.GetFileLocation(localDocument);
 
-         ld.Location = myLocation;
-         return ld;
+         localDocument.Location = myLocation;
+         return localDocument;
       }
 
       public DocumentModel SetAttachmentInfo(DocumentModel info, string documentId, int documentNum, int version, string attachmentId)
