@@ -92,7 +92,7 @@ public class CacheDataFactory : ICacheDataFactory
             {
                 var callArgumentValue = ((object[])callInfo.MethodArguments)[index];
 
-                if (this.CheckCallArgumentShouldBeIncludedToСacheDataKey(
+                if (this.CheckCallArgumentShouldBeIncludedToCacheDataKey(
                         callArgumentValue?.GetType() ?? arg.ParameterType, methodResultType))
                 {
                     callArgumentsWithPositions.Add(this.methodArgumentConvertor.ConvertToString(
@@ -110,7 +110,7 @@ public class CacheDataFactory : ICacheDataFactory
         return null;
     }
 
-    private bool CheckCallArgumentShouldBeIncludedToСacheDataKey(Type callArgumentType, Type methodReturnType)
+    private bool CheckCallArgumentShouldBeIncludedToCacheDataKey(Type callArgumentType, Type methodReturnType)
     {
         List<Type> typesToIgnore = null;
         if (methodReturnType != null)

@@ -66,7 +66,7 @@ public abstract class BaseCacheDataManager : IDisposable
         this.dataLoadingLocker?.Set();
     }
 
-    protected virtual bool CheckCallArgumentShouldBeIncludedToСacheDataKey(
+    protected virtual bool CheckCallArgumentShouldBeIncludedToCacheDataKey(
         object callArgument
     )
     {

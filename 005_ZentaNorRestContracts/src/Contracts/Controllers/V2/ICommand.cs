@@ -12,6 +12,6 @@ namespace ZentaNor.Rest.Contracts.Controllers.V2
              /// When an insertAfter or insertAt is passed in, 1 separator will be inserted for every insertAfter object. So if there are two
              /// insertAfter objects, 2 seperators will be inserted.
              /// </summary>
-        OperationResult<CommandResponse> PostCommands(CommandRequest сommandRequest);
+        OperationResult<CommandResponse> PostCommands(CommandRequest commandRequest);
     }
 }

@@ -33,13 +33,13 @@ namespace ZentaNor.Rest.V2.Controllers
 
         public string BaseUrlPart => "command";
 
-        public OperationResult<CommandResponse> PostCommands(CommandRequest сommandRequest)
+        public OperationResult<CommandResponse> PostCommands(CommandRequest commandRequest)
         {
             var builder = requestBuilderFactory.Get();
             builder.SetInitialData(this)
                 .SetMethod(HttpMethod.Post);
         
-            builder.AddBodyParameter(new RequestParameter<CommandRequest>(string.Empty, сommandRequest, true));
+            builder.AddBodyParameter(new RequestParameter<CommandRequest>(string.Empty, commandRequest, true));
             builder.SetContentFormatter(contentFormattersFactory.GetSpecific<JsonMultiObjectFormatter>());
         
             return builder.Build<CommandResponse>()
