@@ -15,7 +15,7 @@ namespace ZentaNor.Rest.Infrastructure.ContentFormatters
 
             var serializerSettings = GetSerializerSettings();
 
-            AddPropertyInfoToDictionaty(parameters.First(), out serializableParameter);
+            AddPropertyInfoToDictionary(parameters.First(), out serializableParameter);
 
             return new StringContent(JsonConvert.SerializeObject(serializableParameter.GetValue(parameters.First()), serializerSettings));
         }

@@ -26,7 +26,7 @@ namespace ZentaNor.Rest.Infrastructure.ContentFormatters
             foreach (var parameter in parameters)
             {
                 PropertyInfo valueProperty;
-                AddPropertyInfoToDictionaty(parameter, out valueProperty);
+                AddPropertyInfoToDictionary(parameter, out valueProperty);
                 var value = valueProperty.GetValue(parameter);
                 var token = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
 
@@ -53,7 +53,7 @@ namespace ZentaNor.Rest.Infrastructure.ContentFormatters
         }
 
         /// <summary>Finds the Value property of the parameter's type, keeping it for the next parameters of that type.</summary>
-        protected void AddPropertyInfoToDictionaty(IRequestParameter parameter, out PropertyInfo valueProperty)
+        protected void AddPropertyInfoToDictionary(IRequestParameter parameter, out PropertyInfo valueProperty)
         {
             valueProperty = valueProperties.GetOrAdd(parameter.GetType(), type => type.GetProperty("Value"));
         }

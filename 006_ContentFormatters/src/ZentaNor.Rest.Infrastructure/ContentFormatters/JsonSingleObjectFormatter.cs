@@ -19,7 +19,7 @@ namespace ZentaNor.Rest.Infrastructure.ContentFormatters
 
             foreach (var parameter in parameters)
             {
-                AddPropertyInfoToDictionaty(parameter, out var valueProperty);
+                AddPropertyInfoToDictionary(parameter, out var valueProperty);
                 var value = valueProperty.GetValue(parameter);
                 body[parameter.Name] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
             }
