@@ -27,7 +27,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             ExtendOptionalAttributesWithOmittedParentAttributes(optionalAttributesArgument);
             lock (updateCacheDataLocker)
             {
-                return GetDataDataBlocksFromAttributes(optionalAttributesArgument).All(dataBlock =>
+                return GetDataBlocksFromAttributes(optionalAttributesArgument).All(dataBlock =>
                     CheckDataBlockHasActualData(dataBlock, optionalAttributesArgument, DateTime.Now));
             }
         }
@@ -209,7 +209,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
         }
         private void InvalidateOptionalAttributes(List<OptionalAttributes> optionalAttributes)
         {
-            foreach (var dataBlock in GetDataDataBlocksFromAttributes(optionalAttributes).ToList())
+            foreach (var dataBlock in GetDataBlocksFromAttributes(optionalAttributes).ToList())
             {
                 optionalAttributesCacheExpirationDateInfoes.Remove(dataBlock.Key);
             }
@@ -222,7 +222,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
 
         private void RemoveActualDataBlockArguments(List<OptionalAttributes> optionalAttributesforLoading)
         {
-            var dataBlocksFromAttributes = GetDataDataBlocksFromAttributes(optionalAttributesforLoading);
+            var dataBlocksFromAttributes = GetDataBlocksFromAttributes(optionalAttributesforLoading);
             var currentData = DateTime.Now;
 
             foreach (var dataBlockInfo in dataBlocksFromAttributes)
@@ -239,7 +239,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             var dataBlockAttributes = (optionalAttributesForLoading != null)
                 ? optionalAttributesForLoading.ToList()
                 : new List<OptionalAttributes>();
-            var dataBlockEnabledAttributes = GetDataDataBlocksFromAttributes(optionalAttributesForLoading)
+            var dataBlockEnabledAttributes = GetDataBlocksFromAttributes(optionalAttributesForLoading)
                 .SelectMany(i => i.Value);
 
             foreach (var dataBlockAttribute in dataBlockAttributes)
@@ -308,7 +308,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
             return null;
         }
 
-        private List<KeyValuePair<OptionalAttributes, List<OptionalAttributes>>> GetDataDataBlocksFromAttributes(
+        private List<KeyValuePair<OptionalAttributes, List<OptionalAttributes>>> GetDataBlocksFromAttributes(
             List<OptionalAttributes> optionalAttributes)
         {
             return dataBlocksMap
@@ -317,7 +317,7 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
 
         private void UpdateAttributesExpirationDate(List<OptionalAttributes> optionalAttributes, DateTime expirationDate)
         {
-            foreach (var checkedExpirationDateInfo in GetDataDataBlocksFromAttributes(optionalAttributes).ToList())
+            foreach (var checkedExpirationDateInfo in GetDataBlocksFromAttributes(optionalAttributes).ToList())
             {
                 var dataBlockCacheInfo = GetDataBlockCacheInfo(checkedExpirationDateInfo.Key);
                 if (dataBlockCacheInfo == null)
