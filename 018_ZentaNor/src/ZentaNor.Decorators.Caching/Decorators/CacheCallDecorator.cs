@@ -7,7 +7,7 @@ namespace ZentaNor.Decorators.Caching.Decorators
     public abstract class CacheCallDecorator : ISkipExecutionDecorator, IUpdateReturnValueDecorator, IExceptionHandlerDecorator
     {
         private const string CacheDataManagerKey = "CacheDataManager";
-        private const string IsCallSkiped = "IsCallSkiped";
+        private const string IsCallSkipped = "IsCallSkiped";
         private readonly ICacheManager cacheManager;
 
         public CacheCallDecorator(ICacheManager cacheManager)
@@ -32,7 +32,7 @@ namespace ZentaNor.Decorators.Caching.Decorators
 
             if (cacheDataManager.CheckIsActual(callInfo))
             {
-                callInfo.InvocationContext.Add(IsCallSkiped, true);
+                callInfo.InvocationContext.Add(IsCallSkipped, true);
                 result = cacheDataManager.CachedMethodResult as T;
                 return true;
             }
@@ -48,8 +48,8 @@ namespace ZentaNor.Decorators.Caching.Decorators
         /// <inheritdoc />
         public object OnExit(CallInformation callInfo, object returnValue)
         {
-            var isCallSkiped = callInfo.InvocationContext.ContainsKey(IsCallSkiped) && Convert.ToBoolean(callInfo.InvocationContext[IsCallSkiped]);
-            if (isCallSkiped)
+            var isCallSkipped = callInfo.InvocationContext.ContainsKey(IsCallSkipped) && Convert.ToBoolean(callInfo.InvocationContext[IsCallSkipped]);
+            if (isCallSkipped)
             {
                 return returnValue;
             }
@@ -69,8 +69,8 @@ namespace ZentaNor.Decorators.Caching.Decorators
         /// <inheritdoc />
         public bool OnException(CallInformation callInfo, Exception exception)
         {
-            var isCallSkiped = callInfo.InvocationContext.ContainsKey(IsCallSkiped) && Convert.ToBoolean(callInfo.InvocationContext[IsCallSkiped]);
-            if (!isCallSkiped)
+            var isCallSkipped = callInfo.InvocationContext.ContainsKey(IsCallSkipped) && Convert.ToBoolean(callInfo.InvocationContext[IsCallSkipped]);
+            if (!isCallSkipped)
             {
                 var cacheDataManager = callInfo.InvocationContext[CacheDataManagerKey] as BaseCacheDataManager;
                 cacheDataManager.FinishDataLoadingOperation();
