@@ -24,14 +24,14 @@ namespace ZentaNor.Rest.NdThread.Controllers
         private readonly IRequestBuilderFactory requestBuilderFactory;
         private readonly IClientProvider clientProvider;
         private readonly IClientData clientData;
-        private readonly INdThreadUrlFormatHelper ndThreadUrlFormater;
+        private readonly INdThreadUrlFormatHelper ndThreadUrlFormatter;
 
-        public Document(IRequestBuilderFactory requestBuilderFactory, IClientProvider clientProvider, IClientData clientData, INdThreadUrlFormatHelper ndThreadUrlFormater)
+        public Document(IRequestBuilderFactory requestBuilderFactory, IClientProvider clientProvider, IClientData clientData, INdThreadUrlFormatHelper ndThreadUrlFormatter)
         {
             this.requestBuilderFactory = requestBuilderFactory;
             this.clientProvider = clientProvider;
             this.clientData = clientData;
-            this.ndThreadUrlFormater = ndThreadUrlFormater;
+            this.ndThreadUrlFormatter = ndThreadUrlFormatter;
         }
 
         public OperationResult<DocumentPreviewResponse> Preview(DocumentPreviewRequest request, CancellationToken token = default)
@@ -52,7 +52,7 @@ namespace ZentaNor.Rest.NdThread.Controllers
                 try
                 {
                     var builder = requestBuilderFactory.Get();
-                    ndThreadUrlFormater.DetermineCurrentHostPrefix(clientData.HostName, out string hostPrefix);
+                    ndThreadUrlFormatter.DetermineCurrentHostPrefix(clientData.HostName, out string hostPrefix);
                     builder.SetInitialData(this)
                         .SetMethod(HttpMethod.Post)
                         .AddUriPart(request.DocumentId)
