@@ -22,7 +22,7 @@ namespace ZentaNor.Rest.V2.Controllers
         private const string RecentUriPart = "recent";
         private const string WorkspacesUriPart = "workspaces";
         private const string FavoriteUriPart = "favorites";
-        private const string AdvancedAuthentificationUriPart = "apa";
+        private const string AdvancedAuthenticationUriPart = "apa";
         private const string EnvironmentIdUriPart = "eid";
         private const string LocationsUriPart = "locations";
 
@@ -165,7 +165,7 @@ namespace ZentaNor.Rest.V2.Controllers
             return requestBuilderFactory.Get()
                 .SetInitialData(this)
                 .SetMethod(HttpMethod.Get)
-                .AddUriPart(AdvancedAuthentificationUriPart)
+                .AddUriPart(AdvancedAuthenticationUriPart)
                 .Build<bool>()
                 .Execute(clientProvider.GetDefaultClient(), token);
         }
