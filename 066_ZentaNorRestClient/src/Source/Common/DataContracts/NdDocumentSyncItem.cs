@@ -11,9 +11,9 @@ namespace ZentaNor.Rest.Client.DTO {
 
         public override bool Equals(object obj)
         {
-            var obj1 = obj as NdDocumentSyncItem;
+            var syncItem = obj as NdDocumentSyncItem;
 
-            return Equals(obj1);
+            return Equals(syncItem);
         }
 
         public override int GetHashCode()
