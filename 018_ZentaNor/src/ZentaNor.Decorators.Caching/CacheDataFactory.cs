@@ -102,9 +102,8 @@ public class CacheDataFactory : ICacheDataFactory
                 index++;
             }
 
-            var methodKey = callInfo.Method.Name + ":" + string.Join(",",
+            return callInfo.Method.Name + ":" + string.Join(",",
                                                            callArgumentsWithPositions);
-            return methodKey;
         }
 
         return null;

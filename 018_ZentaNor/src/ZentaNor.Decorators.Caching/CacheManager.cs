@@ -164,7 +164,7 @@ public class CacheManager : ICacheManager
     {
         var methodCallExpression = methodExpression.Body as MethodCallExpression;
 
-        var callInfo = new CallInformation
+        return new CallInformation
         {
             Method = methodCallExpression.Method,
             MethodArguments = methodCallExpression
@@ -175,8 +175,6 @@ public class CacheManager : ICacheManager
                                                     .Select(func => func())
                                                     .ToArray()
         };
-
-        return callInfo;
     }
 
     private CacheItemPolicy CreateCacheItemPolicy(DateTimeOffset? absoluteExpiration = null)

@@ -119,9 +119,7 @@ namespace ZentaNor.Rest.V1.Controllers
 			if (!string.IsNullOrWhiteSpace(emailId))
 				requestBuilder.AddBodyParameter(new RequestParameter<string>("emailId", emailId));
 
-			var response = requestBuilder.Build<NdEmailDuplicationList>().Execute(_clientProvider.GetDefaultClient(), token);
-
-			return response;
+			return requestBuilder.Build<NdEmailDuplicationList>().Execute(_clientProvider.GetDefaultClient(), token);
 		}
 
 		/// <inheritdoc />

@@ -74,7 +74,7 @@ namespace ZentaNor.Rest.V1.Controllers
 
             var customFilter = parameterHelper.GetExtensionsFilter(documentTypeFilter, FilterParameter.ContainerExtensions, false, true);
             if (customFilter != null)
-                builder.AddQueryParameter((FilterParameter)customFilter);
+                builder.AddQueryParameter(customFilter);
 
             builder.AddQueryParameter(new RequestParameter<bool>("bypasscache", bypassCache));
 
@@ -110,7 +110,7 @@ namespace ZentaNor.Rest.V1.Controllers
 
             var customFilter = parameterHelper.GetExtensionsFilter(documentTypeFilter, null, false, false);
             if (customFilter != null)
-                builder.AddQueryParameter((FilterParameter)customFilter);
+                builder.AddQueryParameter(customFilter);
 
             builder.AddQueryParameter(new RequestParameter<bool>("bypasscache", bypassCache));
 
@@ -147,7 +147,7 @@ namespace ZentaNor.Rest.V1.Controllers
 
             var customFilter = parameterHelper.GetExtensionsFilter(documentTypeFilter, null, false, false);
             if (customFilter != null)
-                builder.AddQueryParameter((FilterParameter)customFilter);
+                builder.AddQueryParameter(customFilter);
 
             builder.AddQueryParameter(new RequestParameter<bool>("bypasscache", bypassCache));
 
@@ -184,7 +184,7 @@ namespace ZentaNor.Rest.V1.Controllers
 
             var customFilter = parameterHelper.GetExtensionsFilter(documentTypeFilter, null, false, false);
             if (customFilter != null)
-                builder.AddQueryParameter((FilterParameter)customFilter);
+                builder.AddQueryParameter(customFilter);
 
             builder.AddQueryParameter(new RequestParameter<bool>("bypasscache", bypassCache));
 
@@ -220,7 +220,7 @@ namespace ZentaNor.Rest.V1.Controllers
 
             var customFilter = parameterHelper.GetExtensionsFilter(documentTypeFilter, null, false, false);
             if (customFilter != null)
-                builder.AddQueryParameter((FilterParameter)customFilter);
+                builder.AddQueryParameter(customFilter);
 
             builder.AddQueryParameter(new RequestParameter<bool>("bypasscache", bypassCache));
 
