@@ -22,8 +22,8 @@ namespace ZentaNor.Rest.Client.DTO
 
         public override bool Equals(object obj)
         {
-            var p = obj as NdStorageEntry;
-            return Equals(p);
+            var storageEntry = obj as NdStorageEntry;
+            return Equals(storageEntry);
         }
 
         public override int GetHashCode()
