@@ -92,7 +92,7 @@ public class CacheDataFactory : ICacheDataFactory
             {
                 var callArgumentValue = ((object[])callInfo.MethodArguments)[index];
 
-                if (this.CheckCallArgumentShouldBeIncludedToСacheDataKey(
+                if (this.CheckCallArgumentShouldBeIncludedToCacheDataKey(
                         callArgumentValue?.GetType() ?? arg.ParameterType, methodResultType))
                 {
                     callArgumentsWithPositions.Add(this.methodArgumentConvertor.ConvertToString(
@@ -102,15 +102,14 @@ public class CacheDataFactory : ICacheDataFactory
                 index++;
             }
 
-            var methodKey = callInfo.Method.Name + ":" + string.Join(",",
+            return callInfo.Method.Name + ":" + string.Join(",",
                                                            callArgumentsWithPositions);
-            return methodKey;
         }
 
         return null;
     }
 
-    private bool CheckCallArgumentShouldBeIncludedToСacheDataKey(Type callArgumentType, Type methodReturnType)
+    private bool CheckCallArgumentShouldBeIncludedToCacheDataKey(Type callArgumentType, Type methodReturnType)
     {
         List<Type> typesToIgnore = null;
         if (methodReturnType != null)
