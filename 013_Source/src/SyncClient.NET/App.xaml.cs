@@ -362,8 +362,8 @@ namespace ZentaNor.SyncClient
                     message.OriginalNameFromServer,
                     message.MaxLength);
 
-                var window2 = new LongNameRenameWindow(viewModel);
-                window2.Show();
+                var newWindow = new LongNameRenameWindow(viewModel);
+                newWindow.Show();
             }
         }
 
@@ -449,11 +449,11 @@ namespace ZentaNor.SyncClient
         {
             if (isSingleton)
             {
-                var singleccton = Windows.OfType<T>().SingleOrDefault();
+                var singleton = Windows.OfType<T>().SingleOrDefault();
 
-                if (singleccton != null)
+                if (singleton != null)
                 {
-                    singleccton.Activate(5);
+                    singleton.Activate(5);
                     return null;
                 }
             }

@@ -103,11 +103,11 @@ namespace ZentaNor.SyncClient
             foreach (var process in Process.GetProcessesByName(name))
             {
                 var p = new RM_UNIQUE_PROCESS { dwProcessId = process.Id };
-                var navFt = default(System.Runtime.InteropServices.ComTypes.FILETIME);
+                var creationFt = default(System.Runtime.InteropServices.ComTypes.FILETIME);
                 var exitFT = default(System.Runtime.InteropServices.ComTypes.FILETIME);
                 var kernelFt = default(System.Runtime.InteropServices.ComTypes.FILETIME);
-                var userFt = default(System.Runtime.InteropServices.ComTypes.FILETIME); NativeMethods.GetProcessTimes(process.Handle, out navFt, out exitFT, out kernelFt, out userFt);
-                p.ProcessStartTime = navFt;
+                var userFt = default(System.Runtime.InteropServices.ComTypes.FILETIME); NativeMethods.GetProcessTimes(process.Handle, out creationFt, out exitFT, out kernelFt, out userFt);
+                p.ProcessStartTime = creationFt;
                 processes.Add(p);
             }
             return processes.ToArray();
@@ -141,8 +141,8 @@ namespace ZentaNor.SyncClient
             {
                 if (status == NativeMethods.ERROR_SUCCESS)
                 {
-                    var proccess_info = processes.Count();
-                    var pnProcInfo = GetProcessesRestartStatus(sessionHandle, (uint)proccess_info);
+                    var processCount = processes.Count();
+                    var pnProcInfo = GetProcessesRestartStatus(sessionHandle, (uint)processCount);
                     if (pnProcInfo == NativeMethods.RmRebootReasonNone)
                     {
                         status = NativeMethods.RmShutdown(sessionHandle, NativeMethods.RM_SHUTDOWN_TYPE.RmForceShutdown, null);

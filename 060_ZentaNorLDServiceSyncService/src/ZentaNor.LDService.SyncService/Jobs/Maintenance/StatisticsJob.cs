@@ -81,10 +81,10 @@ namespace ZentaNor.LDService.SyncService.Jobs.Maintenance
     {
       using (var dbContext = StorageContextFactory.GetStorageContext())
       {
-        var query1 = dbContext.DocumentAttachments.GroupBy(a => a.Document.CabinetId).Select(g => new Entry { CabinetId = g.Key, Value = g.Sum(a => a.FileSize) });
-        var query2 = dbContext.DocumentVersions.GroupBy(d => d.Document.CabinetId).Select(group => new Entry { CabinetId = group.Key, Value = group.Sum(v => v.FileSize) });
+        var attachmentSizesQuery = dbContext.DocumentAttachments.GroupBy(a => a.Document.CabinetId).Select(g => new Entry { CabinetId = g.Key, Value = g.Sum(a => a.FileSize) });
+        var versionSizesQuery = dbContext.DocumentVersions.GroupBy(d => d.Document.CabinetId).Select(group => new Entry { CabinetId = group.Key, Value = group.Sum(v => v.FileSize) });
 
-        var query = query2.Concat(query1).GroupBy(e => e.CabinetId).Select(g => new Entry { CabinetId = g.Key, Value = g.Sum(e => e.Value) });
+        var query = versionSizesQuery.Concat(attachmentSizesQuery).GroupBy(e => e.CabinetId).Select(g => new Entry { CabinetId = g.Key, Value = g.Sum(e => e.Value) });
 
         cancellationToken.ThrowIfCancellationRequested();
 
