@@ -184,7 +184,7 @@ namespace ZentaNor.LDService.SyncService
 
       private void StartHangfire()
         {
-            // Remove all timeouted jobs from processing state and blocked by global lock
+            // Remove all timed-out jobs from processing state and blocked by global lock
             container.GetInstance<IJobServicePreRunner>().Execute();
 
             jobServerService = container.GetInstance<IJobServerService>();

@@ -19,7 +19,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
     public class LogService : ILogService
     {
         public const int ForLast24Hours = -24;
-        private readonly LogFilter dasboardFilterSource;
+        private readonly LogFilter dashboardFilterSource;
         private readonly IStorageContextFactory storageContextFactory;
 
         public LogService([NotNull] IStorageContextFactory storageContextFactory, [NotNull] ISettingsService settingsService)
@@ -27,8 +27,8 @@ namespace ZentaNor.LDService.SyncService.Dashboard
             EnsureArg.IsNotNull(storageContextFactory);
             EnsureArg.IsNotNull(settingsService);
 
-            dasboardFilterSource = settingsService.GetDashboardFilterSources();
-            DashboardLogLevels = dasboardFilterSource.LogLevels?.Where(l => !string.IsNullOrEmpty(l)).ToList() 
+            dashboardFilterSource = settingsService.GetDashboardFilterSources();
+            DashboardLogLevels = dashboardFilterSource.LogLevels?.Where(l => !string.IsNullOrEmpty(l)).ToList() 
                                 ?? LogLevel.AllLoggingLevels.Select(l => l.Name).ToList();
             this.storageContextFactory = storageContextFactory;
         }
@@ -50,7 +50,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
                 var a24HoursAgoError = DateTime.UtcNow.AddHours(ForLast24Hours);
                 
                 return dbContext
-                    .GetFilteredLogs(dasboardFilterSource)
+                    .GetFilteredLogs(dashboardFilterSource)
                     .Where(l => l.Logged > a24HoursAgoError)
                     .OrderByDescending(logLevelsOrder)
                     .ThenByDescending(l => l.Logged)
@@ -138,9 +138,9 @@ namespace ZentaNor.LDService.SyncService.Dashboard
 
         private IQueryable<Log> ApplyLogsFilter(LdServiceStorageDbContext dbContext, string textFilter, List<string> levels, bool filterByCabinet)
         {
-            var logLevels = levels?.Intersect(DashboardLogLevels).ToList() ?? dasboardFilterSource.LogLevels;
+            var logLevels = levels?.Intersect(DashboardLogLevels).ToList() ?? dashboardFilterSource.LogLevels;
 
-            var filter = new LogFilter(logLevels, dasboardFilterSource.LogSources);
+            var filter = new LogFilter(logLevels, dashboardFilterSource.LogSources);
             var logs = dbContext.GetFilteredLogs(filter);
 
             var trimmedText = textFilter?.Trim();

@@ -38,7 +38,7 @@ namespace ZentaNor.SyncClient.ViewModels.FolderTreeNode
             return collaborationSpacesSearchResult
                 .NdContentItemWithAttributes
                 .Select(collaborationSpace => collaborationSpace.StandardAttributes)
-                .Select(collaborationSpaceStandartInfo => (FolderTreeNodeViewModelBase)FolderTreeNodeViewModelFactory.CreateFolderTreeNodeViewModel(this, collaborationSpaceStandartInfo)).ToList();
+                .Select(collaborationSpaceStandardInfo => (FolderTreeNodeViewModelBase)FolderTreeNodeViewModelFactory.CreateFolderTreeNodeViewModel(this, collaborationSpaceStandardInfo)).ToList();
         }
     }
 }

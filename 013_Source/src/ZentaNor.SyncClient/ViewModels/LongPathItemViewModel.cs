@@ -234,7 +234,7 @@ namespace ZentaNor.SyncClient.ViewModels
             return errorMessage;
         }
 
-        #region Copmarison Implementation
+        #region Comparison Implementation
 
         public bool Equals(LongPathItemViewModel other) => other.NullCheck(i => i.EnvelopeId == EnvelopeId, false);
 

@@ -27,7 +27,7 @@ namespace ZentaNor.SyncClient.ViewModels
         private const string SyncPausedIconKey = "SyncPaused";
         private const string SyncSuspendedIconKey = "SyncSuspended";
         private const string TrackingLocalChangesIconKey = "TrackingLocalChanges";
-        private const string NoInternetConnectionIconKet = "NoInternetConnection";
+        private const string NoInternetConnectionIconKey = "NoInternetConnection";
         private const string NoLoggedInUserIconKey = "NoLoggedInUser";
         private const string Animation1stSyncIconKey = "ndSync22";
         private const string Animation2stSyncIconKey = "ndSync45";
@@ -95,7 +95,7 @@ namespace ZentaNor.SyncClient.ViewModels
                 .Select(isSyncPaused => isSyncPaused ? GetIcon(SyncPausedIconKey) : GetCurrentStateIconImage());
 
             var internetConnectionAbsent = synchronizationManager.InternetConnectionAbsentObservable
-                .Select(isInternetAbsent => isInternetAbsent ? GetIcon(NoInternetConnectionIconKet) : GetCurrentStateIconImage());
+                .Select(isInternetAbsent => isInternetAbsent ? GetIcon(NoInternetConnectionIconKey) : GetCurrentStateIconImage());
 
             var circuitBreakerTriggeredObservable = globalEvents.Of<CircuitBreakerStateMessage>()
                 .Select(message => message.IsTriggered)
@@ -147,7 +147,7 @@ namespace ZentaNor.SyncClient.ViewModels
             { SyncPausedIconKey, "pack://application:,,,/ZentaNor;component/Icons/Pause.ico" },
             { SyncSuspendedIconKey, "pack://application:,,,/ZentaNor;component/Icons/Sync suspended.ico" },
             { SyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/NDSync.ico" },
-            { NoInternetConnectionIconKet, "pack://application:,,,/ZentaNor;component/Icons/NDSyncTransparent.ico" },
+            { NoInternetConnectionIconKey, "pack://application:,,,/ZentaNor;component/Icons/NDSyncTransparent.ico" },
             { NoLoggedInUserIconKey, "pack://application:,,,/ZentaNor;component/Icons/NDSyncTransparent.ico" },
             { TrackingLocalChangesIconKey, "pack://application:,,,/ZentaNor;component/Icons/Tracking local changes.ico" },
             { Animation1stSyncIconKey, "pack://application:,,,/ZentaNor;component/Icons/ndsync_22.ico" },
@@ -262,7 +262,7 @@ namespace ZentaNor.SyncClient.ViewModels
             else if (synchronizationManager.IsSyncPaused)
                 iconKey = SyncPausedIconKey;
             else if (synchronizationManager.IsInternetConnectionAbsent)
-                iconKey = NoInternetConnectionIconKet;
+                iconKey = NoInternetConnectionIconKey;
             else if (synchronizationManager.IsCircuitBreakerTriggered)
                 iconKey = SyncSuspendedIconKey;
             else if (!synchronizationManager.IsPullSyncInProgress && !synchronizationManager.IsPushSyncInProgress)

@@ -112,8 +112,8 @@ namespace ZentaNor.LDService.Dashboard.Modules
         private bool SetLookupStartTimeFromFormParameter()
         {
             bool isLookupStartTimeFormParamExist = TimeSpan.TryParse(Request.Form.SyncLookupFrequencyStartTime, out TimeSpan lookupSyncStartTime);
-            var currentSyncLokupStartTime = settingsService.GetSyncLookupStartTime();
-            if (isLookupStartTimeFormParamExist && !currentSyncLokupStartTime.Equals(lookupSyncStartTime))
+            var currentSyncLookupStartTime = settingsService.GetSyncLookupStartTime();
+            if (isLookupStartTimeFormParamExist && !currentSyncLookupStartTime.Equals(lookupSyncStartTime))
             {
                 settingsService.SetSyncLookupStartTime(lookupSyncStartTime, UserName);
                 return true;

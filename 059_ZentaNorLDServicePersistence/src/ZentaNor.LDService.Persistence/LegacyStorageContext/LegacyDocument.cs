@@ -18,7 +18,7 @@ namespace ZentaNor.LDService.Persistence.LegacyStorageContext
             CreatedUtc = GetDateTimeUtc(legacyProfile.Created);
             ModifiedUtc = GetDateTimeUtc(legacyProfile.Modified);
             FilePath = Path.Combine(Path.GetDirectoryName(document.profile), legacyProfile.FileName);
-            EnvelopeId = GetEnvelopreIdFromUrl(document.envUrl);
+            EnvelopeId = GetEnvelopeIdFromUrl(document.envUrl);
         }
 
         public Doc Document { get; private set; }
@@ -60,7 +60,7 @@ namespace ZentaNor.LDService.Persistence.LegacyStorageContext
                 : extensionWithDot;
         }
 
-        private string GetEnvelopreIdFromUrl(string envelopeUrl)
+        private string GetEnvelopeIdFromUrl(string envelopeUrl)
         {
             // Envelope ID's Absolute URI Path is the same as Envelope ID, but has '/' delimiter,
             // so we need to change them back to ':'.

@@ -163,7 +163,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
         {
             this.loggerProvider.SyncService.Debug(Resource.AddingOrUpdatingRecurrentTask, Resource.CabinetSynchronizationSessionsRetentionTask, "ServiceSyncSessionsRetentionTask");
 
-            var cron = GetCronExpressionForSyncSessionsRetensionJob();
+            var cron = GetCronExpressionForSyncSessionsRetentionJob();
             RecurringJob.AddOrUpdate<SyncSessionsRetentionJob>("ServiceSyncSessionsRetentionTask", job => job.Execute(JobCancellationToken.Null), cron, null, "forcesync");
         }
 
@@ -201,7 +201,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
         public void EnqueueSynchronizeUsersAndGroupsJob()
         {
             loggerProvider.SyncService.Debug(Resource.AddingOrUpdatingRecurrentTask, Resource.UsersAndGroupsSynchronizationTask, "SynchronizeUsersAndGroupsTask");
-            var cron = GetCronExpressionForSyncUsersAndGrouopsSettings();
+            var cron = GetCronExpressionForSyncUsersAndGroupsSettings();
             RecurringJob.AddOrUpdate<SynchronizeUsersAndGroupsJob>("SynchronizeUsersAndGroupsTask", job => job.Execute(JobCancellationToken.Null), cron, null, "synchronization");
             loggerProvider.SyncService.Debug(Resource.TriggerRecurentTask, Resource.UsersAndGroupsSynchronizationTask, "SynchronizeUsersAndGroupsTask");
             RecurringJob.Trigger("SynchronizeUsersAndGroupsTask");
@@ -245,13 +245,13 @@ namespace ZentaNor.LDService.SyncService.Dashboard
             return ServiceCron.Daily(cleaningScheduleTime.Hours, cleaningScheduleTime.Minutes);
         }
 
-        private string GetCronExpressionForSyncSessionsRetensionJob()
+        private string GetCronExpressionForSyncSessionsRetentionJob()
         {
             var cleaningScheduleTime = settingsService.GetSyncSessionsCleaningScheduleTime();
             return ServiceCron.Daily(cleaningScheduleTime.Hours, cleaningScheduleTime.Minutes);
         }
 
-        private string GetCronExpressionForSyncUsersAndGrouopsSettings()
+        private string GetCronExpressionForSyncUsersAndGroupsSettings()
         {
             var syncFrequency = settingsService.GetSyncUsersAndGroupsFrequency();
             switch (syncFrequency)

@@ -48,7 +48,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
         RestLatestSuccessCallDateTimeUtc = RestLastSyncInterceptor.DatetimeUtc, RestLatestSuccessCallHost = RestLastSyncInterceptor.Host
       };
 
-      var runningJobsStat = GetRunningsSyncJobsStat();
+      var runningJobsStat = GetRunningSyncJobsStat();
 
       statisticModel.IsPaused = serviceSettingsManager.GetIsSynchronizationPaused();
       if (runningJobsStat.AreNonMaintenanceJobsBeingExecuted)
@@ -161,7 +161,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
         return connection.GetAllEntriesFromHash("recurring-job:" + recurringJobId) != null;
     }
 
-    private static RunningSyncJobsStat GetRunningsSyncJobsStat()
+    private static RunningSyncJobsStat GetRunningSyncJobsStat()
     {
       var runningJobsStat = new RunningSyncJobsStat();
       var monitoringApi = JobStorage.Current.GetMonitoringApi();

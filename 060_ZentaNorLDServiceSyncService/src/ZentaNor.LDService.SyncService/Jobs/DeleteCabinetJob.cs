@@ -122,15 +122,15 @@ namespace ZentaNor.LDService.SyncService.Jobs
                     .OrderBy(d => d.Id)
                     .Skip(EnvironmentHelper.DeleteDocumentsCountInOneRun).FirstOrDefault()?.Id;
 
-                IQueryable<Persistence.LdServiceStorageContext.Models.Document> documetsToRemove = context.Documents
+                IQueryable<Persistence.LdServiceStorageContext.Models.Document> documentsToRemove = context.Documents
                     .Where(document => document.CabinetId == cabinetId);
 
                 if (lastIdToDelete != null)
                 {
-                    documetsToRemove = documetsToRemove.Where(x => x.Id <= lastIdToDelete);
+                    documentsToRemove = documentsToRemove.Where(x => x.Id <= lastIdToDelete);
                 }
 
-                var deletedCount = documetsToRemove.Delete(x => x.BatchSize = batchSize);
+                var deletedCount = documentsToRemove.Delete(x => x.BatchSize = batchSize);
                 return lastIdToDelete != null && deletedCount < batchSize ? batchSize : deletedCount;
             }
         }

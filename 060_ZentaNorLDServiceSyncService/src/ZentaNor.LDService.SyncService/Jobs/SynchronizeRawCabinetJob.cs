@@ -106,7 +106,7 @@ namespace ZentaNor.LDService.SyncService.Jobs
 				{
 					Logger.Log(cabinet.Id, null, LogLevel.Debug, "Cannot run raw synchronization: sync Session is not opened.");
 
-					// Do not reshedule job when session is not opened.
+					// Do not reschedule job when session is not opened.
 					return;
 				}
 			}

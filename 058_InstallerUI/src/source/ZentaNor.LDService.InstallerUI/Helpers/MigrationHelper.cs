@@ -40,18 +40,18 @@ namespace ZentaNor.LDService.InstallerUI.Helpers
         {
             options = default(SmtpSecureSocketOptions);
 
-            string serialazedSmtp = null;
+            string serializedSmtp = null;
             using(var context = new LdServiceStorageDbContext())
             {
-                serialazedSmtp = context.ServiceSettings.Find("Smtp")?.Value;
+                serializedSmtp = context.ServiceSettings.Find("Smtp")?.Value;
             }
 
-            if(serialazedSmtp == null)
+            if(serializedSmtp == null)
             {
                 return false;
             }
 
-            var parsedSmtp = JObject.Parse(serialazedSmtp);
+            var parsedSmtp = JObject.Parse(serializedSmtp);
             if (!parsedSmtp.TryGetValue(EnableSslProperty, out var enableSslPropertyValue))
             {
                 return false;

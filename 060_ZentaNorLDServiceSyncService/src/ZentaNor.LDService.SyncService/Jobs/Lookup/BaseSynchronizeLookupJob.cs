@@ -84,10 +84,10 @@ namespace ZentaNor.LDService.SyncService.Jobs.Lookup {
     }
 
 
-    protected void CloseSessionOrEnqueueSynchronizeLookupJob<T>(DbContext dbContext, bool isSyncronizationFinished,
+    protected void CloseSessionOrEnqueueSynchronizeLookupJob<T>(DbContext dbContext, bool isSynchronizationFinished,
                                                                 int jobBatchSize, ProfileAttributeDefinition attributeDefinition)
       where T : BaseSynchronizeLookupJob {
-      if (isSyncronizationFinished) {
+      if (isSynchronizationFinished) {
         attributeDefinition.SyncSession.FinishedUtc = DateTime.UtcNow;
 
         dbContext.SaveChanges();

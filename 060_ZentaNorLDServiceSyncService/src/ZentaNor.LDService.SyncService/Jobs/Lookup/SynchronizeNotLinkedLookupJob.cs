@@ -55,8 +55,8 @@ namespace ZentaNor.LDService.SyncService.Jobs.Lookup {
           context.SaveChanges();
         }
 
-        var isSyncronizationFinished = lookup.Items.Count() < count;
-        CloseSessionOrEnqueueSynchronizeLookupJob<SynchronizeNotLinkedLookupJob>(context, isSyncronizationFinished, count, attributeDefinition);
+        var isSynchronizationFinished = lookup.Items.Count() < count;
+        CloseSessionOrEnqueueSynchronizeLookupJob<SynchronizeNotLinkedLookupJob>(context, isSynchronizationFinished, count, attributeDefinition);
       }
 
       Logger.Debug(ResX.JobFinishedLogMessage, jobDisplayName);
