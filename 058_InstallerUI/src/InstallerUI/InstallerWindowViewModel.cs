@@ -158,7 +158,7 @@ namespace ZentaNor.LDService.InstallerUI
             var smtp = MigrationHelper.UpdateSmtpModelTo17(settingsManager.GetSmtp());
 
             StorageLocation.SetStorageLocation(settingsManager.GetStorageLocation());
-            DashboardPort.Port = dashboardUri != null ? DashboardUriHelper.GetDashboarPort(dashboardUri) : Model.DefaultDashboardPort;
+            DashboardPort.Port = dashboardUri != null ? DashboardUriHelper.GetDashboardPort(dashboardUri) : Model.DefaultDashboardPort;
             Smtp.EmailNotificationsEnabled = settingsManager.GetIsEmailNotificationsEnabled();
             if (smtp != null)
             {

@@ -181,7 +181,7 @@ namespace ZentaNor.LDService.InstallerUI
         {
             Engine.StringVariables["ServiceDashboardUrlAcl"] = DashboardUriHelper.GetDashboardUri(ServiceDashboardPort);
             Engine.StringVariables["ServiceDashboardUrl"] = DashboardUriHelper.GetDashboardLocalUri(ServiceDashboardPort);
-            Engine.StringVariables["ServiceDashboardPort"] = DashboardUriHelper.GetDashboarPort(DashboardUriHelper.GetDashboardLocalUri(ServiceDashboardPort)).ToString();
+            Engine.StringVariables["ServiceDashboardPort"] = DashboardUriHelper.GetDashboardPort(DashboardUriHelper.GetDashboardLocalUri(ServiceDashboardPort)).ToString();
         }
 
         private void SetServiceConnectionStringEncrypted()

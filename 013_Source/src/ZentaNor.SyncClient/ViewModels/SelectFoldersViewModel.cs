@@ -40,7 +40,7 @@ namespace ZentaNor.SyncClient.ViewModels
             Nodes = new CompositeCollection();
             performContainerOperations = false;
 
-            StartSynchronozationCommand = ReactiveUI.ReactiveCommand.Create().OnExecuteCompleted(_ => StartSynchronozation());
+            StartSynchronizationCommand = ReactiveUI.ReactiveCommand.Create().OnExecuteCompleted(_ => StartSynchronization());
             
             ProcessContainerOperationsCommand = ReactiveUI.ReactiveCommand.CreateAsyncTask(_ => Task.Run(() => ProcessContainerOperations()));
 
@@ -58,7 +58,7 @@ namespace ZentaNor.SyncClient.ViewModels
             userFolderNode.IsExpanded = true;
         }
 
-        public ReactiveCommand<object> StartSynchronozationCommand { get; set; }
+        public ReactiveCommand<object> StartSynchronizationCommand { get; set; }
         public ReactiveCommand<Unit> ProcessContainerOperationsCommand { get; set; }
 
         public CompositeCollection Nodes
@@ -69,7 +69,7 @@ namespace ZentaNor.SyncClient.ViewModels
 
         public bool IsFirstLoginToNdSync { get; set; }
 
-        private void StartSynchronozation()
+        private void StartSynchronization()
         {
             performContainerOperations = true;
             CloseDialogCommand.Execute(null);

@@ -15,7 +15,7 @@ namespace ZentaNor.LDService.Common.Helpers
             return string.Format(DashboardUriFormat, port);
         }
 
-        public static int GetDashboarPort([NotNullOrWhiteSpace] string dashboardUri)
+        public static int GetDashboardPort([NotNullOrWhiteSpace] string dashboardUri)
         {
             EnsureArg.IsNotNullOrWhiteSpace(dashboardUri);
             return new Uri(GetDashboardLocalUri(dashboardUri)).Port;

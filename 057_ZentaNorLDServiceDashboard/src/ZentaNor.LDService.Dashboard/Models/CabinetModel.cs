@@ -62,7 +62,7 @@ namespace ZentaNor.LDService.Dashboard.Models
 
         private CabinetSyncStatusDisplayInfo GetCabinetSyncStatusDisplayInfo(bool isServicePaused, bool showPausingStatus)
         {
-            return SyncStatusHelper.CalculateDiplaySyncStatusCaptions(
+            return SyncStatusHelper.CalculateDisplaySyncStatusCaptions(
                 GetSynchronizationStatus(isServicePaused),
                 RunningJobsCount,
                 IsSynchronizationPaused | isServicePaused,

@@ -24,7 +24,7 @@ namespace ZentaNor.LDService.Dashboard.Helpers
       }
     }
 
-    public static CabinetSyncStatusDisplayInfo CalculateDiplaySyncStatusCaptions(SynchronizationStatus synchronizationStatus, long runningJobsCount, bool isPaused, DateTime? syncJobStartedUtc, DateTime? syncJobFinishedUtc, bool showPausingStatus = true)
+    public static CabinetSyncStatusDisplayInfo CalculateDisplaySyncStatusCaptions(SynchronizationStatus synchronizationStatus, long runningJobsCount, bool isPaused, DateTime? syncJobStartedUtc, DateTime? syncJobFinishedUtc, bool showPausingStatus = true)
     {
       CabinetSyncStatusDisplayInfo syncStatus = new CabinetSyncStatusDisplayInfo();
       syncStatus.SyncStatusMessage = showPausingStatus ? SyncStatusHelper.GetSyncStatusDisplayLabel(synchronizationStatus, runningJobsCount, isPaused) :
