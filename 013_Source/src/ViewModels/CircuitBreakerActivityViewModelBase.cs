@@ -109,16 +109,12 @@ namespace ZentaNor.SyncClient.ViewModels
                 return false;
             }
 
-            var itemExists = pathHelper.IsPathToFile(GetItemFullPath()) != null;
-
-            return itemExists;
+            return pathHelper.IsPathToFile(GetItemFullPath()) != null;
         }
 
         protected virtual bool CheckIfNavigationToContainerEnabled(CircuitBreakerActivityBase circuitBreakerActivity)
         {
-            var itemContainerExists = pathHelper.DirectoryExists(GetItemContainerFullPath());
-
-            return itemContainerExists;
+            return pathHelper.DirectoryExists(GetItemContainerFullPath());
         }
 
         protected virtual void NavigateToItem()

@@ -296,7 +296,7 @@ namespace ZentaNor.LDService.SyncService.Dashboard
 
             var userInfo = client.GetUserInfo().ToResultOrException();
 
-            var domain = new Credentials
+            return new Credentials
             {
                 UserGuid = userInfo.Id,
                 UserDisplayName = userInfo.DisplayName,
@@ -307,8 +307,6 @@ namespace ZentaNor.LDService.SyncService.Dashboard
                 AccessToken = refreshTokenResponse.AccessToken,
                 TokenType = refreshTokenResponse.TokenType,
             };
-
-            return domain;
         }
 
         private void UpdateIsRepositoryEnabledProperty(

@@ -245,11 +245,9 @@ namespace ZentaNor.LDService.InstallerUI.Helpers
 
         private static DataSource GetSqlDataProviderDataSource()
         {
-            var sqlDataSource = new DataSource(
+            return new DataSource(
                 "MicrosoftSqlServer",
                 Resources.MicrosoftSqlServerDatasourceDisplayName) { Providers = { DataProvider.SqlDataProvider } };
-
-            return sqlDataSource;
         }
 
         #endregion

@@ -114,7 +114,7 @@ namespace ZentaNor.LDService.SyncService.Jobs.Maintenance
             }
 
             var logs = this.logService.GetLogsForStatisticsEmail();
-            var emailModel = new ServiceStatisticsEmailModel
+            return new ServiceStatisticsEmailModel
             {
                 ErrorLogs = logs,
                 Cabinets = emailCabinetModels,
@@ -126,7 +126,6 @@ namespace ZentaNor.LDService.SyncService.Jobs.Maintenance
                 SyncErrorCountForLast24H = this.logService.GetSyncErrorCountForLast24H(),
                 IsServicePaused = serviceStatistic.IsPaused
             };
-            return emailModel;
         }
 
         private static string GetServerTime()
@@ -135,8 +134,7 @@ namespace ZentaNor.LDService.SyncService.Jobs.Maintenance
             var dateAndTime = new DateAndTime(DateTime.Now);
             var timeZoneOffset = TimeZone.CurrentTimeZone.GetUtcOffset(now);
             var timeZoneOffsetString = (timeZoneOffset.Hours == 0 ? string.Empty : (timeZoneOffset.Hours > 0 ? $"+{timeZoneOffset:hh\\:mm}" : $"-{timeZoneOffset:hh\\:mm}"));
-            var sendDate = $"{dateAndTime.Date}, {dateAndTime.Time} (UTC{timeZoneOffsetString})";
-            return sendDate;
+            return $"{dateAndTime.Date}, {dateAndTime.Time} (UTC{timeZoneOffsetString})";
         }
     }
 }
