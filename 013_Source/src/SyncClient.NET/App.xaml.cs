@@ -453,7 +453,7 @@ namespace ZentaNor.SyncClient
 
                 if (singleton != null)
                 {
-                    singleton.Activate(5);
+                    singleton.Activate(ConstantValues.MaxRetryActivateCount);
                     return null;
                 }
             }
