@@ -86,7 +86,7 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
 
                     if (trackChangesConfirmationResult == null || trackChangesConfirmationResult == MessageBoxResult.OK)
                     {
-                        object tempObject = Type.Missing;
+                        object fixedFormatExtClassPtr = Type.Missing;
                         wordDocument.ExportAsFixedFormat(
                             OutputFileName: fileName,
                             ExportFormat: WdExportFormat.wdExportFormatPDF,
@@ -102,7 +102,7 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
                             DocStructureTags: true,
                             BitmapMissingFonts: true,
                             UseISO19005_1: isPdfA,
-                            FixedFormatExtClassPtr: ref tempObject);
+                            FixedFormatExtClassPtr: ref fixedFormatExtClassPtr);
                     }
                 }
                 finally
@@ -119,10 +119,10 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
                     // If you start Word on demand, you must call Application.Quit when you are done with it to close the Word window that was hidden behind your application's window.
                     // Otherwise, Word remains open and invisible, using up memory and processing time.
                     // This also prevents the server from terminating since clients are still connected.
-                    object tempObject = WdSaveOptions.wdDoNotSaveChanges;
+                    object saveChanges = WdSaveOptions.wdDoNotSaveChanges;
                     object optional = Type.Missing;
-                    object tempObject2 = Type.Missing;
-                    word.Quit(ref tempObject, ref optional, ref tempObject2);
+                    object routeDocument = Type.Missing;
+                    word.Quit(ref saveChanges, ref optional, ref routeDocument);
                     marshalWrapper.FinalReleaseComObject(word);
                 }
             }
@@ -153,10 +153,10 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
                 }
 
                 wordDocument.Saved = true;
-                object tempObject = WdSaveOptions.wdDoNotSaveChanges;
+                object saveChanges = WdSaveOptions.wdDoNotSaveChanges;
                 object optional1 = Type.Missing;
                 object optional2 = Type.Missing;
-                wordDocument.Close(ref tempObject, ref optional1, ref optional2);
+                wordDocument.Close(ref saveChanges, ref optional1, ref optional2);
             }
             catch (Exception ex) when (ex.HResult == RpcDisconnectedErrorCode)
             {
@@ -233,10 +233,10 @@ namespace ZentaNor.Client.BusinessLogic.PdfConversion
                 marshalWrapper.ReleaseComObjects(wordObjects, true);
                 if (word != null)
                 {
-                    object tempObject = Type.Missing;
+                    object saveChanges = Type.Missing;
                     object optional = Type.Missing;
-                    object tempObject2 = Type.Missing;
-                    word.Quit(ref tempObject, ref optional, ref tempObject2);
+                    object routeDocument = Type.Missing;
+                    word.Quit(ref saveChanges, ref optional, ref routeDocument);
                     marshalWrapper.FinalReleaseComObject(word);
                 }
             }
