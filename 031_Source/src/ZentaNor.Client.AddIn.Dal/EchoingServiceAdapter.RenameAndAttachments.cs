@@ -157,7 +157,7 @@ namespace ZentaNor.Client.AddIn.Dal
             Exception lastException = null;
             try
             {
-                var tmp = new RetryContext();
+                var unauthenticatedRetryContext = new RetryContext();
                 var repeat = false;
                 do
                 {
@@ -202,16 +202,16 @@ namespace ZentaNor.Client.AddIn.Dal
                     catch (Exception e)
                     {
                         lastException = e;
-                        tmp.Exception = lastException;
-                        tmp.ExecutionResult = result;
-                        repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, tmp);
+                        unauthenticatedRetryContext.Exception = lastException;
+                        unauthenticatedRetryContext.ExecutionResult = result;
+                        repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, unauthenticatedRetryContext);
                         if (repeat)
                             continue;
                         throw;
                     }
-                    tmp.Exception = lastException;
-                    tmp.ExecutionResult = result;
-                    repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, tmp);
+                    unauthenticatedRetryContext.Exception = lastException;
+                    unauthenticatedRetryContext.ExecutionResult = result;
+                    repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, unauthenticatedRetryContext);
                 } while (repeat);
             }
             catch (Exception e)
@@ -235,7 +235,7 @@ namespace ZentaNor.Client.AddIn.Dal
             Exception lastException = null;
             try
             {
-                var tmp = new RetryContext();
+                var unauthenticatedRetryContext = new RetryContext();
                 var repeat = false;
                 do
                 {
@@ -280,16 +280,16 @@ namespace ZentaNor.Client.AddIn.Dal
                     catch (Exception e)
                     {
                         lastException = e;
-                        tmp.Exception = lastException;
-                        tmp.ExecutionResult = result;
-                        repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, tmp);
+                        unauthenticatedRetryContext.Exception = lastException;
+                        unauthenticatedRetryContext.ExecutionResult = result;
+                        repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, unauthenticatedRetryContext);
                         if (repeat)
                             continue;
                         throw;
                     }
-                    tmp.Exception = lastException;
-                    tmp.ExecutionResult = result;
-                    repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, tmp);
+                    unauthenticatedRetryContext.Exception = lastException;
+                    unauthenticatedRetryContext.ExecutionResult = result;
+                    repeat = IOperationUnauthenticatedDecorator.Value.ShouldRetry(callInformation, unauthenticatedRetryContext);
                 } while (repeat);
             }
             catch (Exception e)
