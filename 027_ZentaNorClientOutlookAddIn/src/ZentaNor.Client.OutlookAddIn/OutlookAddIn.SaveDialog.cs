@@ -140,7 +140,7 @@ namespace ZentaNor.Client.OutlookAddIn
 				var operationIds = new ConcurrentBag<string>();
 				var documentsToDispose = new BlockingCollection<IOutlookDocumentForSaving>() { null };
 				var documentStatuses = new ConcurrentDictionary<IOutlookDocumentForSaving, List<string>>();
-				IDisposable firstStageCompletedObserverable = globalEvents.Of<FirstStageCompletedMessage>()
+				IDisposable firstStageCompletedSubscription = globalEvents.Of<FirstStageCompletedMessage>()
 					.Where(message => operationIds.Contains(message.OperationId))
 					.SubscribeSafe(message => { ProcessFirstStageCompletedMessage(message, documentStatuses, documentsToDispose); },
 						ExceptionLogger);
@@ -219,7 +219,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
 					tasks.Add(StartDisposeTask(documentsToDispose, documentStatuses, saveModel, preDisposeDocumentsAction));
 					Observable.ObserveOn(Task.WhenAll(tasks).ToObservable(), asyncScheduler)
-						.SubscribeSafe(_ => { firstStageCompletedObserverable.Dispose(); }, ExceptionLogger);
+						.SubscribeSafe(_ => { firstStageCompletedSubscription.Dispose(); }, ExceptionLogger);
 				}
 			});
 		}

@@ -43,7 +43,7 @@ namespace ZentaNor.Client.OutlookAddIn
         (IOutlookDocumentForSaving) null
       };
       ConcurrentDictionary<IOutlookDocumentForSaving, List<string>> documentStatuses = new ConcurrentDictionary<IOutlookDocumentForSaving, List<string>>();
-      IDisposable firstStageCompletedObserverable = this.globalEvents.Of<FirstStageCompletedMessage>().Where<FirstStageCompletedMessage>((Func<FirstStageCompletedMessage, bool>) (message => operationIds.Contains(message.OperationId))).SubscribeSafe<FirstStageCompletedMessage>((Action<FirstStageCompletedMessage>) (message => this.ProcessFirstStageCompletedMessage(message, documentStatuses, documentsToDispose)), this.ExceptionLogger);
+      IDisposable firstStageCompletedSubscription = this.globalEvents.Of<FirstStageCompletedMessage>().Where<FirstStageCompletedMessage>((Func<FirstStageCompletedMessage, bool>) (message => operationIds.Contains(message.OperationId))).SubscribeSafe<FirstStageCompletedMessage>((Action<FirstStageCompletedMessage>) (message => this.ProcessFirstStageCompletedMessage(message, documentStatuses, documentsToDispose)), this.ExceptionLogger);
       SaveOutlookMessagesDialogViewModel service1 = this.container.Resolve<SaveOutlookMessagesDialogViewModel>();
       List<IOutlookDocumentForSaving> documents = saveModel.OutlookItemsWithAttachments.Select<KeyValuePair<IDocument, IList<IDocument>>, IDocument>((Func<KeyValuePair<IDocument, IList<IDocument>>, IDocument>) (i => i.Key)).OfType<IOutlookDocumentForSaving>().ToList<IOutlookDocumentForSaving>();
       try
@@ -98,7 +98,7 @@ namespace ZentaNor.Client.OutlookAddIn
         service1.Dispose();
         this.marshalWrapper.ForcePerformGarbageCollection();
         tasks.Add(this.StartDisposeTask(documentsToDispose, documentStatuses, saveModel, preDisposeDocumentsAction));
-        Task.WhenAll((IEnumerable<Task>) tasks).ToObservable().ObserveOn<Unit>(this.asyncScheduler).SubscribeSafe<Unit>((Action<Unit>) (_ => firstStageCompletedObserverable.Dispose()), this.ExceptionLogger);
+        Task.WhenAll((IEnumerable<Task>) tasks).ToObservable().ObserveOn<Unit>(this.asyncScheduler).SubscribeSafe<Unit>((Action<Unit>) (_ => firstStageCompletedSubscription.Dispose()), this.ExceptionLogger);
       }
     }
 

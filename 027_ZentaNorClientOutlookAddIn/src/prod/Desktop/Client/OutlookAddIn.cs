@@ -70,7 +70,7 @@ namespace ZentaNor.Client.OutlookAddIn
 							var documentStatuses =
 									new ConcurrentDictionary<IOutlookDocumentForSaving, List<string>>();
 
-							var firstStageCompletedObserverable = globalEvents.Of<FirstStageCompletedMessage>().Where(
+							var firstStageCompletedSubscription = globalEvents.Of<FirstStageCompletedMessage>().Where(
 									message => operationIds.Contains(message.OperationId)).SubscribeSafe(
 									message => ProcessFirstStageCompletedMessage(message, documentStatuses, documentsToDispose),
 									ExceptionLogger);
@@ -146,7 +146,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
 								tasks.Add(StartDisposeTask(documentsToDispose, documentStatuses, saveModel, preDisposeDocumentsAction));
 								Task.WhenAll(tasks).ToObservable().ObserveOn(asyncScheduler).SubscribeSafe(
-										_ => firstStageCompletedObserverable.Dispose(),
+										_ => firstStageCompletedSubscription.Dispose(),
 										ExceptionLogger);
 							}
 						});
