@@ -196,7 +196,7 @@ namespace ZentaNor.Client.BusinessLogic.MsOffice
             }
             catch (Exception ex)
             {
-                //NDCD-963 -automacros should be optional even if we get some error while trying to run automacros document should be opened without macros
+                // automacros should be optional even if we get some error while trying to run automacros document should be opened without macros
                 ExceptionLogger.Log(ex);
             }
         }
