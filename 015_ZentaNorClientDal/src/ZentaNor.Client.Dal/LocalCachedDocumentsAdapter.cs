@@ -27,8 +27,7 @@ namespace ZentaNor.Client.Dal
             {
                 var userId      = userAdapter.GetCurrentUserId().Result;
                 var localCachedDocumentsEntities = unitOfWork.LocalCachedDocumentsRepository.Get(x => x.UserId == userId).ToList();
-                var localCachedDocuments = localCachedDocumentsEntities?.Select(x => this.ConvertEntityToInfo(x))?.ToList();
-                return localCachedDocuments;
+                return localCachedDocumentsEntities?.Select(x => this.ConvertEntityToInfo(x))?.ToList();
             }
         }
 

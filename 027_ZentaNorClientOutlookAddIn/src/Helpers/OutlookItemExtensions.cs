@@ -19,8 +19,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 
 			var dateTime = GetSentOnOrCreationDate(mailItem);
 
-			var rawHeader = GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
-			return rawHeader;
+			return GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
 		}
 
 		public static string GetRawHeader(this MeetingItem meetinglItem, IMarshalWrapper marshalWrapper)
@@ -29,8 +28,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 
 			var dateTime = GetSentOnOrCreationDate(meetinglItem);
 
-			var rawHeader = GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
-			return rawHeader;
+			return GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
 		}
 
 		public static string GetRawHeader(this SharingItem sharingItem, IMarshalWrapper marshalWrapper)
@@ -39,8 +37,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 
 			var dateTime = GetSentOnOrCreationDate(sharingItem);
 
-			var rawHeader = GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
-			return rawHeader;
+			return GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
 		}
 
 		public static string GetRawHeader(this AppointmentItem appointmentItem, IMarshalWrapper marshalWrapper)
@@ -49,8 +46,7 @@ namespace ZentaNor.Client.OutlookAddIn.Helpers
 
 			var dateTime = appointmentItem.CreationTime;
 
-			var rawHeader = GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
-			return rawHeader;
+			return GetRawHeaderBase(ref propertyAccessor, dateTime, marshalWrapper);
 		}
 
 		public static DateTime GetSentOnOrCreationDate(this MeetingItem meetingItem)

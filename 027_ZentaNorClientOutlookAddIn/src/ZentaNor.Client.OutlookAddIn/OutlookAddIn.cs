@@ -46,8 +46,7 @@ namespace ZentaNor.Client.OutlookAddIn
                 .Where(location => messageRelatedErrors.All(i =>
                     !string.Equals(i.Item1, location.SelectedDirectoryModel.Id)));
 
-            var result = filingCabinetIds.Except(failedLocations.Select(i => i.CurrentCabinetId)).ToList();
-            return result;
+            return filingCabinetIds.Except(failedLocations.Select(i => i.CurrentCabinetId)).ToList();
         }
 
         private DocumentError GetDocumentError(

@@ -21,8 +21,7 @@ namespace ZentaNor.Client.Dal
             string id = (string)ids[0];
             string userId = (string)ids[1];
             {
-                var info = dbSet.Include(x => x.NdDocumentEchoInfoEntity.ProfileAttributes).SingleOrDefault(x => x.LocalFileName == id && x.UserId == userId);
-                return info;
+                return dbSet.Include(x => x.NdDocumentEchoInfoEntity.ProfileAttributes).SingleOrDefault(x => x.LocalFileName == id && x.UserId == userId);
             }
         }
 
@@ -50,8 +49,7 @@ namespace ZentaNor.Client.Dal
 
         public DocumentEchoInfoEntity FindIncludingAttributes(string filePath)
         {
-            var info = dbSet.Include(x => x.NdDocumentEchoInfoEntity.ProfileAttributes).SingleOrDefault(x => x.LocalFileName.Equals(filePath));
-            return info;
+            return dbSet.Include(x => x.NdDocumentEchoInfoEntity.ProfileAttributes).SingleOrDefault(x => x.LocalFileName.Equals(filePath));
         }
     }
 }

@@ -73,8 +73,7 @@ namespace ZentaNor.Client.BusinessLogic {
 	    private FileVersionInfo GetVersion(string path, bool publishExceptionsToSplunk) {
 		    if (File.Exists(path)) {
 			    try {
-				    var versionInfo = FileVersionInfo.GetVersionInfo(path);
-				    return versionInfo;
+				    return FileVersionInfo.GetVersionInfo(path);
 			    }
 			    catch (Exception ex) {
 				    exceptionLogger.Log(ex, publishExceptionsToSplunk);

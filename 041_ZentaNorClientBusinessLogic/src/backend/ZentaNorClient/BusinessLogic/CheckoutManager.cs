@@ -168,8 +168,7 @@ namespace ZentaNor.Client.BusinessLogic
                         }
                     }
 
-	                var result = returnActualResultIgnoreCheckoutRecords ? doNotOwnCheckoutResult?.WithResult(false) ?? OperationResult.Successful(false) : OperationResult.Successful(false);
-                    return result;
+	                return returnActualResultIgnoreCheckoutRecords ? doNotOwnCheckoutResult?.WithResult(false) ?? OperationResult.Successful(false) : OperationResult.Successful(false);
                 }
                 var checkoutResult = OperationResult.Successful();
 

@@ -85,8 +85,7 @@ namespace ZentaNor.Client.BusinessLogic
             return null;
          }
 
-         var wordEditor = inspector.WordEditor;
-         return wordEditor;
+         return inspector.WordEditor;
       }
    }
 }

@@ -604,8 +604,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
             };
 
             var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-            var state = serializer.Serialize(hashingData);
-            return state;
+            return serializer.Serialize(hashingData);
         }
 
         protected virtual string GetItemState(bool ignoreConversationIdCheck = false) {
