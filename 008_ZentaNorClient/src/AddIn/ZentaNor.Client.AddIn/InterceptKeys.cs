@@ -1,5 +1,5 @@
 using System;
-using ZentaNor.Client.AddIn.Infrastucture;
+using ZentaNor.Client.AddIn.Infrastructure;
 using ZentaNor.Client.Common.Contracts.Enums;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;

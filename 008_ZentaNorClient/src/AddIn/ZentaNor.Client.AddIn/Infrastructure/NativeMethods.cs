@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace ZentaNor.Client.AddIn.Infrastucture
+namespace ZentaNor.Client.AddIn.Infrastructure
 {
     /// <summary>
     /// The keyboard hook procedure that Windows calls for the thread's key messages (WH_KEYBOARD).
