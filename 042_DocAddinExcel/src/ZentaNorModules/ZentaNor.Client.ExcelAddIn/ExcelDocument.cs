@@ -133,8 +133,8 @@ namespace ZentaNor.Client.ExcelAddIn
                     do
                     {
                         comparand = eventHandler;
-                        EventHandler<NDPageSettingsConflictEventArgs> value2 = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Combine(comparand, value);
-                        eventHandler = Interlocked.CompareExchange(ref pageSettingsConflict, value2, comparand);
+                        EventHandler<NDPageSettingsConflictEventArgs> combinedHandler = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Combine(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref pageSettingsConflict, combinedHandler, comparand);
                     }
                     while ((object)eventHandler != comparand);
                 }
@@ -161,8 +161,8 @@ namespace ZentaNor.Client.ExcelAddIn
                     do
                     {
                         comparand = eventHandler;
-                        EventHandler<NDPageSettingsConflictEventArgs> value2 = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Remove(comparand, value);
-                        eventHandler = Interlocked.CompareExchange(ref pageSettingsConflict, value2, comparand);
+                        EventHandler<NDPageSettingsConflictEventArgs> remainingHandler = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Remove(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref pageSettingsConflict, remainingHandler, comparand);
                     }
                     while ((object)eventHandler != comparand);
                 }
