@@ -132,11 +132,11 @@ namespace ZentaNor.Client.OutlookAddIn
                         objectsToDispose.Add(selection);
                         var newStart = (int) selection.Start;
                         var newEnd = (int) selection.End;
-                        var storyLength2 = (int) selection.StoryLength;
+                        var newStoryLength = (int) selection.StoryLength;
 
-                        if (newStart != selectionStart || newEnd != selectionEnd || storyLength2 != storyLength)
+                        if (newStart != selectionStart || newEnd != selectionEnd || newStoryLength != storyLength)
                         {
-                            var offset = storyLength2 - storyLength;
+                            var offset = newStoryLength - storyLength;
                             selection.SetRange(selectionStart + offset, selectionEnd + offset);
                         }
                     }
