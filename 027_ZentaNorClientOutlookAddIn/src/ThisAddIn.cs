@@ -1623,17 +1623,17 @@ namespace ZentaNor.Client.OutlookAddIn
                 {
                     TraceLogCallDecorator.Value.OnEntry(callInformation);
 
-                    var handler2 = documentClosing;
+                    var eventHandler = documentClosing;
 
-                    EventHandler<SaveDocumentEventArgs> handler3;
+                    EventHandler<SaveDocumentEventArgs> comparand;
 
                     do
                     {
-                        handler3 = handler2;
-                        var handler = (EventHandler<SaveDocumentEventArgs>)Delegate.Combine(handler3, value);
-                        handler2 = Interlocked.CompareExchange(ref documentClosing, handler, handler3);
+                        comparand = eventHandler;
+                        var handler = (EventHandler<SaveDocumentEventArgs>)Delegate.Combine(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref documentClosing, handler, comparand);
                     }
-                    while (handler2 != handler3);
+                    while (eventHandler != comparand);
                 }
                 catch (Exception ex)
                 {
@@ -1659,17 +1659,17 @@ namespace ZentaNor.Client.OutlookAddIn
                 {
                     TraceLogCallDecorator.Value.OnEntry(callInformation);
 
-                    var handler2 = documentClosing;
+                    var eventHandler = documentClosing;
 
-                    EventHandler<SaveDocumentEventArgs> handler3;
+                    EventHandler<SaveDocumentEventArgs> comparand;
 
                     do
                     {
-                        handler3 = handler2;
-                        var handler = (EventHandler<SaveDocumentEventArgs>)Delegate.Remove(handler3, value);
-                        handler2 = Interlocked.CompareExchange(ref documentClosing, handler, handler3);
+                        comparand = eventHandler;
+                        var handler = (EventHandler<SaveDocumentEventArgs>)Delegate.Remove(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref documentClosing, handler, comparand);
                     }
-                    while (handler2 != handler3);
+                    while (eventHandler != comparand);
                 }
                 catch (Exception ex)
                 {
@@ -1698,17 +1698,17 @@ namespace ZentaNor.Client.OutlookAddIn
                 {
                     TraceLogCallDecorator.Value.OnEntry(callInformation);
 
-                    var handler2 = documentOpen;
+                    var eventHandler = documentOpen;
 
-                    EventHandler<DocumentEventArgs> handler3;
+                    EventHandler<DocumentEventArgs> comparand;
 
                     do
                     {
-                        handler3 = handler2;
-                        var handler = (EventHandler<DocumentEventArgs>)Delegate.Combine(handler3, value);
-                        handler2 = Interlocked.CompareExchange(ref documentOpen, handler, handler3);
+                        comparand = eventHandler;
+                        var handler = (EventHandler<DocumentEventArgs>)Delegate.Combine(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref documentOpen, handler, comparand);
                     }
-                    while (handler2 != handler3);
+                    while (eventHandler != comparand);
                 }
                 catch (Exception ex)
                 {
@@ -1734,17 +1734,17 @@ namespace ZentaNor.Client.OutlookAddIn
                 {
                     TraceLogCallDecorator.Value.OnEntry(callInformation);
 
-                    var handler2 = documentOpen;
+                    var eventHandler = documentOpen;
 
-                    EventHandler<DocumentEventArgs> handler3;
+                    EventHandler<DocumentEventArgs> comparand;
 
                     do
                     {
-                        handler3 = handler2;
-                        var handler = (EventHandler<DocumentEventArgs>)Delegate.Remove(handler3, value);
-                        handler2 = Interlocked.CompareExchange(ref documentOpen, handler, handler3);
+                        comparand = eventHandler;
+                        var handler = (EventHandler<DocumentEventArgs>)Delegate.Remove(comparand, value);
+                        eventHandler = Interlocked.CompareExchange(ref documentOpen, handler, comparand);
                     }
-                    while (handler2 != handler3);
+                    while (eventHandler != comparand);
                 }
                 catch (Exception ex)
                 {

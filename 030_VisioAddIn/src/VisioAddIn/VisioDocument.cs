@@ -117,15 +117,15 @@ namespace ZentaNor.Client.VisioAddIn
                     {
                         VisioDocument.ITraceLogCallDecorator.Value.OnEntry(__callInfo);
                         EventHandler<NDPageSettingsConflictEventArgs> eventHandler = pageSettingsConflict;
-                        EventHandler<NDPageSettingsConflictEventArgs> handler2;
+                        EventHandler<NDPageSettingsConflictEventArgs> comparand;
 
                         do
                         {
-                            handler2 = eventHandler;
-                            var handler3 = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Combine(handler2, value);
+                            comparand = eventHandler;
+                            var combinedHandler = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Combine(comparand, value);
                             eventHandler = System.Threading.Interlocked.CompareExchange(ref pageSettingsConflict,
-                                                                                        handler3, handler2);
-                        } while (eventHandler != handler2);
+                                                                                        combinedHandler, comparand);
+                        } while (eventHandler != comparand);
                     }
                     catch (Exception __ex)
                     {
@@ -154,15 +154,15 @@ namespace ZentaNor.Client.VisioAddIn
                     {
                         VisioDocument.ITraceLogCallDecorator.Value.OnEntry(__callInfo);
                         EventHandler<NDPageSettingsConflictEventArgs> eventHandler = pageSettingsConflict;
-                        EventHandler<NDPageSettingsConflictEventArgs> handler2;
+                        EventHandler<NDPageSettingsConflictEventArgs> comparand;
 
                         do
                         {
-                            handler2 = eventHandler;
-                            var handler3 = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Remove(handler2, value);
+                            comparand = eventHandler;
+                            var remainingHandler = (EventHandler<NDPageSettingsConflictEventArgs>)Delegate.Remove(comparand, value);
                             eventHandler = System.Threading.Interlocked.CompareExchange(ref pageSettingsConflict,
-                                                                                        handler3, handler2);
-                        } while (eventHandler != handler2);
+                                                                                        remainingHandler, comparand);
+                        } while (eventHandler != comparand);
                     }
                     catch (Exception __ex)
                     {
