@@ -344,7 +344,7 @@ namespace ZentaNor.Client.OutlookAddIn
 
 				outlookRibbonControlsInvalidationHelper.InvalidateSendAndFileGroup();
 
-				// BUG 81681 The Access check for edits and shared emails needs to occur on a background thread
+				// The Access check for edits and shared emails needs to occur on a background thread
 				globalEvents.Push(new SelectedItemChangeMessage());
 			});
 		}
