@@ -232,14 +232,14 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
                 var comObjects = new List<object>();
 
                 try {
-                    var propertyAccesor = UserProperties;
-                    if (propertyAccesor != null) {
-                        var customProperty = propertyAccesor.Find(name);
+                    var userProperties = UserProperties;
+                    if (userProperties != null) {
+                        var customProperty = userProperties.Find(name);
                         var isValueChanged = false;
 
                         if (value != null) {
                             if (customProperty == null) {
-                                customProperty = propertyAccesor.Add(name, type, false);
+                                customProperty = userProperties.Add(name, type, false);
                                 DisablePrint(customProperty);
                             }
 
@@ -256,7 +256,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
                         }
 
                         comObjects.Add(customProperty);
-                        comObjects.Add(propertyAccesor);
+                        comObjects.Add(userProperties);
 
                         if (saveItem & isValueChanged &&
                             !IsExternalItem()) {
@@ -289,11 +289,11 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
 
         public string GetCustomProperty(string propertyName) {
             var result = string.Empty;
-            UserProperties propertyAccesor = null;
+            UserProperties userProperties = null;
             UserProperty customProperty = null;
             try {
-                propertyAccesor = UserProperties;
-                customProperty = propertyAccesor?.Find(propertyName);
+                userProperties = UserProperties;
+                customProperty = userProperties?.Find(propertyName);
                 if (customProperty != null) {
                     result = customProperty.Value.ToString();
                 }
@@ -305,8 +305,8 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
                 if (customProperty != null) {
                     Marshal.ReleaseComObject(customProperty);
                 }
-                if (propertyAccesor != null) {
-                    Marshal.ReleaseComObject(propertyAccesor);
+                if (userProperties != null) {
+                    Marshal.ReleaseComObject(userProperties);
                 }
             }
 
