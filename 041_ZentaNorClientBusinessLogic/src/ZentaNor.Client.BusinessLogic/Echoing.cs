@@ -786,7 +786,7 @@ namespace ZentaNor.Client.BusinessLogic
                         // we need to synchronize it with the application cache
                         // before performing other online activities
                         this.UploadDocumentCollection(allRegisteredFiles, token);
-                        this.UploadDocumetAttachmentsCollection(notUploadedAttachmentsFiles, token);
+                        this.UploadDocumentAttachmentsCollection(notUploadedAttachmentsFiles, token);
 
                         this.openDocumentsScheduler.Start();
                         this.documentImportService.Resume();
@@ -902,7 +902,7 @@ namespace ZentaNor.Client.BusinessLogic
                 });
         }
 
-        private void UploadDocumetAttachmentsCollection(List<DocumentAttachmentEchoInfo> attachmentsToUpload, CancellationToken token)
+        private void UploadDocumentAttachmentsCollection(List<DocumentAttachmentEchoInfo> attachmentsToUpload, CancellationToken token)
         {
             this.ProcessSafe(() =>
             {
