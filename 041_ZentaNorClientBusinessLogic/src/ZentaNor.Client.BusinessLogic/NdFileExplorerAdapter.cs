@@ -780,7 +780,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public void RegisterDocumentEmailLinkAction(string documentId, string historyAction)
         {
-            Adapter.RegisterDocumetnEmailLinkAction(documentId, historyAction);
+            Adapter.RegisterDocumentEmailLinkAction(documentId, historyAction);
         }
 
         public OutlookDocumentListPanelVisualParameters GetOutlookDocumentListVisualParameters()

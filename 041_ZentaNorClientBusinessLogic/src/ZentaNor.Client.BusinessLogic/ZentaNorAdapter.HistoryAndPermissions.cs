@@ -212,7 +212,7 @@ namespace ZentaNor.Client.BusinessLogic
             }
         }
 
-        public void RegisterDocumetnEmailLinkAction(string documentId, string historyAction)
+        public void RegisterDocumentEmailLinkAction(string documentId, string historyAction)
         {
             try
             {

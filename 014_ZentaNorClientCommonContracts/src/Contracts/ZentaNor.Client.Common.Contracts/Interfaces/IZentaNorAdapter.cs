@@ -178,7 +178,7 @@ namespace ZentaNor.Client.Common.Contracts.Interfaces
         OperationResult<NdDocumentInformation> GetItemInfo(string id, StorageItemType storageItemType);
         OperationResult<StorageItemInfo> GetStorageItemInfo(string id, StorageItemType storageItemType);
         void RegisterDocumentEmailCopyAction(string documentId, int? documentVersion, string historyAction);
-        void RegisterDocumetnEmailLinkAction(string documentId, string historyAction);
+        void RegisterDocumentEmailLinkAction(string documentId, string historyAction);
         OperationResult<StorageItemInfo> SetDocumentInfo(string id, List<ProfileAttribute> profile, string name, bool? allowClosedAttributes = null);
         OperationResult<NdDocumentInformation> SetContainerInfo(StorageItemInfo itemInfo, List<ProfileAttribute> profile, string name);
         OperationResult<DocumentPreviewResponse> GetDocumentPreviewUrl(string id, string version, ApiVersion apiVersion, string operationId = null);
