@@ -385,8 +385,8 @@ namespace ZentaNor.Client.BusinessLogic
                           };
 
             return restApiFacade.V2.Search.ExecuteSearch(request, cancellationToken)
-                                .ContinueWith(response => new Tuple<string, List<StorageItemInfo>>(((ListViewResponse)response).SkipToken,
-                                                                                                   ((IResponseConverter<IEnumerable<StorageItemInfo>, ListViewResponse>)storageItemConverter).Convert(response).ToList()));
+                                .ContinueWith(response => new Tuple<string, List<StorageItemInfo>>(response.SkipToken,
+                                                                                                   storageItemConverter.Convert(response).ToList()));
         }
 
         public OperationResult<Tuple<List<DocumentInfo>, string>> GetPredictedLocalCachingDocuments(string operationId = null)

@@ -14,7 +14,7 @@ namespace ZentaNor.Client.BusinessLogic.Converters
         {
             var rules = response.DlpPolicies?.Policies?
                             .Where(policy => policy.DlpPolicy?.Enabled ?? false)
-                            .SelectMany(policy => policy.DlpPolicy?.Rules ?? new List<V2.DlpRule>()) as IEnumerable<V2.DlpRule>;
+                            .SelectMany(policy => policy.DlpPolicy?.Rules ?? new List<V2.DlpRule>());
 
             return GetDlpRules(rules);
         }

@@ -100,7 +100,7 @@ namespace ZentaNor.Client.BusinessLogic
             var token = ObtainCancellationToken(operationId);
 
             var q = string.Empty;
-            SearchFlags searchFlags = (SearchFlags)0;
+            SearchFlags searchFlags = SearchFlags.None;
 
             var extendPropertiesToReturn = loadStandardAttributesOnly
                 ? new List<OptionalAttributes> {OptionalAttributes.IncludeStandardFields}.Select(attribute => attribute.ToString()).ToList()

@@ -805,7 +805,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
             string emailAddress = null;
             try {
                 if (!string.IsNullOrEmpty(EntryId)) {
-                    var session = OutlookApplication.GetCurrentOutlookRdoSession() as Redemption.RDOSession;
+                    var session = OutlookApplication.GetCurrentOutlookRdoSession();
                     emailAddress = session.GetMessageFromID(EntryId)?.Account?.Name;
                 }
             } catch (Exception ex) {

@@ -641,7 +641,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         private object GetEditorFromInspector(Inspector inspector, List<object> objectsToDispose)
         {
-            var editor = this.ExecuteComOperation(() => (object)this.outlookWrapper.GetEditorForMail(inspector));
+            var editor = this.ExecuteComOperation(() => this.outlookWrapper.GetEditorForMail(inspector));
             objectsToDispose.Add(editor);
 
             return editor;
