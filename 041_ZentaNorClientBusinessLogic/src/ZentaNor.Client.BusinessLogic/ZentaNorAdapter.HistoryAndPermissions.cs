@@ -212,7 +212,7 @@ namespace ZentaNor.Client.BusinessLogic
             }
         }
 
-        public void RegisterDocumetnEmailLinkAction(string documentId, string historyAction)
+        public void RegisterDocumentEmailLinkAction(string documentId, string historyAction)
         {
             try
             {
@@ -385,8 +385,8 @@ namespace ZentaNor.Client.BusinessLogic
                           };
 
             return restApiFacade.V2.Search.ExecuteSearch(request, cancellationToken)
-                                .ContinueWith(response => new Tuple<string, List<StorageItemInfo>>(((ListViewResponse)response).SkipToken,
-                                                                                                   ((IResponseConverter<IEnumerable<StorageItemInfo>, ListViewResponse>)storageItemConverter).Convert(response).ToList()));
+                                .ContinueWith(response => new Tuple<string, List<StorageItemInfo>>(response.SkipToken,
+                                                                                                   storageItemConverter.Convert(response).ToList()));
         }
 
         public OperationResult<Tuple<List<DocumentInfo>, string>> GetPredictedLocalCachingDocuments(string operationId = null)
