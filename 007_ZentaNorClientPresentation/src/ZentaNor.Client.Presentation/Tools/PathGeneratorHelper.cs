@@ -26,13 +26,13 @@ namespace ZentaNor.Client.Presentation.Tools
         if (parentLineLocal.Last<ItemViewModel>().Model.NullCheck(x => x.ItemType == StorageItemType.RepositoryRoot, false))
         {
           parentLineLocal.Reverse();
-          var source = parentLineLocal.Where(x => IsStorageItemTypeVisible(x.Model.ItemType, repositoriesCount, parentLineLocal.First().Id, ndFileExplorerAdapter)).Select(x => x.Name);
-          return string.Join(PATH_SEPARATOR, source);
+          var visibleParentNames = parentLineLocal.Where(x => IsStorageItemTypeVisible(x.Model.ItemType, repositoriesCount, parentLineLocal.First().Id, ndFileExplorerAdapter)).Select(x => x.Name);
+          return string.Join(PATH_SEPARATOR, visibleParentNames);
         }
         var path = ndFileExplorerAdapter.GetItemPath(model.Model).ToResultOrException<List<NdPathItem>>(false);
         path.Reverse();
-        var source1 = path.Where(x => IsStorageItemTypeVisible(x.Type, repositoriesCount, path.First(pathItem => pathItem.Type == StorageItemType.RepositoryRoot).Id, ndFileExplorerAdapter)).Select(x => x.Name);
-        return string.Join(PATH_SEPARATOR, source1);
+        var visiblePathNames = path.Where(x => IsStorageItemTypeVisible(x.Type, repositoriesCount, path.First(pathItem => pathItem.Type == StorageItemType.RepositoryRoot).Id, ndFileExplorerAdapter)).Select(x => x.Name);
+        return string.Join(PATH_SEPARATOR, visiblePathNames);
       }
       catch
       {
@@ -79,17 +79,17 @@ namespace ZentaNor.Client.Presentation.Tools
       {
         if (parentLine.Count > 1)
         {
-          ItemViewModel itemViewModel1 = parentLine.First<ItemViewModel>();
-          var itemViewModel2 = itemViewModel1 is SearchItemViewModel ? itemViewModel1.Parent : itemViewModel1;
+          ItemViewModel firstItem = parentLine.First<ItemViewModel>();
+          var locationItem = firstItem is SearchItemViewModel ? firstItem.Parent : firstItem;
           List<NdPathItem> serverPath = new List<NdPathItem>();
-          if (itemViewModel is RecentLocationsItemViewModel && itemViewModel2?.ServerPathCollection != null)
+          if (itemViewModel is RecentLocationsItemViewModel && locationItem?.ServerPathCollection != null)
           {
-            serverPath = itemViewModel2.ServerPathCollection;
+            serverPath = locationItem.ServerPathCollection;
             AddInternalItemsToFilePath(serverPath);
           }
           else
           {
-            serverPath = ndFileExplorerAdapter.GetItemPath(itemViewModel2.Model).ToResultOrException<List<NdPathItem>>(false);
+            serverPath = ndFileExplorerAdapter.GetItemPath(locationItem.Model).ToResultOrException<List<NdPathItem>>(false);
             serverPath.Reverse();
           }
           var repositoryId = serverPath.FirstOrDefault(pathItem => pathItem.Type == StorageItemType.RepositoryRoot)?.Id;
@@ -101,11 +101,11 @@ namespace ZentaNor.Client.Presentation.Tools
             IsVisibleInAddressbar = IsStorageItemTypeVisible(se.Type, navigationTreeViewModel.UserRepositoryCount, repositoryId, ndFileExplorerAdapter, se.Type == StorageItemType.Workspace ? cabinetItem?.Id : null),
             IsNavigationEnabled = se.Type != StorageItemType.InaccessibleItem
           })).ToList<AddressBarItemViewModel>();
-          if (itemViewModel1 is SearchItemViewModel)
+          if (firstItem is SearchItemViewModel)
             addressBarItemViewModelList.Add(new AddressBarItemViewModel()
             {
-              Title = itemViewModel1.Name,
-              Tag = (object) itemViewModel1
+              Title = firstItem.Name,
+              Tag = (object) firstItem
             });
           return addressBarItemViewModelList;
         }
@@ -165,13 +165,13 @@ namespace ZentaNor.Client.Presentation.Tools
       if (type == StorageItemType.InaccessibleItem)
         return true;
       var membershipModel = ndFileExplorerAdapter.GetMembership(null).ToResultOrException<MembershipModel>(false);
-      var flag = membershipModel.Repositories.First(repository => repository.Guid == repositoryId).UserType == Rest.Contracts.Enums.V2.UserType.External;
+      var isExternalUser = membershipModel.Repositories.First(repository => repository.Guid == repositoryId).UserType == Rest.Contracts.Enums.V2.UserType.External;
       var isExternalHasAccessToWorkspaces = membershipModel.Repositories.First(repo => repo.Guid == repositoryId).Cabinets.FirstOrDefault(x => x.Guid == cabinetId)?.IsExternalHasAccessToWorkspaces;
       if (type != StorageItemType.RepositoryRoot || repositoriesCount != 1)
       {
         if (!invisibleStorageItemTypes.Contains(type))
         {
-          return !(type == StorageItemType.Workspace && flag && isExternalHasAccessToWorkspaces == false);
+          return !(type == StorageItemType.Workspace && isExternalUser && isExternalHasAccessToWorkspaces == false);
         }
       }
       return false;
@@ -185,11 +185,11 @@ namespace ZentaNor.Client.Presentation.Tools
     {
       if (fullPath == null)
         return string.Empty;
-      var num = startFromEnd ? fullPath.LastIndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase) : fullPath.IndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase);
-      while (num != -1 && elementsCount >= 1)
+      var separatorIndex = startFromEnd ? fullPath.LastIndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase) : fullPath.IndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase);
+      while (separatorIndex != -1 && elementsCount >= 1)
       {
-        fullPath = startFromEnd ? fullPath.Remove(num, fullPath.Length - num) : fullPath.Remove(0, num + PATH_SEPARATOR.Length);
-        num = startFromEnd ? fullPath.LastIndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase) : fullPath.IndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase);
+        fullPath = startFromEnd ? fullPath.Remove(separatorIndex, fullPath.Length - separatorIndex) : fullPath.Remove(0, separatorIndex + PATH_SEPARATOR.Length);
+        separatorIndex = startFromEnd ? fullPath.LastIndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase) : fullPath.IndexOf(PATH_SEPARATOR, System.StringComparison.InvariantCultureIgnoreCase);
         --elementsCount;
       }
       if (!keepAtLeastOneElement && elementsCount >= 1)
@@ -204,9 +204,9 @@ namespace ZentaNor.Client.Presentation.Tools
     {
       if (fullPath == null)
         return string.Empty;
-      var strArray = fullPath.Split(new string[]{PATH_SEPARATOR}, System.StringSplitOptions.None);
-      if (strArray.Length > elementPosition && elementPosition >= 0)
-        return startFromEnd ? strArray[strArray.Length - elementPosition - 1] : strArray[elementPosition];
+      var pathElements = fullPath.Split(new string[]{PATH_SEPARATOR}, System.StringSplitOptions.None);
+      if (pathElements.Length > elementPosition && elementPosition >= 0)
+        return startFromEnd ? pathElements[pathElements.Length - elementPosition - 1] : pathElements[elementPosition];
       return string.Empty;
     }
 
@@ -218,16 +218,16 @@ namespace ZentaNor.Client.Presentation.Tools
     {
       if (string.IsNullOrEmpty(serverPath))
         return Resources.PathUnavailableCaption;
-      var flag = serverPath.EndsWith(currentLocationName, System.StringComparison.InvariantCultureIgnoreCase);
-      if (flag && !includeCurrentLocationIntoPath)
+      var pathEndsWithCurrentLocation = serverPath.EndsWith(currentLocationName, System.StringComparison.InvariantCultureIgnoreCase);
+      if (pathEndsWithCurrentLocation && !includeCurrentLocationIntoPath)
         serverPath = RemovePathElements(serverPath);
-      var str1 = includeCurrentLocationIntoPath ? currentLocationName : GetPathElement(serverPath, 0);
-      var str2 = !flag & includeCurrentLocationIntoPath ? serverPath : RemovePathElements(serverPath, 1, false);
+      var locationName = includeCurrentLocationIntoPath ? currentLocationName : GetPathElement(serverPath, 0);
+      var locationPath = !pathEndsWithCurrentLocation & includeCurrentLocationIntoPath ? serverPath : RemovePathElements(serverPath, 1, false);
       if (!showRepository)
-        str2 = RemovePathElements(str2, 1, false, false);
-      if (string.IsNullOrEmpty(str2) || string.Equals(str1, str2, System.StringComparison.InvariantCultureIgnoreCase))
-        return ((!includeCurrentLocationIntoPath && str1.Equals(currentLocationName)) ? string.Empty : str1);
-      return string.Format(Resources.RecentLocationToolTipFormatter, str1, str2);
+        locationPath = RemovePathElements(locationPath, 1, false, false);
+      if (string.IsNullOrEmpty(locationPath) || string.Equals(locationName, locationPath, System.StringComparison.InvariantCultureIgnoreCase))
+        return ((!includeCurrentLocationIntoPath && locationName.Equals(currentLocationName)) ? string.Empty : locationName);
+      return string.Format(Resources.RecentLocationToolTipFormatter, locationName, locationPath);
     }
 
     private static void AddInternalItemsToFilePath(List<NdPathItem> ndPathItems)
