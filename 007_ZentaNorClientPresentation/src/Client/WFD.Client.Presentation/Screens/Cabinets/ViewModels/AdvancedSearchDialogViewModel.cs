@@ -405,12 +405,12 @@ namespace ZentaNor.Client.Presentation.ViewModels
                 .Select((object _) => StartSubContainersSearchInfoLoading())
                 .Switch().SubscribeUISafe(delegate (OperationResult<SubContainersSearchInfo> subContainersInfoLoadingResult)
             {
-                bool flag = HandleSubContainersInfoLoadingResult(subContainersInfoLoadingResult);
-                if (flag)
+                bool subContainersLoaded = HandleSubContainersInfoLoadingResult(subContainersInfoLoadingResult);
+                if (subContainersLoaded)
                 {
                     AdvancedSearchParameterViewModel.SearchSubContainers = true;
                 }
-                OnApplyPreviousProfile(flag);
+                OnApplyPreviousProfile(subContainersLoaded);
             }, exceptionLogger).DisposeWith(this);
             isPreviousSearchCriteriaExistsPropertyHelper = this.WhenAnyValue((AdvancedSearchDialogViewModel viewModel) => viewModel.PreviousSearchCriteria)
                 .Select((AdvancedSearchParameters value) => value != null && AdvancedSearchParameterViewModel.AreSearchParametersValid(value))
@@ -541,8 +541,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
             IsSearchByFlexStoreLocationVisible = repositoryOptions?.HasFlag(RepositoryOptions.FlexStoreIdSearch) == true;
             IsContainerSearch = !string.IsNullOrEmpty(info.ContainerId);
             IsSearchModeSelectorVisible = IsContainerSearch;
-            bool flag = IsSearchModeSelectorVisible && info.Type == StorageItemType.Folder;
-            bool isSearchInSubContainersConfigurable = (IsSearchInSubContainersEnabled = flag);
+            bool canSearchInSubContainers = IsSearchModeSelectorVisible && info.Type == StorageItemType.Folder;
+            bool isSearchInSubContainersConfigurable = (IsSearchInSubContainersEnabled = canSearchInSubContainers);
             IsSearchInSubContainersConfigurable = isSearchInSubContainersConfigurable;
             SubContainersLoadingError = null;
             UpdateShowCollaborationSpacesFilterIndicator();
@@ -643,19 +643,19 @@ namespace ZentaNor.Client.Presentation.ViewModels
              {
                  try
                  {
-                     OperationResult<List<FlexStoreLocationInfo>> item2 = data.Item1;
-                     AdvancedSearchParameterViewModel.FlexStoreLocationsFilterViewModel.BuildMenuItems(item2?.Result);
-                     NdDirectoryMetadata item3 = data.Item2;
-                     if (item3.ProfileAttributes.Any())
+                     OperationResult<List<FlexStoreLocationInfo>> flexStoreLocations = data.Item1;
+                     AdvancedSearchParameterViewModel.FlexStoreLocationsFilterViewModel.BuildMenuItems(flexStoreLocations?.Result);
+                     NdDirectoryMetadata cabinetMetadata = data.Item2;
+                     if (cabinetMetadata.ProfileAttributes.Any())
                      {
-                         List<ProfileAttributeViewModel> list = item3.ProfileAttributes.ConvertAll((ProfileAttribute attribute) => viewModelFactory.CreateProfileAttributeViewModel(attribute, true, true, true, true));
+                         List<ProfileAttributeViewModel> list = cabinetMetadata.ProfileAttributes.ConvertAll((ProfileAttribute attribute) => viewModelFactory.CreateProfileAttributeViewModel(attribute, true, true, true, true));
                          ProfileAttributesHelper.ResolveLinkedAttributes(list);
                          IEnumerable<ProfileAttributeViewModel> pAttributes = list.Select(delegate (ProfileAttributeViewModel attr)
                          {
                              attr.InitializeDateRangeObserver();
                              return attr;
                          });
-                         AdvancedSearchParameterViewModel.ProfileAttributes.InitializeFromCollection(pAttributes, showGroupedAttributes && list.Any() ? ndProfileAttributesGroupAdapter.GetGroups(item3.CabinetId, pAttributes.Select((ProfileAttributeViewModel i) => i.Model.Id).ToList()) : null);
+                         AdvancedSearchParameterViewModel.ProfileAttributes.InitializeFromCollection(pAttributes, showGroupedAttributes && list.Any() ? ndProfileAttributesGroupAdapter.GetGroups(cabinetMetadata.CabinetId, pAttributes.Select((ProfileAttributeViewModel i) => i.Model.Id).ToList()) : null);
                          AdvancedSearchParameterViewModel.HasProfileAttributes = pAttributes.Any();
                      }
                      LoadPreviousSearchCriteria();
