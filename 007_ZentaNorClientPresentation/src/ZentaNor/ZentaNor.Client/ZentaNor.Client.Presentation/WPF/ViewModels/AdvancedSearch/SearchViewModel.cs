@@ -377,21 +377,21 @@ namespace ZentaNor.Client.Presentation.ViewModels
 				{
 					return;
 				}
-				NdPathItem ndPathItem = addressBarItems.Select((AddressBarItemViewModel item) => item.Tag).OfType<NdPathItem>().FirstOrDefault((NdPathItem path) => path.Type.IsCabinet());
-				if (ndPathItem == null)
+				NdPathItem cabinetPathItem = addressBarItems.Select((AddressBarItemViewModel item) => item.Tag).OfType<NdPathItem>().FirstOrDefault((NdPathItem path) => path.Type.IsCabinet());
+				if (cabinetPathItem == null)
 				{
 					SearchContainer = primaryCabinet;
 					return;
 				}
-				NdPathItem ndPathItem2 = addressBarItems.Select((AddressBarItemViewModel item) => item.Tag).OfType<NdPathItem>().First((NdPathItem path) => path.Type == StorageItemType.Repository);
-				string containerId = (ndPathItem.Id.Equals(selectedItem.Model?.Id) ? null : selectedItem.Model?.Id);
+				NdPathItem repositoryPathItem = addressBarItems.Select((AddressBarItemViewModel item) => item.Tag).OfType<NdPathItem>().First((NdPathItem path) => path.Type == StorageItemType.Repository);
+				string containerId = (cabinetPathItem.Id.Equals(selectedItem.Model?.Id) ? null : selectedItem.Model?.Id);
 				SearchContainer = new SearchContainerInfo
 				{
-					CabinetId = ndPathItem.Id,
-					CabinetName = ndPathItem.Name,
-					IsCollaborationSpacesEnacledForCabinet = ndPathItem.IsCollaborationSpacesEnabled,
+					CabinetId = cabinetPathItem.Id,
+					CabinetName = cabinetPathItem.Name,
+					IsCollaborationSpacesEnacledForCabinet = cabinetPathItem.IsCollaborationSpacesEnabled,
 					ContainerName = (string.IsNullOrEmpty(containerId) ? null : selectedItem.Name),
-					RepositoryId = ndPathItem2.Id,
+					RepositoryId = repositoryPathItem.Id,
 					ContainerId = containerId,
 					Type = selectedItem.Model?.ItemType
 				};
