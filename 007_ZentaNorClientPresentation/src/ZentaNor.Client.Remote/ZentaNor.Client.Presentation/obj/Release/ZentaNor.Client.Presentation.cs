@@ -92,10 +92,9 @@ namespace ZentaNor.Client.Presentation {
             string connectionIssueErrorMessage = ZentaNor.Client.Common.Helpers.ConnectionIssueMessageHelper.GetConnectionIssueErrorMessage(this.InternetConnectionAdapter, message);
             if (!String.IsNullOrWhiteSpace(connectionIssueErrorMessage))
             {
-                var message2 = connectionIssueErrorMessage;
                 var autoclose = true;
                 var canRetryRequest = false;
-                this.messageProvider.ShowError(message2, autoclose, canRetryRequest);
+                this.messageProvider.ShowError(connectionIssueErrorMessage, autoclose, canRetryRequest);
             }
         }
     }
