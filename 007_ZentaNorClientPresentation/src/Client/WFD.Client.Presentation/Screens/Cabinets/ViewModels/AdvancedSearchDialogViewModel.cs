@@ -480,7 +480,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     AdvancedSearchParameterViewModel.SubcontainersForSearch = null;
                     IsLoading = false;
                 }
-                else if (subContainersInfoLoadingResult.Result.SubContainerIds.Count > 20)
+                else if (subContainersInfoLoadingResult.Result.SubContainerIds.Count > MAX_NUMBER_OF_SUBCONTAINERS_FOR_SEARCHING)
                 {
                     AdvancedSearchParameterViewModel.SearchSubContainers = false;
                     SubContainersLoadingError = Resources.SeachInFolderWithSubFoldersIsNotAvailableMessage;
