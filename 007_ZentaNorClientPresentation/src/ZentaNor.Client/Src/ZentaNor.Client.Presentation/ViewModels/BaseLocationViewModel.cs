@@ -54,14 +54,14 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     private static readonly Lazy<BitmapImage> deleteImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/16x16/close_folder.png"));
+        BitmapImage bitmapImage = new(new Uri(DELETE_BUTTON_IMAGE));
         bitmapImage.Freeze();
         return bitmapImage;
     });
 
     private static readonly Lazy<BitmapImage> errorInfoImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/error_info.png"));
+        BitmapImage bitmapImage = new(new Uri(ERROR_INFO_IMAGE));
         bitmapImage.Freeze();
         return bitmapImage;
     });

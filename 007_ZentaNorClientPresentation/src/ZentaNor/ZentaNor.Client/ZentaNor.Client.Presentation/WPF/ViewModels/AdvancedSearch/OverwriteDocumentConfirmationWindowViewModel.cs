@@ -14,7 +14,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
 		private static readonly Lazy<BitmapImage> messageIcon = new Lazy<BitmapImage>(delegate
 		{
-			BitmapImage bitmapImage = new BitmapImage(new Uri("pack://application:,,,/ZentaNor;component/Images/Warning48.png"));
+			BitmapImage bitmapImage = new BitmapImage(new Uri(NOTIFICATION_STATUS_WARNING_URI));
 			bitmapImage.Freeze();
 			return bitmapImage;
 		});
