@@ -65,14 +65,14 @@ namespace ZentaNor.Client.Presentation.Tools
           return serverPath.Select<NdPathItem, AddressBarItemViewModel>(se => new AddressBarItemViewModel()
           {
             Title = se.Name,
-            Tag = (object) se,
+            Tag = se,
             IsVisibleInAddressbar = IsStorageItemTypeVisible(se.Type, navigationTreeViewModel.UserRepositoryCount, repositoryId, ndFileExplorerAdapter, se.Type == StorageItemType.Workspace ? cabinetId : null)
           }).ToList<AddressBarItemViewModel>();
         }
         return FilterAddressBarElements(parentLine.Select<ItemViewModel, AddressBarItemViewModel>((x => new AddressBarItemViewModel()
         {
           Title = x.Name,
-          Tag = (object) x
+          Tag = x
         })).ToList<AddressBarItemViewModel>(), navigationTreeViewModel);
       }
       if (itemViewModel is RecentLocationsItemViewModel || itemViewModel is HomeItemViewModel || (itemViewModel is SuggestedRecentLocationsViewModel || parentLine.Skip<ItemViewModel>(1).Any<ItemViewModel>(i => i is SearchItemViewModel)))
@@ -97,7 +97,7 @@ namespace ZentaNor.Client.Presentation.Tools
           List<AddressBarItemViewModel> addressBarItemViewModelList = serverPath.Select<NdPathItem, AddressBarItemViewModel>((se => new AddressBarItemViewModel()
           {
             Title = se.Name,
-            Tag = (object) se,
+            Tag = se,
             IsVisibleInAddressbar = IsStorageItemTypeVisible(se.Type, navigationTreeViewModel.UserRepositoryCount, repositoryId, ndFileExplorerAdapter, se.Type == StorageItemType.Workspace ? cabinetItem?.Id : null),
             IsNavigationEnabled = se.Type != StorageItemType.InaccessibleItem
           })).ToList<AddressBarItemViewModel>();
@@ -105,7 +105,7 @@ namespace ZentaNor.Client.Presentation.Tools
             addressBarItemViewModelList.Add(new AddressBarItemViewModel()
             {
               Title = firstItem.Name,
-              Tag = (object) firstItem
+              Tag = firstItem
             });
           return addressBarItemViewModelList;
         }
@@ -114,7 +114,7 @@ namespace ZentaNor.Client.Presentation.Tools
       return FilterAddressBarElements(parentLine.Select<ItemViewModel, AddressBarItemViewModel>((x => new AddressBarItemViewModel()
       {
         Title = x.Name,
-        Tag = (object) x
+        Tag = x
       })).ToList<AddressBarItemViewModel>(), navigationTreeViewModel);
     }
 

@@ -185,7 +185,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
                 if(confirmValidVersion != null)
                 {
-                    firstSelectedFile.Model.Version = (int)confirmValidVersion.VersionInfo.Number;
+                    firstSelectedFile.Model.Version = confirmValidVersion.VersionInfo.Number;
                     firstSelectedFile.Model.Extension = confirmValidVersion.VersionInfo.Ext;
                     firstSelectedFile.Model.VersionLabel = confirmValidVersion.VersionInfo.Label;
                     areSpecificVersionSelected = !confirmValidVersion.VersionInfo.Official;

@@ -26,10 +26,10 @@ namespace ZentaNor.Client.Presentation.Views
         {
             if (e.RemovedItems.Count == 1 && e.AddedItems.Count == 1)
             {
-                var outAnimation = (Storyboard)((Storyboard)Resources["FadeOut"]).Clone();
+                var outAnimation = ((Storyboard)Resources["FadeOut"]).Clone();
                 outAnimation.Begin(WhatIsNewImage);
 
-                var inAnimation = (Storyboard)((Storyboard)Resources["FadeIn"]).Clone();
+                var inAnimation = ((Storyboard)Resources["FadeIn"]).Clone();
                 inAnimation.Begin(WhatIsNewImage);
             }
         }

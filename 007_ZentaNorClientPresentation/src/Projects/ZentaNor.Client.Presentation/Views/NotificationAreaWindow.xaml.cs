@@ -288,7 +288,7 @@ namespace ZentaNor.Client.Presentation.Views
                 var borderWidth = GetWindowBorders(wi.dwStyle, wi.dwExStyle);
                 var deltaX = borderWidth * NativeMethods.GetSystemMetrics(SystemMetric.SmCxSizeFrame);
                 var deltaY = borderWidth * NativeMethods.GetSystemMetrics(SystemMetric.SmCxSizeFrame);
-                rcWorkArea.Inflate((int)deltaX, (int)deltaY);
+                rcWorkArea.Inflate(deltaX, deltaY);
                 borderWidth = -rcWorkArea.left;
                 deltaY = -rcWorkArea.top;
                 if ((wi.dwStyle & 0x00C00000) != 0) // WS_CAPTION
@@ -298,17 +298,17 @@ namespace ZentaNor.Client.Presentation.Views
                 }
                 else
                 {
-                    mmi.ptMinTrackSize.x = (int)(2 * borderWidth);
-                    mmi.ptMinTrackSize.y = (int)(2 * deltaY);
+                    mmi.ptMinTrackSize.x = 2 * borderWidth;
+                    mmi.ptMinTrackSize.y = 2 * deltaY;
                 }
 
                 mmi.ptMaxTrackSize.x = NativeMethods.GetSystemMetrics(SystemMetric.SmCxMaxTrack);
                 mmi.ptMaxTrackSize.y = NativeMethods.GetSystemMetrics(SystemMetric.SmCyMaxTrack);
 
-                mmi.ptMaxSize.x = (int)(monitorInfo.rcWork.right - monitorInfo.rcWork.left + 2 * borderWidth);
-                mmi.ptMaxSize.y = (int)(monitorInfo.rcWork.bottom - monitorInfo.rcWork.top + 2 * deltaY);
-                mmi.ptMaxPosition.x = (int)(monitorInfo.rcWork.left - borderWidth);
-                mmi.ptMaxPosition.y = (int)(monitorInfo.rcWork.top - deltaY);
+                mmi.ptMaxSize.x = monitorInfo.rcWork.right - monitorInfo.rcWork.left + 2 * borderWidth;
+                mmi.ptMaxSize.y = monitorInfo.rcWork.bottom - monitorInfo.rcWork.top + 2 * deltaY;
+                mmi.ptMaxPosition.x = monitorInfo.rcWork.left - borderWidth;
+                mmi.ptMaxPosition.y = monitorInfo.rcWork.top - deltaY;
 
                 mmi.ptMaxTrackSize.x = Math.Max(mmi.ptMaxTrackSize.x, mmi.ptMinTrackSize.x);
                 mmi.ptMaxTrackSize.y = Math.Max(mmi.ptMaxTrackSize.y, mmi.ptMinTrackSize.y);
