@@ -180,7 +180,7 @@ namespace ZentaNor.Client.Presentation.Controls.FlatTree
 
     protected override void OnKeyDown(KeyEventArgs e)
     {
-      bool _ = true;
+      bool handled = true;
       switch (e.Key)
       {
         case Key.Add:
@@ -189,51 +189,51 @@ namespace ZentaNor.Client.Presentation.Controls.FlatTree
           break;
 
         case Key.Subtract:
-          if (((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel vm1) && vm1.IsExpanderVisible)
-            vm1.IsExpanded = false;
+          if (((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel itemToCollapse) && itemToCollapse.IsExpanderVisible)
+            itemToCollapse.IsExpanded = false;
           break;
 
         case Key.Multiply:
           break;
 
         case Key.Separator:
-          _ = false;
+          handled = false;
           break;
 
         case Key.Down:
           if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
             SelectItem(SelectedIndex + 1);
-          else _ = false;
+          else handled = false;
           break;
 
         case Key.Up:
           if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
             SelectItem(SelectedIndex - 1);
-          else _ = false;
+          else handled = false;
           break;
 
         case Key.Left:
-          if ((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel viewModel1)
+          if ((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel leftKeyItem)
           {
-            if (viewModel1.IsExpanded)
-              viewModel1.IsExpanded = false;
+            if (leftKeyItem.IsExpanded)
+              leftKeyItem.IsExpanded = false;
             else
-            if (viewModel1.ParentItem != null)
-              SelectItem(viewModel1.ParentItem);
+            if (leftKeyItem.ParentItem != null)
+              SelectItem(leftKeyItem.ParentItem);
           }
-          else _ = false;
+          else handled = false;
           break;
 
         case Key.Right:
-          if ((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel viewModel2)
+          if ((e.OriginalSource as FlatTreeItem)?.DataContext is IFlatTreeItemViewModel rightKeyItem)
           {
-            if (viewModel2.IsExpanded)
-              SelectItem(viewModel2.ChildItems.FirstOrDefault());
+            if (rightKeyItem.IsExpanded)
+              SelectItem(rightKeyItem.ChildItems.FirstOrDefault());
             else
-              if(viewModel2.IsExpanderVisible)
-                viewModel2.IsExpanded = true;
+              if(rightKeyItem.IsExpanderVisible)
+                rightKeyItem.IsExpanded = true;
           }
-          else _ = false;
+          else handled = false;
           break;
 
         case Key.Delete:
@@ -243,15 +243,15 @@ namespace ZentaNor.Client.Presentation.Controls.FlatTree
           {
             selectedItem.DeleteCommand.Execute(SelectedItem);
           }
-          else _ = false;
+          else handled = false;
           break;
 
         default:
-          _ = false;
+          handled = false;
           break;
       }
 
-      if (!_)
+      if (!handled)
         base.OnKeyDown(e);
     }
 
