@@ -261,19 +261,16 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
     public void SetProfileAttributes(ProfileAttributesReactiveList attributesList, string cabinetId, bool isDocumentAdministrator, bool isNewDocument)
     {
         _profileAttributes = attributesList;
-        IEnumerable<ProfileAttribute> enumerable;
-        bool isDocumentAdministrator2;
+        IEnumerable<ProfileAttribute> attributeModels;
         if (attributesList == null)
         {
-            enumerable = null;
-            isDocumentAdministrator2 = isDocumentAdministrator;
+            attributeModels = null;
         }
         else
         {
-            enumerable = attributesList.Select((ProfileAttributeViewModel attribute) => attribute.Model);
-            isDocumentAdministrator2 = isDocumentAdministrator;
+            attributeModels = attributesList.Select((ProfileAttributeViewModel attribute) => attribute.Model);
         }
-        promptIfEmptyHelper.UpdateTreatAsRequired(enumerable, cabinetId, isDocumentAdministrator2, isNewDocument);
+        promptIfEmptyHelper.UpdateTreatAsRequired(attributeModels, cabinetId, isDocumentAdministrator, isNewDocument);
         RaisePropertyChanged(nameof(ProfileAttributes));
     }
 
