@@ -53,16 +53,16 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
         case DocumentImportItemState.UploadingWithError:
         case DocumentImportItemState.UploadedWithErrors:
           {
-            decimal oldProgress2;
-            decimal newProgress2;
+            decimal oldProgress;
+            decimal newProgress;
             lock (this.progressSyncObject)
             {
-              oldProgress2 = this.Progress;
+              oldProgress = this.Progress;
               Progress = 100.00M;
-              newProgress2 = this.Progress;
+              newProgress = this.Progress;
             }
 
-            this.NotifyProgressChanged(oldProgress2, newProgress2, 1, 1);
+            this.NotifyProgressChanged(oldProgress, newProgress, 1, 1);
             break;
           }
       }
@@ -135,14 +135,14 @@ namespace ZentaNor.Client.Presentation.ViewModels.DocumentImport
           this.SetState(DocumentImportItemState.UploadedWithErrors);
           break;
         case DocumentImportProgressStatus.Finalizing:
-          decimal oldProgress2;
+          decimal progressBeforeFinalizing;
           lock (this.progressSyncObject)
           {
-            oldProgress2 = this.Progress;
+            progressBeforeFinalizing = this.Progress;
             this.Progress = 100.00M;
           }
 
-          this.NotifyProgressChanged(oldProgress2, this.Progress, 0, 0);
+          this.NotifyProgressChanged(progressBeforeFinalizing, this.Progress, 0, 0);
           this.SetState(DocumentImportItemState.MultipartUploadFinalizing);
           this.IsProgressBarIndeterminate = true;
           break;
