@@ -416,9 +416,9 @@ namespace ZentaNor.Client.Presentation {
                 return;
             }
             
-            string str = (status.IsVersionSpecific ? !status.Version.HasValue ? string.Format(DocumentNameFormat, status.Name, status.Extension) : string.Format(DocumentVersionFormat, status.Name, status.Extension, status.VersionLabel) : status.Name);
+            string documentName = (status.IsVersionSpecific ? !status.Version.HasValue ? string.Format(DocumentNameFormat, status.Name, status.Extension) : string.Format(DocumentVersionFormat, status.Name, status.Extension, status.VersionLabel) : status.Name);
             System.Windows.Forms.ToolTipIcon icon = (status.Status == ZentaNor.Client.Common.Contracts.Models.NotificationStatus.Error ? System.Windows.Forms.ToolTipIcon.Error : System.Windows.Forms.ToolTipIcon.Info);
-            string text = str + System.Environment.NewLine + status.Message;
+            string text = documentName + System.Environment.NewLine + status.Message;
             
             if (string.IsNullOrWhiteSpace(text))
             {

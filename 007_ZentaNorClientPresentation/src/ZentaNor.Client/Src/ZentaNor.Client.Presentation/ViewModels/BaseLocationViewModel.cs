@@ -276,7 +276,7 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     protected void ValidateProfileAttributes()
     {
-        List<ProfileAttributeViewModel> source = new();
+        List<ProfileAttributeViewModel> invalidAttributes = new();
         foreach (ProfileAttributeViewModel profileAttribute in ProfileAttributes)
         {
             bool isValid = profileAttribute.IsValid;
@@ -285,11 +285,11 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
             profileAttribute.ForceValidation();
             if (!isValid)
             {
-                source.Add(profileAttribute);
+                invalidAttributes.Add(profileAttribute);
             }
         }
 
-        ProfileAttributesHelper.SetFocusToFirstInvalidProfile(source);
+        ProfileAttributesHelper.SetFocusToFirstInvalidProfile(invalidAttributes);
     }
 
     protected void InitializeViewModel(string locationId)

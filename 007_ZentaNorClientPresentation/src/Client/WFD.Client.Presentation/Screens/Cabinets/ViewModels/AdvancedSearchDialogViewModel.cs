@@ -558,11 +558,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             if (info != null)
             {
-                string text = (setContainerTitle ? info.ContainerName : info.CabinetName);
-                if (!string.IsNullOrEmpty(text))
+                string locationName = (setContainerTitle ? info.ContainerName : info.CabinetName);
+                if (!string.IsNullOrEmpty(locationName))
                 {
                     string format = (setContainerTitle ? Resources.SearchWithinContainerCaption : Resources.SearchWithinCabinetCaption);
-                    SearchCabinetTitle = string.Format(format, text);
+                    SearchCabinetTitle = string.Format(format, locationName);
                     return true;
                 }
             }
