@@ -106,14 +106,14 @@ namespace ZentaNor.Client.Presentation.ViewModels
             CheckedChange = ReactiveCommand.Create();
             CheckedChange.SubscribeSafe(OnCheckedItemsChange, exceptionLogger);
 
-            ClearSelectionComand = ReactiveCommand.Create();
-            ClearSelectionComand.SubscribeSafe(_ => ClearSelection(), exceptionLogger);
+            ClearSelectionCommand = ReactiveCommand.Create();
+            ClearSelectionCommand.SubscribeSafe(_ => ClearSelection(), exceptionLogger);
 
             OpenVersionCommand = ReactiveCommand.Create(canOpenVersions);
             OpenVersionCommand.SubscribeSafe(_ => OpenVersion(), exceptionLogger);
 
-            SpaceClickComand = ReactiveCommand.Create();
-            SpaceClickComand.SubscribeSafe(ChangeCheckedStatusInFocusedItem, exceptionLogger);
+            SpaceClickCommand = ReactiveCommand.Create();
+            SpaceClickCommand.SubscribeSafe(ChangeCheckedStatusInFocusedItem, exceptionLogger);
 
             VersionMouseDoubleClick = ReactiveCommand.Create();
             VersionMouseDoubleClick.SubscribeSafe(_ => VersionDoubleClick(), exceptionLogger);
@@ -181,7 +181,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private int CheckRangeStartIndex { get; set; }
 
-        public IReactiveCommand<object> SpaceClickComand { get; private set; }
+        public IReactiveCommand<object> SpaceClickCommand { get; private set; }
 
         public IReactiveCommand<object> OpenVersionCommand { get; private set; }
 
@@ -191,7 +191,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         public IReactiveCommand<object> SelectedItemChange { get; private set; }
 
-        public IReactiveCommand<object> ClearSelectionComand  { get; private set; }
+        public IReactiveCommand<object> ClearSelectionCommand  { get; private set; }
 
         public DialogResult Result { get; set; }
 
