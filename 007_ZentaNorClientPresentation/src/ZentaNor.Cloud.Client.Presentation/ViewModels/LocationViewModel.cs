@@ -109,7 +109,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     ProfileTemplatesViewModel.RecentProfileTemplate = RecentProfileTemplate;
                     ProfileTemplatesViewModel.InitializeProfileTemplates(cabinetMetadata.Id, null);
                     
-                    ShowProfileAndSecurityPannel = ProfileTemplatesViewModel.ShowProfileTemplates;
+                    ShowProfileAndSecurityPanel = ProfileTemplatesViewModel.ShowProfileTemplates;
                 }, Logger)
                 .DisposeWith(this);
         }

@@ -244,7 +244,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         }
                     }
                     OnLoadingFinished.NullCheck(i => i.Execute(this));
-                    ShowProfileAndSecurityPannel = true;
+                    ShowProfileAndSecurityPanel = true;
                 }, Logger)
                 .DisposeWith(this);
         }

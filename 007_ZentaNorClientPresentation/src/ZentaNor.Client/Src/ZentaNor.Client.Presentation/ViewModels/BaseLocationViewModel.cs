@@ -48,7 +48,7 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     private bool _areProfileAttributesLoading;
 
-    private bool _showProfileAndSecurityPannel;
+    private bool _showProfileAndSecurityPanel;
 
     private bool _canRemoveLocation;
 
@@ -140,15 +140,15 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     public IReactiveCommand<object> OnLoadingFinished { get; set; }
 
-    public bool ShowProfileAndSecurityPannel
+    public bool ShowProfileAndSecurityPanel
     {
         get
         {
-            return _showProfileAndSecurityPannel;
+            return _showProfileAndSecurityPanel;
         }
         set
         {
-            this.RaiseAndSetIfChanged(ref _showProfileAndSecurityPannel, value, "ShowProfileAndSecurityPannel");
+            this.RaiseAndSetIfChanged(ref _showProfileAndSecurityPanel, value, "ShowProfileAndSecurityPanel");
         }
     }
 
