@@ -357,7 +357,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             StorageItemInfo initialAccessSource,
             NdSecurityTemplate sourceSecurityTemplate,
             IList<ProfileValue> profileValues,
-            bool isContanerModifyAccess)
+            bool isContainerModifyAccess)
         {
             return container.Resolve<ModifyAccessDialogViewModel>(instance =>
                 instance.Initialize(
@@ -365,7 +365,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     initialAccessSource,
                     sourceSecurityTemplate?.Permissions,
                     profileValues ?? new List<ProfileValue>(),
-                    isContanerModifyAccess));
+                    isContainerModifyAccess));
         }
 
         public PermissionListItemViewModel CreatePermissionListItemViewModel(NdDocumentPermission permission)

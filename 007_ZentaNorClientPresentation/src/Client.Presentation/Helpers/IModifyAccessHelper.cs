@@ -11,7 +11,7 @@ namespace ZentaNor.Client.Presentation.Helpers
 {
     public interface IModifyAccessHelper
     {
-        IObservable<ModifyAccessDialogViewModel> ShowModifyAccessDialog(string cabinetId, StorageItemInfo storageItemInfo, NdSecurityTemplate securityTemplate = null, IList<ProfileValue> profileValues = null, bool isContanerModifyAccess = false);
+        IObservable<ModifyAccessDialogViewModel> ShowModifyAccessDialog(string cabinetId, StorageItemInfo storageItemInfo, NdSecurityTemplate securityTemplate = null, IList<ProfileValue> profileValues = null, bool isContainerModifyAccess = false);
 
         void UpdatePermissions(string envelopeId, ModifyAccessDialogViewModel modifyAccessDialogViewModel);
 

@@ -45,7 +45,7 @@ namespace ZentaNor.Client.Presentation.Helpers
 
         #region Public Methods
 
-        public IObservable<ModifyAccessDialogViewModel> ShowModifyAccessDialog(string cabinetId, StorageItemInfo storageItemInfo, NdSecurityTemplate securityTemplate = null, System.Collections.Generic.IList<ProfileValue> profileValues = null, bool isContanerModifyAccess = false)
+        public IObservable<ModifyAccessDialogViewModel> ShowModifyAccessDialog(string cabinetId, StorageItemInfo storageItemInfo, NdSecurityTemplate securityTemplate = null, System.Collections.Generic.IList<ProfileValue> profileValues = null, bool isContainerModifyAccess = false)
         {
             return CheckDlp(storageItemInfo)
                 .ObserveOnUI()
@@ -60,7 +60,7 @@ namespace ZentaNor.Client.Presentation.Helpers
                         return null;
                     }
 
-                    var modifyAccessDlg = this.viewModelFactory.CreateModifyAccessDialogViewModel(cabinetId, storageItemInfo, securityTemplate, profileValues, isContanerModifyAccess);
+                    var modifyAccessDlg = this.viewModelFactory.CreateModifyAccessDialogViewModel(cabinetId, storageItemInfo, securityTemplate, profileValues, isContainerModifyAccess);
 
                     var dialogResult = this.dialogFactory.ShowDialog<ModifyAccessDialog>(modifyAccessDlg, false);
 

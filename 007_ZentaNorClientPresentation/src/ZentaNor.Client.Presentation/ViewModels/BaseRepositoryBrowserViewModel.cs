@@ -243,9 +243,9 @@ namespace ZentaNor.Client.Presentation.ViewModels {
 
                               return new {
                                   SearchContainer = loadedSearchContainer,
-                                  SeachRequest = searchRequest
+                                  SearchRequest = searchRequest
                               };
-                          }).SubscribeUISafe(x => OnSearch(x.SearchContainer, x.SeachRequest), exceptionLogger);
+                          }).SubscribeUISafe(x => OnSearch(x.SearchContainer, x.SearchRequest), exceptionLogger);
         }
 
         private void CreateAddressBarSubscriptions() {

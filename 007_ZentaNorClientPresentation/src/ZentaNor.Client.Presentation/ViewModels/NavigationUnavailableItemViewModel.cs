@@ -17,8 +17,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
 
         private readonly Action refreshAction;
 
-        public NavigationUnavailableItemViewModel(IUnityContainer unityConatiner, INdFileExplorerAdapter ndFileExplorerAdapter, ItemViewModel parentViewModel, Action refreshAction) 
-            : base(unityConatiner, ndFileExplorerAdapter, null, parentViewModel, false)
+        public NavigationUnavailableItemViewModel(IUnityContainer unityContainer, INdFileExplorerAdapter ndFileExplorerAdapter, ItemViewModel parentViewModel, Action refreshAction) 
+            : base(unityContainer, ndFileExplorerAdapter, null, parentViewModel, false)
         {
             this.refreshAction = refreshAction;
         }

@@ -30,7 +30,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
     private readonly IExceptionLogger exceptionLogger;
     private readonly IDialogFactory dialogFactory;
     private readonly ViewModelFactory viewModelFactory;
-    private bool isContanerModifyAccess;
+    private bool isContainerModifyAccess;
 
     
     private bool isAccessListFocused;
@@ -221,12 +221,12 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
       return userType.Equals(UserType.External);
     }
 
-    public void Initialize(string cabinetId, StorageItemInfo initialAccessSource, IEnumerable<NdDocumentPermission> sourceSecurityPermissions, IList<ProfileValue> profileValues, bool isContanerModifyAccess)
+    public void Initialize(string cabinetId, StorageItemInfo initialAccessSource, IEnumerable<NdDocumentPermission> sourceSecurityPermissions, IList<ProfileValue> profileValues, bool isContainerModifyAccess)
     {
       AccessListItems?.Clear();
       PermissionListItems?.Clear();
       cabinetUserGroups.Clear();
-      this.isContanerModifyAccess = isContanerModifyAccess;
+      this.isContainerModifyAccess = isContainerModifyAccess;
       
       IsLoading = true;
       
@@ -279,7 +279,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
         cabinetUserGroups.AddRange(result.ExternalUserGroups.Select(i => viewModelFactory.CreateGroupAccessListItemViewModel(i)));
         SelectGroupsForShowing(UserGroupType.Internal);
 
-        ShowFreezeAclOption = result.CabinetSettings.AclFreezingsAvailable && !isContanerModifyAccess;
+        ShowFreezeAclOption = result.CabinetSettings.AclFreezingsAvailable && !isContainerModifyAccess;
         AccessListCanBeFrozen = !result.CabinetSettings.AutoSetACLFreeze;
         IsAccessListFrozen = result.ItemPermissionsInfo.IsFrozen || result.CabinetSettings.AutoSetACLFreeze;
         PermissionListItems.AddRange(result.ItemPermissionsInfo.Permissions.Select(i => viewModelFactory.CreatePermissionListItemViewModel(i)));
@@ -418,7 +418,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ModifyAccess
       {
         return new ItemPermissionsInfo() { Permissions = sourcePermissions.ToList() };
       }
-      if (!isContanerModifyAccess)
+      if (!isContainerModifyAccess)
       {
         if (containerAccessSource.ItemType == StorageItemType.Folder ||
             containerAccessSource.ItemType == StorageItemType.Profile)

@@ -398,7 +398,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }, exceptionLogger).DisposeWith(this);
             ApplyPreviousSearchCriteria.Where((object _) => !PreviousSearchCriteria.SearchSubContainers).SubscribeSafe(delegate
             {
-                OnApplyPreviousProfile(closeDialogAfterAppling: true);
+                OnApplyPreviousProfile(closeDialogAfterApplying: true);
             }, exceptionLogger, null).DisposeWith(this);
             ApplyPreviousSearchCriteria
                 .Where((object _) => PreviousSearchCriteria.SearchSubContainers)
@@ -699,7 +699,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }
         }
 
-        private void OnApplyPreviousProfile(bool closeDialogAfterAppling)
+        private void OnApplyPreviousProfile(bool closeDialogAfterApplying)
         {
             AdvancedSearchParameterViewModel.SetSearchParameters(PreviousSearchCriteria);
             if (PreviousSearchCriteria.ProfileAttributes?.Any() == true)
@@ -710,7 +710,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     item.Model.Value = PreviousSearchCriteria.ProfileAttributes[item.Model.Id];
                 }
             }
-            if (closeDialogAfterAppling)
+            if (closeDialogAfterApplying)
             {
                 CloseDialogCommand.Execute(true);
             }
