@@ -48,20 +48,20 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     private bool _areProfileAttributesLoading;
 
-    private bool _showProfileAndSecurityPannel;
+    private bool _showProfileAndSecurityPanel;
 
     private bool _canRemoveLocation;
 
     private static readonly Lazy<BitmapImage> deleteImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/16x16/close_folder.png"));
+        BitmapImage bitmapImage = new(new Uri(DELETE_BUTTON_IMAGE));
         bitmapImage.Freeze();
         return bitmapImage;
     });
 
     private static readonly Lazy<BitmapImage> errorInfoImage = new(() =>
     {
-        BitmapImage bitmapImage = new(new Uri("pack://application:,,,/ZentaNor;component/Images/error_info.png"));
+        BitmapImage bitmapImage = new(new Uri(ERROR_INFO_IMAGE));
         bitmapImage.Freeze();
         return bitmapImage;
     });
@@ -140,15 +140,15 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
 
     public IReactiveCommand<object> OnLoadingFinished { get; set; }
 
-    public bool ShowProfileAndSecurityPannel
+    public bool ShowProfileAndSecurityPanel
     {
         get
         {
-            return _showProfileAndSecurityPannel;
+            return _showProfileAndSecurityPanel;
         }
         set
         {
-            this.RaiseAndSetIfChanged(ref _showProfileAndSecurityPannel, value, "ShowProfileAndSecurityPannel");
+            this.RaiseAndSetIfChanged(ref _showProfileAndSecurityPanel, value, "ShowProfileAndSecurityPanel");
         }
     }
 
@@ -261,25 +261,22 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
     public void SetProfileAttributes(ProfileAttributesReactiveList attributesList, string cabinetId, bool isDocumentAdministrator, bool isNewDocument)
     {
         _profileAttributes = attributesList;
-        IEnumerable<ProfileAttribute> enumerable;
-        bool isDocumentAdministrator2;
+        IEnumerable<ProfileAttribute> attributeModels;
         if (attributesList == null)
         {
-            enumerable = null;
-            isDocumentAdministrator2 = isDocumentAdministrator;
+            attributeModels = null;
         }
         else
         {
-            enumerable = attributesList.Select((ProfileAttributeViewModel attribute) => attribute.Model);
-            isDocumentAdministrator2 = isDocumentAdministrator;
+            attributeModels = attributesList.Select((ProfileAttributeViewModel attribute) => attribute.Model);
         }
-        promptIfEmptyHelper.UpdateTreatAsRequired(enumerable, cabinetId, isDocumentAdministrator2, isNewDocument);
+        promptIfEmptyHelper.UpdateTreatAsRequired(attributeModels, cabinetId, isDocumentAdministrator, isNewDocument);
         RaisePropertyChanged(nameof(ProfileAttributes));
     }
 
     protected void ValidateProfileAttributes()
     {
-        List<ProfileAttributeViewModel> source = new();
+        List<ProfileAttributeViewModel> invalidAttributes = new();
         foreach (ProfileAttributeViewModel profileAttribute in ProfileAttributes)
         {
             bool isValid = profileAttribute.IsValid;
@@ -288,11 +285,11 @@ public abstract class BaseLocationViewModel : ViewModelReactiveObject, IProfileT
             profileAttribute.ForceValidation();
             if (!isValid)
             {
-                source.Add(profileAttribute);
+                invalidAttributes.Add(profileAttribute);
             }
         }
 
-        ProfileAttributesHelper.SetFocusToFirstInvalidProfile(source);
+        ProfileAttributesHelper.SetFocusToFirstInvalidProfile(invalidAttributes);
     }
 
     protected void InitializeViewModel(string locationId)

@@ -398,19 +398,19 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }, exceptionLogger).DisposeWith(this);
             ApplyPreviousSearchCriteria.Where((object _) => !PreviousSearchCriteria.SearchSubContainers).SubscribeSafe(delegate
             {
-                OnApplyPreviousProfile(closeDialogAfterAppling: true);
+                OnApplyPreviousProfile(closeDialogAfterApplying: true);
             }, exceptionLogger, null).DisposeWith(this);
             ApplyPreviousSearchCriteria
                 .Where((object _) => PreviousSearchCriteria.SearchSubContainers)
                 .Select((object _) => StartSubContainersSearchInfoLoading())
                 .Switch().SubscribeUISafe(delegate (OperationResult<SubContainersSearchInfo> subContainersInfoLoadingResult)
             {
-                bool flag = HandleSubContainersInfoLoadingResult(subContainersInfoLoadingResult);
-                if (flag)
+                bool subContainersLoaded = HandleSubContainersInfoLoadingResult(subContainersInfoLoadingResult);
+                if (subContainersLoaded)
                 {
                     AdvancedSearchParameterViewModel.SearchSubContainers = true;
                 }
-                OnApplyPreviousProfile(flag);
+                OnApplyPreviousProfile(subContainersLoaded);
             }, exceptionLogger).DisposeWith(this);
             isPreviousSearchCriteriaExistsPropertyHelper = this.WhenAnyValue((AdvancedSearchDialogViewModel viewModel) => viewModel.PreviousSearchCriteria)
                 .Select((AdvancedSearchParameters value) => value != null && AdvancedSearchParameterViewModel.AreSearchParametersValid(value))
@@ -480,7 +480,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     AdvancedSearchParameterViewModel.SubcontainersForSearch = null;
                     IsLoading = false;
                 }
-                else if (subContainersInfoLoadingResult.Result.SubContainerIds.Count > 20)
+                else if (subContainersInfoLoadingResult.Result.SubContainerIds.Count > MAX_NUMBER_OF_SUBCONTAINERS_FOR_SEARCHING)
                 {
                     AdvancedSearchParameterViewModel.SearchSubContainers = false;
                     SubContainersLoadingError = Resources.SeachInFolderWithSubFoldersIsNotAvailableMessage;
@@ -541,8 +541,8 @@ namespace ZentaNor.Client.Presentation.ViewModels
             IsSearchByFlexStoreLocationVisible = repositoryOptions?.HasFlag(RepositoryOptions.FlexStoreIdSearch) == true;
             IsContainerSearch = !string.IsNullOrEmpty(info.ContainerId);
             IsSearchModeSelectorVisible = IsContainerSearch;
-            bool flag = IsSearchModeSelectorVisible && info.Type == StorageItemType.Folder;
-            bool isSearchInSubContainersConfigurable = (IsSearchInSubContainersEnabled = flag);
+            bool canSearchInSubContainers = IsSearchModeSelectorVisible && info.Type == StorageItemType.Folder;
+            bool isSearchInSubContainersConfigurable = (IsSearchInSubContainersEnabled = canSearchInSubContainers);
             IsSearchInSubContainersConfigurable = isSearchInSubContainersConfigurable;
             SubContainersLoadingError = null;
             UpdateShowCollaborationSpacesFilterIndicator();
@@ -558,11 +558,11 @@ namespace ZentaNor.Client.Presentation.ViewModels
         {
             if (info != null)
             {
-                string text = (setContainerTitle ? info.ContainerName : info.CabinetName);
-                if (!string.IsNullOrEmpty(text))
+                string locationName = (setContainerTitle ? info.ContainerName : info.CabinetName);
+                if (!string.IsNullOrEmpty(locationName))
                 {
                     string format = (setContainerTitle ? Resources.SearchWithinContainerCaption : Resources.SearchWithinCabinetCaption);
-                    SearchCabinetTitle = string.Format(format, text);
+                    SearchCabinetTitle = string.Format(format, locationName);
                     return true;
                 }
             }
@@ -643,19 +643,19 @@ namespace ZentaNor.Client.Presentation.ViewModels
              {
                  try
                  {
-                     OperationResult<List<FlexStoreLocationInfo>> item2 = data.Item1;
-                     AdvancedSearchParameterViewModel.FlexStoreLocationsFilterViewModel.BuildMenuItems(item2?.Result);
-                     NdDirectoryMetadata item3 = data.Item2;
-                     if (item3.ProfileAttributes.Any())
+                     OperationResult<List<FlexStoreLocationInfo>> flexStoreLocations = data.Item1;
+                     AdvancedSearchParameterViewModel.FlexStoreLocationsFilterViewModel.BuildMenuItems(flexStoreLocations?.Result);
+                     NdDirectoryMetadata cabinetMetadata = data.Item2;
+                     if (cabinetMetadata.ProfileAttributes.Any())
                      {
-                         List<ProfileAttributeViewModel> list = item3.ProfileAttributes.ConvertAll((ProfileAttribute attribute) => viewModelFactory.CreateProfileAttributeViewModel(attribute, true, true, true, true));
+                         List<ProfileAttributeViewModel> list = cabinetMetadata.ProfileAttributes.ConvertAll((ProfileAttribute attribute) => viewModelFactory.CreateProfileAttributeViewModel(attribute, true, true, true, true));
                          ProfileAttributesHelper.ResolveLinkedAttributes(list);
                          IEnumerable<ProfileAttributeViewModel> pAttributes = list.Select(delegate (ProfileAttributeViewModel attr)
                          {
                              attr.InitializeDateRangeObserver();
                              return attr;
                          });
-                         AdvancedSearchParameterViewModel.ProfileAttributes.InitializeFromCollection(pAttributes, showGroupedAttributes && list.Any() ? ndProfileAttributesGroupAdapter.GetGroups(item3.CabinetId, pAttributes.Select((ProfileAttributeViewModel i) => i.Model.Id).ToList()) : null);
+                         AdvancedSearchParameterViewModel.ProfileAttributes.InitializeFromCollection(pAttributes, showGroupedAttributes && list.Any() ? ndProfileAttributesGroupAdapter.GetGroups(cabinetMetadata.CabinetId, pAttributes.Select((ProfileAttributeViewModel i) => i.Model.Id).ToList()) : null);
                          AdvancedSearchParameterViewModel.HasProfileAttributes = pAttributes.Any();
                      }
                      LoadPreviousSearchCriteria();
@@ -699,7 +699,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
             }
         }
 
-        private void OnApplyPreviousProfile(bool closeDialogAfterAppling)
+        private void OnApplyPreviousProfile(bool closeDialogAfterApplying)
         {
             AdvancedSearchParameterViewModel.SetSearchParameters(PreviousSearchCriteria);
             if (PreviousSearchCriteria.ProfileAttributes?.Any() == true)
@@ -710,7 +710,7 @@ namespace ZentaNor.Client.Presentation.ViewModels
                     item.Model.Value = PreviousSearchCriteria.ProfileAttributes[item.Model.Id];
                 }
             }
-            if (closeDialogAfterAppling)
+            if (closeDialogAfterApplying)
             {
                 CloseDialogCommand.Execute(true);
             }
