@@ -292,9 +292,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             rasterExportSettingsProvider.GetRasterExportSizeDefaults(type, out var width, out var height, out var units);
 
+            SizeUnitsComboboxViewModel.SelectItem(units);
             SizeWidth = width;
             SizeHeight = height;
-            SizeUnitsComboboxViewModel.SelectItem(units);
 
             IsCustomSize = false;
         }
