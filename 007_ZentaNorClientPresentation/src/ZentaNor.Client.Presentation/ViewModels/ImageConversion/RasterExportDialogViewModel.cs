@@ -309,9 +309,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             rasterExportSettingsProvider.GetRasterExportResolutionDefaults(type, out var width, out var height, out var units);
 
+            ResolutionUnitsComboboxViewModel.SelectItem(units);
             ResolutionWidth = width;
             ResolutionHeight = height;
-            ResolutionUnitsComboboxViewModel.SelectItem(units);
 
             IsCustomResolution = false;
         }
