@@ -474,6 +474,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             SizeUnitsComboboxViewModel
                 .ValueChanged
+                .StartWith(SizeUnitsComboboxViewModel.SelectedItem.ItemValue)
                 .Buffer(2, 1)
                 .SubscribeUISafe(
                     values =>
