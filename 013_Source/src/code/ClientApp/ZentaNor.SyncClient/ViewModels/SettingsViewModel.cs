@@ -575,7 +575,7 @@ namespace ZentaNor.SyncClient.ViewModels
                 {
                     globalEvents.Push(new AutoUpdateStatusMessage
                     {
-                        ShowNotification = true, State = AutoUpdateState.CheckError
+                        ShowNotification = true, State = autoUpdateManager.State
                     });
                 }
 
