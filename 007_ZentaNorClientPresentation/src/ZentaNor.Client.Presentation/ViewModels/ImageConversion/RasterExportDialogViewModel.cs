@@ -292,9 +292,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             rasterExportSettingsProvider.GetRasterExportSizeDefaults(type, out var width, out var height, out var units);
 
+            SizeUnitsComboboxViewModel.SelectItem(units);
             SizeWidth = width;
             SizeHeight = height;
-            SizeUnitsComboboxViewModel.SelectItem(units);
 
             IsCustomSize = false;
         }
@@ -309,9 +309,9 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             rasterExportSettingsProvider.GetRasterExportResolutionDefaults(type, out var width, out var height, out var units);
 
+            ResolutionUnitsComboboxViewModel.SelectItem(units);
             ResolutionWidth = width;
             ResolutionHeight = height;
-            ResolutionUnitsComboboxViewModel.SelectItem(units);
 
             IsCustomResolution = false;
         }
@@ -474,6 +474,7 @@ namespace ZentaNor.Client.Presentation.ViewModels.ImageConversion
 
             SizeUnitsComboboxViewModel
                 .ValueChanged
+                .StartWith(SizeUnitsComboboxViewModel.SelectedItem.ItemValue)
                 .Buffer(2, 1)
                 .SubscribeUISafe(
                     values =>
