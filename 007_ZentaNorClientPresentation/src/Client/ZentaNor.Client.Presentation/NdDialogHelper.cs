@@ -154,6 +154,7 @@ namespace ZentaNor.Client.Presentation
                     default:
                         mode = ObtainDocumentMode.Checkout;
                         description = null;
+                        isCanceled = true;
                         break;
                 }
 
