@@ -268,7 +268,7 @@ namespace ZentaNor.Client.Presentation
                     switch (viewModel.Model.Result)
                     {
                         case DialogResult.AdvancedSearch:
-                            this.GotoNDLocation(Resources.HomeUrl);
+                            this.GotoNDLocation(Resources.AdvancedSearch);
                             return true;
                         case DialogResult.Ok:
                             viewModel.Model.SelectedItems
@@ -282,7 +282,7 @@ namespace ZentaNor.Client.Presentation
                         case DialogResult.Cancel:
                             return false;
                         case DialogResult.Home:
-                            this.GotoNDLocation(Resources.AdvancedSearch);
+                            this.GotoNDLocation(Resources.HomeUrl);
                             return true;
                         default:
                             throw new NotSupportedException();
