@@ -44,5 +44,18 @@ namespace ZentaNor.Tests.ClientCore
             Assert.True(dialog.WereProfileAttributeChanged);
             Assert.Equal(true, closedWith);
         }
+
+        // Job A10: the secured link dialog's expiration date, which it may leave empty (no expiration): an empty date takes away
+        // the error of a date out of range, so that the dialog's Attach is enabled again.
+        [Fact]
+        public void ClearingAnExpirationDateOutOfRangeClearsItsError()
+        {
+            var datePicker = new DatePickerViewModel(new RecordingExceptionLogger()) { DateTimeStart = new DateTime(2024, 3, 2), DateTimeEnd = new DateTime(2024, 3, 31) };
+            datePicker.Date = new DateTime(2024, 5, 1);
+            Assert.True(datePicker.HasError);
+
+            datePicker.Date = null;
+            Assert.False(datePicker.HasError);
+        }
     }
 }

@@ -48,9 +48,9 @@ namespace ZentaNor.Client.Presentation.ViewModels
                         DateTimeEnd.Value.ToString("MM/dd/yyyy"));
                     return;
                 }
-
-                HasError = false;
             }
+
+            HasError = false;
         }
 
         /// <summary>
