@@ -55,24 +55,45 @@ namespace ZentaNor.Tests.LDService
             var app = NancyMiddleware.UseNancy(new NancyOptions { Bootstrapper = new DashboardBootstrapper(DashboardContainer(identities.Object, storage.Object)) })(null);
 
             // The cabinets page's form as a browser posts it, but without the page's NCSRF token.
+            var environment = AdministratorSends(app, "POST", "/settings/cabinets/NG-CAB1", "UseGlobalStorageLocation=true&UseGlobalFilter=true");
+
+            Assert.Equal(403, environment["owin.ResponseStatusCode"]);
+            storage.Verify(s => s.UpdateCabinet(It.IsAny<string>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<bool>(),
+                It.IsAny<FilterModel>(), It.IsAny<string>()), Times.Never());
+        }
+
+        [Fact]
+        public void ACabinetIsNotRemovedByARequestWithoutThePageToken()
+        {
+            var identities = new Mock<IUserIdentityService>();
+            identities.Setup(i => i.GetPrincipalClaims(It.IsAny<IPrincipal>())).Returns(new[] { "ViewClaim", "AdminClaim" });
+            var storage = new Mock<IStorageServiceAdapter>();
+            var app = NancyMiddleware.UseNancy(new NancyOptions { Bootstrapper = new DashboardBootstrapper(DashboardContainer(identities.Object, storage.Object)) })(null);
+
+            var environment = AdministratorSends(app, "DELETE", "/settings/cabinets/NG-CAB1", "RemoveContent=true");
+
+            Assert.Equal(403, environment["owin.ResponseStatusCode"]);
+            storage.Verify(s => s.RemoveCabinet(It.IsAny<string>(), It.IsAny<bool>(), It.IsAny<string>()), Times.Never());
+        }
+
+        // A form request of a signed-in administrator's browser, without the NCSRF cookie and token.
+        private static IDictionary<string, object> AdministratorSends(System.Func<IDictionary<string, object>, System.Threading.Tasks.Task> app, string method, string path, string form)
+        {
             var environment = new Dictionary<string, object>
             {
-                ["owin.RequestMethod"] = "POST",
+                ["owin.RequestMethod"] = method,
                 ["owin.RequestScheme"] = "http",
                 ["owin.RequestPathBase"] = string.Empty,
-                ["owin.RequestPath"] = "/settings/cabinets/NG-CAB1",
+                ["owin.RequestPath"] = path,
                 ["owin.RequestQueryString"] = string.Empty,
                 ["owin.RequestHeaders"] = new Dictionary<string, string[]> { ["Content-Type"] = new[] { "application/x-www-form-urlencoded" } },
-                ["owin.RequestBody"] = new MemoryStream(Encoding.UTF8.GetBytes("UseGlobalStorageLocation=true&UseGlobalFilter=true")),
+                ["owin.RequestBody"] = new MemoryStream(Encoding.UTF8.GetBytes(form)),
                 ["owin.ResponseHeaders"] = new Dictionary<string, string[]>(),
                 ["owin.ResponseBody"] = new MemoryStream(),
                 ["server.User"] = new GenericPrincipal(new GenericIdentity("admin"), null),
             };
             app(environment).Wait();
-
-            Assert.Equal(403, environment["owin.ResponseStatusCode"]);
-            storage.Verify(s => s.UpdateCabinet(It.IsAny<string>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<bool>(),
-                It.IsAny<FilterModel>(), It.IsAny<string>()), Times.Never());
+            return environment;
         }
 
         // The modules as SynchronizationManager registers them; the services behind them read the database, which does not

@@ -52,6 +52,15 @@ namespace ZentaNor.LDService.Dashboard.Modules
 
         private object RemoveCabinet(string cabinetId, bool removeContent)
         {
+            try
+            {
+                this.ValidateCsrfToken();
+            }
+            catch (CsrfValidationException)
+            {
+                return this.ResponseCsrfTokenNotValid();
+            }
+
             var result = false;
 
             if (this.ModelValidationResult.IsValid)
