@@ -211,7 +211,8 @@ namespace ZentaNor.LDService.SyncService.Jobs
                     .Where(d => d.CabinetId == cabinetId)
                     .Where(d => d.Name != null)
                     .Where(d => d.Versions.AsQueryable().Where(includedByContent)
-                                .All(excludedByLocation));
+                                .All(excludedByLocation))
+                    .Where(d => d.Versions.AsQueryable().Any(includedByContent) || d.Versions.AsQueryable().All(excludedByLocation));
                 documentIds = selectQuery
                     .Take(batchSize)
                     .Select(document => document.Id)
