@@ -4,9 +4,12 @@ using System.Reactive;
 using SimpleInjector;
 using Xunit;
 using ZentaNor.Client.Common.AfterSaveCommands;
+using ZentaNor.Client.COM;
+using ZentaNor.Client.COM.Interfaces;
 using ZentaNor.Client.Common.AfterSaveCommands.Executor;
 using ZentaNor.Client.Common.Contracts.AfterSaveCommands.Model;
 using ZentaNor.Client.Common.Contracts.Interfaces;
+using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Common.Infrastructure;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
@@ -99,6 +102,27 @@ namespace ZentaNor.Tests.ClientCommon
             Assert.False(executorHelper.GetExecutor(command).Execute());
 
             Assert.Equal(new[] { "Memo backup.docx" }, done);
+        }
+
+        [Fact]
+        public void ACheckInThatFailsIsNotReportedAsSucceeded()
+        {
+            var results = new List<ExtensibilityResult>();
+            var checkInResult = new Fake<ICheckInResult>(call =>
+            {
+                results.Add((ExtensibilityResult)call.Arguments[0]);
+                return null;
+            });
+            var command = new ApiCheckinDocumentCommand(new DocumentEchoInfo { LocalFileName = "Memo.docx" }, new PopulateApiSaveResultData { CheckInResult = checkInResult.Object });
+            var executor = new ApiCheckinDocumentCommandExecutor(command, executorHelper, null)
+            {
+                Adapter = new Fake<IEchoingServiceAdapter>(call => throw new InvalidOperationException("Memo.docx could not be checked in")).Object,
+                ExceptionLogger = container.Resolve<IExceptionLogger>(),
+            };
+
+            Assert.False(executor.Execute());
+
+            Assert.Equal(ExtensibilityResult.SaveFailed, Assert.Single(results));
         }
     }
 }

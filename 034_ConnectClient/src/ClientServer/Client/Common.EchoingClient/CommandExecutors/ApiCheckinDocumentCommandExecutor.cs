@@ -5,6 +5,7 @@ namespace ZentaNor.Client.Common.AfterSaveCommands.Executor
     using Contracts.Interfaces;
     using Helpers;
     using IoC.Interfaces;
+    using ZentaNor.Client.COM;
 
     public class ApiCheckinDocumentCommandExecutor : BaseCommandExecutor<ApiCheckinDocumentCommand>
     {
@@ -26,13 +27,15 @@ namespace ZentaNor.Client.Common.AfterSaveCommands.Executor
 
         protected override bool Operation()
         {
+            var result = ExtensibilityResult.SaveFailed;
             try
             {
                 Adapter.ProcessDocumentClosure(CommandModel.DocumentEchoInfo.LocalFileName);
+                result = ExtensibilityResult.Ok;
             }
             finally
             {
-                PopulateApiSaveResultHelper.PopulateApiSaveResult(asyncEventHelper, CommandModel.DocumentEchoInfo, CommandModel.PopulateApiSaveResultData);
+                PopulateApiSaveResultHelper.PopulateApiSaveResult(asyncEventHelper, CommandModel.DocumentEchoInfo, CommandModel.PopulateApiSaveResultData, result);
             }
 
             return true;
