@@ -15,12 +15,14 @@ using ZentaNor.Client.IoCModules;
 using ZentaNor.Contexts;
 using ZentaNor.Decorators;
 using ZentaNor.Decorators.Caching;
+using ZentaNor.Decorators.Caching.CacheDataManagers;
 using ZentaNor.Decorators.Caching.Decorators;
 using ZentaNor.Decorators.Contract;
 using ZentaNor.Decorators.Contract.DecoratorFactories;
 using ZentaNor.IoC.Interfaces;
 using ZentaNor.IoC.SimpleInjector;
 using ZentaNor.Rest.Contracts.Enums;
+using ZentaNor.Rest.Contracts.Enums.V2;
 using ZentaNor.Rest.Contracts.Models;
 using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Rest.Infrastructure;
@@ -154,6 +156,20 @@ namespace ZentaNor.Tests.ClientCore
             };
 
             Assert.False(decorator.ShouldSkip(call, out OperationResult<MembershipModel> cached));
+        }
+
+        // Job F5: a membership answer that names a repository the cached model has not yet adds it to the cache beside the
+        // repositories already cached.
+        [Fact]
+        public void MembershipAnswerWithANewRepositoryAddsItToTheCachedModel()
+        {
+            var manager = new MembershipModelCacheDataManager();
+            var call = new CallInformation { MethodArguments = new object[] { null, new List<Membership> { Membership.Repositories }, CancellationToken.None } };
+            manager.UpdateCachedResult(call, OperationResult.Successful(new MembershipModel { Repositories = new[] { new RepositoryInformation { Guid = "CA-R1" } } }), 60);
+            manager.UpdateCachedResult(call, OperationResult.Successful(new MembershipModel
+                { Repositories = new[] { new RepositoryInformation { Guid = "CA-R1" }, new RepositoryInformation { Guid = "CA-R2" } } }), 60);
+
+            Assert.Equal(new[] { "CA-R1", "CA-R2" }, ((OperationResult<MembershipModel>)manager.CachedMethodResult).Result.Repositories.Select(repository => repository.Guid));
         }
 
         // The refresh token decorator asks for a retry once when the call was unauthorized, after it renewed the tokens

@@ -115,6 +115,9 @@ namespace ZentaNor.Decorators.Caching.CacheDataManagers
                 UpdateModelIfAttributeExist(() => UpdateCabinets(cachedModelRepository, requestModelRepository, membershipAttributesArgument, optionalAttributesArgument), membershipAttributesArgument, Membership.Cabinets);
                 UpdateModelIfAttributeExist(() => cachedModelRepository.CustomAttributes = requestModelRepository.CustomAttributes, optionalAttributesArgument, OptionalAttributes.MyRepositories_LegalHold);
             }
+
+            var cachedRepositories = cachedModel.Repositories;
+            cachedModel.Repositories = cachedRepositories.Concat(requestModel.Repositories.Where(i => !cachedRepositories.Any(c => string.Equals(c.Guid, i.Guid)))).ToList();
         }
 
         private void UpdateUserInfo(MembershipModel cachedModel, MembershipModel requestModel, List<Membership> membershipAttributesArgument)
