@@ -37,5 +37,28 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.False(locations.Result[1].ShowRepositoryInPath);
             }
         }
+
+        // Job A6: a recent document filed in a folder that lies under a folder the user cannot see is listed, its path
+        // going through the cabinet.
+        [Fact]
+        public void ARecentDocumentUnderAnUnavailableFolderIsListed()
+        {
+            using (var server = new FakeApiServer(request =>
+                request.PathAndQuery.StartsWith("/v2/User/membership")
+                    ? FakeApiServer.Response.Json("{\"UserInfo\":{\"Guid\":\"user-1\"},\"Repositories\":[{\"Guid\":\"CA-R1\",\"Name\":\"Firm\"," +
+                                                  "\"Cabinets\":[{\"Guid\":\"NG-C1\",\"Name\":\"Matters\"}]}]}")
+                    : request.PathAndQuery.StartsWith("/v2/User/recent/locations")
+                        ? FakeApiServer.Response.Json("{\"Results\":[{\"EnvId\":\"4821-0002\",\"DocId\":\"D-2\",\"Attributes\":{\"Name\":\"Lease\",\"Ext\":\"docx\"}," +
+                            "\"Locations\":{\"Repositories\":[{\"Guid\":\"CA-R1\",\"Name\":\"Firm\"}],\"Cabinets\":[{\"Guid\":\"NG-C1\",\"Name\":\"Matters\"}]," +
+                            "\"Containers\":[{\"Id\":\"F-A\",\"Name\":\"Alpha\",\"Type\":2,\"Ancestors\":[{\"Id\":\"F-X\",\"Type\":9}]}]}}]}")
+                        : FakeApiServer.Response.Json("{}")))
+            using (var host = new ClientHost(server))
+            {
+                var locations = host.Container.Resolve<IZentaNorAdapter>().GetRecentLocations();
+
+                Assert.True(locations.IsSuccessful, locations.ToString());
+                Assert.StartsWith(@"Firm\Matters\", locations.Result.Single().Path);
+            }
+        }
     }
 }

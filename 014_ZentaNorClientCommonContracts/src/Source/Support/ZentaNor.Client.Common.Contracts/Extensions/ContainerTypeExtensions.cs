@@ -26,6 +26,8 @@ namespace ZentaNor.Client.Common.Contracts.Extensions
                     return StorageItemType.SavedSearch;
                 case ContainerType.CollaborationSpace:
                     return StorageItemType.CollaborationSpace;
+                case ContainerType.Unavailable:
+                    return StorageItemType.Unavailable;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(containerType), containerType, null);
             }
