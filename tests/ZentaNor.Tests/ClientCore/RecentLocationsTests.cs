@@ -1,7 +1,10 @@
 using System.Linq;
+using Newtonsoft.Json;
 using Xunit;
+using ZentaNor.Client.BusinessLogic.Converters;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
+using ZentaNor.Rest.Contracts.Models.V2;
 using ZentaNor.Tests.Rest;
 
 namespace ZentaNor.Tests.ClientCore
@@ -59,6 +62,20 @@ namespace ZentaNor.Tests.ClientCore
                 Assert.True(locations.IsSuccessful, locations.ToString());
                 Assert.StartsWith(@"Firm\Matters\", locations.Result.Single().Path);
             }
+        }
+
+        // Job A6: a folder under an unavailable folder, then a folder straight in the cabinet: the unavailable folder is not
+        // taken for a step of a valid path.
+        [Fact]
+        public void AnUnavailableFolderIsNotMarkedAsAValidPathByTheNextLocation()
+        {
+            var document = JsonConvert.DeserializeObject<DocumentModel>("{\"Locations\":{\"Repositories\":[{\"Guid\":\"CA-R1\",\"Name\":\"Firm\"}]," +
+                "\"Cabinets\":[{\"Guid\":\"NG-C1\",\"Name\":\"Matters\"}],\"Containers\":[{\"Id\":\"F-A\",\"Name\":\"Alpha\",\"Type\":2," +
+                "\"Ancestors\":[{\"Id\":\"F-X\",\"Type\":9}]},{\"Id\":\"F-B\",\"Name\":\"Beta\",\"Type\":2}]}}");
+
+            var cabinet = new LocationsTreeConverter().Convert(document).ChildItems.Single();
+
+            Assert.False(cabinet.ChildItems.Single(item => item.Type == StorageItemType.Unavailable).HasValidPath);
         }
     }
 }

@@ -65,8 +65,8 @@ namespace ZentaNor.Client.BusinessLogic.Converters
                     break;
                   invalidContainer.HasValidPath = true;
                 }
-                invalidContainers.Clear();
               }
+              invalidContainers.Clear();
             }
           }
         }
