@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Concurrency;
 using Moq;
 using ReactiveUI;
@@ -8,9 +9,11 @@ using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.Models;
 using ZentaNor.Client.Presentation.ViewModels;
 using ZentaNor.Rest.Contracts.Models;
+using ZentaNor.Tests.Rest;
 
 namespace ZentaNor.Tests.ClientCore
 {
+    [Collection(LocalDatabase.Collection)]
     public class EditProfileDialogTests
     {
         // Job A10: the list's Profile action shows the extended version information dialog, edits the document's name and
@@ -43,6 +46,21 @@ namespace ZentaNor.Tests.ClientCore
             Assert.Equal("Lease renewal", dialog.DocumentInfo.Name);
             Assert.True(dialog.WereProfileAttributeChanged);
             Assert.Equal(true, closedWith);
+        }
+
+        // Job A10: the document model of an older version is asked of the server for that version, not for the document's
+        // current version.
+        [Fact]
+        public void AVersionsDocumentModelIsAskedForThatVersion()
+        {
+            using (var server = new FakeApiServer(request => FakeApiServer.Response.Json("{\"EnvId\":\"4821-1180-2238\"}")))
+            using (var host = new ClientHost(server))
+            {
+                var model = host.Container.Resolve<IZentaNorAdapter>().GetDocumentVersionDocumentModel("4821-1180-2238", 2);
+
+                Assert.True(model.IsSuccessful, model.ToString());
+                Assert.Contains("/Document/4821-1180-2238/2/info", server.Requests.Last().PathAndQuery);
+            }
         }
     }
 }

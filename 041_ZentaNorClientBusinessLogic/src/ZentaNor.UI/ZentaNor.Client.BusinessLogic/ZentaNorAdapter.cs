@@ -105,7 +105,7 @@ namespace ZentaNor.Client.BusinessLogic
 
         public OperationResult<DocumentModel> GetDocumentVersionDocumentModel(string id, int versionNumber)
         {
-            return restApiFacade.V2.Document.Info(id, OptionalAttributesHolder.AllInfo);
+            return restApiFacade.V2.Document.Info($"{id}/{versionNumber}", OptionalAttributesHolder.AllInfo);
         }
 
         public OperationResult<StorageItemInfo> CreateDocumentVersion(string id, int? version, string @extension,
