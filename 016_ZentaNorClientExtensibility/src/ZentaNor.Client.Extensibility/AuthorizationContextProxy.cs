@@ -254,7 +254,7 @@ namespace ZentaNor.Client.Extensibility
             object value = null;
             localStorage.TryGetValue(key, out value);
 
-            return (TType)value;
+            return value == null ? default(TType) : (TType)value;
         }
 
         public bool RemoveValue(string key)

@@ -84,5 +84,15 @@ namespace ZentaNor.Tests.Com
                 Assert.Empty(logger.Logged);
             }
         }
+
+        // Job A11 (auth context): a value that was never stored in the context reads as its type's default.
+        [Fact]
+        public void AValueNeverStoredReadsAsItsTypesDefault()
+        {
+            var proxy = new AuthorizationContextProxy(null, null, new RecordingExceptionLogger(), null, null, new EventStream(), new ExtensibilityEventStream(), null, null, null,
+                null, null, null, null);
+
+            Assert.Equal(0, proxy.GetValue<int>("attempts"));
+        }
     }
 }
