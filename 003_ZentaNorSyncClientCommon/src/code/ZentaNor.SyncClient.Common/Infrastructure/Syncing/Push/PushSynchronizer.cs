@@ -166,9 +166,9 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
         private void ProcessPushActions()
         {
-            try
+            while (!cancellationToken.IsCancellationRequested)
             {
-                while (!cancellationToken.IsCancellationRequested)
+                try
                 {
                     WaitForPushActionAvailability();
 
@@ -178,10 +178,10 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
                     ProcessPushSyncResult(pushSyncResult);
                 }
-            }
-            catch (Exception ex)
-            {
-                exceptionLogger.Log(ex, false, false);
+                catch (Exception ex)
+                {
+                    exceptionLogger.Log(ex, false, false);
+                }
             }
         }
 
