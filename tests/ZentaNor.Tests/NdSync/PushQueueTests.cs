@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Moq;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Interfaces;
 using ZentaNor.Client.Common.Contracts.netfx.System.Reactive;
+using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Models;
+using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.PushActions;
 using ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push.Providers;
 
 namespace ZentaNor.Tests.NdSync
@@ -44,6 +48,33 @@ namespace ZentaNor.Tests.NdSync
             {
                 synchronizer.StopProcessingQueue();
             }
+        }
+
+        [Fact]
+        public void TheSameChangeQueuedFromTwoThreadsAtOnceIsPushedOnce()
+        {
+            var firstIsStoring = new ManualResetEventSlim();
+            var letFirstStore = new ManualResetEventSlim();
+            var pathHelper = new Mock<IPathHelper>();
+            pathHelper.Setup(helper => helper.GetRenamedItemPreviousPath(It.IsAny<string>(), It.IsAny<string>()))
+                .Returns((string path, string previousName) =>
+                {
+                    firstIsStoring.Set();
+                    letFirstStore.Wait();
+                    return Path.Combine(Path.GetDirectoryName(path), previousName);
+                });
+            var manager = new PushActionsManager(Mock.Of<IPushActionFactory>(), pathHelper.Object);
+            PushActionInfo Rename() => new PushActionInfo(PushActionType.Rename, Path.Combine("Matter", "b.docx"), "user", "a.docx");
+
+            var first = Task.Run(() => manager.Add(new[] { Rename() }));
+            firstIsStoring.Wait(TimeSpan.FromSeconds(10));
+            var second = Task.Run(() => manager.Add(new[] { Rename() }));
+            Thread.Sleep(500);
+            letFirstStore.Set();
+            Task.WaitAll(first, second);
+
+            manager.TakePushAction();
+            Assert.False(manager.CheckIfHasPushActions());
         }
     }
 }

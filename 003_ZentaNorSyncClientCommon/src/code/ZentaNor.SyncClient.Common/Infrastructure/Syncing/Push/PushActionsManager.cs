@@ -64,11 +64,12 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.Syncing.Push
 
         public void Add(IEnumerable<PushActionInfo> pushActionsInfo)
         {
-            foreach (var pushActionInfo in pushActionsInfo.Where(pushActionInfo => !storedPushActionsInfo.Contains(pushActionInfo)))
+            foreach (var pushActionInfo in pushActionsInfo)
             {
                 using (GetManageLock())
                 {
-                    StorePushActionInfo(pushActionInfo);
+                    if (!storedPushActionsInfo.Contains(pushActionInfo))
+                        StorePushActionInfo(pushActionInfo);
                 }
             }
         }
