@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Moq;
 using Xunit;
+using ZentaNor.SyncClient.Common.DAL;
 using ZentaNor.SyncClient.Common.DAL.Models;
 using ZentaNor.SyncClient.Common.Infrastructure.AbstractEntity;
 using ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity;
@@ -80,6 +81,26 @@ namespace ZentaNor.Tests.NdSync
             {
                 settings.CircuitBreakerActivities = saved;
             }
+        }
+        [Fact]
+        public void ADocumentRemovedLocallyIsMarkedUnsyncedAndOneDeletedOnTheWebDeleted()
+        {
+            var local = new CircuitBreakerSuspiciousActivity { Type = CircuitBreakerActivityType.Update };
+            var web = new CircuitBreakerSuspiciousActivity { Type = CircuitBreakerActivityType.Update };
+            var localDocument = new SyncItem { EnvelopeId = "E1" };
+            var webDocument = new SyncItem { EnvelopeId = "E2" };
+            var storage = Mock.Of<INdSyncStorage>();
+            var adapter = Mock.Of<ISuspiciousActivitiesAdapter>(a =>
+                a.GetSuspiciousActivity(localDocument, storage) == local && a.GetSuspiciousActivity(webDocument, storage) == web);
+            var manager = new SuspiciousActivitiesManager(adapter, Mock.Of<ICircuitBreakerMetadataProvider>(), Mock.Of<ICircuitBreakerSettingsAdapter>(),
+                new CircuitBreakerAnalyzer(), Mock.Of<INdSyncStorageProvider>(), Mock.Of<ICircuitBreakerActivityChangeNotifier<CircuitBreakerSuspiciousActivity>>(),
+                Mock.Of<IEnvironmentHelper>(), Mock.Of<ICircuitBreakerLogger>());
+
+            manager.ProcessSyncedDocumentRemoval(localDocument, false, storage);
+            manager.ProcessSyncedDocumentRemoval(webDocument, true, storage);
+
+            Assert.Equal(CircuitBreakerActivityType.Update | CircuitBreakerActivityType.Unsync, local.Type);
+            Assert.Equal(CircuitBreakerActivityType.Update | CircuitBreakerActivityType.Delete, web.Type);
         }
     }
 }

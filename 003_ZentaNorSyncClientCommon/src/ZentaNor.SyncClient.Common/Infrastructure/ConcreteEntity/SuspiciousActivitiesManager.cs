@@ -439,7 +439,7 @@ namespace ZentaNor.SyncClient.Common.Infrastructure.ConcreteEntity
 
             CircuitBreakerActivityType removalActivityType = isDocumentDeletedOnWeb
                 ? CircuitBreakerActivityType.Delete
-                : CircuitBreakerActivityType.Delete;
+                : CircuitBreakerActivityType.Unsync;
 
             suspiciousActivity.Type |= removalActivityType;
             ndSyncStorage.SaveChanges();
