@@ -156,6 +156,16 @@ namespace ZentaNor.Tests.ClientHost
         }
 
         [Fact]
+        public void AnEchoCopyWhoseServerDatesAreMissingIsKeptForUpload()
+        {
+            var location = Path.Combine(echoFolder, "memo.docx");
+            File.WriteAllText(location, "edited in the afternoon");
+            var functions = new DocumentFunctions(Functionality.Object, null, null, Logger, null);
+
+            Assert.True(functions.NeedsUpload(new LocalDocument { Location = location, Info = new DocumentModel() }));
+        }
+
+        [Fact]
         public void AnExecutableNamedInCapitalsHasAProhibitedExtension()
         {
             Assert.True(new HelperFunctions(Settings, Functionality.Object, Logger).EndsInProhibitedExtension(Path.Combine(echoFolder, "SETUP.EXE")));

@@ -173,7 +173,7 @@ namespace ZentaNor.NdClickServer.Infrastructure.Helpers
          catch (Exception ex)
          {
                logger.Error(ex, "Failed to determine if file needs upload");
-            return false;
+            return true;
          }
       }
 
