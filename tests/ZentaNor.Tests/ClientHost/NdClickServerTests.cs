@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using SimpleInjector;
 using Xunit;
 using ZentaNor.Client.Common.Contracts.Interfaces;
@@ -163,6 +166,31 @@ namespace ZentaNor.Tests.ClientHost
             var functions = new DocumentFunctions(Functionality.Object, null, null, Logger, null);
 
             Assert.True(functions.NeedsUpload(new LocalDocument { Location = location, Info = new DocumentModel() }));
+        }
+
+        [Fact]
+        public void ADownloadAnswersOnceTheDocumentIsWritten()
+        {
+            var adapter = new Fake<IZentaNorAdapter>(call =>
+            {
+                Thread.Sleep(300);
+                var content = Encoding.UTF8.GetBytes("signed contract");
+                ((Stream)call.Arguments[2]).Write(content, 0, content.Length);
+                return OperationResult.Successful();
+            });
+            var document = new Document(null, adapter.Object, new RestApiWrapper(), null, null, null, null, null, null, null, null);
+            var info = new DocumentModel { DocId = "Q1", Attributes = new StandardAttributes { Name = "contract", Ext = "docx" } };
+            var api = new Fake<IDocument>(call => call.Method.Name == nameof(IDocument.GetDocumentInfo) ? Task.FromResult(info) : call.Method.Invoke(document, call.Arguments));
+            var functionality = new Fake<INdClickFunctionality>(call => call.Method.Name == nameof(INdClickFunctionality.GetFileStorageLocation) ? echoFolder
+                : call.Method.Name == nameof(INdClickFunctionality.GetCreatedTime) ? (object)DateTime.UtcNow : null);
+            var documents = new DocumentManager(functionality.Object, Settings, Logger);
+            Directory.CreateDirectory(Path.Combine(echoFolder, "api.example.test", UserId));
+            var functions = new DocumentFunctions(functionality.Object, new HelperFunctions(Settings, functionality.Object, Logger), null, Logger, documents);
+            var service = new DocumentService(functionality.Object, null, documents, functions, new ApiClient(api.Object, null, null, null), null, Logger, null, null);
+
+            service.DownloadAsync("Q1:2:3", 1, 0, null).Wait();
+
+            Assert.Equal("signed contract", File.ReadAllText(documents.GetDocumentFromCurrentDocumentList("Q1:2:3", 1, 0).Location));
         }
 
         [Fact]

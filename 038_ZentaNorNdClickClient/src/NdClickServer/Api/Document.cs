@@ -69,7 +69,7 @@ namespace ZentaNor.NdClickClient.Api
 			this.dateTimeHelper = dateTimeHelper;
 		}
 
-		public async void Download(string file, string envId, int version, int? docNum = null, string attachmentId = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null)
+		public async Task Download(string file, string envId, int version, int? docNum = null, string attachmentId = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null)
 		{
 			if (File.Exists(file))
 				File.SetAttributes(file, FileAttributes.Normal);
@@ -81,17 +81,17 @@ namespace ZentaNor.NdClickClient.Api
 
 			using (var stream = File.OpenWrite(file))
 			{
-				await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.ReadDocument(envId, version, stream, false, CancellationToken.None));
+				(await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.ReadDocument(envId, version, stream, false, CancellationToken.None))).ThrowException();
 			}
 		}
 
-		public async void DownloadAttachment(string file, string envId, string attachmentId = null, int? docNum = null, int? version = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null)
+		public async Task DownloadAttachment(string file, string envId, string attachmentId = null, int? docNum = null, int? version = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null)
 		{
 			File.Create(file).NullCheck(x => x.Close());
 
 			using (var stream = File.OpenWrite(file))
 			{
-				await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.ReadAttachment(envId, attachmentId, stream));
+				(await restApiWrapper.MakeRequestSafe(() => zentaNorAdapter.ReadAttachment(envId, attachmentId, stream))).ThrowException();
 			}
 		}
 

@@ -11,9 +11,9 @@ namespace ZentaNor.NdClick.Contracts.Interfaces.Api
 {
     public interface IDocument
     {
-        void Download(string file, string envId, int version, int? docNum = null, string attachmentId = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null);
+        Task Download(string file, string envId, int version, int? docNum = null, string attachmentId = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null);
 
-        void DownloadAttachment(string file, string envId, string attachmentId = null, int? docNum = null, int? version = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null);
+        Task DownloadAttachment(string file, string envId, string attachmentId = null, int? docNum = null, int? version = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null);
 
         Task<DocumentModel> GetDocumentInfo(string documentId, List<OptionalAttributes> requestedAttributes = null, NameValueCollection extraQueryArguments = null);
 

@@ -564,7 +564,7 @@ namespace ZentaNor.NdClickClient.Services
 
             if (downloadLatest)
             {
-                apiClient.Document.Download(newLocalDoc.Location, doc, ver, num, null, true);
+                await apiClient.Document.Download(newLocalDoc.Location, doc, ver, num, null, true);
 
             }
 
@@ -705,7 +705,7 @@ namespace ZentaNor.NdClickClient.Services
 
             try
             {
-                apiClient.Document.Download(docInList.Location, doc, ver, num, null, true);
+                await apiClient.Document.Download(docInList.Location, doc, ver, num, null, true);
             }
             catch (Exception e)
             {
@@ -759,7 +759,7 @@ namespace ZentaNor.NdClickClient.Services
 
             try
             {
-                apiClient.Document.DownloadAttachment(docInList.Location, doc, attachmentId, num, ver);
+                await apiClient.Document.DownloadAttachment(docInList.Location, doc, attachmentId, num, ver);
             }
             catch (Exception e)
             {
