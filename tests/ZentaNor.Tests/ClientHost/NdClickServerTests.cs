@@ -184,7 +184,6 @@ namespace ZentaNor.Tests.ClientHost
             var functionality = new Fake<INdClickFunctionality>(call => call.Method.Name == nameof(INdClickFunctionality.GetFileStorageLocation) ? echoFolder
                 : call.Method.Name == nameof(INdClickFunctionality.GetCreatedTime) ? (object)DateTime.UtcNow : null);
             var documents = new DocumentManager(functionality.Object, Settings, Logger);
-            Directory.CreateDirectory(Path.Combine(echoFolder, "api.example.test", UserId));
             var functions = new DocumentFunctions(functionality.Object, new HelperFunctions(Settings, functionality.Object, Logger), null, Logger, documents);
             var service = new DocumentService(functionality.Object, null, documents, functions, new ApiClient(api.Object, null, null, null), null, Logger, null, null);
 

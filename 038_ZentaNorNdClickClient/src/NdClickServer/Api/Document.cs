@@ -77,6 +77,7 @@ namespace ZentaNor.NdClickClient.Api
 			if (docNum.HasValue)
 				envId = envId.GetFormattedEnvelopeId(docNum.Value);
 
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.Create(file).NullCheck(x => x.Close());
 
 			using (var stream = File.OpenWrite(file))
@@ -87,6 +88,7 @@ namespace ZentaNor.NdClickClient.Api
 
 		public async Task DownloadAttachment(string file, string envId, string attachmentId = null, int? docNum = null, int? version = null, bool? addToRecent = null, bool? chunkedTransfer = null, NameValueCollection additional = null)
 		{
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.Create(file).NullCheck(x => x.Close());
 
 			using (var stream = File.OpenWrite(file))
