@@ -5,11 +5,11 @@ using System.Text;
 namespace ZentaNor.NdClick.Contracts.Infrastructure.Helpers
 {
     /// <summary>
-    /// Hides a value that goes into the log (a user name) behind AES with a key of this installation's own.
+    /// Hides a value that goes into the log (a user name) behind AES with a key made at random when the process starts.
     /// </summary>
     public static class AESEncryption
     {
-        private static readonly byte[] Key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "|ndClick"));
+        private static readonly byte[] Key = Aes.Create().Key;
 
         public static string Encrypt(string plainText)
         {
