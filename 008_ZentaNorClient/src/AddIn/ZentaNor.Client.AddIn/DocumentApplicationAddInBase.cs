@@ -208,7 +208,7 @@ namespace ZentaNor.Client.AddIn
             return viewModel;
         }
 
-        /// <summary>Shows the application's own save-as dialog for the document; answers whether it was shown.</summary>
+        /// <summary>Shows the application's own save-as dialog for the document; answers whether the document was saved through it.</summary>
         protected virtual bool OpenStandardSaveDialog(IOfficeDocument document)
             => document.OpenStandardSaveDialog();
 
@@ -225,7 +225,7 @@ namespace ZentaNor.Client.AddIn
 
             if (viewModel.Model.Result == null)
             {
-                return OpenStandardSaveDialog(document) ? SaveDialogResult.CustomDialogOpen : SaveDialogResult.Canceled;
+                return OpenStandardSaveDialog(document) ? SaveDialogResult.Saved : SaveDialogResult.Canceled;
             }
 
             return ExecuteAfterSaveCommands(viewModel.Model.Result);
