@@ -65,6 +65,18 @@ namespace ZentaNor.Tests.Outlook
             Assert.True(item.IsRecentlySentItem());
         }
 
+        [Fact]
+        public void AnItemClosingWithADelayedRemovalHoldsBackOnlyItsOwnStateUpdates()
+        {
+            var states = new OutlookItemsStateService(Mock.Of<IOutlookItemsStateCollectionProvider>(), Mock.Of<IExceptionLogger>());
+            var closingItem = Guid.NewGuid();
+
+            states.RemoveOutlookItemState(closingItem, false);
+
+            Assert.True(states.ShouldItemStateUpdateBeIgnored(closingItem));
+            Assert.False(states.ShouldItemStateUpdateBeIgnored(Guid.NewGuid()));
+        }
+
         private static Recipient Recipient(string address, OlMailRecipientType type)
         {
             var accessor = new Mock<PropertyAccessor>();

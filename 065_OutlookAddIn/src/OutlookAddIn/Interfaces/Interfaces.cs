@@ -70,6 +70,6 @@ namespace ZentaNor.LorsaZa.OutlookAddIn.Interfaces
 
         void RemoveOutlookItemState(Guid id, bool doRemovalImmediately);
 
-        bool ShouldItemStateUpdateBeIgnored();
+        bool ShouldItemStateUpdateBeIgnored(Guid id);
     }
 }

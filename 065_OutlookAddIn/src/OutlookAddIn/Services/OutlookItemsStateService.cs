@@ -61,9 +61,9 @@ namespace ZentaNor.LorsaZa.OutlookAddIn
             });
         }
 
-        public bool ShouldItemStateUpdateBeIgnored()
+        public bool ShouldItemStateUpdateBeIgnored(Guid id)
         {
-            return !_pendingRemovals.IsEmpty;
+            return _pendingRemovals.ContainsKey(id);
         }
     }
 }

@@ -1395,7 +1395,7 @@ namespace ZentaNor.LorsaZa.OutlookAddIn {
             var isItemSaveShouldBePerformed = true;
 
             if (this._isAttachmentJustAdded) {
-                isItemSaveShouldBePerformed = !(this._outlookItemsStateService.ShouldItemStateUpdateBeIgnored());
+                isItemSaveShouldBePerformed = !(_outlookItemDataId != null && this._outlookItemsStateService.ShouldItemStateUpdateBeIgnored(new Guid(_outlookItemDataId)));
             }
 
             return isItemSaveShouldBePerformed;
